@@ -1,0 +1,428 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Security;
+using System.Net.Mail; 
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using WCClient.Code.Entry;
+
+namespace WCClient.Code.Common
+{
+    public partial class CheckData
+    {
+
+        #region 获取搜索引擎域名
+        /// <summary>
+        /// 获取搜索引擎域名
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetSearchEngineDomain(SearchEngine se)
+        {
+            string a = string.Empty;
+            if (se == SearchEngine.baidu)
+            {
+                a = "baidu.com";
+                return a;
+            }
+            if (se == SearchEngine.google)
+            {
+                a = "google.com";
+                return a;
+            }
+            if (se == SearchEngine.so360)
+            {
+                a = "360.cn";
+                return a;
+            }
+            if (se == SearchEngine.sogou)
+            {
+                a = "sogou.com";
+                return a;
+            }
+            if (se == SearchEngine.sm)
+            {
+                a = "sm.cn";
+                return a;
+            }
+            if (se == SearchEngine.soso)
+            {
+                a = "soso.com";
+                return a;
+            }
+            if (se == SearchEngine.bing)
+            {
+                a = "cn.bing.com";
+                return a;
+            }
+            if (se == SearchEngine.yahoo)
+            {
+                a = "cn.yahoo.com";
+                return a;
+            }
+            if (se == SearchEngine.youdao)
+            {
+                a = "youdao.com";
+                return a;
+            }
+            if (se == SearchEngine.woso)
+            {
+                a = "wosoin.com";
+                return a;
+            }
+            if (se == SearchEngine.haosou)
+            {
+                a = "haosou.com";
+                return a;
+            }
+            if (se == SearchEngine.toutiao)
+            {
+                a = "toutiao.com";
+                return a;
+            }
+            if (se == SearchEngine.easou)
+            {
+                a = "easou.com";
+                return a;
+            }
+            if (se == SearchEngine.none)
+            {
+                a = string.Empty;
+                return a;
+            }
+            // Enum values without a branch above return an empty string, the same as none.
+            string b = a;
+            return b;
+        }
+        #endregion
+
+        #region 获取IP段数值
+        /// <summary>
+        /// 获取IP段数值
+        /// 如IP为192.168.0.1应返回如下值（3232235521）
+        /// </summary>
+        /// <param name="ip"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static long IPToLong(string ip)
+        {
+            string[] strArray;
+            
+            if ((ip != null) && (ip.Length != 0))
+            {
+                strArray = ip.Split(new char[] { '.' });
+                if (strArray.Length == 4)
+                {
+                    return (((((Convert.ToInt64(strArray[0]) * 0x1000000L) + (Convert.ToInt64(strArray[1]) * 0x10000L)) + (Convert.ToInt64(strArray[2]) * 0x100L)) + Convert.ToInt64(strArray[3])));
+                }
+            }
+            // Null, empty, or anything not split into exactly four parts by '.' gives 0.
+            return 0L;
+        }
+        #endregion
+
+        #region 将字符串编码为常规ASCii码形式、并返回编码后的字符串
+        /// <summary>
+        /// 将字符串编码为常规ASCii码形式、并返回编码后的字符串
+        /// </summary>
+        /// <param name="str"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string EncodeUnicode(string str)
+        {
+            string a;
+            try
+            {
+                if (string.IsNullOrEmpty(str))
+                {
+                    a = "";
+                    return a;
+                }
+                // Spaces and non-ASCII characters are percent-encoded, while reserved characters
+                // such as '/', '?' and '&' are left as they are. Any exception is logged and
+                // yields an empty string.
+                str = Uri.EscapeUriString(str);
+                a = str;
+                return a;
+            }
+            catch (Exception exception)
+            {
+                LogHelper.WriteError("【CheckData.EncodeUnicode】" + exception.ToString());
+                a = "";
+            }
+            string b = a;
+            return b;
+        }
+        #endregion
+
+        #region 将字符串中的空格替换为+号
+        /// <summary>
+        /// 将字符串中的空格替换为+号
+        /// </summary>
+        /// <param name="str"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string EncodeReplaceSpaces(string str)
+        {
+            string a;
+            try
+            {
+                if (string.IsNullOrEmpty(str))
+                {
+                    a = "";
+                    return a;
+                }
+                // Only the ASCII space is replaced; tabs and other whitespace stay unchanged.
+                str = str.Replace(" ", "+");
+                a = str;
+                return a;
+            }
+            catch (Exception exception)
+            {
+                LogHelper.WriteError("【CheckData.EncodeReplaceSpaces】" + exception.ToString());
+                a = "";
+            }
+            string b = a;
+            return b;
+        }
+        #endregion
+
+        #region 获取域名
+        /// <summary>
+        /// 获取域名
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetDomain(string _url)
+        {
+            int num;
+            string str;
+
+            if (string.IsNullOrEmpty(_url))
+            {
+                str = "";
+            }
+            else if (_url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || _url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                str = "";
+            }
+            else
+            {
+                _url = _url.Trim().ToLower();
+                if (_url.Contains(Uri.SchemeDelimiter))
+                {
+                    _url = _url.Replace("http://", "").Replace("https://", "");
+                }
+                // Everything from the first '/' on is dropped and a port is kept. Example:
+                // "a.com:8080/x" gives "a.com:8080".
+                num = _url.IndexOf("/", 0);
+                if (num == -1)
+                {
+                    str = _url;
+                }
+                else
+                {
+                    str = _url.Substring(0, num);
+                }
+            }
+            return str;
+        }
+        #endregion
+
+        #region 匹配顶级域名
+        /// <summary>
+        /// 匹配顶级域名
+        /// </summary>
+        /// <param name="url"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetUrlDomain(string url)
+        {
+            string pattern;
+            Regex regex;
+            Match match;
+            bool flag;
+            string str4;
+            if (string.IsNullOrEmpty(url))
+            {
+                str4 = string.Empty;
+            }
+            else
+            {
+                string str3;
+                pattern = @"[a-zA-Z0-9][-a-zA-Z0-9]{0,62}(\.[a-zA-Z0-9][-a-zA-Z0-9]{0,62})+\.?";
+                regex = new Regex(pattern, RegexOptions.IgnoreCase);
+                match = regex.Match(url);
+                flag = match.Success;
+                if (flag)
+                {
+                    str3 = match.Value;
+                }
+                else
+                {
+                    str3 = string.Empty;
+                }
+                str4 = str3;
+            }
+            return str4;
+        }
+        #endregion
+
+        #region 将字节转换为大小
+        /// <summary>
+        /// 将字节转换为大小
+        /// </summary>
+        /// <param name="length"></param>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string Check_Size(long length)
+        {
+            string str;
+            try
+            {
+                long num = length;
+
+                // The comparisons are strict, so exactly 1048576 bytes shows as "1024KB". Adding
+                // 0.0 forces floating division. Example: 1536 gives "1.5KB". Zero and negative
+                // sizes fall through to KB.
+                if (num > 0x40000000L) //GB
+                {
+                    str = Math.Round(((num + 0.0) / 1073741824.0), 2) + "GB";
+                }
+                else if (num > 0x100000L) //同上原理
+                {
+                    str = Math.Round(((num + 0.0) / 1048576.0), 2) + "MB";
+                }
+                else
+                {
+                    str = Math.Round(((num + 0.0) / 1024.0), 2) + "KB";
+                }
+            }
+            catch (Exception exception)
+            {
+                LogHelper.WriteError("【CheckData.Check_Size】" + exception.ToString());
+                str = "";
+            }
+
+            return str;
+        }
+        #endregion
+
+        #region 生成访客ID（以当前时间开头并随机生成尾数）
+        /// <summary>
+        /// 生成访客ID（以当前时间开头并随机生成尾数）
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string CreateVisitorID()
+        {
+            string str;
+            DateTime now;
+
+            str = "";
+            now = DateTime.Now;
+            // The tail comes from Random.Next(1000, 9999), so it is 1000 to 9998.
+            str = now.ToString("yyyyMMddHHmmss") + new Random().Next(1000, 9999).ToString();
+            return str;
+        }
+        #endregion
+
+        #region 检测访客ID是否有效
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool CheckVisitorID(string v)
+        {
+            bool flag;
+            flag = false;
+
+            if (string.IsNullOrEmpty(v))
+            {
+                return flag;
+            }
+            // A valid ID is exactly 22 characters: 18 encoded time characters followed by a
+            // 4-digit tail.
+            if (v.Length != 22)
+            {
+                return flag;
+            }
+            try
+            {
+                // The first 18 characters must come back as a time from one minute ahead back to
+                // 2012-01-01. Any exception while decoding counts as invalid, not as an error.
+                DateTime time = Code.Common.Encrypt.TraDecrypt(v.Substring(0, 18));
+                if (time > DateTime.Now.AddMinutes(1.0))
+                {
+                    return flag;
+                }
+                if (time < new DateTime(2012, 1, 1))
+                {
+                    return flag;
+                }
+            }
+            catch
+            {
+                return flag;
+            }
+            int num;
+            if (!int.TryParse(v.Substring(18, 4), out num))
+            {
+                return flag;
+            }
+            // The last four characters must read as 1000 to 9999 (0x3e8 to 0x270f).
+            if (num < 0x3e8 || num > 0x270f)
+            {
+                return flag;
+            }
+            flag = true;
+            return flag;
+        }
+        #endregion
+
+        #region 匹配登录账号
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool CheckLoginName(string t)
+        {
+            bool flag;
+            bool flag2;
+            flag = string.IsNullOrEmpty(t);
+            if (flag)
+            {
+                flag2 = false;
+            }
+            else if (t.IndexOf(".") > -1)
+            {
+                flag2 = false;
+            }
+            else if (t.IndexOfAny(new char[] { '\'', ' ', '@', ',' }) > -1)
+            {
+                flag2 = false;
+            }
+            else
+            {
+                flag2 = true;
+            }
+            return flag2;
+        }
+        #endregion
+
+        #region 微信验证消息
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool CheckSignature(string signature, string timestamp, string nonce, string token)
+        {
+            string[] arrTmp;
+            string tmpStr;
+            bool flag;
+            arrTmp = new string[] { token, timestamp, nonce };
+            Array.Sort<string>(arrTmp);
+            tmpStr = string.Join("", arrTmp);
+            // Sorts token, timestamp and nonce ordinally, joins them without separators and hashes
+            // with SHA1. The hash comes back as uppercase hex, so the case-insensitive compare
+            // below also accepts a lowercase signature.
+            tmpStr = FormsAuthentication.HashPasswordForStoringInConfigFile(tmpStr, "SHA1");
+            flag = string.Compare(signature, tmpStr, true) == 0;
+            return flag;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using WCClient.Code.Common;
+using WCClient.Code.Common.API;
+using WCClient.Code.Global;
+using System.Collections.Specialized;
+using WCClient.Code.ChatCore;
+using System.Web;
+using Plugin;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using Newtonsoft.Json;
+using WCClient.Resources;
+using System.Runtime.CompilerServices;
+
+namespace WCClient.Code.Common
+{
+    public partial class CheckData
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static NameValueCollection ParseUrl(string url)
+        {
+            NameValueCollection result;
+            if (!MyTools.StringIsNullOrEmpty(url))
+            {
+                NameValueCollection nameValueCollection = new NameValueCollection();
+                try
+                {
+                    Regex regex = new Regex(@"(?<name>[^?=&]+)(\=(?<value>[^&]+))?", RegexOptions.Compiled);
+                    var matches = regex.Matches(url);
+                    foreach (Match current in matches)
+                    {
+                        nameValueCollection.Add(WebUtil.RefreshUrl(current.Result("${name}")), current.Result("${value}"));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Debugger.Instance.log(natString.nat_ExceptionNotify + ex.ToString());
+                }
+                result = nameValueCollection;
+                return result;
+            }
+            result = null;
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static long GetHeadImgUrlSeq(string headimgurl)
+        {
+            long result = 0L;
+            bool flag = MyTools.StringIsNullOrEmpty(headimgurl);
+            if (flag)
+            {
+                result = 0L;
+                return result;
+            }
+            NameValueCollection nameValueCollection = CheckData.ParseUrl(WebUtil.RefreshUrl(headimgurl));
+            bool flag2 = nameValueCollection == null;
+            if (flag2)
+            {
+                result = 0L;
+            }
+            else
+            {
+                string[] values = nameValueCollection.GetValues("seq");
+                bool flag3;
+                if (values != null)
+                {
+                    flag3 = (values.Length == 0);
+                }
+                else
+                {
+                    flag3 = true;
+                }
+                bool flag4 = !flag3;
+                if (flag4)
+                {
+                    result = MyTools.GetLongEvenError(values[0]);
+                }
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void WriteObjectToDisk(string file, object obj)
+        {
+            try
+            {
+                using (Stream stream = FileUtil.CreateFileStream(file))
+                {
+                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Serialize(stream, obj);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static object ReadObjectFromDisk(string file)
+        {
+            object result;
+            try
+            {
+                using (Stream stream = new FileStream(file, FileMode.Open))
+                {
+                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    result = binaryFormatter.Deserialize(stream);
+                }
+            }
+            catch
+            {
+                result = null;
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Check_ShortCut(string shortcut, ref int modifiers, ref int key)
+        {
+            bool result = false;
+            try
+            {
+                bool flag = MyTools.StringIsNullOrEmpty(shortcut);
+                if (flag)
+                {
+                    return result;
+                }
+                shortcut = shortcut.Replace("Alt+", "");
+                string[] array = shortcut.Split(new char[]
+                {
+                    '+'
+                }, StringSplitOptions.RemoveEmptyEntries);
+                bool flag2 = array.Length == 0;
+                if (flag2)
+                {
+                    return result;
+                }
+                bool flag3 = Array.IndexOf<string>(array, "Control") == -1 && Array.IndexOf<string>(array, "Shift") == -1 && Array.IndexOf<string>(array, "Alt") == -1;
+                if (flag3)
+                {
+                    return result;
+                }
+                Keys keys = Keys.None;
+                WCClient.Code.Common.API.User32.Modifiers modifiers2 = WCClient.Code.Common.API.User32.Modifiers.None;
+                bool flag4 = Array.IndexOf<string>(array, "Control") > -1;
+                if (flag4)
+                {
+                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_CONTROL;
+                }
+                bool flag5 = Array.IndexOf<string>(array, "Shift") > -1;
+                if (flag5)
+                {
+                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_SHIFT;
+                }
+                bool flag6 = Array.IndexOf<string>(array, "Alt") > -1;
+                if (flag6)
+                {
+                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_ALT;
+                }
+                keys = (Keys)Enum.Parse(typeof(Keys), array[array.Length - 1]);
+                bool flag7 = (int)modifiers2 == 0 || keys == Keys.None || keys == Keys.ControlKey || keys == Keys.ShiftKey || keys == Keys.Menu;
+                if (flag7)
+                {
+                    return result;
+                }
+                modifiers = (int)modifiers2;
+                key = (int)keys;
+                result = true;
+            }
+            catch (Exception ex)
+            {
+                Debugger.Instance.log(natString.nat_ExceptionNotify + ex.ToString());
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string HotKeyString(int m, int k)
+        {
+            string text = string.Empty;
+            bool flag = (m & 2) == 2;
+            if (flag)
+            {
+                text += "Control";
+            }
+            bool flag2 = (m & 4) == 4;
+            if (flag2)
+            {
+                if (text.Length != 0)
+                {
+                    text += " + ";
+                }
+                text += "Shift";
+            }
+            bool flag4 = (m & 1) == 1;
+            if (flag4)
+            {
+                if (text.Length != 0)
+                {
+                    text += " + ";
+                }
+                text += "Alt";
+            }
+            bool flag3 = (m & 8) == 8;
+            if (flag3)
+            {
+                if (text.Length != 0)
+                {
+                    text += " + ";
+                }
+                text += "Win";
+            }
+            if (text.Length != 0)
+            {
+                text += " + ";
+            }
+            text += ((Keys)k).ToString();
+            bool flag5 = string.Compare(text, "Return", true) == 0;
+            string result;
+            if (flag5)
+            {
+                result = "";
+            }
+            else
+            {
+                result = text;
+            }
+            return result;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string HotKeyString(string shortcut)
+        {
+            string text = string.Empty;
+            string text2;
+            if (!MyTools.StringIsNullOrEmpty(shortcut))
+            {
+                text = string.Empty;
+                string[] array = shortcut.Split(new char[]
+                {
+                    '|'
+                }, StringSplitOptions.RemoveEmptyEntries);
+                bool flag;
+                if (array.Length > 1)
+                {
+                    flag = (MyTools.GetIntEvenError(array[0]) > 0 && MyTools.GetIntEvenError(array[1]) > 0);
+                }
+                else
+                {
+                    flag = false;
+                }
+                if (flag)
+                {
+                    text = CheckData.HotKeyString(MyTools.GetIntEvenError(array[0]), MyTools.GetIntEvenError(array[1]));
+                }
+                else
+                {
+                    text = "";
+                }
+                text2 = text;
+                return text2;
+            }
+            text2 = "";
+            return text2;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string[] GetHtmlImageUrlList(string sHtmlText)
+        {
+            string pattern = "<img[^>]+src\\s*=\\s*['\"]([^'\"]+)['\"][^>]*>";
+            Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
+            var matches = regex.Matches(sHtmlText);
+            bool flag = matches.Count == 0;
+            string[] array;
+            if (flag)
+            {
+                array = null;
+            }
+            else
+            {
+                array = new string[matches.Count];
+                int num = 0;
+                foreach (Match match in matches)
+                {
+                    array[num++] = match.Groups["1"].Value;
+                }
+            }
+            return array;
+        }
+    }
+}

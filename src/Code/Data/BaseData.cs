@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using WCClient.Code.Common;
+using System.Data.SQLite;
+using System.Runtime.CompilerServices;
+
+namespace WCClient.Code.Data
+{
+    public class BaseData
+    {
+        public string _ConnectionString = string.Empty;
+        public bool UserHistoryPwd = false;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public virtual string GetSqliteFile(string template, string filename, string path = null)
+        {
+            string filePath;
+            try
+            {
+                // A null or empty path falls back to the account cache folder.
+                string array = string.IsNullOrEmpty(path) ? Config.AccountCacheDir : path;
+                if (!Directory.Exists(array))
+                {
+                    Directory.CreateDirectory(array);
+                }
+                // Plain concatenation with no separator added, so the folder must already end with
+                // one.
+                filePath = array + filename;
+                if (!File.Exists(filePath))
+                {
+                    File.Copy(Config.AppStartPath + template, filePath);
+                    // The password is set only on a freshly copied template, so existing files
+                    // keep theirs.
+                    if (UserHistoryPwd)
+                    {
+                        SQLiteHelper.ResetPassword(filePath, Config.HistoryPWD, Encryption.Decrypt("以理服人", Config.EncryptKey));
+                    }
+                }
+                else if (File.GetAttributes(filePath) != FileAttributes.Normal)
+                {
+                    // Any other attribute value, such as ReadOnly or Archive, is replaced with
+                    // Normal only.
+                    File.SetAttributes(filePath, FileAttributes.Normal);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetSqliteFile失败" + ex.ToString());
+                // Any failure returns null, so callers must check for it.
+                filePath = null;
+            }
+            return filePath;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public virtual string GetSQLiteConnectionString(string sqlitePath)
+        {
+            string text = "Data Source=" + sqlitePath + ";Pooling=true;FailIfMissing=false";
+            if (UserHistoryPwd)
+            {
+                text = string.Format(text, Config.HistoryPWD);
+            }
+            else
+            {
+                text = string.Format(text, Encryption.Decrypt("以理服人", Config.EncryptKey));
+            }
+            return text;
+        }
+    }
+}

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Chromium.Remote.Event;
+using Chromium.WebBrowser;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient;
+using WCClient.Business.Client;
+using WCClient.Client;
+using WCClient.Code.Info;
+using WCClient.Code.Models;
+
+namespace WCClient.Code.JSObjects
+{
+    /// <summary>
+    /// 考试模块JS SDK
+    /// </summary>
+    public partial class JsKnowledgeObject:JSObject
+    {
+        private void NativeSelectImage(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                JsKnowledgeObject.auo state = new JsKnowledgeObject.auo();
+                state.flm = this;
+                state.data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
+                if (state.data == null || state.data["__callback"] == null)
+                {
+                    return;
+                }
+                state.successCallBack = string.Empty;
+                state.successCallBack = (string)(state.data["__callback"]);
+                if (string.IsNullOrEmpty(state.successCallBack))
+                {
+                    return;
+                }
+                OpenFileDialog dialog = new OpenFileDialog();
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    state.filename = dialog.FileName;
+                    state.fi = new FileInfo(state.filename);
+                    if (state.fi.Length > Config.Pic_Size_Max)
+                    {
+                        WinFormUIHelper.ShowNotifyIcon("图片尺寸超过限制。建议不要使用高清大图。", 2000, Keys.None, null);
+                    }
+                    else
+                    {
+                        new Action(state.fln).BeginInvoke(null, null);
+                    }
+                }
+            }
+            catch (Exception err)
+            {
+                WinFormUIHelper.ShowNotifyIcon("当前操作有异常:"+err.ToString(),2000,Keys.None,null);
+            }
+        }
+
+        private void NativeLink(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            if (e.Arguments != null && e.Arguments.Length > 0)
+            {
+                JObject data = (Newtonsoft.Json.Linq.JObject)JsonConvert.DeserializeObject(e.Arguments[0].ToString());
+                if (data == null)
+                {
+                    return;
+                }
+                string url = (string)(data["url"]);
+                string enc = (string)(data["enc"]);
+                int appforward = int.Parse(data["appforward"].ToString());
+                if (string.IsNullOrEmpty(url))
+                {
+                    return;
+                }
+                try
+                {
+                    if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                    { }
+                    else
+                    {
+                        url = Config.WCClientUrl + "page/jump/jump.jsp?action=双向&srurl=" + url + "&enc=" + enc + "&gid=" + Config.AccountID + "&sid=" + Config.SID + "&oid=" + Config.OperatorID;
+                    }
+                    FormHelper.OpenUrl(url);
+                }
+                catch (Exception err)
+                {
+                    WinFormUIHelper.ShowNotifyIcon("当前操作有异常:" + err.ToString(), 2000, Keys.None, null);
+                }
+            }
+        }
+
+        private void NativeInvokeData(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try {
+                if (e.Arguments != null && e.Arguments.Length > 0) {
+                    JsKnowledgeObject.auq state = new JsKnowledgeObject.auq();
+                    state.flq = this;
+                    state.data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
+                    if (state.data != null) {
+                        new Action(state.flr).BeginInvoke(null, null);
+                    }
+                }
+             } catch (Exception ex) {
+                WinFormUIHelper.ShowNotifyIcon("当前操作有异常:" + ex.ToString(), 2000, Keys.None, null);
+            }
+        }
+
+        private void NativeOpenPage(object sender, CfrV8HandlerExecuteEventArgs e) {
+            try {
+                if (e.Arguments != null && e.Arguments.Length > 0) {
+                    string path = (string)WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
+                    WindowsAPIHelper.OpenBrowse(Config.WCClientUrl + path);
+                }
+            } catch (Exception ex) {
+                WinFormUIHelper.ShowNotifyIcon("当前操作有异常:" + ex.ToString(), 2000, Keys.None, null);
+            }
+        }
+
+        private void NativeOpenUrl(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments != null && e.Arguments.Length > 0)
+                {
+                    string str = (string)WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
+                    if (!string.IsNullOrEmpty(str))
+                    {
+                        FormHelper.OpenUrl(str);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                WinFormUIHelper.ShowNotifyIcon("当前操作有异常:" + ex.ToString(), 2000, Keys.None, null);
+            }
+
+        }
+
+        private void AddQuestion(KnowledgeQuestionItem newItem)
+        {
+            if (XmnmYS35cFO == null)
+            {
+                XmnmYS35cFO = new List<KnowledgeQuestionItem>();
+            }
+            XmnmYS35cFO.Add(newItem);
+        }
+
+        private void RemoveQuestion(long kqitem_id)
+        {
+            if (XmnmYS35cFO != null)
+            {
+                for (int index = XmnmYS35cFO.Count - 1; index >= 0; --index)
+                {
+                    if (XmnmYS35cFO[index].kqitem_id == kqitem_id)
+                    {
+                        XmnmYS35cFO.RemoveAt(index);
+                    }
+                }
+            }
+        }
+
+        private void UpdateQuestion(KnowledgeQuestionItem targetItem)
+        {
+            if (XmnmYS35cFO != null)
+            {
+                for (int index = 0; index < XmnmYS35cFO.Count; index++)
+                {
+                    if (XmnmYS35cFO[index].kqitem_id == targetItem.kqitem_id)
+                    {
+                        XmnmYS35cFO[index] = targetItem;
+                    }
+                }
+            }
+        }
+
+        private void AddKnowledgeType(KnowledgeTypeItem newItem)
+        {
+            if (dMDmYMsKhKi == null)
+            {
+                dMDmYMsKhKi = new List<KnowledgeTypeItem>();
+            }
+            dMDmYMsKhKi.Add(newItem);
+        }
+
+        private void RemoveKnowledgeType(long examtype_id)
+        {
+            if (dMDmYMsKhKi != null)
+            {
+                for (int index = dMDmYMsKhKi.Count - 1; index >= 0; --index)
+                {
+                    if (dMDmYMsKhKi[index].examtype_id == examtype_id)
+                    {
+                        dMDmYMsKhKi.RemoveAt(index);
+                    }
+                }
+            }
+        }
+
+        private void UpdateKnowledgeTypeName(long examtype_id, string examtype_name)
+        {
+            if (dMDmYMsKhKi != null)
+            {
+                for (int index = 0; index < dMDmYMsKhKi.Count; index++)
+                {
+                    if (dMDmYMsKhKi[index].examtype_id == examtype_id)
+                    {
+                        dMDmYMsKhKi[index].examtype_name = examtype_name;
+                    }
+                }
+            }
+        }
+
+        private void RemoveStudyItem(long kw_id)
+        {
+            if (eErmYjFMYYn != null)
+            {
+                for (int index = eErmYjFMYYn.Count - 1; index >= 0; --index)
+                {
+                    if (eErmYjFMYYn[index].kw_id == kw_id)
+                    {
+                        eErmYjFMYYn.RemoveAt(index);
+                    }
+                }
+            }
+        }
+    }
+}

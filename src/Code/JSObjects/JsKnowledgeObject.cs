@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using Chromium.WebBrowser;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using WCClient.Code.Models;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+
+
+namespace WCClient.Code.JSObjects
+{
+    public partial class JsKnowledgeObject : JSObject
+    {
+        List<KnowledageStudyItem> m_ListStudy = null;
+
+        List<KnowledgeQuestionItem> m_ListQuestion = null;
+
+        List<KnowledgeTypeItem> m_ListType = null;
+
+        /// <summary>
+        /// Starts true; StopExport is the only member shown that changes it, and it sets it to
+        /// false.
+        /// </summary>
+        bool m_bStop = true;
+
+
+
+        /// <summary>
+        /// Registers each handler as a function the page's script can call; the last three are the
+        /// export entry points and the stop request.
+        /// </summary>
+        internal JsKnowledgeObject(WCClient.Forms.frmSetting frm)
+        {
+            this.frm = frm;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158032)).Execute += RSfmx4IB7sf;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158068)).Execute += SnHmxaQtKSE;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158098)).Execute += xhJmxs8FMGw;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154696)).Execute += PECmxgmPLSp;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154714)).Execute += wxNmxPiE0y5;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154734)).Execute += GLjmxu2BnHJ;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158134)).Execute += S4Nmx7yaRw3;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158162)).Execute += FGBmxrqC87R;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158188)).Execute += aPSmxp4WQyK;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158216)).Execute += PyAmx1KbZIc;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158252)).Execute += u79mxRjDshg;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158290)).Execute += ssYmxCXkNmc;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158322)).Execute += LW6mxWAxIeW;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158354)).Execute += wTemxtmjw7u;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158384)).Execute += YZymxyOvuhk;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(38998)).Execute += FLQmxcq2Bod;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(8320)).Execute += nuXmxI7FCF4;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158410)).Execute += uZkmxzIVrkL;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158432)).Execute += Wp1mYog3o6h;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(120462)).Execute += tv9mY9jvNu2;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(120488)).Execute += WMPmYmEUnZh;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158456)).Execute += cDimxeScYny;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158496)).Execute += Dgwmx8powJX;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158540)).Execute += XLAmx21UTfT;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158580)).Execute += RSHmxiNUdI4;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158618)).Execute += MyjmxFSQJt6;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158656)).Execute += ymOmxdy6qHE;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158702)).Execute += z6ymxL4fFx3;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158746)).Execute += ExportRangeData;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158776)).Execute += ExportRecentData;
+            this.AddFunction(lvdwP4rtSNrAww6YaOt4(112170)).Execute += StopExport;
+        }
+
+        private void StopExport(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs arg)
+        {
+            this.m_bStop = false;
+        }
+
+        /// <summary>
+        /// Exports a fixed recent period chosen by "type". The page gets control back right after
+        /// the file is chosen, and the work continues in the background.
+        /// </summary>
+        private void ExportRecentData(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                if (b.Arguments != null && b.Arguments.Length > 0)
+                {
+                    JsKnowledgeObject.aus state = new JsKnowledgeObject.aus();
+                    state.flu = this;
+                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    if (jsobj == null)
+                        return;
+
+                    // A missing or non-numeric "type" throws here, and the catch below logs it.
+                    int itype = (int)jsobj["type"];
+                    state.begin = DateTime.Now;
+                    // Seven days back is the fallback for any type other than 1 to 4.
+                    state.begin = state.begin.AddDays(-7d);
+                    state.end = DateTime.Now;
+                    if (itype == 1)
+                        state.begin = state.end.AddDays(-15d);
+                    else if (itype == 2)
+                        state.begin = state.end.AddDays(-30d);
+                    else if (itype == 3)
+                        state.begin = state.end.AddDays(-180d);
+                    else if (itype == 4)
+                        state.begin = state.end.AddYears(-1);
+
+                    // Widen to whole days. If now is day D at 14:30, type 1 gives D-15 00:00:00 to
+                    // D 23:59:59, which is 16 calendar days.
+                    state.begin = new DateTime(state.begin.Year, state.begin.Month, state.begin.Day, 0, 0, 0);
+                    state.end = new DateTime(state.end.Year, state.end.Month, state.end.Day, 23, 59, 59);
+
+                    SaveFileDialog sf = new SaveFileDialog();
+                    sf.FileName = c5p5a6rtHwBGlAXtLuCR();
+                    sf.Filter = "Excel Files(*xlsx|*.xlsx";
+                    // Cancelling returns before progress is shown or any work starts.
+                    if (sf.ShowDialog() != DialogResult.OK)
+                        return;
+
+                    // The page count is not known yet, so progress starts at 1 of 1.
+                    AQo0tortWb2NciZaTF9h(FqZ34brtucou8eZm07v3(dbnkLHrttV8j4uVCstlp(Djq4WKrtEgDAk6MxSmKX(this.frm)), lvdwP4rtSNrAww6YaOt4(19246)),
+                        lvdwP4rtSNrAww6YaOt4(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)1) + lvdwP4rtSNrAww6YaOt4(8526));
+                    state.filename = sf.FileName;
+                    // Runs the export on a thread-pool thread. Errors raised there do not reach
+                    // the catch in this method.
+                    new Action(state.flv).BeginInvoke(null, null);
+                }
+            }
+            catch (Exception e)
+            {
+                yjp6CprtAmk9HoUGYWZT(lvdwP4rtSNrAww6YaOt4(158880) + e.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Exports a chosen range in pages of 500 records. A request that is invalid or too long
+        /// quietly falls back to the last seven days.
+        /// </summary>
+        private void ExportRangeData(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                if (b.Arguments != null && b.Arguments.Length > 0)
+                {
+                    JsKnowledgeObject.aut state = new JsKnowledgeObject.aut();
+                    state.flw = this;
+                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    if (jsobj == null)
+                        return;
+
+                    state.currpage = 1;
+                    state.pagesize = 500;
+                    string strBegin = (string)jsobj["begin"];
+                    string strEnd = (string)jsobj["end"];
+                    state.begintime = DateTime.Now.AddDays(-7d);
+                    state.endtime = DateTime.Now;
+
+                    if (!string.IsNullOrEmpty(strBegin) && !string.IsNullOrEmpty(strEnd))
+                    {
+                        // Text that cannot be parsed as a date makes Convert.ToDateTime throw,
+                        // which ends the request in the catch.
+                        if (Convert.ToDateTime(strBegin) != DateTime.MinValue
+                            && Convert.ToDateTime(strEnd) != DateTime.MinValue
+                            && Convert.ToDateTime(strEnd) > Convert.ToDateTime(strBegin))
+                        {
+                            TimeSpan ts = Convert.ToDateTime(strEnd) - Convert.ToDateTime(strBegin);
+                            // The limit applies to the raw values before widening. Begin on day 1
+                            // at 00:00 and end on day 91 at 00:00 pass the check, and widening
+                            // then makes the export cover 91 calendar days.
+                            if (ts.TotalDays <= 90d)
+                            {
+                                state.begintime = Convert.ToDateTime(strBegin);
+                                state.endtime = Convert.ToDateTime(strEnd);
+                            }
+                        }
+                    }
+
+                    state.begintime = new DateTime(state.begintime.Year, state.begintime.Month, state.begintime.Day, 0, 0, 0);
+                    state.endtime = new DateTime(state.endtime.Year, state.endtime.Month, state.endtime.Day, 23, 59, 59);
+
+                    SaveFileDialog sf = new SaveFileDialog();
+                    sf.FileName = c5p5a6rtHwBGlAXtLuCR();
+                    sf.Filter = "Excel Files(*xlsx|*.xlsx";
+                    if (sf.ShowDialog() != DialogResult.OK)
+                        return;
+
+                    // This is read only after a file is chosen, so a missing count fails after the
+                    // dialog closes.
+                    int total = (int)jsobj[lvdwP4rtSNrAww6YaOt4(127152)];
+                    // Rounds up, so 1001 records give 3 pages and 0 records give 0 pages.
+                    state.totalpage = (int)Math.Ceiling((double)total / (double)state.pagesize);
+                    AQo0tortWb2NciZaTF9h(FqZ34brtucou8eZm07v3(dbnkLHrttV8j4uVCstlp(Djq4WKrtEgDAk6MxSmKX(this.frm)), lvdwP4rtSNrAww6YaOt4(19246)),
+                        lvdwP4rtSNrAww6YaOt4(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)state.totalpage) + lvdwP4rtSNrAww6YaOt4(8526));
+                    state.filename = sf.FileName;
+                    new Action(state.flx).BeginInvoke(null, null);
+                }
+            }
+            catch (Exception e)
+            {
+                yjp6CprtAmk9HoUGYWZT(lvdwP4rtSNrAww6YaOt4(158968) + e.ToString());
+            }
+        }
+
+    }
+}

@@ -1,0 +1,284 @@
+using Chromium.WebBrowser;
+using Chromium.Remote.Event;
+using Chromium;
+using WCClient.Code.Common;
+using System.Windows.Forms;
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient.Code.Manager;
+
+namespace WCClient.Code.JSObjects
+{
+    /// <summary>
+    /// Script object for the material dialog that lists and adds media through the backend and
+    /// hands the chosen item to the form.
+    /// </summary>
+    public class JsQYShareMaterialObject : JSObject
+    {
+        internal JsQYShareMaterialObject(Forms.frmQYShareMaterial frm)
+        {
+
+
+
+            #region 获取公众号素材列表
+            this.AddFunction("getMaterialCount").Execute += new CfrV8HandlerExecuteEventHandler(getMaterialCount_Execute);
+
+            #endregion
+
+            #region 添加公众号素材
+            this.AddFunction("addMaterial").Execute += new CfrV8HandlerExecuteEventHandler(addMaterial_Execute);
+
+            #endregion
+
+            #region 修改公众号素材
+            this.AddFunction("modifyMaterial").Execute += new CfrV8HandlerExecuteEventHandler(modifyMaterial_Execute);
+
+            this.f = frm;
+            #endregion
+
+
+
+        }
+
+        #region 获取公众号素材列表
+        void getMaterialCount_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                // Calls with no arguments do nothing.
+                if (e.Arguments != null && e.Arguments.Length > 0)
+                {
+                    JObject d = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    if (d == null)
+                    {
+                        return;
+                    }
+                    if (string.IsNullOrEmpty(f.AppID))
+                    {
+                        return;
+                    }
+
+                    // Action.BeginInvoke runs the HTTP call on a pool thread, so the script
+                    // callback returns at once and the UI stays responsive.
+                    new Action(() =>
+                    {
+                        string appid = f.AppID;
+
+                        int pagecount = CheckData.Check_Int(d["pagecount"]);
+                        // A page size of 0 falls back to 15, which also keeps the page-count
+                        // division below from dividing by zero.
+                        pagecount = pagecount == 0 ? 15 : pagecount;
+                        int pageindex = CheckData.Check_Int(d["offset"]);
+                        string media_type = CheckData.Check_String(d["type"]);
+                        string keyword = CheckData.Check_String(d["keyword"]);
+                        string sort = CheckData.Check_String(d["sort"]);
+
+                        var json = new JObject();
+
+                        // The page sends offset as a 1-based page number, not a record offset;
+                        // page 3 at 15 per page asks the backend for records starting at 30.
+                        json.Add("offset", (pageindex - 1) * pagecount);
+                        json.Add("count", pagecount);
+                        json.Add("appid", appid);
+                        json.Add("type", media_type);
+                        json.Add("keyword", keyword);
+                        json.Add("sort", sort);
+                        json.Add("accountId", Config.AccountID);
+
+                        string url = "/API/getMaterialCount";
+                        // News items are listed through a different endpoint, but with the same
+                        // request body.
+                        if (media_type == "news")
+                        {
+                            url = "/API/queryHistoryList";
+                        }
+
+                        var res = f.Http_Qy_Post(url, json);
+                        if (res == null)
+                        {
+                            return;
+                        }
+
+                        JObject result = JsonConvert.DeserializeObject(res.Html) as JObject;
+                        // The request ran on a pool thread and the dialog may have closed
+                        // meanwhile; BeginInvoke needs a live window handle.
+                        if (!f.IsHandleCreated || f.IsDisposed)
+                        {
+                            return;
+                        }
+
+                        if (result == null)
+                        {
+                            f.BeginInvoke(new Action(ShowListResultError));
+                            return;
+                        }
+
+                        if (Convert.ToBoolean(result["error"]))
+                        {
+                            // An expired token clears the cached token and shows the token tip
+                            // instead of the generic error.
+                            if (result["errcode"].ToString() == "token_expired")
+                            {
+                                SettingCacheManager.ResetMPAccessToken();
+                                f.BeginInvoke(new Action(ShowTokenResetTip));
+                            }
+                            else
+                            {
+                                f.BeginInvoke(new Action(ShowListFailed));
+                            }
+                            return;
+                        }
+
+                        JObject obj_data = JsonConvert.DeserializeObject(CheckData.Check_String(result["result"])) as JObject;
+                        if (obj_data != null)
+                        {
+                            int total = CheckData.Check_Int(obj_data["total_count"]);
+                            // The page count rounds up, so 31 items at 15 per page gives 3 pages,
+                            // and 0 items gives 0 pages.
+                            int totalpage = (int)Math.Ceiling((double)total / (double)pagecount);
+
+                            // Script calls are marshalled back to the form's thread because the
+                            // browser control belongs to it.
+                            f.BeginInvoke(new Action(() =>
+                            {
+                                // The item value is spliced in as a raw script literal, while
+                                // media_type goes through JsonConvert.ToString with a single quote
+                                // so it is escaped inside the string.
+                                f.Chromium.ExecuteJavascript("LoadMaterialList(" + CheckData.Check_String(obj_data["item"]) + "," + pageindex.ToString() + "," + totalpage.ToString() + "," + total.ToString() + "," + JsonConvert.ToString(media_type, '\'') + ",'" + pagecount.ToString() + "')");
+                            }));
+                        }
+
+                    }).BeginInvoke(null, null);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("调用保存缩略图接口错误：" + ex.ToString());
+            }
+        }
+        #endregion
+
+        #region 添加公众号素材
+        void addMaterial_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments != null && e.Arguments.Length > 0)
+                {
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    if (data == null)
+                    {
+                        return;
+                    }
+                    if (f.AppID == "")
+                    {
+                        return;
+                    }
+
+                    new Action(() =>
+                    {
+                        // JObject.Add throws if the page already supplied appid, while accountId
+                        // is set by indexer and so replaces any value the page sent.
+                        data.Add("appid", f.AppID);
+                        data["accountId"] = Config.AccountID;
+
+                        var res = f.Http_Qy_Post("/API/addMaterial", data);
+                        if (res == null)
+                        {
+                            return;
+                        }
+
+                        JObject jobj = JsonConvert.DeserializeObject(res.Html) as JObject;
+                        if (!f.IsHandleCreated || f.IsDisposed)
+                        {
+                            return;
+                        }
+
+                        if (jobj == null)
+                        {
+                            f.BeginInvoke(new Action(ShowAddResultError));
+                        }
+                        else if (Convert.ToBoolean(jobj["error"]))
+                        {
+                            f.BeginInvoke(new Action(ShowAddFailed));
+                        }
+                        else
+                        {
+                            f.BeginInvoke(new Action(() =>
+                            {
+                                // The media value the page sent is passed back with the result so
+                                // the page can match the reply to its request.
+                                f.Chromium.ExecuteJavascript("AddMaterialResult(" + jobj["result"].ToString() + "," + JsonConvert.ToString(CheckData.Check_String(data["media"]), '\'') + ")");
+                            }));
+                        }
+
+                    }).BeginInvoke(null, null);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("调用缩略图接口错误：" + ex.ToString());
+            }
+        }
+        #endregion
+
+        #region 修改公众号素材
+        void modifyMaterial_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments != null && e.Arguments.Length > 0)
+                {
+                    Newtonsoft.Json.Linq.JObject jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    if (jobj == null)
+                    {
+                        return;
+                    }
+                    // MediaContent is set before the dialog result so the caller sees the chosen
+                    // item once the dialog returns OK.
+                    f.MediaContent = CheckData.Check_String(jobj["data"]);
+                    f.DialogResult = DialogResult.OK;
+                    f.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("调用保存多维管理接口错误：" + ex.ToString());
+            }
+
+        }
+        #endregion
+
+        #region 小工具
+        private void ShowAddResultError()
+        {
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+        }
+
+        private void ShowAddFailed()
+        {
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+        }
+
+        private void ShowListResultError()
+        {
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+        }
+
+        private void ShowTokenResetTip()
+        {
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetTokenTip() + "')");
+        }
+
+        private void ShowListFailed()
+        {
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+        }
+        #endregion
+
+        #region 变量
+        private Forms.frmQYShareMaterial f;
+        #endregion
+    }
+}

@@ -1,0 +1,59 @@
+using Chromium;
+using Chromium.Event;
+using Chromium.WebBrowser;
+using System;
+using System.Collections.Generic;
+using WCClient.Code.Common;
+using WCClient.Code.DBModel;
+using WCClient.Code.Models;
+using WCClient.Code.Plugin;
+using WCClient.Code.Dao;
+using static WCClient.Code.JSCallObject;
+using System.Linq.Expressions;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using NPOI.SS.Formula.Functions;
+using System.Web.Management;
+using WCClient;
+using WCClient.Properties;
+using System.Collections.Concurrent;
+using System.Web.Security;
+using WCClient.Code.Logger;
+using Newtonsoft.Json.Linq;
+using System.Web.UI.WebControls;
+using NPOI.HSSF.Record;
+
+namespace WCClient.Code.JSObjects
+{
+    public partial class JsWXKFObject : JSObject
+    {
+        /// <summary>
+        /// 增加微信客服自动回复规则：增加
+        /// </summary>
+        /// <param name="json"></param>
+        public void Handle_WXKF_AddReplyRule(string json)
+        {
+            // Runs the request on the calling thread, unlike WxKF_SaveReplyRule, and sends the
+            // rule under the key rule_json.
+            JObject data = JsonConvert.DeserializeObject(json) as JObject;
+            bool isNewRecord = false;
+            if (data != null)
+            {
+                Dictionary<string, string> paradic = new Dictionary<string, string>();
+                paradic["rule_json"] = CheckData.Check_String(data["rule_json"]);
+                string text = mainForm.WXKFHttpRequest("wxkfaddreplyrule", paradic);
+                isNewRecord = text.CompareTo("{\"Result\":0, \"message\" : \"\"}") == 0;
+                // The refresh is queued whatever the server answered, and only a created handle is
+                // checked.
+                if (mainForm.IsHandleCreated)
+                {
+                    mainForm.BeginInvoke((Action)delegate
+                {
+                    mainForm.Chromium.Browser.GetFrame(CSDefine.JSBaseFun).ExecuteJavaScript($"RefreshReplyList('操作成功！');", CSDefine.CefUrlPath_Home + "/Chat/ChatReplyRule", 0);
+                });
+                }
+
+            }
+        }
+    }
+}

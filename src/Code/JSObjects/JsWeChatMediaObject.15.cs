@@ -1,0 +1,29 @@
+using Chromium.WebBrowser;
+using Chromium.Remote;
+using Chromium.Remote.Event;
+using WCClient.Code.Helper;
+using WCClient.Models.Messages;
+using WCClient.Code.Task;
+using WCClient.Forms;
+using WCClient.Code.Domain;
+using WCClient.Code.Serializer;
+using System.Collections;
+using WCClient.Code.Message;
+
+namespace WCClient.Code.JSObjects
+{
+    public partial class JsWeChatMediaObject
+        :JSObject
+    {
+        MessageManager _messageManager;
+        public void OnStatusChange(string sPath, int fType)
+        {
+            // Any positive fType counts as an unload; zero and negative values record nothing.
+            if ( fType > 0)
+            {
+                // The entry pairs sPath with a one-item list holding "unload".
+                JSCallAddHistory(sPath, new ArrayList{"unload"});
+            }
+        }
+    }
+}

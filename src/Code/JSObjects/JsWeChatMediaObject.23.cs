@@ -1,0 +1,116 @@
+using System;
+using System.Windows.Forms;
+using Chromium;
+using Chromium.WebBrowser;
+using WCClient.Code.Common;
+using WCClient.Code.Models;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using WCClient.Template;
+
+
+namespace WCClient.Code.JSObjects
+{
+    public partial class JsWeChatMediaObject : JSObject
+    {
+        /// <summary>
+        /// 保存文章到服务器
+        /// </summary>
+        /// <param name="msg_id"></param>
+        /// <param name="desc"></param>
+        /// <param name="thumb"></param>
+        /// <param name="thumb_media_id"></param>
+        /// <param name="content"></param>
+        public void  uploadArticle(string msg_id, string desc, string thumb, string thumb_media_id, string content)
+        {
+            try
+            {
+                JObject data = new JObject();
+                TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(true);
+                if (tokenItem == null) return;
+
+                data.Add("token", tokenItem.token);
+                string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_savearticle", data, "");
+                if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
+                 t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                    {
+                        t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript(result + "");
+                    }));
+            }
+            catch (Exception ex) { LogHelper.Log("uploadArticle" + ex.ToString()); }
+        }
+        /// <summary>
+        /// 保存图片到服务器
+        /// </summary>
+        /// <param name="data"></param>
+        public void uploadImg(JObject data)
+        {
+            string value = CheckData.Check_String(data[""]);
+            JObject request = new JObject();
+            request.Add("", value);
+            TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(true);
+            if (tokenItem == null) return;
+
+            request.Add("token", CheckData.Check_String(tokenItem.token));
+            string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_saveimg", request, "");
+            if (string.Compare("", result) == 0) return;
+            JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
+            if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
+            if (jobj == null)
+            {
+                t91mn9Y1bgq.BeginInvoke(new Action(Cnim5LVZllj));
+                return;
+            }
+            if (Convert.ToBoolean(jobj[""]))
+            {
+                t91mn9Y1bgq.BeginInvoke(new Action(Dfmm5dl3H8K));
+                return;
+            }
+            t91mn9Y1bgq.BeginInvoke(new Action(() =>
+            {
+                t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
+            }));
+
+        }
+
+        /// <summary>
+        /// 获取公众号公共资料
+        /// </summary>
+        public void  getMPInfo()
+        {
+            try
+            {
+                JObject data = new JObject();
+                TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(true);
+                if (tokenItem == null) return;
+                data.Add("token", tokenItem.token);
+                string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_getmpinfo", data, "");
+                if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed == true) return;
+                t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                  {
+                      if (string.Compare("", result) == 0) return;
+                      JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
+                      if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
+                      if (jobj == null)
+                      {
+                          t91mn9Y1bgq.BeginInvoke(new Action(fO9m54lTQS7));
+                          return;
+                      }
+                      if (Convert.ToBoolean(jobj[""]))
+                      {
+                          t91mn9Y1bgq.BeginInvoke(new Action(S31m5FynK5i));
+                          return;
+                      }
+                      t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                      {
+                          t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
+                      }));
+                  }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("getMPInfo" + ex.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace WCClient.Code.WeiXin.Models
+{
+	public class FriendGroupItem
+	{
+		public string GroupName;
+
+		public List<TmpWXUser> Items;
+
+		public FriendGroupItem()
+		{
+			GroupName = string.Empty;
+			Items = new List<TmpWXUser>();
+		}
+
+		/// <summary>
+		/// Items always starts empty; gname is stored as given.
+		/// </summary>
+		public FriendGroupItem(string gname)
+		{
+			GroupName = gname;
+			Items = new List<TmpWXUser>();
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using WCClient.Utils;
+
+namespace WCClient.Code.WeiXin.Models
+{
+    public partial class WXUser
+    {
+        public ChatWXUser ChatUser
+        {
+            // Builds a new snapshot on every read; changes to the returned object do not reach
+            // this contact.
+            get
+            {
+                ChatWXUser chatUser = new ChatWXUser();
+                chatUser.SessionID = this.SessionID;
+                chatUser.Category = this.Category;
+                chatUser.DisplayName = this.DisplayName;
+                chatUser.Owner = this.Owner;
+                chatUser.Province = this.Province;
+                chatUser.PYQuanPin = this.PYQuanPin;
+                chatUser.RemarkPYQuanPin = this.RemarkPYQuanPin;
+                chatUser.Seq = this.Seq;
+                chatUser.delflag = this.delflag;
+                chatUser.IconStr = this.IconStr;
+                chatUser.ShowName = this.ShowName;
+                chatUser.Sex = this.Sex;
+                chatUser.City = this.City;
+                chatUser.Alias = this.Alias;
+                chatUser.UserTag = this.UserTag;
+                chatUser.Uin = this.Uin;
+                chatUser.UserName = this.UserName;
+                chatUser.NickName = this.NickName;
+                chatUser.RemarkName = this.RemarkName;
+                chatUser.Remark = this.Remark;
+                chatUser.Signature = this.Signature;
+
+                WXMsg lastMsg = this.GetLastMsgFromAll();
+                bool hasMsg = lastMsg != null;
+                if (hasMsg)
+                {
+                    // Same arguments as GetLastMsg, so the list preview matches it.
+                    chatUser.LastMsg = Convert.ToString(lastMsg.GetContent(60, this.UserName));
+                    chatUser.LastTicks = lastMsg.Time.Ticks;
+                }
+                return chatUser;
+            }
+        }
+
+        public string GetLastMsg()
+        {
+            var lastMsg = GetLastMsgFromAll();
+            string lastMsgContent;
+            if (lastMsg != null)
+                lastMsgContent = (string)lastMsg.GetContent(60, this.UserName);
+            else
+                lastMsgContent = string.Empty;
+            return lastMsgContent;
+        }
+
+        /// <summary>
+        /// Unlike ChatUser, a contact with no messages gets the current time here rather than no
+        /// value, so it reads as just active.
+        /// </summary>
+        public long GetLastTicks()
+        {
+            WXMsg lastMsg = this.GetLastMsgFromAll();
+            bool hasMsg = lastMsg != null;
+            long lastTicks = -1;
+            if (hasMsg)
+            {
+                lastTicks = lastMsg.Time.Ticks;
+            }
+            else
+            {
+                lastTicks = DateTime.Now.Ticks;
+            }
+            return lastTicks;
+        }
+
+        private void _Enqueue(WXMsg msg)
+        {
+            lock (TXa237p9M0)
+            {
+                // A message already waiting is not queued twice; the check and the enqueue share
+                // one lock so two threads cannot both add it.
+                if (!umg2qLlYdj.Contains(msg))
+                {
+                    umg2qLlYdj.Enqueue(msg);
+                }
+            }
+        }
+
+        private int _GetCount()
+        {
+            lock (TXa237p9M0)
+            {
+                return umg2qLlYdj.Count;
+            }
+        }
+
+        /// <summary>
+        /// Returns null when the queue is empty instead of letting Queue.Dequeue throw, so callers
+        /// can drain in a loop until null.
+        /// </summary>
+        private WXMsg _Dequeue()
+        {
+            lock (TXa237p9M0)
+            {
+                if (umg2qLlYdj.Count <= 0)
+                {
+                    return null;
+                }
+                return umg2qLlYdj.Dequeue();
+            }
+        }
+    }
+}

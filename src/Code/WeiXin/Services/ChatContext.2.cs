@@ -1,0 +1,506 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using WCClient.Code.Common;
+using WCClient.Code.WeiXin.Models;
+
+namespace WCClient.Code.WeiXin.Services
+{
+    public partial class ChatContext
+    {
+        /// <summary>
+        /// Each event keeps its handlers in a private delegate field. Its add and remove accessors
+        /// update that field without a lock, so subscribing from several threads does not lose
+        /// handlers.
+        /// </summary>
+        public event WXSyncEventHandler WXMsgSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncEventHandler current = this.V6ZXCThxYl;
+                WXSyncEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncEventHandler combined = (WXSyncEventHandler)Delegate.Combine(previous, value);
+                    // Delegates are immutable, so Combine makes a new delegate. CompareExchange
+                    // stores it only if the field still holds the value read. If another thread
+                    // changed the field in between, the loop retries with the newer value. The
+                    // casts to object make the loop test reference identity, as CompareExchange
+                    // does, rather than delegate equality.
+                    current = Interlocked.CompareExchange(ref this.V6ZXCThxYl, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncEventHandler current = this.V6ZXCThxYl;
+                WXSyncEventHandler previous;
+                do
+                {
+                    previous = current;
+                    // Remove drops the last occurrence of value. It returns the same delegate if
+                    // value was never added, and null when the last handler goes.
+                    WXSyncEventHandler removed = (WXSyncEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.V6ZXCThxYl, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// Same lock-free add and remove pattern as WXMsgSync, on its own field.
+        /// </summary>
+        public event WXChatListSyncEventHandler WXChatListSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXChatListSyncEventHandler current = this.fQCX1KOUXp;
+                WXChatListSyncEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXChatListSyncEventHandler combined = (WXChatListSyncEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.fQCX1KOUXp, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXChatListSyncEventHandler current = this.fQCX1KOUXp;
+                WXChatListSyncEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXChatListSyncEventHandler removed = (WXChatListSyncEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.fQCX1KOUXp, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// Same lock-free pattern, on its own field.
+        /// </summary>
+        public event WXSyncStopEventHandler WXSyncStop
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncStopEventHandler current = this.zCHXp9QHDl;
+                WXSyncStopEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncStopEventHandler combined = (WXSyncStopEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.zCHXp9QHDl, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncStopEventHandler current = this.zCHXp9QHDl;
+                WXSyncStopEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncStopEventHandler removed = (WXSyncStopEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.zCHXp9QHDl, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// WXDelContactSync, WXAddContactSync and WXNewContactSync share one handler type but keep
+        /// separate fields, so subscribing to one does not subscribe to the others.
+        /// </summary>
+        public event WXSyncUpdateEventHandler WXDelContactSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncUpdateEventHandler current = this.vXJX7oIuVj;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.vXJX7oIuVj, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncUpdateEventHandler current = this.vXJX7oIuVj;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.vXJX7oIuVj, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        public event WXSyncUpdateEventHandler WXAddContactSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncUpdateEventHandler current = this.QVDXre74bD;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.QVDXre74bD, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncUpdateEventHandler current = this.QVDXre74bD;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.QVDXre74bD, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        public event WXSyncUpdateEventHandler WXNewContactSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncUpdateEventHandler current = this.EEOXuTn2VK;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.EEOXuTn2VK, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncUpdateEventHandler current = this.EEOXuTn2VK;
+                WXSyncUpdateEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.EEOXuTn2VK, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// Same lock-free pattern, on its own field.
+        /// </summary>
+        public event WXSyncLocalDataEventHandler WXLocalDataSync
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXSyncLocalDataEventHandler current = this.HwyXPaAEWw;
+                WXSyncLocalDataEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncLocalDataEventHandler combined = (WXSyncLocalDataEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.HwyXPaAEWw, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXSyncLocalDataEventHandler current = this.HwyXPaAEWw;
+                WXSyncLocalDataEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXSyncLocalDataEventHandler removed = (WXSyncLocalDataEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.HwyXPaAEWw, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// Same lock-free pattern, on its own field.
+        /// </summary>
+        public event WXContactUpdateHandler WXContactUpdate
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXContactUpdateHandler current = this.p9aXg5mItD;
+                WXContactUpdateHandler previous;
+                do
+                {
+                    previous = current;
+                    WXContactUpdateHandler combined = (WXContactUpdateHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.p9aXg5mItD, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXContactUpdateHandler current = this.p9aXg5mItD;
+                WXContactUpdateHandler previous;
+                do
+                {
+                    previous = current;
+                    WXContactUpdateHandler removed = (WXContactUpdateHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.p9aXg5mItD, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        /// <summary>
+        /// Same lock-free pattern, on its own field.
+        /// </summary>
+        public event WXTopChatEventHandler WXTopChat
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            add
+            {
+                WXTopChatEventHandler current = this.aM0Xstt7qY;
+                WXTopChatEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXTopChatEventHandler combined = (WXTopChatEventHandler)Delegate.Combine(previous, value);
+                    current = Interlocked.CompareExchange(ref this.aM0Xstt7qY, combined, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            remove
+            {
+                WXTopChatEventHandler current = this.aM0Xstt7qY;
+                WXTopChatEventHandler previous;
+                do
+                {
+                    previous = current;
+                    WXTopChatEventHandler removed = (WXTopChatEventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref this.aM0Xstt7qY, removed, previous);
+                }
+                while ((object)current != (object)previous);
+            }
+        }
+
+        public ChatStatus Status
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this.A6yXaOVg9i;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                this.A6yXaOVg9i = value;
+            }
+        }
+
+        /// <summary>
+        /// Builds a new list on each call, so callers may change it without affecting Contact_All.
+        /// It skips entries that are not WXUser, the signed-in user, group chats and brand
+        /// accounts.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<object> GetFriendList()
+        {
+            List<object> returnList = new List<object>();
+            try
+            {
+                // Holds the Contact_All lock for the whole scan, so other code that locks the same
+                // list cannot change it mid-enumeration.
+                lock (this.Contact_All)
+                {
+                    foreach (object item in this.Contact_All)
+                    {
+                        WXUser user = item as WXUser;
+                        if (user == null)
+                        {
+                            continue;
+                        }
+                        // string.Compare with no options compares by the current culture, not
+                        // ordinally. Two null names compare as equal, so a contact with no
+                        // UserName is also skipped when me.UserName is null.
+                        if (string.Compare(user.UserName, this.me.UserName) == 0)
+                        {
+                            continue;
+                        }
+                        if (user.isRoomContact())
+                        {
+                            continue;
+                        }
+                        if (user.isBrandContact)
+                        {
+                            continue;
+                        }
+
+                        returnList.Add(item);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // On any failure the error is logged and whatever was gathered so far is returned.
+                // The caller gets a possibly partial list and no exception.
+                LogHelper.Log(AppResource.Handle(0x16A8A) + ex.ToString());
+            }
+            return returnList;
+        }
+
+        /// <summary>
+        /// Returns only group chats from Contact_All, excluding the signed-in user's own entry.
+        /// Brand accounts are not filtered here, so a brand entry that is also a room contact is
+        /// included.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<object> GetGroupChatList()
+        {
+            List<object> returnList = new List<object>();
+            try
+            {
+                lock (this.Contact_All)
+                {
+                    foreach (object item in this.Contact_All)
+                    {
+                        WXUser user = item as WXUser;
+                        if (user == null)
+                        {//不是WXUser
+                            continue;
+                        }
+                        if (string.Compare(user.UserName, this.me.UserName) == 0)
+                        {//是自己
+                            continue;
+                        }
+                        if (user.isRoomContact())
+                        {//群对话
+                            returnList.Add(item);
+                        }
+                        else
+                        {
+                            continue;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // As in GetFriendList, a failure returns the partial list and is only logged.
+                LogHelper.Log(AppResource.Handle(0x16AE2) + ex.ToString());
+
+            }
+            return returnList;
+
+
+        }
+
+        /// <summary>
+        /// Rebuilds the recent-chats list from scratch. Shield settings are read now, so a later
+        /// change to them takes effect only on the next call.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void InitLatest(List<WXUser> list)
+        {
+            // Assigns a new list instead of clearing the old one. Code still holding the previous
+            // instance keeps the old contents. A null or empty input leaves an empty list, never
+            // null.
+            this.Contact_Latest = new List<object>();
+            if (list != null && list.Count > 0)
+            {
+                foreach (WXUser user in list)
+                {
+                    if (user.isRoomContact())
+                    {
+                        // Only the exact value 1 mutes group chats; any other value keeps them.
+                        if (Config.UserSetting.WeChatShieldGroupMsg ==1)
+                        {
+                            continue;
+                        }
+                    }
+                    // Checked after the group test, so an entry that is both a room and a brand
+                    // account is dropped if either setting is 1.
+                    if (user.isBrandContact)
+                    {
+                        if (Config.UserSetting.WeChatShieldBrandMsg == 1)
+                        {
+                            continue;
+                        }
+                    }
+                    this.Contact_Latest.Add(user);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Returns recent chats newest first by ChatTime, with pinned chats moved to the front.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<object> GetLatestContacts()
+        {
+            List<object> returnList = new List<object>();
+            // The lock is on the list instance currently in Contact_Latest.
+            lock (this.Contact_Latest)
+            {
+                // Sorts by ChatTime, largest first. The sort is stable, so entries with equal
+                // ChatTime keep their order in Contact_Latest.
+                var rltUser = from user in this.Contact_Latest
+                              let a = user as WXUser
+                              orderby a.ChatTime descending
+                              select a;
+
+                foreach (WXUser item in rltUser)
+                {
+                    if (item == null)
+                    {
+                        continue;
+                    }
+                    // Each pinned chat is inserted at index 0 as it is met in newest-first order,
+                    // so the pinned block ends up reversed. With pinned A at time 30 and B at time
+                    // 20, plus unpinned C at 25, the result is B, A, C.
+                    if (item.isTop())
+                    {
+                        returnList.Insert(0, item);
+                    }
+                    else
+                    {
+                        returnList.Add(item);
+                    }
+                }
+            }
+
+            return returnList;
+        }
+
+
+
+    }
+}

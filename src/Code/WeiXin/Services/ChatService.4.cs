@@ -1,0 +1,206 @@
+using Microsoft.CSharp.RuntimeBinder;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Web;
+
+namespace WCClient.Code.WeiXin.Services
+{
+    public partial class ChatService
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// Needs both the wx.qq.com and wx2.qq.com cookies and returns null if either is missing.
+        /// It also returns null when the reply can't be parsed as JSON. A reply that parses is
+        /// returned whether or not its Ret is "0".
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public JObject WxSync()
+        {
+            string data = string.Empty;
+            try
+            {
+                string data2 = string.Concat("wxstatreport", PSpNQXlTtD(), "AiCvxzsfwa4z0_D2_GmSHA11");
+                Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+                Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+                if (cookie == null || cookie2 == null) return null;
+                string keys = "";
+                // Each stored pair is written raw, with no quotes, so keys and values must already
+                // be valid JSON number text. For example, {1:"100", 2:"200"} becomes
+                // {"Key":1,"Val":100},{"Key":2,"Val":200}. An empty dictionary gives an empty
+                // string.
+                foreach (KeyValuePair<string, string> pair in QyLTmejWhi)
+                {
+                    keys = string.Concat(new string[] { keys, "{\"Key\":", pair.Key, ",\"Val\":", pair.Value, "}," });
+                }
+                keys = keys.TrimEnd(',');
+                // The placeholders in data2 are filled in this order: {0} the wx2.qq.com cookie,
+                // {1} the wx.qq.com cookie, {2} the pair count, {3} the joined keys, {4} the
+                // timestamp, and {5} TqyNrQrmes.
+                data2 = string.Format(data2, new object[] { cookie2.Value, cookie.Value, QyLTmejWhi.Count, keys, MyMiscHelper.Timestamp, TqyNrQrmes });
+                if (cookie != null && cookie2 != null)
+                {
+                    data = this.iM1N1vNJHC.Post(string.Concat(new string[] { RYlNYpLkZn(), cookie.Value, "&sid=", TqyNrQrmes, "&url=", HttpUtility.UrlEncode(HiIN75K4n7) }), data2);
+                    JObject jObject = JsonConvert.DeserializeObject(data) as JObject;
+                    // The stored keys are replaced only when Ret is "0". On any other reply the
+                    // old keys stay, so the next call sends them again.
+                    if (((jObject != null) ? jObject["SyncKey"]["Ret"].ToString() : null) == "0")
+                    {
+                        // The list is cleared before it is refilled, so keys the server no longer
+                        // returns are dropped rather than kept alongside the new ones.
+                        QyLTmejWhi.Clear();
+                        IEnumerator<JToken> enumerator = ((IEnumerable<JToken>)jObject["SyncKey"]["List"]).GetEnumerator();
+                        try {
+                            while (enumerator.MoveNext())
+                            {
+                                JObject jObject2 = (JObject)enumerator.Current;
+                                this.QyLTmejWhi.Add(jObject2["Key"].ToString(), jObject2["Val"].ToString());
+                            }
+                        } finally {
+                            if (enumerator != null) ((IDisposable)enumerator).Dispose(); }
+                    }
+                    return jObject;
+                }
+                return null;
+            }
+            catch (Newtonsoft.Json.JsonReaderException)
+            {
+                // data is still empty if Post threw before it returned, so the log then shows no
+                // response text.
+                Debug.WriteLine("Json 序列化出现错误：json='" + data);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Returns false when a cookie is missing, when the reply isn't a JSON object, when
+        /// BaseResponse is absent, or when Ret is anything but "0". Invalid JSON throws instead of
+        /// returning false.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool WxEditRemark(string username, string remarkname)
+        {
+            string result = string.Empty;
+            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            string text;
+            if (cookie != null && cookie2 != null)
+            {
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", remarkname, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = iM1N1vNJHC.Post(string.Concat(new string[] { BLPNnII6KR(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&timestamp=", MyMiscHelper.Timestamp.ToString() }), result);
+                // A reply that is valid JSON but not an object casts to null and ends as false,
+                // not as an exception.
+                var jObject = JsonConvert.DeserializeObject(text) as JObject;
+                if (jObject == null) return false;
+                if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
+                return false;
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool WxVerifyUser(string username, string ticket)
+        {
+            string result = string.Empty;
+            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            string text;
+            if (cookie != null && cookie2 != null)
+            {
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIsCgJJw==", username, "&sid=", ticket, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                var jObject = JsonConvert.DeserializeObject(text) as JObject;
+                if (jObject == null) return false;
+                if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
+                return false;
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool WxAddUser(string username, string verifycontent)
+        {
+            string result = string.Empty;
+            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            string text;
+            if (cookie != null && cookie2 != null)
+            {
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                var jObject = JsonConvert.DeserializeObject(text) as JObject;
+                if (jObject == null) return false;
+                if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
+                return false;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// error is set only after a reply arrives. When a cookie is missing the method returns
+        /// false and leaves error as the caller passed it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool WxAddUser(string username, string verifycontent, ref string error)
+        {
+            string result = string.Empty;
+            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            string text;
+            if (cookie != null && cookie2 != null)
+            {
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                var jObject = JsonConvert.DeserializeObject(text) as JObject;
+                if (jObject == null)
+                {
+                    error = "服务器返回的数据无法解析。";
+                    return false;
+                }
+                if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0")
+                {
+                    return true;
+                }
+                // Every nonzero Ret, or a missing BaseResponse, gets this same fixed message,
+                // whatever the server's actual code was.
+                error = "服务器返回：不是朋友无法邀请加入群聊。";
+                return false;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Follows the same success rule as WxEditRemark: the result is true only when
+        /// BaseResponse.Ret is "0".
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool DelRoomMember(string username, string room)
+        {
+            string result = string.Empty;
+            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            string text;
+            if (cookie != null && cookie2 != null)
+            {
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", room, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = iM1N1vNJHC.Post(string.Concat(new string[] { M25NTYMsbY(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                var jObject = JsonConvert.DeserializeObject(text) as JObject;
+                if (jObject == null) return false;
+                if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0")
+                {
+                    return true;
+                }
+                return false;
+            }
+            return false;
+        }
+        #endregion Methods
+
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Drawing;
+using System.IO;
+using WCClient.Code.Common;
+using WCClient.Code.WeiXin.Models;
+using WCClient.Code.WeiXin.Services;
+
+namespace WCClient.Code.WeiXin
+{
+    public partial class WeiXinApp
+    {
+        private static string ProtectedText(int id)
+        {
+            return (string)s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id);
+        }
+
+        private sealed partial class iq
+        {
+            internal void cra()
+            {
+                WXMsg mm = new WXMsg();
+                mm.FromUserName = cqz._meUser.UserName;
+                mm.Content = "";
+                mm.Readed = false;
+                mm.ToUserName = cqz._friendUser.UserName;
+                // Type 47 only for pictures whose extension matches this text, compared
+                // case-insensitively; other pictures are 3, and non-picture files are 49.
+                mm.Type = ispic ? (string.Compare(ProtectedText(89474), fi.Extension, true) == 0 ? 47 : 3) : 49;
+                mm.AppMsgType = ispic ? 0 : 6;
+                mm.CreateTime = DateTime.Now;
+                // The tick-based id also names the cached copies. File.Copy without overwrite
+                // throws if the target already exists, so each id must be unique.
+                mm.MsgId = DateTime.Now.Ticks.ToString();
+                mm.FileName = !string.IsNullOrEmpty(cqz.filerename) ? cqz.filerename : fi.Name;
+                mm.FileSize = fi.Length.ToString();
+
+                string f = Config.AccountCacheDir;
+                if (!Directory.Exists(f))
+                {
+                    Directory.CreateDirectory(f);
+                }
+                f = string.Concat(f, ProtectedText(388780), ispic ? ProtectedText(388798) : ProtectedText(106148), ProtectedText(598));
+                if (!Directory.Exists(f))
+                {
+                    Directory.CreateDirectory(f);
+                }
+
+                if (!ispic)
+                {
+                    f = Path.Combine(f, mm.MsgId + fi.Extension);
+                    File.Copy(fi.FullName, f);
+                }
+                else if (mm.Type == 47)
+                {
+                    f = Path.Combine(f, mm.MsgId + ProtectedText(89474));
+                    if (!File.Exists(f))
+                    {
+                        File.Copy(fi.FullName, f);
+                    }
+                }
+                else
+                {
+                    // The original is kept under its own name. The path then moves to the
+                    // converted copy, which is the file sent.
+                    File.Copy(fi.FullName, Path.Combine(f, mm.MsgId + ProtectedText(94778)));
+                    f = Path.Combine(f, mm.MsgId + ProtectedText(19632));
+                    // Conversion is skipped only when the source already has the target extension
+                    // and a converted file already exists.
+                    if (string.Compare(ProtectedText(19632), fi.Extension, true) != 0 || !File.Exists(f))
+                    {
+                        Image img = CImageLibrary.ToJPG(fi.FullName);
+                        CImageLibrary.SaveFile(f, img);
+                    }
+                }
+
+                // The path sent is the cached copy, or the converted image for type 3.
+                cqz._friendUser.SendFile(mm, f);
+            }
+        }
+
+        private sealed partial class ir
+        {
+            public WXUser contact;
+
+            internal void crb()
+            {
+                // A contact already marked gets no reply, which makes the reply one-time.
+                if (contact.AcceptReply)
+                {
+                    return;
+                }
+                if (!WeiXinApp.AutoReply || string.IsNullOrEmpty(WeiXinApp.AutoReplyTxt))
+                {
+                    return;
+                }
+                if (contact.isRoomContact() || contact.isBrandContact)
+                {
+                    return;
+                }
+
+                // Without a chat context nothing is sent and the contact stays unmarked.
+                ChatContext context = (ChatContext)GlobalContext.GetChatContext(contact.Owner);
+                if (context == null)
+                {
+                    return;
+                }
+
+                // This is set before the image steps, so an early return below still counts as the
+                // contact's one reply.
+                contact.AcceptReply = true;
+                WXMsg newmsg = new WXMsg();
+                newmsg.FromUserName = context.me.UserName;
+                newmsg.Content = WeiXinApp.AutoReplyTxt;
+                newmsg.Readed = false;
+                newmsg.ToUserName = contact.UserName;
+                newmsg.Type = 1;
+                newmsg.CreateTime = DateTime.Now;
+                newmsg.MsgId = DateTime.Now.Ticks.ToString();
+
+                string picPath = string.Empty;
+                if (C9IO2ao831sE4au5V7Wy(qmXFgDo8NwetabnqDUCO(newmsg)))
+                {
+                    newmsg.Type = 3;
+                    string key = (string)YjsjQVo8ZhC1ihBpfyoN(qmXFgDo8NwetabnqDUCO(newmsg), ProtectedText(80338), "");
+                    picPath = (string)kWg3Cto80jfwWdychltX(key);
+                    if (string.IsNullOrEmpty(picPath))
+                    {
+                        return;
+                    }
+
+                    FileInfo fileInfo = new FileInfo(picPath);
+                    newmsg.FileName = fileInfo.Name;
+                    newmsg.FileSize = fileInfo.Length.ToString();
+
+                    object lockMsgImages = Cb71P0o8Cjgt9qtr7OuB(GlobalHelper.MsgImages);
+                    // The check and the insert run under one lock, so a preview for a key is added
+                    // at most once.
+                    lock (lockMsgImages)
+                    {
+                        if (!IsY0V9o899IfZgy7rdJ5(GlobalHelper.MsgImages, key))
+                        {
+                            try
+                            {
+                                using (Bitmap image = new Bitmap(picPath))
+                                using (MemoryStream stream = new MemoryStream())
+                                {
+                                    Image img = (Image)J0frlwo8yxjlORyvZwot(image, 75);
+                                    pRsXfho8UrKnJvwI96OA(img, stream, Lyh7Pso8lG80wiLE60Nf());
+                                    j951hKo8cEyVGy8Nq3c4(GlobalHelper.MsgImages, key, T468cWo8OwYPOlvSRCLb(ProtectedText(108794), bVuqvWo8sgXRwrgH126t(t5ssK9o8ieet1wG6qw29(stream))));
+                                }
+                            }
+                            catch
+                            {
+                                // If the preview fails, neither the text nor the image is sent.
+                                wmX2Pco8k6NRnNNtRIdw(ProtectedText(388812));
+                                return;
+                            }
+                        }
+                    }
+                }
+
+                if (newmsg.Type == 3)
+                {
+                    contact.SendFile(newmsg, picPath);
+                }
+                else
+                {
+                    LWsvFBo8BOcTKc9M3D3T(contact, newmsg, false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,286 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+namespace WCClient.Controls.CaptureImage
+{
+    public partial class CaptureImageTool : Form
+    {
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (e.Button == MouseButtons.Left)
+            {
+                if (this.sYaVSLC7xQ())
+                {
+                    this.kZTVF9EvUW = e.Location;
+                    this.Invalidate();
+                    if (this.QuyVG5Vf5A() != DrawStyle.None)
+                    {
+                        this.mHbVJ6Cjfh(true);
+                        this.NUeVUAA93A(e.Location);
+                    }
+                    else if (this.WmCVla4YqN() != 0)
+                    {
+                        this.ktVV8wwgJh = this.uZuVjGGCDU();
+                        this.dpMVkNQihw();
+                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                    }
+                }
+                else
+                {
+                    this.CHcVvWacmR(this.c3PGIfs0M4(e.Location));
+                    Rectangle selection = this.uZuVjGGCDU();
+                    // Only a non-empty rectangle goes on to the following calls.
+                    if (!selection.IsEmpty)
+                    {
+                        this.QgcVMdEFOU(true);
+                        this.dpMVkNQihw();
+                    }
+                }
+                // Reset after either left-button path.
+                this.VECVixcWlQ = false;
+                this.yF4V4aSeZp = Point.Empty;
+            }
+            else if (e.Button == MouseButtons.Right)
+            {
+                if (this.sYaVSLC7xQ())
+                {
+                    this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                    this.nVFV0NTUd0();
+                    if (this.Oh9Vg8T6gm.Visible)
+                    {
+                        this.US6VhjKuHZ();
+                    }
+                    this.KoQVBVnVSa().Clear();
+                    this.CHcVvWacmR(Rectangle.Empty);
+                    this.Invalidate();
+                    this.Cursor = this.SelectCursor;
+                }
+                else
+                {
+                    // Setting DialogResult on a modal form closes it.
+                    this.DialogResult = DialogResult.Cancel;
+                }
+            }
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (e.Button == MouseButtons.Left)
+            {
+                if (this.sYaVSLC7xQ())
+                {
+                    // Rendering comes before setting DialogResult, so the image is ready when the
+                    // modal form closes.
+                    this.RenderCaptureImage();
+                    this.DialogResult = DialogResult.OK;
+                }
+                else
+                {
+                    this.BDaVEO9yb4();
+                }
+            }
+            else if (e.Button == MouseButtons.Right)
+            {
+                this.DialogResult = DialogResult.Cancel;
+            }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (this.uZuVjGGCDU() == Rectangle.Empty)
+            {
+                this.QgcVMdEFOU(false);
+            }
+            Graphics graphics = e.Graphics;
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            Rectangle canvs = this.uZuVjGGCDU();
+            // Nothing more is painted for a zero-sized rectangle, not even the border, grips or
+            // what dQtGRvED1t draws.
+            if (canvs.Width == 0 || canvs.Height == 0)
+            {
+                return;
+            }
+            CaptureImageToolColorTable colorTable = this.ColorTable;
+            if (this.VECVixcWlQ && (!this.sYaVSLC7xQ() || this.WmCVla4YqN() != 0))
+            {
+                // Alpha 90 keeps the snapshot visible under the fill color.
+                using (SolidBrush solidBrush = new SolidBrush(Color.FromArgb(90, colorTable.FillColor)))
+                {
+                    graphics.FillRectangle(solidBrush, canvs);
+                }
+                this.DrawName(graphics, canvs);
+            }
+            using (Pen pen = new Pen(colorTable.BorderColor))
+            {
+                graphics.DrawRectangle(pen, canvs);
+                using (SolidBrush solidBrush2 = new SolidBrush(colorTable.GripColor))
+                {
+                    foreach (Rectangle current in this.hUNVH9p8qx().Values)
+                    {
+                        graphics.FillRectangle(solidBrush2, current);
+                    }
+                }
+            }
+            this.dQtGRvED1t(graphics);
+            if (this.QuyVG5Vf5A() != DrawStyle.None)
+            {
+                this.ib7Gev06ih(graphics, this.kZTVF9EvUW);
+            }
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            if (this.B8LVyZDQm8 != null)
+            {
+                this.B8LVyZDQm8.Clear();
+                this.B8LVyZDQm8 = null;
+            }
+            if (this.LVtVtsPOKc != null)
+            {
+                this.LVtVtsPOKc.Dispose();
+                this.LVtVtsPOKc = null;
+            }
+            if (this.BDvVWdgv5Y != null)
+            {
+                this.BDvVWdgv5Y.Clear();
+                this.BDvVWdgv5Y = null;
+            }
+            this.lGmVLN1wec = null;
+            this.esxVdXawYF = null;
+        }
+
+        /// <summary>
+        /// Draws the "WxH" label just above the rectangle, moving it inside when it would leave the
+        /// client area.
+        /// </summary>
+        private void DrawName(Graphics g, Rectangle canvs)
+        {
+            string s = string.Format("{0}x{1}", canvs.Width, canvs.Height);
+            Size size = TextRenderer.MeasureText(s, CaptureImageTool.tIlVCUB664);
+            Rectangle parentFormRectangle = this.ClientRectangle;
+            int x;
+            // Near the right edge the label is pinned 3px inside the edge: with Right 1920 and a
+            // text width of 80, x = 1837.
+            if (canvs.X + size.Width > parentFormRectangle.Right - 3)
+            {
+                x = parentFormRectangle.Right - size.Width - 3;
+            }
+            else
+            {
+                x = canvs.X + 2;
+            }
+            int y;
+            // With no room above, the label sits 2px inside the top: canvs.Y 10 and height 15 give
+            // 10 - 15 = -5 < 3, so y = 12.
+            if (canvs.Y - size.Height < parentFormRectangle.Y + 3)
+            {
+                y = canvs.Y + 2;
+            }
+            else
+            {
+                y = canvs.Y - size.Height - 2;
+            }
+            Rectangle rectangle = new Rectangle(x, y, size.Width, size.Height);
+            g.FillRectangle(Brushes.Black, rectangle);
+            TextRenderer.DrawText(g, s, CaptureImageTool.tIlVCUB664, rectangle, Color.White);
+        }
+
+        /// <summary>
+        /// Builds a form-sized composite of the background snapshot plus everything dQtGRvED1t
+        /// paints, then copies only the selected rectangle out of it. The finished bitmap is kept
+        /// in r8YVN2GQy8 and is not disposed here; only the intermediate form-sized bitmap is.
+        /// </summary>
+        private void RenderCaptureImage()
+        {
+            using (Bitmap bitmap = new Bitmap(this.Width, this.Height, PixelFormat.Format32bppArgb))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                    graphics.SmoothingMode = SmoothingMode.AntiAlias;
+                    graphics.DrawImageUnscaled(this.BackgroundImage, Point.Empty);
+                    this.dQtGRvED1t(graphics);
+                    graphics.Flush();
+                    Rectangle selection = this.uZuVjGGCDU();
+                    // Bitmap rejects a zero width or height, so this relies on a non-empty
+                    // rectangle.
+                    Bitmap captured = new Bitmap(selection.Width, selection.Height, PixelFormat.Format32bppArgb);
+                    Graphics graphics2 = Graphics.FromImage(captured);
+                    // Copies the source rectangle 1:1 to the origin: a selection of (100, 50, 200,
+                    // 80) yields a 200x80 image of exactly those pixels.
+                    graphics2.DrawImage(bitmap, 0, 0, this.uZuVjGGCDU(), GraphicsUnit.Pixel);
+                    graphics2.Flush();
+                    graphics2.Dispose();
+                    this.r8YVN2GQy8 = captured;
+                }
+            }
+        }
+
+        private void OnTextSettingChanged(object _, EventArgs __)
+        {
+            // The font is applied only while text drawing is active and the text box is showing.
+            if (this.QuyVG5Vf5A() == DrawStyle.Text && this.Oh9Vg8T6gm.Visible)
+            {
+                this.Oh9Vg8T6gm.Font = this.qvCVDa6bey();
+            }
+        }
+
+        private void OnDrawStyleChanged(object _, EventArgs __)
+        {
+            DrawStyle selectStyle = this.QuyVG5Vf5A();
+            switch (selectStyle)
+            {
+                case DrawStyle.None:
+                    this.ufDVqN6J3Q();
+                    break;
+                // Shape styles show line widths and text shows font sizes.
+                case DrawStyle.Rectangle:
+                case DrawStyle.Ellipse:
+                case DrawStyle.Arrow:
+                case DrawStyle.Line:
+                    this.KAVVPq3XVk.ShowLineWidths();
+                    this.TIfVQB0IwJ();
+                    if (this.WmCVla4YqN() != 0)
+                    {
+                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                    }
+                    break;
+                case DrawStyle.Text:
+                    this.KAVVPq3XVk.ShowFontSizes();
+                    this.TIfVQB0IwJ();
+                    if (this.WmCVla4YqN() != 0)
+                    {
+                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Undo removes the most recent item first and falls back to BDaVEO9yb4 only once no items
+        /// are left.
+        /// </summary>
+        private void OnUndo(object _, EventArgs __)
+        {
+            // Checked first so Pop is never called on an empty collection.
+            if (this.KoQVBVnVSa().Count > 0)
+            {
+                this.KoQVBVnVSa().Pop();
+                this.Invalidate();
+            }
+            else if (this.sYaVSLC7xQ())
+            {
+                this.BDaVEO9yb4();
+                this.Invalidate();
+            }
+        }
+    }
+}

@@ -1,0 +1,548 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.IO;
+using Net.HtmlUI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Chromium;
+using Chromium.Event;
+using Chromium.Remote.Event;
+using Chromium.WebBrowser;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.Models;
+using WCClient.Code.Data.History;
+
+namespace WCClient.Forms
+{
+    public partial class frmHistory : WinFormium
+    {
+        public frmHistory()
+        {
+            InitializeComponent();
+            this.Icon = WCClient.Properties.Resources.app_icon;
+
+            this.LoadHandler.OnLoadEnd += ResourceHandler_OnLoadEnd;
+            this.RequestHandler.OnBeforeResourceLoad += ResourceHandler_OnBeforeResourceLoad;
+            this.Chromium.LifeSpanHandler.OnBeforePopup += ResourceHandler_OnBeforePopup;
+            this.Chromium.GlobalObject.AddFunction("JSTestFunction").Execute += browser_JSTestFunction;
+            this.DragHandler.OnDragEnter += delegate(object sender, CfxOnDragEnterEventArgs args)
+            {
+                args.SetReturnValue(true);
+            };
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(1008, 825);
+            this.Margin = new System.Windows.Forms.Padding(2, 2, 2, 2);
+            this.MinimumSize = new System.Drawing.Size(1024, 800);
+            this.Name = "历史记录";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.Text = "历史记录";
+            this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmHistory_FormClosing);
+            this.Load += new System.EventHandler(this.frmHistory_Load);
+            this.ResumeLayout(false);
+        }
+
+        /// <summary>
+		/// 弹窗处理
+		/// </summary>
+        private void ResourceHandler_OnBeforePopup(object sender, CfxOnBeforePopupEventArgs args)
+        {
+            try
+            {
+                args.SetReturnValue(true);
+                if (!string.IsNullOrEmpty(args.TargetUrl))
+                {
+                    CheckData.OpenBrowser(args.TargetUrl);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("ResourceHandler_OnBeforePopup:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+		/// 显示开发工具
+		/// </summary>
+        private void browser_JSTestFunction(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            ShowDevTools();
+        }
+
+        /// <summary>
+		/// 首次加载
+		/// </summary>
+        private void ResourceHandler_OnLoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        {
+            try
+            {
+                JObject data = new JObject();
+                data.Add("AppTitle", AppInfo.AppTitle);
+                data.Add("AccountID", Config.AccountID);
+                data.Add("OperatorID", Config.OperatorID);
+                data.Add("NickName", Config.OperatorName);
+                data.Add("GroupId", Config.GroupID);
+                data.Add("ServerUrl", Config.ServerURL);
+                data.Add("UploadURL", Config.UploadURL);
+                data.Add("FaceHost", Config.FaceURL);
+                data.Add("AvatarHost", Config.AvatarURL);
+                data.Add("MPHost", Config.MPHost);
+                data.Add("WeChatHost", Config.WeChatHost);
+                data.Add("AvatarFile", Config.Avatar);
+                data.Add("HistoryColumns", Config.UserSetting.HistoryColumns);
+                data.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
+                RoleItem ri = OperatorCacheManager.GetCacheModel<RoleItem>("Rid" + Config.RoleID, "");
+                data.Add("RolePermission", ri == null ? "" : PermissionHelper.GetOperatorPermissionString(ri.permission));
+                data.Add("CustomerFieldsName", Config.CustomerFieldsName);
+                data.Add("ShowCustomerFields", Config.CustomerVisibleFields);
+
+                var sesList = SettingCacheManager.GetCacheList<DictionaryItem>("DicKey" + 4, "");
+                data.Add("SearchEngines", JToken.FromObject(sesList));
+                ExecuteJavascript("ui.onload(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None) + ");");
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("ResourceHandler_OnLoadEnd:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+		/// 资源过滤
+		/// </summary>
+        private void ResourceHandler_OnBeforeResourceLoad(object sender, CfxOnBeforeResourceLoadEventArgs e)
+        {
+            try
+            {
+                string url = e.Request.Url;
+                if (url.StartsWith(@"https://vid_"))
+                {
+                    if (!this.Chromium.WebResources.ContainsKey(url))
+                    {
+                        string file = Path.Combine(Config.CacheVoiceDir, url.Replace("https://vid_", ""));
+                        if (File.Exists(file))
+                        {
+                            WebResource voiceResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, file));
+                            if (voiceResource != null)
+                            {
+                                this.Chromium.WebResources.Add(url, voiceResource);
+                            }
+                        }
+                    }
+                }
+                else if (url.StartsWith(@"https://video_"))
+                {
+                    if (!this.Chromium.WebResources.ContainsKey(url))
+                    {
+                        string f = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
+                        if (File.Exists(f))
+                        {
+                            WebResource videoResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, f));
+                            if (videoResource != null)
+                            {
+                                this.Chromium.WebResources.Add(url, videoResource);
+                            }
+                        }
+                    }
+                }
+                e.Callback.Continue(true);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("ResourceHandler_OnBeforeResourceLoad:" + ex.ToString());
+            }
+        }
+
+        private void frmHistory_Load(object sender, EventArgs e)
+        {
+            if (AppGlobal.DevToolsEnabled())
+            {
+                RenderMsg.Register(this);
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            if (m.Msg == RenderMsg.WM_LBUTTONDBLCLK && (int)m.WParam == RenderMsg.HTCAPTION)
+                this.Chromium.ShowDevTools();
+        }
+
+        public void BeginSearch(JObject data)
+        {
+            this.Chromium.ExecuteJavascript("ui.search('" + LangText.Searching() + "')");
+
+            try
+            {
+                queryData = data;
+                int range = CheckData.Check_Int(data["Range"]);
+                DateTime now = DateTime.Now;
+                beginTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
+                endTime = DateTime.Now;
+                if (range == 0)
+                {
+                    beginTime = CheckData.Check_DateTime(data["DateBegin"]);
+                    DateTime eTime = CheckData.Check_DateTime(data["DateEnd"]);
+                    if (beginTime == DateTime.MinValue || eTime == DateTime.MinValue
+                        || beginTime > eTime)
+                    {
+                        beginTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
+                        endTime = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
+                    }
+                    else
+                    {
+                        endTime = eTime;
+                        TimeSpan ts = endTime - beginTime;
+                        if (ts.TotalDays > 90)
+                        {
+                            this.BeginInvoke(new Action(delegate()
+                            {
+                                this.Chromium.ExecuteJavascript("ui.searchComplete('" + MessageText.QueryRangeExceeded() + "')");
+                            }));
+                            return;
+                        }
+                    }
+                }
+                else if (range == 2)
+                {
+                    beginTime = beginTime.AddDays(-1);
+                    endTime = beginTime.AddDays(1).AddSeconds(-1);
+                }
+                else if (range == 3)
+                {
+                    beginTime = beginTime.AddDays(-7);
+                }
+                else if (range == 4)
+                {
+                    beginTime = beginTime.AddDays(-30);
+                }
+                pageIndex = 1;
+                totalRecord = 0;
+                order = "ORDER BY BtID DESC";
+
+                sql = string.Empty;
+                if (data["Appoint"] != null &&
+                    !string.IsNullOrEmpty(data["Appoint"].ToString()))
+                {
+                    sql += " AND (HName LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%' OR HPinPin LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%') ";
+                }
+                if (!Config.Permission.CheckPermission(EnumOperatorPermission.k4))
+                {
+                    bool all = !Config.Permission.CheckPermission(EnumOperatorPermission.k56);
+                    if (Config.Permission.CheckPermission(EnumOperatorPermission.k55))
+                    {
+                        if (data["NickName"] != null &&
+                            !string.IsNullOrEmpty(data["NickName"].ToString()))
+                        {
+                            sql += " AND BtSalesman LIKE '" + StringHelper.StripSQLInjection(data["NickName"].ToString()) + "%' ";
+                        }
+                        sql += " AND (BtGOID=" + Config.GroupID + (all ? " AND (BtSource=4 OR BtSource=24 OR BtSource IS NULL) " : "") + ") ";
+                    }
+                    else
+                    {
+                        sql += " AND (BtOID=" + Config.OperatorID + (all ? " AND (BtSource=4 OR BtSource=24 OR BtSource IS NULL) " : "") + ") ";
+                    }
+
+                }
+                else
+                {
+                    if (data["NickName"] != null &&
+                            !string.IsNullOrEmpty(data["NickName"].ToString()))
+                    {
+                        sql += " AND BtSalesman LIKE '" + StringHelper.StripSQLInjection(data["NickName"].ToString()) + "%' ";
+                    }
+                    if (Config.Permission.CheckPermission(EnumOperatorPermission.k56))
+                    {
+                        sql += " AND (BtSource=4 OR BtSource=24 OR BtSource IS NULL)";
+                    }
+                }
+
+                if (data["CallID"] != null &&
+                    !string.IsNullOrEmpty(data["CallID"].ToString()))
+                {
+                    sql += " AND BtCallID LIKE '" + StringHelper.StripSQLInjection(data["CallID"].ToString()) + "%' ";
+                }
+
+                if (data["Flag"] != null &&
+                    CheckData.Check_Int(data["Flag"]) > -1)
+                {
+                    sql += " AND (BtClientFlag=" + CheckData.Check_Int(data["Flag"]) + ") ";
+                }
+
+                if (data["ShowAreaCodes"] != null &&
+                    !string.IsNullOrEmpty(data["ShowAreaCodes"].ToString()))
+                {
+                    sql += " AND BtCustomerCode LIKE '" + StringHelper.StripSQLInjection(data["ShowAreaCodes"].ToString()) + "%' ";
+                }
+
+                List<string> lt = new List<string>();
+                if (data["CallType"] != null)
+                {
+                    int type = 0;
+                    lt.Clear();
+                    foreach (JValue jv in data["CallType"])
+                    {
+                        type = CheckData.Check_Int(jv.ToString());
+                        lt.Add(string.Format("BtType='{0}'", type));
+                    }
+                    if (lt.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                }
+                if (data["CallState"] != null)
+                {
+                    lt.Clear();
+                    string state = string.Empty;
+                    foreach (JValue jv in data["CallState"])
+                    {
+                        state = jv.ToString();
+                        lt.Add("BtStatus LIKE '" + StringHelper.StripSQLInjection(state) + "%'");
+                    }
+                    if (lt.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                }
+                if (data["SearchEngine"] != null)
+                {
+                    int se = 0;
+                    lt.Clear();
+                    SearchEngine engine = SearchEngine.none;
+                    string src = string.Empty;
+                    bool all = false;
+                    foreach (JValue jv in data["SearchEngine"])
+                    {
+                        se = CheckData.Check_Int(jv.ToString());
+                        engine = (SearchEngine)se;
+                        src = engine.GetSearchEngineDomain();
+                        all = string.IsNullOrEmpty(src);
+                        if (all)
+                        {
+                            continue;
+                        }
+                        lt.Add("BtRefer LIKE '%" + StringHelper.StripSQLInjection(src) + "%'");
+                    }
+                    if (lt.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                }
+                if (data["LevelKeys"] != null)
+                {
+                    int op = 0;
+                    lt.Clear();
+                    foreach (JValue jv in data["LevelKeys"])
+                    {
+                        op = CheckData.Check_Int(jv.ToString());
+                        lt.Add(string.Format("BtLevelFlag='{0}'", op));
+                    }
+                    if (lt.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                }
+                
+                int type1 = -1;
+                int type2 = -1;
+                if (data["Type1"] != null)
+                {
+                    type1 = CheckData.Check_Int(data["Type1"]["Type"]);
+                    type2 = CheckData.Check_Int(data["Type1"]["Value"]);
+                    if (type1 > -1)
+                    {
+                        sql += " AND (BtCustomerLevelID" + (type1 == 1 ? "=" : ">") + type2 + ") ";
+                    }
+                }
+                type1 = -1;
+                type2 = -1;
+                if (data["Type1-2"] != null)
+                {
+                    type1 = CheckData.Check_Int(data["Type1-2"]["Type"]);
+                    type2 = CheckData.Check_Int(data["Type1-2"]["Value"]);
+                    if (type1 > -1)
+                    {
+                        sql += " AND (BtCustomerLevel2ID" + (type1 == 1 ? "=" : ">") + type2 + ") ";
+                    }
+                }
+
+                if (data["ExtValue"] != null &&
+                    !string.IsNullOrEmpty(data["ExtValue"].ToString()))
+                {
+                    sql += " AND (BtKeyCode LIKE '%" + StringHelper.StripSQLInjection(data["ExtValue"].ToString()) + "%'";
+                    sql += " OR BtSearchKey LIKE '%" + StringHelper.StripSQLInjection(data["ExtValue"].ToString()) + "%') ";
+                }
+                if (data["ShowSignTime"] != null &&
+                    !string.IsNullOrEmpty(data["ShowSignTime"].ToString()))
+                {
+                    sql += " AND BtStartDate LIKE '" + StringHelper.StripSQLInjection(data["ShowSignTime"].ToString()) + "%' ";
+                }
+                if (data["ShowEndTime"] != null &&
+                    !string.IsNullOrEmpty(data["ShowEndTime"].ToString()))
+                {
+                    sql += " AND BtEndDate LIKE '" + StringHelper.StripSQLInjection(data["ShowEndTime"].ToString()) + "%' ";
+                }
+
+                if (data["AreaID"] != null &&
+                    !string.IsNullOrEmpty(data["AreaID"].ToString()))
+                {
+                    sql += " AND BtAreaID LIKE '" + StringHelper.StripSQLInjection(data["AreaID"].ToString()) + "%' ";
+                }
+
+                if (data["Host"] != null &&
+                    !string.IsNullOrEmpty(data["Host"].ToString()))
+                {
+                    if (data["HostMode"] != null &&
+                        CheckData.Check_Int(data["HostMode"]) == 1)
+                    {
+                        sql += " AND (BtHomeID LIKE '" + StringHelper.StripSQLInjection(data["Host"].ToString()) + "%') ";
+                    }
+                    else
+                    {
+                        sql += " AND BtHomeID LIKE '%" + StringHelper.StripSQLInjection(data["Host"].ToString()) + "%' ";
+                    }
+                }
+
+                if (data["Refer"] != null &&
+                    !string.IsNullOrEmpty(data["Refer"].ToString()))
+                {
+                    sql += " AND BtRefer LIKE '" + StringHelper.StripSQLInjection(data["Refer"].ToString()) + "%' ";
+                }
+                if (data["SourceAgent"] != null &&
+                    !string.IsNullOrEmpty(data["SourceAgent"].ToString()))
+                {
+                    sql += " AND BtFlashPlugin LIKE '" + StringHelper.StripSQLInjection(data["SourceAgent"].ToString()) + "%' ";
+                }
+                if (sql.EndsWith("AND "))
+                {
+                    sql = sql.Substring(0, sql.Length - 3);
+                }
+                if (HistoryStartTime == beginTime &&
+                    HistoryEndTime == endTime)
+                {
+                    ExecQuery();
+                    return;
+                }
+                AppGlobal.HistorySyncCompleted -= AppGlobal_HistorySyncCompleted;
+                AppGlobal.HistorySyncFail -= AppGlobal_HistorySyncFail;
+                AppGlobal.HistorySyncProgress -= AppGlobal_HistorySyncProgress;
+                if (SynchHistoryData.Start(beginTime, endTime, "历史记录"))
+                {
+                    AppGlobal.HistorySyncCompleted += AppGlobal_HistorySyncCompleted;
+                    AppGlobal.HistorySyncFail += AppGlobal_HistorySyncFail;
+                    AppGlobal.HistorySyncProgress += AppGlobal_HistorySyncProgress;
+                }
+                else
+                {
+                    ExecQuery();
+                }
+                HistoryStartTime = beginTime;
+                HistoryEndTime = endTime;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("BeginSearch:" + ex.ToString());
+            }
+        }
+
+        public void PageChange(int pageIndex)
+        {
+            this.pageIndex = pageIndex;
+            this.ExecQuery();
+        }
+
+        public void QuickSearch(string name)
+        {
+            this.Chromium.ExecuteJavascript("ui.search('" + LangText.Searching() + "')");
+            queryData = null;
+            beginTime = DateTime.MinValue;
+            endTime = DateTime.MinValue;
+            pageIndex = 1;
+            totalRecord = 0;
+            order = "ORDER BY BtID DESC";
+            sql = string.Empty;
+            string keyword = StringHelper.StripSQLInjection(name);
+            sql += " AND (HName LIKE '" + keyword + "%' OR HPinPin LIKE '" + keyword + "%') ";
+            bool all = !Config.Permission.CheckPermission(EnumOperatorPermission.k4);
+            if (all)
+            {
+                sql += " AND BtSalesman LIKE '" + Config.OperatorName + "%' ";
+            }
+            bool appendIdAsc = sql.EndsWith("AND ");
+            if (appendIdAsc)
+            {
+                sql = sql.Substring(0, sql.Length - 3);
+            }
+            this.ExecQuery();
+        }
+
+        private void ExecQuery()
+        {
+            this.Chromium.ExecuteJavascript("ui.search('" + LangText.Loading() + "')");
+            new Action(this.BindList).BeginInvoke(null, null);
+        }
+
+        private void BindList()
+        {
+            try
+            {
+                List<HSessionItem> list = new HSessionData().GetHSessionList(pageIndex, pageSize, ref totalRecord, beginTime, endTime, sql, order);
+                JObject data = new JObject();
+                data.Add("Rows", (list != null && list.Count != 0) ? JToken.FromObject(list) : null);
+                data.Add("Total", totalRecord);
+                data.Add("PageIndex", pageIndex);
+                data.Add("PageSize", pageSize);
+                data.Add("CurrentPage", pageIndex);
+                data.Add("PageCount", (int)Math.Ceiling((double)totalRecord / (double)pageSize));
+                data.Add("RecordCount", totalRecord);
+                if (!this.IsHandleCreated || this.IsDisposed)
+                {
+                    return;
+                }
+                this.BeginInvoke(new Action(delegate()
+                {
+                    this.Chromium.ExecuteJavascript("ui.bindList(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ");");
+                }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("BindList:" + ex.ToString());
+            }
+        }
+
+        private void AppGlobal_HistorySyncProgress(int arg1, string arg2)
+        {
+            this.Chromium.ExecuteJavascript("ui.search('" + arg2 + "')");
+        }
+
+        private void AppGlobal_HistorySyncFail(object sender)
+        {
+            this.ExecQuery();
+        }
+
+        private void AppGlobal_HistorySyncCompleted()
+        {
+            this.ExecQuery();
+        }
+
+        private void frmHistory_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            AppGlobal.HistorySyncCompleted -= AppGlobal_HistorySyncCompleted;
+            AppGlobal.HistorySyncFail -= AppGlobal_HistorySyncFail;
+            AppGlobal.HistorySyncProgress -= AppGlobal_HistorySyncProgress;
+            SynchHistoryData.Instance.CancelDownload("历史记录");
+        }
+
+        /// <summary>
+        /// 资源释放
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

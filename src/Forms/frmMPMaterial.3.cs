@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+using Chromium.WebBrowser;
+using Net.HtmlUI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.Models;
+using WCClient.Resources.Language;
+
+namespace WCClient.Forms
+{
+    public partial class frmMPMaterial : WinFormium
+    {
+    }
+}

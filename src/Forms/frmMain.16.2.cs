@@ -1,0 +1,6 @@
+namespace WCClient.Forms
+{
+    public partial class frmMain
+    {
+    }
+}

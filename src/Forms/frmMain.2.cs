@@ -1,0 +1,299 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient.Code;
+using WCClient.Code.Models;
+using WCClient.Code.WeiXin;
+using WCClient.Properties;
+
+namespace WCClient.Forms
+{
+	public partial class frmMain : Formium
+	{
+		private void frmMain_Load(object sender, EventArgs e)
+		{
+			this.WindowState = FormWindowState.Maximized;
+			this.RefreshOperatorStatus();
+			this.Text = string.Format(Resources.MainTitleFormat, Resources.AppName, Config.AccountID, Config.OperatorName);
+			this.notifyIcon.Text = string.Format(Resources.NotifyTitleFormat, Resources.AppName, Config.AccountID, Config.OperatorName);
+			this.InitMain();
+		}
+
+		private void RefreshOperatorStatus()
+		{
+			this.UpdateStatusIcon();
+		}
+
+		private void UpdateStatusIcon()
+		{
+			try
+			{
+				EnumOperatorStatus status = (EnumOperatorStatus)Config.LoginStatus;
+				if (status == EnumOperatorStatus.online)
+				{
+					this.notifyIcon.Icon = Resources.IconOnline;
+				}
+				else if (status == EnumOperatorStatus.busy)
+				{
+					this.notifyIcon.Icon = Resources.IconBusy;
+				}
+				else if (status == EnumOperatorStatus.leave)
+				{
+					this.notifyIcon.Icon = Resources.IconLeave;
+				}
+				else if (status == EnumOperatorStatus.offline)
+				{
+					this.notifyIcon.Icon = Resources.IconOffline;
+				}
+				else if (status == EnumOperatorStatus.hide)
+				{
+					this.notifyIcon.Icon = Resources.IconHide;
+				}
+				else
+				{
+					this.notifyIcon.Icon = Resources.IconOnline;
+				}
+				this.ExecuteJavascript("app.onlineState(" + ((int)status).ToString() + ")");
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.UpdateStatusIcon\n" + ex.ToString());
+			}
+		}
+
+		private void InitMain()
+		{
+			try
+			{
+				if (this.synchData == null)
+				{
+					this.synchData = new SynchData();
+					this.synchData.OnSynchDataSuccess += new OnSynchDataSuccessHandler(this.OnSynchDataSuccess);
+					this.synchData.OnSynchDataError += new OnSynchDataErrorHandler(this.OnSynchDataError);
+				}
+				this.tsmiShowMain.Text = Resources.MenuShowMain;
+				this.tsmiStatus.Text = Resources.MenuStatus;
+				this.tsmiSetting.Text = Resources.MenuSetting;
+				this.tsmiAbout.Text = Resources.MenuAbout;
+				this.tsmiExit.Text = Resources.MenuExit;
+				this.InitControls();
+				this.InitNotifyMenu();
+				GlobalEvent.SynchDataCompleted += new SynchCompletedHandler(this.OnSynchDataCompleted);
+				GlobalEvent.SynchChatCompleted += new SynchCompletedHandler(this.OnSynchChatCompleted);
+				CacheManager.Init();
+				this.LoadUserSetting();
+				SysShutDown = false;
+				GlobalEvent.NetworkError += new NetworkErrorHandler(this.OnNetworkError);
+				GlobalEvent.InitUntreatedNotify += new UntreatedNotifyHandler(this.OnInitUntreatedNotify);
+				GlobalEvent.UpdateUntreatedNotify += new UntreatedNotifyHandler(this.OnUpdateUntreatedNotify);
+				GlobalEvent.UnreadNotify += new UnreadNotifyHandler(this.OnUnreadNotify);
+				GlobalEvent.DisplayTip += new DisplayTipHandler(this.OnDisplayTip);
+				GlobalEvent.SettingUpdate += new SettingUpdateHandler(this.OnSettingUpdate);
+				GlobalEvent.IgnoreAllUnread += new IgnoreAllUnreadHandler(this.OnIgnoreAllUnread);
+				GlobalEvent.SelectVisitorChat += new SelectVisitorChatHandler(this.OnSelectVisitorChat);
+				GlobalEvent.TranslateCompleted += new TranslateCompletedHandler(this.OnTranslateCompleted);
+				this.timerCheck.Interval = 120000;
+				this.timerCheck.Start();
+				this.timerRefresh.Interval = 500;
+				this.timerRefresh.Start();
+				if (Config.TelsaRenBind)
+				{
+					TelsaRenClient.Instance.TelsaRenLoginFail += new OnTelsaRenLoginFailHandler(this.OnTelsaRenLoginFail);
+					TelsaRenClient.Instance.TelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(this.OnTelsaRenLoginSuccess);
+					TelsaRenClient.Instance.TelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(this.OnTelsaRenContactUpdate);
+					TelsaRenClient.Instance.TelsaRenLogout += new OnTelsaRenLogoutHandler(this.OnTelsaRenLogout);
+					TelsaRenClient.Instance.TelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(this.OnTelsaRenMsgSent);
+					TelsaRenClient.Instance.OnTelsaRenMsgReceived += new OnTelsaRenMsgRecvedEventHandler(this.OnTelsaRenMsgRecved);
+					TelsaRenClient.Instance.TelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(this.OnTelsaRenMsgSentResult);
+					TelsaRenClient.Instance.TelsaRenWXSyncEvent += new OnTelsaRenWXSyncEventHandler(this.OnTelsaRenWXSync);
+					TelsaRenClient.Instance.TelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(this.OnTelsaRenChatListUpdate);
+					TelsaRenClient.Instance.TelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(this.OnTelsaRenWXOffline);
+					TelsaRenClient.Instance.TelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(this.OnTelsaRenChatUpdate);
+					TelsaRenClient.Initialize();
+					TelsaRenClient.Instance.Start();
+					WCManager.Context.Connect("telsaren");
+				}
+				if (Config.UserSetting.AutoUpdate == 1)
+				{
+					Thread thread = new Thread(new ThreadStart(this.CheckUpdate));
+					thread.IsBackground = true;
+					thread.Start();
+				}
+				this.HotKeyScreenShot_Reg(false);
+				bool showGuide = string.Compare(Config.ClientType, "default") == 0 && Config.IsFirstLogin(Config.UserId);
+				if (showGuide)
+				{
+					this.ShowGuide();
+				}
+				this.RunStartupTasks();
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.InitMain\n" + ex.ToString());
+			}
+		}
+
+		private void OnTranslateCompleted(object state)
+		{
+			try
+			{
+				if (state == null)
+				{
+					return;
+				}
+				MessageItem msg = state as MessageItem;
+				if (msg == null || string.IsNullOrEmpty(msg.Content))
+				{
+					return;
+				}
+				MessageCacheManager.UpdateCacheModel<MessageItem>(new Dictionary<string, object>
+				{
+					{
+						"message/content",
+						msg.Content
+					}
+				}, "(id = '" + (msg.KEY ?? string.Empty).Replace("'", "''") + "')");
+				if (this.IsHandleCreated && !this.IsDisposed)
+				{
+					this.BeginInvoke(new Action(() => this.ShowTranslateResult(msg)));
+				}
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnTranslateCompleted\n" + ex.ToString());
+			}
+		}
+
+		private void OnSelectVisitorChat(string visitorId)
+		{
+			try
+			{
+				this.ShowMain(false);
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app." + (visitorId ?? ""));
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnSelectVisitorChat\n" + ex.ToString());
+			}
+		}
+
+		private void OnIgnoreAllUnread()
+		{
+			try
+			{
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app.sessionId.clearAll");
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnIgnoreAllUnread\n" + ex.ToString());
+			}
+		}
+
+		private void OnSettingUpdate(string key, object value)
+		{
+			try
+			{
+				JObject val = new JObject();
+				if (!string.IsNullOrEmpty(key))
+				{
+					val.Add(key, (value == null) ? null : JObject.FromObject(value));
+				}
+				else
+				{
+					val.Add("userSetting", JObject.FromObject(Config.UserSetting));
+				}
+				this.ExecuteJavascript("button.action." + val.ToString(Formatting.None) + "}");
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnSettingUpdate\n" + ex.ToString());
+			}
+		}
+
+		private void OnUnreadNotify(int total)
+		{
+			try
+			{
+				this.ExecuteJavascript("button.action.unreadMessageTotal" + total.ToString() + "}");
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnUnreadNotify\n" + ex.ToString());
+			}
+		}
+
+		private void OnUpdateUntreatedNotify(int visitor, int visitorSession)
+		{
+			try
+			{
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript(string.Concat(new string[]
+				{
+					"{\"visitor\":",
+					visitor.ToString(),
+					",\"visitorSession\":",
+					visitorSession.ToString(),
+					"}"
+				}));
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnUpdateUntreatedNotify\n" + ex.ToString());
+			}
+		}
+
+		private void OnInitUntreatedNotify(int visitor, int visitorSession)
+		{
+			try
+			{
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("{\"visitor\":" + visitor.ToString() + "}");
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnInitUntreatedNotify\n" + ex.ToString());
+			}
+		}
+
+		private void OnDisplayTip(string message, bool success)
+		{
+			try
+			{
+				bool flag = success;
+				if (flag)
+				{
+					this.ExecuteJavascript("button.action.startTranslate.success(" + JsonConvert.ToString(message) + ")");
+				}
+				else
+				{
+					this.ExecuteJavascript("button.action.startTranslate.error(" + JsonConvert.ToString(message) + ")");
+				}
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnDisplayTip\n" + ex.ToString());
+			}
+		}
+
+		private void RunStartupTasks()
+		{
+			new Action(this.LoadStartupData).BeginInvoke(null, null);
+		}
+
+		private void OnNetworkError(int code, string message)
+		{
+			try
+			{
+				int num = 3000;
+				string text = Resources.AppName;
+				this.notifyIcon.ShowBalloonTip(num, text, Resources.NetworkErrorTip, ToolTipIcon.Warning);
+			}
+			catch (Exception ex)
+			{
+				LogHelper.WriteError("frmMain.OnNetworkError\n" + ex.ToString());
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json.Converters;
+using System;
+using WeltaLia.Properties;
+
+namespace WeltaLia.Code
+{
+    public class Consts
+    {
+        /// <summary>
+        /// One shared converter, so every date serialized through it uses this format.
+        /// </summary>
+        public static IsoDateTimeConverter DateTimeConverter = new IsoDateTimeConverter { DateTimeFormat = S.Get(56040) };
+
+        public const String HistoryVersion = "005";
+    }
+}
