@@ -6,7 +6,6 @@ using Net.HtmlUI;
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Chromium.WebBrowser.Event;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -10,13 +10,11 @@ using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.Data;
 using System.Data.SQLite;
-using WCClient.Code.Data.Tables;
 using Chromium;
 using Chromium.WebBrowser;
 using Chromium.Remote;
 using System.Runtime.CompilerServices;
 using Chromium.Remote.Event;
-using WCClient.Code.Utils;
 namespace BrowserBridge
 {
     internal partial class WeChatJsBridge : JSObject

@@ -1,5 +1,4 @@
 using System;
-using WCClient.Base;
 
 namespace WCClient.Code
 {

@@ -1,4 +1,3 @@
-using DataFactory;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -8,9 +7,6 @@ using System.Threading;
 using System.Web;
 using System.Windows.Forms;
 using WCClient.Code.Models;
-using WCClient.Code.Models.SynchData;
-using WCClient.Code.Models.WebMPModel;
-using WCClient.Code.ScriptEngine;
 
 namespace WCClient.Code
 {

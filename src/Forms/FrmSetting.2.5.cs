@@ -3,13 +3,13 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.JSObjects;
-using EYIh9eyIiOcKNEnOm9i;
 using BrowserBridge;
 
 namespace WCClient.Forms
 {
     public partial class frmSetting : Net.HtmlUI.WinFormium
     {
+        private static string GetText(int id) { return StringResources.StringTable.GetString(id); }
         /// <summary>
         /// Opens the settings page named by module in the browser frame and exposes only the script
         /// objects that page uses. Modules are tested in a fixed order and the first match wins. A

@@ -15,7 +15,6 @@ using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
-using ChromeUI;
 
 namespace WCClient.Forms
 {

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;

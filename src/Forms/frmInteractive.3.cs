@@ -4,7 +4,6 @@ namespace WCClient.Forms
     using Chromium;
     using Chromium.Event;
     using Chromium.WebBrowser;
-    using ChromeUI;
     using Net.HtmlUI;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;

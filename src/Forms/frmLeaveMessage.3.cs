@@ -1,4 +1,3 @@
-using ChromeUI.Code.WebAPI;
 using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;

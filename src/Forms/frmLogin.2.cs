@@ -13,7 +13,6 @@ using System.Linq;
 using System.IO;
 using Chromium;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Extensions;
 using Chromium.Remote.Event;
 using Chromium.Remote;
 using WCClient.Code;

@@ -13,8 +13,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Resources;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
-using WCClient.Code.CustomRequest;
-using WCClient.Code.Businesses;
 
 namespace WCClient.Forms
 {

@@ -14,9 +14,6 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.Data;
-using WCClient.Code.Common.FileViewer;
-using WCClient.Code.CustomRequest;
-using WCClient.Code.Businesses;
 
 namespace WCClient.Forms
 {

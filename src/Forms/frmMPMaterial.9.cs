@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources.Language;
 
 namespace WCClient.Forms
 {

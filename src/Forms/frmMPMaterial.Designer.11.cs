@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
-using WCClient.Resources.Language;
 
 namespace WCClient.Forms
 {

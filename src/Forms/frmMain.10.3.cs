@@ -5,7 +5,6 @@ using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Net.HtmlUI;
-using WCClient.Api;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Controls;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using WCClient.Code.Models;
 using WCClient.Code;
 using Newtonsoft.Json;
-using WCClient.Code.Datas;
 using System.Data.SQLite;
 using System.Web;
 using Newtonsoft.Json.Linq;

@@ -1,14 +1,8 @@
 using Net.HtmlUI;
-using Net.HtmlUI.DevTools;
-using Net.HtmlUI.Handler;
 using WCClient.Code;
-using WCClient.Code.Api;
 using WCClient.Code.Common;
-using WCClient.Code.Config;
 using WCClient.Code.Models;
-using WCClient.Code.Models.Kernel;
 using WCClient.Controls;
-using WCClient.DAL;
 using WCClient.Properties;
 using System;
 using System.Drawing;

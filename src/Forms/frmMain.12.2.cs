@@ -3,8 +3,6 @@ using Chromium.Event;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using ICSharpCode.SharpZipLib.Zip;
-using Microsoft.DirectX;
-using Microsoft.DirectX.DirectSound;
 using Net.HtmlUI;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -25,6 +23,7 @@ namespace WCClient.Forms
 {
     public partial class frmMain : Formium
     {
+        private static string GetResourceString(int id) { return eGKGIohuK8adWFBgua2.FOQOSLhbqvC0NQ6NWND.U9fJSWxMdrP(id); }
         /// <summary>
         /// Sends the report on a new thread and returns at once; the outcome is applied later on
         /// the UI thread.

@@ -12,16 +12,11 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using Newtonsoft.Json;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json.Converters;
 using WCClient.Code.Models;
-using WCClient.Code.SoundArthmetic;
 using System.Collections.Concurrent;
 using WCClient;
-using WCClient.Code.Sounds;
-using WCClient.Code.Notices;
-using static WCClient.Code.STLCOM.MyVisitorData;
 
 namespace WCClient.Forms
 {

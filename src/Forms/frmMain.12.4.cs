@@ -16,8 +16,6 @@ using System.Media;
 using System.Data.SQLite;
 using System.Web.Routing;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using ThoughtWorks.QRCode.Codec.Util;
 
 using Newtonsoft.Json;
 
@@ -25,7 +23,6 @@ using WCClient.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Database;
 
 namespace WCClient.Forms
 {

@@ -5,11 +5,8 @@ using System.Windows.Forms;
 
 using Net.HtmlUI;
 
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Entity;
-using Net.HtmlUI.Controls;
 
 namespace WCClient.Forms
 {

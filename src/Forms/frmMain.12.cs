@@ -11,10 +11,6 @@ using Newtonsoft.Json;
 using ThoughtWorks.QRCode.Codec;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.Ntwk;
-using WCClient.Code.UIData;
-using WCClient.Code.UISessions;
-using WCClient.Forms.UIControls;
 
 namespace WCClient.Forms
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
+using StringTable = ResourceLookup.StringTable;
 
 namespace WCClient.Forms
 {

@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using NetDimension.WinForm;
 using WCClient.Code.Controls;
 using WCClient.Code.Common;
-using WCClient.Code.ECommon;
-using WCClient.Code.Controls.Unilts;
 using WCClient.Code.Models;
-using WCClient.Code.Models.Entity;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 using WCClient.Code;
 using Net.HtmlUI;
-using Microsoft.DirectX.DirectSound;
-using WCClient.Code.MemShell;
-using Pabo;
 using ThoughtWorks.QRCode.Codec;
 
 namespace WCClient.Forms

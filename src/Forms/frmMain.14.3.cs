@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using Net.HtmlUI.Js;
 using Chromium;
 using Chromium.Event;
 using WCClient.Code;
@@ -12,7 +11,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.WebSocket;
 
 namespace WCClient.Forms
 {

@@ -429,6 +429,7 @@ namespace WCClient.Forms
 
         private sealed partial class de
         {
+            private static string tp5dxKTD7udbaMhMPIMO(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
             [MethodImpl(MethodImplOptions.NoInlining)]
             public de()
             {

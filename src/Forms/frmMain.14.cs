@@ -12,23 +12,11 @@ using Chromium.Remote.Event;
 using Chromium.Remote;
 using Chromium.WebBrowser;
 
-using Net.Chromium;
 using System.Threading.Tasks;
 
-using WCClient.Msg;
-using WCClient.Forms.Customize;
-using WCClient.Forms.Common;
-using WCClient.Forms.UControl;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.WebSocketSupport;
-using WCClient.Code.WebSocketSupport.Shared;
 using WCClient.Code.Models;
-using WCClient.Forms.Customize.SystemSetup;
-using WCClient.Forms.Customize.Find;
-using WCClient.Forms.Customize.AdvancedSearch;
-using WCClient.Forms.Customize.VisitorInformation;
-using WCClient.Forms.Customize.ViewPage;
 using System.Runtime.CompilerServices;
 
 namespace WCClient.Forms

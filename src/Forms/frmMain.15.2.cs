@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Web;
 using System.Timers;
 using ICSharpCode.SharpZipLib.Zip;
-using ThoughtWorks.QRCode;
 using System.Runtime.CompilerServices;
 using Net.HtmlUI;
 using WCClient.Code;

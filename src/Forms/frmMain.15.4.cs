@@ -6,12 +6,9 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Frame;
 using Chromium.WebBrowser;
 using System.Web;
-using ChromeUI.WindowsForms;
 using Chromium;
-using WCClient.Code.CefDialog;
 using System.Threading;
 
 namespace WCClient.Forms

@@ -10,12 +10,7 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using ChromeUI.Forms;
 using WCClient.Properties;
-using WCClient.Code.Views;
-using WCClient.Code.SQL;
-using WCClient.Code.Request;
-using DalmeRia.code;
 
 namespace WCClient.Forms
 {

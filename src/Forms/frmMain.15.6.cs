@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Text;
-using ChromeUI;
 using ThoughtWorks.QRCode.Codec;
 using System.Threading;
 using System.Web.Script.Serialization;

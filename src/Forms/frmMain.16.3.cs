@@ -14,10 +14,7 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Microsoft.DirectX.DirectSound;
-using WCClient.Code.BLL;
 using System.Management;
-using WCClient.Code.TPL;
 using System.Data.SQLite;
 
 namespace WCClient.Forms

@@ -5,10 +5,8 @@ using Net.HtmlUI;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ChromeUI;
 using WCClient.Code;
 using WCClient.Code.WeiXin;
-using WCClient.Resource;
 
 namespace WCClient.Forms
 {

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using Chromium.Remote.Event;
@@ -16,16 +15,12 @@ using System.Web.Script.Serialization;
 using System.Media;
 using System.Collections.Generic;
 using WCClient.Code.Models;
-using static WCClient.FrmContacts;
 using System.Drawing.Drawing2D;
 using WCClient.Code.UITools;
 using WCClient.Code.Dispatcher;
-using ChromeUI.Log;
 using WCClient.Code.Controls;
 using System.Security.Cryptography;
-using WCClient.Code.Application;
 using WCClient.Code.Log.UploadLog;
-using IWshRuntimeLibrary;
 
 namespace WCClient.Forms
 {

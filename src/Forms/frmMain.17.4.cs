@@ -6,27 +6,20 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.AppControls;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Resources;
-using WCClient.Code.Plugin;
 using System.Data.SQLite;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.Sql;
-using WCClient.Thrift.Models;
 using ThoughtWorks.QRCode.Codec;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 
-using Microsoft.DirectX.DirectSound;
 using System.Management;
-using WCClient.Forms.Fun;
 using Microsoft.Win32;
-using WCClient.Forms.MailAndWord;
 using System.Drawing.Imaging;
-using WCClient.Forms.Common;
 
 namespace WCClient.Forms
 {

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Net.HtmlUI;
 
 namespace WCClient.Forms
 {

@@ -16,15 +16,9 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Code.API;
 using WCClient.Code.Common;
-using WCClient.Code.Comet;
-using WCClient.Code.Core;
 using WCClient.Code.Data;
-using WCClient.Code.Inc;
-using WCClient.Code.Info;
 using WCClient.Code.Models;
-using WCClient.Code.VPN;
 using WCClient.Controls;
 using WCClient.Forms;
 

@@ -1,4 +1,3 @@
-using ChromeUI.Winforms;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -14,21 +13,15 @@ using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Code.Services;
 using WCClient.Code.Models;
 using Config = WCClient.Code.Config;
 
 
 using System.Data.SQLite;
-using WCClient.Code.Interface;
 using System.IO.Compression;
-using WCClient.Code.Common.DataAdapter;
-using WCClient.Code.Script;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Runtime.InteropServices.ComTypes;
 using System.Web;
-using WCClient.Code.Event;
-using WCClient.Code.Event.Args;
 
 namespace WCClient.Forms
 {

@@ -9,6 +9,7 @@ using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
+using static ResourceLookup.StringTable;
 
 namespace WCClient.Forms
 {

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using Chromium.Remote;
@@ -15,9 +14,7 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Data.History;
-using WCClient.Code.DataAccess;
 using WCClient.Code.Models;
-using WCClient.UC;
 
 namespace WCClient.Forms
 {

@@ -15,7 +15,6 @@ using System.IO;
 using System.Net;
 using System.Drawing.Imaging;
 using Net.HtmlUI;
-using ChromiumUI;
 using WCClient.Code.Data;
 using WCClient.Code.Consts;
 using WCClient.Resources;
@@ -26,7 +25,6 @@ using System.Web.UI;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using Microsoft.DirectX.DirectSound;
 using System.Runtime.InteropServices;
 using System.Media;
 

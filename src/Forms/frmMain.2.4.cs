@@ -1,13 +1,5 @@
-using ChromeUI;
-using ChromeUI.Controls;
-using Common;
-using DbEntity;
-using DbEntity.Common;
-using DbEntity.MSSqlServer;
 using Net.HtmlUI;
-using MsgCenter;
 using DalmeRia;
-using DalmeRia.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -20,32 +12,19 @@ using WCClient;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Controls;
-using WCClient.Code.Services;
-using WCClient.Code.Utils;
-using WCClient.Code.WeiXin.Devices;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Model;
 using WCClient.Properties;
-using DrarodorUtility;
-using DrarodorUtility.Common;
 using System.Web.UI;
 using WCClient.Code.Models;
-using NetFrame;
-using DalmeRia.Clients;
 using Newtonsoft.Json.Converters;
 using WCClient.Forms;
-using MsgCenter.Models;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
 using System.Security.Authentication;
 using System.Web;
 using ICSharpCode.SharpZipLib.Zip;
 using WCClient.Code.WeiXin;
-using WCClient.Code.Http;
-using University.Frame;
-using University.Common;
-using DbEntity.Common.Command;
 
 namespace WCClient.Forms
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Web;
 using System.Windows.Forms;
-using AFNetChat.Code;
 using WCClient.Code.Models;
 using WCClient;
 using WCClient.Code;
@@ -15,8 +14,6 @@ using WCClient.Code.WeiXin;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ChromeUI.Browser;
-using ChromeUI;
 using ThoughtWorks.QRCode.Codec;
 
 
@@ -119,15 +116,15 @@ namespace WCClient.Forms
 
                 SysShutDown = false;
 
-                SynchData.NetworkError += new NetworkErrorHandler(OnNetworkError);
+                AppGlobal.OnNetworkError += new NetworkErrorHandler(OnNetworkError);
                 SynchData.UntreatedCountNotify += new UntreatedNotifyHandler(OnUntreatedCountNotify);
                 SynchData.UntreatedNotify += new UntreatedNotifyHandler(OnUntreatedNotify);
-                SynchData.UnreadNotify += new UnreadNotifyHandler(OnUnreadNotify);
-                SynchData.DisplayTip += new DisplayTipHandler(DisplayTip);
-                SynchData.SettingUpdate += new SettingUpdateHandler(OnSettingUpdate);
-                SynchData.IgnoreAllUnread += new IgnoreAllUnreadHandler(IgnoreAllUntreated);
-                SynchData.SelectVisitorChat += new SelectVisitorChatHandler(SelectVisitorChat);
-                SynchData.TranslateCompleted += new TranslateCompletedHandler(Translate_Completed);
+                AppGlobal.OnUnreadNotify += new UnreadNotifyHandler(OnUnreadNotify);
+                AppGlobal.OnDisplayTip += new DisplayTipHandler(DisplayTip);
+                AppGlobal.OnSettingUpdate += new SettingUpdateHandler(OnSettingUpdate);
+                AppGlobal.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(IgnoreAllUntreated);
+                AppGlobal.OnSelectVisitorChat += new SelectVisitorChatHandler(SelectVisitorChat);
+                AppGlobal.OnAutoTranslateCompleted += new TranslateCompletedHandler(Translate_Completed);
 
                 // Translation timer ticks every 2 minutes; the status check runs every half
                 // second.
@@ -141,19 +138,19 @@ namespace WCClient.Forms
                 // startup reach them.
                 if (bTelsaRenBind)
                 {
-                    WXUtilities.GetClient().OnTelsaRenLoginFail += new OnTelsaRenLoginFailHandler(OnTelsaRenLoginFail);
-                    WXUtilities.GetClient().OnTelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(OnTelsaRenLogin);
-                    WXUtilities.GetClient().OnTelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(OnTelsaRenContactUpdate);
-                    WXUtilities.GetClient().OnTelsaRenLogout += new OnTelsaRenLogoutHandler(OnTelsaRenLogout);
-                    WXUtilities.GetClient().OnTelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(OnTelsaRenMsgSent);
-                    WXUtilities.GetClient().OnTelsaRenMsgRecved += new OnTelsaRenMsgRecvedEventHandler(OnTelsaRenMsgRecv);
-                    WXUtilities.GetClient().OnTelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(OnTelsaRenMsgSentResult);
-                    WXUtilities.GetClient().OnTelsaRenWXSync += new OnTelsaRenWXSyncEventHandler(OnTelsaRenWXSync);
-                    WXUtilities.GetClient().OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(OnTelsaRenChatListUpdate);
-                    WXUtilities.GetClient().OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(OnTelsaRenWXOffline);
-                    WXUtilities.GetClient().OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(OnTelsaRenChatUpdate);
+                    WeiXinApp.Instance.OnTelsaRenLoginFail += new OnTelsaRenLoginFailHandler(OnTelsaRenLoginFail);
+                    WeiXinApp.Instance.OnTelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(OnTelsaRenLogin);
+                    WeiXinApp.Instance.OnTelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(OnTelsaRenContactUpdate);
+                    WeiXinApp.Instance.OnTelsaRenLogout += new OnTelsaRenLogoutHandler(OnTelsaRenLogout);
+                    WeiXinApp.Instance.OnTelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(OnTelsaRenMsgSent);
+                    WeiXinApp.Instance.OnTelsaRenMsgRecved += new OnTelsaRenMsgRecvedEventHandler(OnTelsaRenMsgRecv);
+                    WeiXinApp.Instance.OnTelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(OnTelsaRenMsgSentResult);
+                    WeiXinApp.Instance.OnTelsaRenWXSync += new OnTelsaRenWXSyncEventHandler(OnTelsaRenWXSync);
+                    WeiXinApp.Instance.OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(OnTelsaRenChatListUpdate);
+                    WeiXinApp.Instance.OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(OnTelsaRenWXOffline);
+                    WeiXinApp.Instance.OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(OnTelsaRenChatUpdate);
                     WXUtilities.InitPlugin();
-                    WXUtilities.GetClient().Start();
+                    WeiXinApp.Instance.Start();
                     LogHelper.WriteLog("chat_main 初始化completed");
                 }
 

@@ -100,15 +100,15 @@ namespace WCClient.Forms
                 InitUnreadCount();
                 SysShutDown = false;
 
-                EventCenter.OnNetworkError += new NetworkErrorHandler(OnNetworkError);
+                AppGlobal.OnNetworkError += new NetworkErrorHandler(OnNetworkError);
                 EventCenter.OnUntreatedCountNotify += new UntreatedNotifyHandler(OnUntreatedCountNotify);
                 EventCenter.OnUntreatedNotify += new UntreatedNotifyHandler(OnUntreatedNotify);
-                EventCenter.OnUnreadNotify += new UnreadNotifyHandler(OnUnreadNotify);
-                EventCenter.OnDisplayTip += new DisplayTipHandler(OnDisplayTip);
-                EventCenter.OnSettingUpdate += new SettingUpdateHandler(OnSettingUpdate);
-                EventCenter.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(OnIgnoreAllUnread);
-                EventCenter.OnSelectVisitorChat += new SelectVisitorChatHandler(OnSelectVisitorChat);
-                EventCenter.OnTranslateCompleted += new TranslateCompletedHandler(OnTranslateCompleted);
+                AppGlobal.OnUnreadNotify += new UnreadNotifyHandler(OnUnreadNotify);
+                AppGlobal.OnDisplayTip += new DisplayTipHandler(OnDisplayTip);
+                AppGlobal.OnSettingUpdate += new SettingUpdateHandler(OnSettingUpdate);
+                AppGlobal.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(OnIgnoreAllUnread);
+                AppGlobal.OnSelectVisitorChat += new SelectVisitorChatHandler(OnSelectVisitorChat);
+                AppGlobal.OnAutoTranslateCompleted += new TranslateCompletedHandler(OnTranslateCompleted);
 
                 // 120000 ms is a sync tick every two minutes. The refresh timer below fires every
                 // 500 ms, four times per tick-second pair, 240 times per sync interval.
@@ -121,19 +121,19 @@ namespace WCClient.Forms
                 // message events reach this form.
                 if (Config.TelsaRenBind)
                 {
-                    TelsaRenClient.Instance.OnTelsaRenLoginFail += new OnTelsaRenLoginFailHandler(TelsaRen_LoginFail);
-                    TelsaRenClient.Instance.OnTelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(TelsaRen_LoginSuccess);
-                    TelsaRenClient.Instance.OnTelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(TelsaRen_ContactUpdate);
-                    TelsaRenClient.Instance.OnTelsaRenLogout += new OnTelsaRenLogoutHandler(TelsaRen_Logout);
-                    TelsaRenClient.Instance.OnTelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(TelsaRen_MsgSent);
-                    TelsaRenClient.Instance.OnTelsaRenMsgRecved += new OnTelsaRenMsgRecvedEventHandler(TelsaRen_MsgRecved);
-                    TelsaRenClient.Instance.OnTelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(TelsaRen_MsgSentResult);
-                    TelsaRenClient.Instance.OnTelsaRenWXSync += new OnTelsaRenWXSyncEventHandler(TelsaRen_WXSync);
-                    TelsaRenClient.Instance.OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(TelsaRen_ChatListUpdate);
-                    TelsaRenClient.Instance.OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(TelsaRen_WXOffline);
-                    TelsaRenClient.Instance.OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(TelsaRen_ChatUpdate);
+                    WeiXinApp.Instance.OnTelsaRenLoginFail += new OnTelsaRenLoginFailHandler(TelsaRen_LoginFail);
+                    WeiXinApp.Instance.OnTelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(TelsaRen_LoginSuccess);
+                    WeiXinApp.Instance.OnTelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(TelsaRen_ContactUpdate);
+                    WeiXinApp.Instance.OnTelsaRenLogout += new OnTelsaRenLogoutHandler(TelsaRen_Logout);
+                    WeiXinApp.Instance.OnTelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(TelsaRen_MsgSent);
+                    WeiXinApp.Instance.OnTelsaRenMsgRecved += new OnTelsaRenMsgRecvedEventHandler(TelsaRen_MsgRecved);
+                    WeiXinApp.Instance.OnTelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(TelsaRen_MsgSentResult);
+                    WeiXinApp.Instance.OnTelsaRenWXSync += new OnTelsaRenWXSyncEventHandler(TelsaRen_WXSync);
+                    WeiXinApp.Instance.OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(TelsaRen_ChatListUpdate);
+                    WeiXinApp.Instance.OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(TelsaRen_WXOffline);
+                    WeiXinApp.Instance.OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(TelsaRen_ChatUpdate);
                     TelsaRenClient.Init();
-                    TelsaRenClient.Instance.Start();
+                    WeiXinApp.Instance.Start();
                     TelsaRenManager.Current.Connect("");
                 }
 

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -10,12 +9,9 @@ using System.Text;
 using System.Web;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Code.APIQuery;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
-using WCClient.WebSocketHelper;
-using WCClient.WebSocketHelper.Protocals;
 
 namespace WCClient.Forms
 {

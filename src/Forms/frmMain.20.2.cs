@@ -1,7 +1,6 @@
 using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using ChromiumUI;
 using ICSharpCode.SharpZipLib.Zip;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -12,18 +11,11 @@ using System.Linq;
 using System.Web;
 using System.Windows.Forms;
 using System.Xml;
-using WCClient.CfxInterator;
-using WCClient.CfxInterator.AppNotify;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Model;
-using WCClient.Model.DataSetTableAdapters;
-using WCClient.UI.Extend;
-using WCClient.Utils.Media;
-using WCClient.Utils.Zip;
 
 namespace WCClient.Forms
 {

@@ -10,7 +10,6 @@ using System.Drawing;
 using WCClient.Code.Common;
 using WCClient.Code;
 using Net.HtmlUI;
-using Net.Formium.Backend;
 using WCClient.Code.Models;
 
 namespace WCClient.Forms

@@ -6,24 +6,15 @@ using WCClient.Code;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
-using WCClient.Code.APIWebSocket;
 using System.Threading;
 using System.Net.NetworkInformation;
-using WCClient.Code.Jobs;
-using Itminus.SimpleJSBridge;
-using WCClient.Code.Helpers.Interfaces;
-using WCClient.Code.Helpers;
 
 using Chromium;
 using Net.HtmlUI;
-using Net.HtmlUI.Bridge;
 using Chromium.Event;
 using System.Web;
 using Chromium.Remote;
-using WCClient.Code.Helper;
-using WCClient.Code.Configs;
 using WCClient.Code.Common;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace WCClient.Forms

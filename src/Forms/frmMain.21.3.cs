@@ -1,4 +1,3 @@
-using ChromeUI;
 using Microsoft.Win32;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -11,11 +10,8 @@ using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.DataModel;
 using WCClient.Code.Models;
-using WCClient.Code.RecordReplay;
 using WCClient.Forms;
-using WCClient.Forms.Common;
 using WCClient.Properties;
 
 namespace WCClient.Forms {

@@ -5,7 +5,6 @@ using System.Web;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Common.Log;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;

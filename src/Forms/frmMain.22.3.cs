@@ -1,4 +1,3 @@
-using ChromeUI;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

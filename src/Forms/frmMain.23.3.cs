@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code;
 using System.Web;
-using ChromeUI;
 using Chromium;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.WCData;
-using WCClient.Code.Main;
 using WCClient.Properties;
 using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
-using WCClient.Util.Other;
+using StringTable = ResourceLookup.StringTable;
 
 
 namespace WCClient.Forms

@@ -8,7 +8,6 @@ using Chromium;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using cslib.util;
 using WCClient.Code;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
@@ -19,10 +18,8 @@ using WCClient.Code.Common;
 using System.Runtime.InteropServices;
 using WCClient.Code.Data;
 using WCClient.Properties;
-using cslib.iteams;
 using System.Media;
 using WCClient.Code.Consts;
-using Microsoft.DirectX.DirectSound;
 using WCClient.Code.Helper;
 
 namespace WCClient.Forms

@@ -39,7 +39,6 @@ using NPOI.SS.UserModel;
 
 using System.Web;
 
-using MSScriptControl;
 
 using WCClient.UITasks;
 

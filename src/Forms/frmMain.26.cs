@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.WX;
 
 namespace WCClient.Forms
 {

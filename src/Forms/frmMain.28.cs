@@ -5,23 +5,16 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using WCClient.Code;
 using WCClient.Code.Common;
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using WCClient.Code.UserControls;
-using AegisImplicitMail;
-using Audio;
 using System.Web;
 using Chromium.Event;
 using System.Runtime.InteropServices;
-using Microsoft.DirectX.DirectSound;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
-using WCClient.Forms.Events;
-using WCClient.Code.OCX;
 using System.Threading.Tasks;
 
 namespace WCClient.Forms

@@ -3,8 +3,6 @@ using Newtonsoft.Json.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using WCClient.Controllers;
-using WCClient.Db;
 using Db = WCClient.Controllers.Db;
 
 namespace WCClient.Forms

@@ -4,7 +4,7 @@ using WCClient.Code;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 
-using LRes = WCClient.Resources.LanguageResource;
+using LRes = WCClient.Code.Common.LanguageResource;
 namespace WCClient.Forms
 {
     /// <summary>

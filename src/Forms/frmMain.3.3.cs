@@ -1,10 +1,6 @@
-using ChromeUI.Code;
-using ChromeUI.Controls;
-using ChromeUI.Models;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Win32;
 using Net.HtmlUI;
-using Net.HtmlUI.CefDataSource;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -17,7 +13,6 @@ using System.Windows.Forms;
 using WCClient;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.ViewModels;
 using WCClient.Controls;
 using WCClient.Resources;
 

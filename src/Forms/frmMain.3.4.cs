@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using WCClient.Code.Managers;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Code.Common;
-using WCClient.Code.WeiXin.Net;
-using WCClient.Units.IO;
 using WCClient.Code;
-using WCClient.Code.ALiOSS;
-using WCClient.Code.QyWeixin;
-using WCClient.Code.QyWeixin.Models;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 using ICSharpCode.SharpZipLib.Zip;
-using WCClient.Code.UI;
 
 namespace WCClient.Forms
 {

@@ -1,12 +1,10 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Client;
 using WCClient.Code;
 using WCClient.Code.ApplicationService;
 using WCClient.Code.Convert;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using WCClient.Framework;
 using WCClient.Resources.Properties;
 using System;
 using System.Collections.Generic;

@@ -10,6 +10,7 @@ using WCClient.Code;
 using WCClient.Code.Models;
 using Config = WCClient.Code.Config;
 using File = System.IO.File;
+using static ResourceLookup.StringTable;
 
 #endregion
 

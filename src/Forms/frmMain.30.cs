@@ -1,6 +1,3 @@
-using ChromeUI.Controls.Flat;
-using ChromeUI.Controls.Metro;
-using Common;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -83,15 +80,15 @@ namespace WCClient.Forms
                 InitNotifyIcon();
                 // The shutdown flag is cleared before any notification handler can read it.
                 SysShutDown = false;
-                OperatorNotify.OnNetworkError += new NetworkErrorHandler(RealMain_NetworkNotAvailable);
+                AppGlobal.OnNetworkError += new NetworkErrorHandler(RealMain_NetworkNotAvailable);
                 OperatorNotify.OnTreatingNotify += new UntreatedNotifyHandler(LoadTreatingSession);
                 OperatorNotify.OnUntreatedNotify += new UntreatedNotifyHandler(LoadUntreatSession);
-                OperatorNotify.OnUnreadNotify += new UnreadNotifyHandler(UnreadCount_Notify);
-                OperatorNotify.OnDisplayTip += new DisplayTipHandler(ShowTip);
-                OperatorNotify.OnSettingUpdate += new SettingUpdateHandler(ProcessSetting_OpSettingNotify);
-                OperatorNotify.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(IgnoreGroupUnread_Notify);
-                OperatorNotify.OnSelectVisitorChat += new SelectVisitorChatHandler(OnVisitorChanged);
-                OperatorNotify.OnTranslateCompleted += new TranslateCompletedHandler(MainTranslateComplete);       //翻译事件
+                AppGlobal.OnUnreadNotify += new UnreadNotifyHandler(UnreadCount_Notify);
+                AppGlobal.OnDisplayTip += new DisplayTipHandler(ShowTip);
+                AppGlobal.OnSettingUpdate += new SettingUpdateHandler(ProcessSetting_OpSettingNotify);
+                AppGlobal.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(IgnoreGroupUnread_Notify);
+                AppGlobal.OnSelectVisitorChat += new SelectVisitorChatHandler(OnVisitorChanged);
+                AppGlobal.OnAutoTranslateCompleted += new TranslateCompletedHandler(MainTranslateComplete);       //翻译事件
 
                 #endregion
 

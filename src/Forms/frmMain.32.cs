@@ -11,6 +11,7 @@ namespace WCClient.Forms
 {
 	public partial class frmMain : Formium
 	{
+		private static string FEQ9jcSKZXWcZBVTdnZ(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
 		private bool IsReady
 		{
 			get

@@ -6,7 +6,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
-using WCClient.Common;
 
 namespace WCClient.Forms
 {

@@ -6,6 +6,7 @@ using WCClient.Code;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Properties;
+using static ResourceLookup.StringTable;
 
 namespace WCClient.Forms
 {

@@ -1,7 +1,4 @@
-using ChromeUI;
-using Log;
 using Net.HtmlUI;
-using Net.HtmlUI.Control;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -16,8 +13,6 @@ using WCClient.Code;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using WCClient.Controls.User;
-using WCClient.Private;
 using WCClient.Properties;
 
 namespace WCClient.Forms

@@ -8,10 +8,8 @@ using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Models;
 
-using WeChatAPI;
 
 using WCClient.Code.Data;
-using MySerialPort.Port;
 
 namespace WCClient.Forms
 {

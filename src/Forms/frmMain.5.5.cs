@@ -1,7 +1,6 @@
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PubSub;
 using System;
 using System.IO;
 using System.Net;
@@ -9,20 +8,14 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.GongZhong;
-using WCClient.Code.Action;
 using System.Media;
-using WCClient.Resources.Media;
 using WCClient.Code.Action.WeChatAction;
 using System.Runtime.CompilerServices;
 using System.Drawing.Imaging;
-using WCClient.Forms.HTMLForm;
 using WCClient.Code.Action.IndexAction;
 using ThoughtWorks.QRCode.Codec;
 using System.Drawing;
-using WCClient.Code.Resource;
-using WCClient.Code.Define;
 using WCClient.Code.Action.ItemAction;
-using WCClient.Resources.Properties;
 
 
 namespace WCClient.Forms

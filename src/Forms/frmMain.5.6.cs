@@ -10,8 +10,6 @@ using WCClient.Code.BLL;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Util.Json;
-using Util;
 using System.Media;
 
 namespace WCClient.Forms

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.HtmlHandlers;
 using WCClient.Code;
 using WCClient.Code.Models;
 using System.IO;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.WCBase;
 using WCClient.Forms;
 
 namespace WCClient.Forms

@@ -1,11 +1,8 @@
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.Tool;
 using System;
 using System.Windows.Forms;
 using System.IO;
-using ChromeUI;
-using WCClient.Code.Thread;
 using System.Drawing.Imaging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Microsoft.Win32;
 using Net.HtmlUI;
 using Newtonsoft.Json;

@@ -8,9 +8,6 @@ using System.Web.Security;
 
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Resources.Locale.Auto;
-using WCClient.Resources.Locale.Manual;
-using WCClient.Forms.Sub;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -18,7 +15,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 
 using Net.HtmlUI;
-using WCClient.Code.ClientSDK;
 
 namespace WCClient.Forms {
     public partial class frmMain : Formium {

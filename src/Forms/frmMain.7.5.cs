@@ -5,7 +5,6 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using Utility;
 using WCClient.Code;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
@@ -176,7 +175,7 @@ namespace WCClient.Forms
         {
             try
             {
-                List<ChatWXUser> wsessions = new List<ChatWXUser>();
+                List<WXUser> wsessions = new List<WXUser>();
 
                 var contexts = GlobalContext.GetAllOnlineChatContexts();
 
@@ -205,11 +204,11 @@ namespace WCClient.Forms
                     // contact keeps the date order.
                     if (u.UserName == "filehelper")
                     {
-                        wsessions.Insert(0, new ChatWXUser(u));
+                        wsessions.Insert(0, new WXUser(u));
                     }
                     else
                     {
-                        wsessions.Add(new ChatWXUser(u));
+                        wsessions.Add(new WXUser(u));
                     }
                 }
 

@@ -9,8 +9,6 @@ using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Controls;
-using WCClient.Forms.Extentions.CommonExtent;
-using WCClient.Forms.Extentions.ControlExtent;
 using WCClient.Resources;
 
 namespace WCClient.Forms

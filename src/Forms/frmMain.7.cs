@@ -1,13 +1,9 @@
 using System;
 using System.Windows.Forms;
-using ChromeUI;
-using ChromeUI.Framework;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using BYSocket.Lib;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using Microsoft.DirectX.DirectSound;
 using WCClient.Code.Net;
 using WCClient.Forms;
 using WCClient.Code;

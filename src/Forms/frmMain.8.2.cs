@@ -1,4 +1,3 @@
-using ChromeUI;
 using ICSharpCode.SharpZipLib.Zip;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.Streaming;

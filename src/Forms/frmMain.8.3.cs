@@ -13,9 +13,6 @@ using WCClient.Code.ExternalModels;
 using WCClient.Code.Models;
 using WCClient.Code.RequestCommands;
 using WCClient.Controls;
-using ChromeUI.Utils;
-using ChromeUI.Controls;
-using ChromeUI;
 using ICSharpCode.SharpZipLib.Zip;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -24,7 +21,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Newtonsoft.Json.Converters;
 using ThoughtWorks.QRCode.Codec;
-using Microsoft.DirectX.DirectSound;
 using System.Web;
 using System.Data.SQLite;
 

@@ -8,16 +8,9 @@ namespace WCClient.Forms
     using System.Windows.Forms;
     using WCClient.Code;
     using WCClient.Code.Data;
-    using WCClient.Code.HiTCPLib;
     using WCClient.Code.Models;
-    using WCClient.Code.QueryModel;
     using WCClient.Code.WeiXin.Models;
     using WCClient.Code.WeiXin.Services;
-    using WCClient.Forms.frmShare;
-    using WCClient.Forms.frmWeixin;
-    using WCClient.Forms.frmWeixinInstance;
-    using WCClient.Forms.frmWXResendMsgV3;
-    using WCClient.frmWeixinInstance.userControl;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
@@ -246,7 +239,7 @@ namespace WCClient.Forms
                         // ascending, so the oldest contacts come first.
                         var query = items.Where(e => e != null).OrderBy(e => (e is WXUser) ? (e as WXUser).LastTime : (e as ChatUser).LastMsgTime);
 
-                        List<ChatWXUser> wsessions = new List<ChatWXUser>();
+                        List<WXUser> wsessions = new List<WXUser>();
                         WXUser wxUser = null;
                         foreach (var user in query)
                         {

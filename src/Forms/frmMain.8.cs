@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Net.HtmlUI;
 using WCClient.Code;
-using WCClient.Code.Chat;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Code.WeiXin.Models;

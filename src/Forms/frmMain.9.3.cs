@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using Net.Helper;
 using WCClient.Resources;
 using System.Drawing.Imaging;
 
@@ -237,7 +236,7 @@ namespace WCClient.Forms
                 var users = allusers.Where(u => u is WXMsg).OrderBy(u => ((WXMsg)u).CreateTime);
 
 
-                List<ChatWXUser> wsessions = new List<ChatWXUser>();
+                List<WXUser> wsessions = new List<WXUser>();
 
                 WXUser omsg = null;
                 bool isRepeated = false, isValid = false;
@@ -261,7 +260,7 @@ namespace WCClient.Forms
                         {
                             // Inserting at index 0 reverses the ascending CreateTime order, so the
                             // newest kept message comes first.
-                            wsessions.Insert(0, (ChatWXUser)_user);
+                            wsessions.Insert(0, (WXUser)_user);
                             omsg = _user;
                         }
                     }
@@ -273,12 +272,12 @@ namespace WCClient.Forms
                 }
 
                 // The page always receives exactly two session entries, padded with empty
-                // ChatWXUser objects. With one kept message, one blank entry is added.
+                // WXUser objects. With one kept message, one blank entry is added.
                 if (wsessions.Count < 2)
                 {
                     for (int i = wsessions.Count; i < 2; i++)
                     {
-                        wsessions.Add(new ChatWXUser());
+                        wsessions.Add(new WXUser());
                     }
                 }
 

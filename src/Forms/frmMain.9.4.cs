@@ -8,8 +8,6 @@ using Newtonsoft.Json.Linq;
 using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Game;
-using WCClient.Code.Interface;
 using WCClient.Code.Models;
 
 namespace WCClient.Forms

@@ -2,23 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using ChromeUI;
 using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Resources.Controls;
 using System.Runtime.CompilerServices;
-using WCClient.Forms.Security;
-using WCClient.Code.Native;
-using WCClient.Forms.Contacts;
 using Newtonsoft.Json;
-using WCClient.Code.Models.Security;
-using WCClient.RealTimeMessage;
 using System.Media;
 using Microsoft.Win32;
-using Net.browser.Native;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 using System.Drawing.Imaging;
 
 namespace WCClient.Forms

@@ -4,8 +4,6 @@ using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Resources;
 using WCClient.Code.Models;
-using WCClient.Usercontrol;
-using Net.HtmlUI.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

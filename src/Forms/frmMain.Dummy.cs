@@ -17,6 +17,7 @@ namespace WCClient.Forms
 {
     public partial class frmMain : Formium
     {
+        private static string YWkW2QbMVnCLDVA9Ewc(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         /// <summary>
         /// Drops the message if no context exists for the key or the sender cannot be resolved to a
         /// WXUser.

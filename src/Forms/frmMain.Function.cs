@@ -7,17 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Configs;
-using WCClient.Code.Domains;
-using WCClient.Code.Helpers;
-using WCClient.Code.JsonData;
-using WCClient.Code.Managers;
 using WCClient.Code.Models;
-using WCClient.Code.Models.Maps;
-using WCClient.Client;
-using WCClient.Client.ChatList;
-using WCClient.Client.Code;
-using WCClient.Code.DataBaseSetting;
 using WCClient.Properties;
 
 namespace WCClient.Forms

@@ -3,11 +3,8 @@ using System.Windows.Forms;
 using WCClient.Code;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
-using WCClient.Forms.Handlers;
-using WCClient.Code.Utils;
 using WCClient.Controls;
 
-using LRes = WCClient.Resources.LanguageResource;
 namespace WCClient.Forms
 {
     public partial class frmMain : Net.HtmlUI.Formium

@@ -6,9 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.Message;
 using System.IO;
-using WCClient.Code.Enum;
 
 namespace WCClient.Forms
 {

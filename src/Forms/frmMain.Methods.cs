@@ -3,22 +3,17 @@ using System.Collections.Generic;
 using System.Timers;
 using System.Windows.Forms;
 using Chromium;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using cslib.util;
 using WCClient.Code;
 using ICSharpCode.SharpZipLib.Zip;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using System.Windows.Forms.VisualStyles;
 using WCClient.Code.Data;
-using DotNet.Utilities;
 using WCClient.Code.Consts;
-using cslib.iteams;
 using System.Media;
 using WCClient.Code.Helper;
-using Microsoft.DirectX.DirectSound;
 
 namespace WCClient.Forms
 {

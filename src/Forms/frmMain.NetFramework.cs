@@ -1,5 +1,4 @@
 using Net.HtmlUI;
-using Net.HtmlUI.Dialogs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -7,12 +6,8 @@ using System.Collections.Generic;
 using WCClient.Code;
 using WCClient.Code.Models;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using WCClient.Api;
 using System.Data.SQLite;
 using System.Web;
-using WCClient.Forms.Dialogs;
-using MyTest;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace WCClient.Forms

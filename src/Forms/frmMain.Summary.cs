@@ -1,5 +1,4 @@
 using Net.HtmlUI;
-using Net.HtmlUI.EventUI;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

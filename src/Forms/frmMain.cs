@@ -1,6 +1,5 @@
 using Chromium.Event;
 using Chromium.WebBrowser;
-using Microsoft.DirectX.DirectSound;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -9,7 +8,6 @@ using System.IO;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Resources;
-using WCClient.Helper;
 using WCClient.Properties;
 using System.Diagnostics;
 namespace WCClient.Forms

@@ -8,7 +8,6 @@ using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Net.HtmlUI;
-using ChromeUI;
 using WCClient.Code.Common.Encode;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Services;

@@ -10,7 +10,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Net.HtmlUI;
 using Chromium;
-using WCClient.Code.ASPNetPager;
 
 namespace WCClient.Forms
 {

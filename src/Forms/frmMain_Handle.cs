@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using Net.HtmlUI.Handle;
 using WCClient.Code;
 using WCClient.Code.Config;
 using WCClient.Code.Enums;

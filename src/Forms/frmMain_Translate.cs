@@ -18,7 +18,6 @@ using ThoughtWorks.QRCode.Codec;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Forms.UC;
 using WCClient.Properties;
 
 namespace WCClient.Forms

@@ -1,4 +1,3 @@
-using ChromeUI;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

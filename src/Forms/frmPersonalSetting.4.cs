@@ -8,14 +8,12 @@ using Chromium.Event;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Chromium.WebBrowser.Event;
 using Chromium.Remote.Event;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Properties;
 using Net.HtmlUI;
 using ThoughtWorks.QRCode.Codec;
-using WCClient.Code.SoundPlayKind;
 
 namespace WCClient.Forms
 {

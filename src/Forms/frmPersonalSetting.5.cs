@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Imaging;
-using NetDimension.WinForm.Docking;
 
 using WCClient.Code.Common;
 using WCClient.Code;

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Code.Common.Errors;
 using Chromium;
 using Chromium.Event;
 using WCClient.Code.Common;

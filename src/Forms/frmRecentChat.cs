@@ -11,13 +11,9 @@ using Chromium.WebBrowser;
 using ChromiumJSObject = Chromium.WebBrowser.JSObject;
 using Net.HtmlUI;
 using WCClient.Code.Models;
-using WCClient.Code.Attributes;
-using WCClient.Code.Clients;
 using WCClient.Code.Common;
 using WCClient.Code;
-using WCClient.Code.Common.Logging;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Sdk;
 using System.Web;
 using Newtonsoft.Json;
 

@@ -9,7 +9,6 @@ using Chromium.Event;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

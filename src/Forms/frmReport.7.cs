@@ -18,9 +18,6 @@ using WCClient;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.HttpHelper;
-using WCClient.Forms.Modal;
-using WCClient.Controls.Tools;
 
 namespace WCClient.Forms
 {

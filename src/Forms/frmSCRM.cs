@@ -15,29 +15,15 @@ using System.Media;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Enums;
-using WCClient.Code.Helpers;
-using WCClient.Code.Media;
 using WCClient.Code.Models;
-using WCClient.Code.Models.Common;
-using WCClient.Code.Models.ComponentModels;
-using WCClient.Code.Models.Entity;
 using WCClient.Resources;
-using WCClient.Resources.Sounds;
-using WCClient.Code.API;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Util;
 using System.Drawing.Imaging;
 using NPOI.XSSF.UserModel;
 using System.Web;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
-using WCClient.Forms.PopupForms;
 using System.Management;
-using WCClient.Code.Python;
-using Microsoft.DirectX.DirectSound;
-using WCClient.Forms.UcNewLoading;
-using WCClient.Code.Models.SQLite;
 
 namespace WCClient.Forms
 {

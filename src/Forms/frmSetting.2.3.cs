@@ -17,6 +17,7 @@ using WCClient.Code.Models;
 using System.Windows.Forms.Layout;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using static ResourceLookup.StringTable;
 
 namespace WCClient.Forms
 {

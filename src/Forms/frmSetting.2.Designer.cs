@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
+using StringResource = StringResources;
 
 namespace WCClient.Forms
 {

@@ -12,11 +12,8 @@ using WCClient.Code.Models;
 using System.Management;
 using WCClient.Code;
 using System.Runtime.Serialization.Json;
-using WCClient.Code.Crypt;
 using Chromium;
 using System.Runtime;
-using WCClient.Code.AutoReply.Models;
-using WCClient.Code.AutoReply;
 
 namespace WCClient.Forms
 {

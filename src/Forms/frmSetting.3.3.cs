@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Chromium.WebBrowser;
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using WCClient.Code;

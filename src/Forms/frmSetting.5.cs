@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Application = System.Windows.Forms.Application;
 using MessageBox = System.Windows.Forms.MessageBox;
-using ChromeUI;
 using System.Diagnostics;
 using Chromium;
 using Chromium.Event;
@@ -14,10 +13,7 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using WCClient.Resources;
-using WCClient.Modal;
-using WCClient.Data;
 using Newtonsoft.Json;
-using WCClient.Class;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Security.Cryptography;
 namespace WCClient.Forms

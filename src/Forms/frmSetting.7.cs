@@ -1,21 +1,17 @@
 #region 命名空间
 
 using Net.HtmlUI;
-using Net.HtmlUI.Loads;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.JSObjects;
-using WCClient.Helper;
-using CefSharp;
 using WCClient.Controls;
 using static WCClient.Code.LogHelper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using static WCClient.Code.HttpHelper;
-using static WCClient.Code.Base;
 
 #endregion
 

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Management;
 using System.Runtime.CompilerServices;
 using WCClient;
-using WCClient.Helpers;
 using Newtonsoft.Json.Linq;
 using Net.HtmlUI;
 using Chromium;

@@ -5,7 +5,6 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
-using WCClient.DirectX.Capture;
 using Chromium.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

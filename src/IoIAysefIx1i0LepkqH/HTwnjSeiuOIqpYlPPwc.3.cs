@@ -11,7 +11,6 @@ using WCClient.Code.Common;
 using WCClient.Code;
 using WCClient.Resources;
 using WCClient.Forms;
-using WCClient.Forms.Common;
 using Newtonsoft.Json.Linq;
 
 

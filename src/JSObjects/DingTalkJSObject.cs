@@ -4,14 +4,10 @@ using System.Management;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using System.Threading;
-using ChromeUI;
 
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Forms;
-using WCClient.Helper;
-using WCClient.Models;
-using WCClient.Scripts;
 
 using Net.HtmlUI;
 using Chromium;

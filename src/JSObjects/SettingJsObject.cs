@@ -14,6 +14,7 @@ namespace WCClient.JsObjects
 {
 	internal partial class SettingJsObject : JSObject
 	{
+		private static string PVBs0A2TceUH1ccvY3nn(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
 		private object settingForm;
 
 		private object dataA;

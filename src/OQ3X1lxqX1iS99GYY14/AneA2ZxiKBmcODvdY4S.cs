@@ -9,7 +9,6 @@ namespace OQ3X1lxqX1iS99GYY14 {
     using ICSharpCode.SharpZipLib.Zip;
     using System.IO;
     using WCClient.Resources;
-    using WCClient.Code.Utils;
     using WCClient.Code.Models;
     using NPOI.Util;
     using NPOI.HSSF.UserModel;
@@ -18,9 +17,9 @@ namespace OQ3X1lxqX1iS99GYY14 {
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json.Converters;
-    using WCClient.Code.Activity;
 
     internal partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject {
+        private static string KC2O00r50kktTDjSvA4p(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         
         
         private object settingForm;

@@ -1,6 +1,7 @@
 namespace WCClient.Properties
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.0.3.0")]
+    [global::System.Configuration.SettingsProviderAttribute(typeof(global::WCClient.Properties.SettingsFileProvider))]
     internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
     {
         private static global::WCClient.Properties.Settings defaultInstance = (global::WCClient.Properties.Settings)global::System.Configuration.ApplicationSettingsBase.Synchronized(new global::WCClient.Properties.Settings());
@@ -410,6 +411,186 @@ namespace WCClient.Properties
             set
             {
                 this["HideClueFunctionTip"] = value;
+            }
+        }
+
+        ///<summary>私有化部署的服务器地址(主机名:端口)，不为空时登录直接使用该地址</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string PrivateHost
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((string)(this["PrivateHost"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["PrivateHost"] = value;
+            }
+        }
+
+        ///<summary>私有化部署的服务器是否使用SSL,0:否,1:是</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int PrivateSsl
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["PrivateSsl"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["PrivateSsl"] = value;
+            }
+        }
+
+        ///<summary>调度服务器地址(含http://)</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string DispatchHost
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((string)(this["DispatchHost"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["DispatchHost"] = value;
+            }
+        }
+
+        ///<summary>会话超时时间(分钟)</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("30")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int SessionTimeout
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["SessionTimeout"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["SessionTimeout"] = value;
+            }
+        }
+
+        ///<summary>会话过期时间(分钟)</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("30")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int SessionExpired
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["SessionExpired"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["SessionExpired"] = value;
+            }
+        }
+
+        ///<summary>自动清除过期会话</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int AutoClearSession
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["AutoClearSession"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["AutoClearSession"] = value;
+            }
+        }
+
+        ///<summary>自动清除超时会话</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int AutoClearTimeoutSession
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["AutoClearTimeoutSession"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["AutoClearTimeoutSession"] = value;
+            }
+        }
+
+        ///<summary>会话过滤</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int SessionFilter
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["SessionFilter"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["SessionFilter"] = value;
+            }
+        }
+
+        ///<summary>按接待量分配</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int Balance
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["Balance"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["Balance"] = value;
+            }
+        }
+
+        ///<summary>文件保存目录</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string SaveFileDir
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((string)(this["SaveFileDir"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["SaveFileDir"] = value;
             }
         }
     }

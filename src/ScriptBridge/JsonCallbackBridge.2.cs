@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
+using StringTable = n9FZwOeu7L4jkYcQ39x.zAZnaUe5xyDP8RUNLHu;
 
 namespace ScriptBridge
 {

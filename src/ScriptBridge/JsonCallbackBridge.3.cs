@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
+using StringTable = ResourceLookup.StringTable;
 
 namespace ScriptBridge
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Chromium;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
+using StringTable = n9FZwOeu7L4jkYcQ39x.zAZnaUe5xyDP8RUNLHu;
 namespace ScriptBridge
 {
     internal partial class JsonCallbackBridge : JSObject

@@ -3,6 +3,7 @@ using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
+using static ResourceLookup.StringTable;
 
 namespace ScriptBridge
 {

@@ -14,9 +14,6 @@ using WCClient.Code.Models;
 using WCClient.Forms;
 using System.IO;
 using ThoughtWorks.QRCode.Codec;
-using WCClient.Code.WebMessage;
-using WCClient.Code.MiniApp;
-using WCClient.Code.ImageHelp;
 using System.Diagnostics;
 using System.Media;
 

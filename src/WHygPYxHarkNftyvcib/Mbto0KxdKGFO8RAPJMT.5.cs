@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Chromium;
 using Chromium.WebBrowser;
-using WCService;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 
@@ -14,8 +13,6 @@ using WCClient.Code;
 using System.Timers;
 using WCClient.Code.Common;
 using System.Resources;
-using WCService.Common;
-using WCService.Code;
 using Net.HtmlUI;
 using System.Security.Policy;
 using System.Security.Cryptography;

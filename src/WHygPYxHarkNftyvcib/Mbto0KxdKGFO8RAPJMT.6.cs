@@ -9,7 +9,6 @@ using WCClient.Forms;
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using WCClient.Code.Process;
 
 
 namespace WHygPYxHarkNftyvcib

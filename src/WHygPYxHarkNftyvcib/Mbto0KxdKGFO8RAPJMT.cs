@@ -15,6 +15,7 @@ namespace WHygPYxHarkNftyvcib
 {
     partial class Mbto0KxdKGFO8RAPJMT : Chromium.WebBrowser.JSObject
     {
+        private static string Q1kpI27nRglh35XgxXdA(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         /// <summary>
         /// Only ever holds the frmSetting passed to the constructor; every rejection reply below
         /// goes through a value taken from it.

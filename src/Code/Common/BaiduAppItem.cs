@@ -28,6 +28,13 @@ namespace WCClient.Code.Common
             return false;
         }
 
+        /// <summary>
+        /// Stands for the base (object) constructor call, so it has nothing to do.
+        /// </summary>
+        internal static void InitializeInstance(object a)
+        {
+        }
+
         internal static void InitializeRuntime()
         {
             xH9tvwxJnsDCtkH0Lky.o10EGHx5vXlCcljxNex.S2w9VvgzN5M4q();

@@ -1,4 +1,3 @@
-using Galnovex.script;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -11,7 +10,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using ASTArchitecture.Common;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Zip;
@@ -263,9 +261,9 @@ namespace WCClient.Code.Common
             bool result;
             while (i < chars.Length)
             {
-                // Each character must pass both WeiXin.IsChineseChar and IsGBCode; an empty string
+                // Each character must pass both IsChineseChar and IsGBCode; an empty string
                 // has no characters and so returns true.
-                bool flag = !WeiXin.IsChineseChar(chars[i].ToString()) || !CheckData.IsGBCode(chars[i].ToString());
+                bool flag = !CheckData.IsChineseChar(chars[i].ToString()) || !CheckData.IsGBCode(chars[i].ToString());
                 if (flag)
                 {
                     result = false;
@@ -275,6 +273,22 @@ namespace WCClient.Code.Common
             }
             result = true;
             return result;
+        }
+
+        /// <summary>
+        /// 是否为汉字（基本区 \u4e00-\u9fa5）
+        /// </summary>
+        public static bool IsChineseChar(string word)
+        {
+            return !string.IsNullOrEmpty(word) && Regex.IsMatch(word, "^[\u4e00-\u9fa5]+$");
+        }
+
+        /// <summary>
+        /// 值为 null 或其文本为空
+        /// </summary>
+        public static bool IsNullOrEmpty(object _o)
+        {
+            return _o == null || string.IsNullOrEmpty(_o.ToString());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

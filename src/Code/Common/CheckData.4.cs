@@ -6,7 +6,6 @@ using System.Net.Mail;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using WCClient.Code.Entry;
 
 namespace WCClient.Code.Common
 {
@@ -267,6 +266,32 @@ namespace WCClient.Code.Common
                 str4 = str3;
             }
             return str4;
+        }
+        #endregion
+
+        #region 获取来源地址中的搜索关键词
+        /// <summary>
+        /// 获取来源地址中的搜索关键词（按 wd、word、q、query、p、keyword 顺序取第一个有值的参数）
+        /// </summary>
+        /// <param name="url">来源地址</param>
+        /// <returns>已解码的关键词，取不到时为空字符串</returns>
+        public static string GetSearchKey(string url)
+        {
+            if (string.IsNullOrEmpty(url) || url.IndexOf('?') == -1)
+            {
+                return string.Empty;
+            }
+            string query = url.Substring(url.IndexOf('?') + 1);
+            System.Collections.Specialized.NameValueCollection values = HttpUtility.ParseQueryString(query);
+            foreach (string name in new string[] { "wd", "word", "q", "query", "p", "keyword" })
+            {
+                string value = values[name];
+                if (!string.IsNullOrEmpty(value))
+                {
+                    return value.Trim();
+                }
+            }
+            return string.Empty;
         }
         #endregion
 

@@ -673,6 +673,15 @@ namespace WCClient.Code.Common
         #endregion
         #region 正则表达式，URL，图片验证
         /// <summary>
+        /// 是否网络地址（http:// 或 https:// 开头）
+        /// </summary>
+        /// <param name="url"></param>
+        /// <returns></returns>
+        public static bool IsNetUrl(string url)
+        {
+            return !string.IsNullOrEmpty(url) && Regex.IsMatch(url, @"^https?://", RegexOptions.IgnoreCase);
+        }
+        /// <summary>
         /// 是否DataURL格式的图片
         /// </summary>
         /// <param name="txt"></param>

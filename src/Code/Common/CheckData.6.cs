@@ -7,7 +7,7 @@ namespace WCClient.Code.Common
     {
         public static string HtmlToText(string html)
         {
-            if (CheckData.HasColor(html))
+            if (string.IsNullOrEmpty(html))
             {
                 return "";
             }
@@ -32,7 +32,7 @@ namespace WCClient.Code.Common
 
         public static string HtmlToText1(string html)
         {
-            if (CheckData.HasColor(html))
+            if (string.IsNullOrEmpty(html))
             {
                 return "";
             }
@@ -46,7 +46,7 @@ namespace WCClient.Code.Common
 
         public static string ConvertToWXText(string html, bool onlyface = false)
         {
-            if (CheckData.HasColor(html))
+            if (string.IsNullOrEmpty(html))
             {
                 return "";
             }
@@ -104,7 +104,7 @@ namespace WCClient.Code.Common
 
         public static string ConvertToText(string html, bool onlyface = false)
         {
-            if (CheckData.HasColor(html))
+            if (string.IsNullOrEmpty(html))
             {
                 return "";
             }
@@ -174,6 +174,12 @@ namespace WCClient.Code.Common
         public static string FilterHtmlTag(string s)
         {
             return Regex.Replace(s, "<(?!br/)[^<>]*>", new MatchEvaluator(CheckData.FilterHtmlTagEvaluator));
+        }
+
+        //除 br/ 外的标签一律去掉。
+        private static string FilterHtmlTagEvaluator(Match m)
+        {
+            return string.Empty;
         }
     }
 }

@@ -3,15 +3,11 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Common.API;
-using WCClient.Code.Global;
 using System.Collections.Specialized;
-using WCClient.Code.ChatCore;
 using System.Web;
-using Plugin;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using Newtonsoft.Json;
-using WCClient.Resources;
 using System.Runtime.CompilerServices;
 
 namespace WCClient.Code.Common
@@ -22,7 +18,7 @@ namespace WCClient.Code.Common
         public static NameValueCollection ParseUrl(string url)
         {
             NameValueCollection result;
-            if (!MyTools.StringIsNullOrEmpty(url))
+            if (!string.IsNullOrEmpty(url))
             {
                 NameValueCollection nameValueCollection = new NameValueCollection();
                 try
@@ -31,12 +27,12 @@ namespace WCClient.Code.Common
                     var matches = regex.Matches(url);
                     foreach (Match current in matches)
                     {
-                        nameValueCollection.Add(WebUtil.RefreshUrl(current.Result("${name}")), current.Result("${value}"));
+                        nameValueCollection.Add(HttpUtility.HtmlDecode(current.Result("${name}")), current.Result("${value}"));
                     }
                 }
                 catch (Exception ex)
                 {
-                    Debugger.Instance.log(natString.nat_ExceptionNotify + ex.ToString());
+                    LogHelper.Log("CheckData.ParseUrl: " + ex.ToString());
                 }
                 result = nameValueCollection;
                 return result;
@@ -48,13 +44,13 @@ namespace WCClient.Code.Common
         public static long GetHeadImgUrlSeq(string headimgurl)
         {
             long result = 0L;
-            bool flag = MyTools.StringIsNullOrEmpty(headimgurl);
+            bool flag = string.IsNullOrEmpty(headimgurl);
             if (flag)
             {
                 result = 0L;
                 return result;
             }
-            NameValueCollection nameValueCollection = CheckData.ParseUrl(WebUtil.RefreshUrl(headimgurl));
+            NameValueCollection nameValueCollection = CheckData.ParseUrl(HttpUtility.HtmlDecode(headimgurl));
             bool flag2 = nameValueCollection == null;
             if (flag2)
             {
@@ -75,7 +71,7 @@ namespace WCClient.Code.Common
                 bool flag4 = !flag3;
                 if (flag4)
                 {
-                    result = MyTools.GetLongEvenError(values[0]);
+                    result = CheckData.Check_Long(values[0]);
                 }
             }
             return result;
@@ -85,7 +81,7 @@ namespace WCClient.Code.Common
         {
             try
             {
-                using (Stream stream = FileUtil.CreateFileStream(file))
+                using (Stream stream = new FileStream(file, FileMode.Create))
                 {
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
                     binaryFormatter.Serialize(stream, obj);
@@ -120,7 +116,7 @@ namespace WCClient.Code.Common
             bool result = false;
             try
             {
-                bool flag = MyTools.StringIsNullOrEmpty(shortcut);
+                bool flag = string.IsNullOrEmpty(shortcut);
                 if (flag)
                 {
                     return result;
@@ -169,7 +165,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                Debugger.Instance.log(natString.nat_ExceptionNotify + ex.ToString());
+                LogHelper.Log("CheckData.Check_ShortCut: " + ex.ToString());
             }
             return result;
         }
@@ -231,7 +227,7 @@ namespace WCClient.Code.Common
         {
             string text = string.Empty;
             string text2;
-            if (!MyTools.StringIsNullOrEmpty(shortcut))
+            if (!string.IsNullOrEmpty(shortcut))
             {
                 text = string.Empty;
                 string[] array = shortcut.Split(new char[]
@@ -241,7 +237,7 @@ namespace WCClient.Code.Common
                 bool flag;
                 if (array.Length > 1)
                 {
-                    flag = (MyTools.GetIntEvenError(array[0]) > 0 && MyTools.GetIntEvenError(array[1]) > 0);
+                    flag = (CheckData.Check_Int(array[0]) > 0 && CheckData.Check_Int(array[1]) > 0);
                 }
                 else
                 {
@@ -249,7 +245,7 @@ namespace WCClient.Code.Common
                 }
                 if (flag)
                 {
-                    text = CheckData.HotKeyString(MyTools.GetIntEvenError(array[0]), MyTools.GetIntEvenError(array[1]));
+                    text = CheckData.HotKeyString(CheckData.Check_Int(array[0]), CheckData.Check_Int(array[1]));
                 }
                 else
                 {

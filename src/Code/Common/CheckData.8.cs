@@ -15,10 +15,10 @@ namespace WCClient.Code.Common
 		/// </summary>
 		static CheckData()
 		{
-			N6Pmi9NR6GN = new DateTime(1970, 1, 1, 0, 0, 0);
-			NaymiEcuDWm = DateTime.MinValue;
-			dUYmik2nJqD = 0L;
-			OLbmi0GkC2d = 0L;
+			LogTime = new DateTime(1970, 1, 1, 0, 0, 0);
+			TestTime = DateTime.MinValue;
+			LogLen = 0L;
+			TestLen = 0L;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -211,6 +211,126 @@ namespace WCClient.Code.Common
 		internal static bool pGHRvXTMSxCWUC7bBrqZ(object a, object b)
 		{
 			return System.Text.RegularExpressions.Regex.IsMatch((string)a, (string)b);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object K2dfuITVI3ed8NCnR71U(object a, object b, object c, RegexOptions d)
+		{
+			return Regex.Replace((string)a, (string)b, (string)c, d);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object cUfZw6TVJHk9f3aYR4NG(object a, object b, object c)
+		{
+			return ((Regex)a).Replace((string)b, (string)c);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object OVDuRMTVrgcCNED6ZtHS(object a, object b)
+		{
+			return ((Regex)a).Matches((string)b);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int PxBjOPTVxynPsc6eCS4F(object a)
+		{
+			return ((MatchCollection)a).Count;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object fkxSpsTVTATdxIMAX5px(object a)
+		{
+			return ((IEnumerable)a).GetEnumerator();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool eHPkLoTVMwUu6wLpyUZp(object a)
+		{
+			return ((IEnumerator)a).MoveNext();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object wH6kBhTVoUjEGnPaRaVf(object a)
+		{
+			return ((IEnumerator)a).Current;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object NELPuFTMuouyr1wOf2p7(object a)
+		{
+			return ((Match)a).Groups;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object xqh5DGTMmR3JQjdP38Pc(object a, object b)
+		{
+			return ((GroupCollection)a)[(string)b];
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object tvDhNYTMgmdVlyc4iTlE(object a)
+		{
+			return ((Group)a).Value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void cD95r1TVVc9GeXldQpbL(object a)
+		{
+			((IDisposable)a).Dispose();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int Lh9UuPTMIAJikiSOnwSS(object a)
+		{
+			return ((string)a).Length;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object hSowgoTVNwUjK4T29nKB()
+		{
+			return WCClient.Properties.Settings.Default;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object ObUPPHTV3DmHO5Kf23rf(object a)
+		{
+			return ((SettingsBase)a).Properties;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object zsxXqnTVAt3rCpMRJEeA(object a)
+		{
+			return ((SettingsPropertyCollection)a).GetEnumerator();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object hs7NncTVZj4PlbObivPb(object a)
+		{
+			return ((SettingsProperty)a).Name;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static Type XijYKxTV0Ve6JDriepky(object a)
+		{
+			return ((SettingsProperty)a).PropertyType;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void uUu6YbTVeTWJUMb7egU0(object a, object b, object c)
+		{
+			((SettingsBase)a)[(string)b] = c;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int DZj7nHTMD6NGf8xoAuJv(object a)
+		{
+			return CheckData.Check_Int(a);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object zJfjbpTVqZlUarymQctY(object a)
+		{
+			return CheckData.Check_String(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -230,7 +230,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                Log(string.Concat("CheckData.Check_Bool(" + ex + " ", _o.GetType().ToString(), " " + _o.ToString()));
+                LogHelper.Log(string.Concat("CheckData.Check_Bool(" + ex + " ", _o.GetType().ToString(), " " + _o.ToString()));
                 returnValue = false;
             }
             return returnValue;
@@ -267,7 +267,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                Log("CheckData.Check_Long(" + ex + " " + _o.GetType().ToString() + " " + _o.ToString());
+                LogHelper.Log("CheckData.Check_Long(" + ex + " " + _o.GetType().ToString() + " " + _o.ToString());
                 returnValue = 0;
             }
             return returnValue;
@@ -341,7 +341,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                PrintLogLabel("CheckData.Check_String: " + ex.ToString());
+                LogHelper.Log("CheckData.Check_String: " + ex.ToString());
                 returnValue = "";
             }
             return returnValue;
@@ -423,7 +423,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                Log("CheckData.Check_Decimal(" + ex + " " + _o.GetType().ToString() + " " + _o.ToString());
+                LogHelper.Log("CheckData.Check_Decimal(" + ex + " " + _o.GetType().ToString() + " " + _o.ToString());
                 ReturnValue = 0m;
             }
             return ReturnValue;

@@ -11,6 +11,20 @@ namespace WCClient.Code.Data
     {
         public string _ConnectionString = string.Empty;
         public bool UserHistoryPwd = false;
+        public BaseData()
+        {
+        }
+        /// <summary>
+        /// 打开本地数据库（文件不存在时按建表SQL创建），连接字符串存入_ConnectionString
+        /// </summary>
+        protected BaseData(string template, string filename)
+        {
+            string file = GetSqliteFile(template, filename);
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string GetSqliteFile(string template, string filename, string path = null)
         {
@@ -28,7 +42,12 @@ namespace WCClient.Code.Data
                 filePath = array + filename;
                 if (!File.Exists(filePath))
                 {
-                    File.Copy(Config.AppStartPath + template, filePath);
+                    // 模板即建表SQL（见LocalSchema）：按它创建数据库文件
+                    using (SQLiteConnection conn = new SQLiteConnection(GetSQLiteConnectionString(filePath)))
+                    {
+                        conn.Open();
+                        new SQLiteHelper(new SQLiteCommand(conn)).Execute(template);
+                    }
                     // The password is set only on a freshly copied template, so existing files
                     // keep theirs.
                     if (UserHistoryPwd)
@@ -50,6 +69,13 @@ namespace WCClient.Code.Data
                 filePath = null;
             }
             return filePath;
+        }
+        /// <summary>
+        /// 连接字符串（或条件文本）非空时为true
+        /// </summary>
+        public bool CheckConnectionString(string text)
+        {
+            return !string.IsNullOrEmpty(text);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string GetSQLiteConnectionString(string sqlitePath)

@@ -12,6 +12,13 @@ namespace WCClient.Code.Data {
     /// </summary>
     public class CRMData : BaseData {
         /// <summary>
+        /// 本类的方法以_ConnectionString为数据库文件路径取连接字符串
+        /// </summary>
+        public CRMData() {
+            _ConnectionString = GetSqliteFile(LocalSchema.CRM, "crm.db");
+        }
+
+        /// <summary>
         /// 共享锁，因为SQLite最大的问题就是在并发读写超大数据时，容易产生Busy错误。
         /// </summary>
         private static System.Threading.ReaderWriterLockSlim rw_lock = new System.Threading.ReaderWriterLockSlim();

@@ -16,6 +16,9 @@ namespace WCClient.Code.Data
     /// </summary>
     public class ChatTopData : BaseData
     {
+        public ChatTopData() : base(LocalSchema.ChatTop, "chattop.db")
+        {
+        }
         /// <summary>
         /// Static, so every ChatTopData instance in the process shares one lock. Writers run one at
         /// a time, and readers wait while a write is in progress.

@@ -31,7 +31,7 @@ namespace WCClient.Code.Data
                 int skipCount = mark.historyreadline;
                 List<HSessionItem> sessions = new List<HSessionItem>();
                 List<HTrackItem> tracks = new List<HTrackItem>();
-                List<HMessageItem> messages = new List<HMessageItem>();
+                List<TmpMessageItem> messages = new List<TmpMessageItem>();
                 using (StreamReader streamReader = new StreamReader(ms, Encoding.UTF8))
                 {
                     string line;
@@ -301,7 +301,7 @@ namespace WCClient.Code.Data
                                     }
                                 }
 
-                                HMessageItem message = new HMessageItem();
+                                TmpMessageItem message = new TmpMessageItem();
                                 message.sessionid = sessionId;
                                 message.content = content;
                                 message.msgtype = messageType;
@@ -678,7 +678,7 @@ namespace WCClient.Code.Data
             {
                 int num = 0;
                 long num2 = 0L;
-                List<HMessageItem> list = new List<HMessageItem>();
+                List<TmpMessageItem> list = new List<TmpMessageItem>();
                 using (StreamReader streamReader = new StreamReader(ms, Encoding.UTF8))
                 {
                     string text;
@@ -691,7 +691,7 @@ namespace WCClient.Code.Data
                             continue;
                         }
                         num2 = CheckData.Check_Long(strArr[0]);
-                        HMessageItem hMessageItem = new HMessageItem();
+                        TmpMessageItem hMessageItem = new TmpMessageItem();
                         hMessageItem.msgid = strArr[8];
                         hMessageItem.content = HttpUtility.UrlDecode(strArr[4]);
                         hMessageItem.msgtype = CheckData.Check_Int(strArr[5]);

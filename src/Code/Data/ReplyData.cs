@@ -16,6 +16,9 @@ namespace WCClient.Code.Data
 	/// </summary>
 	public class ReplyData : BaseData
 	{
+		public ReplyData() : base(LocalSchema.Reply, "reply.db")
+		{
+		}
 		/// <summary>
 		/// Static, so it is shared by every ReplyData instance. Reads may overlap each other, but a
 		/// write waits for all reads and blocks new ones.

@@ -13,6 +13,9 @@ namespace WCClient.Code.Data
     /// </summary>
     public class WorkOrderData : BaseData
     {
+        public WorkOrderData() : base(LocalSchema.WorkOrder, "workorder.db")
+        {
+        }
         private static ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim();
         /// <summary>
         /// 获取最大修改ticks

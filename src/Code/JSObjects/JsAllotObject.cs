@@ -7,25 +7,19 @@ using System.Windows.Forms;
 using Chromium;
 using Chromium.WebBrowser;
 using Chromium.Remote.Event;
-using ChromeUI;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
-using DalmeRia.Code.FormControls;
 using WCClient.Code.Common;
-using WCClient.Code.CommonAll;
 using WCClient.Code.Models;
 
 using WCClient.Forms;
-using WCClient.Forms.BgForms;
-using DalmeRia.Forms;
 using System.Net.NetworkInformation;
 using System.Management;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using WCClient.Code.Forms;
 
 namespace WCClient.Code.JSObjects
 {

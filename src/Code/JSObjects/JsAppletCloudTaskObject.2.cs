@@ -2,10 +2,7 @@ using System;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Code.LogicProcessing;
 using WCClient.Code.Models;
-using WeChatProgram.Common;
-using WCClient.Code.CefCore.RequestHanlder;
 
 namespace WCClient.Code.JSObjects
 {

@@ -9,12 +9,7 @@ using System.Windows.Forms;
 using System.Web;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.JSObjects.Common;
-using WCClient.Code.Model;
-using WCClient.Code.Util;
-using WCClient.Code.Util.MiniJSON;
 using WCClient.Controls;
-using WCClient.Controls.PopForm;
 using WCClient.Properties;
 using ICSharpCode.SharpZipLib.Core;
 

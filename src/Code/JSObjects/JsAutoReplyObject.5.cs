@@ -3,20 +3,13 @@ using System.Collections.Generic;
 using System.Media;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Redis;
-using WCClient.Code.StaticClass;
 using Chromium;
 using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Net.HtmlUI;
-using Net.HtmlUI.JsObject;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.MessageFilter;
-using HttpClient;
-using WCClient.Code.MessageExpressions.Variable;
-using WCClient.Code.MessageExpressions.Functions;
 namespace WCClient.Code.JSObjects
 {
    public partial class JsAutoReplyObject : JSObject

@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Net.HtmlUI;
 using System.Web;
 using WCClient.Code.Common;
+using RES = ResourceLookup.StringTable;
 
 
 namespace WCClient.Code.JSObjects

@@ -3,13 +3,10 @@ using Chromium.WebBrowser;
 using System.Collections.Generic;
 using Chromium;
 using System.Windows.Forms;
-using WELVARELClient.Log;
 using Newtonsoft.Json;
 using Chromium.Remote;
 using WCClient.Forms;
-using WCClient.Code.Helper;
 using WCClient.Code.Models;
-using WCClient.WeChat;
 using Chromium.Remote.Event;
 using Newtonsoft.Json.Linq;
 

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Controls;
 using WCClient.Code.Models;
-using WCClient.Code.SQL;
-using WCClient.Codes;
 using WCClient.Forms;
 using WCClient.Resources;
 

@@ -1,13 +1,7 @@
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using System;
 using WCClient.Code.Common;
-using WCClient.Code.NPOI;
-using WCClient.Code.UI;
-using WCClient.Code.Vo.Common;
-using WCClient.Code.Vo.ZhiBo;
-using WCClient.Code.WebService;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.SqlDAL;
 using WCClient.Code.Common;
-using WCClient.Code.Helper;
 using Net.HtmlUI;
 using WCClient.Forms;
 namespace WCClient.Code.JSObjects

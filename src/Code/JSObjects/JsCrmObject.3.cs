@@ -9,8 +9,6 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.WeApi;
-using WCClient.Code.WeApi.Models;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -10,8 +10,6 @@ namespace WCClient.Code.JSObjects {
     using Chromium.Remote.Event;
     using Chromium.WebBrowser;
     using Net.HtmlUI;
-    using Net.HtmlUI.Wrapper;
-    using Net.HtmlUI.Wrapper.UIControlsHost;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using WCClient.Code.Common;

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
+using StringTable = ResourceLookup.StringTable;
 
 namespace WCClient.Code.JSObjects
 {

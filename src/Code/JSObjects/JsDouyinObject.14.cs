@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using WCClient.Code.Common;
-using WCClient.Code.GlobalData;
 
 namespace WCClient.Code.JSObjects
 {

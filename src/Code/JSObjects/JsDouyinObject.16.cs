@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Sqlite;
 
 namespace WCClient.Code.JSObjects
 {

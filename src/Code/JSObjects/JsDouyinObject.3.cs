@@ -10,7 +10,8 @@ using WCClient.Code.Models;
 using Chromium.Remote.Event;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Code.JsInvoke;
+using StringTable = ResourceLookup.StringTable;
+using static ResourceLookup.StringTable;
 
 
 namespace WCClient.Code.JSObjects

@@ -4,8 +4,6 @@ using WCClient.Properties;
 using WCClient.Code.Common;
 using System.Windows.Forms;
 using WCClient.Code.Models;
-using WCClient.Code.WxService;
-using WCClient.Code.Db;
 using Chromium;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,8 +13,6 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
-using WCClient.Code.Api;
-using WCClient.Code.Api.V4;
 
 namespace WCClient.Code.JSObjects
 {

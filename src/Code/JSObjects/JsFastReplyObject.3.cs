@@ -4,10 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.ServerAPIs;
-using WCClient.HttpServer;
 using Net.HtmlUI;
-using WCClient.Code.Dialogs;
 
 namespace WCClient.Code.JSObjects
 {
@@ -74,7 +71,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                hostForm.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed + "');");
+                                hostForm.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed() + "');");
                             }
                         }));
                     }
@@ -130,7 +127,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                hostForm.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed + "');");
+                                hostForm.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed() + "');");
                             }
                         }));
                     }

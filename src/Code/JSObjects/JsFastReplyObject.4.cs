@@ -6,7 +6,6 @@ using Chromium.Remote.Event;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using Chromium.WebBrowser;
-using WCClient.Form.Main.Setting;
 using Net.HtmlUI;
 
 namespace WCClient.Code.JSObjects

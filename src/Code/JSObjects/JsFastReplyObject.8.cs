@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using WCClient.Code.DB;
 using WCClient.Code.Common;
 using System.Windows.Forms;
 using System.Threading;
-using WCClient.Code.DB.FastReply;
 using Chromium.WebBrowser;
-using WCClient.UserControls;
 using Chromium;
 using Newtonsoft.Json;
 using System.Web.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Windows.Forms;
 using Chromium.Remote.Event;
-using Config = WCClient.Code.Common.Common.Config;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Chromium.WebBrowser;

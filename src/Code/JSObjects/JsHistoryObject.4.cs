@@ -17,10 +17,7 @@ using Chromium.WebBrowser;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using WCClient.Code;
-using WCClient.Code.Views;
-using WCClient.Code.Service;
 using WCClient.Code.Data.History;
-using WCClient.SysFun;
 using ICSharpCode.SharpZipLib.Zip;
 
 

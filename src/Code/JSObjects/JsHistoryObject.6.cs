@@ -5,7 +5,6 @@ using System.Data;
 using WCClient.Code.Data;
 using WCClient.Code.Data.History;
 using WCClient.Code.Models;
-using WCClient.Forms.Frms;
 #pragma warning disable 1591 // 缺少对公共可见类型或成员的 XML 注释
 
 namespace WCClient.Code.JSObjects

@@ -3,7 +3,6 @@ using System.Web;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Tencent;
 using WCClient.Code.Models;
 using WCClient.Forms;
 namespace WCClient.Code.JSObjects

@@ -1,26 +1,12 @@
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using DorriVel;
-using DorriVel.Obderel.Code;
-using DorriVel.Obderel.FastGridHelper;
-using DorriVel.Obderel.VidoHelper;
 using DorriVel.Core;
-using DorriVel.Core.QDUBean;
 using DorriVel.Core.QDUBean.Param;
-using DorriVel.Core.QDUBean.ReportForm;
-using DorriVel.Core.QDUBean.Returns;
 using DorriVel.Core.QDUBean.Returns.ReportForm;
 using DorriVel.Core.QDUBean.ReturnsJSON;
 using DorriVel.Core.QDUBean.ReturnsModel.ReportForm;
 using DorriVel.Core.Utility;
-using DorriVel.DBSync;
-using DorriVel.DBSync.BaseModel;
-using DorriVel.Utility;
-using DorriVel.WeiXinMPApi;
-using DorriVel.WeiXinMPApi.Message;
-using DorriVel.WeiXinMPLib;
-using DorriVel.WeiXinMPSetting;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -36,16 +22,12 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Code.AsyncHelpers;
-using WCClient.Code.EventModels;
-using WCClient.Code.FormHelpers;
 using WCClient.Code.JSObjects;
 using WCClient.Code.Models;
 using WCClient.Resources;
 using DbDataHelper = DorriVel.Obderel.DbHelper.DbDataHelper;
 using File = System.IO.File;
 using JSONHelper = DorriVel.Obderel.Code.JSONHelper;
-using MenuItem = WCClient.Code.Models.MenuItem;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,29 +1,18 @@
 using System;
 using System.Collections.Generic;
 using WCClient.Code.Common;
-using WCClient.Code.Control;
 using WCClient.Code.Data;
-using WCClient.Code.Helper;
-using WCClient.Code.Json;
-using WCClient.Code.JSObjects.JsModules;
-using WCClient.Code.Win32;
-using ChromeUI.Objects;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
-using WCClient.Code.WcfServices;
 using Chromium.Event;
 using System.Windows.Forms;
-using WCClient.Code.Common.Utility;
-using WCClient.Code.Form;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
 using System.ComponentModel;
-using System.Data.EasyDbHelper;
 using System.Threading;
 using System.Globalization;
-using DataBases.Tbales;
 
 namespace WCClient.Code.JSObjects
 {

@@ -2,15 +2,12 @@ using System;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using WCClient.Code.Common;
-using WCClient.Code.Helpers;
 using WCClient.Code.JSObjects;
 using System.Windows.Forms;
-using ChromeUI;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Chromium.Remote;
 using WCClient.Forms;
-using WCClient.Code.Strings;
 
 
 namespace WCClient.Code.JSObjects

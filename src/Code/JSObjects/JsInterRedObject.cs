@@ -1,7 +1,6 @@
 using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using ChromeUI;
 using Newtonsoft.Json.Linq;
 using System;
 using WCClient.Code.Modal;

@@ -4,16 +4,11 @@ using Chromium;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using ICSharpCode.SharpZipLib.Zip;
-using WCClient.frmWeChat;
 using System.Web;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Model;
-using WCClient.Code.WeChatTools;
-using WCClient.Code.MHP2.Tools;
 using System.Windows;
 using System.ComponentModel;
 

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Chat;
 using WCClient.Code.Common;
-using WCClient.Code.Model;
 using WCClient.Properties;
 
 namespace WCClient.Code.JSObjects

@@ -1,8 +1,6 @@
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Model;
 using System.Collections.Generic;
-using WCClient.Code.Messages;
 
 namespace WCClient.Code.JSObjects
 {

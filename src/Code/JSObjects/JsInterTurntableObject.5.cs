@@ -9,9 +9,7 @@ using WCClient.Code;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading;
-using WCClient.Code.JsonClass;
 using WCClient.Code.Common;
-using WCClient.Code.Cache;
 namespace WCClient.Code.JSObjects
 {
     public partial class JsInterTurntableObject : JSObject

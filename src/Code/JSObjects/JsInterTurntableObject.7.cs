@@ -1,6 +1,5 @@
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using DAL;
 using Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -11,11 +10,7 @@ using System.Data.SQLite;
 using System.Web;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.Public;
-using WCClient.Code.Public.WcManage;
-using WCClient.Code.WcManage;
 using WCClient.Properties;
-using WCClient.Tools;
 
 namespace WCClient.Code.JSObjects
 {

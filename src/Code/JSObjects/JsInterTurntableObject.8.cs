@@ -4,10 +4,8 @@ using Chromium.WebBrowser;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Code.Model;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using WCClient.Code.Network;
 
 namespace WCClient.Code.JSObjects
 {

@@ -7,13 +7,9 @@ using Newtonsoft.Json.Linq;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using System.IO;
-using WCClient.Code.Utils;
 using System.Windows.Forms;
-using WCClient.Code.DAO;
-using WCClient.Code.Database;
 using System.Diagnostics;
 using WCClient.Forms;
-using WCClient.Code.JSBridge;
 
 
 namespace WCClient.Code.JSObjects

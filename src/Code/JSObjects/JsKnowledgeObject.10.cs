@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using System.Windows.Forms;
-using WCClient.Code.MsgObjects;
 
 namespace WCClient.Code.JSObjects
 {

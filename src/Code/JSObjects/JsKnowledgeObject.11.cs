@@ -7,12 +7,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Hooks;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Data.DBManager;
-using WCClient.Code.Data.DAO;
-using WCClient.Code.Data.VO;
-using WCClient.Code.OtherForm;
 
 namespace WCClient.Code.JSObjects
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Common;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Net.HtmlUI;
-using WCClient.Code.Component;
 using WCClient.Code.Common;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Handler;
-using WCClient.Code.KnowledgeCode;
 using WCClient.Code.Common;
 using Newtonsoft.Json;
 using System.Web;

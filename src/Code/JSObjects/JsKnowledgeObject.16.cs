@@ -1,5 +1,4 @@
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Chromium;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

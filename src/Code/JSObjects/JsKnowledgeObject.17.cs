@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Chromium.Remote;
-using Chromium.Base;
 using Newtonsoft.Json;
 using System.Data;
 using NPOI.SS.Formula.Functions;

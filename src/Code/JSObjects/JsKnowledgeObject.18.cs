@@ -6,7 +6,6 @@ using WCClient.Code.Common;
 using Chromium.Event;
 using Newtonsoft.Json;
 using System.Data;
-using WCClient.Code.Configs;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
 

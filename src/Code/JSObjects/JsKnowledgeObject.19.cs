@@ -3,7 +3,6 @@ using Chromium.WebBrowser;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ChromeUI;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 

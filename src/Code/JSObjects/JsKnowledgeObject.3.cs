@@ -17,6 +17,7 @@ namespace WCClient.Code.JSObjects
 
     public partial class JsKnowledgeObject : JSObject
     {
+        private static string DecryptString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SendGroup(object a, CfrV8HandlerExecuteEventArgs b)
         {

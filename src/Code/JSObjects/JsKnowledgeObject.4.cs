@@ -7,9 +7,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient;
-using WCClient.Business.Client;
-using WCClient.Client;
-using WCClient.Code.Info;
 using WCClient.Code.Models;
 
 namespace WCClient.Code.JSObjects

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
 using WCClient.Properties;
-using WCClient.Code.sqlite;
 namespace WCClient.Code.JSObjects
 {
     public partial class JsKnowledgeObject : JSObject

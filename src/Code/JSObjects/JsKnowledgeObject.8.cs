@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 
 using Newtonsoft.Json.Linq;
 
-using WCClient.Code.Enum;
 
 using WCClient.Code.Common;
 

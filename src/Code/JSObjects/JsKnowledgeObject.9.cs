@@ -5,7 +5,6 @@ using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Code.BasicData;
 using WCClient.Code.Data;
 using System.Windows.Forms;
 

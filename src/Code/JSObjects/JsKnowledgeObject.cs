@@ -14,6 +14,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsKnowledgeObject : JSObject
     {
+        private static string lvdwP4rtSNrAww6YaOt4(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         List<KnowledageStudyItem> m_ListStudy = null;
 
         List<KnowledgeQuestionItem> m_ListQuestion = null;

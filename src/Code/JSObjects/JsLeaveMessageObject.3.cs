@@ -15,11 +15,6 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 
 using Newtonsoft.Json;
-using WCClient.Code.Controllers;
-using WeChatSocket;
-using Net.Common;
-using Net.Client;
-using Net.Entity;
 using System.Web;
 using WCClient.Code;
 using WCClient.Code.Common;

@@ -6,9 +6,6 @@ using Net.HtmlUI;
 using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
-using WCClient.Code.DAcess;
-using WCClient.Code.HTTP;
-using WCClient.Code.Resources;
 using Newtonsoft.Json;
 using System.Web;
 

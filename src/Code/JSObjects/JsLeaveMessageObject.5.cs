@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Entities;
 using WCClient.Code.Common;
 using System.Web;
 

@@ -5,11 +5,9 @@ using System.Windows.Forms;
 using Chromium.Remote.Event;
 using WCClient.Code.Common;
 using System.Web;
-using WCClient.Code.UiThread;
 using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code.Data;
-using WCClient.Code.WeChatTools;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WCClient.Code.Models;
@@ -17,7 +15,6 @@ using Net.HtmlUI;
 using System.Net.NetworkInformation;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization.Json;
-using WCClient.Code.ThirdWeb;
 
 namespace WCClient.Code.JSObjects
 {

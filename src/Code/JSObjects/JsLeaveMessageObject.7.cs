@@ -1,5 +1,4 @@
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -5,14 +5,10 @@ using WCClient.Forms;
 using Chromium;
 using Newtonsoft.Json;
 using WCClient.Code.Models;
-using Chromium.Web;
 using Newtonsoft.Json.Linq;
-using Microsoft.DirectX.DirectSound;
 using ICSharpCode.SharpZipLib.Zip;
 using WCClient.Code.Common;
-using WCClient.Code.UI;
 using System.Security.Cryptography;
-using WCClient.Code.JSObjects.JSHandler;
 using Net.HtmlUI;
 
 namespace WCClient.Code.JSObjects

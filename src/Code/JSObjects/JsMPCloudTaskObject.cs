@@ -2,7 +2,6 @@ using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using lx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -6,7 +6,6 @@ using System;
 using System.Linq.Expressions;
 using System.Web;
 using WCClient.Code.Common;
-using WCClient.Code.WebWindow;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

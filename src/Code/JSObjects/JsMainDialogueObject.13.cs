@@ -5,7 +5,6 @@ using Chromium;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
-using WeiXin.Constrant;
 using Newtonsoft.Json;
 using System.Web;
 namespace WCClient.Code.JSObjects

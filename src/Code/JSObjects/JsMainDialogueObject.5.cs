@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using Chromium.WebBrowser.Event;
 using System.Security.Cryptography;
 using WCClient.Code;
 using WCClient.Code.Common;
@@ -19,7 +18,6 @@ using WCClient.Code.WeiXin.Services;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.DB;
 namespace WCClient.Code.JSObjects
 {
     public partial class JsMainDialogueObject : JSObject

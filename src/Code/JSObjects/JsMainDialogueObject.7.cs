@@ -29,9 +29,9 @@ namespace WCClient.Code.JSObjects
 
                 if (value && user.ChatUser != null)
                 {
-                    if (user.ChatUser is ChatWXUser)
+                    if (user.ChatUser is WXUser)
                     {
-                        var model = user.ChatUser as ChatWXUser;
+                        var model = user.ChatUser as WXUser;
                         if (model != null)
                         {
                             frmMain.Instance.CloseChat(model.SessionID);

@@ -5,15 +5,12 @@ using System.Windows.Forms;
 using Chromium;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
-using WCClient.Code.Business;
 using WCClient.Code.Common;
-using WCClient.Code.Interface;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Properties;
-using WCClient.WeiXin.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 namespace WCClient.Code.JSObjects

@@ -37,7 +37,7 @@ namespace WCClient.Code.JSObjects
         /// 获得联系人列表
         /// </summary>
         private void GetFriends() {
-            List<TmpWXUser> list = _context._contact_all.GetFriends();
+            List<WXUser> list = _context._contact_all.GetFriends();
             _form.Chromium.Browser.GetFrame("Mainframe").ExecuteJavaScript("getFriends(" + JsonConvert.SerializeObject(list) + ")");
         }
 
@@ -99,7 +99,7 @@ namespace WCClient.Code.JSObjects
         private void GetFidAvatar(JObject data)
         {
             // The contact list is taken on the calling thread and only serialized inside the task.
-            List<TmpWXUser> list = _context._contact_all.GetFriends();
+            List<WXUser> list = _context._contact_all.GetFriends();
             Task.Factory.StartNew(() =>
             {
                 _form.Chromium.Browser.GetFrame("Mainframe").ExecuteJavaScript("upgroup("
@@ -215,7 +215,7 @@ namespace WCClient.Code.JSObjects
                     wc = _context._contact_all;
                     LogHelper.Log("微信服务下标错误=" + wx);
                 }
-                TmpWXUser user = wc.GetContact(wxid);
+                WXUser user = wc.GetContact(wxid);
                 // An unknown contact gets one lookup through FilterFriends. If it still has an
                 // empty UserName, nothing is sent to the page.
                 if(string.IsNullOrEmpty(user.UserName))

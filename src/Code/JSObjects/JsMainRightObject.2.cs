@@ -8,7 +8,6 @@ using Chromium;
 using Newtonsoft.Json;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
-using ThoughtWorks.QRCode.Codec.Util;
 using WCClient.Code.Common;
 using WCClient.Code.WorkItem;
 using ThoughtWorks.QRCode.Codec;

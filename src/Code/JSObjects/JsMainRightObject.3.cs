@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Utils;
-using UpdateT;
-using ChromeUI;
 using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
@@ -13,7 +10,6 @@ using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Utils.Consts;
 using Formium = Net.HtmlUI.Formium;
 using System.Runtime.CompilerServices;
 

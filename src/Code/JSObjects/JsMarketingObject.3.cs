@@ -6,7 +6,6 @@ using WCClient.Code.Common;
 using WCClient.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.WeChatProcess;
 using System.Xml;
 
 namespace WCClient.Code.JSObjects

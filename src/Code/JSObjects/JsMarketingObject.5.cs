@@ -1,6 +1,5 @@
 using Chromium.Event;
 using Chromium.Remote;
-using ChromiumFX;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -11,7 +10,6 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
-using WCClient.Modals;
 
 namespace WCClient.Code.JSObjects
 {

@@ -9,7 +9,6 @@ using Chromium.WebBrowser;
 using Chromium.Remote.Event;
 using WCClient.Code.Models;
 using Chromium.Remote;
-using ChromeUI.Handlers;
 
 namespace WCClient.Code.JSObjects
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Manager;
 
 namespace WCClient.Code.JSObjects
 {

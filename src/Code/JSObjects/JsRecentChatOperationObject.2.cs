@@ -15,6 +15,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsRecentChatOperationObject : JSObject
     {
+        private static string GetResourceString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         /// <summary>
         /// Accepts only plain or dotted script identifiers such as app.onPicked. Quotes, brackets,
         /// parentheses and spaces are rejected because the name is spliced directly into the script

@@ -6,12 +6,8 @@ using System.Windows.Forms;
 using Chromium;
 using WCClient.Resources;
 using WCClient.Code.Common;
-using WeChatMsg;
-using Net.HtmlUI.Extensions;
 using WCClient.Code.JSObjects;
 using System.Media;
-using ChromeUI;
-using WCClient.WeChatData;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.DaoModels;
 
 namespace WCClient.Code.JSObjects
 {

@@ -6,16 +6,10 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using System.Drawing;
 using System.Windows.Forms;
-using WCClient.WeChat.Recv;
 using WCClient.Forms;
-using WCClient.Code.HtmlUI;
-using WCClient.WeChat;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
-using WCClient.Model;
-using WCClient.WeChat.Send;
-using WCClient.Code.Helper;
 
 namespace WCClient.Code.JSObjects
 {

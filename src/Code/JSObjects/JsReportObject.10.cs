@@ -1,6 +1,5 @@
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Chromium.WebBrowser;
 using Chromium.Event;
-using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
 using System.Windows.Forms;
 using WCClient.Code.Common;

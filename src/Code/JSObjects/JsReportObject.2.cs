@@ -6,18 +6,9 @@ using Chromium.Remote.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Config.Bean;
-using WCClient.Code.Utils;
-using WCClient.Code.Debug;
-using WCClient.Code.WeChats;
-using WCClient.Code.WeChats.Tool;
-using WCClient.Code.HttpHandle.Json;
 using WCClient.Resources;
-using WCClient.Code.HttpHandle;
-using WCClient.Code.Config;
 using WCClient.Code.Data;
 using System.Web;
-using WCClient.Code.Http;
-using WCClient.Code.Update;
 
 namespace WCClient.Code.JSObjects
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Chromium.WebBrowser;
-using WCClient.Code.Data.Account;
 using Chromium;
 using System.Web;
 using WCClient.Code.Models;

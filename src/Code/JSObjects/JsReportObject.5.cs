@@ -14,8 +14,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using WCClient.Code.Data.History;
-using WCClient.Code.Data.Assist;
-using WCClient.Code.Data.Config;
 
 
 namespace WCClient.Code.JSObjects

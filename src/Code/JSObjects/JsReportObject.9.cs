@@ -8,15 +8,12 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Chromium;
 using Chromium.WebBrowser;
-using LTP.Accounts;
 using System.Drawing.Imaging;
 using Net.HtmlUI;
 using WCClient.Code.Data;
 using WCClient.Code.Common;
 using WCClient.Code.Data.History;
 using WCClient.Code.Models;
-using WCClient.Code.Methods;
-using LTP.Common;
 
 namespace WCClient.Code.JSObjects
 {

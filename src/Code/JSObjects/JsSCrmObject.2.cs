@@ -11,7 +11,6 @@ using WCClient.Code.Helper;
 using WCClient.Code.Models;
 using WCClient.Code.ORM;
 using WCClient.Resources;
-using DAL = WCClient.Code.Data.EmojiIndex;
 
 namespace WCClient.Code.JSObjects
 {

@@ -12,7 +12,6 @@ using System.Threading;
 using System.Timers;
 using System.Web;
 using System.Windows.Forms;
-using WCClient.Code.Cache;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Properties;

@@ -1,7 +1,6 @@
  using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -17,9 +17,7 @@ using WCClient.Code.JSObjects;
 using WCClient.Code.Common.Classes;
 using WCClient.Code.Common.DAL;
 using WCClient.Code.Common.BLL;
-using WCClient.Code.Forms;
 using ThoughtWorks.QRCode.Codec;
-using WCClient.Code.ServerLayer;
 using WCClient.Code.Common.Models;
 
 namespace WCClient.Code.JSObjects

@@ -1,7 +1,6 @@
 using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;

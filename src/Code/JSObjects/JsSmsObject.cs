@@ -5,8 +5,8 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Utils;
 using WCClient.Resources;
+using StringTable = ResourceLookup.StringTable;
 
 namespace WCClient.Code.JSObjects
 {

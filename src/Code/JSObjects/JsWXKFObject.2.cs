@@ -13,8 +13,6 @@ using Microsoft.Win32;
 using WCClient.Code;
 using System.IO;
 using System.Drawing.Printing;
-using WCClient.Code.IO;
-using WCClient.WeChatCore;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Web;
 

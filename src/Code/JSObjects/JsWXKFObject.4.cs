@@ -12,7 +12,6 @@ using System.Drawing.Imaging;
 using System.Data.SQLite;
 using System.Runtime.Remoting.Channels;
 using WCClient.Code.Common;
-using WCClient.Code.DataManager;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using Chromium;
-using cn.norvivik.util;
 using WCClient.Properties;
 
 using WCClient.Code.Common;
@@ -25,12 +24,9 @@ using Newtonsoft.Json;
 
 using Newtonsoft.Json.Linq;
 
-using Rpc.Wc.Service.Contract.Data.Dto;
 
 
-using Rpc.Wc.Service.Handler;
 
-using Rpc.Wc.Service.Contract.Paramter;
 
 using System.Windows.Forms;
 

@@ -9,7 +9,6 @@ using WCClient.Code.Models;
 using WCClient.Code.Plugin;
 using WCClient.Code.Dao;
 using System.Linq;
-using static WCClient.Code.JSCallObject;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.Windows.Forms;

@@ -1,6 +1,5 @@
 using Chromium;
 using Chromium.WebBrowser;
-using Ceif;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using System;
@@ -11,8 +10,6 @@ using System.Linq;
 using WCClient.Code.Common;
 using WCClient.Code;
 using Net.HtmlUI;
-using WCPlugin;
-using WeChatBaseFuction;
 using ThoughtWorks.QRCode.Codec;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -1,21 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Chromium.WebBrowser;
-using ChromiumUI;
-using Microsoft.DirectX.DirectSound;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using WCClient.Code.Common;
-using WCClient.Code.Core;
-using WCClient.Code.Core.WebBrower.BrowerForm;
-using WCClient.Code.MQ;
 using WCClient.Code.Models;
-using WCClient.Code.Projects;
-using WCClient.Code.Web.JSApis;
-using WCClient.Code.WeChat.Data;
-using WCClient.forms;
 using WCClient.Resources;
 using static System.Net.Mime.MediaTypeNames;
 

@@ -11,13 +11,13 @@ using WCClient.Code.Models;
 using static System.Windows.Forms.AxHost;
 using Newtonsoft.Json.Linq;
 using WCClient.Properties;
-using Microsoft.DirectX.DirectSound;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.Zip;
 using static System.Net.Mime.MediaTypeNames;
 using static System.Resources.ResXFileRef;
 using System.Management.Instrumentation;
+using StringTable = ResourceLookup.StringTable;
 
 
 namespace WCClient.Code.JSObjects

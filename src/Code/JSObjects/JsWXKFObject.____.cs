@@ -8,7 +8,6 @@ using WCClient.Code.DBModel;
 using WCClient.Code.Models;
 using WCClient.Code.Plugin;
 using WCClient.Code.Dao;
-using static WCClient.Code.JSCallObject;
 using System.Linq.Expressions;
 using System.Windows.Forms;
 using Newtonsoft.Json;

@@ -6,8 +6,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WCClient.Code.Models;
 using WCClient.Code.Controls;
-using WCClient.Code.Messages;
-using WCClient.Code.Tools;
 using System.Windows.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -13,6 +13,7 @@ namespace WCClient.Code.JSObjects
   //客服通讯录JsObject
   public partial class JsWeChatAddressBookObject:JSObject
   {
+      private static string url702jVloM9Pm0tAMGNd(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
     private void ShowResult(string result)
     {
       JObject json = RnAmj2OeXne(result);

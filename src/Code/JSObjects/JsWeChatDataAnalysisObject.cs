@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using WCClient.PhoneModels;
 using WCClient.Forms;
 using Chromium.WebBrowser;
 using Chromium.Remote.Event;
@@ -9,7 +8,6 @@ using WCClient.Code.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
-using WCClient.Code.DAO;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,21 +1,11 @@
 using System;
 using Chromium;
 using Chromium.WebBrowser;
-using ChromiumUI.MiniInvoke;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.WeChat;
 using Chromium.Remote.Event;
-using Chromium.WebBrowser.Event;
-using WCClient.WeChat.Violet;
-using DotNet4.Utilities.UtilHttp;
-using WCClient.Domain;
-using WeChatClient.Code.JSObjects;
-using WCClient.View;
-using WCClient.Code.Winform.Controls;
 using System.IO.Compression;
 using ICSharpCode.SharpZipLib.Zip;
-using Utils;
 
 namespace WCClient.Code.JSObjects
 {

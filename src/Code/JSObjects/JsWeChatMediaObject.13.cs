@@ -7,11 +7,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
-using WCClient.Code.Cef;
 using WCClient.Code.Data;
-using WCClient.Code.Utils;
-using WCClient.Code.Views;
-using Config = WCClient.Code.GlobalConfig;
 
 namespace WCClient.Code.JSObjects
 {

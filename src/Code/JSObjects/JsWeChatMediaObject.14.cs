@@ -1,5 +1,6 @@
 using Chromium.WebBrowser;
 using System.Runtime.CompilerServices;
+using static ResourceLookup.StringTable;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,14 +1,8 @@
 using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using WCClient.Code.Helper;
-using WCClient.Models.Messages;
-using WCClient.Code.Task;
 using WCClient.Forms;
-using WCClient.Code.Domain;
-using WCClient.Code.Serializer;
 using System.Collections;
-using WCClient.Code.Message;
 
 namespace WCClient.Code.JSObjects
 {

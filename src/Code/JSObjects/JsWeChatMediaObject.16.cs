@@ -13,6 +13,7 @@ using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
+using StringTable = ResourceLookup.StringTable;
 
 namespace WCClient.Code.JSObjects
 {

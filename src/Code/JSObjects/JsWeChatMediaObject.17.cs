@@ -6,9 +6,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.DBModels;
-using WCClient.Code.Enum;
-using WCClient.Code.LogManagement;
 
 namespace WCClient.Code.JSObjects
 {

@@ -6,7 +6,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Template;
 
 
 namespace WCClient.Code.JSObjects

@@ -13,10 +13,6 @@ using System.Data.SQLite;
 using WCClient;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.DataInfo;
-using WCClient.Code.ManagedSockets;
-using WCClient.Code.ManagedHTTP;
-using WCClient.Code.Client;
 using WCClient.Code.Models;
 
 

@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WCClient.Code;
-using WCClient.UI_Window;
 using WCClient.Code.Common;
 
 

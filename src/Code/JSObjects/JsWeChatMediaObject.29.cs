@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.UI;
 
 namespace WCClient.Code.JSObjects
 {

@@ -2,8 +2,6 @@ using System;
 using Chromium;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.WeChat;
-using WCClient.Code.WeChat.Model;
 using WCClient.Forms;
 using Chromium.WebBrowser;
 using ICSharpCode.SharpZipLib.Zip;

@@ -4,8 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources.WCache;
-using WCLib.WCApi;
 
 namespace WCClient.Code.JSObjects
 {

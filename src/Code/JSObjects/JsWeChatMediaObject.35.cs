@@ -2,12 +2,10 @@ using Chromium;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using System;
-using WCClient.Code.Accounts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Forms;
-using WCClient.Code.HTML;
 using System.Windows.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -10,7 +10,6 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 
-using Chromium.WebBrowser.Event;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using System.Web;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources.Code;
 
 namespace WCClient.Code.JSObjects
 {

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Dao;
 using WCClient.Code.Net;
 using System.Windows.Forms;
 

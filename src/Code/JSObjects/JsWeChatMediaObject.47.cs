@@ -7,7 +7,6 @@ using System.Web;
 using WCClient;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.LOG;
 using WCClient.Code.Models;
 
 namespace WCClient.Code.JSObjects

@@ -11,7 +11,6 @@ using WCClient.Codes.Function;
 using WCClient.Properties;
 using Chromium.Remote.Event;
 using WCClient.Forms;
-using WCClient.BLL;
 using Chromium.WebBrowser;
 
 namespace WCClient.Code.JSObjects

@@ -2,7 +2,6 @@ using Chromium.Event;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using IntelligentDAL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using Chromium.Interop;
 using Chromium.Remote.Event;
 using System.Web;
 using Chromium.Remote;

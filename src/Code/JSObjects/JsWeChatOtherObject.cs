@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Chromium.Remote;
 using WCClient.Code.Common;
-using WCClient.Code.Utils;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,7 +1,4 @@
-using ChromeUI;
-using ChromeUI.Controls;
 using Chromium;
-using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -21,6 +18,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsWeChatProgramObject : Chromium.WebBrowser.JSObject
     {
+        private static string VMc3CXvF5HwBLPmW44ma(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
             /// <summary>
         /// 调用小程序接口
         /// </summary>

@@ -1,6 +1,5 @@
 using Chromium;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using System;
 using System.Text;
 using System.Windows.Forms;
@@ -8,7 +7,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static WCClient.Code.Common.WeChatAPIManager;
 namespace WCClient.Code.JSObjects
 {
     /// <summary>

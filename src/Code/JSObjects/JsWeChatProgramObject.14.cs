@@ -2,15 +2,12 @@ using System;
 using System.Linq;
 using Chromium.Remote;
 using System.Threading.Tasks;
-using WCClient.Code.DB;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.WeChatClient;
 using Chromium.WebBrowser;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using Chromium;
-using WCClient.Code.WebClient;
 
 namespace WCClient.Code.JSObjects
 {

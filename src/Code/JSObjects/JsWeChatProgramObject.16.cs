@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using System.Runtime.InteropServices;
-using MSScriptControl;
 using WCClient.Code.Controls;
 
 namespace WCClient.Code.JSObjects

@@ -5,8 +5,6 @@ using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Hardware;
-using WCClient.Code.J;
 
 namespace WCClient.Code.JSObjects
 {

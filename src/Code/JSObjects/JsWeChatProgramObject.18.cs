@@ -6,10 +6,8 @@ using Chromium;
 using WCClient.Code.Common;
 using Net.HtmlUI;
 using WCClient.Code.Controls;
-using WCClient.Code.GUI.Controls;
 using System.Windows.Forms;
 using WCClient.Code.Models;
-using WCClient.Code.GUI;
 
 namespace WCClient.Code.JSObjects
 {

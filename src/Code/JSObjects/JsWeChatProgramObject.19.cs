@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.WinFormium;
 using static System.Windows.Forms.MonthCalendar;
 using CfrV8OperationStackType = Chromium.Remote.CfrV8OperationStackType;
 

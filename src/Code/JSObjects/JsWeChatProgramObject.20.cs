@@ -8,7 +8,6 @@ using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code;
 using System.Windows.Forms;
-using WCClient.Code.Model;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -8,17 +8,10 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using WCClient.Code.Hook;
 using WCClient.Code.JSObjects.Entities;
 using WCClient.Code.JSObjects.Entities.Private;
-using WCClient.Code.SocketHttp;
-using WCClient.Code.SocketHttp.Entities;
-using WCClient.Target;
-using WCClient.Target.Evaluator;
 using WCClient.Target.Evaluator.Attribute;
 using WCClient.Target.Evaluator.PEFromat;
-using WCClient.Target.Evaluator.Reflection;
-using WCClient.Target.Mac;
 
 
 namespace WCClient.Code.JSObjects

@@ -6,14 +6,12 @@ using System.IO;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using WCClient.Code.db;
-using WCClient.Code.Tools;
-using WCClient.Code.UI;
 
 namespace WCClient.Code.JSObjects
 {
     public partial class JsWeChatProgramObject : Chromium.WebBrowser.JSObject
     {
+        private static string BhikcOrCOJyYwjLrBy6b(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void bK9mNPArXYn(object sender, CfrV8HandlerExecuteEventArgs e)

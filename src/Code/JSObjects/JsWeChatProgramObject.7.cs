@@ -7,7 +7,6 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using WCClient;
 using WCClient.Forms;
-using WCClient.Helper;
 
 namespace WCClient.Code.JSObjects
 {

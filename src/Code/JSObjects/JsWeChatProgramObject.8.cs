@@ -1,4 +1,3 @@
-using ChromeUI;
 using System;
 using System.IO;
 using System.Text;

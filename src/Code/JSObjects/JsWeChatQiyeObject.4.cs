@@ -5,7 +5,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ThoughtWorks.QRCode.Codec;
-using WCClient.Code.Api;
 using WCClient.Code.Common;
 
 

@@ -4,10 +4,8 @@ using System.Drawing;
 using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
-using Chromium.Contracts;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.UI;
 
 namespace WCClient.Code.JSObjects
 {

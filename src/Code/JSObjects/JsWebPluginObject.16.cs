@@ -4,13 +4,10 @@ using System.Threading.Tasks;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using WCClient.Code.HttpServer;
 using Newtonsoft.Json;
 using WCClient.Resources;
 using System.Windows.Forms;
-using WCClient.Code.PluginSetting;
 using WCClient.Code.Common;
-using WCClient.Code.MainSetting;
 
 namespace WCClient.Code.JSObjects
 {

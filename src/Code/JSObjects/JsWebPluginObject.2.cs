@@ -1,18 +1,14 @@
 using System;
 using Chromium.WebBrowser;
 using System.Windows.Forms;
-using WCClient.WxAPI;
 using Chromium.Remote.Event;
 
 using System.Web;
 using System.Text.RegularExpressions;
 
-using Lormelio.Utility;
 using WCClient.Code;
-using WCClient.WxAPI.SNS;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.ChromeUI;
 namespace WCClient.Code.JSObjects
 {
     public partial class JsWebPluginObject : JSObject

@@ -4,10 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Web;
 using WCClient.Code.Common;
-using WCClient.Code.Common.Controls;
-using WCClient.Code.UI;
-using WCClient.Code.UI.Controls;
-using WCClient.Code.UI.Forms;
 using WCClient.Resources;
 using NPOI.XWPF.UserModel;
 using NPOI.Util;
@@ -16,6 +12,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsWebPluginObject : JSObject
     {
+        private static string DecodeString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         private void LoadBcpData()
         {
             try

@@ -15,9 +15,6 @@ using WCClient.Code.Models;
 using Chromium.WebBrowser;
 using WCClient.Code.Data;
 using NPOI.HSSF.Record;
-using WCClient.Code.ChromiumBrowserObject.HtmlJSOjbect;
-using WCClient.Code.DecentModels;
-using WCClient.Code.ChromiumBrowserObject;
 
 namespace WCClient.Code.JSObjects
 {

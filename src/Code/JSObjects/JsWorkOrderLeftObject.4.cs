@@ -5,10 +5,8 @@ using System.Threading.Tasks;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Code.UIProcess;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
-using WCClient.Code.PrintSettings;
 using Chromium.Remote;
 
 namespace WCClient.Code.JSObjects

@@ -1,25 +1,15 @@
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.DatabaseObject;
 
-using EquipCode = WCClient.Code.DatabaseObject.BasicHelper.EquipCode;
-using ProfessionCode = WCClient.Code.DatabaseObject.BasicHelper.ProfessionCode;
-using WorkStateCode = WCClient.Code.DatabaseObject.BasicHelper.WorkStateCode;
-using WorkOrderLeftCode = WCClient.Code.DatabaseObject.BasicHelper.WorkOrderLeftCode;
-using WCClient.Code.DatabaseObject.BasicHelper;
 using Chromium.WebBrowser;
 using Chromium;
 using Chromium.Event;
-using WCClient.Code.Services;
 
 using System.Drawing.Imaging;
-using WCClient.Code.Database;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Services.Sync;
 
-using WCClient.Helper;
 using Chromium.Remote;
 
 

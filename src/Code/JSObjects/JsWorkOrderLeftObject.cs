@@ -8,14 +8,12 @@ using WCClient.Code.Data;
 using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Code.Kernel;
 using System.Data;
 using NPOI.SS.UserModel;
 using System.IO.Compression;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using WCClient.Code.Models;
-using WCClient.Code.Enums;
 
 namespace WCClient.Code.JSObjects
 {

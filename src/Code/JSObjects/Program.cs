@@ -10,6 +10,7 @@ namespace WCClient.Code.JSObjects
 {
 	public partial class JsMarketingObject : JSObject
 	{
+		private static string laPTeYrTYjL8L2Xw3f9p(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
 		private string accountText;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

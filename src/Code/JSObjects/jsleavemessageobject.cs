@@ -13,6 +13,7 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsLeaveMessageObject : Chromium.WebBrowser.JSObject 
     {
+        private static string KZbs6kru9H9sODbVy2Qq(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         /// <summary>
         /// 网页显示属性
         /// </summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WCClient.Models;
 
 namespace WCClient.Code.Models
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using WCClient.Properties;
 using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Models;
-using WCClient.Code.WeiXin.DataCenter;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Net.HtmlUI;
 using Chromium;
 using Chromium.WebBrowser;
-using Microsoft.DirectX.DirectSound;
 using System.Windows.Forms;
 using WCClient.Forms;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using Chromium;
 using Chromium.Event;
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Net.HtmlUI;
@@ -8,18 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WeltaLia.Code;
-using WeltaLia.Code.Communicate;
-using WeltaLia.Code.Configs;
-using WeltaLia.Code.Controllers;
 using WeltaLia.Code.Models;
 using System.Linq;
 using System.Web;
 using WeltaLia.Code.Common;
-using WeltaLia.Code.DB;
-using WeltaLia.Code.Cores;
-using WeltaLia.js;
-using Microsoft.DirectX.DirectSound;
-using WeltaLia.Code.Common.ResSource;
 
 namespace WeltaLia.Forms
 {

@@ -16,6 +16,7 @@ namespace WeltaLia.Forms
 {
     public partial class frmMain : Formium
     {
+        private static string LookupString(int id) { return StringResources.StringTable.uh64Pyi0bfp(id); }
         /// <summary>
         /// 初始化主窗口
         /// </summary>

@@ -16,6 +16,9 @@ namespace WCClient.Code.Data.History
     /// </summary>
     public class HMessageData : BaseData
     {
+        public HMessageData() : base(LocalSchema.History, "history.db")
+        {
+        }
         /// <summary>
         /// 静态读写锁
         /// </summary>
@@ -116,7 +119,7 @@ namespace WCClient.Code.Data.History
         /// </summary>
         /// <param name="msgitem"></param>
         /// <returns></returns>
-        public bool AddMessageItem(HMessageItem msgitem)
+        public bool AddMessageItem(TmpMessageItem msgitem)
         {
             bool isok = false;
             if (string.IsNullOrEmpty(_ConnectionString))
@@ -186,7 +189,7 @@ namespace WCClient.Code.Data.History
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public bool AddHMessageList(List<HMessageItem> list)
+        public bool AddHMessageList(List<TmpMessageItem> list)
         {
             bool isok = false;
             if (list == null || list.Count == 0)
@@ -224,7 +227,7 @@ namespace WCClient.Code.Data.History
                                 // One dictionary is reused for every row and cleared first, so
                                 // each statement gets only the current item's values.
                                 Dictionary<string, object> paramters = new Dictionary<string, object>();
-                                foreach (HMessageItem msgitem in list)
+                                foreach (TmpMessageItem msgitem in list)
                                 {
                                     paramters.Clear();
                                     paramters.Add("@msgid", msgitem.msgid);
@@ -288,7 +291,7 @@ namespace WCClient.Code.Data.History
         /// GetRobotMessage counts only rows with logtype 1 or 2, so rows meant for those counts
         /// must be saved through this method or AddMessageItem.
         /// </summary>
-        public bool AddHMessageListByReply(List<HMessageItem> list)
+        public bool AddHMessageListByReply(List<TmpMessageItem> list)
         {
             bool isok = false;
             if (list == null || list.Count == 0)
@@ -321,7 +324,7 @@ namespace WCClient.Code.Data.History
                                 SQLiteHelper sh = new SQLiteHelper(command);
 
                                 Dictionary<string, object> paramters = new Dictionary<string, object>();
-                                foreach (HMessageItem msgitem in list)
+                                foreach (TmpMessageItem msgitem in list)
                                 {
                                     paramters.Clear();
                                     paramters.Add("@msgid", msgitem.msgid);

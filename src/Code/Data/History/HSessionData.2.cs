@@ -32,7 +32,7 @@ namespace WCClient.Code.Data.History
                             SQLiteHelper helper = new System.Data.SQLite.SQLiteHelper(cmd);
                             try
                             {
-                                string stRecord = "Select Count(sessionid) from historysession ";
+                                string stRecord = "Select Count(sessionid) from hsession ";
                                 Dictionary<string, object> dic = new Dictionary<string, object>();
                                 bool whereb = false;
                                 // The date filter applies only when both bounds are set. If either
@@ -102,7 +102,7 @@ namespace WCClient.Code.Data.History
             try
             {
                 wKrmFmgSd2s.EnterReadLock();
-                string st = "select * from historysession where visitorid=@visitorid";
+                string st = "select * from hsession where visitorid=@visitorid";
 
                 using (SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection(this._ConnectionString))
                 {
@@ -123,7 +123,7 @@ namespace WCClient.Code.Data.History
                             }
                             else
                             {
-                                st = "select * from historysession";
+                                st = "select * from hsession";
                                 // These two parameters appear in no fixed part of the statement,
                                 // so they only take effect when the where text names @initiator or
                                 // @receiver.
@@ -190,7 +190,7 @@ namespace WCClient.Code.Data.History
                                 // session again overwrites it instead of failing. The column list,
                                 // the value list and the dictionary keys below must stay in step.
                                 // A new column needs all three.
-                                sql = @"replace into historysession(sessionid
+                                sql = @"replace into hsession(sessionid
 ,visitorid
 ,visitorname
 ,sessionstarttime

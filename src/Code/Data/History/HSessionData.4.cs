@@ -11,7 +11,7 @@ using WCClient.Code.WeChat;
 
 namespace WCClient.Code.Data.History
 {
-    public class HSessionData : BaseData
+    public partial class HSessionData : BaseData
     {
         public string buildMsg(TmpMessageItem v)
         {

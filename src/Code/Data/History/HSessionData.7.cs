@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Code.Model;
 using System.Data;
 using System.Data.SQLite;
 using WCClient.Code.Models;

@@ -5,16 +5,13 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 
 
-using WCClient.Code.Configs;
 using WCClient.Code.Common;
-using WCClient.Code.Enums;
 using WCClient.Code.Models;
 
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using WCClient.Code.Serializes;
 
 namespace WCClient.Code.Data.History
 {

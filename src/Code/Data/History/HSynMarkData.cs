@@ -16,6 +16,9 @@ namespace WCClient.Code.Data.History
     /// </summary>
     public class HSynMarkData : BaseData
     {
+        public HSynMarkData() : base(LocalSchema.History, "history.db")
+        {
+        }
         /// <summary>
         /// Static, so readers and writers on every instance in this process share the one lock.
         /// Reads may overlap each other, and each update runs alone. Other processes opening the

@@ -6,12 +6,12 @@ namespace WCClient.Code.WeiXin.Models
 	{
 		public string GroupName;
 
-		public List<TmpWXUser> Items;
+		public List<WXUser> Items;
 
 		public FriendGroupItem()
 		{
 			GroupName = string.Empty;
-			Items = new List<TmpWXUser>();
+			Items = new List<WXUser>();
 		}
 
 		/// <summary>
@@ -20,7 +20,7 @@ namespace WCClient.Code.WeiXin.Models
 		public FriendGroupItem(string gname)
 		{
 			GroupName = gname;
-			Items = new List<TmpWXUser>();
+			Items = new List<WXUser>();
 		}
 	}
 }

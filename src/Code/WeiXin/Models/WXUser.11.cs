@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
-using WCClient.Code.Utils;
 using WCClient.Code.WeiXin.Services;
 
 namespace WCClient.Code.WeiXin.Models

@@ -10,6 +10,7 @@ namespace WCClient.Code.WeiXin.Models
     {
         private sealed partial class MsgTask
         {
+            private static string k8bknSoMrsRXxbxs21Ga(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
             public WXUser user;
             public WXMsg msg;
 

@@ -74,11 +74,11 @@ namespace WCClient.Code.WeiXin.Models
             if (!GroupMembers.ContainsKey(user.UserName)) GroupMembers.Add(user.UserName, user);
         }
 
-        public SyncWXUser SyncUser
+        public UserItem SyncUser
         {
             get
             {
-                return new SyncWXUser()
+                return new UserItem()
                            {
                                Owner = this.Owner,
                                Seq = this.Seq,
@@ -107,11 +107,11 @@ namespace WCClient.Code.WeiXin.Models
             get { return this.Owner + (this.UserName ?? "").Replace("@chatroom", ""); }
         }
 
-        public TmpWXUser TmpUser
+        public WXUser TmpUser
         {
             get
             {
-                var tmpUser = new TmpWXUser()
+                var tmpUser = new WXUser()
                            {
                                Owner = this.Owner,
                                CName = this.CName,

@@ -1,18 +1,17 @@
 using System;
 using System.Linq;
-using WCClient.Utils;
 
 namespace WCClient.Code.WeiXin.Models
 {
     public partial class WXUser
     {
-        public ChatWXUser ChatUser
+        public WXUser ChatUser
         {
             // Builds a new snapshot on every read; changes to the returned object do not reach
             // this contact.
             get
             {
-                ChatWXUser chatUser = new ChatWXUser();
+                WXUser chatUser = new WXUser();
                 chatUser.SessionID = this.SessionID;
                 chatUser.Category = this.Category;
                 chatUser.DisplayName = this.DisplayName;

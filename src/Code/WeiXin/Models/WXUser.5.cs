@@ -8,6 +8,7 @@ namespace WCClient.Code.WeiXin.Models
 
     public partial class WXUser
     {
+        private static string NrKaUM79uwvwQkxZ4W8c(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         public void ReceiveMsg(WXMsg msg)
         {
             ChatContext context = ChatContext.GetInstance(this.Owner);

@@ -404,62 +404,62 @@ namespace WCClient.Code.WeiXin.Models
         /// </summary>
         internal static void SetSyncNickName(object user, object value)
         {
-            ((SyncWXUser)user).NickName = (string)value;
+            ((UserItem)user).NickName = (string)value;
         }
 
         internal static void SetSyncDisplayName(object user, object value)
         {
-            ((SyncWXUser)user).DisplayName = (string)value;
+            ((UserItem)user).DisplayName = (string)value;
         }
 
         internal static void SetSyncAlias(object user, object value)
         {
-            ((SyncWXUser)user).Alias = (string)value;
+            ((UserItem)user).Alias = (string)value;
         }
 
         internal static void SetSyncRemarkName(object user, object value)
         {
-            ((SyncWXUser)user).RemarkName = (string)value;
+            ((UserItem)user).RemarkName = (string)value;
         }
 
         internal static void SetSyncSex(object user, object value)
         {
-            ((SyncWXUser)user).Sex = (string)value;
+            ((UserItem)user).Sex = (string)value;
         }
 
         internal static void SetSyncSignature(object user, object value)
         {
-            ((SyncWXUser)user).Signature = (string)value;
+            ((UserItem)user).Signature = (string)value;
         }
 
         internal static void SetSyncCity(object user, object value)
         {
-            ((SyncWXUser)user).City = (string)value;
+            ((UserItem)user).City = (string)value;
         }
 
         internal static void SetSyncProvince(object user, object value)
         {
-            ((SyncWXUser)user).Province = (string)value;
+            ((UserItem)user).Province = (string)value;
         }
 
         internal static void SetSyncPYQuanPin(object user, object value)
         {
-            ((SyncWXUser)user).PYQuanPin = (string)value;
+            ((UserItem)user).PYQuanPin = (string)value;
         }
 
         internal static void SetSyncRemarkPYQuanPin(object user, object value)
         {
-            ((SyncWXUser)user).RemarkPYQuanPin = (string)value;
+            ((UserItem)user).RemarkPYQuanPin = (string)value;
         }
 
         internal static void SetSyncIcon(object user, object value)
         {
-            ((SyncWXUser)user).Icon = (string)value;
+            ((UserItem)user).Icon = (string)value;
         }
 
         internal static void SetSyncUserTag(object user, int value)
         {
-            ((SyncWXUser)user).UserTag = value;
+            ((UserItem)user).UserTag = value;
         }
 
         /// <summary>
@@ -467,227 +467,227 @@ namespace WCClient.Code.WeiXin.Models
         /// </summary>
         internal static void SetSyncSeq(object user, long value)
         {
-            ((SyncWXUser)user).Seq = value;
+            ((UserItem)user).Seq = value;
         }
 
         internal static void SetSyncDelflag(object user, int value)
         {
-            ((SyncWXUser)user).delflag = value;
+            ((UserItem)user).delflag = value;
         }
 
         internal static void SetSyncCategory(object user, object value)
         {
-            ((SyncWXUser)user).Category = (string)value;
+            ((UserItem)user).Category = (string)value;
         }
 
         internal static void SetTmpCName(object user, object value)
         {
-            ((TmpWXUser)user).CName = (string)value;
+            ((WXUser)user).CName = (string)value;
         }
 
         internal static void SetTmpStatus(object user, int value)
         {
-            ((TmpWXUser)user).Status = value;
+            ((WXUser)user).Status = value;
         }
 
         internal static void SetTmpSessionID(object user, object value)
         {
-            ((TmpWXUser)user).SessionID = (string)value;
+            ((WXUser)user).SessionID = (string)value;
         }
 
         internal static void SetTmpUin(object user, object value)
         {
-            ((TmpWXUser)user).Uin = (string)value;
+            ((WXUser)user).Uin = (string)value;
         }
 
         internal static void SetTmpUserName(object user, object value)
         {
-            ((TmpWXUser)user).UserName = (string)value;
+            ((WXUser)user).UserName = (string)value;
         }
 
         internal static void SetTmpNickName(object user, object value)
         {
-            ((TmpWXUser)user).NickName = (string)value;
+            ((WXUser)user).NickName = (string)value;
         }
 
         internal static void SetTmpDisplayName(object user, object value)
         {
-            ((TmpWXUser)user).DisplayName = (string)value;
+            ((WXUser)user).DisplayName = (string)value;
         }
 
         internal static void SetTmpAlias(object user, object value)
         {
-            ((TmpWXUser)user).Alias = (string)value;
+            ((WXUser)user).Alias = (string)value;
         }
 
         internal static void SetTmpRemarkName(object user, object value)
         {
-            ((TmpWXUser)user).RemarkName = (string)value;
+            ((WXUser)user).RemarkName = (string)value;
         }
 
         internal static void SetTmpRemark(object user, object value)
         {
-            ((TmpWXUser)user).Remark = (string)value;
+            ((WXUser)user).Remark = (string)value;
         }
 
         internal static void SetTmpSex(object user, object value)
         {
-            ((TmpWXUser)user).Sex = (string)value;
+            ((WXUser)user).Sex = (string)value;
         }
 
         internal static void SetTmpSignature(object user, object value)
         {
-            ((TmpWXUser)user).Signature = (string)value;
+            ((WXUser)user).Signature = (string)value;
         }
 
         internal static void SetTmpCity(object user, object value)
         {
-            ((TmpWXUser)user).City = (string)value;
+            ((WXUser)user).City = (string)value;
         }
 
         internal static void SetTmpProvince(object user, object value)
         {
-            ((TmpWXUser)user).Province = (string)value;
+            ((WXUser)user).Province = (string)value;
         }
 
         internal static void SetTmpPYQuanPin(object user, object value)
         {
-            ((TmpWXUser)user).PYQuanPin = (string)value;
+            ((WXUser)user).PYQuanPin = (string)value;
         }
 
         internal static void SetTmpRemarkPYQuanPin(object user, object value)
         {
-            ((TmpWXUser)user).RemarkPYQuanPin = (string)value;
+            ((WXUser)user).RemarkPYQuanPin = (string)value;
         }
 
         internal static void SetTmpIcon(object user, object value)
         {
-            ((TmpWXUser)user).Icon = (string)value;
+            ((WXUser)user).Icon = (string)value;
         }
 
         internal static void SetTmpUserTag(object user, int value)
         {
-            ((TmpWXUser)user).UserTag = value;
+            ((WXUser)user).UserTag = value;
         }
 
         internal static void SetTmpSeq(object user, long value)
         {
-            ((TmpWXUser)user).Seq = value;
+            ((WXUser)user).Seq = value;
         }
 
         internal static void SetTmpDelflag(object user, int value)
         {
-            ((TmpWXUser)user).delflag = value;
+            ((WXUser)user).delflag = value;
         }
 
         internal static void SetTmpCategory(object user, object value)
         {
-            ((TmpWXUser)user).Category = (string)value;
+            ((WXUser)user).Category = (string)value;
         }
 
         internal static void SetTmpShowName(object user, object value)
         {
-            ((TmpWXUser)user).ShowName = (string)value;
+            ((WXUser)user).ShowName = (string)value;
         }
 
         internal static void SetChatSessionID(object user, object value)
         {
-            ((ChatWXUser)user).SessionID = (string)value;
+            ((WXUser)user).SessionID = (string)value;
         }
 
         internal static void SetChatUin(object user, object value)
         {
-            ((ChatWXUser)user).Uin = (string)value;
+            ((WXUser)user).Uin = (string)value;
         }
 
         internal static void SetChatUserName(object user, object value)
         {
-            ((ChatWXUser)user).UserName = (string)value;
+            ((WXUser)user).UserName = (string)value;
         }
 
         internal static void SetChatNickName(object user, object value)
         {
-            ((ChatWXUser)user).NickName = (string)value;
+            ((WXUser)user).NickName = (string)value;
         }
 
         internal static void SetChatDisplayName(object user, object value)
         {
-            ((ChatWXUser)user).DisplayName = (string)value;
+            ((WXUser)user).DisplayName = (string)value;
         }
 
         internal static void SetChatAlias(object user, object value)
         {
-            ((ChatWXUser)user).Alias = (string)value;
+            ((WXUser)user).Alias = (string)value;
         }
 
         internal static void SetChatRemarkName(object user, object value)
         {
-            ((ChatWXUser)user).RemarkName = (string)value;
+            ((WXUser)user).RemarkName = (string)value;
         }
 
         internal static void SetChatRemark(object user, object value)
         {
-            ((ChatWXUser)user).Remark = (string)value;
+            ((WXUser)user).Remark = (string)value;
         }
 
         internal static void SetChatSex(object user, object value)
         {
-            ((ChatWXUser)user).Sex = (string)value;
+            ((WXUser)user).Sex = (string)value;
         }
 
         internal static void SetChatSignature(object user, object value)
         {
-            ((ChatWXUser)user).Signature = (string)value;
+            ((WXUser)user).Signature = (string)value;
         }
 
         internal static void SetChatCity(object user, object value)
         {
-            ((ChatWXUser)user).City = (string)value;
+            ((WXUser)user).City = (string)value;
         }
 
         internal static void SetChatProvince(object user, object value)
         {
-            ((ChatWXUser)user).Province = (string)value;
+            ((WXUser)user).Province = (string)value;
         }
 
         internal static void SetChatPYQuanPin(object user, object value)
         {
-            ((ChatWXUser)user).PYQuanPin = (string)value;
+            ((WXUser)user).PYQuanPin = (string)value;
         }
 
         internal static void SetChatRemarkPYQuanPin(object user, object value)
         {
-            ((ChatWXUser)user).RemarkPYQuanPin = (string)value;
+            ((WXUser)user).RemarkPYQuanPin = (string)value;
         }
 
         internal static void SetChatIcon(object user, object value)
         {
-            ((ChatWXUser)user).Icon = (string)value;
+            ((WXUser)user).Icon = (string)value;
         }
 
         internal static void SetChatUserTag(object user, int value)
         {
-            ((ChatWXUser)user).UserTag = value;
+            ((WXUser)user).UserTag = value;
         }
 
         internal static void SetChatSeq(object user, long value)
         {
-            ((ChatWXUser)user).Seq = value;
+            ((WXUser)user).Seq = value;
         }
 
         internal static void SetChatDelflag(object user, int value)
         {
-            ((ChatWXUser)user).delflag = value;
+            ((WXUser)user).delflag = value;
         }
 
         internal static void SetChatCategory(object user, object value)
         {
-            ((ChatWXUser)user).Category = (string)value;
+            ((WXUser)user).Category = (string)value;
         }
 
         internal static void SetChatShowName(object user, object value)
         {
-            ((ChatWXUser)user).ShowName = (string)value;
+            ((WXUser)user).ShowName = (string)value;
         }
 
         internal static object GetMsgText(object msg, int maxlength, object defaultText)
@@ -702,7 +702,7 @@ namespace WCClient.Code.WeiXin.Models
 
         internal static void SetChatLastMsgTxt(object user, object value)
         {
-            ((ChatWXUser)user).LastMsgTxt = (string)value;
+            ((WXUser)user).LastMsgTxt = (string)value;
         }
 
         internal static long ToJSMilliseconds(DateTime time)

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 
 using Newtonsoft.Json;
-using Config;
-using Code.Log;
 
 namespace WCClient.Code.WeiXin.Services
 {

@@ -5,12 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using WCClient.Code.Common;
-using WCClient.Code.Http;
 using WCClient.Code.WeiXin.Models;
-using WCClient.Code.WeiXin.Models.Message;
-using WCClient.Code.WeiXin.WxUIControls;
 using WCClient.Controls;
-using WCClient.Viewer;
 
 namespace WCClient.Code.WeiXin.Services
 {

@@ -6,20 +6,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Windows.Forms;
-using WCClient.Code.WeiXin.Networking;
 using WCClient.Code.WeiXin.Models;
-using WCClient.Code.Bases;
 using WCClient.Code.WeiXin.Networking.HTTP;
-using WCClient.Code.WeiXin.Models.Log;
 using WCClient.Code.WeiXin.Services.Senders;
 using WCClient.Code.Common;
-using WCClient.Code.Plugins;
 using WCClient.Code.WeiXin.Services.Plugins;
 using WCClient.Code.WeiXin.Models.Enums;
-using WCClient.Code.Web.Configs;
-using WCClient.Code.Web.Models;
-using WCClient.Code.Log.ErrorLog;
-using WCClient.Code.Log.ActionLog;
 
 namespace WCClient.Code.WeiXin.Services
 {

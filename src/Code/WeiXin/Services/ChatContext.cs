@@ -164,28 +164,28 @@ namespace WCClient.Code.WeiXin.Services
             {
                 lock (Contact_All)
                 {
-                    Dictionary<string, List<TmpWXUser>> all = new Dictionary<string, List<TmpWXUser>>();
+                    Dictionary<string, List<WXUser>> all = new Dictionary<string, List<WXUser>>();
                     List<string> Categorylist = WeiXinApp.GetCategoryList();
                     if (!all.ContainsKey("群聊"))
                     {
-                        all.Add("群聊", new List<TmpWXUser>());
+                        all.Add("群聊", new List<WXUser>());
                     }
                     if (!all.ContainsKey("公众号"))
                     {
-                        all.Add("公众号", new List<TmpWXUser>());
+                        all.Add("公众号", new List<WXUser>());
                     }
 
                     foreach (string Category in Categorylist)
                     {
                         if (!all.ContainsKey(Category))
                         {
-                            all.Add(Category, new List<TmpWXUser>());
+                            all.Add(Category, new List<WXUser>());
                         }
                     }
 
                     if (!all.ContainsKey("特别关心"))
                     {
-                        all.Add("特别关心", new List<TmpWXUser>());
+                        all.Add("特别关心", new List<WXUser>());
                     }
                     foreach (object item in Contact_All)
                     {
@@ -211,7 +211,7 @@ namespace WCClient.Code.WeiXin.Services
                         }
                     }
 
-                    foreach (KeyValuePair<string, List<TmpWXUser>> item in all)
+                    foreach (KeyValuePair<string, List<WXUser>> item in all)
                     {
                         FriendGroupItem gitem = new FriendGroupItem();
                         gitem.GroupName = item.Key;
@@ -238,10 +238,10 @@ namespace WCClient.Code.WeiXin.Services
             {
                 lock (Contact_All)
                 {
-                    Dictionary<string, List<TmpWXUser>> all = new Dictionary<string, List<TmpWXUser>>();
-                    all.Add("搜索结果", new List<TmpWXUser>());
-                    all.Add("群聊", new List<TmpWXUser>());
-                    all.Add("公众号", new List<TmpWXUser>());
+                    Dictionary<string, List<WXUser>> all = new Dictionary<string, List<WXUser>>();
+                    all.Add("搜索结果", new List<WXUser>());
+                    all.Add("群聊", new List<WXUser>());
+                    all.Add("公众号", new List<WXUser>());
 
                     foreach (object item in Contact_All)
                     {
@@ -277,7 +277,7 @@ namespace WCClient.Code.WeiXin.Services
                         }
                     }
 
-                    foreach (KeyValuePair<string, List<TmpWXUser>> item in all)
+                    foreach (KeyValuePair<string, List<WXUser>> item in all)
                     {
                         // A bucket with no hits is dropped, so an empty result means nothing
                         // matched or the search failed.

@@ -9,28 +9,30 @@ using System.Text;
 using System.Web;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 
 namespace WCClient.Code.WeiXin.Services
 {
 	public partial class ChatService
 	{
+		private static string LookupString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public object LoginCheck()
 		{
 			// Without this value no status request can be built, so the caller gets null and
 			// should keep polling.
-			if (string.IsNullOrEmpty(Yv4NuVZxGW))
+			if (string.IsNullOrEmpty(this._session_id))
 			{
 				return null;
 			}
 			// Both query values are Unix milliseconds in UTC; the two reads may differ by a
 			// millisecond. For example, 00:00:01 UTC on 1 January 1970 gives 1000.
-			string url = LEtNzkDOVu + Yv4NuVZxGW + LookupString(96494)
+			string url = this._login_check_url + this._session_id + LookupString(96494)
 				+ ((long)(DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString()
 				+ LookupString(96516)
 				+ ((long)(DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString();
-			byte[] array = iM1N1vNJHC.GetBytes(url);
+			byte[] array = this.http.GetBytes(url);
 			string text = Encoding.UTF8.GetString(array);
 			if (text.Contains(LookupString(96526)))
 			{
@@ -58,57 +60,57 @@ namespace WCClient.Code.WeiXin.Services
 			string text3 = text.Split(new string[] { LookupString(96440) }, StringSplitOptions.None)[1];
 			string text4 = text3.ToLower();
 			// The first matching branch wins, so reordering changes which hosts are chosen if one
-			// marker occurs inside another. YeRNg9C2WU is the API host, liTNarZtKL the file host
-			// and E03NsnL4xO the push host.
+			// marker occurs inside another. this._api_host_url is the API host, this._file_url the file host
+			// and this._push_url the push host.
 			if (text4.IndexOf(LookupString(96592)) > -1)
 			{
-				YeRNg9C2WU = LookupString(96616);
-				liTNarZtKL = LookupString(96656);
-				E03NsnL4xO = LookupString(96706);
+				this._api_host_url = LookupString(96616);
+				this._file_url = LookupString(96656);
+				this._push_url = LookupString(96706);
 			}
 			else if (text4.IndexOf(LookupString(96762)) > -1)
 			{
-				YeRNg9C2WU = LookupString(96786);
-				liTNarZtKL = LookupString(96826);
-				E03NsnL4xO = LookupString(96876);
+				this._api_host_url = LookupString(96786);
+				this._file_url = LookupString(96826);
+				this._push_url = LookupString(96876);
 			}
 			else if (text4.IndexOf(LookupString(96932)) > -1)
 			{
-				YeRNg9C2WU = LookupString(95622);
-				liTNarZtKL = LookupString(95722);
-				E03NsnL4xO = LookupString(96948);
+				this._api_host_url = LookupString(95622);
+				this._file_url = LookupString(95722);
+				this._push_url = LookupString(96948);
 			}
 			else if (text4.IndexOf(LookupString(97002)) > -1)
 			{
-				YeRNg9C2WU = LookupString(97036);
-				liTNarZtKL = LookupString(97084);
-				E03NsnL4xO = LookupString(97136);
+				this._api_host_url = LookupString(97036);
+				this._file_url = LookupString(97084);
+				this._push_url = LookupString(97136);
 			}
 			else if (text4.IndexOf(LookupString(97194)) > -1)
 			{
-				YeRNg9C2WU = LookupString(97228);
-				liTNarZtKL = LookupString(97278);
-				E03NsnL4xO = LookupString(97338);
+				this._api_host_url = LookupString(97228);
+				this._file_url = LookupString(97278);
+				this._push_url = LookupString(97338);
 			}
 			else if (text4.IndexOf(LookupString(97404)) > -1)
 			{
-				YeRNg9C2WU = LookupString(97036);
-				liTNarZtKL = LookupString(97428);
-				E03NsnL4xO = LookupString(97486);
+				this._api_host_url = LookupString(97036);
+				this._file_url = LookupString(97428);
+				this._push_url = LookupString(97486);
 			}
 			else if (text4.IndexOf(LookupString(97550)) > -1)
 			{
-				YeRNg9C2WU = LookupString(97590);
-				liTNarZtKL = LookupString(97644);
-				E03NsnL4xO = LookupString(97702);
+				this._api_host_url = LookupString(97590);
+				this._file_url = LookupString(97644);
+				this._push_url = LookupString(97702);
 			}
 			else
 			{
 				// This fallback uses the same API and file hosts as the third branch but a
 				// different push host.
-				YeRNg9C2WU = LookupString(95622);
-				liTNarZtKL = LookupString(95722);
-				E03NsnL4xO = LookupString(95660);
+				this._api_host_url = LookupString(95622);
+				this._file_url = LookupString(95722);
+				this._push_url = LookupString(95660);
 			}
 			return text3;
 		}
@@ -116,7 +118,7 @@ namespace WCClient.Code.WeiXin.Services
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool GetSidUid(string login_redirect, ref string errmsg)
 		{
-			byte[] array = iM1N1vNJHC.GetBytes(login_redirect + LookupString(97766));
+			byte[] array = this.http.GetBytes(login_redirect + LookupString(97766));
 			string text = Encoding.UTF8.GetString(array);
 			// A nonzero status aborts the call. The tickets and SMdTofAN0L are set only on
 			// success, so a failed call keeps the previous redirect.
@@ -126,8 +128,8 @@ namespace WCClient.Code.WeiXin.Services
 				errmsg = GetTagValue(text, LookupString(42142));
 				return false;
 			}
-			HiIN75K4n7 = GetTagValue(text, LookupString(97840));
-			TqyNrQrmes = GetTagValue(text, LookupString(97866));
+			this.pass_ticket = GetTagValue(text, LookupString(97840));
+			this.skey = GetTagValue(text, LookupString(97866));
 			SMdTofAN0L = login_redirect;
 			return true;
 		}
@@ -137,14 +139,14 @@ namespace WCClient.Code.WeiXin.Services
 		{
 			if (string.IsNullOrEmpty(SMdTofAN0L))
 			{
-				WriteLog(LookupString(97878));
+				LogHelper.Log(LookupString(97878));
 				return;
 			}
 			string text = string.Empty;
 			// The outcome and error text are discarded here; cookies are stored even if the ticket
 			// request failed.
 			GetSidUid(SMdTofAN0L, ref text);
-			iM1N1vNJHC.StoreCookies();
+			this.http.StoreCookies();
 		}
 
 		/// <summary>
@@ -156,7 +158,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(97948);
+				return this._api_host_url + LookupString(97948);
 			}
 		}
 
@@ -165,7 +167,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98014);
+				return this._api_host_url + LookupString(98014);
 			}
 		}
 
@@ -174,7 +176,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98104);
+				return this._api_host_url + LookupString(98104);
 			}
 		}
 
@@ -183,7 +185,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98200);
+				return this._api_host_url + LookupString(98200);
 			}
 		}
 
@@ -192,7 +194,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98278);
+				return this._api_host_url + LookupString(98278);
 			}
 		}
 
@@ -201,7 +203,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return E03NsnL4xO + LookupString(98366);
+				return this._push_url + LookupString(98366);
 			}
 		}
 
@@ -210,7 +212,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98542);
+				return this._api_host_url + LookupString(98542);
 			}
 		}
 
@@ -219,7 +221,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98616);
+				return this._api_host_url + LookupString(98616);
 			}
 		}
 
@@ -228,7 +230,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98690);
+				return this._api_host_url + LookupString(98690);
 			}
 		}
 
@@ -237,7 +239,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98770);
+				return this._api_host_url + LookupString(98770);
 			}
 		}
 
@@ -246,7 +248,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98852);
+				return this._api_host_url + LookupString(98852);
 			}
 		}
 
@@ -255,7 +257,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98922);
+				return this._api_host_url + LookupString(98922);
 			}
 		}
 
@@ -264,7 +266,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(98990);
+				return this._api_host_url + LookupString(98990);
 			}
 		}
 
@@ -273,7 +275,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99068);
+				return this._api_host_url + LookupString(99068);
 			}
 		}
 
@@ -282,7 +284,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99154);
+				return this._api_host_url + LookupString(99154);
 			}
 		}
 
@@ -291,7 +293,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return liTNarZtKL + LookupString(99240);
+				return this._file_url + LookupString(99240);
 			}
 		}
 
@@ -300,7 +302,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99314);
+				return this._api_host_url + LookupString(99314);
 			}
 		}
 
@@ -309,7 +311,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99392);
+				return this._api_host_url + LookupString(99392);
 			}
 		}
 
@@ -318,7 +320,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99468);
+				return this._api_host_url + LookupString(99468);
 			}
 		}
 
@@ -327,7 +329,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99542);
+				return this._api_host_url + LookupString(99542);
 			}
 		}
 
@@ -336,7 +338,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99620);
+				return this._api_host_url + LookupString(99620);
 			}
 		}
 
@@ -345,7 +347,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return YeRNg9C2WU + LookupString(99702);
+				return this._api_host_url + LookupString(99702);
 			}
 		}
 
@@ -354,7 +356,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return liTNarZtKL + LookupString(99776);
+				return this._file_url + LookupString(99776);
 			}
 		}
 
@@ -367,7 +369,7 @@ namespace WCClient.Code.WeiXin.Services
 				// not picked up.
 				if (string.IsNullOrEmpty(ta6T9kPCPK))
 				{
-					ta6T9kPCPK = iM1N1vNJHC.GetCookie(LookupString(99868)).Value;
+					ta6T9kPCPK = this.http.GetCookie(LookupString(99868)).Value;
 				}
 				return ta6T9kPCPK;
 			}
@@ -378,7 +380,7 @@ namespace WCClient.Code.WeiXin.Services
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return iM1N1vNJHC.GetCookie(LookupString(99882)).Expires;
+				return this.http.GetCookie(LookupString(99882)).Expires;
 			}
 		}
 
@@ -390,32 +392,65 @@ namespace WCClient.Code.WeiXin.Services
 			{
 				// The body is a format string: {0} receives the uin cookie and {1} the session
 				// cookie.
-				string body = LookupString(99896) + GetDeviceId() + LookupString(100028);
-				Cookie sessionCookie = iM1N1vNJHC.GetCookie(LookupString(99882));
-				Cookie uinCookie = iM1N1vNJHC.GetCookie(LookupString(99868));
+				string body = LookupString(99896) + RandomDeviceID + LookupString(100028);
+				Cookie sessionCookie = this.http.GetCookie(LookupString(99882));
+				Cookie uinCookie = this.http.GetCookie(LookupString(99868));
 				if (sessionCookie != null && uinCookie != null)
 				{
 					body = string.Format(body, uinCookie.Value, sessionCookie.Value);
-					text = iM1N1vNJHC.SendPostRequest(InitUrl + LookupString(100042) + GetTimeStamp().ToString() + LookupString(100052) + UrlEncode(HiIN75K4n7), body);
+					text = this.http.SendPostRequest(InitUrl + LookupString(100042) + Timestamp.ToString() + LookupString(100052) + HttpUtility.UrlEncode(this.pass_ticket), body);
 					JObject jobject = JsonConvert.DeserializeObject(text) as JObject;
 					// The contact map is rebuilt from scratch on each init.
-					QyLTmejWhi.Clear();
+					this.formatDict.Clear();
 					foreach (JObject contact in jobject[LookupString(90572)][LookupString(100100)])
 					{
-						QyLTmejWhi.Add(contact[LookupString(100112)].ToString(), contact[LookupString(100122)].ToString());
+						this.formatDict.Add(contact[LookupString(100112)].ToString(), contact[LookupString(100122)].ToString());
 					}
 					// This follow-up request runs only after the contact list has been parsed
 					// successfully.
-					iM1N1vNJHC.SendGetRequest(YeRNg9C2WU + LookupString(80718));
+					this.http.SendGetRequest(this._api_host_url + LookupString(80718));
 					return jobject;
 				}
 				return null;
 			}
 			catch (JsonReaderException)
 			{
-				WriteLog(LookupString(100132) + text);
+				LogHelper.Log(LookupString(100132) + text);
 				return null;
 			}
+		}
+
+		// 缓存的uin，登录跳转地址
+		private string ta6T9kPCPK;
+		private string SMdTofAN0L;
+
+		/// <summary>
+		/// 取出 &lt;tag&gt;值&lt;/tag&gt; 中的值，没有时返回空串
+		/// </summary>
+		private static string GetTagValue(string text, string tag)
+		{
+			string begin = "<" + tag + ">";
+			string end = "</" + tag + ">";
+			int start = text.IndexOf(begin);
+			if (start < 0)
+			{
+				return string.Empty;
+			}
+			start += begin.Length;
+			int stop = text.IndexOf(end, start);
+			if (stop < 0)
+			{
+				return string.Empty;
+			}
+			return text.Substring(start, stop - start);
+		}
+
+		/// <summary>
+		/// 已扫码、待手机确认时显示的默认头像
+		/// </summary>
+		private Image GetDefaultAvatar()
+		{
+			return new Bitmap(132, 132);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 using System.Drawing;
 using System.Net;
@@ -26,10 +27,10 @@ namespace WCClient.Code.WeiXin.Services
             // The doubled braces come out of string.Format as literal braces, and {0} and {1} are
             // filled with the uin and sid values further down. Skey is always sent empty in this
             // request.
-            string postdata = "{{\"BaseRequest\":{{\"Uin\":\"{0}\",\"Sid\":\"{1}\",\"Skey\":\"\",\"DeviceID\":\"" + ReDeviceID() + "\"}}}}";
+            string postdata = "{{\"BaseRequest\":{{\"Uin\":\"{0}\",\"Sid\":\"{1}\",\"Skey\":\"\",\"DeviceID\":\"" + RandomDeviceID + "\"}}}}";
 
-            System.Net.Cookie sidcookie = iM1N1vNJHC.GetCookie("wxsid");
-            System.Net.Cookie uincookie = iM1N1vNJHC.GetCookie("webwx_uin");
+            System.Net.Cookie sidcookie = this.http.GetCookie("wxsid");
+            System.Net.Cookie uincookie = this.http.GetCookie("webwx_uin");
             // Both cookies are required, and null is returned before any request is sent if either
             // is missing.
             if (sidcookie == null || uincookie == null)
@@ -38,8 +39,8 @@ namespace WCClient.Code.WeiXin.Services
             }
             postdata = string.Format(postdata, uincookie.Value, sidcookie.Value);
 
-            string url = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxinit?r=" + ReNum() + "&lang=en_US";
-            string initstr = iM1N1vNJHC.SendPostRequest1(url, postdata);
+            string url = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxinit?r=" + Timestamp + "&lang=en_US";
+            string initstr = this.http.SendPostRequest1(url, postdata);
             // DeserializeObject throws on malformed text, which is not caught here. A response
             // that parses to an array or a plain value yields null through "as".
             JObject initobj = JsonConvert.DeserializeObject(initstr) as JObject;
@@ -48,12 +49,12 @@ namespace WCClient.Code.WeiXin.Services
             {
                 // The map is cleared and refilled only when the response is an object. If the call
                 // fails, the previous contents stay as they were.
-                QyLTmejWhi.Clear();
+                this.formatDict.Clear();
                 foreach (JObject item in JToken2JArray2(initobj["ContactList"]))
                 {
                     // Each contact in ContactList is stored by UserName with its RemarkName as the
                     // value.
-                    QyLTmejWhi.Add(item["UserName"].ToString(), item["RemarkName"].ToString());
+                    this.formatDict.Add(item["UserName"].ToString(), item["RemarkName"].ToString());
                 }
             }
             return initobj;
@@ -68,7 +69,7 @@ namespace WCClient.Code.WeiXin.Services
             // happened.
             try
             {
-                iM1N1vNJHC.ReFreshCookie();
+                this.http.ReFreshCookie();
             }
             catch { }
         }
@@ -84,7 +85,7 @@ namespace WCClient.Code.WeiXin.Services
             // end as null.
             try
             {
-                byte[] data = (byte[])iM1N1vNJHC.SendGETRequest(HttpService.icon_url + "?username=" + username);
+                byte[] data = (byte[])this.http.SendGETRequest(HttpService.icon_url + "?username=" + username);
                 if (data == null)
                     return null;
                 else
@@ -102,7 +103,7 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                byte[] data = (byte[])iM1N1vNJHC.SendGETRequest(HttpService.headimg_url + "?username=" + usename);
+                byte[] data = (byte[])this.http.SendGETRequest(HttpService.headimg_url + "?username=" + usename);
                 if (data == null)
                     return null;
                 else
@@ -118,10 +119,10 @@ namespace WCClient.Code.WeiXin.Services
         /// <returns></returns>
         public Image GetLocationImage(string msgid)
         {
-            string url = String.Format(YeRNg9C2WU + "/webwxgetpubliclinkimg?url=xxx&msgid={0}&pictype=location", msgid);
+            string url = String.Format(this._api_host_url + "/webwxgetpubliclinkimg?url=xxx&msgid={0}&pictype=location", msgid);
             try
             {
-                byte[] data = (byte[])iM1N1vNJHC.SendGETRequest(url);
+                byte[] data = (byte[])this.http.SendGETRequest(url);
                 if (data == null)
                     return null;
                 else
@@ -138,7 +139,7 @@ namespace WCClient.Code.WeiXin.Services
         {
             // Unlike the avatar methods, this has no try block, so request and decode exceptions
             // reach the caller. Passing slave as true appends type=slave.
-            byte[] data = (byte[])iM1N1vNJHC.SendGETRequest(webwxgetmsgimg_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(TqyNrQrmes) + (slave ? "&type=slave" : ""));
+            byte[] data = (byte[])this.http.SendGETRequest(webwxgetmsgimg_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(this.skey) + (slave ? "&type=slave" : ""));
             if (data == null)
                 return null;
             else
@@ -151,7 +152,7 @@ namespace WCClient.Code.WeiXin.Services
         /// </summary>
         public Image GetMsgImg(string msgid, string type)
         {
-            byte[] data = (byte[])iM1N1vNJHC.SendGETRequest(webwxgetmsgimg_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(TqyNrQrmes) + "&type=" + type);
+            byte[] data = (byte[])this.http.SendGETRequest(webwxgetmsgimg_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(this.skey) + "&type=" + type);
             if (data == null)
                 return null;
             else
@@ -169,7 +170,7 @@ namespace WCClient.Code.WeiXin.Services
             {
                 // The voice address is reused here, and length and filename are passed through
                 // unchanged. Any exception is reported as false.
-                return iM1N1vNJHC.SendVideoRequest(webwxgetvoice_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(TqyNrQrmes), length, filename);
+                return this.http.SendVideoRequest(webwxgetvoice_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(this.skey), length, filename);
             }
             catch { return false; }
         }
@@ -180,15 +181,15 @@ namespace WCClient.Code.WeiXin.Services
         /// </summary>
         public string GetMediaURL(string sender, string mediaid, string filename)
         {
-            Cookie pscookie = iM1N1vNJHC.GetCookie("webwx_data_ticket");
-            Cookie uincookie = iM1N1vNJHC.GetCookie("webwx_uin");
+            Cookie pscookie = this.http.GetCookie("webwx_data_ticket");
+            Cookie uincookie = this.http.GetCookie("webwx_uin");
             if (pscookie == null || uincookie == null) return null;
             string temp = HttpService.fileup_host + "/cgi-bin/mmwebwx-bin/webwxuploadmedia?f=json" +
                 "&fromuser=" + sender +
                 "&mediaid=" + mediaid +
                 "&filename=" + filename +
                 "&mediatype=pic&uin=" + uincookie.Value +
-                "&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7) +
+                "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket) +
                 "&webwx_data_ticket=" + pscookie.Value;
             return temp;
         }
@@ -201,7 +202,7 @@ namespace WCClient.Code.WeiXin.Services
         public byte[] GetVoiceBytes(string msgid)
         {
             // There is no catch, so a null result or an exception goes straight to the caller.
-            return (byte[])iM1N1vNJHC.SendGETRequest(webwxgetvoice_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(TqyNrQrmes));
+            return (byte[])this.http.SendGETRequest(webwxgetvoice_url + "?MsgID=" + msgid + "&skey=" + HttpUtility.UrlEncode(this.skey));
         }
 
         /// <summary>
@@ -216,8 +217,8 @@ namespace WCClient.Code.WeiXin.Services
             {
                 int timeout = 40000;
 
-                str = (string)iM1N1vNJHC.SendGETRequest(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxgetcontact?lang=en_US&pass_ticket="
-                        + HttpUtility.UrlEncode(HiIN75K4n7) + "&r=" + ReNum() + "&seq=" + seq + "&skey=" + TqyNrQrmes, timeout);
+                str = (string)this.http.SendGETRequest(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxgetcontact?lang=en_US&pass_ticket="
+                        + HttpUtility.UrlEncode(this.pass_ticket) + "&r=" + Timestamp + "&seq=" + seq + "&skey=" + this.skey, timeout);
 
                 return JsonConvert.DeserializeObject(str) as JObject;
             }
@@ -225,7 +226,7 @@ namespace WCClient.Code.WeiXin.Services
             {
                 // Any failure, including a parse error, is shown through ErrBox and then reported
                 // as null.
-                ErrBox("获取通讯录失败:" + e.ToString());
+                LogHelper.Log("获取通讯录失败:" + e.ToString());
                 return null;
             }
         }
@@ -237,15 +238,15 @@ namespace WCClient.Code.WeiXin.Services
         /// <returns></returns>
         public JObject GetGroupContact(List<string> groups)
         {
-            Cookie sidcookie = iM1N1vNJHC.GetCookie("wxsid");
-            Cookie ucookie = iM1N1vNJHC.GetCookie("webwx_uin");
+            Cookie sidcookie = this.http.GetCookie("wxsid");
+            Cookie ucookie = this.http.GetCookie("webwx_uin");
             if (sidcookie == null || ucookie == null) return null;
             string argvstr = "{" +
                 "\"BaseRequest\":" +
                 "{\"Uin\":\"" + ucookie.Value + "\"," +
                  "\"Sid\":\"" + sidcookie.Value + "\"," +
-                 "\"Skey\":\"" + TqyNrQrmes + "\"," +
-                 "\"DeviceID\":\"" + ReDeviceID() + "\"}";
+                 "\"Skey\":\"" + this.skey + "\"," +
+                 "\"DeviceID\":\"" + RandomDeviceID + "\"}";
             // Count is the number of entries written into List, so the two always agree.
             argvstr = argvstr + ",\"Count\":" + groups.Count.ToString() + "";
             argvstr += ",\"List\":[";
@@ -262,7 +263,7 @@ namespace WCClient.Code.WeiXin.Services
             argvstr += temp;
 
             argvstr += "]}";
-            string str = iM1N1vNJHC.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + ReNum().ToString() + "&skey=" + TqyNrQrmes + "&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7), argvstr);
+            string str = this.http.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
             return JsonConvert.DeserializeObject(str) as JObject;
         }
 
@@ -275,15 +276,15 @@ namespace WCClient.Code.WeiXin.Services
             string str = string.Empty;
             try
             {
-                Cookie sidcookie = iM1N1vNJHC.GetCookie("wxsid");
-                Cookie ucookie = iM1N1vNJHC.GetCookie("webwx_uin");
+                Cookie sidcookie = this.http.GetCookie("wxsid");
+                Cookie ucookie = this.http.GetCookie("webwx_uin");
                 if (sidcookie == null || ucookie == null) return null;
                 string argvstr = "{" +
                     "\"BaseRequest\":" +
                     "{\"Uin\":\"" + ucookie.Value + "\"," +
                      "\"Sid\":\"" + sidcookie.Value + "\"," +
-                     "\"Skey\":\"" + TqyNrQrmes + "\"," +
-                     "\"DeviceID\":\"" + ReDeviceID() + "\"}";
+                     "\"Skey\":\"" + this.skey + "\"," +
+                     "\"DeviceID\":\"" + RandomDeviceID + "\"}";
                 argvstr = argvstr + ",\"Count\":" + groups.Length + "";
                 argvstr += ",\"List\":[";
                 string temp = string.Empty;
@@ -299,14 +300,14 @@ namespace WCClient.Code.WeiXin.Services
                 argvstr += temp;
                 argvstr += "]}";
 
-                string postApi = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + ReNum().ToString() + "&skey=" + TqyNrQrmes + "&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
-                str = iM1N1vNJHC.SendPostRequest1(postApi, argvstr);
+                string postApi = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                str = this.http.SendPostRequest1(postApi, argvstr);
 
                 return JsonConvert.DeserializeObject(str) as JObject;
             }
             catch (JsonReaderException e)
             {
-                ErrBox("process inint json data error : " + str);
+                LogHelper.Log("process inint json data error : " + str);
                 return null;
             }
         }
@@ -319,15 +320,15 @@ namespace WCClient.Code.WeiXin.Services
         public JObject GetGroupContact(List<string> groups, string encrychatroomid)
         {
             // The same encrychatroomid is written into every entry of List.
-            Cookie sidcookie = iM1N1vNJHC.GetCookie("wxsid");
-            Cookie ucookie = iM1N1vNJHC.GetCookie("webwx_uin");
+            Cookie sidcookie = this.http.GetCookie("wxsid");
+            Cookie ucookie = this.http.GetCookie("webwx_uin");
             if (sidcookie == null || ucookie == null) return null;
             string argvstr = "{" +
                 "\"BaseRequest\":" +
                 "{\"Uin\":\"" + ucookie.Value + "\"," +
                  "\"Sid\":\"" + sidcookie.Value + "\"," +
-                 "\"Skey\":\"" + TqyNrQrmes + "\"," +
-                 "\"DeviceID\":\"" + ReDeviceID() + "\"}";
+                 "\"Skey\":\"" + this.skey + "\"," +
+                 "\"DeviceID\":\"" + RandomDeviceID + "\"}";
             argvstr = argvstr + ",\"Count\":" + groups.Count.ToString() + "";
             argvstr += ",\"List\":[";
             string temp = string.Empty;
@@ -340,10 +341,13 @@ namespace WCClient.Code.WeiXin.Services
             argvstr += temp;
 
             argvstr += "]}";
-            string str = iM1N1vNJHC.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + ReNum().ToString() + "&skey=" + TqyNrQrmes + "&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7), argvstr);
+            string str = this.http.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
             return JsonConvert.DeserializeObject(str) as JObject;
         }
 
-
+        private static JArray JToken2JArray2(JToken token)
+        {
+            return token as JArray ?? new JArray();
+        }
     }
 }

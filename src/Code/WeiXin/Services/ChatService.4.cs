@@ -26,27 +26,27 @@ namespace WCClient.Code.WeiXin.Services
             string data = string.Empty;
             try
             {
-                string data2 = string.Concat("wxstatreport", PSpNQXlTtD(), "AiCvxzsfwa4z0_D2_GmSHA11");
-                Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-                Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+                string data2 = string.Concat("wxstatreport", RandomDeviceID, "AiCvxzsfwa4z0_D2_GmSHA11");
+                Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+                Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
                 if (cookie == null || cookie2 == null) return null;
                 string keys = "";
                 // Each stored pair is written raw, with no quotes, so keys and values must already
                 // be valid JSON number text. For example, {1:"100", 2:"200"} becomes
                 // {"Key":1,"Val":100},{"Key":2,"Val":200}. An empty dictionary gives an empty
                 // string.
-                foreach (KeyValuePair<string, string> pair in QyLTmejWhi)
+                foreach (KeyValuePair<string, string> pair in this.formatDict)
                 {
                     keys = string.Concat(new string[] { keys, "{\"Key\":", pair.Key, ",\"Val\":", pair.Value, "}," });
                 }
                 keys = keys.TrimEnd(',');
                 // The placeholders in data2 are filled in this order: {0} the wx2.qq.com cookie,
                 // {1} the wx.qq.com cookie, {2} the pair count, {3} the joined keys, {4} the
-                // timestamp, and {5} TqyNrQrmes.
-                data2 = string.Format(data2, new object[] { cookie2.Value, cookie.Value, QyLTmejWhi.Count, keys, MyMiscHelper.Timestamp, TqyNrQrmes });
+                // timestamp, and {5} this.skey.
+                data2 = string.Format(data2, new object[] { cookie2.Value, cookie.Value, this.formatDict.Count, keys, Timestamp, this.skey });
                 if (cookie != null && cookie2 != null)
                 {
-                    data = this.iM1N1vNJHC.Post(string.Concat(new string[] { RYlNYpLkZn(), cookie.Value, "&sid=", TqyNrQrmes, "&url=", HttpUtility.UrlEncode(HiIN75K4n7) }), data2);
+                    data = this.http.Post(string.Concat(new string[] { RYlNYpLkZn(), cookie.Value, "&sid=", this.skey, "&url=", HttpUtility.UrlEncode(this.pass_ticket) }), data2);
                     JObject jObject = JsonConvert.DeserializeObject(data) as JObject;
                     // The stored keys are replaced only when Ret is "0". On any other reply the
                     // old keys stay, so the next call sends them again.
@@ -54,13 +54,13 @@ namespace WCClient.Code.WeiXin.Services
                     {
                         // The list is cleared before it is refilled, so keys the server no longer
                         // returns are dropped rather than kept alongside the new ones.
-                        QyLTmejWhi.Clear();
+                        this.formatDict.Clear();
                         IEnumerator<JToken> enumerator = ((IEnumerable<JToken>)jObject["SyncKey"]["List"]).GetEnumerator();
                         try {
                             while (enumerator.MoveNext())
                             {
                                 JObject jObject2 = (JObject)enumerator.Current;
-                                this.QyLTmejWhi.Add(jObject2["Key"].ToString(), jObject2["Val"].ToString());
+                                this.formatDict.Add(jObject2["Key"].ToString(), jObject2["Val"].ToString());
                             }
                         } finally {
                             if (enumerator != null) ((IDisposable)enumerator).Dispose(); }
@@ -87,13 +87,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxEditRemark(string username, string remarkname)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
-                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", remarkname, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = iM1N1vNJHC.Post(string.Concat(new string[] { BLPNnII6KR(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&timestamp=", MyMiscHelper.Timestamp.ToString() }), result);
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", remarkname, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = this.http.Post(string.Concat(new string[] { BLPNnII6KR(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&timestamp=", Timestamp.ToString() }), result);
                 // A reply that is valid JSON but not an object casts to null and ends as false,
                 // not as an exception.
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
@@ -108,13 +108,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxVerifyUser(string username, string ticket)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
-                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIsCgJJw==", username, "&sid=", ticket, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIsCgJJw==", username, "&sid=", ticket, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
@@ -127,13 +127,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxAddUser(string username, string verifycontent)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
-                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
@@ -150,13 +150,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxAddUser(string username, string verifycontent, ref string error)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
-                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", TqyNrQrmes, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = iM1N1vNJHC.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null)
                 {
@@ -183,13 +183,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool DelRoomMember(string username, string room)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)iM1N1vNJHC.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)iM1N1vNJHC.GetCookie("wx2.qq.com");
+            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
-                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", TqyNrQrmes, "&deviceid=", PSpNQXlTtD(), "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", room, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = iM1N1vNJHC.Post(string.Concat(new string[] { M25NTYMsbY(), "&pass_ticket=", HttpUtility.UrlEncode(HiIN75K4n7), "&r=", MyMiscHelper.Timestamp.ToString() }), result);
+                result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", room, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
+                text = this.http.Post(string.Concat(new string[] { M25NTYMsbY(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0")
@@ -202,5 +202,26 @@ namespace WCClient.Code.WeiXin.Services
         }
         #endregion Methods
 
+
+        // 各接口地址（主机取自 HttpService.sync_host）
+        private string RYlNYpLkZn()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxsync?sid=";
+        }
+
+        private string BLPNnII6KR()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN";
+        }
+
+        private string PeLNXZH9wZ()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN";
+        }
+
+        private string M25NTYMsbY()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxupdatechatroom?fun=delmember&lang=zh_CN";
+        }
     }
 }

@@ -15,16 +15,16 @@ namespace WCClient.Code.WeiXin.Services
         public JObject AddRoomMember(string memberlist, string room)
         {
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             // Both the ticket and the uin cookies are needed; without either, null is returned
             // before any request is made.
             if (cookie == null || cookie2 == null) { return null; }
 
             // Uin is written unquoted, so the uin cookie value must be numeric text for the body
             // to parse.
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"AddMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
-            string data = iM1N1vNJHC.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources._pass_ticket + GetTimeStamp(), param);
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"AddMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
+            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket + Timestamp, param);
             // Returns null when the reply parses to something other than a JSON object;
             // unparseable text makes DeserializeObject throw to the caller.
             return JsonConvert.DeserializeObject(data) as JObject;
@@ -42,14 +42,14 @@ namespace WCClient.Code.WeiXin.Services
                 return true;
             }
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             if (cookie == null || cookie2 == null) { return false; }
 
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"InviteMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"InviteMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
             // Same request shape as AddRoomMember, but with InviteMemberList and a different URL
             // suffix resource.
-            string data = iM1N1vNJHC.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources._pass_ticket_invite + GetTimeStamp(), param);
+            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_invite + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {
@@ -71,12 +71,12 @@ namespace WCClient.Code.WeiXin.Services
         public bool ModifyRoomName(string newname, string room)
         {
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             if (cookie == null || cookie2 == null) { return false; }
 
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"NewTopic\":\"" + newname + "\",\"ChatRoomName\":\"@@" + room + "\"}";
-            string data = iM1N1vNJHC.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources._pass_ticket_modtopic + GetTimeStamp(), param);
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"NewTopic\":\"" + newname + "\",\"ChatRoomName\":\"@@" + room + "\"}";
+            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_modtopic + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {
@@ -102,8 +102,8 @@ namespace WCClient.Code.WeiXin.Services
         public JObject CreateRoom(string rname, List<string> users)
         {
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             if (cookie == null || cookie2 == null) { return null; }
 
             string memberlistJson = "";
@@ -118,8 +118,8 @@ namespace WCClient.Code.WeiXin.Services
 
             // MemberCount is taken from users.Count, so it always matches the number of MemberList
             // entries; a null users list throws at the foreach above.
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"MemberCount\":" + users.Count.ToString() + ",\"MemberList\":[" + memberlistJson + "],\"Topic\":\"" + rname + "\"}";
-            string response = iM1N1vNJHC.SendPostRequest1(GetCreateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources.pass_ticket + GetTimeStamp(), param);
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"MemberCount\":" + users.Count.ToString() + ",\"MemberList\":[" + memberlistJson + "],\"Topic\":\"" + rname + "\"}";
+            string response = this.http.SendPostRequest1(GetCreateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.pass_ticket + Timestamp, param);
             return JsonConvert.DeserializeObject(response) as JObject;
         }
 
@@ -129,8 +129,8 @@ namespace WCClient.Code.WeiXin.Services
         public JObject WxStatusNotify(string from, string to)
         {
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             if (cookie == null || cookie2 == null) { return null; }
 
             // Both names equal sends Code 3, otherwise Code 10; the comparison is
@@ -138,8 +138,8 @@ namespace WCClient.Code.WeiXin.Services
             string ty = string.Compare(from, to) == 0 ? "3" : "10";
 
             // ClientMsgId reuses the timestamp helper and is unquoted, so it must be numeric.
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"Code\":" + ty + ",\"FromUserName\":\"" + from + "\",\"ToUserName\":\"" + to + "\",\"ClientMsgId\":" + GetTimeStamp() + "}";
-            string response = iM1N1vNJHC.SendPostRequest1(GetStatusNotifyUrl() + Resources.statusnotify_pass_ticket + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources.lang + GetTimeStamp(), param);
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"Code\":" + ty + ",\"FromUserName\":\"" + from + "\",\"ToUserName\":\"" + to + "\",\"ClientMsgId\":" + Timestamp + "}";
+            string response = this.http.SendPostRequest1(GetStatusNotifyUrl() + Resources.statusnotify_pass_ticket + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
 
             return JsonConvert.DeserializeObject(response) as JObject;
         }
@@ -153,13 +153,13 @@ namespace WCClient.Code.WeiXin.Services
             // skip the request without any signal.
             try
             {
-                Cookie pass_ticketCookies = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-                Cookie uinCookies = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+                Cookie pass_ticketCookies = this.http.GetCookie(Resources.wx_user_ticket);
+                Cookie uinCookies = this.http.GetCookie(Resources.wx_uin);
                 if (pass_ticketCookies == null || uinCookies == null) { return; }
 
                 // Unlike the other calls, logout posts a non-JSON body: the skey goes in the URL,
                 // while the sid and uin are appended to the body text.
-                iM1N1vNJHC.SendPostRequest(GetLogoutUrl() + Resources.logout_skey + TqyNrQrmes, Resources.logout_sid + pass_ticketCookies.Value + Resources.logout_uin + uinCookies.Value);
+                this.http.SendPostRequest(GetLogoutUrl() + Resources.logout_skey + this.skey, Resources.logout_sid + pass_ticketCookies.Value + Resources.logout_uin + uinCookies.Value);
             }
             catch (Exception) { }
         }
@@ -170,13 +170,13 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxTopContact(string username, string op, string remarkname)
         {
             string param = "";
-            Cookie cookie = iM1N1vNJHC.GetCookie(Resources.wx_user_ticket);
-            Cookie cookie2 = iM1N1vNJHC.GetCookie(Resources.wx_uin);
+            Cookie cookie = this.http.GetCookie(Resources.wx_user_ticket);
+            Cookie cookie2 = this.http.GetCookie(Resources.wx_uin);
             if (cookie == null || cookie2 == null) { return false; }
 
             // OP is inserted unquoted, so op must be numeric text.
-            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + TqyNrQrmes + "\",\"DeviceID\":\"" + GetDeviceID() + "\"},\"UserName\":\"" + username + "\",\"OP\":" + op + ",\"RemarkName\":\"" + remarkname + "\"}";
-            string data = iM1N1vNJHC.SendPostRequest1(GetOpLogUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(HiIN75K4n7) + Resources.lang + GetTimeStamp(), param);
+            param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"UserName\":\"" + username + "\",\"OP\":" + op + ",\"RemarkName\":\"" + remarkname + "\"}";
+            string data = this.http.SendPostRequest1(GetOpLogUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {

@@ -16,10 +16,10 @@ namespace WCClient.Code.WeiXin.Services
             if (data["SyncKey"]["UNREADABLE_KEY"].ToString() != "0")
             {
                 // Cleared first so keys from an earlier sync do not linger beside the new list.
-                QyLTmejWhi.Clear();
+                this.formatDict.Clear();
                 foreach (JObject entry in data["SyncKey"]["List"])
                 {
-                    QyLTmejWhi.Add(entry["Key"].ToString(), entry["Val"].ToString());
+                    this.formatDict.Add(entry["Key"].ToString(), entry["Val"].ToString());
                 }
             }
         }
@@ -36,16 +36,16 @@ namespace WCClient.Code.WeiXin.Services
             // is then left as the caller passed it.
             try
             {
-                Cookie sid = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                Cookie skey = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
+                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
                 JObject json;
                 string content;
                 WXRequestMsg wxMsg = new WXRequestMsg();
                 wxMsg.Scene = 0;
                 RequestParam request = new RequestParam();
-                request.Version = PSpNQXlTtD();
+                request.Version = RandomDeviceID;
                 request.Uin = sid.Value;
-                request.DeviceID = TqyNrQrmes;
+                request.DeviceID = this.skey;
                 request.Sid = skey.Value;
                 wxMsg.BaseRequest = request;
                 RequestMsg reqmsg = new RequestMsg();
@@ -61,9 +61,9 @@ namespace WCClient.Code.WeiXin.Services
                 string postdata = wxMsg.ToJson(Formatting.None);
                 // pass_ticket is URL-encoded so that reserved characters in it survive the query
                 // string.
-                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
+                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 // A null reply from Post is treated as a failed send.
-                if ((content = iM1N1vNJHC.Post(url, postdata)) == null)
+                if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
                 }
@@ -106,17 +106,17 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                Cookie sid = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                Cookie skey = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
+                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 string postdata;
                 WXRequestMsg wxMsg = new WXRequestMsg();
                 wxMsg.Scene = scene;
                 RequestParam reqparam = new RequestParam();
-                reqparam.Version = PSpNQXlTtD();
+                reqparam.Version = RandomDeviceID;
                 reqparam.Uin = sid.Value;
-                reqparam.DeviceID = TqyNrQrmes;
+                reqparam.DeviceID = this.skey;
                 reqparam.Sid = skey.Value;
                 wxMsg.BaseRequest = reqparam;
                 wxMsg.Msg = new RequestMsg();
@@ -128,8 +128,8 @@ namespace WCClient.Code.WeiXin.Services
                 wxMsg.Msg.Type = type;
                 wxMsg.Msg.Content = scene != 0 ? msg : HttpUtility.UrlDecode(msg);
                 postdata = wxMsg.ToJson(Newtonsoft.Json.Formatting.None);
-                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
-                if ((content = iM1N1vNJHC.Post(url, postdata)) == null)
+                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
                 }
@@ -174,15 +174,15 @@ namespace WCClient.Code.WeiXin.Services
 
             try
             {
-                Cookie sid = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                Cookie skey = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
+                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 // The form body is built by plain concatenation. The values go in exactly as they
                 // are, so they must already be in the form the server expects.
-                string postdata = "BaseRequest={\"Uin\":" + skey.Value + ",\"Sid\":" + sid.Value + ",\"Skey\":" + TqyNrQrmes + ",\"DeviceID\":\"" + PSpNQXlTtD() + "\"}&SvrMsgId=" + svrmsgid + "&ToUserName=" + to + "&ClientMsgId=" + msgid;
-                url = kLbNwkPCjk() + "/webwxrevokemsg?pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
-                content = iM1N1vNJHC.PostOneGB(url, postdata, true);
+                string postdata = "BaseRequest={\"Uin\":" + skey.Value + ",\"Sid\":" + sid.Value + ",\"Skey\":" + this.skey + ",\"DeviceID\":\"" + RandomDeviceID + "\"}&SvrMsgId=" + svrmsgid + "&ToUserName=" + to + "&ClientMsgId=" + msgid;
+                url = kLbNwkPCjk() + "/webwxrevokemsg?pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                content = this.http.PostOneGB(url, postdata, true);
                 // If the reply is null or not JSON, this line throws, and the outer catch returns
                 // false.
                 json = JsonConvert.DeserializeObject(content) as JObject;
@@ -216,11 +216,11 @@ namespace WCClient.Code.WeiXin.Services
             try
             {
                 // The assembled template is passed to string.Format below. It needs placeholders
-                // {0} to {8}, and any literal brace in it, including one from PSpNQXlTtD(), must
+                // {0} to {8}, and any literal brace in it, including one from RandomDeviceID, must
                 // be doubled. Otherwise Format throws and the call returns false.
-                string postdata = "MSG_BODY_HEAD" + PSpNQXlTtD() + "IMG_BODY_TAIL";
-                Cookie sid = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                Cookie skey = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                string postdata = "MSG_BODY_HEAD" + RandomDeviceID + "IMG_BODY_TAIL";
+                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
+                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 // Checked before formatting, so a missing session cookie gives false without
@@ -229,9 +229,9 @@ namespace WCClient.Code.WeiXin.Services
                     return false;
                 // Type 3 is fixed for this image call. msgid fills two placeholders, as
                 // ClientMsgId and LocalID do in SendMsg.
-                postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 3, TqyNrQrmes, msgid, msgid);
-                string url = iCcNe3ZWue() + "/webwxsendmsgimg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
-                if ((content = iM1N1vNJHC.Post(url, postdata)) == null)
+                postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 3, this.skey, msgid, msgid);
+                string url = iCcNe3ZWue() + "/webwxsendmsgimg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
                 }
@@ -274,18 +274,18 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                string postdata = "MSG_BODY_HEAD" + PSpNQXlTtD() + "EMOTICON_BODY_TAIL";
+                string postdata = "MSG_BODY_HEAD" + RandomDeviceID + "EMOTICON_BODY_TAIL";
                 string content;
-                Cookie sid = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                Cookie skey = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
+                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
                 JObject json;
                 if (sid == null || skey == null)
                     return false;
                 // Type 47 is fixed for this sticker call. Apart from the type, the placeholder
                 // order matches SendMsgImg.
-                postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 47, TqyNrQrmes, msgid, msgid);
-                string url = Gp1NybXVNP() + "/webwxsendemoticon?fun=sys&f=json&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
-                if ((content = iM1N1vNJHC.Post(url, postdata)) == null)
+                postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 47, this.skey, msgid, msgid);
+                string url = Gp1NybXVNP() + "/webwxsendemoticon?fun=sys&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
                 }
@@ -316,6 +316,27 @@ namespace WCClient.Code.WeiXin.Services
             {
                 return false;
             }
+        }
+
+        // 各接口地址（主机取自 HttpService.sync_host）
+        private string RSZNf8r5Dk()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxsendmsg?sid=";
+        }
+
+        private string kLbNwkPCjk()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
+        }
+
+        private string iCcNe3ZWue()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
+        }
+
+        private string Gp1NybXVNP()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
         }
     }
 }

@@ -18,8 +18,8 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var sidCookie = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                var uinCookie = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
+                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
                 if (sidCookie == null || uinCookie == null)
                 {
                     return false;
@@ -30,8 +30,8 @@ namespace WCClient.Code.WeiXin.Services
                 // ClientMsgId.
                 var body = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value
                     + ",\"Sid\":\"" + sidCookie.Value
-                    + "\",\"Skey\":\"" + TqyNrQrmes
-                    + "\",\"DeviceID\":\"" + PSpNQXlTtD()
+                    + "\",\"Skey\":\"" + this.skey
+                    + "\",\"DeviceID\":\"" + RandomDeviceID
                     + "\"},\"Msg\":{\"Type\":6,\"Content\":\"<appmsg appid='YOUR_APP_ID' sdkver=''><title>" + msg.content
                     + "</title><des></des><action></action><type>6</type><content></content><url></url><lowurl></lowurl><appattach><totallen>" + msg.length
                     + "</totallen><attachid>" + msg.MsgId
@@ -41,9 +41,9 @@ namespace WCClient.Code.WeiXin.Services
                     + "\",\"LocalID\":\"" + msg.LocalID
                     + "\",\"ClientMsgId\":\"" + msg.LocalID
                     + "\"},\"Scene\":0}";
-                var url = ILhN27fkXS() + "/webwxsendappmsg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(HiIN75K4n7);
+                var url = ILhN27fkXS() + "/webwxsendappmsg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
 
-                string resp = iM1N1vNJHC.HttpPostBytes(url, body);
+                string resp = this.http.HttpPostBytes(url, body);
                 var jsonResult = JValue.Parse(resp) as JObject;
 
                 if (jsonResult == null)
@@ -77,9 +77,9 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var ticketCookie = (Cookie)iM1N1vNJHC.GetCookie("webwx_data_ticket");
-                var sidCookie = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                var uinCookie = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                var ticketCookie = (Cookie)this.http.GetCookie("webwx_data_ticket");
+                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
+                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
                 if (ticketCookie == null || sidCookie == null || uinCookie == null)
                 {
                     return null;
@@ -89,14 +89,14 @@ namespace WCClient.Code.WeiXin.Services
                 // {1}=Skey, {2}=Uin, {3}=ClientMediaId, {4}=TotalLen, {5}=StartPos, {6}=DataLen.
                 // Text concatenated into the template must not contain braces, or Format throws
                 // and the method returns null.
-                var requestFormat = "{{\"UploadType\":2,\"BaseRequest\":{{\"Uin\":{2},\"Sid\":\"{0}\",\"Skey\":\"{1}\",\"DeviceID\":\"" + PSpNQXlTtD()
+                var requestFormat = "{{\"UploadType\":2,\"BaseRequest\":{{\"Uin\":{2},\"Sid\":\"{0}\",\"Skey\":\"{1}\",\"DeviceID\":\"" + RandomDeviceID
                     + "\"}},\"ClientMediaId\":{3},\"TotalLen\":{4},\"StartPos\":{5},\"DataLen\":{6},\"MediaType\":4}}";
                 FileInfo fileInfo = new FileInfo(filename);
 
                 #region uploadmediarequest
                 var uploadmediarequest = string.Format(requestFormat,
                     sidCookie.Value,
-                    TqyNrQrmes,
+                    this.skey,
                     uinCookie.Value,
                     sChN3JZy1f(),
                     fileInfo.Length.ToString(),
@@ -104,23 +104,23 @@ namespace WCClient.Code.WeiXin.Services
                     fileInfo.Length.ToString());
                 #endregion
 
-                iM1N1vNJHC.SetFieldValue("message", "");
+                this.http.SetFieldValue("message", "");
                 // DateTime.Now.Second gives only 0–59, so two uploads in the same second get the
                 // same id.
-                iM1N1vNJHC.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
-                iM1N1vNJHC.SetFieldValue("name", fileInfo.Name);
-                iM1N1vNJHC.SetFieldValue("type", FileHelper.GetMimeType(filename));
-                iM1N1vNJHC.SetFieldValue("size", fileInfo.Length.ToString());
-                iM1N1vNJHC.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
-                iM1N1vNJHC.SetFieldValue("uploadmediarequest", uploadmediarequest);
-                iM1N1vNJHC.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
-                iM1N1vNJHC.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(HiIN75K4n7));
+                this.http.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
+                this.http.SetFieldValue("name", fileInfo.Name);
+                this.http.SetFieldValue("type", FileHelper.GetMimeType(filename));
+                this.http.SetFieldValue("size", fileInfo.Length.ToString());
+                this.http.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
+                this.http.SetFieldValue("uploadmediarequest", uploadmediarequest);
+                this.http.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
+                this.http.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(this.pass_ticket));
 
-                if (!iM1N1vNJHC.SetFieldFile("filename", filename))
+                if (!this.http.SetFieldFile("filename", filename))
                 {
                     return null;
                 }
-                string resp = iM1N1vNJHC.HttpPostForm(webwxuploadmedia_url);
+                string resp = this.http.HttpPostForm(webwxuploadmedia_url);
                 return JValue.Parse(resp) as JObject;
             }
             catch (Exception ex)
@@ -132,9 +132,9 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var ticketCookie = (Cookie)iM1N1vNJHC.GetCookie("webwx_data_ticket");
-                var sidCookie = (Cookie)iM1N1vNJHC.GetCookie("wxsid");
-                var uinCookie = (Cookie)iM1N1vNJHC.GetCookie("wxuin");
+                var ticketCookie = (Cookie)this.http.GetCookie("webwx_data_ticket");
+                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
+                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
                 if (ticketCookie == null || sidCookie == null || uinCookie == null)
                 {
                     return null;
@@ -146,14 +146,14 @@ namespace WCClient.Code.WeiXin.Services
                 string fileMd5 = FileHelper.GetMd5(File.ReadAllBytes(filename));
                 // from, to and the MD5 are concatenated into the Format template, so a brace in
                 // any of them throws and the method returns null.
-                var requestFormat = "{{\"UploadType\":2,\"BaseRequest\":{{\"Uin\":{2},\"Sid\":\"{0}\",\"Skey\":\"{1}\",\"DeviceID\":\"" + PSpNQXlTtD()
+                var requestFormat = "{{\"UploadType\":2,\"BaseRequest\":{{\"Uin\":{2},\"Sid\":\"{0}\",\"Skey\":\"{1}\",\"DeviceID\":\"" + RandomDeviceID
                     + "\"}},\"ClientMediaId\":{3},\"TotalLen\":{4},\"StartPos\":{5},\"DataLen\":{6},\"MediaType\":4,\"FromUserName\":\"" + from
                     + "\",\"ToUserName\":\"" + to
                     + "\",\"FileMd5\":\"" + fileMd5
                     + "\"}}";
                 var uploadmediarequest = string.Format(requestFormat,
                     sidCookie.Value,
-                    TqyNrQrmes,
+                    this.skey,
                     uinCookie.Value,
                     sChN3JZy1f(),
                     fileInfo.Length.ToString(),
@@ -166,22 +166,22 @@ namespace WCClient.Code.WeiXin.Services
                 int chunkSize = 524288;
                 if (fileInfo.Length <= chunkSize)
                 {
-                    iM1N1vNJHC.SetFieldValue("message", "");
-                    iM1N1vNJHC.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
-                    iM1N1vNJHC.SetFieldValue("name", fileInfo.Name);
-                    iM1N1vNJHC.SetFieldValue("type", FileHelper.GetMimeType(filename));
-                    iM1N1vNJHC.SetFieldValue("size", fileInfo.Length.ToString());
-                    iM1N1vNJHC.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
-                    iM1N1vNJHC.SetFieldValue("uploadmediarequest", uploadmediarequest);
-                    iM1N1vNJHC.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
-                    iM1N1vNJHC.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(HiIN75K4n7));
+                    this.http.SetFieldValue("message", "");
+                    this.http.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
+                    this.http.SetFieldValue("name", fileInfo.Name);
+                    this.http.SetFieldValue("type", FileHelper.GetMimeType(filename));
+                    this.http.SetFieldValue("size", fileInfo.Length.ToString());
+                    this.http.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
+                    this.http.SetFieldValue("uploadmediarequest", uploadmediarequest);
+                    this.http.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
+                    this.http.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(this.pass_ticket));
 
                     #region post
-                    if (!iM1N1vNJHC.SetFieldFile("filename", filename))
+                    if (!this.http.SetFieldFile("filename", filename))
                     {
                         return null;
                     }
-                    resp = iM1N1vNJHC.HttpPostForm(webwxuploadmedia_url);
+                    resp = this.http.HttpPostForm(webwxuploadmedia_url);
                     #endregion
                 }
                 else
@@ -189,28 +189,28 @@ namespace WCClient.Code.WeiXin.Services
                     int chunks = FileHelper.GetChunkCount(filename, chunkSize);
                     for (var i = 0; i < chunks; i++)
                     {
-                        iM1N1vNJHC.SetFieldValue("message", "");
-                        iM1N1vNJHC.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
-                        iM1N1vNJHC.SetFieldValue("name", fileInfo.Name);
-                        iM1N1vNJHC.SetFieldValue("type", FileHelper.GetMimeType(filename));
-                        iM1N1vNJHC.SetFieldValue("size", fileInfo.Length.ToString());
-                        iM1N1vNJHC.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
+                        this.http.SetFieldValue("message", "");
+                        this.http.SetFieldValue("id", "WU_FILE_" + DateTime.Now.Second.ToString());
+                        this.http.SetFieldValue("name", fileInfo.Name);
+                        this.http.SetFieldValue("type", FileHelper.GetMimeType(filename));
+                        this.http.SetFieldValue("size", fileInfo.Length.ToString());
+                        this.http.SetFieldValue("mediatype", GetMediaType(fileInfo.Extension));
                         // The same uploadmediarequest is reused for every chunk, with StartPos 0
                         // and DataLen equal to the full length. Only the chunk and chunks fields
                         // tell the parts apart.
-                        iM1N1vNJHC.SetFieldValue("uploadmediarequest", uploadmediarequest);
-                        iM1N1vNJHC.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
-                        iM1N1vNJHC.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(HiIN75K4n7));
-                        iM1N1vNJHC.SetFieldValue("chunks", chunks.ToString());
-                        iM1N1vNJHC.SetFieldValue("chunk", i.ToString());
+                        this.http.SetFieldValue("uploadmediarequest", uploadmediarequest);
+                        this.http.SetFieldValue("webwx_data_ticket", ticketCookie.Value);
+                        this.http.SetFieldValue("pass_ticket", HttpUtility.UrlEncode(this.pass_ticket));
+                        this.http.SetFieldValue("chunks", chunks.ToString());
+                        this.http.SetFieldValue("chunk", i.ToString());
 
-                        if (!iM1N1vNJHC.SetFieldFile("filename", fileInfo.Name, FileHelper.ReadChunk(filename, chunkSize, i)))
+                        if (!this.http.SetFieldFile("filename", fileInfo.Name, FileHelper.ReadChunk(filename, chunkSize, i)))
                         {
                             return null;
                         }
                         // resp is overwritten on each pass, so only the last chunk's response is
                         // parsed and returned.
-                        resp = iM1N1vNJHC.HttpPostForm(webwxuploadmedia_url);
+                        resp = this.http.HttpPostForm(webwxuploadmedia_url);
                     }
                 }
                 return JValue.Parse(resp) as JObject;

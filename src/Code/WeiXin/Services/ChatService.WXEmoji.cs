@@ -6,13 +6,8 @@ using Newtonsoft.Json.Linq;
 using System.Threading;
 using WCClient.Code;
 using WCClient.Code.WeiXin;
-using WCClient.Code.Database;
-using WCClient.Code.Extentions;
-using WCClient.Code.Operation;
-using WCClient.Code.WeiXin.Models.Messages;
 using WCClient.Code.Net;
 using System.Security.Cryptography;
-using WCClient.Code.WeiXin.Managers;
 
 namespace WCClient.Code.WeiXin.Services
 {

@@ -10,6 +10,7 @@ using System.Data.SQLite;
 using System.Data;
 using System.Text;
 using Newtonsoft.Json;
+using WCClient.Code.Common;
 
 namespace WCClient.Code.WeiXin.Services
 {
@@ -64,7 +65,7 @@ namespace WCClient.Code.WeiXin.Services
                 // same value until a restore replaces it.
                 if (string.IsNullOrEmpty(deviceid))
                 {
-                    deviceid = "e" + new Random().NextDouble().ToString("x").Substring(2, 15);
+                    deviceid = "e" + new Random().NextDouble().ToString("F15").Substring(2, 15);
                 }
                 r1 = deviceid;
                 return r1;
@@ -127,7 +128,7 @@ namespace WCClient.Code.WeiXin.Services
             }
             catch (Exception ex)
             {
-                Logger.DoLog("WDGkc54SyMBNSrFRm2La Failed! \r\n" + ex.ToString());
+                LogHelper.Log("WDGkc54SyMBNSrFRm2La Failed! \r\n" + ex.ToString());
             }
             return r;
         }
@@ -169,7 +170,7 @@ namespace WCClient.Code.WeiXin.Services
             }
             catch (Exception ex)
             {
-                Logger.DoLog("IpBMx6MJVfiFXXcm8Djc Failed! \r\n" + ex.ToString());
+                LogHelper.Log("IpBMx6MJVfiFXXcm8Djc Failed! \r\n" + ex.ToString());
             }
             return r;
         }
@@ -204,7 +205,7 @@ namespace WCClient.Code.WeiXin.Services
             }
             catch (Exception ex)
             {
-                Logger.DoLog("IpBMx6MJVfiFXXcm8Djc Failed! \r\n" + ex.ToString());
+                LogHelper.Log("IpBMx6MJVfiFXXcm8Djc Failed! \r\n" + ex.ToString());
             }
             return r;
         }
@@ -264,7 +265,7 @@ namespace WCClient.Code.WeiXin.Services
             }
             catch (Exception ex)
             {
-                Logger.DoLog("bpDKzInoVb11r5OhOLSu Failed! \r\n" + ex.ToString());
+                LogHelper.Log("bpDKzInoVb11r5OhOLSu Failed! \r\n" + ex.ToString());
                 r = null;
             }
             return r;

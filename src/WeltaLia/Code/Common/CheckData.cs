@@ -6,9 +6,8 @@ using System.Security.Cryptography;
 using System.Drawing.Imaging;
 using Newtonsoft.Json;
 using System.Management;
-using WeltaLia.Code.Manage;
 
-namespace WeltaLia.Code.Common
+namespace WCClient.Code.Common
 {
     //判断一些常用设置的类
     public partial class CheckData

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using WeltaLia.Code.Common;
 using WeltaLia.Code.DBOpts;
 using WeltaLia.Code.Models.DBTables;
-using WeltaLia.Code.ServiceImp;
 using WeltaLia.Code.Service.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Security.Cryptography;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WeltaLia.Code.Common;
-using WeltaLia.Code.DataBaseExpand;
 using Chromium;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

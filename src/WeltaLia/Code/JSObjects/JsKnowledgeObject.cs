@@ -8,10 +8,7 @@ using WeltaLia.Code.Models;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using System.Windows.Forms;
-using WeltaLia.Code.JSObjects.WinObjects;
 using Newtonsoft.Json.Linq;
-using WeltaLia.Code.JSObjects.WinObjects.Copys;
-using WeltaLia.Code.JSObjects.WinObjects.Exports;
 
 namespace WeltaLia.Code.JSObjects
 {

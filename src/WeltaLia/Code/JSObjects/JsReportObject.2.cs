@@ -4,7 +4,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using WeltaLia.Controls;
 
 namespace WeltaLia.Code.JSObjects
 {

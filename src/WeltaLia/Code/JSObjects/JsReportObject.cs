@@ -8,17 +8,11 @@ using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Net.HtmlUI;
-using WeltaLia.Code.Caching;
 using WeltaLia.Code.Common;
-using WeltaLia.Code.Data;
-using WeltaLia.Code.Data.History;
 using WeltaLia.Code.Models;
-using WeltaLia.Code.Utility;
-using WeltaLia.Public;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Drawing.Imaging;
-using WeltaLia.Code.Services;
 using System.Resources;
 
 

@@ -10,22 +10,17 @@ namespace WeltaLia.Code.JSObjects
     using System.Data.SQLite;  
     using System.Net.NetworkInformation;
     using NPOI.XSSF.UserModel; 
-    using WeltaLia.Code.JS;
     using Newtonsoft.Json.Linq;
     using System.Windows.Forms;
     using Chromium.WebBrowser; 
-    using Chromium.Event.JS;
     using Chromium.Remote.Event;
-    using RemoteConnectSDK;
-    using RemoteConnectSDK.Event;
     using System.Web;
     using ICSharpCode.SharpZipLib.Zip;
     using System.Security.Cryptography;
-    using ICSharpCode.SharpZipLib.Checksums;
+    using ICSharpCode.SharpZipLib.Checksum;
     using Chromium.Remote;
-    using RemoteConnectSDK.caldeto;
     using System.Linq.Expressions;
-    using WeltaLia.Code.JS.Sqlite;
+    using StringTable = ResourceLookup.StringTable;
 
     #endregion
     public partial class JsWebPluginObject : Chromium.WebBrowser.JSObject

@@ -7,11 +7,7 @@ using Chromium.Remote.Event;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
-using WeltaLia.Misc;
 using WeltaLia.Forms;
-using WeltaLia.Code.Misc;
-using WeltaLia.Code.Data;
-using WeltaLia.Code.Service;
 
 
 namespace WeltaLia.Code.JSObjects

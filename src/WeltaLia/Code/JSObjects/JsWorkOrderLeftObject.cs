@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DalmeRia.Code.Config;
 using Newtonsoft.Json.Linq;
 using Chromium.WebBrowser;
 using Chromium.Remote;
 using WeltaLia.Code.Common;
 using Chromium;
 using Newtonsoft.Json;
-using WeltaLia.Controls;
 using Chromium.Remote.Event;
 using System.Windows.Forms;
 namespace WeltaLia.Code.JSObjects

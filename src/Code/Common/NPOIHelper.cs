@@ -7,7 +7,7 @@ using NPOI.XSSF.UserModel;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace WeltaLia.Code.Common
+namespace WCClient.Code.Common
 {
     /// <summary>
     /// Static helpers that move data between DataTables, DataSets or object lists and .xls/.xlsx

@@ -1,8 +1,7 @@
 using Newtonsoft.Json.Converters;
 using System;
-using WeltaLia.Properties;
 
-namespace WeltaLia.Code
+namespace WCClient.Code
 {
     public class Consts
     {

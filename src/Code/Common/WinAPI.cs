@@ -1,0 +1,103 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace WCClient.Code.Common
+{
+    /// <summary>
+    /// Windows API。非Windows系统(无user32)上改用本程序窗口实现：查找/激活本程序的窗体，闪烁与热键不做处理
+    /// </summary>
+    public static class WinAPI
+    {
+        /// <summary>
+        /// 开发者工具热键(F12)的消息与编号
+        /// </summary>
+        public const int DevToolsMessage = 0x0312;
+        public const int DevToolsKey = 0x7A;
+
+        private static readonly bool native = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        [DllImport("user32.dll", EntryPoint = "FindWindow", CharSet = CharSet.Unicode)]
+        private static extern int NativeFindWindow(string lpClassName, string lpWindowName);
+        [DllImport("user32.dll", EntryPoint = "FlashWindow")]
+        private static extern bool NativeFlashWindow(IntPtr hWnd, bool bInvert);
+        [DllImport("user32.dll", EntryPoint = "GetActiveWindow")]
+        private static extern IntPtr NativeGetActiveWindow();
+        [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
+        private static extern bool NativeSetForegroundWindow(IntPtr hWnd);
+        [DllImport("user32.dll", EntryPoint = "RegisterHotKey")]
+        private static extern bool NativeRegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
+
+        /// <summary>
+        /// 按窗口标题查找窗口，返回窗口句柄，找不到返回0
+        /// </summary>
+        public static int FindWindow(string className, string windowName)
+        {
+            if (native)
+            {
+                return NativeFindWindow(className, windowName);
+            }
+            foreach (Form form in Application.OpenForms)
+            {
+                if (string.Compare(form.Text, windowName) == 0)
+                {
+                    return form.Handle.ToInt32();
+                }
+            }
+            return 0;
+        }
+
+        public static void FlashWindow(IntPtr hWnd, bool invert)
+        {
+            if (native)
+            {
+                NativeFlashWindow(hWnd, invert);
+            }
+        }
+
+        public static IntPtr GetActiveWindow()
+        {
+            if (native)
+            {
+                return NativeGetActiveWindow();
+            }
+            Form form = Form.ActiveForm;
+            return form == null ? IntPtr.Zero : form.Handle;
+        }
+
+        public static void SetForegroundWindow(int hWnd)
+        {
+            SetForegroundWindow(new IntPtr(hWnd));
+        }
+
+        public static void SetForegroundWindow(IntPtr hWnd)
+        {
+            if (native)
+            {
+                NativeSetForegroundWindow(hWnd);
+                return;
+            }
+            Form form = Control.FromHandle(hWnd) as Form;
+            if (form != null)
+            {
+                form.Activate();
+            }
+        }
+
+        public static bool IntPtrEqualInt(IntPtr a, IntPtr b)
+        {
+            return a.ToInt64() == b.ToInt64();
+        }
+
+        /// <summary>
+        /// 注册开发者工具热键(F12)，按下时窗体收到 DevToolsMessage 消息
+        /// </summary>
+        public static void RegisterDevToolsHotKey(Form form)
+        {
+            if (native)
+            {
+                NativeRegisterHotKey(form.Handle, DevToolsKey, 0, (uint)Keys.F12);
+            }
+        }
+    }
+}

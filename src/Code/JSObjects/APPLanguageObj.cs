@@ -1,0 +1,13 @@
+namespace WCClient.Code.JSObjects
+{
+    /// <summary>
+    /// 文字取值：只转到隐藏字符串表(返回按编号的中性标记，不含原文)
+    /// </summary>
+    internal static class APPLanguageObj
+    {
+        public static string GetName(int id)
+        {
+            return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id);
+        }
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace WCClient.Code.WeiXin.Services
+{
+    /// <summary>
+    /// 微信网页接口的HTTP访问（保存会话Cookie）
+    /// </summary>
+    public class HttpService
+    {
+        /// <summary>
+        /// 微信网页接口的主机地址；所有由它拼出的接口地址都从这里取主机部分
+        /// </summary>
+        public static string sync_host = "https://wx.qq.com";
+
+        /// <summary>
+        /// 微信网页接口的文件上传主机地址
+        /// </summary>
+        public static string fileup_host = "https://file.wx.qq.com";
+
+        /// <summary>
+        /// 微信网页扫码登录的主机地址
+        /// </summary>
+        public static string login_host = "https://login.wx.qq.com";
+
+        /// <summary>
+        /// 微信网页消息检查的主机地址
+        /// </summary>
+        public static string push_host = "https://webpush.wx.qq.com";
+
+        public static string icon_url
+        {
+            get { return sync_host + "/cgi-bin/mmwebwx-bin/webwxgeticon"; }
+        }
+
+        public static string headimg_url
+        {
+            get { return sync_host + "/cgi-bin/mmwebwx-bin/webwxgetheadimg"; }
+        }
+
+        private Dictionary<string, Cookie> _cookies = new Dictionary<string, Cookie>();
+
+        public CookieContainer CookiesContainer { get; set; }
+
+        public HttpService()
+        {
+            CookiesContainer = new CookieContainer();
+        }
+
+        /// <summary>
+        /// 按名称取得会话Cookie，没有时返回null
+        /// </summary>
+        public Cookie GetCookie(string name)
+        {
+            lock (_cookies)
+            {
+                Cookie cookie;
+                if (_cookies.TryGetValue(name, out cookie))
+                {
+                    return cookie;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// 把已收到的Cookie放回Cookie容器
+        /// </summary>
+        public void StoreCookies()
+        {
+            lock (_cookies)
+            {
+                foreach (Cookie cookie in _cookies.Values)
+                {
+                    CookiesContainer.Add(cookie);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 丢掉已过期的Cookie
+        /// </summary>
+        public void ReFreshCookie()
+        {
+            lock (_cookies)
+            {
+                List<string> expired = new List<string>();
+                foreach (KeyValuePair<string, Cookie> pair in _cookies)
+                {
+                    if (pair.Value.Expired)
+                    {
+                        expired.Add(pair.Key);
+                    }
+                }
+                foreach (string name in expired)
+                {
+                    _cookies.Remove(name);
+                }
+            }
+        }
+
+        public object GetResponse(string url)
+        {
+            return GetBytes(url);
+        }
+
+        public string GetHTTPString(string url)
+        {
+            return Encoding.UTF8.GetString(GetBytes(url));
+        }
+
+        public byte[] GetBytes(string url)
+        {
+            return Request(url, null, null, 0);
+        }
+
+        public string SendGetRequest(string url)
+        {
+            return Encoding.UTF8.GetString(Request(url, null, null, 0));
+        }
+
+        public object SendGETRequest(string url)
+        {
+            return Request(url, null, null, 0);
+        }
+
+        public object SendGETRequest(string url, int timeout)
+        {
+            return Encoding.UTF8.GetString(Request(url, null, null, timeout));
+        }
+
+        /// <summary>
+        /// 下载到文件；给出长度时，收到的字节数不足即失败
+        /// </summary>
+        public bool SendVideoRequest(string url, int length, string filename)
+        {
+            byte[] data = Request(url, null, null, 0);
+            if (length > 0 && data.Length < length)
+            {
+                return false;
+            }
+            File.WriteAllBytes(filename, data);
+            return true;
+        }
+
+        public string SendPostRequest(string url, string body)
+        {
+            return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(body), "application/x-www-form-urlencoded", 0));
+        }
+
+        public string SendPostRequest1(string url, string body)
+        {
+            return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(body), "application/json;charset=UTF-8", 0));
+        }
+
+        public string Post(string url, string data)
+        {
+            return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(data), "application/json;charset=UTF-8", 0));
+        }
+
+        public string PostOneGB(string url, string data, bool form)
+        {
+            return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(data), form ? "application/x-www-form-urlencoded" : "application/json;charset=UTF-8", 0));
+        }
+
+        private byte[] Request(string url, byte[] body, string contentType, int timeout)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.CookieContainer = CookiesContainer;
+            if (timeout > 0)
+            {
+                request.Timeout = timeout;
+            }
+            if (body != null)
+            {
+                request.Method = "POST";
+                request.ContentType = contentType;
+                request.ContentLength = body.Length;
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(body, 0, body.Length);
+                }
+            }
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream stream = response.GetResponseStream())
+            using (MemoryStream ms = new MemoryStream())
+            {
+                lock (_cookies)
+                {
+                    foreach (Cookie cookie in response.Cookies)
+                    {
+                        _cookies[cookie.Name] = cookie;
+                    }
+                }
+                stream.CopyTo(ms);
+                return ms.ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace RI9rMYFyoMH56L87Bi
+{
+    /// <summary>
+    /// 隐藏文字取值类的替身：每个成员返回其自身名称作为中性标记，不含原文
+    /// </summary>
+    internal static class fNwy4QbERupawDiy8X
+    {
+        public static string KQ99xkYdCa()
+        {
+            return "KQ99xkYdCa";
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Reflection;
+
+namespace WCClient
+{
+    /// <summary>
+    /// 资源入口：代码中以 Resources.X 使用的资源即 Properties.Resources 的资源；
+    /// SchemeHelper 提供页面(Scheme)资源所在的程序集
+    /// </summary>
+    internal class Resources : WCClient.Properties.Resources
+    {
+        internal static class SchemeHelper
+        {
+            /// <summary>
+            /// 页面资源所在的程序集(页面资源随主程序集)
+            /// </summary>
+            public static Assembly GetSchemeAssembley()
+            {
+                return typeof(SchemeHelper).Assembly;
+            }
+        }
+    }
+}

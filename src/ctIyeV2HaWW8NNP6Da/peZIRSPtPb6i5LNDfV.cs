@@ -1,0 +1,13 @@
+namespace ctIyeV2HaWW8NNP6Da
+{
+    /// <summary>
+    /// 隐藏文字取值类的替身：每个成员返回其自身名称作为中性标记，不含原文
+    /// </summary>
+    internal static class peZIRSPtPb6i5LNDfV
+    {
+        public static string pSrJyfVIQ0()
+        {
+            return "pSrJyfVIQ0";
+        }
+    }
+}

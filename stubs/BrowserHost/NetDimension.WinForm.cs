@@ -1,0 +1,9 @@
+// Stand-in for the form library's namespace NetDimension.WinForm (styled dialog form).
+using System.Windows.Forms;
+
+namespace NetDimension.WinForm
+{
+    public class ModernUIForm : Form
+    {
+    }
+}

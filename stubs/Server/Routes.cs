@@ -1,0 +1,196 @@
+// Stand-in for the web server WCClient talks to: which handler answers a path or an "_act", and in which envelope
+// the calling client code reads the answer. File:line names the client call each entry answers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ServerStandIn
+{
+    /// <summary>What a handler does with the rows of a family (see StandInServer.Handlers).</summary>
+    public enum Op
+    {
+        Dispatch, Login, Logout, Status, Heartbeat,
+        List, Get, Add, Update, Remove,
+        Accept, Refuse, Transfer, Close,
+        Upload, ChunkUpload, Download, State, Count, ReplySync,
+        TestAdd, TestList
+    }
+
+    /// <summary>The answer's outer shape, as the callers read it.</summary>
+    public enum Style
+    {
+        /// <summary>{error, success, code, msg, message, data[, rows, total]}: dispatch, login, and calls that test success = true.</summary>
+        Std,
+        /// <summary>{error, message, rows}: the clent_sync calls.</summary>
+        Rows,
+        /// <summary>{exception, message, returnvalue}: the .svc syncs.</summary>
+        Svc,
+        /// <summary>{status, success, msg, data} where a true flag means "refused": the pieces that read it so.</summary>
+        Flag,
+        /// <summary>{Success, Msg, Data}, Success true meaning "refused" (wcfront/GetTransfer.ashx).</summary>
+        FlagCap,
+        /// <summary>{ok, message, data}: the NEditor session calls.</summary>
+        Ok,
+        /// <summary>{type:"result", code, result}: Server/Old/server.aspx.</summary>
+        Result,
+        /// <summary>{iserror, msg, data}: /mobile/*.</summary>
+        IsError,
+        /// <summary>{Success, ReturnStr}: each chunk of RequestCommon.HttpChunkSendFile.</summary>
+        Chunk,
+        /// <summary>The data itself (a page callback's argument, a .json file, a file's bytes).</summary>
+        Raw
+    }
+
+    public class Route
+    {
+        public string Key;
+        public string Family;
+        /// <summary>Set where the path alone says what to do (its "_act" is a placeholder, a charset or a hidden name).</summary>
+        public Op? Op;
+        public Style Style;
+        /// <summary>Answer as Base64 of the GZip of the UTF-8 JSON, read by GZipUtil.DecompressString.</summary>
+        public bool Gzip;
+
+        public Route(string key, string family, Op? op, Style style = Style.Std, bool gzip = false)
+        {
+            Key = key;
+            Family = family;
+            Op = op;
+            Style = style;
+            Gzip = gzip;
+        }
+    }
+
+    public partial class StandInServer
+    {
+        /// <summary>Paths (as Call.KeyOf gives them) the client code names. A path not listed is stored and listed
+        /// under its last segment's name in the Std envelope.</summary>
+        public static readonly Route[] Routes =
+        {
+            // sign-in
+            new Route("/ds/get", "dispatch", Op.Dispatch),                                  // Forms/frmLogin.cs:248
+            new Route("/ds/gettest", "dispatch", Op.Dispatch),                              // Forms/frmLogin.cs:251
+            new Route("/api/login", "login", Op.Login, Style.Std, true),                    // Forms/frmLogin.cs:350
+            // operator status, logout, heartbeat
+            new Route("/getclientlanip", "status", Op.Status, Style.Flag),                  // Forms/frmMain.26.cs:32
+            new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.11.2.cs:80
+            new Route("/visitorapi", "status", null),                                       // Forms/frmMain.2.3.cs:44 (StatusPush), 23.cs:47 (BlockPush)
+            new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
+            new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.8.5.cs:332
+            new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.11.4.cs:44 (initmonitor)
+            // sync
+            new Route("/monitor/clent_sync/c_sync_msgs.ashx", "message", null, Style.Rows, true),        // Code/SynchCommonData.2.cs:41,77,110
+            new Route("/monitor/clent_sync/c_sync_workorder.ashx", "workorder", null, Style.Rows, true), // Code/SynchCommonData.2.cs:212
+            new Route("/monitor/clent_sync/c_sync_stateall.ashx", "status", null, Style.Rows),           // Code/SynchCommonData.2.cs:304,357
+            new Route("/clent_sync/getcloudtask.ashx", "task", null, Style.Rows),                        // Code/SynchCommonData.2.cs:254 (MPHost)
+            new Route("/dictionaryservice.svc/dictionarysynch", "dictionary", Op.List, Style.Svc),       // Code/SynchCommonData.cs:145
+            new Route("/replyservice.svc/synchreply", "reply", Op.ReplySync, Style.Svc),                 // Code/SynchCommonData.cs:265,284
+            new Route("/t/liveobject", "liveobject", Op.List, Style.Raw),                                // Forms/frmMain.13.4.cs:63,137
+            // sessions
+            new Route("/api/account/operatormsg", "session", null, Style.Flag),             // Forms/frmMain.Summary.cs:51,87 (InvokeService, LoadSessions)
+            new Route("/wcfront/gettransfer.ashx", "session", null, Style.FlagCap),         // Forms/frmMain.16.4.cs:24,87,123
+            new Route("/neditor/wcoperatesession.ashx", "join", Op.Add, Style.Ok),          // Forms/frmMain.16.cs:111,244,289
+            new Route("/neditor/wccoop.ashx", "join", Op.Add, Style.Ok),                    // Forms/frmMain.16.cs:111,148
+            new Route("/server/old/server.aspx", "session", Op.Get, Style.Result),          // Forms/frmMain_Deal.cs:55-372
+            new Route("/mobile/evaluate", "evaluate", null, Style.IsError),                 // Forms/frmMain.Callback.cs:39,87
+            new Route("/request", "session", null),                                         // Forms/frmMain.Function.cs:36,77 (end sessions)
+            // sending and files
+            new Route("/split.ashx", "message", Op.Add, Style.Flag),                        // Forms/frmMain.send.cs:70,168
+            new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.26.cs:115
+            new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.21.3.cs:71-80
+            new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.21.3.cs:108
+            new Route("/api/uploadfile2", "file", null),                                    // Forms/frmMain.20.5.cs:72-88
+            new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.7.cs:106 (file URLs answered here)
+            new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.7.cs:109
+            new Route("/download.php", "file", Op.Download, Style.Raw),                     // Code/JSObjects/JsMainDialogueObject.7.cs:109 (Config.DownloadURL)
+            // used by tests and runs only
+            new Route("/_test/offer", "session", Op.TestAdd),
+            new Route("/_test/message", "message", Op.TestAdd),
+            new Route("/_test/add", null, Op.TestAdd),
+            new Route("/_test/list", null, Op.TestList),
+        };
+
+        /// <summary>"_act" names the client sends, with what they do and to which family. An act not listed is read
+        /// by its first word (ActVerbs) and the rest as the family; failing that the route decides.</summary>
+        public static readonly Dictionary<string, KeyValuePair<Op, string>> Acts = new Dictionary<string, KeyValuePair<Op, string>>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "get_sessions", A(Op.List, "message") },          // Code/SynchCommonData.2.cs:41 SynchMsgs: List<MessageItem>
+            { "get_tracks", A(Op.List, "track") },              // Code/SynchCommonData.2.cs:77
+            { "get_session", A(Op.Get, "session") },            // Code/SynchCommonData.2.cs:110: one DummySessionItem
+            { "get_workorders", A(Op.List, "workorder") },      // Code/SynchCommonData.2.cs:212
+            { "get_task", A(Op.List, "task") },                 // Code/SynchCommonData.2.cs:254
+            { "get_stateall", A(Op.State, "status") },          // Code/SynchCommonData.2.cs:304
+            { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.2.cs:357
+            { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.11.4.cs:44
+            { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.26.cs:32
+            { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.2.3.cs:44
+            { "账号退出", A(Op.Logout, "logout") },              // Forms/frmMain.26.cs:166
+            { "发送消息", A(Op.Add, "message") },                // Forms/frmMain.26.cs:115
+            { "LoadSessions", A(Op.List, "session") },          // Forms/frmMain.Summary.cs:87
+            { "InvokeService", A(Op.Transfer, "session") },     // Forms/frmMain.Summary.cs:51 (VisitorID, TargetOperatorID, Remark)
+            { "AcceptTransfer", A(Op.Accept, "session") },      // Forms/frmMain.16.4.cs:123
+            { "RejectTransfer", A(Op.Refuse, "session") },      // Forms/frmMain.16.4.cs:87
+            { "ConfirmTransfer", A(Op.Transfer, "session") },   // Forms/frmMain.16.4.cs:24
+            { "/file/upload", A(Op.Upload, "file") },           // Forms/frmMain.21.3.cs:78
+            { "/image/chunkupload", A(Op.Upload, "file") },     // Forms/frmMain.21.3.cs:71,73 (one request)
+            { "/file/chunkupload", A(Op.ChunkUpload, "file") }, // Forms/frmMain.21.3.cs:76 via RequestCommon.HttpChunkSendFile
+            { "file", A(Op.ChunkUpload, "file") },              // Forms/frmMain.20.5.cs:72,76 (one request), 84 (HttpChunkSendFile)
+            { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.21.3.cs:108
+            { "/mobile/evaluate", A(Op.Add, "evaluate") },      // Forms/frmMain.Callback.cs:39
+            { "/mobile/block", A(Op.Add, "block") },            // Forms/frmMain.Callback.cs:87
+            { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.20.4.cs:80
+            { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.20.4.cs:39
+            { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.23.cs:47
+            { "请求", A(Op.Close, "session") },                  // Forms/frmMain.Function.cs:77 EndSessionRequest
+            { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
+        };
+
+        /// <summary>First word of an act not listed above (LoadSessions, get_x, AcceptChat, del_y ...).</summary>
+        public static readonly Dictionary<string, Op> ActVerbs = new Dictionary<string, Op>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "get", Op.List }, { "list", Op.List }, { "load", Op.List }, { "query", Op.List }, { "search", Op.List },
+            { "sync", Op.List }, { "synch", Op.List }, { "find", Op.List }, { "select", Op.List }, { "fetch", Op.List },
+            { "add", Op.Add }, { "save", Op.Add }, { "send", Op.Add }, { "create", Op.Add }, { "insert", Op.Add },
+            { "submit", Op.Add }, { "post", Op.Add }, { "push", Op.Add },
+            { "update", Op.Update }, { "edit", Op.Update }, { "set", Op.Update }, { "modify", Op.Update }, { "change", Op.Update },
+            { "del", Op.Remove }, { "delete", Op.Remove }, { "remove", Op.Remove }, { "cancel", Op.Remove },
+            { "accept", Op.Accept }, { "refuse", Op.Refuse }, { "reject", Op.Refuse },
+            { "close", Op.Close }, { "end", Op.Close }, { "transfer", Op.Transfer },
+        };
+
+        private static KeyValuePair<Op, string> A(Op op, string family) => new KeyValuePair<Op, string>(op, family);
+
+        /// <summary>The longest route whose key is the path or a leading part of it; else one made from the path.</summary>
+        public static Route FindRoute(string pathKey)
+        {
+            var route = Routes.Where(r => pathKey == r.Key || pathKey.StartsWith(r.Key + "/"))
+                              .OrderByDescending(r => r.Key.Length).FirstOrDefault();
+            if (route != null)
+                return route;
+            string last = pathKey.Substring(pathKey.LastIndexOf('/') + 1);
+            int dot = last.IndexOf('.');
+            return new Route(pathKey, dot > 0 ? last.Substring(0, dot) : (last.Length > 0 ? last : "root"), null);
+        }
+
+        /// <summary>Splits an act into words ("LoadSessions" -> load, sessions; "get_state_lm" -> get, state, lm).</summary>
+        public static bool TryReadAct(string act, out Op op, out string family)
+        {
+            op = Op.List;
+            family = null;
+            var words = System.Text.RegularExpressions.Regex.Matches(act ?? "", "[A-Z]?[a-z]+|[A-Z]+(?![a-z])|\\d+")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Value.ToLowerInvariant()).ToList();
+            if (words.Count == 0 || !ActVerbs.TryGetValue(words[0], out op))
+                return false;
+            if (op == Op.Accept || op == Op.Refuse || op == Op.Close || op == Op.Transfer)
+            {
+                family = "session";
+                return true;
+            }
+            string rest = string.Concat(words.Skip(1));
+            if (rest.Length > 3 && rest.EndsWith("s"))
+                rest = rest.Substring(0, rest.Length - 1);
+            family = rest.Length > 0 ? rest : null;
+            return true;
+        }
+    }
+}
