@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Converters;
 using System;
+using S = ResourceLookup.StringTable;
 
 namespace WCClient.Code
 {

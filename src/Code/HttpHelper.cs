@@ -120,27 +120,13 @@ namespace WCClient.Code
         {
             try
             {
-                using (Stream stream = GetUrlStream(url))
+                using (StreamReader reader = GetUrlStream(url))
                 {
-                    if (stream == null)
+                    if (reader == null)
                     {
                         return string.Empty;
                     }
-                    Encoding encoding = Encoding.UTF8;
-                    if (!string.IsNullOrEmpty(WebResponse.CharacterSet))
-                    {
-                        try
-                        {
-                            encoding = Encoding.GetEncoding(WebResponse.CharacterSet);
-                        }
-                        catch (ArgumentException)
-                        {
-                        }
-                    }
-                    using (StreamReader reader = new StreamReader(stream, encoding))
-                    {
-                        return reader.ReadToEnd();
-                    }
+                    return reader.ReadToEnd();
                 }
             }
             catch (Exception ex)
@@ -152,13 +138,39 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 请求地址，返回读取响应的 StreamReader(按响应的字符集解码，默认UTF-8)，出错时返回null
+        /// </summary>
+        public StreamReader GetUrlStream(string url)
+        {
+            Stream stream = GetResponseStream(url);
+            if (stream == null)
+            {
+                return null;
+            }
+            Encoding encoding = Encoding.UTF8;
+            string contentType = WebResponse.ContentType ?? string.Empty;
+            int index = contentType.IndexOf("charset=", StringComparison.OrdinalIgnoreCase);
+            if (index != -1)
+            {
+                try
+                {
+                    encoding = Encoding.GetEncoding(contentType.Substring(index + 8).Trim(' ', '"', ';'));
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+            return new StreamReader(stream, encoding);
+        }
+
+        /// <summary>
         /// 下载地址内容到文件
         /// </summary>
         public bool DownloadFile(string url, string fileName)
         {
             try
             {
-                using (Stream stream = GetUrlStream(url))
+                using (Stream stream = GetResponseStream(url))
                 {
                     if (stream == null)
                     {
@@ -179,7 +191,7 @@ namespace WCClient.Code
             }
         }
 
-        private Stream GetUrlStream(string url)
+        private Stream GetResponseStream(string url)
         {
             Error = false;
             ErrorMsg = string.Empty;

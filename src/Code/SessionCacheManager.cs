@@ -87,7 +87,7 @@ namespace WCClient.Code
             {
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
+                    case "SessionItem":
                         // Returning inside try still runs finally, so the read lock is released.
                         if (CacheSession.ChatSession == null || CacheSession.ChatSession.Rows.Count == 0) return model;
                         model = CacheSession.ChatSession.Select(where, orderby).RowsToModel<T>();
@@ -135,8 +135,8 @@ namespace WCClient.Code
                 DataRow row = null;
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
-                        var session = item.ChangeType<DummySessionItem>();
+                    case "SessionItem":
+                        var session = item.ChangeType<SessionItem>();
                         if (session != null)
                         {
                             row = CacheSession.ChatSession.FindByvisitorid(session.visitorid);
@@ -222,7 +222,7 @@ namespace WCClient.Code
         public static T MergeSessionCacheModel<T>(T item, string ignores = null) where T : new()
         {
             // Returns the session's previous values, or default(T) when the session was new, when
-            // T is not DummySessionItem, or when the merge fails. ignores is passed on to
+            // T is not SessionItem, or when the merge fails. ignores is passed on to
             // ModifyModelRow.
             T model = default(T);
             if (item == null) return model;
@@ -231,8 +231,8 @@ namespace WCClient.Code
             {
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
-                        var session = item.ChangeType<DummySessionItem>();
+                    case "SessionItem":
+                        var session = item.ChangeType<SessionItem>();
                         if (session != null)
                         {
                             DataRow row = CacheSession.ChatSession.FindByvisitorid(session.visitorid);
@@ -290,7 +290,7 @@ namespace WCClient.Code
             {
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
+                    case "SessionItem":
                         if (CacheSession.ChatSession == null || CacheSession.ChatSession.Rows.Count == 0) return ticks;
                         ticks = CacheSession.ChatSession.Compute("max(talktime)", where).Check_Long();
                         break;
@@ -362,7 +362,7 @@ namespace WCClient.Code
                 DataRow[] rows;
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
+                    case "SessionItem":
                         columns = CacheSession.ChatSession.Columns;
                         rows = CacheSession.ChatSession.Select(where);
                         if (rows == null || rows.Length == 0) return false;
@@ -450,7 +450,7 @@ namespace WCClient.Code
             {
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
+                    case "SessionItem":
                         if (CacheSession.ChatSession == null || CacheSession.ChatSession.Rows.Count == 0) return lstItems;
                         lstItems = ConvertHelper<T>.RowsToList(CacheSession.ChatSession.Select(where, orderby));
                         break;
@@ -502,9 +502,9 @@ namespace WCClient.Code
                 DataRow[] rows;
                 switch (typeof(T).Name)
                 {
-                    case "DummySessionItem":
+                    case "SessionItem":
                         columns = CacheSession.ChatSession.Columns;
-                        // A null where selects every row, so RemoveCacheModel<DummySessionItem>()
+                        // A null where selects every row, so RemoveCacheModel<SessionItem>()
                         // with no argument deletes every session.
                         rows = CacheSession.ChatSession.Select(where);
                         if (rows == null || rows.Length == 0) return false;

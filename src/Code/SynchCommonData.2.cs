@@ -8,7 +8,6 @@ using WCClient.Code.Data;
 using WCClient.Code.Models;
 using System.Threading;
 using System.Web;
-using WCClient.Resources;
 using System.Runtime.CompilerServices;
 
 namespace WCClient.Code
@@ -65,9 +64,9 @@ namespace WCClient.Code
         /// <param name="maxcount">最多下载记录数</param>
         /// <returns>行为列表</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<TrackItem> SynchTracks(long beginticks, long endticks, int maxcount)
+        public static List<TmpTrackItem> SynchTracks(long beginticks, long endticks, int maxcount)
         {
-            List<TrackItem> result = null;
+            List<TmpTrackItem> result = null;
             Dictionary<string, string> data = new Dictionary<string, string>();
             data.Add("BeginDate", beginticks.ToString());
             data.Add("EndDate", endticks.ToString());
@@ -84,7 +83,7 @@ namespace WCClient.Code
                 }
                 else
                 {
-                    result = JsonConvert.DeserializeObject<List<TrackItem>>(res_json["rows"].ToString());
+                    result = JsonConvert.DeserializeObject<List<TmpTrackItem>>(res_json["rows"].ToString());
                 }
             }
             return result;
@@ -97,9 +96,9 @@ namespace WCClient.Code
         /// <param name="visitorid">访客ID</param>
         /// <returns>会话信息，受会话收集质量评价时间影响存在延时</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static DummySessionItem GetSession(long sessionid, string visitorid = "")
+        public static SessionItem GetSession(long sessionid, string visitorid = "")
         {
-            DummySessionItem result = null;
+            SessionItem result = null;
             string url = Config.ServerURL + "/monitor/clent_sync/c_sync_msgs.ashx?accountid=" + Config.AccountID.ToString() + "&_=" + DateTime.Now.Ticks.ToString();
             Dictionary<string, string> data = new Dictionary<string, string>();
             data.Add("SessionID", sessionid.ToString());
@@ -118,7 +117,7 @@ namespace WCClient.Code
                 }
                 else
                 {
-                    result = JsonConvert.DeserializeObject<DummySessionItem>(res_json["rows"].ToString());
+                    result = JsonConvert.DeserializeObject<SessionItem>(res_json["rows"].ToString());
                 }
             }
             return result;

@@ -74,9 +74,9 @@ namespace WCClient.Code
                 string tabName = typeof(T).Name;
                 switch (tabName)
                 {
-                    case "ChatTrack":
+                    case "TmpTrackItem":
                         // ImportRow copies the row into ChatTrack. A T whose type name is not
-                        // ChatTrack adds nothing but still returns true.
+                        // TmpTrackItem adds nothing but still returns true.
                         _dataCache.ChatTrack.ImportRow(item.ModelToRow());
                         break;
                 }
@@ -146,7 +146,7 @@ namespace WCClient.Code
                 string tabName = typeof(T).Name;
                 switch (tabName)
                 {
-                    case "ChatTrack":
+                    case "TmpTrackItem":
                         var Columns = _dataCache.ChatTrack.Columns;
                         // A null filter matches every row, so the default call updates every
                         // cached track.
@@ -204,7 +204,7 @@ namespace WCClient.Code
                 string tabName = typeof(T).Name;
                 switch (tabName)
                 {
-                    case "ChatTrack":
+                    case "TmpTrackItem":
                         if (_dataCache.ChatTrack == null || _dataCache.ChatTrack.Rows.Count == 0)
                             return maxTicks;
                         // The filter is passed straight to Compute, so MAX runs over the matching
@@ -240,7 +240,7 @@ namespace WCClient.Code
                 string tabName = typeof(T).Name;
                 switch (tabName)
                 {
-                    case "ChatTrack":
+                    case "TmpTrackItem":
                         if (_dataCache.ChatTrack == null || _dataCache.ChatTrack.Rows.Count == 0)
                             return listData;
                         listData = _dataCache.ChatTrack.Select(where, orderby).RowsToList<T>();
@@ -264,15 +264,15 @@ namespace WCClient.Code
         /// <param name="where"></param>
         /// <param name="orderby"></param>
         /// <returns></returns>
-        public static List<Models.TrackItem> GetDisplayTracks(string where, ref long maxticks, string orderby = "ticks ASC")
+        public static List<Models.TmpTrackItem> GetDisplayTracks(string where, ref long maxticks, string orderby = "ticks ASC")
         {
-            List<Models.TrackItem> listData = new List<Models.TrackItem>();
+            List<Models.TmpTrackItem> listData = new List<Models.TmpTrackItem>();
             _SynLock.EnterReadLock();
             try
             {
                 if (_dataCache.ChatTrack == null || _dataCache.ChatTrack.Rows.Count == 0)
                     return listData;
-                listData = _dataCache.ChatTrack.Select(where, orderby).RowsToList<Models.TrackItem>();
+                listData = _dataCache.ChatTrack.Select(where, orderby).RowsToList<Models.TmpTrackItem>();
                 if (listData.Count > 0)
                 {
                     // The last row is the maximum only when the ordering ascends by ticks, as the
@@ -340,7 +340,7 @@ namespace WCClient.Code
                 string tabName = typeof(T).Name;
                 switch (tabName)
                 {
-                    case "ChatTrack":
+                    case "TmpTrackItem":
                         // A null or empty filter selects every row, so the default call removes
                         // all cached tracks.
                         var rows = _dataCache.ChatTrack.Select(where);

@@ -332,8 +332,8 @@ namespace WCClient.Forms
 
                         // The dummy operator, group and role lists must be cached before the role
                         // lookup and the avatar lookup below.
-                        List<DummyOperatorItem> arrDummyList = JsonConvert.DeserializeObject<List<DummyOperatorItem>>(jsonData["data"]["dummyoperators"].ToString());
-                        OperatorCacheManager.AddListToCache<DummyOperatorItem>(arrDummyList);
+                        List<OperatorItem> arrDummyList = JsonConvert.DeserializeObject<List<OperatorItem>>(jsonData["data"]["dummyoperators"].ToString());
+                        OperatorCacheManager.AddListToCache<OperatorItem>(arrDummyList);
                         List<OperatorGroupItem> arrGroupList = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(jsonData["data"]["groups"].ToString());
                         OperatorCacheManager.AddListToCache<OperatorGroupItem>(arrGroupList);
                         List<RoleItem> arrRoleList = JsonConvert.DeserializeObject<List<RoleItem>>(jsonData["data"]["arr_roles"].ToString());

@@ -10,7 +10,6 @@ using WCClient.Code.Common;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Resources;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 

@@ -367,8 +367,8 @@ namespace WCClient.Forms
 
                         // The operator, group and role lists must be cached before the role and
                         // avatar lookups further down, which read from that cache.
-                        List<DummyOperatorItem> dummyOperators = JsonConvert.DeserializeObject<List<DummyOperatorItem>>(info["<39018>"].ToString());
-                        OperatorCacheManager.AddListToCache<DummyOperatorItem>(dummyOperators);
+                        List<OperatorItem> dummyOperators = JsonConvert.DeserializeObject<List<OperatorItem>>(info["<39018>"].ToString());
+                        OperatorCacheManager.AddListToCache<OperatorItem>(dummyOperators);
                         List<OperatorGroupItem> groups = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(info["<22064>"].ToString());
                         OperatorCacheManager.AddListToCache<OperatorGroupItem>(groups);
                         List<RoleItem> roles = JsonConvert.DeserializeObject<List<RoleItem>>(info["<182364>"].ToString());

@@ -292,8 +292,8 @@ namespace WCClient.Forms
 
                         #region 用户权限配置
 
-                        List<DummyOperatorItem> dummyOperators = JsonConvert.DeserializeObject<List<DummyOperatorItem>>(jd[GetStringById(36492)].ToString());
-                        OperatorCacheManager.AddListToCache<DummyOperatorItem>(dummyOperators);
+                        List<OperatorItem> dummyOperators = JsonConvert.DeserializeObject<List<OperatorItem>>(jd[GetStringById(36492)].ToString());
+                        OperatorCacheManager.AddListToCache<OperatorItem>(dummyOperators);
                         List<OperatorGroupItem> groups = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(jd[GetStringById(19868)].ToString());
                         OperatorCacheManager.AddListToCache<OperatorGroupItem>(groups);
                         //角色配置

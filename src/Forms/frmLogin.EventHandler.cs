@@ -181,8 +181,8 @@ namespace WCClient.Forms
 
                     JToken info = resvalue["data"];
 
-                    List<DummyOperatorItem> dummyoperators = JsonConvert.DeserializeObject<List<DummyOperatorItem>>(info["dummyoperators"].ToString());
-                    OperatorCacheManager.AddListToCache<DummyOperatorItem>(dummyoperators);
+                    List<OperatorItem> dummyoperators = JsonConvert.DeserializeObject<List<OperatorItem>>(info["dummyoperators"].ToString());
+                    OperatorCacheManager.AddListToCache<OperatorItem>(dummyoperators);
                     List<OperatorGroupItem> groups = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(info["operatorgroups"].ToString());
                     OperatorCacheManager.AddListToCache<OperatorGroupItem>(groups);
                     List<RoleItem> roles = JsonConvert.DeserializeObject<List<RoleItem>>(info["roles"].ToString());

@@ -386,8 +386,8 @@ namespace WCClient.Forms
                             return;
 
                         var result = obj["data"];
-                        var dummyOperators = JsonConvert.DeserializeObject<List<DummyOperatorItem>>(result["dummyoperators"].ToString());
-                        OperatorCacheManager.AddListToCache<DummyOperatorItem>(dummyOperators);
+                        var dummyOperators = JsonConvert.DeserializeObject<List<OperatorItem>>(result["dummyoperators"].ToString());
+                        OperatorCacheManager.AddListToCache<OperatorItem>(dummyOperators);
                         var groups = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(result["groups"].ToString());
                         OperatorCacheManager.AddListToCache<OperatorGroupItem>(groups);
                         var roles = JsonConvert.DeserializeObject<List<RoleItem>>(result["roles"].ToString());

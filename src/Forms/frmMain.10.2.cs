@@ -29,10 +29,10 @@ namespace WCClient.Forms
                 SessionItem current;
                 if ((data.sessions != null) && (data.sessions.Count > 0))
                 {
-                    DummySessionItem dummy = null;
-                    foreach (DummySessionItem session in data.sessions)
+                    SessionItem dummy = null;
+                    foreach (SessionItem session in data.sessions)
                     {
-                        dummy = SessionCacheManager.MergeSessionCacheModel<DummySessionItem>(session, SessionFields.ISSELF);
+                        dummy = SessionCacheManager.MergeSessionCacheModel<SessionItem>(session, SessionFields.ISSELF);
                         if (!modifysessions.Contains(session.cookieid))
                             modifysessions.Add(session.cookieid);
                         if (dummy != null)
@@ -278,10 +278,10 @@ namespace WCClient.Forms
                                 {
                                     if (current == null)
                                     {
-                                        DummySessionItem newsession = SynchCommonData.GetSession(msg.msgid, msg.cookieid);
+                                        SessionItem newsession = SynchCommonData.GetSession(msg.msgid, msg.cookieid);
                                         if (newsession == null)
                                             continue;
-                                        SessionCacheManager.AddCacheModel<DummySessionItem>(newsession);
+                                        SessionCacheManager.AddCacheModel<SessionItem>(newsession);
                                         current = SessionCacheManager.GetCacheModel<SessionItem>(CacheKeys.ROOT + msg.cookieid + CacheKeys.SESSION, "");
                                         if (current == null)
                                             continue;
@@ -479,9 +479,9 @@ namespace WCClient.Forms
                 }
                 if ((data.tracks != null) && (data.tracks.Count > 0))
                 {
-                    foreach (TrackItem track in data.tracks)
+                    foreach (TmpTrackItem track in data.tracks)
                     {
-                        TrackCacheManager.AddCacheModel<TrackItem>(track);
+                        TrackCacheManager.AddCacheModel<TmpTrackItem>(track);
                         if (!modifytracks.Contains(track.trackid))
                             modifytracks.Add(track.trackid);
                     }

@@ -8,7 +8,6 @@ using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {
@@ -71,7 +70,7 @@ namespace WCClient.Forms
                                 sitem.remind = 1;
                             }
                         }
-                        SessionCacheManager.AddCacheModel<DummySessionItem>(sitem);
+                        SessionCacheManager.AddCacheModel<SessionItem>(sitem);
                     }
                     // Only a full page can have more rows after it. The next request resumes from
                     // the last row's maxmsgtime, and a shorter page ends the loop.
@@ -166,7 +165,7 @@ namespace WCClient.Forms
                 {
                     foreach (var titem in trackscache)
                     {
-                        TrackCacheManager.AddCacheModel<TrackItem>(titem);
+                        TrackCacheManager.AddCacheModel<TmpTrackItem>(titem);
                     }
                     // Same paging rule, with each track's Ticks as the cursor.
                     if (trackscache.Count == limit)
@@ -181,9 +180,9 @@ namespace WCClient.Forms
                 }
                 #endregion
 
-                SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>();
+                SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>();
                 SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>();
-                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>();
+                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>();
                 // The next incremental sync never starts earlier than the configured message and
                 // track marks, even when the cache holds nothing newer.
                 if (SynchData.MTicks < Config.MsgTicks) SynchData.MTicks = Config.MsgTicks;
@@ -201,16 +200,16 @@ namespace WCClient.Forms
                         // ArgumentOutOfRangeException, so an empty result falls back to the login
                         // time first.
                         if (minacctime == DateTime.MinValue) minacctime = minLoginTime;
-                        DummySessionItem ditem = null;
+                        SessionItem ditem = null;
                         int subMin = 0;
                         foreach (var item in recentlist)
                         {
-                            ditem = SessionCacheManager.GetCacheModel<DummySessionItem>("visitorid=" + item.visitorid + " and sessiontype=0");
+                            ditem = SessionCacheManager.GetCacheModel<SessionItem>("visitorid=" + item.visitorid + " and sessiontype=0");
                             // A visitor that already has a cached sessiontype 0 item is skipped,
                             // so no duplicates are added and subMin counts only the new items.
                             if (ditem != null) continue;
                             subMin++;
-                            ditem = new DummySessionItem();
+                            ditem = new SessionItem();
                             ditem.sessiontype = 0;
                             ditem.createtime = minLoginTime;
                             ditem.maxmsgtime = minLoginTime.Ticks;//供下次同步使用
@@ -255,7 +254,7 @@ namespace WCClient.Forms
                             {
                                 ditem.remind = 1;
                             }
-                            SessionCacheManager.AddCacheModel<DummySessionItem>(ditem);
+                            SessionCacheManager.AddCacheModel<SessionItem>(ditem);
                         }
                     }
                 }

@@ -154,9 +154,9 @@ namespace WCClient.Forms
                         break;
                     }
                 }
-                SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>();
+                SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>();
                 SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>();
-                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>();
+                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>();
                 // The watermark never moves back below the configured value, even if the cache
                 // holds older or no rows.
                 if (SynchData.MTicks < Config.MsgTicks)
@@ -174,17 +174,17 @@ namespace WCClient.Forms
                         // from that would throw, so the login time is used instead.
                         if (mintime == mintime0)
                             mintime = STime;
-                        DummySessionItem thiss = null;
+                        SessionItem thiss = null;
                         int ic = 0;
                         foreach (var r in recentsall)
                         {
-                            thiss = SessionCacheManager.GetCacheModel<DummySessionItem>("SSID='" + SqlText(r.SessionID) + "'", "");
+                            thiss = SessionCacheManager.GetCacheModel<SessionItem>("SSID='" + SqlText(r.SessionID) + "'", "");
                             // Sessions already cached keep their data; ic counts only new ones so
                             // the spacing stays contiguous.
                             if (thiss != null)
                                 continue;
                             ic++;
-                            thiss = new DummySessionItem();
+                            thiss = new SessionItem();
                             // Zero marks the row as built locally, apart from synched rows.
                             thiss.IsNeedSynch = 0;
                             thiss.STime = STime;

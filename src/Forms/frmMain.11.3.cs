@@ -44,11 +44,11 @@ namespace WCClient.Forms
 
                     if (data.sessions != null && data.sessions.Count > 0)
                     {
-                        foreach (DummySessionItem sndt in data.sessions)
+                        foreach (SessionItem sndt in data.sessions)
                         {
                             // Every synced session is queued for refresh, whether or not a visitor
                             // reminder follows.
-                            var newmodel = SessionCacheManager.MergeSessionCacheModel<DummySessionItem>(sndt, "isself");
+                            var newmodel = SessionCacheManager.MergeSessionCacheModel<SessionItem>(sndt, "isself");
                             // Contains checks keep each id once per batch, even when the same id
                             // arrives many times.
                             if (!modifysessions.Contains(sndt.ID))
@@ -117,7 +117,7 @@ namespace WCClient.Forms
                                         // either step yields nothing, the message is skipped.
                                         var dummysession = SynchCommonData.GetSession(mdata.ID, mdata.Sessionid);
                                         if (dummysession == null) continue;
-                                        SessionCacheManager.AddCacheModel<DummySessionItem>(dummysession);
+                                        SessionCacheManager.AddCacheModel<SessionItem>(dummysession);
                                         visiens = SessionCacheManager.GetCacheModel<SessionItem>("{{tb}}{\"sessionid\":\"" + mdata.Sessionid + "\"}", "");
                                         if (visiens == null) continue;
                                     }
@@ -569,9 +569,9 @@ namespace WCClient.Forms
 
                     if (data.tracks != null && data.tracks.Count > 0)
                     {
-                        foreach (TrackItem mdata in data.tracks)
+                        foreach (TmpTrackItem mdata in data.tracks)
                         {
-                            TrackCacheManager.AddCacheModel<TrackItem>(mdata);
+                            TrackCacheManager.AddCacheModel<TmpTrackItem>(mdata);
                             if (!modifytracks.Contains(mdata.ID))
                             {
                                 modifytracks.Add(mdata.ID);

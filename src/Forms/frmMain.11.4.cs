@@ -12,7 +12,6 @@ using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Properties;
-using WCClient.Resources;
 using System;
 
 using System.Collections.Concurrent;

@@ -57,7 +57,7 @@ namespace WCClient.Forms
 
                 if (data.sessions != null && data.sessions.Count > 0)
                 {
-                    DummySessionItem dummysession = null;
+                    SessionItem dummysession = null;
 
                     foreach (var session in data.sessions)
                     {
@@ -364,7 +364,7 @@ namespace WCClient.Forms
                 {
                     foreach (var track in data.tracks)
                     {
-                        TrackCacheManager.AddCacheModel<TrackItem>(track);
+                        TrackCacheManager.AddCacheModel<TmpTrackItem>(track);
 
                         // The list keeps each track id once, while the cache add above still runs
                         // for every track, duplicates included.

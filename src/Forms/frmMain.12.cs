@@ -33,10 +33,10 @@ namespace WCClient.Forms
                 long ticks = 0;
                 long minTicks = Code.Config.LoginTicks;
                 DateTime loginTime = new DateTime(minTicks);
-                List<DummySessionItem> adds = SynchCommonData.SynchSessions(ticks, minTicks, take);
+                List<SessionItem> adds = SynchCommonData.SynchSessions(ticks, minTicks, take);
                 while (adds != null && adds.Count() > 0)
                 {
-                    foreach (DummySessionItem si in adds)
+                    foreach (SessionItem si in adds)
                     {
                         // Skipped sessions: group sessions, sessions whose Operator is this
                         // operator, and, for non-admins, sessions whose Entity is not this
@@ -49,7 +49,7 @@ namespace WCClient.Forms
                             (si.LastMsgType >= (int)Code.EnumMsgType.inmsg && si.LastMsgType <= (int)Code.EnumMsgType.invate) || si.Hided == 6)
                             continue;
 
-                        SessionCacheManager.AddCacheModel<DummySessionItem>(si);
+                        SessionCacheManager.AddCacheModel<SessionItem>(si);
                     }
                     // A full page means more may follow, so the next request starts from the last
                     // item's ticks. A shorter page is the last one.
@@ -142,14 +142,14 @@ namespace WCClient.Forms
                 ticks = 0;
                 // Tracks use the same floor rule as messages, with TrackTicks.
                 minTicks = Code.Config.TrackTicks > 0 ? Code.Config.TrackTicks : Code.Config.LoginTicks;
-                List<Code.Models.TrackItem> adds3 = SynchCommonData.SynchTracks(ticks, minTicks, take);
+                List<Code.Models.TmpTrackItem> adds3 = SynchCommonData.SynchTracks(ticks, minTicks, take);
                 while (adds3 != null && adds3.Count() > 0)
                 {
                     foreach (var ti in adds3)
                     {
                         // Only page tracks belonging to this operator are cached.
                         if (Code.Config.OperatorID == ti.PageOperator)
-                            TrackCacheManager.AddCacheModel<TrackItem>(ti);
+                            TrackCacheManager.AddCacheModel<TmpTrackItem>(ti);
                     }
                     if (adds3.Count() == take)
                     {
@@ -163,9 +163,9 @@ namespace WCClient.Forms
                 }
 
                 // These maxima become the start points of the next incremental sync.
-                SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>();
+                SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>();
                 SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>();
-                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>();
+                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>();
 
                 // Never let the next message or track sync start earlier than the configured
                 // ticks.
@@ -184,14 +184,14 @@ namespace WCClient.Forms
                         // times.
                         if (minNoRead == DateTime.MinValue)
                             minNoRead = loginTime;
-                        DummySessionItem csi = null;
+                        SessionItem csi = null;
                         int noReadChk = 0;
                         foreach (RecentItem ri in recent)
                         {
-                            csi = SessionCacheManager.GetCacheModel<DummySessionItem>(" Session = " + ri.SessionID + " AND Hided != 6", "");
+                            csi = SessionCacheManager.GetCacheModel<SessionItem>(" Session = " + ri.SessionID + " AND Hided != 6", "");
                             if (csi == null)
                             {
-                                csi = new DummySessionItem();
+                                csi = new SessionItem();
                                 csi.Session = ri.SessionID;
                                 csi.SessionID = ri.SessionID;
                                 csi.EntityType = ri.EntityType;
@@ -229,7 +229,7 @@ namespace WCClient.Forms
                                 csi.LastTalkerActiveTicks = DateTime.MinValue;
                                 csi.LastVisitorActiveTicks = DateTime.MinValue;
                                 
-                                SessionCacheManager.AddCacheModel<Code.Models.DummySessionItem>(csi);
+                                SessionCacheManager.AddCacheModel<Code.Models.SessionItem>(csi);
                             }
                             else
                             {

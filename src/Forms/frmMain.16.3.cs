@@ -7,7 +7,6 @@ using WCClient.Code;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using WCClient.Resources;
 using System.Media;
 using System.Web;
 using WCClient.Code.Common;

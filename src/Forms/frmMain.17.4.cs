@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using System.Data.SQLite;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.Sql;

@@ -5,7 +5,6 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.Net;
-using WCClient.Resources;
 using ThoughtWorks.QRCode.Codec;
 
 namespace WCClient.Forms {

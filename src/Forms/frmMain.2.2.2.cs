@@ -16,8 +16,6 @@ using System.Net;
 using System.Drawing.Imaging;
 using Net.HtmlUI;
 using WCClient.Code.Data;
-using WCClient.Code.Consts;
-using WCClient.Resources;
 using WCClient.Properties;
 using Chromium.Event;
 using WCClient.Code.SDK.UAS;

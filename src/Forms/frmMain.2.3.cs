@@ -11,7 +11,6 @@ using System.Security.Permissions;
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Resources;
 using Chromium.Event;
 using System.Collections.Concurrent;
 using WCClient.Code.Models;

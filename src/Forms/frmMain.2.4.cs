@@ -281,7 +281,7 @@ namespace WCClient.Forms
 
                         dics = new Dictionary<long, string>();
                         var objectid = 0;
-                        DummyOperatorItem dummyOperator = null;
+                        OperatorItem dummyOperator = null;
 
                         dics.Add(Config.OperatorID, AppGlobal.Wo);
 
@@ -301,7 +301,7 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    dummyOperator = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(CacheKey.DummyOperatorInfo + objectid, "");
+                                    dummyOperator = OperatorCacheManager.GetCacheModel<OperatorItem>(CacheKey.DummyOperatorInfo + objectid, "");
                                     // Objects with no cached dummy operator get no tab.
                                     if (dummyOperator == null) continue;
 
@@ -331,7 +331,7 @@ namespace WCClient.Forms
                 // so does an OperatorID of 0.
                 dics = new Dictionary<long, string>();
                 var objectid = 0;
-                DummyOperatorItem dummyOperator = null;
+                OperatorItem dummyOperator = null;
 
                 dics.Add(0, AppGlobal.Si);//"所有"
                 dics.Add(Config.OperatorID, AppGlobal.Wo);
@@ -356,7 +356,7 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    dummyOperator = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(CacheKey.DummyOperatorInfo + objectid, "");
+                                    dummyOperator = OperatorCacheManager.GetCacheModel<OperatorItem>(CacheKey.DummyOperatorInfo + objectid, "");
                                     if (dummyOperator == null) continue;
 
                                     dics.Add(objectid, dummyOperator.operatorname);

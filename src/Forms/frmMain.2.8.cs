@@ -144,7 +144,7 @@ namespace WCClient.Forms
                     {
                         dics = new Dictionary<long, string>();
                         int tmpopid = 0;
-                        var operatorModel = (DummyOperatorItem)null;
+                        var operatorModel = (OperatorItem)null;
                         //管理员
                         dics.Add(Config.OperatorID, ProfileHost.SystemInfo.GetManagerTitle());
                         foreach (string str in arrs)
@@ -160,7 +160,7 @@ namespace WCClient.Forms
                             }
                             else
                             {
-                                operatorModel = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(CacheNameDefine.gOperatorInfo + tmpopid, "");
+                                operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(CacheNameDefine.gOperatorInfo + tmpopid, "");
                                 if (operatorModel == null)
                                 {
                                     continue;
@@ -180,7 +180,7 @@ namespace WCClient.Forms
             {
                 dics = new Dictionary<long, string>();
                 int tmpopid = 0;
-                var operatorModel = (DummyOperatorItem)null;
+                var operatorModel = (OperatorItem)null;
                 dics.Add(0, ProfileHost.SystemInfo.GetAllDialogTitle());
                 //管理员
                 dics.Add(Config.OperatorID, ProfileHost.SystemInfo.GetManagerTitle());
@@ -204,7 +204,7 @@ namespace WCClient.Forms
                             }
                             else
                             {
-                                operatorModel = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(CacheNameDefine.gOperatorInfo + tmpopid, "");
+                                operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(CacheNameDefine.gOperatorInfo + tmpopid, "");
                                 if (operatorModel == null)
                                 {
                                     continue;

@@ -11,7 +11,6 @@ using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Forms;
 using WCClient.Properties;
-using WCClient.Resources;
 using Newtonsoft.Json;
 using Net.HtmlUI;
 

@@ -14,7 +14,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Properties;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

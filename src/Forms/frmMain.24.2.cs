@@ -19,7 +19,6 @@ using System.Runtime.InteropServices;
 using WCClient.Code.Data;
 using WCClient.Properties;
 using System.Media;
-using WCClient.Code.Consts;
 using WCClient.Code.Helper;
 
 namespace WCClient.Forms

@@ -31,7 +31,7 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 List<MessageItem> showmessagelist = null;
-                List<TrackItem> showtracklist = null;
+                List<TmpTrackItem> showtracklist = null;
                 List<MessageItem> morelist = null;
                 bool isnewsession = currentsession == null;
 

@@ -14,7 +14,6 @@ using WCClient;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

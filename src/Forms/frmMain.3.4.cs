@@ -202,7 +202,7 @@ namespace WCClient.Forms
                         dics.Add(id, WCClient.Code.Config.RobotName);
                         continue;
                     }
-                    DummyOperatorItem op = OperatorCacheManager.GetCacheModel<DummyOperatorItem>("operator_" + id, "");
+                    OperatorItem op = OperatorCacheManager.GetCacheModel<OperatorItem>("operator_" + id, "");
                     if (op != null) dics.Add(id, op.operatorname);
                 }
                 // Only the current agent's own entry remains, so nothing else is shown and null is
@@ -230,7 +230,7 @@ namespace WCClient.Forms
                             dics.Add(id, WCClient.Code.Config.RobotName);
                             continue;
                         }
-                        DummyOperatorItem op = OperatorCacheManager.GetCacheModel<DummyOperatorItem>("operator_" + id, "");
+                        OperatorItem op = OperatorCacheManager.GetCacheModel<OperatorItem>("operator_" + id, "");
                         if (op != null) dics.Add(id, op.operatorname);
                     }
                 }

@@ -8,7 +8,6 @@ using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Resources;
 namespace WCClient.Forms
 {
     public partial class frmMain : Formium
@@ -115,7 +114,7 @@ namespace WCClient.Forms
                 }
                 else
                 {
-                    SessionCacheManager.AddCacheModel<DummySessionItem>(session);
+                    SessionCacheManager.AddCacheModel<SessionItem>(session);
                 }
             }
         }

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

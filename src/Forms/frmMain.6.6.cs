@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Net.HtmlUI;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

@@ -4,7 +4,6 @@ using System.IO;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using Net.HtmlUI;
 
 

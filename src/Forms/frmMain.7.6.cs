@@ -9,7 +9,6 @@ using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Controls;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

@@ -42,7 +42,7 @@ namespace WCClient.Forms
                 long ticks2 = Config.LoginTicks;
 
                 DateTime startdate = new DateTime(ticks2);
-                List<DummySessionItem> response = WCClient.Code.SynchCommonData.SynchSessions(ticks1, ticks2, cacheCount);
+                List<SessionItem> response = WCClient.Code.SynchCommonData.SynchSessions(ticks1, ticks2, cacheCount);
                 while (response != null && response.Count > 0)
                 {
                     foreach (var m in response)
@@ -56,7 +56,7 @@ namespace WCClient.Forms
                             m.robotAssist = 1;
                         }
 
-                        SessionCacheManager.AddCacheModel<DummySessionItem>(m);
+                        SessionCacheManager.AddCacheModel<SessionItem>(m);
                     }
 
                     // A full batch means more rows may remain. The next request starts from the
@@ -156,12 +156,12 @@ namespace WCClient.Forms
                 ticks1 = 0;
                 ticks2 = Config.TrackTicks > 0 ? Config.TrackTicks : Config.LoginTicks;
 
-                List<TrackItem> trackresponse = WCClient.Code.SynchCommonData.SynchTracks(ticks1, ticks2, cacheCount);
+                List<TmpTrackItem> trackresponse = WCClient.Code.SynchCommonData.SynchTracks(ticks1, ticks2, cacheCount);
                 while (trackresponse != null && trackresponse.Count > 0)
                 {
                     foreach (var m in trackresponse)
                     {
-                        WCClient.Code.TrackCacheManager.AddCacheModel<TrackItem>(m);
+                        WCClient.Code.TrackCacheManager.AddCacheModel<TmpTrackItem>(m);
                     }
 
                     if (trackresponse.Count == cacheCount)
@@ -176,9 +176,9 @@ namespace WCClient.Forms
 
                 #endregion
 
-                SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>();
+                SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>();
                 SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>();
-                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>();
+                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>();
 
                 // The message and track checkpoints never go below the saved ticks, so incremental
                 // sync never restarts from before them. Sessions get no such floor.
@@ -200,7 +200,7 @@ namespace WCClient.Forms
                         DateTime mintime = SessionCacheManager.GetSessionMinLastAccesstime();
                         // With no cached session, login time is the base for placeholder ordering.
                         if (mintime == DateTime.MinValue) mintime = startdate;
-                        DummySessionItem model = null;
+                        SessionItem model = null;
                         // Counts only entries actually added, because skipped ones never increment
                         // it.
                         int i = 0; //分钟偏移量
@@ -208,14 +208,14 @@ namespace WCClient.Forms
                         {
                             // A recent chat that already has a t=0 session for its target is not
                             // duplicated.
-                            model = WCClient.Code.SessionCacheManager.GetCacheModel<DummySessionItem>("targetID={0}|t=0".FormatValue(m.targetID), "");
+                            model = WCClient.Code.SessionCacheManager.GetCacheModel<SessionItem>("targetID={0}|t=0".FormatValue(m.targetID), "");
                             if (model != null)
                             {
                                 continue;
                             }
 
                             i++;
-                            model =  new DummySessionItem();
+                            model =  new SessionItem();
                             model.t = 0;
                             model.createTime = startdate;
                             model.createTicks = startdate.Ticks;
@@ -250,7 +250,7 @@ namespace WCClient.Forms
                                 model.robotAssist = 1;
                             }
 
-                            WCClient.Code.SessionCacheManager.AddCacheModel<DummySessionItem>(model);
+                            WCClient.Code.SessionCacheManager.AddCacheModel<SessionItem>(model);
                         }
                     }
                 }

@@ -61,7 +61,7 @@ namespace WCClient.Forms
                 long curTicks = Config.LoginTicks;
                 DateTime sessionTime = new DateTime(curTicks);
 
-                List<DummySessionItem> list = SynchCommonData.SynchSessions(ticks, curTicks, pageSize);
+                List<SessionItem> list = SynchCommonData.SynchSessions(ticks, curTicks, pageSize);
                 while (list != null && list.Count > 0)
                 {
                     foreach (var item in list)
@@ -75,7 +75,7 @@ namespace WCClient.Forms
                         {
                             item.Flag = 1;
                         }
-                        SessionCacheManager.AddCacheModel<DummySessionItem>(item);
+                        SessionCacheManager.AddCacheModel<SessionItem>(item);
                     }
                     // The server returns at most pageSize rows per call. A full page means more
                     // rows may follow, so the next call starts from the last row's Ticks, and any
@@ -177,12 +177,12 @@ namespace WCClient.Forms
                 ticks = 0L;
                 curTicks = Config.TrackTicks > 0 ? Config.TrackTicks : Config.LoginTicks;
 
-                List<TrackItem> trackList = SynchCommonData.SynchTracks(ticks, curTicks, pageSize);
+                List<TmpTrackItem> trackList = SynchCommonData.SynchTracks(ticks, curTicks, pageSize);
                 while (trackList != null && trackList.Count > 0)
                 {
                     foreach (var item in trackList)
                     {
-                        TrackCacheManager.AddCacheModel<TrackItem>(item);
+                        TrackCacheManager.AddCacheModel<TmpTrackItem>(item);
                     }
 
                     if (trackList.Count == pageSize)
@@ -193,9 +193,9 @@ namespace WCClient.Forms
                     else
                         break;
                 }
-                SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>();
+                SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>();
                 SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>();
-                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>();
+                SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>();
 
                 // The sync cursors never fall below the configured starting ticks, even when the
                 // cache holds older or no rows.
@@ -217,18 +217,18 @@ namespace WCClient.Forms
                         DateTime alstticks = SessionCacheManager.GetSessionMinLastAccesstime();
                         if (alstticks == DateTime.MinValue)
                             alstticks = sessionTime;
-                        DummySessionItem dummyItem = null;
+                        SessionItem dummyItem = null;
                         int idx = 0;
                         foreach (var item in recentList)
                         {
                             // A contact already in the cache under this key is skipped and does
                             // not advance idx.
-                            dummyItem = SessionCacheManager.GetCacheModel<DummySessionItem>("十万个冷笑话_" + item.OperatorID + GetLocalizedString(584), "");
+                            dummyItem = SessionCacheManager.GetCacheModel<SessionItem>("十万个冷笑话_" + item.OperatorID + GetLocalizedString(584), "");
                             if (dummyItem != null)
                                 continue;
 
                             idx++;
-                            dummyItem = new DummySessionItem();
+                            dummyItem = new SessionItem();
 
                             dummyItem.InputState = 0;
                             dummyItem.CreateTime = sessionTime;
@@ -281,7 +281,7 @@ namespace WCClient.Forms
                                 dummyItem.Flag = 1;
                             }
 
-                            SessionCacheManager.AddCacheModel<DummySessionItem>(dummyItem);
+                            SessionCacheManager.AddCacheModel<SessionItem>(dummyItem);
                         }
                     }
                 }

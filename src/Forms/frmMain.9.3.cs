@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using WCClient.Resources;
 using System.Drawing.Imaging;
 
 using WCClient.Code;

@@ -56,11 +56,11 @@ namespace WCClient.Forms
 				long STicks = 0;
 				long Ticks = Config.LoginTicks;
 				DateTime SynchTime = new DateTime(Ticks);
-				List<DummySessionItem> rssy = SynchCommonData.SynchSessions(STicks, Ticks, SynchCount);
+				List<SessionItem> rssy = SynchCommonData.SynchSessions(STicks, Ticks, SynchCount);
 
 				while (rssy != null && rssy.Count > 0)
 				{
-					foreach (DummySessionItem item in rssy)
+					foreach (SessionItem item in rssy)
 					{
 						bool mine = false;
 
@@ -183,11 +183,11 @@ namespace WCClient.Forms
 				#region 同步轨迹
 				STicks = 0;
 				Ticks = Config.TrackTicks > 0 ? Config.TrackTicks : Config.LoginTicks;
-				List<TrackItem> rstk = SynchCommonData.SynchTracks(STicks, Ticks, SynchCount);
+				List<TmpTrackItem> rstk = SynchCommonData.SynchTracks(STicks, Ticks, SynchCount);
 
 				while (rstk != null && rstk.Count > 0)
 				{
-					foreach (TrackItem item in rstk)
+					foreach (TmpTrackItem item in rstk)
 					{
 						TrackCacheManager.AddCacheModel(item);
 					}
@@ -207,9 +207,9 @@ namespace WCClient.Forms
 
 				// These maxima are taken after every page is cached, so they mark where the next
 				// incremental sync resumes.
-				SynchData.STicks = SessionCacheManager.GetMaxTicks<DummySessionItem>(null);
+				SynchData.STicks = SessionCacheManager.GetMaxTicks<SessionItem>(null);
 				SynchData.MTicks = MessageCacheManager.GetMaxTicks<MessageItem>(null);
-				SynchData.TTicks = TrackCacheManager.GetMaxTicks<TrackItem>(null);
+				SynchData.TTicks = TrackCacheManager.GetMaxTicks<TmpTrackItem>(null);
 
 				#region 加载近期会话
 				// Recent chats are loaded only for RoleID 1.
@@ -219,11 +219,11 @@ namespace WCClient.Forms
 
 					if (rg != null && rg.Count > 0)
 					{
-						DummySessionItem item = null;
+						SessionItem item = null;
 
 						foreach (RecentItem ritem in rg)
 						{
-							item = SessionCacheManager.GetCacheModel<DummySessionItem>(string.Concat(LookupString(8102), ritem.SessionID, LookupString(382)), "");
+							item = SessionCacheManager.GetCacheModel<SessionItem>(string.Concat(LookupString(8102), ritem.SessionID, LookupString(382)), "");
 
 							// Sessions already cached by the sync above keep their server data and
 							// are not overwritten.
@@ -232,7 +232,7 @@ namespace WCClient.Forms
 								continue;
 							}
 
-							item = new DummySessionItem();
+							item = new SessionItem();
 
 							item.MsgLevel = 0;
 							// Rows built from recent chats are timestamped with the login time,
@@ -285,7 +285,7 @@ namespace WCClient.Forms
 								item.Unread = 1;
 							}
 
-							SessionCacheManager.AddCacheModel<DummySessionItem>(item);
+							SessionCacheManager.AddCacheModel<SessionItem>(item);
 						}
 					}
 				}

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
-using WCClient.Resources;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

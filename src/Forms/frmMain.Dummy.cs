@@ -222,7 +222,7 @@ namespace WCClient.Forms
                     {
                         operators = new Dictionary<long, string>();
                         int id = 0;
-                        DummyOperatorItem item = null;
+                        OperatorItem item = null;
                         operators.Add(Config.OperatorID, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.r8w0ud11yW());
                         foreach (string text in ids)
                         {
@@ -240,7 +240,7 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    item = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(string.Concat(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(22644), id.ToString()), "");
+                                    item = OperatorCacheManager.GetCacheModel<OperatorItem>(string.Concat(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(22644), id.ToString()), "");
                                     // Operators missing from the cache are left out of the filter
                                     // rather than listed without a name.
                                     if (item == null)
@@ -264,7 +264,7 @@ namespace WCClient.Forms
             {
                 operators = new Dictionary<long, string>();
                 int id = 0;
-                DummyOperatorItem item = null;
+                OperatorItem item = null;
                 // Key 0 goes in first. Dictionary.Add throws on an existing key, so this depends
                 // on Config.OperatorID not being 0.
                 operators.Add(0, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.ha4QTMyGsS());
@@ -285,7 +285,7 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    item = OperatorCacheManager.GetCacheModel<DummyOperatorItem>(string.Concat(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(22644), id.ToString()), "");
+                                    item = OperatorCacheManager.GetCacheModel<OperatorItem>(string.Concat(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(22644), id.ToString()), "");
                                     if (item == null)
                                     {
                                         continue;

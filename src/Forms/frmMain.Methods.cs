@@ -11,7 +11,6 @@ using WCClient.Code.Models;
 using WCClient.Code.Common;
 using System.Windows.Forms.VisualStyles;
 using WCClient.Code.Data;
-using WCClient.Code.Consts;
 using System.Media;
 using WCClient.Code.Helper;
 

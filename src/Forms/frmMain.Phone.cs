@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Config;
 using WCClient.Code.Json;
 using WCClient.Code.Models;
 

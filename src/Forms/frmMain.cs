@@ -7,7 +7,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Resources;
 using WCClient.Properties;
 using System.Diagnostics;
 namespace WCClient.Forms

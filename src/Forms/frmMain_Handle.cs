@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
-using WCClient.Code.Config;
 using WCClient.Code.Enums;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
@@ -203,7 +202,7 @@ namespace WCClient.Forms
                 return;
             }
             Dictionary<string, Object> cDic;
-            DummySessionItem dummySession = SynchCommonData.GetSession(customerID);
+            SessionItem dummySession = SynchCommonData.GetSession(customerID);
 
             if (!isJQ)
             {
@@ -243,7 +242,7 @@ namespace WCClient.Forms
                 return;
             }
             dummySession.status = 0;
-            SessionCacheManager.AddCacheModel<DummySessionItem>(dummySession);
+            SessionCacheManager.AddCacheModel<SessionItem>(dummySession);
 
         }
         /// <summary>

@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

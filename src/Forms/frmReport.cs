@@ -12,7 +12,6 @@ using Net.HtmlUI;
 using Chromium.Remote.Event;
 using WCClient.Code.Data.History;
 using WCClient.Code.Models;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
 using NPOI.XSSF.UserModel;

@@ -12,7 +12,6 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
-using WCClient.Resources;
 using Newtonsoft.Json;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Security.Cryptography;

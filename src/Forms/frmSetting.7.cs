@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.JSObjects;
 using WCClient.Controls;
-using static WCClient.Code.LogHelper;
+using static WCClient.Code.Common.LogHelper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -10,7 +10,6 @@ using System.Text;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Resources;
 
 namespace WCClient.Forms
 {

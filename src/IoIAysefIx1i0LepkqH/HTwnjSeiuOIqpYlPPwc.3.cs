@@ -9,7 +9,6 @@ using System.Web;
 using Newtonsoft.Json;
 using WCClient.Code.Common;
 using WCClient.Code;
-using WCClient.Resources;
 using WCClient.Forms;
 using Newtonsoft.Json.Linq;
 

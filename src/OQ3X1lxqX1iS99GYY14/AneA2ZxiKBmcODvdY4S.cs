@@ -8,7 +8,6 @@ namespace OQ3X1lxqX1iS99GYY14 {
     using Chromium.Remote.Event;
     using ICSharpCode.SharpZipLib.Zip;
     using System.IO;
-    using WCClient.Resources;
     using WCClient.Code.Models;
     using NPOI.Util;
     using NPOI.HSSF.UserModel;

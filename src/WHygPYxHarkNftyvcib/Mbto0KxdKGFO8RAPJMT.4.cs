@@ -15,7 +15,6 @@ using WCClient.Code.Common;
 using System.Web;
 using WCClient.Code;
 using System.Media;
-using WCClient.Resources;
 
 namespace WHygPYxHarkNftyvcib
 {

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using WCClient.Code.Common;
 using WCClient.Code.Data;
+using WCClient.Code.DS;
+using WCClient.Code.Models;
 using Xunit;
 
 namespace WCClient.Tests
@@ -33,10 +36,12 @@ namespace WCClient.Tests
 
         // Every local database is created from its schema text; each one must build in a fresh file.
         [Theory]
-        [InlineData(LocalSchema.History, "hsession,messagelist,htrack,synmark")]
+        [InlineData(LocalSchema.History, "hsession,messagelist,htrack,operatorlog,synmark")]
+        [InlineData(LocalSchema.Tmp, "tmpsession,tmpmsgs")]
         [InlineData(LocalSchema.WorkOrder, "workorder,member,message")]
         [InlineData(LocalSchema.CRM, "custom,customgroup,customtag")]
         [InlineData(LocalSchema.Reply, "reply,replytype")]
+        [InlineData(LocalSchema.Dictionary, "dictionary")]
         [InlineData(LocalSchema.ChatTop, "support_chattop")]
         public void SchemaCreatesItsTables(string schema, string tables)
         {
@@ -130,6 +135,25 @@ namespace WCClient.Tests
                 new SQLiteHelper(new SQLiteCommand(conn)).Execute(LocalSchema.ChatTop);
             }
             Assert.Throws<SQLiteException>(() => SQLiteHelper.ResetPassword(dir + "pw.db", "new", ""));
+        }
+
+        // The caches store a model as a row (ModelToRow + ImportRow), find it by its key column and
+        // read it back by property name; a second row with the same key is refused, which is why
+        // the cache managers look the key up before importing.
+        [Fact]
+        public void CacheTablesKeepModelsByKey()
+        {
+            DataTable sessions = new DSSessionCache().Tables["ChatSession"];
+            sessions.ImportRow(CheckData.ModelToRow(new SessionItem { visitorid = "v1", istop = 1 }));
+            SessionItem session = CheckData.RowToModel<SessionItem>(sessions.Rows.Find("v1"));
+            Assert.Equal(1, session.istop);
+            Assert.Null(sessions.Rows.Find("v2"));
+            Assert.Throws<ConstraintException>(() => sessions.ImportRow(CheckData.ModelToRow(new SessionItem { visitorid = "v1" })));
+
+            DataTable crm = new DSCRMCache().Tables["CRM"];
+            crm.ImportRow(CheckData.ModelToRow(new CustomItem { customid = "c1", name = "n1" }));
+            Assert.Equal("n1", CheckData.RowToModel<CustomItem>(crm.Rows.Find("c1")).name);
+            Assert.Single(crm.Select("name = 'n1'"));
         }
     }
 }

@@ -16,10 +16,10 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace WCClient.Code.Common
 {
-    public partial class CheckData
+    public static partial class CheckData
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static DateTime Check_DateTime(object _o)
+        public static DateTime Check_DateTime(this object _o)
         {
             DateTime result = DateTime.MinValue;
             try
@@ -90,8 +90,16 @@ namespace WCClient.Code.Common
             return result;
         }
 
+        /// <summary>
+        /// 转为 JS 时间戳（自 1970-01-01 UTC 起的毫秒数）
+        /// </summary>
+        public static long ConvertToJSMilliseconds(DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static T ChangeType<T>(object oj)
+        public static T ChangeType<T>(this object oj)
         {
             // Throws when oj is null and T is a value type, or when oj does not implement
             // IConvertible.

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 namespace WCClient.Code.Common
 {
-    public partial class CheckData
+    public static partial class CheckData
     {
         /// <summary>
         /// 取得BaiDuCookieXST

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace WCClient.Code.Common
 {
-    public partial class CheckData
+    public static partial class CheckData
     {
 
         #region 获取搜索引擎域名
@@ -18,7 +18,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetSearchEngineDomain(SearchEngine se)
+        public static string GetSearchEngineDomain(this SearchEngine se)
         {
             string a = string.Empty;
             if (se == SearchEngine.baidu)

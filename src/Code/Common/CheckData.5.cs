@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 namespace WCClient.Code.Common
 {
     #region 通用函数
-    public partial class CheckData
+    public static partial class CheckData
     {
         /// <summary>
         /// 转换数据为Model
@@ -157,7 +157,7 @@ namespace WCClient.Code.Common
         /// <param name="entity">实体类数据</param>
         /// <returns>Model转换为dataRow</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static DataRow ModelToRow<T>(T entity) where T : new()
+        public static DataRow ModelToRow<T>(this T entity) where T : new()
         {
             if (entity == null)
                 return null;
@@ -218,7 +218,7 @@ namespace WCClient.Code.Common
         /// <param name="rows">DataRow数组</param>
         /// <returns>List数据集</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<T> RowsToList<T>(DataRow[] rows) where T : new()
+        public static List<T> RowsToList<T>(this DataRow[] rows) where T : new()
         {
             List<T> Ts = new List<T>();
             // Unlike TableToList, an empty or null input gives an empty list, not null.
@@ -265,7 +265,7 @@ namespace WCClient.Code.Common
         /// <param name="rows">DataRow数组</param>
         /// <returns>T类型</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T RowsToModel<T>(DataRow[] rows) where T : new()
+        public static T RowsToModel<T>(this DataRow[] rows) where T : new()
         {
             // Only the first row is converted, and the rest are ignored.
             if (rows == null || rows.Length < 1) return default(T);
@@ -280,7 +280,7 @@ namespace WCClient.Code.Common
         /// <param name="row">DataRow数据</param>
         /// <returns>Model实体</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T RowToModel<T>(DataRow row) where T : new()
+        public static T RowToModel<T>(this DataRow row) where T : new()
         {
             if (row == null)
             {
@@ -395,7 +395,7 @@ namespace WCClient.Code.Common
         /// <param name="row">DataRow数据</param>
         /// <param name="item">Model数据</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ModifyModel<T>(DataRow row, T item, string Fields = "") where T : new()
+        public static void ModifyModel<T>(this DataRow row, T item, string Fields = "") where T : new()
         {
 
             PropertyInfo[] propertys = typeof(T).GetProperties();
@@ -441,7 +441,7 @@ namespace WCClient.Code.Common
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ModifyModelRow<T>(DataRow row, T item, string ignores = "") where T : new()
+        public static void ModifyModelRow<T>(this DataRow row, T item, string ignores = "") where T : new()
         {
             PropertyInfo[] propertys = typeof(T).GetProperties();
             for (int i = 0; i < propertys.Length; i++)

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace WCClient.Code.Common
 {
-    public partial class CheckData
+    public static partial class CheckData
     {
         public static string HtmlToText(string html)
         {

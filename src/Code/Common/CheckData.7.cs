@@ -12,7 +12,7 @@ using System.Runtime.CompilerServices;
 
 namespace WCClient.Code.Common
 {
-    public partial class CheckData
+    public static partial class CheckData
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static NameValueCollection ParseUrl(string url)

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace WCClient.Code.Common
 {
-	public partial class CheckData
+	public static partial class CheckData
 	{
 		/// <summary>
 		/// Fills the static fields once, before any member of CheckData is first used. The DateTime

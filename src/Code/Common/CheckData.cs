@@ -12,7 +12,7 @@ namespace WCClient.Code.Common
     /// <summary>
     /// 数据检查类
     /// </summary>
-    public partial class CheckData
+    public static partial class CheckData
     {
         private static DateTime LogTime;
         private static DateTime TestTime;
@@ -189,7 +189,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static bool Check_Bool(object _o)
+        public static bool Check_Bool(this object _o)
         {
             bool returnValue;
             try
@@ -241,7 +241,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static long Check_Long(object _o)
+        public static long Check_Long(this object _o)
         {
             long returnValue;
             try
@@ -278,7 +278,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static int Check_Int(object _o)
+        public static int Check_Int(this object _o)
         {
             int returnValue;
             if (_o == null)
@@ -318,7 +318,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static string Check_String(object _o)
+        public static string Check_String(this object _o)
         {
             string returnValue;
             try
@@ -352,7 +352,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static double Check_Double(object _o)
+        public static double Check_Double(this object _o)
         {
             double returnValue;
             if (_o != null)
@@ -387,7 +387,7 @@ namespace WCClient.Code.Common
         /// </summary>
         /// <param name="_o"></param>
         /// <returns></returns>
-        public static decimal Check_Decimal(object _o)
+        public static decimal Check_Decimal(this object _o)
         {
             decimal ReturnValue;
             try

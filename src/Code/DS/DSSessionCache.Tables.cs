@@ -126,7 +126,7 @@ namespace WCClient.Code.DS {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             private void InitClass() {
                 // 列即缓存模型DummySessionItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.DummySessionItem).GetProperties()) {
+                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.SessionItem).GetProperties()) {
                     if (!base.Columns.Contains(property.Name)) {
                         base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
                     }

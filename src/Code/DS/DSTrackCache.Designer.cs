@@ -88,7 +88,7 @@ namespace WCClient.Code.DS {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             private void InitClass() {
                 // 列即缓存模型TrackItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.TrackItem).GetProperties()) {
+                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.TmpTrackItem).GetProperties()) {
                     if (!base.Columns.Contains(property.Name)) {
                         base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
                     }

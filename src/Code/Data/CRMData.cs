@@ -11,11 +11,7 @@ namespace WCClient.Code.Data {
     /// 获客CRM的相关操作
     /// </summary>
     public class CRMData : BaseData {
-        /// <summary>
-        /// 本类的方法以_ConnectionString为数据库文件路径取连接字符串
-        /// </summary>
-        public CRMData() {
-            _ConnectionString = GetSqliteFile(LocalSchema.CRM, "crm.db");
+        public CRMData() : base(LocalSchema.CRM, "crm.db") {
         }
 
         /// <summary>
@@ -28,7 +24,7 @@ namespace WCClient.Code.Data {
         /// </summary>
         /// <returns></returns>
         public long GetMaxTicks() {
-            var dbConnectionString = this.GetSQLiteConnectionString(this._ConnectionString);
+            var dbConnectionString = this._ConnectionString;
             //如果连接字符串为空，则返回-1
             if (string.IsNullOrEmpty(dbConnectionString)) {
                 LogHelper.Log("进行操作时连接字符串为空!");
@@ -70,7 +66,7 @@ namespace WCClient.Code.Data {
         /// </summary>
         /// <returns></returns>
         public long GetGroupMaxTicks() {
-            var dbConnectionString = this.GetSQLiteConnectionString(this._ConnectionString);
+            var dbConnectionString = this._ConnectionString;
             //如果连接字符串为空，则返回-1
             if (string.IsNullOrEmpty(dbConnectionString)) {
                 LogHelper.Log("进行操作时连接字符串为空!");
@@ -112,7 +108,7 @@ namespace WCClient.Code.Data {
         /// </summary>
         /// <returns></returns>
         public long GetTagMaxTicks() {
-            var dbConnectionString = this.GetSQLiteConnectionString(this._ConnectionString);
+            var dbConnectionString = this._ConnectionString;
             //如果连接字符串为空，则返回-1
             if (string.IsNullOrEmpty(dbConnectionString)) {
                 LogHelper.Log("进行操作时连接字符串为空!");

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using WCClient.Code.Common;
-using WCClient.Code.Data.Cache;
 using WCClient.Code.Data.History;
 using WCClient.Code.Models;
 
@@ -735,9 +734,9 @@ namespace WCClient.Code.Data
         /// Each session maps to its messages. Any failure is logged and yields the entries gathered
         /// so far.
         /// </summary>
-        public static Dictionary<TmpSessionItem, List<TmpMessageItem>> GetHistoryRecord(string visitorid, long initiator = 0L, long receiver = 0L)
+        public static Dictionary<HSessionItem, List<TmpMessageItem>> GetHistoryRecord(string visitorid, long initiator = 0L, long receiver = 0L)
         {
-            Dictionary<TmpSessionItem, List<TmpMessageItem>> map = new Dictionary<TmpSessionItem, List<TmpMessageItem>>();
+            Dictionary<HSessionItem, List<TmpMessageItem>> map = new Dictionary<HSessionItem, List<TmpMessageItem>>();
             try
             {
                 string text = string.Empty;
@@ -747,19 +746,19 @@ namespace WCClient.Code.Data
                 {
                     text = text + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(14222) + Config.OperatorName + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(220228);
                 }
-                List<TmpSessionItem> list = new HSessionData().GetHistorySessions(visitorid, text, initiator, receiver);
-                List<TmpSessionItem> historySessions = new TmpData().GetHistorySessions(visitorid, text, initiator, receiver);
+                List<HSessionItem> list = new HSessionData().GetHistorySessions(visitorid, text, initiator, receiver);
+                List<HSessionItem> historySessions = new TmpData().GetHistorySessions(visitorid, text, initiator, receiver);
                 if (historySessions != null)
                 {
-                    using (List<TmpSessionItem>.Enumerator enumerator = historySessions.GetEnumerator())
+                    using (List<HSessionItem>.Enumerator enumerator = historySessions.GetEnumerator())
                     {
                         while (enumerator.MoveNext())
                         {
-                            TmpSessionItem tsi = enumerator.Current;
+                            HSessionItem tsi = enumerator.Current;
                             // A session already returned from the history store is kept, and the
                             // copy with the same sessionid from the temporary store is dropped.
                             // Find makes this merge linear for each added session.
-                            if (list.Find((TmpSessionItem s) => s.sessionid == tsi.sessionid) == null)
+                            if (list.Find((HSessionItem s) => s.sessionid == tsi.sessionid) == null)
                             {
                                 list.Add(tsi);
                             }
@@ -767,8 +766,8 @@ namespace WCClient.Code.Data
                     }
                 }
                 // OrderBy is stable, so sessions with equal start times keep the merged order.
-                list = list.OrderBy((TmpSessionItem e) => e.sessionstarttime).ToList();
-                foreach (TmpSessionItem item in list)
+                list = list.OrderBy((HSessionItem e) => e.sessionstarttime).ToList();
+                foreach (HSessionItem item in list)
                 {
                     List<TmpMessageItem> list2 = null;
                     // datasource selects where the messages are read from: 0 reads the history

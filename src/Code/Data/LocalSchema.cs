@@ -6,7 +6,7 @@ namespace WCClient.Code.Data
     public static class LocalSchema
     {
         /// <summary>
-        /// 历史会话、历史消息、访问轨迹、同步标记
+        /// 历史会话、历史消息、访问轨迹、坐席状态日志、同步标记
         /// </summary>
         public const string History = @"
 CREATE TABLE hsession (
@@ -77,7 +77,7 @@ lastoperator TEXT,
 robotchated INT,
 isdelete INT,
 stayspan INT,
-visitway TEXT,
+visitway INT,
 pageurldomain TEXT,
 pagereferdomain TEXT,
 chatpagedomain TEXT,
@@ -142,6 +142,18 @@ searchengine TEXT,
 sessiontype INT,
 PRIMARY KEY (sessionid, trackid)
 );
+CREATE TABLE operatorlog (
+operatorname TEXT,
+ip TEXT,
+iplocation TEXT,
+acttime DATETIME,
+status INT,
+device INT,
+[trigger] INT,
+mac TEXT,
+wxnickname TEXT,
+qqnickname TEXT
+);
 CREATE TABLE synmark (
 datamonth DATETIME PRIMARY KEY,
 historynumber INT,
@@ -153,6 +165,34 @@ operatorlogreadline INT,
 operatorlogticks BIGINT,
 replylogreadline INT,
 replylogticks BIGINT
+);";
+
+        /// <summary>
+        /// 临时库的会话与消息（datasource为1：不在历史库中）
+        /// </summary>
+        public const string Tmp = @"
+CREATE TABLE tmpsession (
+sessionid BIGINT PRIMARY KEY,
+visitorid TEXT,
+sessionstarttime DATETIME,
+initiator BIGINT,
+receiver BIGINT,
+evaluateid INT,
+remark TEXT,
+datasource INT DEFAULT 1
+);
+CREATE TABLE tmpmsgs (
+msgid TEXT PRIMARY KEY,
+sessionid BIGINT,
+content TEXT,
+msgtype INT,
+contenttype INT,
+createtime DATETIME,
+sender TEXT,
+sendername TEXT,
+receiver TEXT,
+receivername TEXT,
+other TEXT
 );";
 
         /// <summary>
@@ -256,6 +296,20 @@ CREATE TABLE customgroup (
 ticks BIGINT
 );
 CREATE TABLE customtag (
+ticks BIGINT
+);";
+
+        /// <summary>
+        /// 字典（客户分组、客户标签等）
+        /// </summary>
+        public const string Dictionary = @"
+CREATE TABLE dictionary (
+dictid BIGINT PRIMARY KEY,
+id TEXT,
+kind INT,
+name TEXT,
+value TEXT,
+[Desc] TEXT,
 ticks BIGINT
 );";
 

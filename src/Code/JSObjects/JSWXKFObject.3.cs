@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
 
-using WCClient.Resources;
 using WCClient.Code.Common;
 
 using System.Drawing;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

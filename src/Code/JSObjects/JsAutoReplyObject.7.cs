@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

@@ -10,7 +10,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Controls;
 using WCClient.Code.Models;
 using WCClient.Forms;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

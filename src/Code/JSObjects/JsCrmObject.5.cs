@@ -23,7 +23,6 @@ using WCClient.Code.Models.MiniProgram;
 using WCClient.Code.Tools.HTTP;
 using WCClient.Code.WeChat.HTTP.FileUpload;
 using WCClient.Code.WeChat.HTTP.NEX;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

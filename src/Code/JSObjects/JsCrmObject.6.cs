@@ -37,7 +37,7 @@ namespace WCClient.Code.JSObjects
                 JObject jobj = new JObject();
 
                 //显示所保存的聊天记录
-                Dictionary<TmpSessionItem, List<TmpMessageItem>> totalmsg = null;
+                Dictionary<HSessionItem, List<TmpMessageItem>> totalmsg = null;
                 JArray jarr = null;
                 if (!string.IsNullOrEmpty(sessionid))
                 {
@@ -45,11 +45,11 @@ namespace WCClient.Code.JSObjects
                     if (totalmsg != null && totalmsg.Count > 0)
                     {
                         jarr = new JArray();
-                        Dictionary<TmpSessionItem, List<TmpMessageItem>>.Enumerator enumerator = totalmsg.GetEnumerator();
+                        Dictionary<HSessionItem, List<TmpMessageItem>>.Enumerator enumerator = totalmsg.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
                             JObject jo = new JObject();
-                            KeyValuePair<TmpSessionItem, List<TmpMessageItem>> item = enumerator.Current;
+                            KeyValuePair<HSessionItem, List<TmpMessageItem>> item = enumerator.Current;
                             jo.Add("time", JToken.FromObject(item.Key));
                             jo.Add("data", JToken.FromObject(item.Value));
                             jarr.Add(jo);

@@ -7,7 +7,6 @@ using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using Chromium.Remote.Event;
 
 namespace WCClient.Code.JSObjects

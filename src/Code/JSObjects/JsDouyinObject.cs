@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using WCClient.Code;
-using WCClient.Resources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Chromium;

@@ -36,7 +36,7 @@ namespace WCClient.Code.JSObjects
                 }
                 else
                 {
-                    hostForm.Chromium.ExecuteJavascript("showMessage('" + MessageText.Failed + "')");
+                    hostForm.Chromium.ExecuteJavascript("showMessage('" + MessageText.Failed() + "')");
                 }
             }));
         }
@@ -95,7 +95,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            hostForm.Chromium.ExecuteJavascript("showMessage('" + MessageText.LoadFailed + "')");
+                            hostForm.Chromium.ExecuteJavascript("showMessage('" + MessageText.LoadFailed() + "')");
                         }
                     }));
                 }

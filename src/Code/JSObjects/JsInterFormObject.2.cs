@@ -24,7 +24,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.JSObjects;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using DbDataHelper = DorriVel.Obderel.DbHelper.DbDataHelper;
 using File = System.IO.File;
 using JSONHelper = DorriVel.Obderel.Code.JSONHelper;

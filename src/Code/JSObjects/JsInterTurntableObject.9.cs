@@ -6,7 +6,6 @@ using Chromium;
 using System.Data;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
-using WCClient.Resources;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
   

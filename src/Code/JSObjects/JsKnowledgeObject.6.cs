@@ -5,7 +5,6 @@ using Chromium.WebBrowser;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web;

@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
             try
             {
                 var data = new JObject();
-                Dictionary<TmpSessionItem, List<TmpMessageItem>> chatMessage = null;
+                Dictionary<HSessionItem, List<TmpMessageItem>> chatMessage = null;
                 chatMessage = HistoryData.GetHistoryRecord(visitorid, 0L, 0L);
 
                 JArray ja = null;

@@ -5,7 +5,6 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using System.IO;
 using System.Windows.Forms;
-using WCClient.Resources;
 using System.Threading;
 using System.Collections.Generic;
 using WCClient.Code.Helpers;

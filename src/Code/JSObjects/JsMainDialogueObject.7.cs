@@ -9,7 +9,6 @@ using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Forms;
 using Newtonsoft.Json.Linq;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

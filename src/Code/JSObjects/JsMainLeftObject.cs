@@ -142,7 +142,7 @@ namespace WCClient.Code.JSObjects
                 // session conditions would be joined into the operator filter.
                 conditions.Clear();
                 conditions.Add(UtilityHelper.LangString(436400) + txt + UtilityHelper.LangString(14822));
-                List<DummyOperatorItem> operatorlist = OperatorCacheManager.GetCacheList<DummyOperatorItem>(string.Join(UtilityHelper.LangString(14694), conditions), "");
+                List<OperatorItem> operatorlist = OperatorCacheManager.GetCacheList<OperatorItem>(string.Join(UtilityHelper.LangString(14694), conditions), "");
                 data.Add(UtilityHelper.LangString(39294), operatorlist == null ? null : JToken.FromObject(operatorlist));
 
                 // Control.BeginInvoke throws when the form has no handle, so the reply is skipped
@@ -662,10 +662,10 @@ namespace WCClient.Code.JSObjects
                 // string synchronously.
                 JObject jobj = new JObject();
 
-                List<DummyOperatorItem> operatorlist = null;
+                List<OperatorItem> operatorlist = null;
                 List<OperatorGroupItem> operatorgrouplist = null;
 
-                operatorlist = OperatorCacheManager.GetCacheList<DummyOperatorItem>(null, "");
+                operatorlist = OperatorCacheManager.GetCacheList<OperatorItem>(null, "");
                 operatorgrouplist = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
 
                 jobj.Add(UtilityHelper.LangString(39294), JToken.FromObject(operatorlist));

@@ -70,7 +70,7 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                Dictionary<TmpSessionItem, List<TmpMessageItem>> AllList = null;
+                Dictionary<HSessionItem, List<TmpMessageItem>> AllList = null;
                 
                 SessionItem record = SessionCacheManager.GetCacheModel<SessionItem>(selected, "");
                 // Without a cached session record AllList stays null, yet the page is still told

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using WCClient;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

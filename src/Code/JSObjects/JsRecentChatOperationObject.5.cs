@@ -4,7 +4,6 @@ using Chromium.Remote;
 using Chromium.WebBrowser;
 using System.Windows.Forms;
 using Chromium;
-using WCClient.Resources;
 using WCClient.Code.Common;
 using WCClient.Code.JSObjects;
 using System.Media;

@@ -6,7 +6,6 @@ using Chromium.Remote.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Config.Bean;
-using WCClient.Resources;
 using WCClient.Code.Data;
 using System.Web;
 

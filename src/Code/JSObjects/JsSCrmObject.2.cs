@@ -10,7 +10,6 @@ using WCClient.Code.Data;
 using WCClient.Code.Helper;
 using WCClient.Code.Models;
 using WCClient.Code.ORM;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

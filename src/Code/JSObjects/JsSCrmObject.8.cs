@@ -127,11 +127,11 @@ namespace WCClient.Code.JSObjects
                 JArray history = null;
                 // If there are no sessions, history stays null, and the page receives null rather
                 // than an empty array.
-                Dictionary<TmpSessionItem, List<TmpMessageItem>> dic = HistoryData.GetHistoryRecord(visitorid, 0, 0);
+                Dictionary<HSessionItem, List<TmpMessageItem>> dic = HistoryData.GetHistoryRecord(visitorid, 0, 0);
                 if (dic != null && dic.Count > 0)
                 {
                     history = new JArray();
-                    foreach (KeyValuePair<TmpSessionItem, List<TmpMessageItem>> kv in dic)
+                    foreach (KeyValuePair<HSessionItem, List<TmpMessageItem>> kv in dic)
                     {
                         JObject o = new JObject();
                         o.Add("session", JToken.FromObject(kv.Key));

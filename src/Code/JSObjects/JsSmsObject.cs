@@ -5,7 +5,6 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Resources;
 using StringTable = ResourceLookup.StringTable;
 
 namespace WCClient.Code.JSObjects

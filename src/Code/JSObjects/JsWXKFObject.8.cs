@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using System.Web;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Resources;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace WCClient.Code.JSObjects

@@ -7,7 +7,6 @@ using System.IO;
 using System.Threading.Tasks;
 using WCClient.Code.Common;
 using System.Windows.Forms;
-using WCClient.Resources;
 using WCClient.Code.Data;
 
 namespace WCClient.Code.JSObjects

@@ -8,7 +8,6 @@ using Chromium;
 using WCClient.Code.Models;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
 {

@@ -6,7 +6,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using Chromium.Remote.Event;
-using WCClient.Resources;
 using System.Threading;
 using Newtonsoft.Json;
 using System.IO.Compression;

@@ -4,7 +4,6 @@ using System.Web;
 using Chromium;
 using Chromium.Remote;
 using Chromium.WebBrowser;
-using WCClient.Resources;
 using System.Data.SQLite;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;

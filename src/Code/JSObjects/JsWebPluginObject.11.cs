@@ -8,7 +8,6 @@ using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Resources;
 
 #endregion
 

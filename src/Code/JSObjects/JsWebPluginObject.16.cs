@@ -5,7 +5,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using Newtonsoft.Json;
-using WCClient.Resources;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Web;
 using WCClient.Code.Common;
-using WCClient.Resources;
 using NPOI.XWPF.UserModel;
 using NPOI.Util;
 

@@ -12,7 +12,7 @@ namespace WCClient.Code.Models
         public SessionItem CurrentSession { get; set; }
         public List<MessageItem> Messages { get; set; }
 
-        public List<TrackItem> Tracks { get; set; }
+        public List<TmpTrackItem> Tracks { get; set; }
         /// <summary>
         /// True only when every list is null or empty and CurrentSession is null; a null list and
         /// an empty list count the same.

@@ -10,7 +10,7 @@ namespace WCClient.Code.Models
 	public class TmpSessionData
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private TmpSessionItem _session;
+		private HSessionItem _session;
 
 		/// <summary>
 		/// There is no initializer, so msgs and tracks stay null until assigned; adding to or
@@ -22,7 +22,7 @@ namespace WCClient.Code.Models
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private List<TmpTrackItem> _tracks;
 
-		public TmpSessionItem session
+		public HSessionItem session
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get

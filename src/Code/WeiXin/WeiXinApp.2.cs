@@ -97,9 +97,9 @@ namespace WCClient.Code.WeiXin
                 MiCloudClose();
                 // The error is passed on only after the session is closed, and only when a handler
                 // is attached.
-                if (P2KX0g8SPq != null)
+                if (OnTelsaRenWXOffline != null)
                 {
-                    P2KX0g8SPq(e.Error);
+                    OnTelsaRenWXOffline(e.Error);
                 }
             }
             catch (Exception ex)
@@ -131,11 +131,11 @@ namespace WCClient.Code.WeiXin
         public void TelsaRenMsgSend(WXMsg msg, string uin)
         {
             // Each relay does nothing when no listener is attached.
-            if (jSDXqZLSF7 == null)
+            if (OnTelsaRenMsgSent == null)
             {
                 return;
             }
-            jSDXqZLSF7(msg, uin);
+            OnTelsaRenMsgSent(msg, uin);
         }
 
         /// <summary>
@@ -146,11 +146,11 @@ namespace WCClient.Code.WeiXin
         /// <param name="uin"></param>
         public void TelsaRenMsgSentResult(WXMsg msg, int status, string uin)
         {
-            if (OmrX3hXUAF == null)
+            if (OnTelsaRenMsgSentResult == null)
             {
                 return;
             }
-            OmrX3hXUAF(msg, status, uin);
+            OnTelsaRenMsgSentResult(msg, status, uin);
         }
 
         /// <summary>
@@ -160,26 +160,26 @@ namespace WCClient.Code.WeiXin
         /// <param name="uin"></param>
         public void TelsaRenMsgRecved(WXMsg msg, string uin)
         {
-            if (AwPXh0SnV7 == null)
+            if (OnTelsaRenMsgRecved == null)
             {
                 return;
             }
-            AwPXh0SnV7(msg, uin);
+            OnTelsaRenMsgRecved(msg, uin);
         }
 
         private void MiCloudClose()
         {
             // 关闭之前已经存在的
-            if (TYZX6BAouN != null)
+            if (m_SynchData != null)
             {
                 // Both handlers are detached before StopSynch so that no data or error events
                 // reach this object while or after the sync stops.
-                TYZX6BAouN.RemoveSynchDataSuccessHandler(miCloudDataHandler);
-                TYZX6BAouN.ErrorHandler -= onMiCloudErrorHandler;
-                TYZX6BAouN.StopSynch();
+                m_SynchData.RemoveSynchDataSuccessHandler(miCloudDataHandler);
+                m_SynchData.ErrorHandler -= onMiCloudErrorHandler;
+                m_SynchData.StopSynch();
                 // Clearing the reference makes a second call skip this block, while the status is
                 // still set.
-                TYZX6BAouN = null;
+                m_SynchData = null;
             }
             // This is set even when no sync object existed; onMiCloudErrorHandler checks for this
             // value.

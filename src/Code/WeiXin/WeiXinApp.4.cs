@@ -60,9 +60,9 @@ namespace WCClient.Code.WeiXin
             try
             {
                 HttpHelper httpHelper = new HttpHelper();
-                FZxVHU7GJ2JwduJosfcI(httpHelper, 1);
-                JRGmqW7GdhtfQq7uxay7(httpHelper, false);
-                icla3o7GhEH34kebL4Lc(httpHelper, false);
+                SetPostMode(httpHelper, 1);
+                SetHandleCookies(httpHelper, false);
+                SetKeepAlive(httpHelper, false);
                 // SiteID, OperatorID and SessionID come from LoadConfig. Before a successful load
                 // they are still the empty defaults.
                 httpHelper.AddPostKey("mws_act", "logout");
@@ -82,12 +82,12 @@ namespace WCClient.Code.WeiXin
                 // Set whatever the server answered, so a rejected logout still counts as signed
                 // out locally.
                 CurrentStatus = 4;
-                if (TYZX6BAouN != null)
+                if (m_SynchData != null)
                 {
-                    CJJ8OC7GBl70796YLMVS(TYZX6BAouN);
+                    StopSynch(m_SynchData);
                     // Dropping the reference makes the next LoadConfig build and subscribe a new
                     // sync object.
-                    TYZX6BAouN = null;
+                    m_SynchData = null;
                 }
             }
             catch (Exception ex)
@@ -119,59 +119,59 @@ namespace WCClient.Code.WeiXin
                 string uriString = string.Concat(values);
                 string text2 = RequestCommon.HttpGetData(uriString, GetString(89706), dictionary);
                 // When this check returns 0, neither handler is called and no setting changes.
-                if (eRAYdv7GIZm4wgrypaR4(GetString(27596), text2) != 0)
+                if (CompareText(GetString(27596), text2) != 0)
                 {
                     JObject jObject = JsonConvert.DeserializeObject(text2) as JObject;
                     string text = GetString(87082);
-                    if (jObject != null && !itUZUx7W0rhZ5ceO98I3(jObject[GetString(27622)]))
+                    if (jObject != null && !CheckBool(jObject[GetString(27622)]))
                     {
-                        OperatorID = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89730)));
-                        SitePermission = wuld317WpRjTLjfN8xGf(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89740)));
-                        MaxOnlines = MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89772)));
-                        LoginWXCount = MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89796)));
-                        AutoReply = itUZUx7W0rhZ5ceO98I3(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89824)));
-                        AutoReplyTxt = (string)idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89860))));
-                        AutoReplyTimeout = MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89890)));
-                        AutoreplyTimeoutTxt = (string)idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89938))));
-                        AutoreplyTimeoutOnlyOnce = itUZUx7W0rhZ5ceO98I3(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(89984)));
-                        BJcQov7WC17QdYya3vP1(idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(39352)))));
-                        pHCaGw7W9WLZ5q7HweYp(idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90040)))));
-                        K8wJi37WyWAWRfgYF5Bs(idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90074)))));
-                        XsSWNV7WlUhU5v939fIH(idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90114)))));
-                        PFD33V7WUSbvD6KldNPg(MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90150))));
-                        gMkdgB7Wi0gM8oIikJDp(MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90184))));
-                        ihdSq97WsESpbqDkRBOh(idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90216)))));
-                        GMHYo17WOBpvlUjqaMTQ(MKyPAM7W2KGr5mpUvyaY(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90264))));
+                        OperatorID = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(89730)));
+                        SitePermission = CheckLong(GetItem(jObject[GetString(27676)], GetString(89740)));
+                        MaxOnlines = CheckInt(GetItem(jObject[GetString(27676)], GetString(89772)));
+                        LoginWXCount = CheckInt(GetItem(jObject[GetString(27676)], GetString(89796)));
+                        AutoReply = CheckBool(GetItem(jObject[GetString(27676)], GetString(89824)));
+                        AutoReplyTxt = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89860))));
+                        AutoReplyTimeout = CheckInt(GetItem(jObject[GetString(27676)], GetString(89890)));
+                        AutoreplyTimeoutTxt = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89938))));
+                        AutoreplyTimeoutOnlyOnce = CheckBool(GetItem(jObject[GetString(27676)], GetString(89984)));
+                        SetRobotName(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(39352)))));
+                        SetRobotEnterReply(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(90040)))));
+                        SetRobotNoAnswerReply(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(90074)))));
+                        SetRobotRepeatReply(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(90114)))));
+                        SetRobotReplyDelay(CheckInt(GetItem(jObject[GetString(27676)], GetString(90150))));
+                        SetRobotMatchMode(CheckInt(GetItem(jObject[GetString(27676)], GetString(90184))));
+                        SetRobotReceiveSoundReply(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(90216)))));
+                        SetRobotAutoReplyOnce(CheckInt(GetItem(jObject[GetString(27676)], GetString(90264))));
                         // ServerURL is replaced by the server's value, and WXExit posts to it
                         // afterwards.
-                        SiteID = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], "site_id"));
-                        ServerURL = (string)idoiUD7GfK00RYMSZJrd(aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(18840))));
-                        FriendCategory = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90304)));
-                        DefaultCategory = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90336)));
+                        SiteID = (string)CheckString(GetItem(jObject[GetString(27676)], "site_id"));
+                        ServerURL = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(18840))));
+                        FriendCategory = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90304)));
+                        DefaultCategory = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90336)));
                         // An empty default is kept. A non-empty one survives only if
                         // GetCategoryList contains it.
-                        if (!gGMxp47Gbalf9U88ui0i(DefaultCategory) && GetCategoryList().IndexOf(DefaultCategory) == -1)
+                        if (!IsEmpty(DefaultCategory) && GetCategoryList().IndexOf(DefaultCategory) == -1)
                         {
                             DefaultCategory = string.Empty;
                         }
-                        SensitiveWords = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(90370)));
-                        SessionID = (string)aGbW2r7Wq37VUusAmQOT(vXNhDC7Wepk8tY1Vxdba(jObject[GetString(27676)], GetString(59176)));
+                        SensitiveWords = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90370)));
+                        SessionID = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(59176)));
                         // With no success handler subscribed, the settings are still stored, but
                         // the status stays unchanged and sync does not start.
-                        if (LSZXmscR9X != null)
+                        if (OnTelsaRenLoginSuccess != null)
                         {
                             CurrentStatus = 0;
-                            LSZXmscR9X();
+                            OnTelsaRenLoginSuccess();
                             // Handlers are attached only when the object is created, so a repeated
                             // load reuses it without subscribing twice.
-                            if (TYZX6BAouN == null)
+                            if (m_SynchData == null)
                             {
-                                TYZX6BAouN = new TelsaRenSynchData();
-                                g270GQ7WKi04fdE9llyA(TYZX6BAouN, new OnTelsaRenSynchDataSuccessHandler(KD3KsD9Gut));
-                                VFBOAL7WkQWCabd0PxB7(TYZX6BAouN, new OnTelsaRenSynchDataErrorHandler(niYKPQjif5));
+                                m_SynchData = new TelsaRenSynchData();
+                                AddSynchSuccess(m_SynchData, new OnTelsaRenSynchDataSuccessHandler(miCloudDataHandler));
+                                AddSynchError(m_SynchData, new OnTelsaRenSynchDataErrorHandler(onMiCloudErrorHandler));
                             }
-                            CJJ8OC7GBl70796YLMVS(TYZX6BAouN);
-                            S4ouyi7WFYXimdoHQbjY(TYZX6BAouN, true);
+                            StopSynch(m_SynchData);
+                            StartSynch(m_SynchData, true);
                         }
                     }
                     else
@@ -182,9 +182,9 @@ namespace WCClient.Code.WeiXin
                             // otherwise the preset text.
                             text = jObject[GetString(27640)].ToString();
                         }
-                        if (qE8X9xgjMb != null)
+                        if (OnTelsaRenLoginFail != null)
                         {
-                            qE8X9xgjMb(text);
+                            OnTelsaRenLoginFail(text);
                         }
                     }
                 }
@@ -194,9 +194,9 @@ namespace WCClient.Code.WeiXin
                 // Any exception, including a missing key in the response, ends here and reports a
                 // fixed message.
                 LogHelper.Log(GetString(89598) + ex.ToString());
-                if (qE8X9xgjMb != null)
+                if (OnTelsaRenLoginFail != null)
                 {
-                    qE8X9xgjMb(GetString(90402));
+                    OnTelsaRenLoginFail(GetString(90402));
                 }
             }
         }

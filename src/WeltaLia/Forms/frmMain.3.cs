@@ -175,10 +175,10 @@ namespace WeltaLia.Forms
             Dictionary<string, object> fields;
             if (string.Compare((string)LookupString(23048), action) == 0)
             {
-                DummySessionItem session = SynchCommonData.GetSession(sessionId, "");
+                SessionItem session = SynchCommonData.GetSession(sessionId, "");
                 if (session != null)
                 {
-                    SessionCacheManager.AddCacheModel<DummySessionItem>(session);
+                    SessionCacheManager.AddCacheModel<SessionItem>(session);
                     return;
                 }
                 fields = new Dictionary<string, object>();

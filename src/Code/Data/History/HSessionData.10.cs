@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 
 namespace WCClient.Code.Data.History
@@ -171,16 +172,16 @@ namespace WCClient.Code.Data.History
                             catch (Exception ob)
                             {
                                 items = null;
-                                WriteLog.WriteLogError("AppStartup SQLITE ERROR:" + ob.ToString());
+                                LogHelper.Log("AppStartup SQLITE ERROR:" + ob.ToString());
                             }
 
-                            ReleaseConnection(conn);
+                            conn.Close();
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    WriteLog.WriteLogError("AppStartup SQLITE ERROR:" + ex.ToString());
+                    LogHelper.Log("AppStartup SQLITE ERROR:" + ex.ToString());
                 }
                 finally
                 {
@@ -189,7 +190,7 @@ namespace WCClient.Code.Data.History
             }
             else
             {
-                WriteLog.WriteLogError("AppStartup SQLITE ERROR: connection string is empty");
+                LogHelper.Log("AppStartup SQLITE ERROR: connection string is empty");
             }
             
             return items;

@@ -94,9 +94,9 @@ namespace WCClient.Code.Data.History
         /// <param name="initiator">邀请端坐席</param>
         /// <param name="receiver">受邀端坐席</param>
         /// <returns>历史会话下的所有符合条件的历史会话</returns>
-        public List<TmpSessionItem> GetHistorySessions(string visitorid, string where, long initiator = 0, long receiver = 0)
+        public List<HSessionItem> GetHistorySessions(string visitorid, string where, long initiator = 0, long receiver = 0)
         {
-            List<TmpSessionItem> list = new List<TmpSessionItem>();
+            List<HSessionItem> list = new List<HSessionItem>();
             if (string.IsNullOrEmpty(this._ConnectionString))
             { LogHelper.Log("【链接字符串为空】"); return list; }
             try
@@ -134,7 +134,7 @@ namespace WCClient.Code.Data.History
                             // Appended last so any filter text comes before the ordering clause.
                             st = st + " order by sessionstarttime desc";
                             DataTable dt = helper.Select(st, dic);
-                            list = ConvertHelper<TmpSessionItem>.DataTableToList(dt);
+                            list = ConvertHelper<HSessionItem>.DataTableToList(dt);
                         }
                         catch (System.Exception ex)
                         {

@@ -335,11 +335,11 @@ namespace WCClient.Code.Data.History
                                 }
 
                                 System.Data.DataTable dt = helper.Select(select_sessionSql, parip1);
-                                List<TmpSessionItem> sesionList = ConvertHelper<TmpSessionItem>.DataTableToList(dt);
+                                List<HSessionItem> sesionList = ConvertHelper<HSessionItem>.DataTableToList(dt);
                                 if (sesionList == null || sesionList.Count == 0)
                                     return retList;
                                 parip1.Clear();
-                                foreach (TmpSessionItem session in sesionList)
+                                foreach (HSessionItem session in sesionList)
                                 {
                                     TmpSessionData sessionData = new TmpSessionData();
                                     sessionData.session = session;

@@ -109,16 +109,16 @@ namespace WCClient.Code.WeiXin.Models
 						continue;
 					}
 					DefenderKeyword defender;
-					if (crq.OVk2hewC6Q.ContainsKey(key))
+					if (crq._defenderKeywords.ContainsKey(key))
 					{
-						defender = crq.OVk2hewC6Q[key];
+						defender = crq._defenderKeywords[key];
 					}
 					else
 					{
 						defender = new DefenderKeyword();
 						defender.lasttime = DateTime.Now;
 						defender.count = 0;
-						crq.OVk2hewC6Q.Add(key, defender);
+						crq._defenderKeywords.Add(key, defender);
 					}
 					defender.count++;
 					if (Config.DefenderKeywordsSpan > 0)
@@ -128,7 +128,7 @@ namespace WCClient.Code.WeiXin.Models
 							if (defender.count >= Config.DefenderKeywordsTimes)
 							{
 								chatService.DelRoomMember(member.UserName, room);
-								crq.OVk2hewC6Q.Remove(key);
+								crq._defenderKeywords.Remove(key);
 								return;
 							}
 						}
@@ -141,7 +141,7 @@ namespace WCClient.Code.WeiXin.Models
 					else if (defender.count >= Config.DefenderKeywordsTimes)
 					{
 						chatService.DelRoomMember(member.UserName, room);
-						crq.OVk2hewC6Q.Remove(key);
+						crq._defenderKeywords.Remove(key);
 						return;
 					}
 				}

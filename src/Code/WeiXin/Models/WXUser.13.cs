@@ -38,9 +38,9 @@ namespace WCClient.Code.WeiXin.Models
                     msg.SvrMsgId = filename;
                     AddMsgToALL(msg);
                     LastSendTime = msg.CreateTime;
-                    if (OnMsgSent != null)
+                    if (Ajp2EIVlDi != null)
                     {
-                        OnMsgSent(msg);
+                        Ajp2EIVlDi(msg);
                     }
                     // Relay is keyed by Uin, falling back to Owner when Uin is empty.
                     WeiXinApp.Instance.TelsaRenMsgSend(msg, string.IsNullOrEmpty(Uin) ? Owner : Uin);

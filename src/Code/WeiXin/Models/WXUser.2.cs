@@ -59,6 +59,11 @@ namespace WCClient.Code.WeiXin.Models
             }
         }
 
+        private string yUsiaxSuNv;
+        private string uyVicwdmOA;
+        private string IEDiIdlSBF;
+        private bool GshizXRSKf;
+
         public string Category
         {
             get
@@ -147,12 +152,12 @@ namespace WCClient.Code.WeiXin.Models
         {
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                return k1u2mgGriT.Count;
+                _msgLock.EnterReadLock();
+                return _messages.Count;
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
         }
 
@@ -167,17 +172,17 @@ namespace WCClient.Code.WeiXin.Models
             try
             {
                 string msgContent = string.Empty;
-                this.pnP2okKJuN.TryEnterWriteLock(-1);
+                this._msgLock.TryEnterWriteLock(-1);
                 try
                 {
-                    if (this.k1u2mgGriT.Count != 0)
+                    if (this._messages.Count != 0)
                     {
-                        for (int i = 0; i < this.k1u2mgGriT.Count; i++)
+                        for (int i = 0; i < this._messages.Count; i++)
                         {
-                            if (this.k1u2mgGriT[i].MsgSvrId.CompareTo(svrmsgId) == 0)
+                            if (this._messages[i].MsgSvrId.CompareTo(svrmsgId) == 0)
                             {
-                                msgContent = this.k1u2mgGriT[i].MsgId;
-                                this.k1u2mgGriT.RemoveAt(i);
+                                msgContent = this._messages[i].MsgId;
+                                this._messages.RemoveAt(i);
                                 break;
                             }
                         }
@@ -185,11 +190,11 @@ namespace WCClient.Code.WeiXin.Models
                 }
                 finally
                 {
-                    this.pnP2okKJuN.ExitWriteLock();
+                    this._msgLock.ExitWriteLock();
                 }
                 if (!string.IsNullOrWhiteSpace(msgContent))
                 {
-                    oMa29xxUom.Remove(msgContent);
+                    _msgIds.Remove(msgContent);
                     res = true;
                 }
             }
@@ -208,20 +213,20 @@ namespace WCClient.Code.WeiXin.Models
         {
             try
             {
-                this.pnP2okKJuN.TryEnterWriteLock(-1);
-                if (!oMa29xxUom.Contains(msg.MsgId))
+                this._msgLock.TryEnterWriteLock(-1);
+                if (!_msgIds.Contains(msg.MsgId))
                 {
-                    this.oMa29xxUom.Add(msg.MsgId);
-                    this.k1u2mgGriT.Add(msg);
-                    int count = this.k1u2mgGriT.Count - 80;
+                    this._msgIds.Add(msg.MsgId);
+                    this._messages.Add(msg);
+                    int count = this._messages.Count - 80;
                     if (count > 0)
                     {
                         while (count > 0)
                         {
                             count--;
-                            string imgFileId = this.k1u2mgGriT[0].MsgId;
-                            int kind = this.k1u2mgGriT[0].Kind;
-                            this.k1u2mgGriT.RemoveAt(0);
+                            string imgFileId = this._messages[0].MsgId;
+                            int kind = this._messages[0].Kind;
+                            this._messages.RemoveAt(0);
                             if (kind == 3 || kind == 34 || kind == 43 || kind == 47 || kind == 49 || kind == 62)
                             {
                                 lock (GlobalHelper.MsgImages)
@@ -286,7 +291,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             finally
             {
-                this.pnP2okKJuN.ExitWriteLock();
+                this._msgLock.ExitWriteLock();
             }
         }
 
@@ -298,12 +303,12 @@ namespace WCClient.Code.WeiXin.Models
         {
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                return k1u2mgGriT;
+                _msgLock.EnterReadLock();
+                return _messages;
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
         }
 
@@ -316,12 +321,12 @@ namespace WCClient.Code.WeiXin.Models
             WXMsg wxMsg;
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                wxMsg = ((k1u2mgGriT.Count > 0) ? k1u2mgGriT[k1u2mgGriT.Count - 1] : null);
+                _msgLock.EnterReadLock();
+                wxMsg = ((_messages.Count > 0) ? _messages[_messages.Count - 1] : null);
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
             return wxMsg;
         }
@@ -334,19 +339,19 @@ namespace WCClient.Code.WeiXin.Models
             WXMsg wxMsg = null;
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                int index = k1u2mgGriT.Count - 1;
+                _msgLock.EnterReadLock();
+                int index = _messages.Count - 1;
                 while (index >= 0)
                 {
-                    var msg = k1u2mgGriT[index];
+                    var msg = _messages[index];
                     if (msg.IsLocalMsg != 1)
                     {
                         //群成员变动（邀请进群，移除）
                         //群内修改群名称”（您修改群名为“）
                         //修改群公告“修改群名称”
-                        if (k1u2mgGriT[index].Kind != 10000)
+                        if (_messages[index].Kind != 10000)
                         {
-                            wxMsg = k1u2mgGriT[index];
+                            wxMsg = _messages[index];
                             break;
                         }
                     }
@@ -355,7 +360,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
             return wxMsg;
         }
@@ -370,8 +375,8 @@ namespace WCClient.Code.WeiXin.Models
 
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                foreach (WXMsg wxMsg in k1u2mgGriT)
+                _msgLock.EnterReadLock();
+                foreach (WXMsg wxMsg in _messages)
                 {
                     if (wxMsg.Kind == 1 && !wxMsg.Readed)
                     {
@@ -381,7 +386,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
 
             return lstUnRead;
@@ -396,8 +401,8 @@ namespace WCClient.Code.WeiXin.Models
 
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                foreach (WXMsg item in k1u2mgGriT)
+                _msgLock.EnterReadLock();
+                foreach (WXMsg item in _messages)
                 {
                     if (item.IsLocalMsg == 1 && !item.Readed)
                     {
@@ -407,7 +412,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
 
             return res;
@@ -422,13 +427,13 @@ namespace WCClient.Code.WeiXin.Models
             WXMsg wxMsg;
             try
             {
-                pnP2okKJuN.EnterReadLock();
-                if (k1u2mgGriT.Count == 0)
+                _msgLock.EnterReadLock();
+                if (_messages.Count == 0)
                 {
                     wxMsg = null;
                     return wxMsg;
                 }
-                foreach (WXMsg wxMsg2 in k1u2mgGriT)
+                foreach (WXMsg wxMsg2 in _messages)
                 {
                     bool flag = wxMsg2.MsgId.CompareTo(msgid) == 0;
                     if (flag)
@@ -440,11 +445,13 @@ namespace WCClient.Code.WeiXin.Models
             }
             finally
             {
-                this.pnP2okKJuN.ExitReadLock();
+                this._msgLock.ExitReadLock();
             }
             wxMsg = null;
             return wxMsg;
         }
+
+        private MsgSentEventHandler Ajp2EIVlDi;
 
         public event MsgSentEventHandler MsgSent
         {

@@ -5,6 +5,10 @@ namespace WCClient.Code.WeiXin.Models
 {
     public partial class WXUser
     {
+        private MsgRecvedEventHandler hKf2k46xhn;
+        private SelfUpdateEventHandler DAU20qauKg;
+        private MsgSentResultEventHandler aAs2QWaqA2;
+
         public event MsgRecvedEventHandler MsgRecved
         {
             add { hKf2k46xhn += value; }

@@ -79,22 +79,22 @@ namespace WCClient.Code.WeiXin.Models
 
         private void _Enqueue(WXMsg msg)
         {
-            lock (TXa237p9M0)
+            lock (_syncRoot)
             {
                 // A message already waiting is not queued twice; the check and the enqueue share
                 // one lock so two threads cannot both add it.
-                if (!umg2qLlYdj.Contains(msg))
+                if (!_msgQueue.Contains(msg))
                 {
-                    umg2qLlYdj.Enqueue(msg);
+                    _msgQueue.Enqueue(msg);
                 }
             }
         }
 
         private int _GetCount()
         {
-            lock (TXa237p9M0)
+            lock (_syncRoot)
             {
-                return umg2qLlYdj.Count;
+                return _msgQueue.Count;
             }
         }
 
@@ -104,13 +104,13 @@ namespace WCClient.Code.WeiXin.Models
         /// </summary>
         private WXMsg _Dequeue()
         {
-            lock (TXa237p9M0)
+            lock (_syncRoot)
             {
-                if (umg2qLlYdj.Count <= 0)
+                if (_msgQueue.Count <= 0)
                 {
                     return null;
                 }
-                return umg2qLlYdj.Dequeue();
+                return _msgQueue.Dequeue();
             }
         }
     }

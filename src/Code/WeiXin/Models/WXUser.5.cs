@@ -25,7 +25,7 @@ namespace WCClient.Code.WeiXin.Models
             {
                 // A sender found here stops everything below: no record, no listener call, no
                 // reply.
-                bool blocked = this.oMa29xxUom.Contains(msg.getFromUser());
+                bool blocked = this._msgIds.Contains(msg.getFromUser());
                 if (blocked)
                 {
                     return;

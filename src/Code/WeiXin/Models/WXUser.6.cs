@@ -228,7 +228,7 @@ namespace WCClient.Code.WeiXin.Models
         static WXUser()
         {
             // Created once and shared by every instance.
-            TXa237p9M0 = new object();
+            _syncRoot = new object();
         }
 
         public WXUser()
@@ -236,7 +236,7 @@ namespace WCClient.Code.WeiXin.Models
             Owner = string.Empty;
             cdHinlhom3 = DateTime.Now;
             avCiKiuMdE = string.Empty;
-            PeHiL8Gs1Q = 0L;
+            seq = 0L;
             IconReady = false;
             daOiPRcTSX = string.Empty;
             UeMig7IF6n = string.Empty;
@@ -254,12 +254,12 @@ namespace WCClient.Code.WeiXin.Models
             IsCall = false;
             // The constructor creates every collection and the lock, so instance code can use them
             // without null checks.
-            pnP2okKJuN = new ReaderWriterLockSlim();
-            k1u2mgGriT = new List<WXMsg>();
-            oMa29xxUom = new List<string>();
+            _msgLock = new ReaderWriterLockSlim();
+            _messages = new List<WXMsg>();
+            _msgIds = new List<string>();
             GroupMembers = new Dictionary<string, WXUser>();
-            umg2qLlYdj = new Queue<WXMsg>();
-            OVk2hewC6Q = new Dictionary<string, DefenderKeyword>();
+            _msgQueue = new Queue<WXMsg>();
+            _defenderKeywords = new Dictionary<string, DefenderKeyword>();
         }
 
         #endregion

@@ -95,10 +95,10 @@ namespace WCClient.Code.WeiXin.Models
             }
             set
             {
-                // OnSelfUpdate fires on every assignment, even when the value is unchanged.
+                // DAU20qauKg fires on every assignment, even when the value is unchanged.
                 this.remarkName = value;
-                if (this.OnSelfUpdate != null)
-                    this.OnSelfUpdate(this);                
+                if (this.DAU20qauKg != null)
+                    this.DAU20qauKg(this);                
             }
         }
         //性别

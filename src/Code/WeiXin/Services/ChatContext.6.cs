@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Resources;
 using XMLHelper = WCClient.Code.Common.XMLHelper;
 using System.Web;
 

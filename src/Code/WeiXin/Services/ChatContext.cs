@@ -42,7 +42,7 @@ namespace WCClient.Code.WeiXin.Services
         public event WXTopChatEventHandler OnTopChatEvent;
         
 
-        private ChatStatus Status = ChatStatus.Instance;
+        private ChatStatus A6yXaOVg9i = ChatStatus.Instance;
         private Thread syncThread = null;        
         private Thread InitThread = null;
         private bool EndInit = false;

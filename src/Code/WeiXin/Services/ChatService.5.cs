@@ -191,5 +191,31 @@ namespace WCClient.Code.WeiXin.Services
                 return false;
             }
         }
+
+        // 各接口地址（主机取自 HttpService.sync_host）
+        private string GetUpdateChatRoomUrl()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxupdatechatroom";
+        }
+
+        private string GetCreateChatRoomUrl()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxcreatechatroom";
+        }
+
+        private string GetStatusNotifyUrl()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxstatusnotify";
+        }
+
+        private string GetLogoutUrl()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxlogout";
+        }
+
+        private string GetOpLogUrl()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxoplog";
+        }
     }
 }

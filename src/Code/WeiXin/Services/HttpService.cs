@@ -43,6 +43,12 @@ namespace WCClient.Code.WeiXin.Services
 
         private Dictionary<string, Cookie> _cookies = new Dictionary<string, Cookie>();
 
+        // 表单上传的字段和文件，发送后清空
+        private List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
+        private string _fileField;
+        private string _fileName;
+        private byte[] _fileData;
+
         public CookieContainer CookiesContainer { get; set; }
 
         public HttpService()
@@ -164,6 +170,70 @@ namespace WCClient.Code.WeiXin.Services
         public string PostOneGB(string url, string data, bool form)
         {
             return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(data), form ? "application/x-www-form-urlencoded" : "application/json;charset=UTF-8", 0));
+        }
+
+        public void SetFieldValue(string name, string value)
+        {
+            _fields.Add(new KeyValuePair<string, string>(name, value));
+        }
+
+        /// <summary>
+        /// 设置要上传的文件，文件不存在时返回false
+        /// </summary>
+        public bool SetFieldFile(string name, string path)
+        {
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+            return SetFieldFile(name, Path.GetFileName(path), File.ReadAllBytes(path));
+        }
+
+        public bool SetFieldFile(string name, string fileName, byte[] data)
+        {
+            if (data == null)
+            {
+                return false;
+            }
+            _fileField = name;
+            _fileName = fileName;
+            _fileData = data;
+            return true;
+        }
+
+        /// <summary>
+        /// 以 multipart/form-data 发送已设置的字段和文件
+        /// </summary>
+        public string HttpPostForm(string url)
+        {
+            string boundary = "----WebKitFormBoundary" + DateTime.Now.Ticks.ToString("x");
+            using (MemoryStream ms = new MemoryStream())
+            {
+                foreach (KeyValuePair<string, string> field in _fields)
+                {
+                    byte[] part = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+                    ms.Write(part, 0, part.Length);
+                }
+                if (_fileData != null)
+                {
+                    byte[] head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + _fileField + "\"; filename=\"" + _fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                    ms.Write(head, 0, head.Length);
+                    ms.Write(_fileData, 0, _fileData.Length);
+                    ms.Write(Encoding.UTF8.GetBytes("\r\n"), 0, 2);
+                }
+                byte[] tail = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
+                ms.Write(tail, 0, tail.Length);
+                _fields.Clear();
+                _fileField = null;
+                _fileName = null;
+                _fileData = null;
+                return Encoding.UTF8.GetString(Request(url, ms.ToArray(), "multipart/form-data; boundary=" + boundary, 0));
+            }
+        }
+
+        public string HttpPostBytes(string url, string body)
+        {
+            return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(body), "application/json;charset=UTF-8", 0));
         }
 
         private byte[] Request(string url, byte[] body, string contentType, int timeout)

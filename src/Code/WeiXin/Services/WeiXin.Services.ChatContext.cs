@@ -13,7 +13,6 @@ using WCClient.Code.Common;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Resources;
 
 namespace WCClient.Code.WeiXin.Services
 {

@@ -10,7 +10,7 @@ using System.Management;
 namespace WCClient.Code.Common
 {
     //判断一些常用设置的类
-    public partial class CheckData
+    public static partial class CheckData
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetSearchEngine(string url)

@@ -1,0 +1,33 @@
+namespace WCClient.Code.Common
+{
+    /// <summary>
+    /// 文字取值：原文不在源码中，每项返回其自身名称作为中性标记(不含原文)
+    /// </summary>
+    internal static class LanguageText
+    {
+        public static string LoadFailure()
+        {
+            return "LoadFailure";
+        }
+
+        public static string SaveFailure()
+        {
+            return "SaveFailure";
+        }
+
+        public static string SaveSuccess()
+        {
+            return "SaveSuccess";
+        }
+
+        public static string OperationFailed
+        {
+            get { return "OperationFailed"; }
+        }
+
+        public static string OperationSucceeded
+        {
+            get { return "OperationSucceeded"; }
+        }
+    }
+}

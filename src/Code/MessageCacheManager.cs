@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading;
+using WCClient.Code.Common;
+using WCClient.Code.DS;
+using WCClient.Code.Models;
+
+namespace WCClient.Code
+{
+    /// <summary>
+    /// ChatMessage表(消息)缓存管理，MoreMessage表存放更早的消息
+    /// </summary>
+    public class MessageCacheManager
+    {
+        /// <summary>
+        /// DataSet读写锁
+        /// </summary>
+        static ReaderWriterLockSlim _SynLock;
+
+        /// <summary>
+        /// DataSet缓存
+        /// </summary>
+        static DSMessageCache _dataCache;
+
+        static MessageCacheManager()
+        {
+            _SynLock = new ReaderWriterLockSlim();
+            _dataCache = new DSMessageCache();
+        }
+
+        /// <summary>
+        /// 初始化缓存(新建空的缓存)
+        /// </summary>
+        public static void Init()
+        {
+            _SynLock.EnterWriteLock();
+            try
+            {
+                _dataCache = new DSMessageCache();
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 清理缓存
+        /// </summary>
+        public static void Clear()
+        {
+            _SynLock.EnterWriteLock();
+            try
+            {
+                if (_dataCache != null)
+                {
+                    _dataCache.Clear();
+                    _dataCache.AcceptChanges();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("清理数据库缓存异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 缓存消息，msgid相同的消息存在时更新该消息
+        /// </summary>
+        public static bool AddCacheModel<T>(T item) where T : new()
+        {
+            if (item == null) return false;
+            _SynLock.EnterWriteLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        var msg = item.ChangeType<MessageItem>();
+                        var rows = _dataCache.ChatMessage.Select("msgid='" + (msg.msgid ?? "").Replace("'", "''") + "'");
+                        if (rows.Length > 0)
+                        {
+                            rows[0].ModifyModel<T>(item, "");
+                        }
+                        else
+                        {
+                            _dataCache.ChatMessage.ImportRow(item.ModelToRow<T>());
+                        }
+                        break;
+                }
+                if (_dataCache.HasChanges()) _dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库缓存AddCacheModel异常：" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 修改数据，只修改存在的列
+        /// </summary>
+        /// <param name="dicData">需要修改的数据</param>
+        /// <param name="where">修改的条件，为空表示修改所有的缓存数据</param>
+        public static bool UpdateCacheModel<T>(Dictionary<string, object> dicData, string where = null) where T : new()
+        {
+            _SynLock.EnterWriteLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        var Columns = _dataCache.ChatMessage.Columns;
+                        var rows = _dataCache.ChatMessage.Select(where);
+                        if (rows == null || rows.Length == 0)
+                        {
+                            return false;
+                        }
+                        foreach (var row in rows)
+                        {
+                            for (int i = 0; i < Columns.Count; i++)
+                            {
+                                object value = "";
+                                if (dicData.TryGetValue(Columns[i].ColumnName, out value))
+                                {
+                                    row[Columns[i].ColumnName] = value;
+                                }
+                            }
+                        }
+                        break;
+                }
+                if (_dataCache.HasChanges()) _dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库缓存UpdateCacheModel异常：" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 获取单条消息
+        /// </summary>
+        public static T GetCacheModel<T>(string where = null, string orderby = "") where T : new()
+        {
+            T model = default(T);
+            _SynLock.EnterReadLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
+                            return model;
+                        model = _dataCache.ChatMessage.Select(where, orderby).RowsToModel<T>();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库查询异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitReadLock();
+            }
+            return model;
+        }
+
+        /// <summary>
+        /// 获取指定表的最大时间戳
+        /// </summary>
+        public static long GetMaxTicks<T>(string where = null) where T : new()
+        {
+            long maxTicks = 0;
+            _SynLock.EnterReadLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
+                            return maxTicks;
+                        maxTicks = ((object)_dataCache.ChatMessage.Compute("MAX(ticks)", where)).Check_Long();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("获取数据最大时间戳异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitReadLock();
+            }
+            return maxTicks;
+        }
+
+        /// <summary>
+        /// 通过泛型查询对应的列表
+        /// </summary>
+        public static List<T> GetCacheList<T>(string where = null, string orderby = "") where T : new()
+        {
+            List<T> listData = new List<T>();
+            _SynLock.EnterReadLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
+                            return listData;
+                        listData = _dataCache.ChatMessage.Select(where, orderby).RowsToList<T>();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库查询异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitReadLock();
+            }
+            return listData;
+        }
+
+        /// <summary>
+        /// 展示的消息:获取时间最大的数据
+        /// </summary>
+        public static List<MessageItem> GetDisplayMessages(string where, ref long maxticks, string orderby = "ticks ASC")
+        {
+            List<MessageItem> listData = new List<MessageItem>();
+            _SynLock.EnterReadLock();
+            try
+            {
+                if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
+                    return listData;
+                listData = _dataCache.ChatMessage.Select(where, orderby).RowsToList<MessageItem>();
+                if (listData.Count > 0)
+                {
+                    maxticks = listData[listData.Count - 1].ticks;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库查询异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitReadLock();
+            }
+            return listData;
+        }
+
+        /// <summary>
+        /// 访客更早的消息(按时间倒序)，minticks大于0时只取该时间之前的消息；没有时返回null
+        /// </summary>
+        public static List<MessageItem> GetMoreMesages(string visitorid, long minticks = 0)
+        {
+            List<MessageItem> listData = null;
+            _SynLock.EnterReadLock();
+            try
+            {
+                if (_dataCache.MoreMessage == null || _dataCache.MoreMessage.Rows.Count == 0)
+                    return listData;
+                string where = "visitorid='" + (visitorid ?? "").Replace("'", "''") + "'";
+                if (minticks > 0)
+                {
+                    where += " AND createtime < #" + new DateTime(minticks).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#";
+                }
+                var rows = _dataCache.MoreMessage.Select(where, "createtime DESC");
+                if (rows.Length > 0)
+                {
+                    listData = rows.RowsToList<MessageItem>();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库查询异常：" + ex.ToString());
+            }
+            finally
+            {
+                _SynLock.ExitReadLock();
+            }
+            return listData;
+        }
+
+        /// <summary>
+        /// 删除会话的消息
+        /// </summary>
+        public static bool ClearMessages(long sessionid, string visitorid)
+        {
+            _SynLock.EnterWriteLock();
+            try
+            {
+                var rows = _dataCache.ChatMessage.Select("sessionid='" + sessionid + "' AND visitorid='" + (visitorid ?? "").Replace("'", "''") + "'");
+                for (int i = 0; i < rows.Length; i++)
+                {
+                    rows[i].Delete();
+                }
+                if (_dataCache.HasChanges()) _dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("删除访客消息异常：" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 删除缓存中的消息
+        /// </summary>
+        /// <param name="where">删除的条件,为空表示所有数据</param>
+        public static bool RemoveCacheModel<T>(string where = null) where T : new()
+        {
+            _SynLock.EnterWriteLock();
+            try
+            {
+                switch (typeof(T).Name)
+                {
+                    case "MessageItem":
+                        var rows = _dataCache.ChatMessage.Select(where);
+                        if (rows == null || rows.Length == 0)
+                        {
+                            return false;
+                        }
+                        for (int i = 0; i < rows.Length; i++) rows[i].Delete();
+                        break;
+                }
+                if (_dataCache.HasChanges()) _dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("数据库缓存RemoveCacheModel异常：" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                _SynLock.ExitWriteLock();
+            }
+        }
+    }
+}

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading;
+using WCClient.Code.Common;
+using WCClient.Code.DS;
+using WCClient.Code.Models;
+
+namespace WCClient.Code
+{
+    /// <summary>
+    /// 客服、客服组与角色的缓存管理器(登录时由服务器数据填充)。
+    /// 客服表按 operatorid、角色表按 roleid、客服组表按 groupid 区分各行；
+    /// OperatorItem、SimpleOperatorItem 与 DummyOperatorItem 都读写客服表
+    /// </summary>
+    public class OperatorCacheManager
+    {
+        private static readonly ReaderWriterLockSlim LockCache = new ReaderWriterLockSlim();
+        static DSOperatorCache dataCache;
+
+        static OperatorCacheManager()
+        {
+            dataCache = new DSOperatorCache();
+        }
+
+        /// <summary>
+        /// 类型对应的缓存表，没有对应的表时返回null
+        /// </summary>
+        private static DataTable GetTable(string tableName)
+        {
+            switch (tableName)
+            {
+                case "DummyOperatorItem":
+                case "OperatorItem":
+                case "SimpleOperatorItem":
+                    return dataCache.Operators;
+                case "RoleItem":
+                    return dataCache.OperatorRoles;
+                case "OperatorGroupItem":
+                    return dataCache.OperatorGroups;
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// 表的主键列
+        /// </summary>
+        private static string GetKeyColumn(DataTable table)
+        {
+            if (table == dataCache.OperatorRoles) return "roleid";
+            if (table == dataCache.OperatorGroups) return "groupid";
+            return "operatorid";
+        }
+
+        /// <summary>
+        /// 清除缓存数据
+        /// </summary>
+        public static void Clear()
+        {
+            try
+            {
+                LockCache.EnterWriteLock();
+                if (dataCache != null)
+                {
+                    dataCache.Clear();
+                    dataCache.AcceptChanges();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("清除缓存数据异常:" + ex.ToString());
+            }
+            finally
+            {
+                LockCache.ExitWriteLock();
+            }
+        }
+
+        #region 单条数据
+
+        /// <summary>
+        /// 获取缓存Model数据
+        /// </summary>
+        public static T GetCacheModel<T>(string where = null, string orderby = "") where T : new()
+        {
+            T model = default(T);
+            LockCache.EnterReadLock();
+            try
+            {
+                DataTable table = GetTable(typeof(T).Name);
+                if (table == null || table.Rows.Count == 0) return model;
+                model = table.Select(where, orderby).RowsToModel<T>();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("获取缓存Model数据异常:" + ex.ToString());
+            }
+            finally
+            {
+                LockCache.ExitReadLock();
+            }
+            return model;
+        }
+
+        /// <summary>
+        /// 添加缓存数据，主键相同的行存在时更新该行
+        /// </summary>
+        public static bool AddCacheModel<T>(T item) where T : new()
+        {
+            if (item == null) return false;
+
+            LockCache.EnterWriteLock();
+            try
+            {
+                DataTable table = GetTable(typeof(T).Name);
+                if (table != null)
+                {
+                    DataRow row = item.ModelToRow<T>();
+                    string key = GetKeyColumn(table);
+                    DataRow[] rows = table.Select(key + "=" + row[key].Check_Long());
+                    if (rows.Length > 0)
+                    {
+                        rows[0].ModifyModel<T>(item, "");
+                    }
+                    else
+                    {
+                        table.ImportRow(row);
+                    }
+                }
+                if (dataCache.HasChanges()) dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("添加缓存数据异常:" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                LockCache.ExitWriteLock();
+            }
+        }
+
+        /// <summary>
+        /// 批量添加到缓存
+        /// </summary>
+        public static void AddListToCache<T>(List<T> list) where T : new()
+        {
+            if (list == null || list.Count == 0)
+                return;
+            foreach (var item in list)
+            {
+                AddCacheModel<T>(item);
+            }
+        }
+
+        public static bool UpdateCacheModel<T>(Dictionary<string, object> dicData, string where = null) where T : new()
+        {
+            LockCache.EnterWriteLock();
+            try
+            {
+                DataTable table = GetTable(typeof(T).Name);
+                if (table != null)
+                {
+                    DataColumnCollection columns = table.Columns;
+                    DataRow[] rows = table.Select(where);
+                    if (rows == null || rows.Length == 0) return false;
+
+                    foreach (DataRow dr in rows)
+                    {
+                        for (int i = 0; i < columns.Count; i++)
+                        {
+                            object tmp = "";
+                            if (dicData.TryGetValue(columns[i].ColumnName, out tmp))
+                            {
+                                dr[columns[i].ColumnName] = tmp;
+                            }
+                        }
+                    }
+                }
+                if (dataCache.HasChanges()) dataCache.AcceptChanges();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("更新缓存数据异常:" + ex.ToString());
+                return false;
+            }
+            finally
+            {
+                LockCache.ExitWriteLock();
+            }
+        }
+
+        #endregion
+
+        #region 列表数据
+
+        public static List<T> GetCacheList<T>(string where = null, string orderby = "") where T : new()
+        {
+            List<T> list = new List<T>();
+            LockCache.EnterReadLock();
+            try
+            {
+                DataTable table = GetTable(typeof(T).Name);
+                if (table == null || table.Rows.Count == 0) return list;
+                list = table.Select(where, orderby).RowsToList<T>();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("获取缓存列表异常:" + ex.ToString());
+            }
+            finally
+            {
+                LockCache.ExitReadLock();
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 所有客服
+        /// </summary>
+        public static List<SimpleOperatorItem> GetOperators()
+        {
+            return GetCacheList<SimpleOperatorItem>(null, "");
+        }
+
+        #endregion
+    }
+}

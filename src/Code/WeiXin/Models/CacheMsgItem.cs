@@ -1,0 +1,36 @@
+using System;
+
+namespace WCClient.Code.WeiXin.Models
+{
+    /// <summary>
+    /// 待写入本地的消息
+    /// </summary>
+    public class CacheMsgItem
+    {
+        public string msgid { get; set; }
+        public DateTime date { get; set; }
+        public DateTime time { get; set; }
+        public string content { get; set; }
+        public int kind { get; set; }
+        public int msgsubkind { get; set; }
+        public string owner { get; set; }
+        public string path { get; set; }
+        public string nickname { get; set; }
+        public string displayname { get; set; }
+        public int islocalmsg { get; set; }
+        public string coworker { get; set; }
+        public string MsgId { get; set; }
+        public DateTime CreateTime { get; set; }
+        public string Content { get; set; }
+        public int Type { get; set; }
+        public int Kind { get; set; }
+        public int AppMsgType { get; set; }
+        public string Owner { get; set; }
+        public string OwnerNickName { get; set; }
+        public string NickName { get; set; }
+        public string DisplayName { get; set; }
+        public string GroupUser { get; set; }
+        public string OperatorID { get; set; }
+        public string OperatorName { get; set; }
+    }
+}

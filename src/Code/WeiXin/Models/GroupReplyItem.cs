@@ -1,0 +1,21 @@
+namespace WCClient.Code.WeiXin.Models
+{
+    /// <summary>
+    /// 群关键词回复：关键词以"|"分隔
+    /// </summary>
+    public class GroupReplyItem
+    {
+        public string Keywords { get; set; }
+        public string ReplyContent { get; set; }
+
+        public string GetContent()
+        {
+            return Keywords;
+        }
+
+        public string GetUrl()
+        {
+            return ReplyContent;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WCClient.Code.WeiXin
+{
+    /// <summary>
+    /// 登录成功
+    /// </summary>
+    public delegate void OnTelsaRenLoginSuccessHandler();
+}
