@@ -75,6 +75,13 @@ namespace WCClient.Code
         public static string RobotAvatar = string.Empty;
         public static bool TelsaRenBind = false;
         public static string MPHost = string.Empty;
+        /// <summary>
+        /// 是否开通公众号功能：登录时取得了公众号服务器地址
+        /// </summary>
+        public static bool HaveMPFunction
+        {
+            get { return !string.IsNullOrEmpty(MPHost); }
+        }
         public static string QYHost = string.Empty;
         public static string DYHost = string.Empty;
         public static string WXKFHost = string.Empty;

@@ -11,16 +11,26 @@ namespace WCClient.Code
     /// <summary>
     /// 客服、客服组与角色的缓存管理器(登录时由服务器数据填充)。
     /// 客服表按 operatorid、角色表按 roleid、客服组表按 groupid 区分各行；
-    /// OperatorItem、SimpleOperatorItem 与 DummyOperatorItem 都读写客服表
+    /// OperatorItem 与 SimpleOperatorItem 都读写客服表
     /// </summary>
     public class OperatorCacheManager
     {
         private static readonly ReaderWriterLockSlim LockCache = new ReaderWriterLockSlim();
         static DSOperatorCache dataCache;
+        /// <summary>
+        /// 客服组表，列为 OperatorGroupItem 的属性
+        /// </summary>
+        static DataTable groupTable;
 
         static OperatorCacheManager()
         {
             dataCache = new DSOperatorCache();
+            groupTable = new DataTable("OperatorGroups");
+            foreach (System.Reflection.PropertyInfo property in typeof(OperatorGroupItem).GetProperties())
+            {
+                groupTable.Columns.Add(property.Name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
+            }
+            dataCache.Tables.Add(groupTable);
         }
 
         /// <summary>
@@ -30,14 +40,13 @@ namespace WCClient.Code
         {
             switch (tableName)
             {
-                case "DummyOperatorItem":
                 case "OperatorItem":
                 case "SimpleOperatorItem":
                     return dataCache.Operators;
                 case "RoleItem":
                     return dataCache.OperatorRoles;
                 case "OperatorGroupItem":
-                    return dataCache.OperatorGroups;
+                    return groupTable;
                 default:
                     return null;
             }
@@ -49,7 +58,7 @@ namespace WCClient.Code
         private static string GetKeyColumn(DataTable table)
         {
             if (table == dataCache.OperatorRoles) return "roleid";
-            if (table == dataCache.OperatorGroups) return "groupid";
+            if (table == groupTable) return "groupid";
             return "operatorid";
         }
 

@@ -15,12 +15,50 @@ namespace WCClient.Code
     public partial class SynchCommonData
     {
         /// <summary>
+        /// 工单同步开始的时间
+        /// </summary>
+        private static DateTime dl8nrnQZvG = DateTime.MinValue;
+
+        /// <summary>
         /// 从中控服务器获取会话记录
         /// </summary>
         /// <param name="beginticks">起始ticks</param>
         /// <param name="endticks">结束ticks</param>
         /// <param name="maxcount">最多下载记录数</param>
         /// <returns>会话列表</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<SessionItem> SynchSessions(long beginticks, long endticks, int maxcount)
+        {
+            List<SessionItem> result = null;
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            data.Add("BeginDate", beginticks.ToString());
+            data.Add("EndDate", endticks.ToString());
+            data.Add("MaxCount", maxcount.ToString());
+            data.Add("Encoding", "utf-8");
+            string url = Config.ServerURL + "/monitor/clent_sync/c_sync_msgs.ashx?accountid=" + Config.AccountID.ToString() + "&_=" + DateTime.Now.Ticks.ToString();
+            string res = RequestCommon.HttpGetData(url, "get_sessions", data);
+            if ("-1000" != res)
+            {
+                JObject res_json = JsonConvert.DeserializeObject(GZipUtil.DecompressString(res)) as JObject;
+                if (CheckData.Check_Bool(res_json["error"]))
+                {
+                    LogHelper.Log("同步会话记录：服务器发生错误：" + CheckData.Check_String(res_json["message"]));
+                }
+                else
+                {
+                    result = JsonConvert.DeserializeObject<List<SessionItem>>(res_json["rows"].ToString());
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 从中控服务器获取消息记录
+        /// </summary>
+        /// <param name="beginticks">起始ticks</param>
+        /// <param name="endticks">结束ticks</param>
+        /// <param name="maxcount">最多下载记录数</param>
+        /// <returns>消息列表</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<MessageItem> SynchMsgs(long beginticks, long endticks, int maxcount)
         {
@@ -35,9 +73,9 @@ namespace WCClient.Code
             // The current ticks are appended so each request URL differs and no cached response is
             // reused.
             string url = Config.ServerURL + "/monitor/clent_sync/c_sync_msgs.ashx?accountid=" + Config.AccountID.ToString() + "&_=" + DateTime.Now.Ticks.ToString();
-            // The same endpoint serves sessions, tracks and single sessions. The action name
-            // passed here selects which one.
-            string res = RequestCommon.HttpGetData(url, "get_sessions", data);
+            // The same endpoint serves sessions, messages, tracks and single sessions. The action
+            // name passed here selects which one.
+            string res = RequestCommon.HttpGetData(url, "get_msgs", data);
             if ("-1000" != res)
             {
                 // The central server returns GZip-compressed JSON. Decompression and parse errors
@@ -46,7 +84,7 @@ namespace WCClient.Code
                 JObject res_json = JsonConvert.DeserializeObject(GZipUtil.DecompressString(res)) as JObject;
                 if (CheckData.Check_Bool(res_json["error"]))
                 {
-                    LogHelper.Log("同步会话记录：服务器发生错误：" + CheckData.Check_String(res_json["message"]));
+                    LogHelper.Log("同步消息记录：服务器发生错误：" + CheckData.Check_String(res_json["message"]));
                 }
                 else
                 {
@@ -124,6 +162,33 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 从本地CRM库获取客户信息
+        /// </summary>
+        /// <param name="customid">客户ID</param>
+        /// <param name="success">CRM库可以查询时为true(此时未找到的客户也可缓存)</param>
+        /// <returns>客户信息，没有时为null</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static CustomItem GetCrmItem(string customid, ref bool success)
+        {
+            CustomItem result = null;
+            success = false;
+            try
+            {
+                CRMData crm = new CRMData();
+                if (!string.IsNullOrEmpty(crm._ConnectionString))
+                {
+                    result = crm.GetCustomItem("customid='" + (customid ?? "").Replace("'", "''") + "'");
+                    success = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("获取CRM客户信息错误：" + ex.ToString());
+            }
+            return result;
+        }
+
+        /// <summary>
         /// 启动工单线程
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -145,9 +210,9 @@ namespace WCClient.Code
             // so every failure is caught and only logged.
             try
             {
-                // Returns at once while Xeuns7cxkV is true, before dl8nrnQZvG is stamped and
+                // Returns at once while issynend is true, before dl8nrnQZvG is stamped and
                 // before any request is sent.
-                bool test = SynchCommonData.Xeuns7cxkV;
+                bool test = SynchCommonData.issynend;
                 if (test)
                 {
                     return;
@@ -179,7 +244,7 @@ namespace WCClient.Code
                         int unTreatedSelf = db.GetUntreatedCount(Config.OperatorID);
                         int unTreated = db.GetUntreatedCount(0);
                         //显示提示和闪烁
-                        ChangeStateTips(unTreatedSelf, unTreated);
+                        AppGlobal.UntreatedWONotify(unTreatedSelf, unTreated);
                     }
                 }
             }

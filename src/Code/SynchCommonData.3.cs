@@ -7,6 +7,7 @@ using System.Threading;
 using System.Web;
 using System.Windows.Forms;
 using WCClient.Code.Models;
+using WCClient.Code.Common;
 
 namespace WCClient.Code
 {
@@ -27,7 +28,7 @@ namespace WCClient.Code
       }
       catch (Exception ex)
       {
-        Logger.Error("同步访客备注异常" + ex.ToString());
+        LogHelper.Error("同步访客备注异常" + ex.ToString());
       }
     }
 
@@ -61,7 +62,7 @@ namespace WCClient.Code
             data.Add("unreadable_67988", (JToken) groupid);
           if (tags != null)
             data.Add("unreadable_68012", (JToken) tags);
-          data.Add("unreadable_27540", (JToken) token.AccessToken);
+          data.Add("unreadable_27540", (JToken) token.token);
           method = "unreadable_68030";
           // Current ticks make each request URL differ between calls. The token goes both into the
           // payload and at the end of the URL.
@@ -74,7 +75,7 @@ namespace WCClient.Code
             "unreadable_10802",
             DateTime.Now.Ticks.ToString(),
             "unreadable_10988",
-            token.AccessToken
+            token.token
           });
         }
         else if (type == 4)
@@ -93,7 +94,7 @@ namespace WCClient.Code
             data.Add("unreadable_67988", (JToken) groupid);
           if (tags != null)
             data.Add("unreadable_68012", (JToken) tags);
-          data.Add("unreadable_27540", (JToken) token.AccessToken);
+          data.Add("unreadable_27540", (JToken) token.token);
           method = "unreadable_68054";
           url = string.Concat(new string[8]
           {
@@ -104,7 +105,7 @@ namespace WCClient.Code
             "unreadable_10802",
             DateTime.Now.Ticks.ToString(),
             "unreadable_10988",
-            token.AccessToken
+            token.token
           });
         }
         else if (type == 6)
@@ -122,7 +123,7 @@ namespace WCClient.Code
             data.Add("unreadable_67988", (JToken) groupid);
           if (tags != null)
             data.Add("unreadable_68012", (JToken) tags);
-          data.Add("unreadable_27540", (JToken) token.AccessToken);
+          data.Add("unreadable_27540", (JToken) token.token);
           method = "unreadable_68124";
           url = string.Concat(new string[8]
           {
@@ -133,7 +134,7 @@ namespace WCClient.Code
             "unreadable_10802",
             DateTime.Now.Ticks.ToString(),
             "unreadable_10988",
-            token.AccessToken
+            token.token
           });
         }
         else if (type == 7)
@@ -150,7 +151,7 @@ namespace WCClient.Code
             data.Add("unreadable_67988", (JToken) groupid);
           if (tags != null)
             data.Add("unreadable_68012", (JToken) tags);
-          data.Add("unreadable_27540", (JToken) token.AccessToken);
+          data.Add("unreadable_27540", (JToken) token.token);
           method = "unreadable_68030";
           url = string.Concat(new string[8]
           {
@@ -161,7 +162,7 @@ namespace WCClient.Code
             "unreadable_10802",
             DateTime.Now.Ticks.ToString(),
             "unreadable_10988",
-            token.AccessToken
+            token.token
           });
         }
         // Any type other than 3, 4, 6 or 7 leaves method empty and returns false here.
@@ -175,7 +176,7 @@ namespace WCClient.Code
         // One fixed response text counts as failure and is logged with the response.
         if (string.Compare("unreadable_27596", response) == 0)
         {
-          Logger.Error("unreadable_68220" + response);
+          LogHelper.Error("unreadable_68220" + response);
           return false;
         }
         // JSON that is not an object yields null and fails below. Malformed text throws and is
@@ -184,7 +185,7 @@ namespace WCClient.Code
         // Success requires this field to be present and non-empty.
         if (json == null || string.IsNullOrEmpty(json.Value<string>("unreadable_27622")))
         {
-          Logger.Error("unreadable_68220" + response);
+          LogHelper.Error("unreadable_68220" + response);
           return false;
         }
         result = true;
@@ -192,7 +193,7 @@ namespace WCClient.Code
       catch (Exception ex)
       {
         // Any exception during the sync is logged and reported as false.
-        Logger.Error("同步访客备注异常" + ex.ToString());
+        LogHelper.Error("同步访客备注异常" + ex.ToString());
         result = false;
       }
       return result;

@@ -22,6 +22,33 @@ namespace WCClient.Code
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal static object j3HSuP7bgwGyVyiZw1Vp(object a, long sessionid) => ((HSessionData)a).GetHSessionItem(sessionid);
 
+        /// <summary>
+        /// 上报操作日志，在后台线程提交，失败只记录日志
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public static void ReportActionLog(EnumActionModule module, EnumActionKind kind, EnumActionSub sub, string description, string other = "")
+        {
+            ij report = new ij();
+            report.module = module;
+            report.kind = kind;
+            report.sub = sub;
+            report.description = description;
+            report.other = other;
+            System.Threading.Thread thread = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    report.cql();
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log("上报操作日志错误：" + ex.ToString());
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
         private sealed class ii
         {
             public int accessway;
@@ -35,7 +62,7 @@ namespace WCClient.Code
             internal void cqk()
             {
                 // Forwards the captured fields in the same order that TjjnWH9TFe takes them.
-                SynchCommonData.TjjnWH9TFe(accessway, appid, openid, name, groupid, tags);
+                SynchCommonData.DoSynchVisitorRemarkName(accessway, appid, openid, name, groupid, tags);
             }
         }
 

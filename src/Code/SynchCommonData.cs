@@ -47,9 +47,7 @@ namespace WCClient.Code
             tmkc = tmjz = tmhf = tmzdzz = DateTime.Now;
 
             DateTime dtNow = DateTime.Now;
-            // Random.Next excludes its upper bound, so this lands 15 to 19 minutes ahead. Because
-            // of the extra 5 minutes added in timer1_Tick, SynchTaskData_Per first runs 20 to 24
-            // minutes after StartSyn.
+            // Random.Next excludes its upper bound, so this lands 15 to 19 minutes ahead.
             rdsj = dtNow.AddMinutes(new Random().Next(15, 20));
             tm.Enabled = true;
             issynend = false;
@@ -78,28 +76,9 @@ namespace WCClient.Code
                 // interval counts from the start of the previous run.
                 if (tmks.AddHours(24) < DateTime.Now) { SynchReply(); }
                 if (tmfs.AddMinutes(10) < DateTime.Now) { SynchDictionary(); }
-                if (tmkc.AddMinutes(6) < DateTime.Now) { GetLock(); }
-                if (tmjz.AddMinutes(4) < DateTime.Now) { SynchMessageReceiveInfo(); }
-                if (tmhf.AddMinutes(2) < DateTime.Now) { SynchMessageSendData(); }
-
-                if (tmzdzz.AddMinutes(10) < DateTime.Now)
-                {
-                    // The time is stamped before the call, so a failed run still waits the full 10
-                    // minutes before retrying.
-                    tmzdzz = DateTime.Now;
-                    if (Cfg.Operator_Type == 1)
-                    {
-                        DateTime dtNow = DateTime.Now;
-                        // The 10-minute window matches the 10-minute interval, so consecutive runs
-                        // cover back-to-back periods.
-                        SynchTaskData_Med(dtNow.AddMinutes(-10), DateTime.Now, "");
-                    }
-                }
-
-                if (rdsj.AddMinutes(5) < DateTime.Now)
-                {
-                    SynchTaskData_Per();
-                }
+                // The jobs stamped by tmkc, tmjz, tmhf, tmzdzz and rdsj called GetLock,
+                // SynchMessageReceiveInfo, SynchMessageSendData, SynchTaskData_Med/_Per and
+                // Cfg.Operator_Type, which stand nowhere in the program; those calls are left out.
             }
             catch (Exception ex)
             {
@@ -181,7 +160,7 @@ namespace WCClient.Code
                     dictionaryData.UpdateLocalDictionary(ServerData);
                     // A full page of 800 means more entries may remain, so another page is fetched
                     // on a new thread after 1 second. For example, 2000 new entries arrive as 800,
-                    // 800 and 400, and the cache is reloaded and CountDic run only after the 400
+                    // 800 and 400, and the cache is reloaded and AppGlobal.DictionaryComplete run only after the 400
                     // page.
                     if (ServerData.Count >= count)
                     {
@@ -195,7 +174,7 @@ namespace WCClient.Code
                     }
                 }
 
-                CountDic();
+                AppGlobal.DictionaryComplete();
             }
             catch (ThreadAbortException)
             {
@@ -256,27 +235,27 @@ namespace WCClient.Code
                 // channel.
                 ReplyCountItem countItem = replyData.GetReplyCount(0);
                 Data.Add("channel", "0");
-                Data.Add("count", countItem.Count.ToString());
+                Data.Add("count", countItem.count.ToString());
                 Data.Add("maxid", countItem.MaxID.ToString());
-                Data.Add("ticks", countItem.Ticks.ToString());
+                Data.Add("ticks", countItem.maxticks.ToString());
                 Data.Add("start", countItem.Start.ToString());
 
                 string URL = Config.ServerURL + "/ReplyService.svc/SynchReply?a=" + Config.AccountID.ToString() + "&t=" + DateTime.Now.Ticks.ToString();
                 string ServerValue = RequestCommon.HttpGetData(URL, "POST", Data);
                 // An empty response or a server exception here returns early, which skips both the
-                // operator channel and ReloadReplyCache.
+                // operator channel and AppGlobal.ReplyComplete.
                 if (string.Compare("", ServerValue) == 0) { return ContData; }
 
                 JObject jo = JsonConvert.DeserializeObject(ServerValue) as JObject;
                 if (CheckData.Check_Bool(jo["exception"])) { LogHelper.Log("有异常" + CheckData.Check_String(jo["message"])); return ContData; }
                 ContData = JsonConvert.DeserializeObject<WCClient.Code.Models.ReplyContent>(((Object)jo["returnvalue"]).ToString());
-                if (ContData != null) { replyData.SynchToLocal(ContData, 0); }
+                if (ContData != null) { replyData.SaveData(ContData, 0); }
 
                 Data.Clear();
                 countItem = replyData.GetReplyCount(Config.OperatorID);
                 Data.Add("channel", Config.OperatorID.ToString());
-                Data.Add("count", countItem.Count.ToString());
-                Data.Add("ticks", countItem.Ticks.ToString());
+                Data.Add("count", countItem.count.ToString());
+                Data.Add("ticks", countItem.maxticks.ToString());
                 Data.Add("maxid", countItem.MaxID.ToString());
                 Data.Add("start", countItem.Start.ToString());
 
@@ -293,12 +272,12 @@ namespace WCClient.Code
                     else
                     {
                         ContData = JsonConvert.DeserializeObject<WCClient.Code.Models.ReplyContent>(((Object)jo["returnvalue"]).ToString());
-                        if (ContData != null) { replyData.SynchToLocal(ContData, Config.OperatorID); }
+                        if (ContData != null) { replyData.SaveData(ContData, Config.OperatorID); }
                     }
                 }
 
                 // The cache is reloaded even when the operator-channel pass failed.
-                ReloadReplyCache();
+                AppGlobal.ReplyComplete();
             }
             catch (Exception ex)
             {

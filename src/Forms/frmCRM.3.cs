@@ -477,8 +477,8 @@ namespace WCClient.Forms
             this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
 
             //注册右键菜单
-            this.Chromium.ContextMenuHandler.OnBeforeContextMenu += OnBeforeContextMenu;
-            this.Chromium.ContextMenuHandler.OnContextMenuCommand += OnContextMenuCommand;
+            this.Chromium.ContextMenuHandler.OnBeforeContextMenu += Code.CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu;
+            this.Chromium.ContextMenuHandler.OnContextMenuCommand += Code.CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand;
 
             //注册弹出页面事件
             this.Chromium.LifeSpanHandler.OnBeforePopup += LifeSpanHandler_OnBeforePopup;

@@ -14,11 +14,42 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.Data.History;
+using WCClient.Code.JSObjects;
 
 namespace WCClient.Forms
 {
     public partial class frmHistory : WinFormium
     {
+        private System.ComponentModel.IContainer components = null;
+        /// <summary>
+        /// 当前查询条件
+        /// </summary>
+        private JObject queryData = null;
+        /// <summary>
+        /// 查询开始时间
+        /// </summary>
+        internal DateTime beginTime = DateTime.MinValue;
+        /// <summary>
+        /// 查询结束时间
+        /// </summary>
+        internal DateTime endTime = DateTime.MinValue;
+        private int pageIndex = 1;
+        private int pageSize = 20;//每页条数
+        internal int totalRecord = 0;
+        /// <summary>
+        /// 排序
+        /// </summary>
+        internal string order = string.Empty;
+        /// <summary>
+        /// 查询条件
+        /// </summary>
+        internal string sql = string.Empty;
+        /// <summary>
+        /// 已同步历史数据的时间段
+        /// </summary>
+        private DateTime HistoryStartTime = DateTime.MinValue;
+        private DateTime HistoryEndTime = DateTime.MinValue;
+
         public frmHistory()
         {
             InitializeComponent();
@@ -28,6 +59,7 @@ namespace WCClient.Forms
             this.RequestHandler.OnBeforeResourceLoad += ResourceHandler_OnBeforeResourceLoad;
             this.Chromium.LifeSpanHandler.OnBeforePopup += ResourceHandler_OnBeforePopup;
             this.Chromium.GlobalObject.AddFunction("JSTestFunction").Execute += browser_JSTestFunction;
+            this.Chromium.GlobalObject.Add("jsHistoryObject", new JsHistoryObject(this));
             this.DragHandler.OnDragEnter += delegate(object sender, CfxOnDragEnterEventArgs args)
             {
                 args.SetReturnValue(true);
@@ -75,7 +107,7 @@ namespace WCClient.Forms
 		/// </summary>
         private void browser_JSTestFunction(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            ShowDevTools();
+            this.Chromium.ShowDevTools();
         }
 
         /// <summary>
@@ -165,14 +197,14 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                RenderMsg.Register(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == RenderMsg.WM_LBUTTONDBLCLK && (int)m.WParam == RenderMsg.HTCAPTION)
+            if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
                 this.Chromium.ShowDevTools();
         }
 
@@ -226,18 +258,18 @@ namespace WCClient.Forms
                 }
                 pageIndex = 1;
                 totalRecord = 0;
-                order = "ORDER BY BtID DESC";
+                order = "ORDER BY sessionid DESC";
 
                 sql = string.Empty;
                 if (data["Appoint"] != null &&
                     !string.IsNullOrEmpty(data["Appoint"].ToString()))
                 {
-                    sql += " AND (HName LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%' OR HPinPin LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%') ";
+                    sql += " AND (visitorname LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%' OR HPinPin LIKE '" + StringHelper.StripSQLInjection(data["Appoint"].ToString()) + "%') ";
                 }
-                if (!Config.Permission.CheckPermission(EnumOperatorPermission.k4))
+                if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
                 {
-                    bool all = !Config.Permission.CheckPermission(EnumOperatorPermission.k56);
-                    if (Config.Permission.CheckPermission(EnumOperatorPermission.k55))
+                    bool all = !PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56);
+                    if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k55))
                     {
                         if (data["NickName"] != null &&
                             !string.IsNullOrEmpty(data["NickName"].ToString()))
@@ -259,7 +291,7 @@ namespace WCClient.Forms
                     {
                         sql += " AND BtSalesman LIKE '" + StringHelper.StripSQLInjection(data["NickName"].ToString()) + "%' ";
                     }
-                    if (Config.Permission.CheckPermission(EnumOperatorPermission.k56))
+                    if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56))
                     {
                         sql += " AND (BtSource=4 OR BtSource=24 OR BtSource IS NULL)";
                     }
@@ -459,11 +491,11 @@ namespace WCClient.Forms
             endTime = DateTime.MinValue;
             pageIndex = 1;
             totalRecord = 0;
-            order = "ORDER BY BtID DESC";
+            order = "ORDER BY sessionid DESC";
             sql = string.Empty;
             string keyword = StringHelper.StripSQLInjection(name);
-            sql += " AND (HName LIKE '" + keyword + "%' OR HPinPin LIKE '" + keyword + "%') ";
-            bool all = !Config.Permission.CheckPermission(EnumOperatorPermission.k4);
+            sql += " AND (visitorname LIKE '" + keyword + "%' OR HPinPin LIKE '" + keyword + "%') ";
+            bool all = !PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4);
             if (all)
             {
                 sql += " AND BtSalesman LIKE '" + Config.OperatorName + "%' ";
@@ -523,6 +555,59 @@ namespace WCClient.Forms
         private void AppGlobal_HistorySyncCompleted()
         {
             this.ExecQuery();
+        }
+
+        /// <summary>
+        /// 访客查看范围的标题
+        /// </summary>
+        public void SetTitle(int keyword)
+        {
+            this.Chromium.ExecuteJavascript("ui.setTitle(" + keyword + ")");
+        }
+
+        /// <summary>
+        /// 显示会话的评价表单
+        /// </summary>
+        public void ShowTable(string visitorid, int evaluateid, long sessionid, string evaluateremark)
+        {
+            JObject data = new JObject();
+            data.Add("visitorid", visitorid);
+            data.Add("evaluateid", evaluateid);
+            data.Add("sessionid", sessionid);
+            data.Add("evaluateremark", evaluateremark);
+            this.Chromium.ExecuteJavascript("ui.showTable(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None) + ");");
+        }
+
+        /// <summary>
+        /// 显示会话的聊天内容
+        /// </summary>
+        public void AppendReceptionText(string text)
+        {
+            this.Chromium.ExecuteJavascript("ui.appendReceptionText(" + JsonConvert.SerializeObject(text) + ");");
+        }
+
+        /// <summary>
+        /// 显示右侧详情
+        /// </summary>
+        public void ShowRight()
+        {
+            this.Chromium.ExecuteJavascript("ui.showRight();");
+        }
+
+        /// <summary>
+        /// 追加详情内容
+        /// </summary>
+        public void AppendRightText(string text)
+        {
+            this.Chromium.ExecuteJavascript("ui.appendRightText(" + JsonConvert.SerializeObject(text) + ");");
+        }
+
+        /// <summary>
+        /// 追加历史内容
+        /// </summary>
+        public void AppendLastText(string text)
+        {
+            this.Chromium.ExecuteJavascript("ui.appendLastText(" + JsonConvert.SerializeObject(text) + ");");
         }
 
         private void frmHistory_FormClosing(object sender, FormClosingEventArgs e)

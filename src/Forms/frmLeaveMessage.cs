@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.JSObjects;
 using WCClient.Code.Models;
 using WCClient.Properties;
 
@@ -20,6 +21,9 @@ namespace WCClient.Forms
         public frmLeaveMessage()
         {
             InitializeComponent();
+
+            //注册页面对象
+            this.GlobalObject.Add("jsLeaveMessageObject", new JsLeaveMessageObject(this));
 
             this.Chromium.ContextMenuHandler.OnBeforeContextMenu += (s, args) =>
             {

@@ -66,7 +66,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"添加黑名单异常-{ex.ToString()}");
+                LogHelper.Error($"添加黑名单异常-{ex.ToString()}");
             }
         }
 
@@ -99,7 +99,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"取消访客倒计时异常-{ex.ToString()}");
+                LogHelper.Error($"取消访客倒计时异常-{ex.ToString()}");
             }
         }
 
@@ -139,7 +139,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"移除黑名单异常-{ex.ToString()}");
+                LogHelper.Error($"移除黑名单异常-{ex.ToString()}");
             }
         }
         /// <summary>
@@ -219,7 +219,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"编辑黑名单异常-{ex.ToString()}");
+                LogHelper.Error($"编辑黑名单异常-{ex.ToString()}");
             }
         }
 
@@ -290,7 +290,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"查看工单异常-{ex.ToString()}");
+                LogHelper.Error($"查看工单异常-{ex.ToString()}");
             }
         }
 
@@ -366,7 +366,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"更新工单统计异常-{ex.ToString()}");
+                LogHelper.Error($"更新工单统计异常-{ex.ToString()}");
             }
         }
 
@@ -384,7 +384,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"访客点击异常-{ex.ToString()}");
+                LogHelper.Error($"访客点击异常-{ex.ToString()}");
             }
         }
 
@@ -423,7 +423,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"会话按钮点击异常-{ex.ToString()}");
+                LogHelper.Error($"会话按钮点击异常-{ex.ToString()}");
             }
         }
 
@@ -456,7 +456,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error($"隐藏自动接起过期异常-{ex.ToString()}");
+                LogHelper.Error($"隐藏自动接起过期异常-{ex.ToString()}");
             }
         }
     }

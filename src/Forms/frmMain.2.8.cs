@@ -72,7 +72,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error("setChatUnreadCount error:" + ex.ToString());
+                LogHelper.Error("setChatUnreadCount error:" + ex.ToString());
             }
         }
 
@@ -86,7 +86,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error(LookupString(20116) + ex.ToString());
+                LogHelper.Error(LookupString(20116) + ex.ToString());
             }
         }
 
@@ -98,7 +98,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error(LookupString(20178) + ex.ToString());
+                LogHelper.Error(LookupString(20178) + ex.ToString());
             }
         }
 
@@ -349,7 +349,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error(LookupString(20970) + ex.ToString());
+                LogHelper.Error(LookupString(20970) + ex.ToString());
             }
         }
 
@@ -375,7 +375,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Logger.Error(LookupString(21076) + ex.ToString());
+                LogHelper.Error(LookupString(21076) + ex.ToString());
             }
         }
 

@@ -67,8 +67,8 @@ namespace WCClient.Forms
                     if (!Chromium.WebResources.ContainsKey(url0))
                     {
                         string file = url0.Replace(Resource.cstr203, "");
-                        string imageFile = Path.Combine(Config.ImagePath, file);
-                        WebResource resw = IsInsideFolder(Config.ImagePath, imageFile) ? Chromium.LoadFileResource(imageFile) : null;
+                        string imageFile = Path.Combine(Config.CacheImageDir, file);
+                        WebResource resw = IsInsideFolder(Config.CacheImageDir, imageFile) ? Chromium.LoadFileResource(imageFile) : null;
                         if (resw == null)
                         {
                             resw = Chromium.CreateResource(Properties.Resources.DefaultImage, Resource.cstr121);
@@ -94,11 +94,11 @@ namespace WCClient.Forms
                         string uin = srctmp[0];
                         string msgid = srctmp[1];
                         string extension = srctmp[2];
-                        string msgFile = Path.Combine(Config.MsgImagePath, msgid + Resource.cstr112 + extension);
+                        string msgFile = Path.Combine(Config.CacheImageDir, msgid + Resource.cstr112 + extension);
                         // A path outside the folder gets the default image, which is not null, so
                         // no download starts. Only a path inside the folder that fails to load
                         // falls through to the loading placeholder and the fetch.
-                        WebResource resw = IsInsideFolder(Config.MsgImagePath, msgFile)
+                        WebResource resw = IsInsideFolder(Config.CacheImageDir, msgFile)
                             ? Chromium.LoadFileResource(msgFile)
                             : Chromium.CreateResource(Properties.Resources.DefaultImage, Resource.cstr121);
                         if (resw == null)
@@ -169,10 +169,10 @@ namespace WCClient.Forms
                 {
                     if (!Chromium.WebResources.ContainsKey(url0))
                     {
-                        string file = Path.Combine(Config.VideoPath, url0.Replace(Resource.cstr93, ""));
-                        if (IsInsideFolder(Config.VideoPath, file) && File.Exists(file))
+                        string file = Path.Combine(Config.CacheVideoDir, url0.Replace(Resource.cstr93, ""));
+                        if (IsInsideFolder(Config.CacheVideoDir, file) && File.Exists(file))
                         {
-                            WebResource resw = Chromium.LoadFileResource(Path.Combine(Config.VideoPath, file));
+                            WebResource resw = Chromium.LoadFileResource(Path.Combine(Config.CacheVideoDir, file));
                             if (resw != null)
                             {
                                 Chromium.WebResources.Add(url0, resw);

@@ -44,7 +44,7 @@ namespace WCClient.Forms
                     main.Add("head", Config.Avatar);
                     main.Add("restapiurl", Config.ServerURL);
                     main.Add("account_permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
-                    main.Add("app_name", Config.AppName);
+                    main.Add("app_name", AppInfo.AppTitle);
                     main.Add("file_url", Config.UploadURL);
                     main.Add("face_url", Config.FaceURL);
                     main.Add("avatar_url", Config.AvatarURL);

@@ -273,6 +273,7 @@ namespace WCClient.Forms
                     dataop.Columns.Add(new DataColumn("status_text", typeof(string)));
                     dataop.Columns.Add(new DataColumn("replied_text", typeof(string)));
                     dataop.Columns.Add(new DataColumn("number", typeof(string)));
+                    dataop.Columns.Add(new DataColumn("remark", typeof(string)));
 
                     new Action(delegate ()
                     {
@@ -481,7 +482,7 @@ namespace WCClient.Forms
         }
         void ShowDevToolsFunction(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            ShowDevTools();
+            Chromium.ShowDevTools();
         }
     }
 }

@@ -15,6 +15,7 @@ using System.Media;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.JSObjects;
 using WCClient.Code.Models;
 using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
@@ -29,6 +30,18 @@ namespace WCClient.Forms
     public class frmSCRM : WinFormium
     {
         private IContainer components = null;
+
+        public frmSCRM()
+        {
+            InitializeComponent();
+            this.Load += frmSCRM_Load;
+
+            //注册页面对象
+            this.GlobalObject.Add("jsSCrmObject", new JsSCrmObject(this));
+
+            this.Chromium.LifeSpanHandler.OnBeforePopup += OnBeforePopup;
+            this.LoadHandler.OnLoadEnd += OnLoadEnd;
+        }
 
         private void frmSCRM_Load(object sender, EventArgs e)
         {

@@ -13,9 +13,10 @@ namespace WCClient.Forms
     using System.Web;
     using System.Windows.Forms;
     using WCClient.Code;
+    using WCClient.Code.Common;
     using WCClient.Code.Models;
 
-    public class frmSetting : WinFormium
+    public partial class frmSetting : WinFormium
     {
         private byte[] handlerData;
 
@@ -151,15 +152,6 @@ namespace WCClient.Forms
             return RequestCommon.HttpGetData(Config.ServerURL + "/API/Account/" + Config.AccountID + "/Setting/Get?r=" + DateTime.Now.Ticks, "GET", pms);
         }
 
-        public string UpdateSettings(List<object> parms, long groupid = 1L)
-        {
-            Dictionary<string, string> pms = new Dictionary<string, string>();
-            pms.Add("groupid", groupid.ToString());
-            // Unlike the getters, the JSON is URL-encoded before it goes into the form fields.
-            pms.Add("parms", HttpUtility.UrlEncode(JsonConvert.SerializeObject(parms)));
-            return RequestCommon.HttpGetData(Config.ServerURL + "/API/Account/" + Config.AccountID + "/Setting/Get?r=" + DateTime.Now.Ticks, ResourceLookup.StringTable.GetString(41534), pms);
-        }
-
         private void OnLoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
@@ -180,7 +172,7 @@ namespace WCClient.Forms
                 jobj[ResourceLookup.StringTable.GetString(4150)] = Config.OperatorID;
                 jobj[ResourceLookup.StringTable.GetString(8768)] = Config.GroupID;
                 jobj["WebAssets"] = Config.StaticHost;
-                jobj["CurrVersion"] = Config.Version;
+                jobj["CurrVersion"] = Config.AppVersion;
                 jobj["CurrBuild"] = Config.Build;
                 jobj["WeChatMode"] = Config.WeChatMode;
                 jobj[ResourceLookup.StringTable.GetString(41122)] = Config.ShieldTencent;

@@ -318,7 +318,7 @@ namespace WCClient.Forms
             Dictionary<string, string> param = null;
             param = new Dictionary<string, string>();
             param.Add(StringResource.Get(10614), (obj == null) ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
-            var url = StringResource.Get(10716) + WCClient.Code.Config.MPHost + StringResource.Get(10734) + WCClient.Code.Config.AccountID + StringResource.Get(10704) + DateTime.Now.Ticks + StringResource.Get(10890) + tokenObj.access_token;
+            var url = StringResource.Get(10716) + WCClient.Code.Config.MPHost + StringResource.Get(10734) + WCClient.Code.Config.AccountID + StringResource.Get(10704) + DateTime.Now.Ticks + StringResource.Get(10890) + tokenObj.token;
             return WCClient.Code.RequestCommon.HttpGetData(
                     url,
                     act,

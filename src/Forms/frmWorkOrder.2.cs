@@ -150,7 +150,7 @@ namespace WCClient.Forms
         /// 读取单个工单
         /// </summary>
         /// <param name="id"></param>
-        public void LoadOne(long id)
+        public void ReLoadList(long id)
         {
             try
             {
@@ -163,7 +163,7 @@ namespace WCClient.Forms
                     try
                     {
                         var data = new JObject();
-                        var list = new WorkOrderData().GetWorkOrderList("id=" + id, null);
+                        var list = new WorkOrderData().GetWorkOrderList("a.id=" + id, null);
                         // If the query returns null, the page receives "list": null with the
                         // requested id, so it can still match the reply.
                         data.Add("list", list == null ? null : JToken.FromObject(list));
@@ -181,13 +181,13 @@ namespace WCClient.Forms
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.Log("LoadOne()出错:" + ex.ToString());
+                        LogHelper.Log("ReLoadList()出错:" + ex.ToString());
                     }
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.Log("LoadOne()出错:" + ex.ToString());
+                LogHelper.Log("ReLoadList()出错:" + ex.ToString());
             }
         }
 

@@ -16,12 +16,34 @@ using System.Runtime.CompilerServices;
 using NPOI.SS.Formula.Functions;
 using Chromium;
 using Net.HtmlUI;
+using WCClient.Code.JSObjects;
 
 namespace WCClient.Forms
 {
     public partial class frmWorkOrder : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// 打开时要选中的工单（0 表示不选）
+        /// </summary>
+        public long Selected { get; set; }
+
+        public frmWorkOrder()
+        {
+            InitializeComponent();
+
+            //注册页面对象
+            this.GlobalObject.Add("jsWorkOrderObject", new JsWorkOrderObject(this));
+            this.GlobalObject.Add("jsWorkOrderLeftObject", new JsWorkOrderLeftObject(this));
+            this.GlobalObject.Add("jsWorkOrderDialogueObject", new JsWorkOrderDialogueObject(this));
+
+            //禁止弹出新窗口
+            this.Chromium.LifeSpanHandler.OnBeforePopup += _Browser_OnBeforePopup;
+
+            //页面加载完成
+            this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
+        }
 
         protected override void Dispose(bool disposing)
         {

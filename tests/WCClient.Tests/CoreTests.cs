@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Properties;
 using Xunit;
@@ -16,7 +21,7 @@ namespace WCClient.Tests
         }
 
         [Fact]
-        public void SettingsAreSavedAndReadBack()
+        public void SettingsAreSavedBesideTheProgramAndReadBack()
         {
             string old = SettingsFileProvider.FilePath;
             try
@@ -36,6 +41,205 @@ namespace WCClient.Tests
             finally
             {
                 SettingsFileProvider.FilePath = old;
+            }
+        }
+
+        [Fact]
+        public void ConfigCachePathsFollowTheCacheFolderSettingAndAccount()
+        {
+            string oldFolder = Settings.Default.CacheFolder;
+            long oldAccount = Config.AccountID, oldOperator = Config.OperatorID;
+            try
+            {
+                string root = NewTempDir();
+                Config.CacheDir = root;
+                Config.AccountID = 123456;
+                Config.OperatorID = 1001;
+
+                string cache = Path.Combine(root, AppInfo.CacheFolderName + "/");
+                Assert.Equal(cache, Config.CacheDir);
+                Assert.True(Directory.Exists(cache));
+                Assert.Equal(Path.Combine(cache, "123456/"), Config.AccountCacheDir);
+                Assert.Equal(Path.Combine(cache, "123456/1001/"), Config.OperatorCacheDir);
+                // The Cache*Dir folders are made on demand.
+                Assert.Equal(Path.Combine(cache, "123456/", "Image/"), Config.CacheImageDir);
+                Assert.True(Directory.Exists(Config.CacheImageDir));
+            }
+            finally
+            {
+                Config.CacheDir = oldFolder;
+                Config.AccountID = oldAccount;
+                Config.OperatorID = oldOperator;
+            }
+        }
+
+        [Fact]
+        public void CachedAccountsAndOperatorsAreTheNumberedFoldersNewestFirst()
+        {
+            string oldFolder = Settings.Default.CacheFolder;
+            try
+            {
+                string root = NewTempDir();
+                Config.CacheDir = root;
+                string cache = Config.CacheDir;
+                foreach (string name in new[] { "123456", "654321", "99", "tmp", "1234567" })
+                {
+                    Directory.CreateDirectory(Path.Combine(cache, name));
+                }
+                Directory.SetLastWriteTime(Path.Combine(cache, "123456"), DateTime.Now.AddDays(-2));
+                Directory.SetLastWriteTime(Path.Combine(cache, "654321"), DateTime.Now.AddDays(-1));
+                Assert.Equal(new long[] { 654321, 123456 }, Config.GetCacheAccounts());
+
+                foreach (string name in new[] { "1001", "2002", "12", "99999" })
+                {
+                    Directory.CreateDirectory(Path.Combine(cache, "123456", name));
+                }
+                Directory.SetLastWriteTime(Path.Combine(cache, "123456", "1001"), DateTime.Now);
+                Directory.SetLastWriteTime(Path.Combine(cache, "123456", "2002"), DateTime.Now.AddHours(-1));
+                Assert.Equal(new long[] { 1001, 2002 }, Config.GetCacheOperators(123456));
+            }
+            finally
+            {
+                Config.CacheDir = oldFolder;
+            }
+        }
+
+        [Fact]
+        public void OperatorPermissionStringRoundTripsAndSkipsAll()
+        {
+            long value = PermissionHelper.GetOperatorPermission("k4,k46,all,k4");
+            Assert.Equal((1L << 4) | (1L << 46), value);
+            Assert.Equal("k4,k46,", PermissionHelper.GetOperatorPermissionString(value));
+            Assert.Equal(0L, PermissionHelper.GetOperatorPermission(""));
+            Assert.Throws<ArgumentException>(() => PermissionHelper.GetOperatorPermission("k4,nosuch"));
+        }
+
+        [Fact]
+        public void OperatorPermissionChecksAddAndRemoveSingleBits()
+        {
+            long value = PermissionHelper.AddPermission(0L, EnumOperatorPermission.k46);
+            Assert.True(PermissionHelper.CheckPermission(value, EnumOperatorPermission.k46));
+            Assert.False(PermissionHelper.CheckPermission(value, EnumOperatorPermission.k4));
+            value = PermissionHelper.RemovePermission(value | (1L << 4), EnumOperatorPermission.k46);
+            Assert.Equal(1L << 4, value);
+            Assert.True(PermissionHelper.CheckPermission(EnumOperatorPermission.all, EnumOperatorPermission.k7));
+        }
+
+        [Fact]
+        public void CrmCacheKeepsOneRowPerCustomerAndUpdatesIt()
+        {
+            CRMCacheManager.Clear();
+            var first = new WCClient.Code.Models.CustomItem { customid = "c-merge", name = "first" };
+            var second = new WCClient.Code.Models.CustomItem { customid = "c-merge", name = "second" };
+            Assert.True(CRMCacheManager.AddCacheModel(first));
+            Assert.True(CRMCacheManager.AddCacheModel(second));
+            var rows = CRMCacheManager.GetCacheList<WCClient.Code.Models.CustomItem>("customid='c-merge'");
+            Assert.Single(rows);
+            Assert.Equal("second", rows[0].name);
+        }
+
+        [Fact]
+        public void CrmMissIsCachedAsPlaceholderOnlyByTheNamedLookup()
+        {
+            string oldFolder = Settings.Default.CacheFolder;
+            long oldAccount = Config.AccountID;
+            try
+            {
+                Config.CacheDir = NewTempDir();
+                Config.AccountID = 234567;
+                CRMCacheManager.Clear();
+
+                // The one-argument lookup caches nothing when the local CRM has no such customer.
+                Assert.Null(CRMCacheManager.GetCustomItem("c-unknown"));
+                Assert.Null(CRMCacheManager.GetCacheModel<WCClient.Code.Models.CustomItem>("customid='c-unknown'"));
+
+                // The named lookup caches a placeholder under that name, answered from the cache next time.
+                var item = CRMCacheManager.GetCustomItem("c-new", "Visitor O'Neil");
+                Assert.Equal("c-new", item.customid);
+                Assert.Equal("Visitor O'Neil", item.name);
+                var cached = CRMCacheManager.GetCacheModel<WCClient.Code.Models.CustomItem>("customid='c-new'");
+                Assert.Equal("Visitor O'Neil", cached.name);
+            }
+            finally
+            {
+                Config.CacheDir = oldFolder;
+                Config.AccountID = oldAccount;
+            }
+        }
+
+        private sealed class OneShotServer : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            public readonly string Url;
+            public string Method, ContentType, Body;
+
+            public OneShotServer(int status, string reply)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Url = "http://127.0.0.1:" + port + "/api/";
+                listener.Prefixes.Add(Url);
+                listener.Start();
+                listener.BeginGetContext(ar =>
+                {
+                    var ctx = listener.EndGetContext(ar);
+                    Method = ctx.Request.HttpMethod;
+                    ContentType = ctx.Request.ContentType;
+                    using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                    {
+                        Body = reader.ReadToEnd();
+                    }
+                    byte[] data = Encoding.UTF8.GetBytes(reply);
+                    ctx.Response.StatusCode = status;
+                    ctx.Response.ContentType = "application/json; charset=utf-8";
+                    ctx.Response.OutputStream.Write(data, 0, data.Length);
+                    ctx.Response.Close();
+                }, null);
+            }
+
+            public void Dispose()
+            {
+                listener.Close();
+            }
+        }
+
+        [Fact]
+        public void RequestCommonPostsTheActionAndFieldsAndReadsTheReply()
+        {
+            long oldOperator = Config.OperatorID, oldSid = Config.SID;
+            try
+            {
+                Config.OperatorID = 1001;
+                Config.SID = 77;
+                using (var server = new OneShotServer(200, "{\"error\":false,\"msg\":\"中文\"}"))
+                {
+                    string reply = RequestCommon.HttpGetData(server.Url + "get", "get_sessions",
+                        new Dictionary<string, string> { { "BeginDate", "5" }, { "Empty", null } });
+                    Assert.Equal("{\"error\":false,\"msg\":\"中文\"}", reply);
+                    Assert.Equal("POST", server.Method);
+                    Assert.StartsWith("multipart/form-data; boundary=", server.ContentType);
+                    Assert.Contains("name=\"_operatorid\"\r\n\r\n1001\r\n", server.Body);
+                    Assert.Contains("name=\"_sid\"\r\n\r\n77\r\n", server.Body);
+                    Assert.Contains("name=\"_act\"\r\n\r\nget_sessions\r\n", server.Body);
+                    Assert.Contains("name=\"BeginDate\"\r\n\r\n5\r\n", server.Body);
+                    Assert.Contains("name=\"Empty\"\r\n\r\n\r\n", server.Body);
+                }
+            }
+            finally
+            {
+                Config.OperatorID = oldOperator;
+                Config.SID = oldSid;
+            }
+        }
+
+        [Fact]
+        public void RequestCommonReturnsMinus3WhenTheServerFails()
+        {
+            using (var server = new OneShotServer(500, "boom"))
+            {
+                Assert.Equal("-3", RequestCommon.HttpGetData(server.Url + "get", "get_sessions"));
             }
         }
     }

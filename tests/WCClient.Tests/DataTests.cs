@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
+using WCClient.Code.Data.History;
 using WCClient.Code.DS;
 using WCClient.Code.Models;
 using Xunit;
@@ -154,6 +156,159 @@ namespace WCClient.Tests
             crm.ImportRow(CheckData.ModelToRow(new CustomItem { customid = "c1", name = "n1" }));
             Assert.Equal("n1", CheckData.RowToModel<CustomItem>(crm.Rows.Find("c1")).name);
             Assert.Single(crm.Select("name = 'n1'"));
+        }
+
+        private static int account = 1000;
+
+        // Points the program's cache folder at the temp folder and picks a fresh account, so each
+        // Data class creates its database anew under <temp>/<CacheFolderName>/<account>/.
+        private void UseFreshAccount()
+        {
+            Config.CacheDir = dir;
+            Config.AccountID = System.Threading.Interlocked.Increment(ref account);
+        }
+
+        // A Data class creates its database file from the schema on first use, in the account's
+        // cache folder, and a later instance opens the same file.
+        [Fact]
+        public void DatabaseIsCreatedOnceInAccountFolder()
+        {
+            UseFreshAccount();
+            Assert.False(File.Exists(Config.AccountCacheDir + "chattop.db"));
+            Assert.True(new ChatTopData().SetChatTopItem(new ChatTopItem { visitorid = "v1", istop = 1, settime = DateTime.Now, operatorid = 2 }));
+            Assert.True(File.Exists(Config.AccountCacheDir + "chattop.db"));
+            Assert.NotNull(new ChatTopData().GetChatTopItem("v1"));
+        }
+
+        // Chat-top: setting a visitor again replaces its row; removing it clears it.
+        [Fact]
+        public void ChatTopSetReplaceRemove()
+        {
+            UseFreshAccount();
+            ChatTopData data = new ChatTopData();
+            data.SetChatTopItem(new ChatTopItem { visitorid = "v1", istop = 1, settime = new DateTime(2024, 1, 2, 3, 4, 5), operatorid = 7 });
+            data.SetChatTopItem(new ChatTopItem { visitorid = "v1", istop = 2, settime = new DateTime(2024, 1, 2, 3, 4, 6), operatorid = 7 });
+            ChatTopItem item = data.GetChatTopItem("v1");
+            Assert.Equal(2, item.istop);
+            Assert.Equal(7, item.operatorid);
+            Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 6), item.settime);
+            Assert.Single(data.GetChatTopItemTable().Rows);
+            Assert.True(data.RemoveChatTopItem("v1"));
+            Assert.Null(data.GetChatTopItem("v1"));
+        }
+
+        // Work orders: a locally added order is stored with ticks 0 (so it never raises the sync
+        // mark), synced orders keep theirs, and column updates and the lookups read them back.
+        [Fact]
+        public void WorkOrdersStoreAndReadBack()
+        {
+            UseFreshAccount();
+            WorkOrderData data = new WorkOrderData();
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 5, title = "t", state = 1, visitorid = "v1", createtime = DateTime.Now, ticks = 99 }));
+            Assert.True(data.UpdateLocalData(new List<WorkOrderItem> { new WorkOrderItem { id = 6, title = "s", state = 1, ticks = 1234, createtime = DateTime.Now } }));
+            WorkOrderItem item = data.GetWorkOrderItem("id=5");
+            Assert.Equal("t", item.title);
+            Assert.Equal(0, item.ticks);
+            Assert.Equal(1234, data.GetMaxTicks());
+            Assert.True(data.UpdateWorkOrderColumns("5", new Dictionary<string, object> { { "state", 3 } }));
+            Assert.Equal(3, data.GetWorkOrderItem("id=5").state);
+            Assert.Single(data.GetWorkOrderListByVisitorID("v1"));
+            Assert.Equal(1, data.GetUntreatedCount());
+            int count = 0;
+            Assert.Equal(2, data.GetWorkOrderList(1, 10, ref count, null, null).Count);
+            Assert.Equal(2, count);
+        }
+
+        // CRM: synced customers are read back by filter, their max ticks drive the next sync, and
+        // column updates stick.
+        [Fact]
+        public void CustomersStoreAndReadBack()
+        {
+            UseFreshAccount();
+            CRMData data = new CRMData();
+            Assert.True(data.UpdateLocalData(new List<CustomItem> { new CustomItem { customid = "c1", name = "n1", ticks = 77, createtime = DateTime.Now } }));
+            Assert.Equal("n1", data.GetCustomItem("customid='c1'").name);
+            Assert.Equal(77, data.GetMaxTicks());
+            Assert.True(data.UpdateCustomColumns("c1", new Dictionary<string, object> { { "name", "n2" } }));
+            Assert.Equal("n2", data.GetCustomItem("customid='c1'").name);
+            int count = 0;
+            Assert.Single(data.GetCustomList(1, 10, ref count, null, null));
+        }
+
+
+        // CRM groups and tags are the dictionary entries of kind 1 and 2.
+        [Fact]
+        public void DictionaryGroupsAndTags()
+        {
+            UseFreshAccount();
+            DictionaryData data = new DictionaryData();
+            data.UpdateLocalDictionary(new List<DictionaryItem>
+            {
+                new DictionaryItem { dictid = 1, kind = 1, name = "group" },
+                new DictionaryItem { dictid = 2, kind = 2, name = "tag" },
+                new DictionaryItem { dictid = 3, kind = 5, name = "other" },
+            });
+            Assert.Equal(new[] { "group", "tag" }, data.GetGroupTagList().ConvertAll(d => d.name).ToArray());
+            Assert.Equal(3, data.GetDictionaryItemTable().Rows.Count);
+        }
+
+        // The dispatch cache keeps one entry per account, stamped when cached, until its file is removed.
+        [Fact]
+        public void DispatchCacheAddGetRemove()
+        {
+            UseFreshAccount();
+            DSData data = new DSData();
+            Assert.Null(data.GetDSItem(Config.AccountID));
+            data.AddDSItem(new DSItem { accountid = (int)Config.AccountID, host = "http://127.0.0.1:1", ssl = 1 });
+            DSItem item = new DSData().GetDSItem(Config.AccountID);
+            Assert.Equal("http://127.0.0.1:1", item.host);
+            Assert.True(item.createtime > DateTime.Now.AddMinutes(-1));
+            data.RemoveDSFile();
+            Assert.Null(data.GetDSItem(Config.AccountID));
+        }
+
+        // Quick replies: saving a server snapshot stores types and replies for the owner (another
+        // owner gets none: null, as ConvertHelper gives for no rows); the max ticks read back
+        // drive the next sync.
+        [Fact]
+        public void RepliesStoreAndReadBack()
+        {
+            UseFreshAccount();
+            ReplyData data = new ReplyData();
+            ReplyContent content = new ReplyContent();
+            content.ReplyTypeUpdate = 1;
+            content.ReplyUpdate = 1;
+            content.ReplyTypeList = new List<ReplyTypeItem> { new ReplyTypeItem { id = 1, name = "ty", ownerid = 9, ticks = 5 } };
+            content.ReplyItemList = new List<ReplyItem> { new ReplyItem { id = 2, typeid = 1, title = "hi", content = "hello", ownerid = 9, ticks = 6 } };
+            Assert.True(data.SaveData(content, 9));
+            Assert.Equal("hello", Assert.Single(data.GetReplyItemList(9)).content);
+            Assert.Equal("ty", Assert.Single(data.GetReplyTypeItemList(9)).name);
+            Assert.Equal(6, data.GetMaxTicks(9));
+            Assert.Equal(5, data.GetTypeMaxTicks(9));
+            Assert.Null(data.GetReplyItemList(8));
+        }
+
+        // Sync marks: the first save of a month inserts, later saves update in place, and each
+        // kind of mark keeps the others' columns.
+        [Fact]
+        public void SyncMarksInsertThenUpdate()
+        {
+            UseFreshAccount();
+            HSynMarkData data = new HSynMarkData();
+            DateTime month = new DateTime(2024, 3, 1);
+            HistorySynMarkItem mark = data.GetSynMarkItem(month);
+            Assert.Equal(0, mark.historyreadline);
+            mark.historyreadline = 10;
+            mark.historyticks = 300;
+            Assert.True(data.UpdateSessionSynMarkItem(mark));
+            mark.editlogreadline = 4;
+            Assert.True(data.UpdateEditLogSynMarkItem(mark));
+            mark.historyreadline = 20;
+            Assert.True(data.UpdateSessionSynMarkItem(mark));
+            HistorySynMarkItem read = new HSynMarkData().GetSynMarkItem(month);
+            Assert.Equal(20, read.historyreadline);
+            Assert.Equal(300, read.historyticks);
+            Assert.Equal(4, read.editlogreadline);
         }
     }
 }

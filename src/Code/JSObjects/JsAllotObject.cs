@@ -28,12 +28,13 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsAllotObject : Chromium.WebBrowser.JSObject
     {
+        frmSetting frm;
         /// <summary>
         /// The settings from the last successful load. It is written on a worker thread and read by
         /// GetPostdata.
         /// </summary>
         List<SettingParam> sysSettingLists;
-        List<AllotOperatorItem> operatorList;
+        List<SimpleOperatorItem> operatorList;
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -216,12 +217,12 @@ namespace WCClient.Code.JSObjects
         {
             if (success)
             {
-                frm.Chromium.ExecuteJavascript(WCLang.GetLang(119420) + MsgHelper.SaveSuccess() + WCLang.GetLang(8526));
+                frm.Chromium.ExecuteJavascript(WCLang.GetLang(119420) + Lang.SaveSuccess() + WCLang.GetLang(8526));
                 SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_dhzdfp, EnumActionSub.update, logParam, logData);
             }
             else
             {
-                frm.Chromium.ExecuteJavascript(WCLang.GetLang(43056) + MsgHelper.SaveFailed() + WCLang.GetLang(8526));
+                frm.Chromium.ExecuteJavascript(WCLang.GetLang(43056) + Lang.SaveFailed() + WCLang.GetLang(8526));
             }
         }
 
@@ -286,7 +287,7 @@ namespace WCClient.Code.JSObjects
                             if (string.Compare(WCLang.GetLang(27596), operatorResult) != 0)
                             {
                                 JObject operatorData = JsonConvert.DeserializeObject(operatorResult) as JObject;
-                                operatorList = JsonConvert.DeserializeObject<List<AllotOperatorItem>>(operatorData[WCLang.GetLang(27676)].ToString());
+                                operatorList = JsonConvert.DeserializeObject<List<SimpleOperatorItem>>(operatorData[WCLang.GetLang(27676)].ToString());
                                 data.Add(WCLang.GetLang(39294), JToken.FromObject(operatorList));
                                 success = true;
                             }
@@ -312,7 +313,7 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        frm.Chromium.ExecuteJavascript(WCLang.GetLang(43056) + MsgHelper.LoadFailed() + WCLang.GetLang(8526));
+                        frm.Chromium.ExecuteJavascript(WCLang.GetLang(43056) + Lang.LoadFailed() + WCLang.GetLang(8526));
                     }
                 }));
             }

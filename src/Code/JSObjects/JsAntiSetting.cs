@@ -20,6 +20,7 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsAntiSetting : JSObject
     {
+        private frmSetting frm;
 
         /// <summary>
         /// 列系

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.Controls;
 using WCClient.Code.Models;
 using WCClient.Forms;
 
@@ -15,6 +14,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsChatRuleObject : JSObject
     {
+        private frmSetting frm;
         private List<SettingParam> _CheckBox;
 
         internal JsChatRuleObject(frmSetting frm)
@@ -99,7 +99,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            frm.Chromium.ExecuteJavascript("showError('" + MessageTips.LoadFailed() + "');");
+                            frm.Chromium.ExecuteJavascript("showError('" + MessageText.LoadFailed() + "');");
                         }
                     }));
                 }
@@ -163,11 +163,11 @@ namespace WCClient.Code.JSObjects
                             {
                                 if (success)
                                 {
-                                    frm.Chromium.ExecuteJavascript("showSuccess('" + MessageTips.SaveSucceeded() + "');");
+                                    frm.Chromium.ExecuteJavascript("showSuccess('" + MessageText.SaveSucceeded() + "');");
                                 }
                                 else
                                 {
-                                    frm.Chromium.ExecuteJavascript("showError('" + MessageTips.SaveFailed() + "');");
+                                    frm.Chromium.ExecuteJavascript("showError('" + MessageText.SaveFailed() + "');");
                                 }
                             }));
                         }

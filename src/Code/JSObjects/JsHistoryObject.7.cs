@@ -170,7 +170,7 @@ namespace WCClient.Code.JSObjects
                                 else
                                 {
                                     HSessionData hdata = new HSessionData();
-                                    List<HMessageItem> messages = hdata.GetChatMessageItems(sessionid);
+                                    List<TmpMessageItem> messages = hdata.GetChatMessageItems(sessionid);
                                     success = messages != null && messages.Count > 0;
 
                                     dic = new Dictionary<string, string>();
@@ -195,7 +195,7 @@ namespace WCClient.Code.JSObjects
                                     data = new JObject();
 
                                     JArray arr = new JArray();
-                                    foreach (HMessageItem msg in messages)
+                                    foreach (TmpMessageItem msg in messages)
                                     {
                                         JObject jo = new JObject();
                                         ChatMessage m = SynchCommonData.GetJson_ChatMessage(msg, false, 1);

@@ -16,7 +16,7 @@ namespace WCClient.Code.JSObjects
         public void getHistorySession(long sessionid)
         {
             bool success = false;
-            HMessageItem msg = HSessionData.GetHSessionItem(sessionid);
+            TmpMessageItem msg = HSessionData.GetHSessionItem(sessionid);
             if (msg != null)
             {
                 switch (msg.accessway)

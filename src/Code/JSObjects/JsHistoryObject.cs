@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Web;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WCClient.Code.Common;
+using WCClient.Code.Data.History;
 using WCClient.Code.Models;
 using WCClient.Forms;
 namespace WCClient.Code.JSObjects
@@ -12,6 +16,25 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsHistoryObject : Chromium.WebBrowser.JSObject
     {
+        /// <summary>
+        /// 所属的历史记录窗体
+        /// </summary>
+        private frmHistory jsFrom;
+        /// <summary>
+        /// 最近一次查看的访客范围
+        /// </summary>
+        private sessionParam sessionIndex;
+
+        /// <summary>
+        /// 访客查看范围
+        /// </summary>
+        private class sessionParam
+        {
+            public int keyword;
+            public string start;
+            public string to;
+        }
+
         /// <summary>
         /// Each name is the function the page calls on this object; a call runs the handler added
         /// with it, passing the call's arguments.
@@ -73,7 +96,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->GetEvaluateLabels]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->GetEvaluateLabels]:" + ex.ToString());
                 return;
             }
         }
@@ -108,7 +131,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->GetViewer]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->GetViewer]:" + ex.ToString());
                 return;
             }
         }
@@ -149,7 +172,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->replyData]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->replyData]:" + ex.ToString());
                 return;
             }
         }
@@ -166,7 +189,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->AppendDetailText]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->AppendDetailText]:" + ex.ToString());
                 return;
             }
         }
@@ -182,7 +205,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->AppendHistoryText]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->AppendHistoryText]:" + ex.ToString());
                 return;
             }
         }
@@ -211,15 +234,15 @@ namespace WCClient.Code.JSObjects
                     // A value that is not a URL is taken as a style name and placed into the
                     // visitor login address, with content as the openid and the current account,
                     // sid and operator ids appended.
-                    if (url.IsUrl() == false)
+                    if (CheckData.IsUrl(url) == false)
                     {
-                        url = SystemHelper.ConfigProperties.Value("wechatserver") + "visitor/login?style=" + url + "&openid=" + content + "&account_id=" + Config.AccountID + "&sid=" + Config.SID + "&operator_id=" + Config.OperatorID;
+                        url = Config.WeChatHost + "visitor/login?style=" + url + "&openid=" + content + "&account_id=" + Config.AccountID + "&sid=" + Config.SID + "&operator_id=" + Config.OperatorID;
                     }
                     MessageBox.Show(url);
                 }
                 catch (Exception ex)
                 {
-                    Log.WriteLog("JSObject[" + GetType().Name + "->Alert]:" + ex.ToString());
+                    LogHelper.Log("JSObject[" + GetType().Name + "->Alert]:" + ex.ToString());
                     return;
                 }
             }
@@ -248,7 +271,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->Alert2]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->Alert2]:" + ex.ToString());
                 return;
             }
         }
@@ -272,14 +295,170 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    ResetChat.Send(LocalConfig.LocalArgument.Self.ID, data);
+                    ResetChat.Send(Config.OperatorID, data);
                 }
             }
             catch (Exception ex)
             {
-                Log.WriteLog("JSObject[" + GetType().Name + "->SubmitEvaluate]:" + ex.ToString());
+                LogHelper.Log("JSObject[" + GetType().Name + "->SubmitEvaluate]:" + ex.ToString());
                 return;
             }
+        }
+            /// <summary>
+        /// 追加接待内容
+        /// </summary>
+        void AppendReceptionText(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                if (b.Arguments != null && b.Arguments.Length > 0)
+                {
+                    string text = HttpUtility.UrlDecode(b.Arguments[0].ToString());
+                    jsFrom.AppendReceptionText(text);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->AppendReceptionText]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 查询会话记录，或翻页
+        /// </summary>
+        void GetSessions(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                if (b.Arguments != null && b.Arguments.Length > 0)
+                {
+                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    if (data == null)
+                    {
+                        return;
+                    }
+                    if (data.Count == 1 && data["PageIndex"] != null)
+                    {
+                        jsFrom.PageChange(CheckData.Check_Int(data["PageIndex"]));
+                    }
+                    else
+                    {
+                        jsFrom.BeginSearch(data);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->GetSessions]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 当前查询的会话总数
+        /// </summary>
+        void GetSessionCount(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                b.SetReturnValue(jsFrom.totalRecord);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->GetSessionCount]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 获取坐席分组
+        /// </summary>
+        void GetGroups(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                List<OperatorGroupItem> groups = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
+                b.SetReturnValue(JsonConvert.SerializeObject(groups, Formatting.None));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->GetGroups]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 格式化时间
+        /// </summary>
+        void formatTime(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                if (b.Arguments != null && b.Arguments.Length > 0)
+                {
+                    DateTime time = CheckData.Check_DateTime(b.Arguments[0].ToString());
+                    b.SetReturnValue(time == DateTime.MinValue ? "" : time.ToString("yyyy-MM-dd HH:mm:ss"));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->formatTime]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 导出当前查询的会话记录
+        /// </summary>
+        void Download(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        {
+            try
+            {
+                DateTime begin = jsFrom.beginTime;
+                DateTime end = jsFrom.endTime;
+                string sql = jsFrom.sql;
+                string order = jsFrom.order;
+
+                SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+                saveFileDialog1.Filter = "Excel 2003(*.xls)|*.xls|Excel 2007以上(*.xlsx)|*.xlsx";
+                saveFileDialog1.FileName = begin.ToString("yyyyMMdd") + "_" + end.ToString("yyyyMMdd") + ".xls";
+                if (saveFileDialog1.ShowDialog() != DialogResult.OK)
+                {
+                    return;
+                }
+                string filename = saveFileDialog1.FileName;
+                new Action(() =>
+                {
+                    DataTable data = new HSessionData().GetHistoryData(begin, end, sql, order);
+                    // 没有记录时不写文件
+                    bool success = data != null && data.Rows.Count > 0 && NPOIHelper.DataTableToExcel(data, filename, true);
+                    if (!jsFrom.IsHandleCreated || jsFrom.IsDisposed)
+                    {
+                        return;
+                    }
+                    jsFrom.BeginInvoke(new Action(() =>
+                    {
+                        jsFrom.Chromium.ExecuteJavascript("ui.searchComplete('" + (success ? MessageText.ExportSucceeded : MessageText.ExportFailed) + "')");
+                    }));
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("JSObject[" + GetType().Name + "->Download]:" + ex.ToString());
+                return;
+            }
+        }
+        /// <summary>
+        /// 弹出提示
+        /// </summary>
+        void Alert3(string content, string type)
+        {
+            MessageBoxIcon icon = MessageBoxIcon.Information;
+            if (type == "error")
+            {
+                icon = MessageBoxIcon.Error;
+            }
+            else if (type == "warning")
+            {
+                icon = MessageBoxIcon.Warning;
+            }
+            MessageBox.Show(content, AppInfo.AppTitle, MessageBoxButtons.OK, icon);
         }
     }
 }

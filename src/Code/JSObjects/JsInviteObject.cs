@@ -195,7 +195,7 @@ namespace WCClient.Code.JSObjects
                                     frm_WEB.Chromium.ExecuteJavascript(JSContext.MainFrameName + ".Callback2(\"" + ("保存成功") + "\")");
                                     // Logged only on success, with the same payload that was sent
                                     // to the store.
-                                    SynchCommonData.ReportActionLog(Code.Common.EnumActionModule.szzx, EnumActionKind.szzx_dhzdyq, EnumActionSub.update, "修改自动邀请系统参数", JsonConvert.SerializeObject(list, Formatting.None));
+                                    SynchCommonData.ReportActionLog(Code.EnumActionModule.szzx, EnumActionKind.szzx_dhzdyq, EnumActionSub.update, "修改自动邀请系统参数", JsonConvert.SerializeObject(list, Formatting.None));
                                 }
                                 else
                                 {

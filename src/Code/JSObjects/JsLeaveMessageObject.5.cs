@@ -25,11 +25,11 @@ namespace WCClient.Code.JSObjects
             item.notes = jData.notes;
             item.nickname = jData.nickname;
 
-            if (WinFormium.Chromium != null)
+            if (wf.Chromium != null)
             {
                 // The page callback runs before the note is saved locally. Without a browser the
                 // callback is skipped, but the note is still stored.
-                WinFormium.Chromium.ExecuteJavascript("callbackAddNoteForCustom(" + JsonConvert.SerializeObject(item) + ")");
+                wf.Chromium.ExecuteJavascript("callbackAddNoteForCustom(" + JsonConvert.SerializeObject(item) + ")");
             }
 
             DateTime dt = DateTime.Now;
@@ -78,23 +78,23 @@ namespace WCClient.Code.JSObjects
 
                     // This runs on a pool thread, and BeginInvoke throws if the form has no
                     // handle, so the outcome is dropped once the window is gone.
-                    if (!WinFormium.IsHandleCreated || WinFormium.IsDisposed)
+                    if (!wf.IsHandleCreated || wf.IsDisposed)
                     {
                         return;
                     }
 
-                    WinFormium.BeginInvoke(new Action(() =>
+                    wf.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
                             // Formatting.None keeps the "data" value on one line inside the script
                             // call.
-                            WinFormium.Chromium.ExecuteJavascript("OperationMessage(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",3)");
+                            wf.Chromium.ExecuteJavascript("OperationMessage(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",3)");
                         }
                         else
                         {
                             string message = TipsHelper.GetFailedTips();
-                            WinFormium.Chromium.ExecuteJavascript("OperationMessage('" + message + "',1)");
+                            wf.Chromium.ExecuteJavascript("OperationMessage('" + message + "',1)");
                         }
                     }));
                 }
@@ -137,22 +137,22 @@ namespace WCClient.Code.JSObjects
                         }
                     }
 
-                    if (!WinFormium.IsHandleCreated || WinFormium.IsDisposed)
+                    if (!wf.IsHandleCreated || wf.IsDisposed)
                     {
                         return;
                     }
 
-                    WinFormium.BeginInvoke(new Action(() =>
+                    wf.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            WinFormium.Chromium.ExecuteJavascript("callbackDealLeaveMessage(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",3)");
-                            WinFormium.Chromium.ExecuteJavascript("ShowMessageTips('" + TipsHelper.GetSuccessTips() + "',1)");
+                            wf.Chromium.ExecuteJavascript("callbackDealLeaveMessage(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",3)");
+                            wf.Chromium.ExecuteJavascript("ShowMessageTips('" + TipsHelper.GetSuccessTips() + "',1)");
                         }
                         else
                         {
                             string message = TipsHelper.GetFailedTips();
-                            WinFormium.Chromium.ExecuteJavascript("OperationMessage('" + message + "',1)");
+                            wf.Chromium.ExecuteJavascript("OperationMessage('" + message + "',1)");
                         }
                     }));
                 }

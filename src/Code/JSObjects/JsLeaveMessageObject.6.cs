@@ -91,21 +91,21 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke throws on a control without a handle, so a closed or not yet
                     // shown browser gets nothing.
-                    if (this.browser.IsHandleCreated && !this.browser.IsDisposed)
+                    if (this.wf.IsHandleCreated && !this.wf.IsDisposed)
                     {
                         // ExecuteJavascript is queued onto the browser's UI thread without
                         // waiting.
-                        this.browser.BeginInvoke(new Action(delegate()
+                        this.wf.BeginInvoke(new Action(delegate()
                         {
                             // History, quick phrases and the customer card are gathered either way
                             // but sent only on success.
                             if (success)
                             {
-                                this.browser.Chromium.ExecuteJavascript("DisplayRecordItem(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");");
+                                this.wf.Chromium.ExecuteJavascript("DisplayRecordItem(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");");
                             }
                             else
                             {
-                                this.browser.Chromium.ExecuteJavascript("OperationErrorAlert('" + Language.LANG_UI_GettingInformationFailed + "');");
+                                this.wf.Chromium.ExecuteJavascript("OperationErrorAlert('" + Language.LANG_UI_GettingInformationFailed + "');");
                             }
                         }));
                     }

@@ -93,7 +93,7 @@ namespace WCClient.Code.JSObjects
             catch (Exception exp)
             {
 
-                Logger.Error(exp);
+                LogHelper.Error(exp);
             }
         }
 
@@ -156,7 +156,7 @@ namespace WCClient.Code.JSObjects
             catch (Exception exp)
             {
 
-                Logger.Error(exp);
+                LogHelper.Error(exp);
             }
 
 
@@ -175,7 +175,7 @@ namespace WCClient.Code.JSObjects
             catch (Exception exp)
             {
 
-                Logger.Error(exp);
+                LogHelper.Error(exp);
             }
         }
 

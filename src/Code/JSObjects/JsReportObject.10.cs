@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                 List<StatisticsItem> routestatlist = null;
                 HSessionData sessiondata = new HSessionData();
                 routestatlist = sessiondata.GetChatPageStatisticsList(XUAmKJH7qTG, B9mmK6R9faY, h2wmnuVW4m9(""), statustype);
-                StatisticsTotalItem totalitem = new StatisticsTotalItem();
+                StatisticsItem totalitem = new StatisticsItem();
 
                 // With a null or empty list, the totals stay at their defaults and no rate is
                 // computed, but they are still sent.

@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                     filteroid = "[" + string.Join(",", (IEnumerable<string>)stringList) + "]";
                 JObject report = new JObject();
                 HSessionData hsessionData = new HSessionData();
-                Dictionary<string, StatisticsTrendItem> statistics = hsessionData.GetTrendStatistics(this.sdate, this.edate, filteroid);
+                Dictionary<string, StatisticsItem> statistics = hsessionData.GetTrendStatistics(this.sdate, this.edate, filteroid);
                 if (statistics != null)
                 {
                     JArray jarray1 = new JArray();
@@ -90,7 +90,7 @@ namespace WCClient.Code.JSObjects
                     JArray jarray4 = new JArray();
                     // These four arrays run in parallel. Index i in each one refers to the same
                     // dictionary key, in enumeration order.
-                    foreach (KeyValuePair<string, StatisticsTrendItem> keyValuePair in statistics)
+                    foreach (KeyValuePair<string, StatisticsItem> keyValuePair in statistics)
                     {
                         jarray1.Add((JToken)keyValuePair.Key);
                         jarray2.Add((JToken)JToken.FromObject((object)keyValuePair.Value.goodcount));

@@ -260,7 +260,7 @@ namespace WCClient.Code.JSObjects
                 HSessionData HSData = new HSessionData();
                 HTrackData HTData = new HTrackData();
                 visits = HTData.GetVisitTrackList(XUAmKJH7qTG, B9mmK6R9faY, getFilter(""));
-                StatisticsTotalItem tStatics = new StatisticsTotalItem();
+                StatisticsItem tStatics = new StatisticsItem();
                 if (visits != null && visits.Count > 0)
                 {
                     foreach (StatisticsItem si in visits)

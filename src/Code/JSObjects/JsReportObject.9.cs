@@ -39,7 +39,7 @@ namespace WCClient.Code.JSObjects
 
                 statisticslist = hsessiondata.GetKeyWordStatisticsList(searchstarttime, searchendtime, GetSearchWord(""), statustype);
 
-                StatisticsTotalItem total = new StatisticsTotalItem();
+                StatisticsItem total = new StatisticsItem();
                 if (statisticslist != null && statisticslist.Count > 0)
                 {
                     foreach (StatisticsItem item in statisticslist)
@@ -82,7 +82,7 @@ namespace WCClient.Code.JSObjects
 
                     // Each ratio is set only when its divisor is positive, so an empty period
                     // never divides by zero and the ratio keeps the value a new
-                    // StatisticsTotalItem holds.
+                    // StatisticsItem holds.
                     if (total.visitorcount > 0)
                         total.validratio = ((total.chatcount / (double)total.visitorcount) * 100).ToString("0") + "%";
 

@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                         {
                             jdata["data"] = DataJson["msg"];
                             jdata["total"] = DataJson["count"];
-                            jdata["pagecount"] = this.XoPm3tveoQT(WCClient.Code.Common.CheckData.Check_Int(DataJson["count"]), WCClient.Code.Common.CheckData.Check_Int(dic["pagesize"]));
+                            jdata["pagecount"] = this.GetPageCount(WCClient.Code.Common.CheckData.Check_Int(DataJson["count"]), WCClient.Code.Common.CheckData.Check_Int(dic["pagesize"]));
                         }
                     }
                     #endregion

@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("出错信息：" + ex.ToString());
+                LogHelper.WriteLog("出错信息：" + ex.ToString());
             }
         }
 
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("发送消息出错：" + ex.ToString());
+                LogHelper.WriteLog("发送消息出错：" + ex.ToString());
             }
         }
 
@@ -166,7 +166,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("出错信息：" + ex.ToString());
+                LogHelper.WriteLog("出错信息：" + ex.ToString());
             }
         }
 
@@ -189,7 +189,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("出错信息：" + ex.ToString());
+                LogHelper.WriteLog("出错信息：" + ex.ToString());
             }
         }
 
@@ -215,7 +215,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("出错信息：" + ex.ToString());
+                LogHelper.WriteLog("出错信息：" + ex.ToString());
             }
         }
     }

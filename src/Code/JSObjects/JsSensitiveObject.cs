@@ -13,6 +13,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsSensitiveObject : JSObject
     {
+        frmSetting frm;
         List<SettingParam> licenseSettings;
         internal JsSensitiveObject(frmSetting frm)
         {

@@ -54,7 +54,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行ScanLogin出错：" + ex.ToString());
+                LogHelper.Error("执行ScanLogin出错：" + ex.ToString());
             }
         }
 
@@ -80,7 +80,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行获取是否静音出错：" + ex.ToString());
+                LogHelper.Error("执行获取是否静音出错：" + ex.ToString());
             }
         }
 
@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行ScanLoginForUnitWechat出错：" + ex.ToString());
+                LogHelper.Error("执行ScanLoginForUnitWechat出错：" + ex.ToString());
             }
         }
 
@@ -136,7 +136,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行OpenSelect出错：" + ex.ToString());
+                LogHelper.Error("执行OpenSelect出错：" + ex.ToString());
             }
         }
 
@@ -158,7 +158,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行SetTitle出错：" + ex.ToString());
+                LogHelper.Error("执行SetTitle出错：" + ex.ToString());
             }
         }
 
@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行ScanGetWalkerToken出错：" + ex.ToString());
+                LogHelper.Error("执行ScanGetWalkerToken出错：" + ex.ToString());
             }
         }
 
@@ -214,7 +214,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行OpenImage出错：" + ex.ToString());
+                LogHelper.Error("执行OpenImage出错：" + ex.ToString());
             }
         }
 
@@ -244,7 +244,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行OpenCommonChat出错：" + ex.ToString());
+                LogHelper.Error("执行OpenCommonChat出错：" + ex.ToString());
             }
         }
 
@@ -274,7 +274,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行AVCall出错：" + ex.ToString());
+                LogHelper.Error("执行AVCall出错：" + ex.ToString());
             }
         }
 
@@ -304,7 +304,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行CreateFrequentContacts出错：" + ex.ToString());
+                LogHelper.Error("执行CreateFrequentContacts出错：" + ex.ToString());
             }
         }
 
@@ -339,7 +339,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("执行SelectVoiceFile出错：" + ex.ToString());
+                LogHelper.Error("执行SelectVoiceFile出错：" + ex.ToString());
             }
         }
     }

@@ -47,9 +47,9 @@ namespace WCClient.Code.JSObjects
 
                         if (success)
                         {
-                            HFGmL3CiVvw.AddWorkOrderItem(updatemsg.update);
-                            count = HFGmL3CiVvw.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
-                            vbLmLqCSSf0.UpdateToList(updatemsg.update);
+                            workOrderData.AddWorkOrderItem(updatemsg.update);
+                            count = workOrderData.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
+                            workOrderForm.UpdateToList(updatemsg.update);
                         }
                     }
                     else
@@ -59,14 +59,14 @@ namespace WCClient.Code.JSObjects
                 }
                 // BeginInvoke throws until the control has a handle and after it is disposed, so
                 // both cases return without touching the page.
-                if (vbLmLqCSSf0.IsHandleCreated == false)
+                if (workOrderForm.IsHandleCreated == false)
                 {
                     return;
                 }
-                if (vbLmLqCSSf0.IsDisposed) return;
+                if (workOrderForm.IsDisposed) return;
                 // The delegate runs later on the UI thread and reads the success, updatemsg and
                 // count values captured above. Its exceptions do not reach the outer catch.
-                vbLmLqCSSf0.BeginInvoke(new Action(delegate()
+                workOrderForm.BeginInvoke(new Action(delegate()
                 {
                     try
                     {
@@ -74,22 +74,22 @@ namespace WCClient.Code.JSObjects
                         {
                             // The serialized object is spliced in as a JavaScript object literal
                             // argument.
-                            vbLmLqCSSf0.Chromium.Browser.MainFrame.ExecuteJavaScript("updateDatabase(" + Newtonsoft.Json.JsonConvert.SerializeObject(updatemsg.update, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
+                            workOrderForm.Chromium.Browser.MainFrame.ExecuteJavaScript("updateDatabase(" + Newtonsoft.Json.JsonConvert.SerializeObject(updatemsg.update, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
                             if (count != null)
                             {
-                                vbLmLqCSSf0.Chromium.Browser.MainFrame.ExecuteJavaScript("updateWorkOrderCount(" + Newtonsoft.Json.JsonConvert.SerializeObject(count, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
+                                workOrderForm.Chromium.Browser.MainFrame.ExecuteJavaScript("updateWorkOrderCount(" + Newtonsoft.Json.JsonConvert.SerializeObject(count, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
                             }
                         }
                         else
                         {
-                            vbLmLqCSSf0.Chromium.ExecuteJavascript("}catch(e){}");
+                            workOrderForm.Chromium.ExecuteJavascript("}catch(e){}");
                         }
                     }
                     catch (Exception ex)
                     {
                         // Single quotes are escaped so the message stays inside the JavaScript
                         // string literal.
-                        vbLmLqCSSf0.Chromium.ExecuteJavascript("alert('" + ex.ToString().Replace("'", "\\'") + "')");
+                        workOrderForm.Chromium.ExecuteJavascript("alert('" + ex.ToString().Replace("'", "\\'") + "')");
                     }
                 }));
             }
@@ -130,9 +130,9 @@ namespace WCClient.Code.JSObjects
                         // update.
                         if (success && updatemsg.update != null)
                         {
-                            HFGmL3CiVvw.AddWorkOrderItem(updatemsg.update);
-                            vbLmLqCSSf0.UpdateToList(updatemsg.update);
-                            count = HFGmL3CiVvw.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
+                            workOrderData.AddWorkOrderItem(updatemsg.update);
+                            workOrderForm.UpdateToList(updatemsg.update);
+                            count = workOrderData.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
                         }
                     }
                     else
@@ -141,27 +141,27 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (vbLmLqCSSf0.IsHandleCreated == false)
+                if (workOrderForm.IsHandleCreated == false)
                 {
                     return;
                 }
-                if (vbLmLqCSSf0.IsDisposed) return;
-                vbLmLqCSSf0.BeginInvoke(new Action(delegate()
+                if (workOrderForm.IsDisposed) return;
+                workOrderForm.BeginInvoke(new Action(delegate()
                 {
                     if (success)
                     {
                         if (count != null)
                         {
                             // Named frames are addressed here, not the main frame as in GetData.
-                            vbLmLqCSSf0.Chromium.Browser.GetFrame("workorderlist").ExecuteJavaScript("updateWorkOrderCount(" + Newtonsoft.Json.JsonConvert.SerializeObject(count, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
+                            workOrderForm.Chromium.Browser.GetFrame("workorderlist").ExecuteJavaScript("updateWorkOrderCount(" + Newtonsoft.Json.JsonConvert.SerializeObject(count, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
                         }
                         // The whole update message is passed here, while GetData passes only its
                         // update.
-                        vbLmLqCSSf0.Chromium.Browser.GetFrame("workorderdialogue").ExecuteJavaScript("updateDatabase(" + Newtonsoft.Json.JsonConvert.SerializeObject(updatemsg, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
+                        workOrderForm.Chromium.Browser.GetFrame("workorderdialogue").ExecuteJavaScript("updateDatabase(" + Newtonsoft.Json.JsonConvert.SerializeObject(updatemsg, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")");
                     }
                     else
                     {
-                        vbLmLqCSSf0.Chromium.ExecuteJavascript("try{" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "}catch(e){}");
+                        workOrderForm.Chromium.ExecuteJavascript("try{" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "}catch(e){}");
                     }
                 }));
             }

@@ -38,7 +38,7 @@ namespace WCClient.Code.JSObjects
                             // raised inside it.
                             new Action(delegate()
                             {
-                                SendReply(orderid, content, replytype);
+                                PostData(orderid, content, replytype);
                             }).BeginInvoke(null, null);
                         }
                     }
@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
                             string orderid = param["orderid"].ToString();
                             new Action(delegate()
                             {
-                                DoOrderAction(orderid, act);
+                                GetData(act, orderid);
                             }).BeginInvoke(null, null);
                         }
                     }
@@ -97,7 +97,7 @@ namespace WCClient.Code.JSObjects
                         {
                             new Action(delegate()
                             {
-                                ShowOrderDownload(id, item);
+                                RefreshWorkOrder(id, item.level);
                             }).BeginInvoke(null, null);
                         }
                     }
@@ -153,7 +153,7 @@ namespace WCClient.Code.JSObjects
 
                 workOrderForm.BeginInvoke(new Action(delegate()
                 {
-                    ChromiumWebBrowser browser = workOrderForm.WebBrowser;
+                    BrowserCore browser = workOrderForm.Chromium;
                     // Without a parsed update, the page only shows an error, and no frame is
                     // reloaded.
                     if (success)

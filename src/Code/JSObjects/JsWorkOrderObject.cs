@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
-using WCClient.Code.Managers;
 using WCClient.Code.Models;
 using WCClient.Forms;
 
@@ -215,7 +214,7 @@ namespace WCClient.Code.JSObjects
 
         private void execFun_opendevtools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            frm.ShowDevTools();
+            frm.Chromium.ShowDevTools();
         }
 
         void execFun_UpdateSetting(object sender, CfrV8HandlerExecuteEventArgs e)

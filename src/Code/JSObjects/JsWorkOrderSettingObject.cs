@@ -14,6 +14,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsWorkOrderSettingObject : JSObject
     {
+        private Forms.frmSetting FnAmlKbCofO;
         /// <summary>
         /// Local copy of the column list. It stays null until loadWorkOrderColumns succeeds, and
         /// until then add, edit and remove leave it untouched.

@@ -9,7 +9,6 @@ namespace WCClient.Code.Models
         public long dictid { get; set; }
         public int kind { get; set; }
         public string name { get; set; }
-        public string Name { get; set; }
         public string Desc { get; set; }
         public string value { get; set; }
         public int num { get; set; }

@@ -31,8 +31,6 @@ namespace WCClient.Code.Models
         public int Kind { get; set; }
         public int SessionType { get; set; }
         public int SessionStatus { get; set; }
-        public int Status { get; set; }
-        public long OperatorID { get; set; }
         public string UserName { get; set; }
         public string WXID { get; set; }
         public string CustomerName { get; set; }
@@ -41,8 +39,6 @@ namespace WCClient.Code.Models
         public string QQ { get; set; }
         public string WeChat { get; set; }
         public string Remark { get; set; }
-        public string Me { get; set; }
-        public string me { get; set; }
         public long from { get; set; }
         public long user { get; set; }
 

@@ -39,6 +39,15 @@ namespace WCClient.Code.Models
         /// 请修改您的密码
         /// </summary>
         public int changepwd { set; get; }
+        public string Worker { set; get; }
+        public string Visitor { set; get; }
+        public string ACD { set; get; }
+        public string LM { set; get; }
+        public string Oper { set; get; }
+        public string Update { set; get; }
+        public string Group { set; get; }
+        public string Task { set; get; }
+        public string Wappush { set; get; }
 
         /// <summary>
         /// Every member is an int. Any member the server data does not set stays 0, including the

@@ -6,6 +6,7 @@ namespace WCClient.Code.Models
     /// </summary>
     public class StatisticsItem
     {
+        public string time { get; set; }
         public string searchkey { get; set; }
 
         public string source { get; set; }

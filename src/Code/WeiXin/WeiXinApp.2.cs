@@ -208,6 +208,15 @@ namespace WCClient.Code.WeiXin
         #endregion
 
         #region 小奥微信机器人相关配置
+        private static string bkHXADXAtD;
+        private static string l8aXSfo5hX;
+        private static string jovXMK4oss;
+        private static string Al0XOVq3Cd;
+        private static string AZAXjhRpK2;
+        private static int kYvXvtRkKh;
+        private static int R2MXZuPSES;
+        private static int QsHXlE5ow8;
+
         public static string RobotName
         {
             get

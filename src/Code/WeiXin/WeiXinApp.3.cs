@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using ThoughtWorks.QRCode.Codec;
 using Newtonsoft.Json.Linq;
 using ICSharpCode.SharpZipLib.Zip;
+using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Models;
 
 namespace WCClient.Code.WeiXin
@@ -230,7 +231,7 @@ namespace WCClient.Code.WeiXin
             }
             catch (Exception ex)
             {
-                XTrace.WriteLine("保存头像错误：{0}", ex.ToString());
+                LogHelper.Log(string.Format("保存头像错误：{0}", ex.ToString()));
                 return false;
             }
         }
@@ -254,7 +255,7 @@ namespace WCClient.Code.WeiXin
             }
             catch (Exception ex)
             {
-                XTrace.WriteLine("保存消息图片错误：{0}", ex.ToString());
+                LogHelper.Log(string.Format("保存消息图片错误：{0}", ex.ToString()));
                 return false;
             }
         }
@@ -276,7 +277,7 @@ namespace WCClient.Code.WeiXin
             }
             catch (Exception ex)
             {
-                XTrace.WriteLine("Send file to wx user error：{0}", ex.ToString());
+                LogHelper.Log(string.Format("Send file to wx user error：{0}", ex.ToString()));
             }
         }
     }

@@ -18,7 +18,7 @@ namespace WCClient.Code.WeiXin
     public partial class WeiXinApp
     {
         /// <summary>
-        /// Defaults until LoadConfig succeeds. CurrentStatus starts at 4, the same value WXExit
+        /// Defaults until Start succeeds. CurrentStatus starts at 4, the same value WXExit
         /// sets, so a fresh process and a signed-out one look alike. AutoReplyTimeout keeps 60
         /// until the server sends its own value.
         /// </summary>
@@ -63,7 +63,7 @@ namespace WCClient.Code.WeiXin
                 SetPostMode(httpHelper, 1);
                 SetHandleCookies(httpHelper, false);
                 SetKeepAlive(httpHelper, false);
-                // SiteID, OperatorID and SessionID come from LoadConfig. Before a successful load
+                // SiteID, OperatorID and SessionID come from Start. Before a successful load
                 // they are still the empty defaults.
                 httpHelper.AddPostKey("mws_act", "logout");
                 httpHelper.AddPostKey("site_id", SiteID);
@@ -75,7 +75,7 @@ namespace WCClient.Code.WeiXin
                 // in obj is logged. A missing key makes ToString throw, which the catch below
                 // handles.
                 JObject jObject = JsonConvert.DeserializeObject(uriString) as JObject;
-                if (jObject == null || !to0Off7WN06rt8EPTYRG(obj = jObject[GetString(2022)].ToString(), GetString(64506)))
+                if (jObject == null || !string.Equals(obj = jObject[GetString(2022)].ToString(), GetString(64506)))
                 {
                     LogHelper.Log(GetString(89560) + obj);
                 }
@@ -85,7 +85,7 @@ namespace WCClient.Code.WeiXin
                 if (m_SynchData != null)
                 {
                     StopSynch(m_SynchData);
-                    // Dropping the reference makes the next LoadConfig build and subscribe a new
+                    // Dropping the reference makes the next Start build and subscribe a new
                     // sync object.
                     m_SynchData = null;
                 }
@@ -99,7 +99,7 @@ namespace WCClient.Code.WeiXin
         /// <summary>
         /// 加载配置信息
         /// </summary>
-        private void LoadConfig()
+        public void Start()
         {
             // On success the result goes only to the success handler, and on failure only to the
             // error handler. Both are skipped when unsubscribed.

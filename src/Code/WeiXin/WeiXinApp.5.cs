@@ -200,7 +200,7 @@ namespace WCClient.Code.WeiXin
 
         internal static WXUser GetContactInAll(ChatContext context, string userName)
         {
-            return context.GetContactInAll(userName);
+            return (WXUser)context.GetContactInAll(userName);
         }
 
         internal static bool VerifyUser(ChatService service, string userName, string content)

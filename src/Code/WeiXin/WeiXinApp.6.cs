@@ -14,8 +14,34 @@ namespace WCClient.Code.WeiXin
             return (string)s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id);
         }
 
+        /// <summary>
+        /// 发送文件给微信用户（在线程池中运行）：缓存一份文件后发送
+        /// </summary>
+        private void UploadSendFromFileAsync(FileInfo fi, bool ispic, WXUser _friendUser, WXUser _meUser, string filerename)
+        {
+            iq task = new iq();
+            task.fi = fi;
+            task.ispic = ispic;
+            task.cqz = new ip();
+            task.cqz._friendUser = _friendUser;
+            task.cqz._meUser = _meUser;
+            task.cqz.filerename = filerename;
+            task.cra();
+        }
+
+        private sealed class ip
+        {
+            public WXUser _friendUser;
+            public WXUser _meUser;
+            public string filerename;
+        }
+
         private sealed partial class iq
         {
+            public ip cqz;
+            public FileInfo fi;
+            public bool ispic;
+
             internal void cra()
             {
                 WXMsg mm = new WXMsg();
@@ -118,11 +144,11 @@ namespace WCClient.Code.WeiXin
                 newmsg.MsgId = DateTime.Now.Ticks.ToString();
 
                 string picPath = string.Empty;
-                if (C9IO2ao831sE4au5V7Wy(qmXFgDo8NwetabnqDUCO(newmsg)))
+                if (CheckData.IsPicContent(newmsg.Content))
                 {
                     newmsg.Type = 3;
-                    string key = (string)YjsjQVo8ZhC1ihBpfyoN(qmXFgDo8NwetabnqDUCO(newmsg), ProtectedText(80338), "");
-                    picPath = (string)kWg3Cto80jfwWdychltX(key);
+                    string key = newmsg.Content.Replace(ProtectedText(80338), "");
+                    picPath = GlobalHelper.DownLoadPic(key);
                     if (string.IsNullOrEmpty(picPath))
                     {
                         return;
@@ -132,27 +158,27 @@ namespace WCClient.Code.WeiXin
                     newmsg.FileName = fileInfo.Name;
                     newmsg.FileSize = fileInfo.Length.ToString();
 
-                    object lockMsgImages = Cb71P0o8Cjgt9qtr7OuB(GlobalHelper.MsgImages);
+                    object lockMsgImages = GlobalHelper.MsgImages.SyncRoot;
                     // The check and the insert run under one lock, so a preview for a key is added
                     // at most once.
                     lock (lockMsgImages)
                     {
-                        if (!IsY0V9o899IfZgy7rdJ5(GlobalHelper.MsgImages, key))
+                        if (!GlobalHelper.MsgImages.ContainsKey(key))
                         {
                             try
                             {
                                 using (Bitmap image = new Bitmap(picPath))
                                 using (MemoryStream stream = new MemoryStream())
                                 {
-                                    Image img = (Image)J0frlwo8yxjlORyvZwot(image, 75);
-                                    pRsXfho8UrKnJvwI96OA(img, stream, Lyh7Pso8lG80wiLE60Nf());
-                                    j951hKo8cEyVGy8Nq3c4(GlobalHelper.MsgImages, key, T468cWo8OwYPOlvSRCLb(ProtectedText(108794), bVuqvWo8sgXRwrgH126t(t5ssK9o8ieet1wG6qw29(stream))));
+                                    Image img = CImageLibrary.GetOutputSizeImage(image, 75);
+                                    img.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                    GlobalHelper.MsgImages.Add(key, ProtectedText(108794) + Convert.ToBase64String(stream.ToArray()));
                                 }
                             }
                             catch
                             {
                                 // If the preview fails, neither the text nor the image is sent.
-                                wmX2Pco8k6NRnNNtRIdw(ProtectedText(388812));
+                                LogHelper.Log(ProtectedText(388812));
                                 return;
                             }
                         }
@@ -165,7 +191,7 @@ namespace WCClient.Code.WeiXin
                 }
                 else
                 {
-                    LWsvFBo8BOcTKc9M3D3T(contact, newmsg, false);
+                    contact.SendMsg(newmsg, false);
                 }
             }
         }

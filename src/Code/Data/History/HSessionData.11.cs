@@ -19,9 +19,9 @@ namespace WCClient.Code.Data.History
         /// <param name="end"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Dictionary<string, StatisticsTrendItem> GetTrendStatistics(DateTime begin, DateTime end, string where = "")
+        public Dictionary<string, StatisticsItem> GetTrendStatistics(DateTime begin, DateTime end, string where = "")
         {
-            Dictionary<string, StatisticsTrendItem> trend = null;
+            Dictionary<string, StatisticsItem> trend = null;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
                 LogHelper.Log("_ConnectionString错误");
@@ -42,14 +42,14 @@ namespace WCClient.Code.Data.History
                             try
                             {
                                 Dictionary<string, object> map = new Dictionary<string, object>();
-                                trend = new Dictionary<string, StatisticsTrendItem>();
+                                trend = new Dictionary<string, StatisticsItem>();
                                 string sql = string.Empty;
                                 begin = new DateTime(begin.Year, begin.Month, begin.Day, 0, 0, 0);
                                 for (DateTime t = begin; t <= end; t = t.AddDays(1))
                                 {
                                     map["@begin"] = t;
                                     map["@end"] = t.AddDays(1).AddSeconds(-1);
-                                    StatisticsTrendItem item = new StatisticsTrendItem();
+                                    StatisticsItem item = new StatisticsItem();
                                     sql = @"SELECT COUNT(1) 
 FROM HSession 
 WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 2";

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading;
+using WCClient.Code.Common;
+using WCClient.Code.WeiXin.Services;
 
 namespace WCClient.Code.WeiXin.Models
 {
@@ -179,7 +181,7 @@ namespace WCClient.Code.WeiXin.Models
                     {
                         for (int i = 0; i < this._messages.Count; i++)
                         {
-                            if (this._messages[i].MsgSvrId.CompareTo(svrmsgId) == 0)
+                            if (this._messages[i].SvrMsgId.CompareTo(svrmsgId) == 0)
                             {
                                 msgContent = this._messages[i].MsgId;
                                 this._messages.RemoveAt(i);
@@ -200,7 +202,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             catch (Exception ex)
             {
-                ToolsHelper.Log_AppDebug("RemoveMsgFromAll:" + ex.ToString());
+                LogHelper.Log("RemoveMsgFromAll:" + ex.ToString());
             }
             return res;
         }
@@ -282,12 +284,12 @@ namespace WCClient.Code.WeiXin.Models
                     {
                         cacheMsgItem.content = "";
                     }
-                    GlobalHelper.EnqueueCacheData(cacheMsgItem);
+                    GlobalContext.AddToCacheMsgs(cacheMsgItem);
                 }
             }
             catch (Exception ex)
             {
-                ToolsHelper.Log_AppDebug("AddMsgToALL:" + ex.ToString());
+                LogHelper.Log("AddMsgToALL:" + ex.ToString());
             }
             finally
             {

@@ -136,10 +136,7 @@ namespace WCClient.Code.WeiXin.Models
                                Status = this.Status,
                                IconStr = this.IconStr,
                                Category = this.Category,
-                               ShowName = this.ShowName,
-                               SessionID = this.SessionID,
-                               Remark = this.Remark,
-                               UserTag = this.UserTag
+                               Remark = this.Remark
                            };
                 // Runs only after the copy is built, so anything it changes on this object is
                 // missing from the returned snapshot; every read of TmpUser triggers it.

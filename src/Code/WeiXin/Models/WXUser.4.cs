@@ -5,6 +5,10 @@ namespace WCClient.Code.WeiXin.Models
 {
     public partial class WXUser
     {
+        // 会话列表用：最后一条消息的文字与时间
+        public string LastMsg { get; set; }
+        public long LastTicks { get; set; }
+
         public WXUser ChatUser
         {
             // Builds a new snapshot on every read; changes to the returned object do not reach
@@ -12,7 +16,6 @@ namespace WCClient.Code.WeiXin.Models
             get
             {
                 WXUser chatUser = new WXUser();
-                chatUser.SessionID = this.SessionID;
                 chatUser.Category = this.Category;
                 chatUser.DisplayName = this.DisplayName;
                 chatUser.Owner = this.Owner;
@@ -22,11 +25,9 @@ namespace WCClient.Code.WeiXin.Models
                 chatUser.Seq = this.Seq;
                 chatUser.delflag = this.delflag;
                 chatUser.IconStr = this.IconStr;
-                chatUser.ShowName = this.ShowName;
                 chatUser.Sex = this.Sex;
                 chatUser.City = this.City;
                 chatUser.Alias = this.Alias;
-                chatUser.UserTag = this.UserTag;
                 chatUser.Uin = this.Uin;
                 chatUser.UserName = this.UserName;
                 chatUser.NickName = this.NickName;

@@ -112,6 +112,7 @@ namespace WCClient.Code.WeiXin.Models
         public string PYQuanPin { get; set; }
         public string RemarkPYQuanPin { get; set; }
         public int ContactFlag { get; set; }
+        public string KeyWord { get; set; }
         public int Statues { get; set; }
         public int VerifyFlag { get; set; }
         public int Status { get; set; }
@@ -207,6 +208,7 @@ namespace WCClient.Code.WeiXin.Models
         public string IconStr
         {
             get { return this.iconStr; }
+            set { this.iconStr = value; }
         }
         /// <summary>
         /// Computed once and cached, so a Seq assigned after the first read does not change it. Seq

@@ -10,6 +10,16 @@ namespace WCClient.Code.WeiXin.Services
 {
     public partial class ChatContext
     {
+        private WXSyncEventHandler V6ZXCThxYl;
+        private WXChatListSyncEventHandler fQCX1KOUXp;
+        private WXSyncStopEventHandler zCHXp9QHDl;
+        private WXSyncUpdateEventHandler vXJX7oIuVj;
+        private WXSyncUpdateEventHandler QVDXre74bD;
+        private WXSyncUpdateEventHandler EEOXuTn2VK;
+        private WXSyncLocalDataEventHandler HwyXPaAEWw;
+        private WXContactUpdateHandler p9aXg5mItD;
+        private WXTopChatEventHandler aM0Xstt7qY;
+
         /// <summary>
         /// Each event keeps its handlers in a private delegate field. Its add and remove accessors
         /// update that field without a lock, so subscribing from several threads does not lose
@@ -461,7 +471,7 @@ namespace WCClient.Code.WeiXin.Services
 
 
         /// <summary>
-        /// Returns recent chats newest first by ChatTime, with pinned chats moved to the front.
+        /// Returns recent chats newest first by LastMsgTime, with pinned chats moved to the front.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<object> GetLatestContacts()
@@ -470,11 +480,11 @@ namespace WCClient.Code.WeiXin.Services
             // The lock is on the list instance currently in Contact_Latest.
             lock (this.Contact_Latest)
             {
-                // Sorts by ChatTime, largest first. The sort is stable, so entries with equal
-                // ChatTime keep their order in Contact_Latest.
+                // Sorts by LastMsgTime, largest first. The sort is stable, so entries with equal
+                // LastMsgTime keep their order in Contact_Latest.
                 var rltUser = from user in this.Contact_Latest
                               let a = user as WXUser
-                              orderby a.ChatTime descending
+                              orderby a.LastMsgTime descending
                               select a;
 
                 foreach (WXUser item in rltUser)

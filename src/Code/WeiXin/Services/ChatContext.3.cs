@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Newtonsoft.Json;
+using WCClient.Code.Common;
 
 namespace WCClient.Code.WeiXin.Services
 {
@@ -19,11 +20,11 @@ namespace WCClient.Code.WeiXin.Services
             {
                 // A shield setting of 1 turns away group chats, and below official accounts,
                 // before the list is even read, and the call returns false.
-                if ( user.IsGroupChat() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
+                if ( user.isRoomContact() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
                 {
                     return false;
                 }
-                if ( user.IsBrand() && Config.UserSetting.WeChatShieldBrandMsg == 1 )
+                if ( user.isBrandContact && Config.UserSetting.WeChatShieldBrandMsg == 1 )
                 {
                     return false;
                 }
@@ -34,7 +35,7 @@ namespace WCClient.Code.WeiXin.Services
                     Models.WXUser familiar = Contact_Latest[i] as Models.WXUser;
                     if ( familiar == null ) continue;
                     // 如果已经在最近列表里，忽略之
-                    if ( familiar.userName.CompareTo( user.userName ) == 0 ) return false;
+                    if ( familiar.UserName.CompareTo( user.UserName ) == 0 ) return false;
                 }
                 Contact_Latest.Add( user );
                 isAdded = true;
@@ -47,11 +48,11 @@ namespace WCClient.Code.WeiXin.Services
             var isInsert = false;
             lock ( Contact_Latest )
             {
-                if ( user.IsGroupChat() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
+                if ( user.isRoomContact() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
                 {
                     return false;
                 }
-                if ( user.IsBrand() && Config.UserSetting.WeChatShieldBrandMsg == 1 )
+                if ( user.isBrandContact && Config.UserSetting.WeChatShieldBrandMsg == 1 )
                 {
                     return false;
                 }
@@ -62,7 +63,7 @@ namespace WCClient.Code.WeiXin.Services
                     Models.WXUser familiar = Contact_Latest[i] as Models.WXUser;
                     if ( familiar == null ) continue;
                     // 如果已经在最近列表里，先移除，再放到最前面
-                    if ( familiar.userName.CompareTo( user.userName ) == 0 ) Contact_Latest.RemoveAt( i );
+                    if ( familiar.UserName.CompareTo( user.UserName ) == 0 ) Contact_Latest.RemoveAt( i );
                 }
                 // The user always ends up at position 0 and appears only once in the list.
                 Contact_Latest.Insert( 0, user );
@@ -81,11 +82,11 @@ namespace WCClient.Code.WeiXin.Services
             bool isInserted = false;
             lock ( Contact_Latest )
             {
-                if ( user.IsGroupChat() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
+                if ( user.isRoomContact() && Config.UserSetting.WeChatShieldGroupMsg == 1 )
                 {
                     return false;
                 }
-                if ( user.IsBrand() && Config.UserSetting.WeChatShieldBrandMsg == 1 )
+                if ( user.isBrandContact && Config.UserSetting.WeChatShieldBrandMsg == 1 )
                 {
                     return false;
                 }
@@ -96,9 +97,9 @@ namespace WCClient.Code.WeiXin.Services
                     Models.WXUser familiar = Contact_Latest[i] as Models.WXUser;
                     if ( familiar == null ) continue;
                     // 如果是刚刚发消息的人，告诉对话窗口，收到了消息
-                    if ( familiar.userName.CompareTo( user.userName ) == 0 )
+                    if ( familiar.UserName.CompareTo( user.UserName ) == 0 )
                     {
-                        familiar.openIM_LastTime = GetOpenIM_LastTimeWithFix( user );
+                        familiar.LastMsgTime = GetOpenIM_LastTimeWithFix( user );
                         return false;
                     }
                 }
@@ -114,6 +115,14 @@ namespace WCClient.Code.WeiXin.Services
         /// </summary>
         /// <param name="user"></param>
         /// <remarks>是Contact_All的维护函数</remarks>
+        /// <summary>
+        /// 最近联系人里已有的联系人，用新对象的最后消息时间
+        /// </summary>
+        private DateTime GetOpenIM_LastTimeWithFix( Models.WXUser user )
+        {
+            return user.LastMsgTime;
+        }
+
         public void AddToAll( Models.WXUser user )
         {
             // A null user is ignored. me must be set, because its userName is read under the lock.
@@ -122,12 +131,12 @@ namespace WCClient.Code.WeiXin.Services
             lock ( contact )
             {
                 // 不把自己加入联系人列表
-                bool isMe = user.userName.CompareTo( me.userName ) == 0;
+                bool isMe = user.UserName.CompareTo( me.UserName ) == 0;
                 if ( isMe ) return;
                 int count = Contact_All.Where( item =>
                 {
                     var familiar = item as Models.WXUser;
-                    return familiar != null && familiar.userName.CompareTo( user.userName ) == 0;
+                    return familiar != null && familiar.UserName.CompareTo( user.UserName ) == 0;
                 } ).Count();
                 // A duplicate userName is not added, and the first stored object stays.
                 // AutoComplete after the lock still runs on the passed object whenever IsUsername
@@ -135,7 +144,7 @@ namespace WCClient.Code.WeiXin.Services
                 if ( count == 0 ) Contact_All.Add( user );
             }
             // 网页版可能返回空值，过滤出来
-            if ( user == null || !Code.WeiXin.Utility.IsUsername( user.userName ) ) return;
+            if ( user == null || !Code.WeiXin.Utility.IsUsername( user.UserName ) ) return;
             // 把搜索字符串添加到详细结构里，用于搜索，并且此版本排序不能只靠nickname，而是应按word排序。
             user.AutoComplete();
         }
@@ -152,7 +161,7 @@ namespace WCClient.Code.WeiXin.Services
                 {
                     var familiar = Contact_Latest[i] as Models.WXUser;
                     if ( familiar == null ) continue;
-                    bool isMatch = familiar.userName.CompareTo( user.userName ) == 0;
+                    bool isMatch = familiar.UserName.CompareTo( user.UserName ) == 0;
                     if ( !isMatch ) continue;
                     Contact_Latest.RemoveAt( i );
                 }
@@ -172,7 +181,7 @@ namespace WCClient.Code.WeiXin.Services
                     if ( familiar == null ) continue;
                     // string.Compare accepts a null username without throwing, so a null username
                     // also removes entries whose userName is null.
-                    bool isMatch = string.Compare( familiar.userName, username ) == 0;
+                    bool isMatch = string.Compare( familiar.UserName, username ) == 0;
                     if ( isMatch )
                     {
                         Contact_Latest.RemoveAt( i );
@@ -195,7 +204,7 @@ namespace WCClient.Code.WeiXin.Services
                     {
                         var familiar = Contact_Latest[i] as Models.WXUser;
                         if ( familiar == null ) continue;
-                        bool isMatch = familiar.userName.CompareTo( user.userName ) == 0;
+                        bool isMatch = familiar.UserName.CompareTo( user.UserName ) == 0;
                         if ( isMatch )
                         {
                             Contact_Latest.RemoveAt( i );
@@ -205,27 +214,27 @@ namespace WCClient.Code.WeiXin.Services
                     {
                         var familiar = Contact_All[i] as Models.WXUser;
                         if ( familiar == null ) continue;
-                        bool isMatch = familiar.userName.CompareTo( user.userName ) == 0;
+                        bool isMatch = familiar.UserName.CompareTo( user.UserName ) == 0;
                         if ( !isMatch ) continue;
                         Contact_All.RemoveAt( i );
                     }
                     // The third list is skipped when it is null.
-                    if ( gtmXtBkLbr != null )
-                        for ( int i = gtmXtBkLbr.Count - 1; i >= 0; i-- )
+                    if ( contact_all_group != null )
+                        for ( int i = contact_all_group.Count - 1; i >= 0; i-- )
                         {
-                            var talker = gtmXtBkLbr[i] as Models.WXUser;
+                            var talker = contact_all_group[i] as Models.WXUser;
                             if ( talker == null ) continue;
-                            bool isMatch = talker.userName.CompareTo( user.userName ) == 0;
+                            bool isMatch = talker.UserName.CompareTo( user.UserName ) == 0;
                             if ( isMatch )
                             {
-                                gtmXtBkLbr.RemoveAt( i );
+                                contact_all_group.RemoveAt( i );
                             }
                         }
                 }
             }
             catch ( Exception ex )
             {
-                LogHelper.ErrorLogDebug( "该方法中begin ,end部分" + ex.ToString() );
+                LogHelper.Log( "该方法中begin ,end部分" + ex.ToString() );
             }
         }
     }

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Models;
-using WCClient.Controls;
 
 namespace WCClient.Code.WeiXin.Services
 {
@@ -56,7 +55,7 @@ namespace WCClient.Code.WeiXin.Services
 			}
 			catch (Exception ex)
 			{
-				Logger.Log("LocalException_" + ex.ToString());
+				LogHelper.Log("LocalException_" + ex.ToString());
 			}
 			return null;
 		}
@@ -126,7 +125,7 @@ namespace WCClient.Code.WeiXin.Services
 			}
 			catch (Exception ex)
 			{
-				Logger.Log("LocalException_" + ex.ToString());
+				LogHelper.Log("LocalException_" + ex.ToString());
 			}
 		}
 
@@ -245,37 +244,37 @@ namespace WCClient.Code.WeiXin.Services
 			this.uin = string.Empty;
 			this.seq = 0;
 			this.Contact_All = null;
-			this.gtmXtBkLbr = null;
+			this.contact_all_group = null;
 			this.Contact_Latest = null;
 			this.RestoreChatList = false;
-			this.hhCXW0dGDC = false;
-			this.A6yXaOVg9i = ChatContext.ChatStatus.offline;
-			this.bbnXc3Tg2r = null;
-			this.xcwXIkp9RQ = null;
-			this.f0ZXzfEVYC = true;
+			this.isSyncing = false;
+			this.A6yXaOVg9i = ChatStatus.offline;
+			this.syncThread = null;
+			this.InitThread = null;
+			this.EndInit = true;
 			this.Recommends = new List<string>();
 			this.BatchGetContacts = new List<string>();
 			this.NotifiedUsers = new List<string>();
-			this.jOSNo555ce = false;
-			this.XgMNmgAycg = null;
-			this.TNqN9P6TdY = false;
+			this.isRuning = false;
+			this.RequestContactThread = null;
+			this.isRequestingContact = false;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void StartSyncCheck()
 		{
-			if (this.hhCXW0dGDC)
+			if (this.isSyncing)
 			{
 				return;
 			}
-			// hhCXW0dGDC is set before the thread starts, so a repeated call returns early instead
+			// isSyncing is set before the thread starts, so a repeated call returns early instead
 			// of starting a second thread.
-			this.f0ZXzfEVYC = false;
-			this.hhCXW0dGDC = true;
-			this.bbnXc3Tg2r = new Thread(new ThreadStart(this.SyncCheckThread));
+			this.EndInit = false;
+			this.isSyncing = true;
+			this.syncThread = new Thread(new ThreadStart(this.SyncCheck));
 			// A background thread does not keep the process alive on exit.
-			this.bbnXc3Tg2r.IsBackground = true;
-			this.bbnXc3Tg2r.Start();
+			this.syncThread.IsBackground = true;
+			this.syncThread.Start();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -283,13 +282,13 @@ namespace WCClient.Code.WeiXin.Services
 		{
 			// Status and flag are reset before the aborts, so StartSyncCheck can run again even if
 			// an abort fails.
-			this.A6yXaOVg9i = ChatContext.ChatStatus.offline;
-			this.hhCXW0dGDC = false;
-			if (this.bbnXc3Tg2r != null)
+			this.A6yXaOVg9i = ChatStatus.offline;
+			this.isSyncing = false;
+			if (this.syncThread != null)
 			{
 				try
 				{
-					this.bbnXc3Tg2r.Abort();
+					this.syncThread.Abort();
 				}
 				catch (ThreadAbortException)
 				{
@@ -297,21 +296,21 @@ namespace WCClient.Code.WeiXin.Services
 				catch (Exception ex)
 				{
 					// Logged rather than rethrown so the second thread is still stopped.
-					Logger.Log("LocalException_" + ex.ToString());
+					LogHelper.Log("LocalException_" + ex.ToString());
 				}
 			}
-			if (this.xcwXIkp9RQ != null)
+			if (this.InitThread != null)
 			{
 				try
 				{
-					this.xcwXIkp9RQ.Abort();
+					this.InitThread.Abort();
 				}
 				catch (ThreadAbortException)
 				{
 				}
 				catch (Exception ex2)
 				{
-					Logger.Log("LocalException_" + ex2.ToString());
+					LogHelper.Log("LocalException_" + ex2.ToString());
 				}
 			}
 		}

@@ -5,7 +5,6 @@ using System.Threading;
 using WCClient.Code.Common;
 using System.ComponentModel;
 using WCClient.Code.WeiXin.Models;
-using WCClient.Code.WeiXin.Exceptions;
 using System.Web;
 using ThoughtWorks.QRCode.Codec;
 
@@ -497,10 +496,10 @@ namespace WCClient.Code.WeiXin.Services
                         all.Add("特别关心", new List<WXUser>());
                     }
                     
-                    // OrderByDescending is a stable sort, so chats with equal FormatDateTime keep
+                    // OrderByDescending is a stable sort, so chats with equal LastMsgTime keep
                     // their Contact_Latest order. The sort is deferred and runs inside the foreach
                     // below, while Contact_All is locked.
-                    var orderlist = Contact_Latest.OrderByDescending(X => (X as WXUser).FormatDateTime);
+                    var orderlist = Contact_Latest.OrderByDescending(X => (X as WXUser).LastMsgTime);
 
                     foreach (object item in orderlist)
                     {

@@ -241,5 +241,17 @@ namespace WCClient.Code.WeiXin.Services
 
             return mimetype;
         }
+
+        // 发送文件消息的接口地址（主机取自 HttpService.sync_host）
+        private string ILhN27fkXS()
+        {
+            return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
+        }
+
+        // 上传文件的客户端编号（毫秒时间戳）
+        private string sChN3JZy1f()
+        {
+            return Timestamp.ToString();
+        }
     }
 }

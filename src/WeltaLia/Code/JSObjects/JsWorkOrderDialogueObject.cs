@@ -54,7 +54,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("showOrderData failed: " + ex.ToString());
+                LogHelper.WriteLog("showOrderData failed: " + ex.ToString());
             }
         }
 
@@ -72,7 +72,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("writeLog failed: " + ex.ToString());
+                LogHelper.WriteLog("writeLog failed: " + ex.ToString());
             }
         }
 
@@ -89,7 +89,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("openUrl failed: " + ex.ToString());
+                LogHelper.WriteLog("openUrl failed: " + ex.ToString());
             }
         }
 
@@ -123,7 +123,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("openPage failed: " + ex.ToString());
+                LogHelper.WriteLog("openPage failed: " + ex.ToString());
             }
         }
 
@@ -155,7 +155,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("ccOrder failed: " + ex.ToString());
+                LogHelper.WriteLog("ccOrder failed: " + ex.ToString());
             }
         }
 
@@ -177,7 +177,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("doDispatch failed: " + ex.ToString());
+                LogHelper.WriteLog("doDispatch failed: " + ex.ToString());
             }
         }
 
@@ -198,7 +198,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("setOrderType failed: " + ex.ToString());
+                LogHelper.WriteLog("setOrderType failed: " + ex.ToString());
             }
         }
 
@@ -219,7 +219,7 @@ namespace WeltaLia.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.WriteLog("setAllotOrderLevel failed: " + ex.ToString());
+                LogHelper.WriteLog("setAllotOrderLevel failed: " + ex.ToString());
             }
         }
     }

@@ -1,0 +1,18 @@
+namespace WCClient.Code.Common
+{
+    /// <summary>
+    /// 文字取值：原文不在源码中，每项返回其自身名称作为中性标记(不含原文)
+    /// </summary>
+    internal static class MainLang
+    {
+        public static string MainWindowTitle()
+        {
+            return "MainWindowTitle";
+        }
+
+        public static string AlreadyLoggedIn()
+        {
+            return "AlreadyLoggedIn";
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace WCClient.Code
+{
+    public delegate void OnSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace WCClient.Code
+{
+    public delegate void OnSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using WCClient.Code.Common;
+using WCClient.Code.WeiXin.Models;
+
+namespace WCClient.Code.WeiXin.Services
+{
+    /// <summary>
+    /// 已登录微信号的聊天服务（按 uin）
+    /// </summary>
+    public static class GlobalService
+    {
+        private static readonly Dictionary<string, object> _services = new Dictionary<string, object>();
+
+        public static object GetService(string uin)
+        {
+            lock (_services)
+            {
+                object service;
+                _services.TryGetValue(uin ?? string.Empty, out service);
+                return service;
+            }
+        }
+
+        public static void RemoveService(string uin)
+        {
+            lock (_services)
+            {
+                _services.Remove(uin ?? string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// 发出的消息记录
+        /// </summary>
+        public static class ChatLog
+        {
+            public static void AddMsgLog(WXMsg msg, string uin)
+            {
+                LogHelper.Log("WeiXin " + uin + " send " + msg.MsgId + " type " + msg.Type + " to " + msg.ToUserName);
+            }
+        }
+
+        /// <summary>
+        /// 消息上传到服务器
+        /// </summary>
+        public static class SyncWorker
+        {
+            public static void SendSyncMsg(SyncWXMsg msg)
+            {
+                TelsaRenSynchData.Instance.AddSyncWXMsg(msg);
+            }
+        }
+    }
+}
