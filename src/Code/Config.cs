@@ -324,6 +324,22 @@ namespace WCClient.Code
 				return text;
 			}
 		}
+		/// <summary>
+		/// 收发文件的缓存目录：CacheDir + "&lt;AccountID&gt;/File/"，不存在时创建
+		/// </summary>
+		public static string FilePath
+		{
+			get
+			{
+				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "File/");
+				bool flag = !System.IO.Directory.Exists(text);
+				if (flag)
+				{
+					System.IO.Directory.CreateDirectory(text);
+				}
+				return text;
+			}
+		}
         public static string AppStartPath
         {
             get

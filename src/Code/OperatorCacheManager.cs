@@ -63,6 +63,15 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 缓存键(如 operator_1001、role_1)转为按主键查询的条件，其他条件原样返回
+        /// </summary>
+        private static string KeyToWhere(DataTable table, string where)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(where ?? string.Empty, @"^[A-Za-z]+_(\d+)$");
+            return match.Success ? GetKeyColumn(table) + "=" + match.Groups[1].Value : where;
+        }
+
+        /// <summary>
         /// 清除缓存数据
         /// </summary>
         public static void Clear()
@@ -99,7 +108,7 @@ namespace WCClient.Code
             {
                 DataTable table = GetTable(typeof(T).Name);
                 if (table == null || table.Rows.Count == 0) return model;
-                model = table.Select(where, orderby).RowsToModel<T>();
+                model = table.Select(KeyToWhere(table, where), orderby).RowsToModel<T>();
             }
             catch (Exception ex)
             {

@@ -162,6 +162,40 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 公众号接口请求(带公众号access token)，没有token时不发送并返回空字符串
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string WeChat_Token_HttpRequest(string act, JObject obj, string file = "")
+        {
+            TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(true);
+            if (tokenItem == null)
+            {
+                return "";
+            }
+            Dictionary<string, string> param = new Dictionary<string, string>();
+            param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
+            string url = "http://" + Config.MPHost + "/Api/WeChat?AccountID=" + Config.AccountID.ToString() + "&t=" + DateTime.Now.Ticks.ToString() + "&token=" + tokenItem.token;
+            return RequestCommon.HttpGetData(url, act, param, file);
+        }
+
+        /// <summary>
+        /// 小程序接口请求(带公众号access token)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string WeChatProgramClientHttpRequest(string act, JObject obj, string file = "")
+        {
+            TokenItem token = SettingCacheManager.GetMPAccessToken(false);
+            if (token == null)
+            {
+                token = SettingCacheManager.GetMPAccessToken();
+            }
+            Dictionary<string, string> dicData = new Dictionary<string, string>();
+            dicData.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
+            string URL = "https://" + Config.MPHost + "/wechatprogram/help.do?accountId=" + Config.AccountID + "&_rts=" + DateTime.Now.Ticks + "&accesstoken=" + token.token;
+            return RequestCommon.HttpGetData(URL, act, dicData, file);
+        }
+
+        /// <summary>
         /// 从本地CRM库获取客户信息
         /// </summary>
         /// <param name="customid">客户ID</param>

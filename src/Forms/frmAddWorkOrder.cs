@@ -440,7 +440,7 @@ namespace WCClient.Forms
         {
             base.WndProc(ref m);
             // Opens the browser developer tools when the registered hotkey message arrives.
-            if (m.Msg == DevToolsHotKey.MessageId && (int)m.WParam == DevToolsHotKey.KeyId)
+            if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
             {
                 this.Chromium.ShowDevTools();
             }
@@ -451,7 +451,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                DevToolsHotKey.Register(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 

@@ -85,11 +85,11 @@ namespace WCClient.Forms
             //是否允许打开开发者工具
             bool devToolsEnabled = Code.AppGlobal.DevToolsEnabled();
 
-            // The Shift+Alt filter is installed only when developer tools are allowed.
+            // The F12 hot key is registered only when developer tools are allowed.
             if (!devToolsEnabled)
                 return;
 
-            Native.ShiftAltFilter(this);
+            Code.Common.WinAPI.RegisterDevToolsHotKey(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -99,7 +99,7 @@ namespace WCClient.Forms
             // the developer tools.
             base.WndProc(ref m);
 
-            if (m.Msg == Native.WM_KEYDOWN && (int)m.WParam == Native.VK_F12)
+            if (m.Msg == Code.Common.WinAPI.DevToolsMessage && (int)m.WParam == Code.Common.WinAPI.DevToolsKey)
             {
                 this.Chromium.ShowDevTools();
             }

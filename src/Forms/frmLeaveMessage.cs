@@ -151,7 +151,7 @@ namespace WCClient.Forms
         private void call_frmMain_Load(object sender, EventArgs e)
         {
             if (AppGlobal.DevToolsEnabled())
-                WinHelper.OpenDevTools(this);
+                WinAPI.RegisterDevToolsHotKey(this);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace WCClient.Forms
             res.Add("operatorName", Config.OperatorName);
             var roleItem = OperatorCacheManager.GetCacheModel<RoleItem>(OperatorCacheManager.KEY_ROLE + Config.RoleID, "");
             // When the role is not in the cache, the page receives an empty permission string.
-            res.Add("permission", roleItem == null ? "" : roleItem.permission.GetOperatorPermissionString());
+            res.Add("permission", roleItem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleItem.permission));
             //接口地址配置
             res.Add("serverHost", Config.ServerURL);
 
@@ -203,9 +203,8 @@ namespace WCClient.Forms
         {
             base.WndProc(ref m);
 
-            // Developer tools open only on this message with a click-activate WParam, after normal
-            // processing.
-            bool isClick = m.Msg == WinHelper.WM_DEVTOOLS && m.WParam.ToInt32() == WinHelper.WA_CLICKACTIVE;
+            // Developer tools open only on the dev-tools hot key message, after normal processing.
+            bool isClick = m.Msg == WinAPI.DevToolsMessage && m.WParam.ToInt32() == WinAPI.DevToolsKey;
             if (isClick)
             {
                 Chromium.ShowDevTools();

@@ -168,7 +168,7 @@ namespace WCClient.Forms
                 string replaceHtml = string.Empty;
                 string imgType = string.Empty;
                 string fileName = string.Empty;
-                string basePath = Config.InterceptPath + @"Image\Res\";
+                string basePath = Config.AppStartPath + @"Image\Res\";
                 Match match;
 
                 foreach (Match i in tips)

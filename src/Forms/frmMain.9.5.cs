@@ -57,7 +57,7 @@ namespace WCClient.Forms
                     Code.WeiXin.Models.WXUser sect = null;
                     if (vv.Length > 1)
                     {
-                        Code.WeiXin.Services.ChatContext context = AppGlobal.GetChatContext(vv[0]);
+                        Code.WeiXin.Services.ChatContext context = Code.WeiXin.Services.GlobalContext.GetChatContext(vv[0]);
                         if (context != null)
                         {
                             sect = context.GetSectByUserName(vv[1]) as Code.WeiXin.Models.WXUser;
@@ -78,7 +78,7 @@ namespace WCClient.Forms
                     string owner = vv[0];
                     string uniqueid = vv[1];
 
-                    Code.WeiXin.Services.ChatContext context = AppGlobal.GetChatContext(owner);
+                    Code.WeiXin.Services.ChatContext context = Code.WeiXin.Services.GlobalContext.GetChatContext(owner);
                     if (context == null)
                     {
                         // Returning here sends nothing to the page, so it keeps showing what it
@@ -96,7 +96,7 @@ namespace WCClient.Forms
                     data["ownername"] = JsonConvert.SerializeObject(context.me.DefaultName);
 
                     List<WXMsg> unreadmsgs = fromuser.GetMsgFromAll();
-                    Code.WeiXin.Services.ChatService saveservice = AppGlobal.GetChatService(owner);
+                    Code.WeiXin.Services.ChatService saveservice = Code.WeiXin.Services.GlobalContext.GetChatService(owner);
                     if (saveservice == null) return;
                     List<WXMsg> unreadmsgsfixed = new List<WXMsg>();
                     if (unreadmsgs != null && unreadmsgs.Count > 0)
@@ -203,7 +203,7 @@ namespace WCClient.Forms
                         return;
                     string owner = vv[0];
                     string uniqueid = vv[1];
-                    Code.WeiXin.Services.ChatContext context = AppGlobal.GetChatContext(owner);
+                    Code.WeiXin.Services.ChatContext context = Code.WeiXin.Services.GlobalContext.GetChatContext(owner);
                     if (context == null)
                     {
                         return; //session有问题

@@ -47,14 +47,14 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                DevToolsHotKey.Register(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == DevToolsHotKey.MessageID && (int)m.WParam == DevToolsHotKey.HotKeyID)
+            if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
             {
                 ((BrowserCore)Chromium).ShowDevTools(null);
             }

@@ -242,10 +242,10 @@ namespace WCClient.Forms
 
         protected override void WndProc(ref Message m)
         {
-            // The base handler runs first. The dev-tools system-menu command is then handled on
-            // top of normal processing.
+            // The base handler runs first. The dev-tools hot key is then handled on top of normal
+            // processing.
             base.WndProc(ref m);
-            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.IDM_DEVTOOLS)
+            if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
             {
                 Chromium.ShowDevTools();
             }
@@ -253,11 +253,11 @@ namespace WCClient.Forms
 
         private void frmWorkOrder_Load(object sender, EventArgs e)
         {
-            // The menu item is added only when dev tools are enabled, so the WndProc branch cannot
+            // The hot key is registered only when dev tools are enabled, so the WndProc branch cannot
             // fire otherwise.
             if (AppGlobal.DevToolsEnabled())
             {
-                SystemMenuHelper.AddDevToolsItem(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 

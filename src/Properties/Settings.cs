@@ -593,5 +593,23 @@ namespace WCClient.Properties
                 this["SaveFileDir"] = value;
             }
         }
+
+        ///<summary>会话访问超时时间(分钟)</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("30")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public int AccessTime
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((int)(this["AccessTime"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["AccessTime"] = value;
+            }
+        }
     }
 }

@@ -150,16 +150,16 @@ namespace WCClient.Code.JSObjects
         {
             JObject data = GetJObjectFromStdin();
             JObject formdata = data["data"] as JObject;
-            int w = CheckData.Check_Number(formdata["w"]);
-            int h = CheckData.Check_Number(formdata["h"]);
-            int x = CheckData.Check_Number(formdata["x"]);
-            int y = CheckData.Check_Number(formdata["y"]);
+            int w = CheckData.Check_Int(formdata["w"]);
+            int h = CheckData.Check_Int(formdata["h"]);
+            int x = CheckData.Check_Int(formdata["x"]);
+            int y = CheckData.Check_Int(formdata["y"]);
 
             string inputFile = data["entity_path"].ToString();
             string outputFile = data["entity_output"].ToString();
             WCClient.Code.Common.VAFile vafile = new WCClient.Code.Common.VAFile(inputFile);
-            double rate = vafile.VAWidth / (double)vafile.VAHeight;
-            string dimension = vafile.VAWidth + "x" + vafile.VAHeight;
+            double rate = vafile.Width / (double)vafile.Height;
+            string dimension = vafile.Width + "x" + vafile.Height;
             if (File.Exists(outputFile))
             {
                 File.Delete(outputFile);

@@ -135,7 +135,7 @@ private void Process()
                 {
                     // The server flag is inverted here. A successful reply with no-permission set
                     // yields no list, only a message.
-                    bool hasPermission = !CheckData.Check_Boolean(jo[KeyConst.KEY_NO_PERMISSION]);
+                    bool hasPermission = !CheckData.Check_Bool(jo[KeyConst.KEY_NO_PERMISSION]);
                     if (hasPermission)
                     {
                         success = true;
@@ -201,7 +201,7 @@ private void InitProcess()
                 bool flag = CheckData.Check_Int(jo[KeyConst.KEY_SUCCESS]) == 0 ? false : true;
                 if (flag)
                 {
-                    bool hasPermission = !CheckData.Check_Boolean(jo[KeyConst.KEY_NO_PERMISSION]);
+                    bool hasPermission = !CheckData.Check_Bool(jo[KeyConst.KEY_NO_PERMISSION]);
                     if (hasPermission)
                     {
                         success = true;

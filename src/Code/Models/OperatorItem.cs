@@ -8,5 +8,6 @@ namespace WCClient.Code.Models
         public long operatorid { get; set; }
         public string operatorname { get; set; }
         public long groupid { get; set; }
+        public string avatar { get; set; }
     }
 }

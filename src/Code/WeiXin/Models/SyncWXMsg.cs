@@ -5,14 +5,14 @@ namespace WCClient.Code.WeiXin.Models
     /// </summary>
     public class SyncWXMsg
     {
-        public long MsgId { get; set; }
+        public string MsgId { get; set; }
         public int Type { get; set; }
         public int Kind { get; set; }
         public int AppMsgType { get; set; }
         public int ContentType { get; set; }
         public string Content { get; set; }
         public string Message { get; set; }
-        public string CreateTime { get; set; }
+        public long CreateTime { get; set; }
         public string Owner { get; set; }
         public string SourceUserName { get; set; }
         public UserItem FromUser { get; set; }

@@ -9,6 +9,11 @@ namespace WCClient.Code.WeiXin.Models
     public partial class WXUser
     {
         /// <summary>
+        /// 最后一次发送成功的时间
+        /// </summary>
+        public DateTime LastSendTime { get; set; }
+
+        /// <summary>
         /// Sends one outgoing message. Only a successful send stores it, moves LastSendTime,
         /// notifies listeners and relays it. Exceptions are logged and swallowed, so callers get no
         /// failure signal.

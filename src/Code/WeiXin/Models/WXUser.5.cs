@@ -76,7 +76,7 @@ namespace WCClient.Code.WeiXin.Models
                 GUHqKo7ljasWxiqMEEy6(MlH8Q47lBYP6KjBRt0Pl(), message);
                 this.AddMsgToALL(msg);
                 // Updated before listeners run, so handlers already see the new time.
-                this.cdHinlhom3 = msg.getCreateTime();
+                this.LastMsgTime = msg.getCreateTime();
                 if (this.hKf2k46xhn != null)
                 {
                     this.hKf2k46xhn(msg);

@@ -41,11 +41,11 @@ namespace WCClient.Code.WeiXin.Models
             strPath = string.Empty;
             // Image content is sent as a file, so the path must resolve and the image must be
             // cached before sending.
-            if (CheckData.IsImageMsg(msg.Buffer))
+            if (CheckData.IsPicContent(msg.Buffer))
             {
                 msg.MType = (int)MessageType.Image;
                 string fileid = Regex.Replace(msg.Buffer, "", "");
-                strPath = GlobalHelper.GetImagePath(fileid);
+                strPath = GlobalHelper.DownLoadPic(fileid);
                 if (string.IsNullOrEmpty(strPath))
                 {
                     return;
@@ -69,7 +69,7 @@ namespace WCClient.Code.WeiXin.Models
                             {
                                 using (MemoryStream ms = new MemoryStream())
                                 {
-                                    System.Drawing.Image image = (Image)CommonHelper.GenerateThumbnail(img, 75);
+                                    System.Drawing.Image image = CImageLibrary.GetOutputSizeImage(img, 75);
                                     image.Save(ms, ImageFormat.Jpeg);
                                     GlobalHelper.MsgImages.Add(fileid, "" + Convert.ToBase64String(ms.GetBuffer()));
                                 }
@@ -77,7 +77,7 @@ namespace WCClient.Code.WeiXin.Models
                         }
                         catch
                         {
-                            LogUtil.Info("转换图片并缓存发生异常");
+                            LogHelper.Log("转换图片并缓存发生异常");
                             // If conversion fails, the image is not sent at all.
                             return;
                         }
@@ -111,7 +111,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             catch (Exception ex)
             {
-                LogUtil.Info("乔木" + ex.ToString());
+                LogHelper.Log("乔木" + ex.ToString());
             }
         }
 
@@ -128,7 +128,7 @@ namespace WCClient.Code.WeiXin.Models
             }
             catch (Exception ex)
             {
-                LogUtil.Info("答答" + ex.ToString());
+                LogHelper.Log("答答" + ex.ToString());
             }
         }
 
@@ -145,7 +145,7 @@ namespace WCClient.Code.WeiXin.Models
                 act.BeginInvoke(null, null);
             }
             AddMsgToALL(msg);
-            this.cdHinlhom3 = msg.Time;
+            this.LastMsgTime = msg.Time;
             // Ajp2EIVlDi is invoked only when it is not null.
             bool hasMessageSent = this.Ajp2EIVlDi != null;
             if (hasMessageSent)
@@ -179,9 +179,9 @@ namespace WCClient.Code.WeiXin.Models
         {
             SyncWXMsg syncMsg = new SyncWXMsg();
             syncMsg.AppMsgType = 0;
-            syncMsg.CreateTime = DateTime.Now.Ticks.ToString();
+            syncMsg.CreateTime = DateTime.Now.Ticks;
             syncMsg.Message = "";
-            syncMsg.MsgId = DateTime.Now.Ticks;
+            syncMsg.MsgId = DateTime.Now.Ticks.ToString();
             syncMsg.ContentType = 0;
             syncMsg.SourceUserName = Owner;
             syncMsg.FromUser = SyncUser;
@@ -225,6 +225,11 @@ namespace WCClient.Code.WeiXin.Models
         }
 
         #region 构造函数及静态构造函数
+        private string avCiKiuMdE;
+        private string daOiPRcTSX;
+        private string UeMig7IF6n;
+        private string FKjisBeOU5;
+
         static WXUser()
         {
             // Created once and shared by every instance.
@@ -234,7 +239,7 @@ namespace WCClient.Code.WeiXin.Models
         public WXUser()
         {
             Owner = string.Empty;
-            cdHinlhom3 = DateTime.Now;
+            LastMsgTime = DateTime.Now;
             avCiKiuMdE = string.Empty;
             seq = 0L;
             IconReady = false;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using WCClient.Code.Common;
 
 namespace WCClient.Code.WeiXin.Models
 {
@@ -185,7 +186,7 @@ namespace WCClient.Code.WeiXin.Models
                 // loading is tried again on the next read. UserName must not be null here.
                 if (this.icon == null)
                 {
-                    Code.WeiXin.Services.ChatService chatservice = Code.ServiceCenter.chatservice(this.Owner);
+                    Code.WeiXin.Services.ChatService chatservice = (Code.WeiXin.Services.ChatService)Code.WeiXin.Services.GlobalService.GetService(this.Owner);
                     if (chatservice != null)
                     {
                         if (this.UserName.Equals("filehelper"))
@@ -227,17 +228,17 @@ namespace WCClient.Code.WeiXin.Models
                         {
                             // Substring(8, 16) needs at least 24 characters; a shorter hash throws
                             // and falls back to its first 8 characters.
-                            friendId = Encoding.UTF8.GetBytes(NickName + Sex).SHA512().Substring(8, 16);
+                            friendId = Encryption.SHA_512(NickName + Sex).Substring(8, 16);
                         }
                         catch
                         {
-                            friendId = Encoding.UTF8.GetBytes(NickName + Sex).SHA512().Substring(0, 8);
+                            friendId = Encryption.SHA_512(NickName + Sex).Substring(0, 8);
                         }
                     }
                     catch (Exception ex)
                     {
                         friendId = @"NickName" + Sex;
-                        Logger.LOG.Error("errorid:" + ex.ToString() + @">>>>>" + NickName);
+                        LogHelper.Log("errorid:" + ex.ToString() + @">>>>>" + NickName);
                     }
                 }                       
                 return friendId;
@@ -256,17 +257,17 @@ namespace WCClient.Code.WeiXin.Models
                     {
                         try
                         {
-                            memberId = Encoding.UTF8.GetBytes(Owner + FriendID + NickName).SHA512().Substring(8, 16);
+                            memberId = Encryption.SHA_512(Owner + FriendID + NickName).Substring(8, 16);
                         }
                         catch
                         {
-                            memberId = Encoding.UTF8.GetBytes(Owner + FriendID + NickName).SHA512().Substring(0, 8);
+                            memberId = Encryption.SHA_512(Owner + FriendID + NickName).Substring(0, 8);
                         }
                     }
                     catch (Exception ex)
                     {
                         memberId = Owner + FriendID + @"NickName";
-                        Logger.LOG.Error("errorid:" + ex.ToString() + @">>>>>" + NickName);
+                        LogHelper.Log("errorid:" + ex.ToString() + @">>>>>" + NickName);
                     }
                 }
                 return memberId;
@@ -295,7 +296,7 @@ namespace WCClient.Code.WeiXin.Models
             {
                 try
                 {
-                    var wcService = ServiceCenter.chatservice((this).Owner);
+                    var wcService = (Code.WeiXin.Services.ChatService)Code.WeiXin.Services.GlobalService.GetService((this).Owner);
                     wcService.DownloadHeadIcon(FriendID, iconfile);
                     if (File.Exists(iconfile))
                     {

@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The program's start: login against the server stand-in through the private-host setting.
+    /// </summary>
+    [Collection("UI")]
+    public class StartTests : IDisposable
+    {
+        private readonly StandInServer server = new StandInServer();
+        private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-start-" + Guid.NewGuid().ToString("N"));
+
+        public StartTests()
+        {
+            int port = server.Start(0);
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
+            Properties.Settings.Default.CacheFolder = cacheDir;
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        internal static bool Pump(Func<bool> until, int timeoutMs = 15000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        private static frmLogin LoginWith(string operatorName, string password)
+        {
+            var frm = new frmLogin();
+            frm.Show();
+            Application.DoEvents();
+            JSRegistry.Call(frm, "login", new JObject
+            {
+                ["AccountID"] = 100001,
+                ["OperatorName"] = operatorName,
+                ["Password"] = password,
+                ["LoginStatus"] = 1
+            });
+            return frm;
+        }
+
+        [Fact]
+        public void LoginWithAccountFromFileSucceeds()
+        {
+            var frm = LoginWith("kefu1", "123456");
+            Assert.True(Pump(() => frm.DialogResult == DialogResult.OK), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.Equal("kefu1", Config.OperatorName);
+            Assert.Contains("127.0.0.1", Config.ServerURL);
+            frm.Close();
+        }
+
+        [Fact]
+        public void WrongPasswordShowsLoginFailedAndStaysOnLogin()
+        {
+            var frm = LoginWith("kefu2", "wrong");
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("LoginFailed("))));
+            Assert.Contains(JSRegistry.Scripts(frm), s => s.Contains("password-error"));
+            Assert.NotEqual(DialogResult.OK, frm.DialogResult);
+            frm.Close();
+        }
+    }
+}
