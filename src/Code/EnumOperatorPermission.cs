@@ -48,6 +48,8 @@ namespace WCClient.Code
         k54 = 1L << 54,
         k55 = 1L << 55,
         k56 = 1L << 56,
-        k59 = 1L << 59
+        k59 = 1L << 59,
+        APIDEBUG = 1L << 60,
+        留言板v1 = 1L << 61
     }
 }

@@ -409,7 +409,7 @@ namespace WCClient.Forms
                 Data.Add("global_faceurl", new JValue(Config.FaceURL));
                 Data.Add("global_avatarurl", new JValue(Config.AvatarURL));
                 Data.Add("global_avatar", new JValue(Config.Avatar));
-                List<DictionaryItem> items = SettingCacheManager.GetCacheList<DictionaryItem>("dictionary_" + ((int)DictionaryTypeEnum.微客_事件来源).ToString(), "");
+                List<DictionaryItem> items = SettingCacheManager.GetCacheList<DictionaryItem>("dictionary_" + ((int)DictionaryType.Source).ToString(), "");
                 // A missing cache list is sent as null, so the page has to accept null for these
                 // lists.
                 Data.Add("global_EventSourceItems", items == null ? null : JToken.FromObject(items));

@@ -399,7 +399,7 @@ namespace WCClient.Forms
                         Config.RoleID = CheckData.Check_Long(result["roleid"]);
 
                         //根据角色取权限
-                        RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("role_" + Config.RoleID.ToString(), "");
+                        RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID.ToString(), "");
                         if (role != null)
                         {
                             Config.Permission = role.permission;
@@ -417,7 +417,7 @@ namespace WCClient.Forms
                         Config.MsgTicks = CheckData.Check_Long(result["msgtick"]);
                         Config.TrackTicks = CheckData.Check_Long(result["tracktick"]);
                         Config.ServerStart = new DateTime(CheckData.Check_Long(result["servertime"]));
-                        Config.Avatar = OperatorCacheManager.GetCacheModel<OperatorItem>("operator_" + Config.OperatorID.ToString(), "").avatar;
+                        Config.Avatar = OperatorCacheManager.GetCacheModel<OperatorItem>("operatorid=" + Config.OperatorID.ToString(), "").avatar;
                         Config.CustomerVisibleFields = CheckData.Check_String(result["visiblefields"]);
                         Config.CustomerFieldsName = CheckData.Check_String(result["fieldsname"]);
                         Config.RobotID = CheckData.Check_String(result["robotid"]);

@@ -167,36 +167,133 @@ namespace WCClient.Tests
             }
         }
 
-        private sealed class OneShotServer : IDisposable
+        private static string Gzip(string text)
+        {
+            using (var ms = new MemoryStream())
+            {
+                using (var gz = new System.IO.Compression.GZipStream(ms, System.IO.Compression.CompressionMode.Compress))
+                {
+                    byte[] data = Encoding.UTF8.GetBytes(text);
+                    gz.Write(data, 0, data.Length);
+                }
+                return Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
+        [Fact]
+        public void SynchDataFetchesNewSessionsMessagesAndTracksFromTheirTicks()
+        {
+            string oldUrl = Config.ServerURL;
+            long oldM = SynchData.MTicks, oldS = SynchData.STicks, oldT = SynchData.TTicks;
+            var synch = new SynchData();
+            try
+            {
+                using (var server = new LocalServer(200, body =>
+                {
+                    if (body.Contains("\r\n\r\nget_sessions\r\n"))
+                        return Gzip("{\"error\":false,\"rows\":[{\"sessionid\":7,\"visitorid\":\"v1\"}]}");
+                    if (body.Contains("\r\n\r\nget_msgs\r\n"))
+                        return Gzip("{\"error\":false,\"rows\":[{\"msgid\":\"m1\",\"content\":\"hi\",\"sessionid\":7}]}");
+                    return Gzip("{\"error\":false,\"rows\":[]}");
+                }))
+                {
+                    Config.ServerURL = server.Url;
+                    SynchData.MTicks = 5;
+                    DummySynchDataHolder got = new DummySynchDataHolder();
+                    synch.OnSynchDataSuccess += (sender, e) => got.Set((WCClient.Code.Models.DummySynchData)e.data);
+                    synch.Start(true);
+                    Assert.True(got.Done.WaitOne(15000));
+                    synch.Stop();
+
+                    Assert.False(got.Data.NoData);
+                    Assert.Equal("v1", Assert.Single(got.Data.sessions).visitorid);
+                    Assert.Equal("hi", Assert.Single(got.Data.msgs).content);
+                    Assert.Empty(got.Data.tracks);
+                    lock (server.Bodies)
+                    {
+                        Assert.Contains(server.Bodies, b => b.Contains("\r\n\r\nget_msgs\r\n") && b.Contains("name=\"BeginDate\"\r\n\r\n5\r\n"));
+                    }
+                    Assert.True(SynchData.MTicks > 5);
+                }
+            }
+            finally
+            {
+                synch.Stop();
+                Config.ServerURL = oldUrl;
+                SynchData.MTicks = oldM;
+                SynchData.STicks = oldS;
+                SynchData.TTicks = oldT;
+            }
+        }
+
+        private sealed class DummySynchDataHolder
+        {
+            public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
+            public WCClient.Code.Models.DummySynchData Data;
+
+            public void Set(WCClient.Code.Models.DummySynchData data)
+            {
+                if (Data != null) return;
+                Data = data;
+                Done.Set();
+            }
+        }
+
+        /// <summary>
+        /// A listener on a free 127.0.0.1 port that answers every request with reply(body).
+        /// </summary>
+        private sealed class LocalServer : IDisposable
         {
             private readonly HttpListener listener = new HttpListener();
+            private readonly int status;
+            private readonly Func<string, string> reply;
             public readonly string Url;
+            public readonly List<string> Bodies = new List<string>();
             public string Method, ContentType, Body;
 
-            public OneShotServer(int status, string reply)
+            public LocalServer(int status, Func<string, string> reply)
             {
+                this.status = status;
+                this.reply = reply;
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
                 int port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
-                Url = "http://127.0.0.1:" + port + "/api/";
+                Url = "http://127.0.0.1:" + port + "/";
                 listener.Prefixes.Add(Url);
                 listener.Start();
-                listener.BeginGetContext(ar =>
+                listener.BeginGetContext(Handle, null);
+            }
+
+            private void Handle(IAsyncResult ar)
+            {
+                HttpListenerContext ctx;
+                try
                 {
-                    var ctx = listener.EndGetContext(ar);
+                    ctx = listener.EndGetContext(ar);
+                    listener.BeginGetContext(Handle, null);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                string body;
+                using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                {
+                    body = reader.ReadToEnd();
+                }
+                lock (Bodies)
+                {
                     Method = ctx.Request.HttpMethod;
                     ContentType = ctx.Request.ContentType;
-                    using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
-                    {
-                        Body = reader.ReadToEnd();
-                    }
-                    byte[] data = Encoding.UTF8.GetBytes(reply);
-                    ctx.Response.StatusCode = status;
-                    ctx.Response.ContentType = "application/json; charset=utf-8";
-                    ctx.Response.OutputStream.Write(data, 0, data.Length);
-                    ctx.Response.Close();
-                }, null);
+                    Body = body;
+                    Bodies.Add(body);
+                }
+                byte[] data = Encoding.UTF8.GetBytes(reply(body));
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.OutputStream.Write(data, 0, data.Length);
+                ctx.Response.Close();
             }
 
             public void Dispose()
@@ -213,9 +310,9 @@ namespace WCClient.Tests
             {
                 Config.OperatorID = 1001;
                 Config.SID = 77;
-                using (var server = new OneShotServer(200, "{\"error\":false,\"msg\":\"中文\"}"))
+                using (var server = new LocalServer(200, body => "{\"error\":false,\"msg\":\"中文\"}"))
                 {
-                    string reply = RequestCommon.HttpGetData(server.Url + "get", "get_sessions",
+                    string reply = RequestCommon.HttpGetData(server.Url + "api/get", "get_sessions",
                         new Dictionary<string, string> { { "BeginDate", "5" }, { "Empty", null } });
                     Assert.Equal("{\"error\":false,\"msg\":\"中文\"}", reply);
                     Assert.Equal("POST", server.Method);
@@ -237,9 +334,9 @@ namespace WCClient.Tests
         [Fact]
         public void RequestCommonReturnsMinus3WhenTheServerFails()
         {
-            using (var server = new OneShotServer(500, "boom"))
+            using (var server = new LocalServer(500, body => "boom"))
             {
-                Assert.Equal("-3", RequestCommon.HttpGetData(server.Url + "get", "get_sessions"));
+                Assert.Equal("-3", RequestCommon.HttpGetData(server.Url + "api/get", "get_sessions"));
             }
         }
     }

@@ -310,5 +310,50 @@ namespace WCClient.Tests
             Assert.Equal(300, read.historyticks);
             Assert.Equal(4, read.editlogreadline);
         }
+
+        // History: imported sessions and their messages are read back by visitor and session, and
+        // an evaluation written later updates the stored session.
+        [Fact]
+        public void HistorySessionsAndMessagesStoreAndReadBack()
+        {
+            UseFreshAccount();
+            HSessionData sessions = new HSessionData();
+            Assert.True(sessions.AddHSessionList(new List<HSessionItem> { new HSessionItem { sessionid = 100, visitorid = "v1", sessionstarttime = new DateTime(2024, 3, 2), createtime = new DateTime(2024, 3, 2) } }));
+            HMessageData messages = new HMessageData();
+            Assert.True(messages.AddHMessageList(new List<TmpMessageItem>
+            {
+                new TmpMessageItem { msgid = "m2", sessionid = 100, content = "b", createtime = new DateTime(2024, 3, 2, 2, 0, 0), visitorid = "v1" },
+                new TmpMessageItem { msgid = "m1", sessionid = 100, content = "a", createtime = new DateTime(2024, 3, 2, 1, 0, 0), visitorid = "v1" },
+            }));
+            Assert.Equal(100, Assert.Single(sessions.GetHistorySessions("v1", null)).sessionid);
+            List<TmpMessageItem> list = messages.GetMessageBySessionId("100");
+            Assert.Equal(new[] { "a", "b" }, list.ConvertAll(m => m.content).ToArray());
+            Assert.Equal("m2", Assert.Single(messages.GetHistoryMessages("v1", new DateTime(2024, 3, 2, 1, 30, 0))).msgid);
+            Assert.True(sessions.UpdateColumns(new Dictionary<string, object> { { "sessionid", 100L } }, new Dictionary<string, object> { { "evaluateid", 3 }, { "remark", "r" } }));
+            Assert.Equal(3, sessions.GetHSessionItem(100).evaluateid);
+        }
+
+        // History sync: an exported session line (space-separated URL-encoded fields, its messages
+        // in field 41) is imported into the history store, and the month's mark advances by the
+        // lines read.
+        [Fact]
+        public void HistoryImportStoresSessionMessagesAndMark()
+        {
+            UseFreshAccount();
+            DateTime time = new DateTime(2024, 3, 2, 10, 0, 0);
+            string[] fields = new string[53];
+            for (int i = 0; i < fields.Length; i++) fields[i] = "0";
+            fields[0] = "100";
+            fields[1] = "v1";
+            fields[3] = time.Ticks.ToString();
+            fields[31] = "";
+            fields[41] = Uri.EscapeDataString(time.Ticks + " hello 1 0 v1 visitor o1 op x m1");
+            DateTime month = new DateTime(2024, 3, 1);
+            HistorySynMarkItem mark = new HSynMarkData().GetSynMarkItem(month);
+            Assert.True(HistoryData.SaveHistoryData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(string.Join(" ", fields) + "\n")), mark));
+            Assert.Equal("v1", new HSessionData().GetHSessionItem(100).visitorid);
+            Assert.Equal("hello", Assert.Single(new HMessageData().GetMessageBySessionId("100")).content);
+            Assert.Equal(1, new HSynMarkData().GetSynMarkItem(month).historyreadline);
+        }
     }
 }

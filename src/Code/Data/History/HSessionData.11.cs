@@ -68,7 +68,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND (" + where + ")";
                                     item.scorebad = helper.ExecuteScalar<int>(sql, map);
 
-                                    item.time = t.ToString(DateTimeFormatter.G);
+                                    item.time = t.ToString("yyyy-MM-dd");
                                     trend.Add(t.ToString("yyyy-MM-dd"), item);
                                 }
                             }

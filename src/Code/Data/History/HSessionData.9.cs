@@ -370,7 +370,7 @@ namespace WCClient.Code.Data.History
                            
 
                                 //添加结果
-                                temStatisticsData.time = begin.ToString(AppSetting.DateFormat);
+                                temStatisticsData.time = begin.ToString("yyyy-MM-dd");
                                 dic.Add(begin.ToString("yyyy-MM-dd"), temStatisticsData);
                                 //修改开始时间，继续以天为单位计算
                                 begin = begin.AddDays(1);
