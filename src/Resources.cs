@@ -8,6 +8,17 @@ namespace WCClient
     /// </summary>
     internal class Resources : WCClient.Properties.Resources
     {
+        /// <summary>
+        /// 常量资源。资源文件不在源码中：返回常量名作为标记(不含原值)
+        /// </summary>
+        internal static class Constants
+        {
+            public static object get(string name)
+            {
+                return name;
+            }
+        }
+
         internal static class SchemeHelper
         {
             /// <summary>

@@ -554,7 +554,7 @@ namespace WCClient.Code
         public static int GetCacheCount<T>(string where = null) where T : new()
         {
             // Count(ID) counts non-null ID values among the rows that match where. Only
-            // TransferItem and ChartMessageItem are counted; any other T gives 0.
+            // TransferItem and SessionItem are counted; any other T gives 0.
             int count = 0;
             DBLock.EnterReadLock();
             try
@@ -565,7 +565,7 @@ namespace WCClient.Code
                         if (CacheSession.TransferSession == null || CacheSession.TransferSession.Rows.Count == 0) return count;
                         count = CacheSession.TransferSession.Compute("Count(ID)", where).Check_Int();
                         break;
-                    case "ChartMessageItem":
+                    case "SessionItem":
                         if (CacheSession.ChatSession == null || CacheSession.ChatSession.Rows.Count == 0) return count;
                         count = CacheSession.ChatSession.Compute("Count(visitorid)", where).Check_Int();
                         break;

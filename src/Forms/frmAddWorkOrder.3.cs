@@ -430,10 +430,10 @@ namespace WCClient.Forms
         {
             base.WndProc(ref m);
 
-            if (m.Msg == HotKeyHelper.WM_HOTKEY)
+            if (m.Msg == WinAPI.DevToolsMessage)
             {
 
-                if (((int)m.WParam) == HotKeyHelper.DevToolsHotKeyId)
+                if (((int)m.WParam) == WinAPI.DevToolsKey)
                 {
                     this.Chromium.ShowDevTools();
                 }
@@ -538,7 +538,7 @@ namespace WCClient.Forms
             {
                 // The DevTools hotkey is registered only when DevTools are enabled. WndProc reacts
                 // to it only after that.
-                HotKeyHelper.RegisterDevToolsHotKey(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 

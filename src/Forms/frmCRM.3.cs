@@ -45,7 +45,7 @@ namespace WCClient.Forms
             try
             {
                 JObject data = new JObject();
-                data.Add("title", Code.Config.AppTitle);
+                data.Add("title", Code.Common.AppInfo.AppTitle);
                 data.Add("accountId", Code.Config.AccountID);
                 data.Add("userId", Code.Config.OperatorID);
                 data.Add("userName", Code.Config.OperatorName);

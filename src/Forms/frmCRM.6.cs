@@ -56,7 +56,7 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
 
-                data.Add(GetResourceString(4510), (string)AppInfo.AppInfo.AppTitle);
+                data.Add(GetResourceString(4510), (string)Code.Common.AppInfo.AppTitle);
 
                 data.Add(GetResourceString(3890), WCClient.Code.Config.AccountID);
 

@@ -85,7 +85,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                HotKeyHelper.RegisterDevToolsHotKey(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 
@@ -111,7 +111,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
 
             //快捷键打开devtool
-            if (m.Msg == HotKeyHelper.WM_HOTKEY && m.WParam.ToInt32() == HotKeyHelper.DevToolsHotKeyId)
+            if (m.Msg == WinAPI.DevToolsMessage && m.WParam.ToInt32() == WinAPI.DevToolsKey)
             {
                 Chromium.ShowDevTools();
             }

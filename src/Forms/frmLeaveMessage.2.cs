@@ -124,7 +124,7 @@ namespace WCClient.Forms
         private void InitGlobalObject()
         {
             dynamic globalObject = new JObject();
-            globalObject.AppTitle = AppGlobal.AppTitle;
+            globalObject.AppTitle = Code.Common.AppInfo.AppTitle;
             globalObject.AccountID = Config.AccountID;
             globalObject.OperatorID = Config.OperatorID;
             globalObject.OperatorName = Config.OperatorName;

@@ -94,7 +94,7 @@ namespace WCClient.Forms
         private void BindInitConfig()
         {
             JObject jInitConfig = new JObject();
-            jInitConfig.Add(@"AppTitle", AppInfo.AppInfo.AppTitle);
+            jInitConfig.Add(@"AppTitle", Code.Common.AppInfo.AppTitle);
             jInitConfig.Add(@"AccountID", Config.AccountID);
             jInitConfig.Add(@"OperatorID", Config.OperatorID);
             jInitConfig.Add(@"LoginName", Config.OperatorName);

@@ -103,7 +103,7 @@ namespace WCClient.Forms
             ErrorCodeItem error = new ErrorCodeItem();
 
             //尝试查找已经运行的窗口
-            int hold = WinAPI.FindWindow(null, string.Format(Properties.Resources.StringWindowTitleFormat, Config.AppTitle, Config.AccountID, Config.OperatorName));
+            int hold = WinAPI.FindWindow(null, string.Format(Properties.Resources.StringWindowTitleFormat, Code.Common.AppInfo.AppTitle, Config.AccountID, Config.OperatorName));
             if (hold != 0)
             {
                 error.tip = string.Format(Properties.Resources.StringAccountLoggedIn, Config.OperatorName);

@@ -1,4 +1,5 @@
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
@@ -169,7 +170,7 @@ namespace WCClient.Forms
 					{
 						BuildCrmData(currentsession.CrmID);
 						data[(LookupString(26406))] = JToken.FromObject(currentsession);
-						List<WorkOrderItem> workOrderListByVisitorID = new WorkOrderData().GetWorkOrderListByVisitorID(currentsession.VisitorID, 50);
+						List<WorkOrderItem> workOrderListByVisitorID = new WorkOrderData().GetWorkOrderListByVisitorID(currentsession.visitorid, 50);
 						data[(LookupString(26586))] = ((workOrderListByVisitorID != null) ? JToken.FromObject(workOrderListByVisitorID) : null);
 						this.CallJSRunMethod("setData", data);
 					});
@@ -177,148 +178,9 @@ namespace WCClient.Forms
             }
             catch(Exception ex)
 			{
-				WriteLog(LookupString(26484) + ex.ToString());
+				LogHelper.Log(LookupString(26484) + ex.ToString());
 			}
         }
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SendSelectedChatDetails()
-		{
-			try
-			{
-				int selectedKind = (int)AppGlobal.CurrentSelectedKind;
-				JObject data = new JObject();
-				data[(LookupString(26346))] = AppGlobal.CurrentSelected;
-
-				data[(LookupString(26380))] = selectedKind;
-				if (AppGlobal.CurrentSelectedKind == EnumSelectedKind.colleague)
-				{
-					data[(LookupString(26406))] = null;
-				}
-				else if(AppGlobal.CurrentSelectedKind == EnumSelectedKind.wchat || AppGlobal.CurrentSelectedKind == EnumSelectedKind.wfriend)
-				{
-					string[] array = AppGlobal.CurrentSelected.Split('|');
-					WXUser wXUser = null;
-					// The selection must hold at least two '|'-separated parts, key and user name.
-					// Otherwise nothing is sent.
-					if (array.Length < 2) return;
-
-					string key = array[0];
-					string userName = array[1];
-					ChatContext chatContext = ChatManager.GetChatContext(key);
-					if (chatContext == null)
-					{
-						return;
-					}
-					wXUser = (chatContext.GetFriend(userName) as WXUser);
-
-					if (wXUser == null) return;
-					// Two dictionary lists are sent, built from the same prefix with 1 and 2
-					// appended.
-					List<DictionaryItem> cacheList = SettingCacheManager.GetCacheList<DictionaryItem>(string.Concat((LookupString(8452)), 1), "");
-					data[(LookupString(26530))] = ((cacheList != null) ? JToken.FromObject(cacheList) : null);
-					List<DictionaryItem> cacheList2 = SettingCacheManager.GetCacheList<DictionaryItem>(string.Concat((LookupString(8452)), 2), "");
-					data[(LookupString(26548))] = ((cacheList2 != null) ? JToken.FromObject(cacheList2) : null);
-					CRMData cRMData = new CRMData();
-					string attachID = (string)wXUser.Owner.GetApiOption((string)LookupString(8056), wXUser.NickName);
-					CustomItem customItem = cRMData.GetCustomItem(attachID);
-					if (customItem != null)
-					{
-						data[(LookupString(26570))] = JToken.FromObject(customItem);
-					}
-					data[(LookupString(26406))] = JToken.FromObject(wXUser);
-					List<WorkOrderItem> workOrderListByVisitorID = new WorkOrderData().GetWorkOrderListByVisitorID((string)key.GetApiOption((string)LookupString(8056), wXUser.RemarkName), 50);
-					data[(LookupString(26586))] = ((workOrderListByVisitorID != null) ? JToken.FromObject(workOrderListByVisitorID) : null);
-				}
-				else
-				{
-					SessionItem currentsession = SessionCacheManager.GetCacheModel<SessionItem>(string.Concat(LookupString(8102), WCClient.Code.AppGlobal.CurrentSelected, LookupString(382)), "");
-					if (currentsession != null)
-					{
-						List<DictionaryItem> cacheList3 = SettingCacheManager.GetCacheList<DictionaryItem>(string.Concat((LookupString(8452)), 1), "");
-						data[(LookupString(26530))] = ((cacheList3 != null) ? JToken.FromObject(cacheList3) : null);
-						List<DictionaryItem> cacheList4 = SettingCacheManager.GetCacheList<DictionaryItem>(string.Concat((LookupString(8452)), 2), "");
-						data[(LookupString(26548))] = ((cacheList4 != null) ? JToken.FromObject(cacheList4) : null);
-						string crmID = currentsession.VisitorID;
-						if (!string.IsNullOrEmpty(crmID))
-						{
-							CRMData cRMData2 = new CRMData();
-							CustomItem customItem2 = cRMData2.GetCustomItem(string.Concat((LookupString(26610)), crmID, (LookupString(382))), true);
-							if (customItem2 != null)
-							{
-								data[(LookupString(26570))] = JToken.FromObject(customItem2);
-							}
-						}
-						// Only channel types 3 and 4 carry cloud tasks and user tags.
-						if (currentsession.ChannelType == 3 || currentsession.ChannelType == 4)
-						{
-							List<DummyCloudTaskItem> list = null;
-							// Cloud tasks are fetched from the web at most once per day per
-							// session. Otherwise the cached copy is read. Without an access token
-							// the list stays null.
-							if (currentsession.TaskSyncTime < DateTime.Now.AddDays(-1.0))
-							{
-								TokenItem mPAccessToken = SettingCacheManager.GetMPAccessToken(true);
-								if (mPAccessToken != null)
-								{
-									bool fromWeb = false;
-									list = SynchCommonData.GetCloudTask(mPAccessToken.AccessToken, currentsession.AppID, currentsession.OpenID, (0), (2), ref fromWeb);
-									// Only web results are cached and stamp TaskSyncTime. That
-									// stamp makes calls within the next day read the cache.
-									if (fromWeb && list != null)
-									{
-										foreach (DummyCloudTaskItem item in list)
-										{
-                                            SessionCacheManager.AddCacheModel<DummyCloudTaskItem>(item);
-                                        }
-                                        SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>
-                                        {
-                                            {
-                                                (string)LookupString(26634),
-                                                DateTime.Now
-                                            }
-                                        }, string.Concat((LookupString(8102)), currentsession.VisitorID, (LookupString(382))));
-                                    }
-                                }
-							}
-							else
-							{
-								list = SessionCacheManager.GetCacheList<DummyCloudTaskItem>(string.Concat(new string[]
-								{
-									((string)LookupString(25148)),
-									currentsession.AppID,
-									((string)LookupString(26672)),
-									currentsession.OpenID,
-									((string)LookupString(26704))
-								}), "");
-							}
-							data[(LookupString(26732))] = ((list != null) ? JToken.FromObject(list) : null);
-							FillUserTagResponse(currentsession, ref data);
-						}
-					}
-					data[(LookupString(26406))] = ((currentsession != null) ? JToken.FromObject(currentsession) : null);
-					List<WorkOrderItem> list2 = null;
-					if (currentsession != null)
-					{
-						list2 = new WorkOrderData().GetWorkOrderListByVisitorID(currentsession.VisitorID, 50);
-					}
-					data[(LookupString(26586))] = ((list2 != null) ? JToken.FromObject(list2) : null);
-				}
-				// Invoke throws once the handle is gone, so the page update is skipped then.
-				if (!IsHandleCreated || IsDisposed)
-				{
-					return;
-				}
-				Invoke((Action)delegate
-				{
-					this.CallJSRunMethod("setData", data);
-				});
-			}
-			catch (System.Exception ex)
-			{
-				WriteLog(LookupString(26756) + ex.ToString());
-			}
-		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void CleanupTimedOutSessions()
@@ -379,7 +241,7 @@ namespace WCClient.Forms
             }
 			catch (System.Exception ex)
 			{
-				WriteLog(LookupString(26816) + ex.ToString());
+				LogHelper.Log(LookupString(26816) + ex.ToString());
 			}
         }
 

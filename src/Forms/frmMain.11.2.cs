@@ -64,7 +64,7 @@ namespace WCClient.Forms
         System.Threading.Thread thdChkLoin;
         /// <summary>
         /// Sends the status on a worker thread so the HTTP call does not block the UI. The setting
-        /// is saved and OnLoginStatusChanged runs only on the path that sets success.
+        /// is saved and RefreshOperatorStatus runs only on the path that sets success.
         /// </summary>
         void CheckLogin(int status)
         {
@@ -105,7 +105,7 @@ namespace WCClient.Forms
                         {
                             if (success)
                             {
-                                OnLoginStatusChanged();
+                                RefreshOperatorStatus();
                             }
                         }));
                     }

@@ -515,7 +515,7 @@ namespace WCClient.Forms
                                     {
                                         modifysessions.Add(visiens.ID);
                                     }
-                                    var referdomain = StringHelper.GetDomain(mdata.Msg);
+                                    var referdomain = CheckData.GetDomain(mdata.Msg);
                                     if (!string.IsNullOrEmpty(referdomain))
                                     {
                                         // The referrer is cached per session and domain, and only
@@ -525,7 +525,7 @@ namespace WCClient.Forms
                                     break;
                                 case EnumMsgType.modtrackrefer:
                                     if (visiens == null) continue;
-                                    var trackdomain = StringHelper.GetDomain(mdata.Msg);
+                                    var trackdomain = CheckData.GetDomain(mdata.Msg);
                                     if (!string.IsNullOrEmpty(trackdomain))
                                     {
                                         CacheHelper.SetValue(string.Concat(new string[] { "{{tb}}{\"sessionid\":\"", visiens.ID, "\",\"domain\":\"", trackdomain, "\"}" }), mdata.Msg);

@@ -6,6 +6,7 @@ using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
 using WCClient.Properties;
@@ -75,11 +76,8 @@ namespace WCClient.Forms
 					this.synchData.OnSynchDataSuccess += new OnSynchDataSuccessHandler(this.OnSynchDataSuccess);
 					this.synchData.OnSynchDataError += new OnSynchDataErrorHandler(this.OnSynchDataError);
 				}
-				this.tsmiShowMain.Text = Resources.MenuShowMain;
-				this.tsmiStatus.Text = Resources.MenuStatus;
-				this.tsmiSetting.Text = Resources.MenuSetting;
-				this.tsmiAbout.Text = Resources.MenuAbout;
-				this.tsmiExit.Text = Resources.MenuExit;
+				this.mMain.Text = Resources.MenuShowMain;
+				this.mExit.Text = Resources.MenuExit;
 				this.InitControls();
 				this.InitNotifyMenu();
 				SynchData.SynchDataCompleted += new SynchCompletedHandler(this.OnSynchDataCompleted);
@@ -96,25 +94,27 @@ namespace WCClient.Forms
 				AppGlobal.OnIgnoreAllUnread += new IgnoreAllUnreadHandler(this.OnIgnoreAllUnread);
 				AppGlobal.OnSelectVisitorChat += new SelectVisitorChatHandler(this.OnSelectVisitorChat);
 				AppGlobal.OnAutoTranslateCompleted += new TranslateCompletedHandler(this.OnTranslateCompleted);
-				this.timerCheck.Interval = 120000;
-				this.timerCheck.Start();
-				this.timerRefresh.Interval = 500;
-				this.timerRefresh.Start();
+				SynchCommonData.StartSyn();
+				this.synchData.Start(true);
+				this.timer1.Interval = 120000;
+				this.timer1.Start();
+				this.timer2.Interval = 500;
+				this.timer2.Start();
 				if (Config.TelsaRenBind)
 				{
-					TelsaRenClient.Instance.TelsaRenLoginFail += new OnTelsaRenLoginFailHandler(this.OnTelsaRenLoginFail);
-					TelsaRenClient.Instance.TelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(this.OnTelsaRenLoginSuccess);
-					TelsaRenClient.Instance.TelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(this.OnTelsaRenContactUpdate);
-					TelsaRenClient.Instance.TelsaRenLogout += new OnTelsaRenLogoutHandler(this.OnTelsaRenLogout);
-					TelsaRenClient.Instance.TelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(this.OnTelsaRenMsgSent);
-					TelsaRenClient.Instance.OnTelsaRenMsgReceived += new OnTelsaRenMsgRecvedEventHandler(this.OnTelsaRenMsgRecved);
-					TelsaRenClient.Instance.TelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(this.OnTelsaRenMsgSentResult);
-					TelsaRenClient.Instance.TelsaRenWXSyncEvent += new OnTelsaRenWXSyncEventHandler(this.OnTelsaRenWXSync);
-					TelsaRenClient.Instance.TelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(this.OnTelsaRenChatListUpdate);
-					TelsaRenClient.Instance.TelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(this.OnTelsaRenWXOffline);
-					TelsaRenClient.Instance.TelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(this.OnTelsaRenChatUpdate);
+					WeiXinApp.Instance.OnTelsaRenLoginFail += new OnTelsaRenLoginFailHandler(this.OnTelsaRenLoginFail);
+					WeiXinApp.Instance.OnTelsaRenLoginSuccess += new OnTelsaRenLoginSuccessHandler(this.OnTelsaRenLoginSuccess);
+					WeiXinApp.Instance.OnTelsaRenContactUpdate += new OnTelsaRenContactUpdateHandler(this.OnTelsaRenContactUpdate);
+					WeiXinApp.Instance.OnTelsaRenLogout += new OnTelsaRenLogoutHandler(this.OnTelsaRenLogout);
+					WeiXinApp.Instance.OnTelsaRenMsgSent += new OnTelsaRenMsgSentEventHandler(this.OnTelsaRenMsgSent);
+					WeiXinApp.Instance.OnTelsaRenMsgRecved += new OnTelsaRenMsgRecvedEventHandler(this.OnTelsaRenMsgRecved);
+					WeiXinApp.Instance.OnTelsaRenMsgSentResult += new OnTelsaRenMsgSentResultEventHandler(this.OnTelsaRenMsgSentResult);
+					WeiXinApp.Instance.OnTelsaRenWXSync += new OnTelsaRenWXSyncEventHandler(this.OnTelsaRenWXSync);
+					WeiXinApp.Instance.OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(this.OnTelsaRenChatListUpdate);
+					WeiXinApp.Instance.OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(this.OnTelsaRenWXOffline);
+					WeiXinApp.Instance.OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(this.OnTelsaRenChatUpdate);
 					TelsaRenClient.Initialize();
-					TelsaRenClient.Instance.Start();
+					WeiXinApp.Instance.Start();
 					WCManager.Context.Connect("telsaren");
 				}
 				if (Config.UserSetting.AutoUpdate == 1)
@@ -146,7 +146,7 @@ namespace WCClient.Forms
 					return;
 				}
 				MessageItem msg = state as MessageItem;
-				if (msg == null || string.IsNullOrEmpty(msg.Content))
+				if (msg == null || string.IsNullOrEmpty(msg.content))
 				{
 					return;
 				}
@@ -154,9 +154,9 @@ namespace WCClient.Forms
 				{
 					{
 						"message/content",
-						msg.Content
+						msg.content
 					}
-				}, "(id = '" + (msg.KEY ?? string.Empty).Replace("'", "''") + "')");
+				}, "(id = '" + (msg.msgid ?? string.Empty).Replace("'", "''") + "')");
 				if (this.IsHandleCreated && !this.IsDisposed)
 				{
 					this.BeginInvoke(new Action(() => this.ShowTranslateResult(msg)));
@@ -172,7 +172,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				this.ShowMain(false);
+				this.ToggleWindow(false);
 				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app." + (visitorId ?? ""));
 			}
 			catch (Exception ex)
@@ -275,11 +275,6 @@ namespace WCClient.Forms
 			{
 				LogHelper.WriteError("frmMain.OnDisplayTip\n" + ex.ToString());
 			}
-		}
-
-		private void RunStartupTasks()
-		{
-			new Action(this.LoadStartupData).BeginInvoke(null, null);
 		}
 
 		private void OnNetworkError(int code, string message)

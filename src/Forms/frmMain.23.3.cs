@@ -98,20 +98,20 @@ namespace WCClient.Forms
 
                         h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22546), DateTime.MinValue);
 
-                        SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + cdd.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
+                        SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
                     }
                 }
 
                 // Without a created, undisposed handle, BeginInvoke throws, so the method returns
                 // and no script runs.
-                if (!cdd.cdf.IsHandleCreated || cdd.cdf.IsDisposed)
+                if (!Flags.Owner.IsHandleCreated || Flags.Owner.IsDisposed)
                 {
                     return;
                 }
 
                 // Queued without waiting; the script runs on the UI thread after this method
                 // returns.
-                cdd.cdf.BeginInvoke(new Action(runner.ExecuteExpiryScript));
+                Flags.Owner.BeginInvoke(new Action(runner.ExecuteExpiryScript));
             }
         }
 
@@ -125,7 +125,7 @@ namespace WCClient.Forms
             {
                 if (!success)
                 {
-                    owner.cdd.cdf.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.gP6e7Kl9Pt() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                    owner.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.gP6e7Kl9Pt() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace WCClient.Forms
                 dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());
                 dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8504), session.visitorid);
                 // Unlike the removal request, this one also sends the expire kind.
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(106336), cdi.expirekind.ToString());
+                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(106336), Flags.expirekind.ToString());
 
                 string requesturl = Config.ServerURL + (string)ResourceLookup.StringTable.kfkltptokUF(86224) + Config.AccountID + (string)ResourceLookup.StringTable.kfkltptokUF(10704) + DateTime.Now.Ticks;
 
@@ -177,20 +177,20 @@ namespace WCClient.Forms
 
                                 h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22546), blockstatusmsg.expiretime);
 
-                                SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + cdi.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
+                                SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
                             }
                         }
                     }
                 }
 
-                if (!cdi.cdk.IsHandleCreated || cdi.cdk.IsDisposed)
+                if (!Flags.Owner.IsHandleCreated || Flags.Owner.IsDisposed)
                 {
                     return;
                 }
 
                 // Invoke blocks this thread until the script sequence has finished on the UI
                 // thread.
-                cdi.cdk.Invoke(new Action(runner.RunScriptSequence));
+                Flags.Owner.Invoke(new Action(runner.RunScriptSequence));
             }
         }
     }

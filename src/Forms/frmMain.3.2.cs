@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Models;
+using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
 
 using LRes = WCClient.Code.Common.LanguageResource;
@@ -31,12 +32,13 @@ namespace WCClient.Forms
 
                 //退出客户端前 更新会话列表和消息缓存
                 SaveSessionsAndMsgs();
-                SynchDataHelper.StopSynchDataWork();
+                this.synchData.Stop();
+                SynchCommonData.StopSyn();
                 ReleaseResources();
             }
             catch (Exception ex)
             {
-                this.LogWrite("窗体关闭" + ex.ToString());
+                LogHelper.Log("窗体关闭" + ex.ToString());
             }
         }
 
@@ -65,7 +67,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                this.LogWrite("主程序" + ex.ToString());
+                LogHelper.Log("主程序" + ex.ToString());
             }
         }
         void OnSynchDataError(object sender, SynchDataErrorEventArgs e)
@@ -133,7 +135,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                this.LogWrite("启动" + ex.ToString());
+                LogHelper.Log("启动" + ex.ToString());
             }
         }
         #endregion

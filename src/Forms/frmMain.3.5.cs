@@ -14,14 +14,7 @@ namespace WCClient.Forms
     {
         public void ChangeStatus(EnumOperatorStatus status)
         {
-            new Action(() =>
-            {
-                Invoke(new Action(() =>
-                {
-                    Config.LoginStatus = (int)status;
-                }));
-            }).BeginInvoke(null, null);
-
+            CheckLogin((int)status);
         }
 
         private void OnFormLoad2(object sender, EventArgs e)
@@ -33,7 +26,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                TipHelper.Ripple(UIStyle.Warning, "发生异常：" + ex.ToString());
+                AppGlobal.DisplayTip("发生异常：" + ex.ToString(), false);
             }
         }
 
@@ -82,12 +75,12 @@ namespace WCClient.Forms
         }
         private void OnFormClosing(object sender, CancelEventArgs e)
         {
-            mnuShowHide.Text = this.Visible ? Lang.main_HideWindow : Lang.main_ShowWindow;
+            mMain.Text = this.Visible ? Lang.main_HideWindow : Lang.main_ShowWindow;
             var status = (EnumOperatorStatus)Config.LoginStatus;
-            sbtnOnline.Enabled = status != EnumOperatorStatus.online;
-            sbtnHide.Enabled = status != EnumOperatorStatus.hide;
-            sbtnLeave.Enabled = status != EnumOperatorStatus.leave;
-            sbtnBusy.Enabled = status != EnumOperatorStatus.busy;
+            mOnline.Enabled = status != EnumOperatorStatus.online;
+            mHide.Enabled = status != EnumOperatorStatus.hide;
+            mLeave.Enabled = status != EnumOperatorStatus.leave;
+            mBusy.Enabled = status != EnumOperatorStatus.busy;
         }
         /// <summary>
         /// 刷新会话缓存
@@ -148,7 +141,7 @@ namespace WCClient.Forms
             }
             catch (Exception oe)
             {
-                TipHelper.Ripple(UIStyle.Warning, $"发送消息异常：{oe.ToString()}");
+                AppGlobal.DisplayTip($"发送消息异常：{oe.ToString()}", false);
             }
 
 
@@ -158,7 +151,7 @@ namespace WCClient.Forms
         {
             try
             {
-                if (VString.IsNullOrWhiteSpace(srcContent) || srcContent.IndexOf("blob:http", StringComparison.OrdinalIgnoreCase) == -1)
+                if (string.IsNullOrWhiteSpace(srcContent) || srcContent.IndexOf("blob:http", StringComparison.OrdinalIgnoreCase) == -1)
                     return;
 
                 var rex = new Regex("<img\\s*src=\"blob:http.*?tt=\\d+\"\\/?>");
@@ -191,7 +184,7 @@ namespace WCClient.Forms
                     if (!match.Success)
                         continue;
                     imgType = match.Groups["value"].Value;
-                    if (VString.IsNullOrWhiteSpace(imgType))
+                    if (string.IsNullOrWhiteSpace(imgType))
                     {
                         srcContent = srcContent.Replace(src, "");
                         continue;
@@ -215,7 +208,7 @@ namespace WCClient.Forms
             }
             catch (Exception oe)
             {
-                TipHelper.Ripple(UIStyle.Warning, $"解析消息异常：{oe.ToString()}");
+                AppGlobal.DisplayTip($"解析消息异常：{oe.ToString()}", false);
             }
         }
 
@@ -252,7 +245,7 @@ namespace WCClient.Forms
             }
             catch (Exception oe)
             {
-                TipHelper.Ripple(UIStyle.Warning, $"封装消息异常：{oe.ToString()}");
+                AppGlobal.DisplayTip($"封装消息异常：{oe.ToString()}", false);
             }
         }
 

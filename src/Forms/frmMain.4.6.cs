@@ -68,7 +68,7 @@ namespace WCClient.Forms
                 }
                 if (treag.Length > 0)
                 {
-                    this.trayIcon.ShowBalloonTip(1000, AppInfo.AppInfo.AppTitle, treag.ToString(), ToolTipIcon.Info);
+                    this.trayIcon.ShowBalloonTip(1000, Code.Common.AppInfo.AppTitle, treag.ToString(), ToolTipIcon.Info);
                 }
 
                 string soundFile = String.Empty;
@@ -189,7 +189,7 @@ namespace WCClient.Forms
                 }
                 if (treag.Length > 0)
                 {
-                    this.trayIcon.ShowBalloonTip(1000, AppInfo.AppInfo.AppTitle, treag.ToString(), ToolTipIcon.Info);
+                    this.trayIcon.ShowBalloonTip(1000, Code.Common.AppInfo.AppTitle, treag.ToString(), ToolTipIcon.Info);
                 }
 
                 string soundFile = String.Empty;

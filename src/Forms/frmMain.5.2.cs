@@ -26,7 +26,7 @@ public partial class frmMain : Net.HtmlUI.Formium
 			}
 			if (stringBuilder.Length > 0)
 			{
-				notifyIcon1.ShowBalloonTip(1000, AppGlobal.AppTitle, stringBuilder.ToString(), ToolTipIcon.Info);
+				notifyIcon1.ShowBalloonTip(1000, Code.Common.AppInfo.AppTitle, stringBuilder.ToString(), ToolTipIcon.Info);
 			}
 			string text = string.Empty;
 			if (Config.UserSetting.NewMsgRemind == 1 && argList.Count > 0)
@@ -140,7 +140,7 @@ public partial class frmMain : Net.HtmlUI.Formium
 		Activate();
 		try
 		{
-			int hWnd = WinAPI.FindWindow(null, string.Concat(AppGlobal.AppTitle, " - ", Config.AccountID, Config.OperatorName));
+			int hWnd = WinAPI.FindWindow(null, string.Concat(Code.Common.AppInfo.AppTitle, " - ", Config.AccountID, Config.OperatorName));
 			if (hWnd != 0)
 			{
 				WinAPI.SetForegroundWindow(hWnd);

@@ -60,7 +60,7 @@ namespace WCClient.Forms
                 // messages show two lines in a single tip.
                 if (builder.Length > 0)
                 {
-                    notifyAction.ShowBalloonTip(1000, Code.Config.AppTitle, builder.ToString(), ToolTipIcon.Info);
+                    notifyAction.ShowBalloonTip(1000, Code.Common.AppInfo.AppTitle, builder.ToString(), ToolTipIcon.Info);
                 }
 
                 //显示声音
@@ -185,7 +185,7 @@ namespace WCClient.Forms
 
                 if (builder.Length > 0)
                 {
-                    notifyAction.ShowBalloonTip(1000, Code.Config.AppTitle, builder.ToString(), ToolTipIcon.Info);
+                    notifyAction.ShowBalloonTip(1000, Code.Common.AppInfo.AppTitle, builder.ToString(), ToolTipIcon.Info);
                 }
 
                 //显示声音

@@ -41,7 +41,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25250) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25250) + ex.ToString());
             }
         }
 
@@ -132,7 +132,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25332) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25332) + ex.ToString());
             }
         }
 
@@ -212,7 +212,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25380) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25380) + ex.ToString());
             }
         }
 
@@ -228,7 +228,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25434) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25434) + ex.ToString());
             }
         }
 
@@ -276,7 +276,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25484) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25484) + ex.ToString());
             }
         }
 
@@ -301,7 +301,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                MessageBoxHelper.ShowMsg(GetLocalizedString(25540) + ex.ToString());
+                MessageBox.Show(GetLocalizedString(25540) + ex.ToString());
             }
         }
 
@@ -334,7 +334,7 @@ namespace WCClient.Forms
                 return;
             }
             op = new Newtonsoft.Json.Linq.JObject();
-            op[GetLocalizedString(25638)] = Convert.ToString(accessToken.AccessToken);
+            op[GetLocalizedString(25638)] = Convert.ToString(accessToken.token);
             op[GetLocalizedString(9312)] = session.VisitorId;
             // The request helper used depends on the source type. The same request object goes to
             // both.

@@ -6,6 +6,7 @@ using System.Timers;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
@@ -160,7 +161,7 @@ namespace WCClient.Forms
             this.Deactivate += new System.EventHandler(this.OnBusyEnded);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnFormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.OnFormClosed);
-            this.Load += new System.EventHandler(this.HandleFormLoad);
+            this.Load += new System.EventHandler(this.frmMain_Load);
             this.SizeChanged += new System.EventHandler(this.TrackWindowState);
             this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -216,31 +217,31 @@ namespace WCClient.Forms
                 // are marshalled back onto it. Navigation is issued before the data is forwarded.
                 this.Invoke(new Action(() => 
                 {
-                    this.Go(Application.StartupPath + "\\content\\Chatlog.html#/sesstionInfo");
+                    this.LoadUrl(Application.StartupPath + "\\content\\Chatlog.html#/sesstionInfo");
 
-                    string json = JSHelper.ToJSON(wsessions);
-                    Utils.Debug("--sesstionInfo json=" + json);
+                    string json = JsonConvert.SerializeObject(wsessions);
+                    LogHelper.WriteDebug("--sesstionInfo json=" + json);
 
-                    this.ForwardHistoryToWeb(WrapJsonObject(JSHelper.ToJSON(wsessions)));
+                    this.ForwardHistoryToWeb(WrapJsonObject(JsonConvert.SerializeObject(wsessions)));
 
                 }));
             }
             catch (Exception ex)
             {
                 // Errors are only logged, so on failure the page gets no session list.
-                Utils.Error(GetLocalizedString(26176) + ex.ToString());
+                LogHelper.Error(GetLocalizedString(26176) + ex.ToString());
             }
         }
         #endregion
 
         void ExecuteHostScript()
         {
-            GetChromium(this).Browser.GetFrame(GetLocalizedString(17536)).ExecuteJavascript(GetLocalizedString(26242));
+            this.Chromium.Browser.GetFrame(GetLocalizedString(17536)).ExecuteJavascript(GetLocalizedString(26242));
         }
 
         void ExecuteUiScript()
         {
-            GetChromium(this).Browser.GetFrame(GetLocalizedString(17536)).ExecuteJavascript(GetLocalizedString(26290));
+            this.Chromium.Browser.GetFrame(GetLocalizedString(17536)).ExecuteJavascript(GetLocalizedString(26290));
         }
 
         #region 获取设备的DictionaryItem列表
@@ -255,14 +256,14 @@ namespace WCClient.Forms
                 var list = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format(GetLocalizedString(8894), 4), "");
                 // The list goes in as JSON text inside the outer object, so the page parses it
                 // twice. When the cache has nothing, the key is still sent, with a null value.
-                data.Add(GetLocalizedString(26338), list == null ? null : JSHelper.ToJSON(list));
+                data.Add(GetLocalizedString(26338), list == null ? null : JsonConvert.SerializeObject(list));
                 // Invoke needs a live window handle, so before the handle exists or after disposal
                 // the data is silently dropped.
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.Invoke(new Action(() =>
                     {
-                        ChatProvider.GetBrowser(this.webkit).InvokeJS("getFriends", data.ToString());
+                        this.ExecuteJavascript("getFriends(" + data.ToString() + ")");
                     }));
                 }
               
@@ -270,7 +271,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Utils.Error("--加载设备出错" + ex.ToString());
+                LogHelper.Error("--加载设备出错" + ex.ToString());
             }
         }
         #endregion
@@ -287,13 +288,13 @@ namespace WCClient.Forms
                 var rptypes = repose.GetReplyTypeItemList(Config.OperatorID);
                 var rpitems = repose.GetReplyItemList(Config.OperatorID);
                 // This uses the same key as the dictionary list in LoadDictionaryData.
-                data.Add(GetLocalizedString(26338), rptypes == null ? null : JSHelper.ToJSON(rptypes));
-                data.Add(GetLocalizedString(26432), rpitems == null ? null : JSHelper.ToJSON(rpitems));
+                data.Add(GetLocalizedString(26338), rptypes == null ? null : JsonConvert.SerializeObject(rptypes));
+                data.Add(GetLocalizedString(26432), rpitems == null ? null : JsonConvert.SerializeObject(rpitems));
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.Invoke(new Action(() =>
                     {
-                        ChatProvider.GetBrowser(this.webkit).InvokeJS("receiveReply", data.ToString());
+                        this.ExecuteJavascript("receiveReply(" + data.ToString() + ")");
                     }));
                 }
 
@@ -301,14 +302,14 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Utils.Error("--加载回复出错" + ex.ToString());
+                LogHelper.Error("--加载回复出错" + ex.ToString());
             }
         }
         #endregion
 
         void ExecuteSettingsScript()
         {
-            GetChromium(this).Browser.GetFrame(GetLocalizedString(17580)).ExecuteJavascript(GetLocalizedString(26446));
+            this.Chromium.Browser.GetFrame(GetLocalizedString(17580)).ExecuteJavascript(GetLocalizedString(26446));
         }
     }
 }

@@ -50,7 +50,7 @@ namespace WCClient.Forms
             {
                 // Any failure, including a null session, is logged and swallowed. The caller gets
                 // no signal and the message may not be shown.
-                Log.WriteError("Error chat send message: " + ex.ToString());
+                LogHelper.WriteError("Error chat send message: " + ex.ToString());
             }
         }
          [MethodImpl(MethodImplOptions.NoInlining)]
@@ -211,7 +211,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Log.WriteError("Error AcceptTransferChat: " + ex.ToString());
+                LogHelper.WriteError("Error AcceptTransferChat: " + ex.ToString());
             }
         }
         /// <summary>
@@ -236,7 +236,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                Log.WriteError("Error AcceptTransferChat: " + ex.ToString());
+                LogHelper.WriteError("Error AcceptTransferChat: " + ex.ToString());
             }
            
         }

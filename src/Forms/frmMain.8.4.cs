@@ -329,7 +329,7 @@ namespace WCClient.Forms
         {
           // 认定为文件标识符
           url = string.Concat(new object[] {
-            Config.ServerUrl,
+            Config.ServerURL,
             "/file/download?id=",
             url,
             "&name=",

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Properties;
 using WCClient.Code;
+using WCClient.Code.Common;
 using System.Security.Cryptography;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -173,7 +174,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                WriteConsole("GetCompanyStateList_Error:" + ex.ToString());
+                LogHelper.Log("GetCompanyStateList_Error:" + ex.ToString());
             }
         }
 
@@ -267,7 +268,7 @@ namespace WCClient.Forms
                                 if (token != null)
                                 {
                                     bool isfresh = false;
-                                    questions = SynchCommonData.GetCloudTask(token.AccessToken, sessionModel.VisitorID, sessionModel.VisitorFactory, 0, 2, ref isfresh);
+                                    questions = SynchCommonData.GetCloudTask(token.token, sessionModel.appid, sessionModel.openid, 0, 2, ref isfresh);
                                     // The fetched list is still sent even when isfresh is false,
                                     // but it is then neither cached nor timestamped.
                                     if (isfresh)
@@ -293,7 +294,7 @@ namespace WCClient.Forms
                             {
                                 // The key pattern is
                                 // "SHORTTASK-{VisitorID}-bw-wt-{VisitorFactory}-st".
-                                questions = SessionCacheManager.GetCacheList<Code.Models.DummyCloudTaskItem>("SHORTTASK-" + sessionModel.VisitorID + "-bw-wt-" + sessionModel.VisitorFactory + "-st", "");
+                                questions = SessionCacheManager.GetCacheList<Code.Models.DummyCloudTaskItem>("SHORTTASK-" + sessionModel.appid + "-bw-wt-" + sessionModel.openid + "-st", "");
                             }
                             data["cloudtasks"] = questions == null ? null : JsonConvert.SerializeObject(questions);
                             // data is passed by ref so the helper can add its fields to the same
@@ -318,7 +319,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                WriteConsole("GetCompanyWorkOrderList_Error:" + ex.ToString());
+                LogHelper.Log("GetCompanyWorkOrderList_Error:" + ex.ToString());
             }
         }
 
@@ -372,14 +373,11 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                WriteConsole("ClearTimeOutSessions_Error:" + ex.ToString());
+                LogHelper.Log("ClearTimeOutSessions_Error:" + ex.ToString());
             }
         }
 
-        /// <summary>
-        /// Returns an object, so callers cast the result to string.
-        /// </summary>
-        internal static object GetLocalizedString(int id)
+        internal static string GetLocalizedString(int id)
         {
             return ResourceLookup.StringTable.kfkltptokUF(id);
         }

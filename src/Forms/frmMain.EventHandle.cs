@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
+using WCClient.Code.Common;
 
 namespace WCClient.Forms
 {
@@ -98,7 +99,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                LogTextHelper.Error("############# ToggleWindow " + ex.ToString());
+                LogHelper.Error("############# ToggleWindow " + ex.ToString());
             }
         }
 

@@ -13,24 +13,6 @@ namespace WCClient.Forms
 {
     public partial class frmMain : Formium
     {
-        private bool _showMainform = false;
-
-        private bool _isShowMainform
-        {
-            get { return _showMainform; }
-            set
-            {
-                _showMainform = value;
-                if (_showMainform)
-                {
-                    // _showMainformCallback must be assigned before true is set, or Invoke throws.
-                    // Setting false only stores the flag.
-                    _showMainformCallback.Invoke(null);
-                    ShowMainform();
-                }
-            }
-        }
-
         private void CfxBrowser1_BeforePopup(object sender, CfxOnBeforePopupEventArgs e)
         {
             try

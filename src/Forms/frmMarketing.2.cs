@@ -35,7 +35,7 @@ namespace WCClient.Forms
             try
             {
                 // If the icon cannot be loaded, the form keeps its default icon.
-                base.Icon = Resource.WCManage;
+                base.Icon = AppInfo.GetIcon();
             }
             catch
             {
@@ -51,6 +51,15 @@ namespace WCClient.Forms
             base.DragHandler.OnDragEnter += new CfxOnDragEnterEventHandler((a, args) => args.SetReturnValue(true));
         }
 
+        /// <summary>
+        /// 页面事件：act 为服务器命令，data 为参数(JSON)，file 为附带的本机文件，返回服务器结果
+        /// </summary>
+        private string ChromiumEvent(string act, string data, string file)
+        {
+            JObject obj = string.IsNullOrEmpty(data) ? null : JsonConvert.DeserializeObject<JObject>(data);
+            return this.WeChatHttpRequest(act, obj, file);
+        }
+
         private void Chromium_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
@@ -62,7 +71,7 @@ namespace WCClient.Forms
                     return;
                 }
                 JObject obj = new JObject();
-                obj.Add("appTitle", AppInfo.AppInfo.AppTitle);
+                obj.Add("appTitle", AppInfo.AppTitle);
                 obj.Add("accountID", Config.AccountID);
                 obj.Add("operatorID", Config.OperatorID);
                 obj.Add("operatorName", Config.OperatorName);

@@ -8,11 +8,23 @@ using Newtonsoft.Json.Linq;
 using Chromium.Event;
 using Net.HtmlUI;
 using Newtonsoft.Json;
+using WCClient.Code.JSObjects;
 
 namespace WCClient.Forms
 {
     public partial class frmNews : WinFormium
     {
+        private System.ComponentModel.IContainer components = null;
+
+        public frmNews()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += Chromium_OnLoadEnd;
+            this.Chromium.LifeSpanHandler.OnBeforePopup += Chromium_OnBeforePopup;
+            this.RequestHandler.OnBeforeResourceLoad += Chromium_OnBeforeResourceLoad;
+            this.GlobalObject.Add("jsNewsObject", new JsNewsObject(this));
+        }
+
         /// <summary>
         /// 控件初始化事件
         /// </summary>

@@ -10,6 +10,22 @@ namespace WCClient.Forms
 {
     public partial class frmPersonalSetting : Net.HtmlUI.Formium
     {
+        public frmPersonalSetting()
+        {
+            InitializeComponent();
+            this.Icon = AppInfo.GetIcon();
+            this.LoadHandler.OnLoadEnd += OnLoadHandler_OnLoadEnd;
+            this.RequestHandler.OnBeforeResourceLoad += OnRequestHandler_OnBeforeResourceLoad;
+            // 页面调用的函数名即各处理方法名去掉 JS_ 前缀
+            this.GlobalObject.AddFunction("SaveExeclipMessage").Execute += JS_SaveExeclipMessage;
+            this.GlobalObject.AddFunction("SelectFile").Execute += JS_SelectFile;
+            this.GlobalObject.AddFunction("preview_sound").Execute += JS_preview_sound;
+            this.GlobalObject.AddFunction("SetProxy").Execute += JS_SetProxy;
+            this.GlobalObject.AddFunction("CHANGEHOTKEY").Execute += JS_CHANGEHOTKEY;
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += JS_ShowDevTools;
+            this.GlobalObject.AddFunction("CHANGEQUICKCOMMAND").Execute += JS_CHANGEQUICKCOMMAND;
+        }
+
         /// <summary>
         /// 保存列表消息截取时间
         /// </summary>
@@ -243,7 +259,7 @@ namespace WCClient.Forms
                         {
                             int value = 0;
                             int canuse = 0;
-                            if (!String.IsNullOrEmpty(val) && CheckData.Check_ShortCut(val, out value, out canuse))
+                            if (!String.IsNullOrEmpty(val) && CheckData.Check_ShortCut(val, ref value, ref canuse))
                             {
                                 val = value.ToString() + "," + canuse.ToString();
                             }
@@ -287,7 +303,7 @@ namespace WCClient.Forms
 
         private void JS_ShowDevTools(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            ShowDevTools(null);
+            this.Chromium.ShowDevTools(null);
         }
 
         private void JS_CHANGEQUICKCOMMAND(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)

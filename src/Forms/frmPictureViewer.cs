@@ -48,7 +48,7 @@ namespace WCClient.Forms
         public frmPictureViewer()
         {
             InitializeComponent();
-            this.Icon = Config.WinIcon;
+            this.Icon = AppInfo.GetIcon();
             this.pictureBox.Hide();
             // The wheel handler is attached here, not in the designer. The box only gets wheel
             // messages while it has focus, which pictureBox_MouseEnter gives it.

@@ -16,11 +16,19 @@ using WCClient.Code;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using Newtonsoft.Json;
+using WCClient.Code.JSObjects;
 
 namespace WCClient.Forms
 {
     public partial class frmRecentChat : WinFormium
     {
+        public frmRecentChat()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
+            this.GlobalObject.Add("jsRecentChatObject", new JsRecentChatObject(this));
+        }
+
         /// <summary>
         /// Wired to Load in the designer. The hotkey is registered only when dev tools are enabled,
         /// so otherwise WndProc never receives its message.
@@ -29,7 +37,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                HotKeyHelper.RegisterDevToolsHotKey(this);
+                WinAPI.RegisterDevToolsHotKey(this);
             }
         }
 
@@ -39,7 +47,7 @@ namespace WCClient.Forms
         private void LoadInitData()
         {
             JObject jsonobj = new JObject();
-            jsonobj.Add("productName", Resources.Resource.AppTitle);
+            jsonobj.Add("productName", AppInfo.AppTitle);
             jsonobj.Add("aid", Code.Config.AccountID);
             jsonobj.Add("orgID", Code.Config.OperatorID);
             jsonobj.Add("username", Code.Config.OperatorName);
@@ -88,7 +96,7 @@ namespace WCClient.Forms
             // The base handler runs first. Then only the dev-tools hotkey id is acted on, and
             // other hotkeys pass through untouched.
             base.WndProc(ref m);
-            if (m.Msg == HotKeyHelper.WM_HOTKEY && (int)m.WParam == HotKeyHelper.DevToolsHotKeyId)
+            if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
             {
                 this.Chromium.ShowDevTools(null);
             }

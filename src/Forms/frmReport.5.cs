@@ -74,7 +74,7 @@ namespace WCClient.Forms
                 if (!e.Frame.IsMain)
                     return;
                 var jsondata = new JObject();
-                jsondata.Add("title", Config.AppTitle);
+                jsondata.Add("title", Code.Common.AppInfo.AppTitle);
                 jsondata.Add("operatorid", Config.OperatorID);
                 jsondata.Add("operatorname", Config.OperatorName);
                 jsondata.Add("groupid", Config.GroupID);

@@ -124,7 +124,7 @@ namespace WCClient.Forms
                 // initSettings again.
                 if (e.Frame.IsMain) { 
                     JObject paras = new JObject();
-                paras.Add(@"devicename", (string)AppInfo.AppInfo.AppTitle);
+                paras.Add(@"devicename", (string)Code.Common.AppInfo.AppTitle);
                 paras.Add(@"operatorid", Config.OperatorID);
                 paras.Add(@"operatorname", Config.OperatorName);
                 paras.Add(@"groupid", Config.GroupID);

@@ -96,7 +96,7 @@ namespace WCClient.Forms
             // Default processing runs first, so the hotkey check never replaces normal message
             // handling.
             base.WndProc(ref m);
-            if (m.Msg == WinApi.Constants.WM_HOTKEY && (int) m.WParam == WinApi.Constants.HOTKEY_DEVTOOLS)
+            if (m.Msg == WinAPI.DevToolsMessage && (int) m.WParam == WinAPI.DevToolsKey)
             {
                 ((BrowserCore) this.Browser).ShowDevTools(null);
             }

@@ -80,12 +80,12 @@ namespace WCClient.Forms
             return json;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public JObject DouYinParamsToJObject(List<DouYinParamItem> pnames, List<DouYinParamItem> pvalues)
+        public JObject DouYinParamsToJObject(List<MiniParamItem> pnames, List<MiniParamItem> pvalues)
         {
             var json = new JObject();
             foreach (var item in pnames)
             {
-                DouYinParamItem settingParam = null;
+                MiniParamItem settingParam = null;
                 settingParam = pvalues?.Find(ii => ii.paramname == item.paramname);
                 json[item.paramname] = settingParam != null ? settingParam.paramvalue : "";
             }

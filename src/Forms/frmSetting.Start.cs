@@ -1,8 +1,6 @@
 using System;
 using System.Web;
 using Chromium.Remote.Event;
-using WCClient.Code;
-using WCClient.Code.Common;
 
 namespace WCClient.Forms
 {
@@ -40,7 +38,7 @@ namespace WCClient.Forms
         /// </summary>
         private void ShowMessage(string message)
         {
-            this.ExecuteJavascript("showMessage('" + HttpUtility.JavaScriptStringEncode(message) + "')");
+            this.ExecuteJavascript("actionResult({error:'true',errmsg:'" + HttpUtility.JavaScriptStringEncode(message) + "'})");
         }
     }
 }

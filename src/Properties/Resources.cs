@@ -867,5 +867,165 @@ namespace WCClient.Properties
         {
             get { return "ViewerTip"; }
         }
+
+        internal static Bitmap voice
+        {
+            get { return BlankBitmap(); }
+        }
+
+        internal static Bitmap phone
+        {
+            get { return BlankBitmap(); }
+        }
+
+        internal static Bitmap remind
+        {
+            get { return BlankBitmap(); }
+        }
+
+        internal static Bitmap wechat
+        {
+            get { return BlankBitmap(); }
+        }
+
+        internal static Icon sess_chat
+        {
+            get { return BlankIcon(); }
+        }
+
+        internal static Icon sess_chat_new
+        {
+            get { return BlankIcon(); }
+        }
+
+        internal static string wx_user_ticket
+        {
+            get { return "wx_user_ticket"; }
+        }
+
+        internal static string wx_uin
+        {
+            get { return "wx_uin"; }
+        }
+
+        internal static string BaseResponse
+        {
+            get { return "BaseResponse"; }
+        }
+
+        internal static string fun
+        {
+            get { return "fun"; }
+        }
+
+        internal static string Ret
+        {
+            get { return "Ret"; }
+        }
+
+        internal static string RetSuccess
+        {
+            get { return "RetSuccess"; }
+        }
+
+        internal static string lang
+        {
+            get { return "lang"; }
+        }
+
+        internal static string Protocol_Local_Sound
+        {
+            get { return "Protocol_Local_Sound"; }
+        }
+
+        internal static string statusnotify_pass_ticket
+        {
+            get { return "statusnotify_pass_ticket"; }
+        }
+
+        internal static string pass_ticket
+        {
+            get { return "pass_ticket"; }
+        }
+
+        internal static string _pass_ticket
+        {
+            get { return "_pass_ticket"; }
+        }
+
+        internal static string _pass_ticket_invite
+        {
+            get { return "_pass_ticket_invite"; }
+        }
+
+        internal static string _pass_ticket_modtopic
+        {
+            get { return "_pass_ticket_modtopic"; }
+        }
+
+        internal static string logout_uin
+        {
+            get { return "logout_uin"; }
+        }
+
+        internal static string logout_skey
+        {
+            get { return "logout_skey"; }
+        }
+
+        internal static string logout_sid
+        {
+            get { return "logout_sid"; }
+        }
+
+        internal static string frmMain_chatlist_sessionkey
+        {
+            get { return "frmMain_chatlist_sessionkey"; }
+        }
+
+        internal static string SContainer_19246
+        {
+            get { return "SContainer_19246"; }
+        }
+
+        internal static string SContainer_20094
+        {
+            get { return "SContainer_20094"; }
+        }
+
+        internal static string SContainer_27596
+        {
+            get { return "SContainer_27596"; }
+        }
+
+        internal static string SContainer_27622
+        {
+            get { return "SContainer_27622"; }
+        }
+
+        internal static string SContainer_27676
+        {
+            get { return "SContainer_27676"; }
+        }
+
+        internal static string SContainer_173044
+        {
+            get { return "SContainer_173044"; }
+        }
+
+        internal static string SContainer_173062
+        {
+            get { return "SContainer_173062"; }
+        }
+
+        internal static string SContainer_173086
+        {
+            get { return "SContainer_173086"; }
+        }
+
+        internal static string SContainer_441052
+        {
+            get { return "SContainer_441052"; }
+        }
     }
 }

@@ -126,6 +126,37 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void SessionCacheMergeReturnsTheOldSessionAndKeepsIgnoredFields()
+        {
+            string oldFolder = Settings.Default.CacheFolder;
+            long oldAccount = Config.AccountID;
+            try
+            {
+                Config.CacheDir = NewTempDir();
+                Config.AccountID = 345678;
+                SessionCacheManager.Clear();
+
+                var first = new WCClient.Code.Models.SessionItem { visitorid = "v-merge", nickname = "old", visitorname = "kept" };
+                // A new session is added and nothing older is returned.
+                Assert.Null(SessionCacheManager.MergeSessionCacheModel(first));
+
+                var second = new WCClient.Code.Models.SessionItem { visitorid = "v-merge", nickname = "new", visitorname = "changed" };
+                var before = SessionCacheManager.MergeSessionCacheModel(second, "visitorname");
+                Assert.Equal("old", before.nickname);
+
+                var now = SessionCacheManager.GetCacheModel<WCClient.Code.Models.SessionItem>("visitorid='v-merge'");
+                Assert.Equal("new", now.nickname);
+                Assert.Equal("kept", now.visitorname);
+                Assert.Equal(1, SessionCacheManager.GetCacheCount<WCClient.Code.Models.SessionItem>("visitorid='v-merge'"));
+            }
+            finally
+            {
+                Config.CacheDir = oldFolder;
+                Config.AccountID = oldAccount;
+            }
+        }
+
+        [Fact]
         public void CrmCacheKeepsOneRowPerCustomerAndUpdatesIt()
         {
             CRMCacheManager.Clear();
@@ -162,6 +193,43 @@ namespace WCClient.Tests
             }
             finally
             {
+                Config.CacheDir = oldFolder;
+                Config.AccountID = oldAccount;
+            }
+        }
+
+        [Fact]
+        public void StartSynRunsTheReplyAndDictionarySyncOnItsTimer()
+        {
+            string oldUrl = Config.ServerURL, oldFolder = Settings.Default.CacheFolder;
+            long oldAccount = Config.AccountID;
+            try
+            {
+                using (var server = new LocalServer(200, body => "{\"exception\":false,\"returnvalue\":null}"))
+                {
+                    Config.CacheDir = NewTempDir();
+                    Config.AccountID = 456789;
+                    Config.ServerURL = server.Url;
+                    SynchCommonData.StartSyn();
+                    DateTime until = DateTime.Now.AddSeconds(20);
+                    bool asked = false;
+                    while (!asked && DateTime.Now < until)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                        lock (server.Bodies)
+                        {
+                            asked = server.Urls.Exists(u => u.Contains("/ReplyService.svc/SynchReply") || u.Contains("/DictionaryService.svc/DictionarySynch"));
+                        }
+                    }
+                    SynchCommonData.StopSyn();
+                    Assert.True(asked);
+                }
+            }
+            finally
+            {
+                SynchCommonData.StopSyn();
+                Config.ServerURL = oldUrl;
                 Config.CacheDir = oldFolder;
                 Config.AccountID = oldAccount;
             }
@@ -249,6 +317,7 @@ namespace WCClient.Tests
             private readonly Func<string, string> reply;
             public readonly string Url;
             public readonly List<string> Bodies = new List<string>();
+            public readonly List<string> Urls = new List<string>();
             public string Method, ContentType, Body;
 
             public LocalServer(int status, Func<string, string> reply)
@@ -288,6 +357,7 @@ namespace WCClient.Tests
                     ContentType = ctx.Request.ContentType;
                     Body = body;
                     Bodies.Add(body);
+                    Urls.Add(ctx.Request.RawUrl);
                 }
                 byte[] data = Encoding.UTF8.GetBytes(reply(body));
                 ctx.Response.StatusCode = status;

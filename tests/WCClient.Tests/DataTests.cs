@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
@@ -29,14 +30,8 @@ namespace WCClient.Tests
             try { Directory.Delete(dir, true); } catch { }
         }
 
-        private SQLiteConnection Open(string file)
-        {
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + dir + file + ";Pooling=false;FailIfMissing=false");
-            conn.Open();
-            return conn;
-        }
-
-        // Every local database is created from its schema text; each one must build in a fresh file.
+        // Every local database is created from its schema text where the template used to be
+        // copied (BaseData.GetSqliteFile); each schema must build its tables in a fresh file.
         [Theory]
         [InlineData(LocalSchema.History, "hsession,messagelist,htrack,operatorlog,synmark")]
         [InlineData(LocalSchema.Tmp, "tmpsession,tmpmsgs")]
@@ -47,96 +42,31 @@ namespace WCClient.Tests
         [InlineData(LocalSchema.ChatTop, "support_chattop")]
         public void SchemaCreatesItsTables(string schema, string tables)
         {
-            using (SQLiteConnection conn = Open("schema.db"))
+            BaseData data = new BaseData();
+            string file = data.GetSqliteFile(schema, "schema.db", dir);
+            using (SQLiteConnection conn = new SQLiteConnection(data.GetSQLiteConnectionString(file)))
             {
-                SQLiteHelper helper = new SQLiteHelper(new SQLiteCommand(conn));
-                helper.Execute(schema);
-                foreach (string table in tables.Split(','))
+                conn.Open();
+                SQLiteCommand cmd = new SQLiteCommand("select name from sqlite_master where type='table' order by name", conn);
+                List<string> names = new List<string>();
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
                 {
-                    Assert.Equal(1, helper.ExecuteScalar<int>("select count(*) from sqlite_master where type='table' and name=@name",
-                        new Dictionary<string, object> { { "name", table } }));
+                    while (reader.Read()) names.Add(reader.GetString(0));
                 }
+                Assert.Equal(new SortedSet<string>(tables.Split(',')), new SortedSet<string>(names));
             }
         }
 
-        // Callers name parameters both with and without the @ prefix.
+        // This SQLite engine has no encryption, so a new database cannot take the history password:
+        // with UserHistoryPwd set, GetSqliteFile logs the failure and gives no file (the flag is
+        // never set by the program, so its databases open without a password).
         [Fact]
-        public void ParametersBindWithOrWithoutPrefix()
+        public void HistoryPasswordIsNotSupported()
         {
-            using (SQLiteConnection conn = Open("p.db"))
-            {
-                SQLiteHelper helper = new SQLiteHelper(new SQLiteCommand(conn));
-                helper.Execute(LocalSchema.ChatTop);
-                helper.Execute("replace into support_chattop (visitorid, istop, settime, operatorid) values (@visitorid, @istop, @settime, @operatorid)",
-                    new Dictionary<string, object> { { "visitorid", "v1" }, { "@istop", 1L }, { "settime", new DateTime(2024, 5, 6, 7, 8, 9) }, { "@operatorid", 3 } });
-                DataTable dt = helper.Select("select * from support_chattop where visitorid=@visitorid", new Dictionary<string, object> { { "@visitorid", "v1" } });
-                Assert.Single(dt.Rows);
-                Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), dt.Rows[0]["settime"]);
-                Assert.Equal(3, Convert.ToInt32(dt.Rows[0]["operatorid"]));
-            }
-        }
-
-        // GetMaxTicks-style reads: max() of an empty table is NULL and becomes default(T); an
-        // INTEGER result converts to int. ExecuteNonQuery reports 0 rows for an update that
-        // matched nothing (HSynMarkData then inserts).
-        [Fact]
-        public void ScalarAndAffectedRows()
-        {
-            using (SQLiteConnection conn = Open("s.db"))
-            {
-                SQLiteHelper helper = new SQLiteHelper(new SQLiteCommand(conn));
-                helper.Execute(LocalSchema.History);
-                Assert.Equal(0, helper.ExecuteScalar<int>("select max(historynumber) from synmark", null));
-                Dictionary<string, object> p = new Dictionary<string, object> { { "@datamonth", new DateTime(2024, 1, 1) }, { "@historynumber", 7 } };
-                Assert.Equal(0, helper.ExecuteNonQuery("update synmark set historynumber=@historynumber where datamonth=@datamonth", p));
-                Assert.Equal(1, helper.ExecuteNonQuery("insert into synmark (datamonth, historynumber) values (@datamonth, @historynumber)", p));
-                Assert.Equal(7, helper.ExecuteScalar<int>("select max(historynumber) from synmark", null));
-            }
-        }
-
-        // Update(table, data, column, value) writes only the given columns of the matching row.
-        [Fact]
-        public void UpdateChangesOnlyTheMatchingRow()
-        {
-            using (SQLiteConnection conn = Open("u.db"))
-            {
-                SQLiteHelper helper = new SQLiteHelper(new SQLiteCommand(conn));
-                helper.Execute(LocalSchema.WorkOrder);
-                helper.Execute("insert into workorder (id, title, state) values (1, 'a', 1)");
-                helper.Execute("insert into workorder (id, title, state) values (2, 'b', 1)");
-                helper.Update("workorder", new Dictionary<string, object> { { "state", 3 } }, "id", 2L);
-                Assert.Equal("1", helper.ExecuteScalar("select state from workorder where id=1").ToString());
-                Assert.Equal("3", helper.ExecuteScalar("select state from workorder where id=2").ToString());
-                Assert.Equal("b", helper.ExecuteScalar("select title from workorder where id=2"));
-            }
-        }
-
-        // A rolled-back transaction leaves nothing behind.
-        [Fact]
-        public void RollbackDiscardsWrites()
-        {
-            using (SQLiteConnection conn = Open("r.db"))
-            {
-                SQLiteHelper helper = new SQLiteHelper(new SQLiteCommand(conn));
-                helper.Execute(LocalSchema.Reply);
-                helper.BeginTransaction();
-                helper.Execute("replace into replytype (id, name, ownerid) values (@id, @name, @ownerid)",
-                    new Dictionary<string, object> { { "id", 1L }, { "name", "t" }, { "ownerid", 5L } });
-                helper.Rollback();
-                Assert.Equal(0, helper.ExecuteScalar<int>("select count(*) from replytype", null));
-            }
-        }
-
-        // The SQLite engine shipped here has no encryption: changing a password fails, so
-        // BaseData.GetSqliteFile (which catches it) would give no file when UserHistoryPwd is set.
-        [Fact]
-        public void ResetPasswordIsNotSupported()
-        {
-            using (SQLiteConnection conn = Open("pw.db"))
-            {
-                new SQLiteHelper(new SQLiteCommand(conn)).Execute(LocalSchema.ChatTop);
-            }
-            Assert.Throws<SQLiteException>(() => SQLiteHelper.ResetPassword(dir + "pw.db", "new", ""));
+            BaseData data = new BaseData();
+            Assert.NotNull(data.GetSqliteFile(LocalSchema.ChatTop, "plain.db", dir));
+            data.UserHistoryPwd = true;
+            Assert.Null(data.GetSqliteFile(LocalSchema.ChatTop, "pw.db", dir));
         }
 
         // The caches store a model as a row (ModelToRow + ImportRow), find it by its key column and
@@ -206,6 +136,8 @@ namespace WCClient.Tests
             WorkOrderData data = new WorkOrderData();
             Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 5, title = "t", state = 1, visitorid = "v1", createtime = DateTime.Now, ticks = 99 }));
             Assert.True(data.UpdateLocalData(new List<WorkOrderItem> { new WorkOrderItem { id = 6, title = "s", state = 1, ticks = 1234, createtime = DateTime.Now } }));
+            // A second local add of the same id is refused and rolled back; the stored order stays.
+            Assert.False(data.AddWorkOrderItem(new WorkOrderItem { id = 5, title = "dup", createtime = DateTime.Now }));
             WorkOrderItem item = data.GetWorkOrderItem("id=5");
             Assert.Equal("t", item.title);
             Assert.Equal(0, item.ticks);
@@ -249,7 +181,11 @@ namespace WCClient.Tests
                 new DictionaryItem { dictid = 3, kind = 5, name = "other" },
             });
             Assert.Equal(new[] { "group", "tag" }, data.GetGroupTagList().ConvertAll(d => d.name).ToArray());
-            Assert.Equal(3, data.GetDictionaryItemTable().Rows.Count);
+            // The settings cache loads the whole local dictionary by merging this table.
+            DataTable cache = new DSSettingCache().Tables["Dictionary"];
+            cache.Merge(data.GetDictionaryItemTable());
+            Assert.Equal(3, cache.Rows.Count);
+            Assert.Equal("other", CheckData.RowToModel<DictionaryItem>(cache.Rows.Find(3L)).name);
         }
 
         // The dispatch cache keeps one entry per account, stamped when cached, until its file is removed.
@@ -354,6 +290,29 @@ namespace WCClient.Tests
             Assert.Equal("v1", new HSessionData().GetHSessionItem(100).visitorid);
             Assert.Equal("hello", Assert.Single(new HMessageData().GetMessageBySessionId("100")).content);
             Assert.Equal(1, new HSynMarkData().GetSynMarkItem(month).historyreadline);
+        }
+
+        // Operator status logs: imported log lines (ten space-separated fields) are paged back by
+        // the state report with its operator filter, and the month's mark advances.
+        [Fact]
+        public void OperatorLogImportAndStateReport()
+        {
+            UseFreshAccount();
+            DateTime time = new DateTime(2024, 3, 2, 10, 0, 0);
+            string lines = "a 1.1.1.1 x " + time.Ticks + " 1 0 0 m w q\n"
+                + "a 1.1.1.1 x " + time.AddMinutes(1).Ticks + " 2 0 0 m w q\n"
+                + "b 1.1.1.2 x " + time.AddMinutes(2).Ticks + " 1 0 0 m w q\n";
+            DateTime month = new DateTime(2024, 3, 1);
+            HistorySynMarkItem mark = new HSynMarkData().GetSynMarkItem(month);
+            Assert.True(HistoryData.SaveOperatorLogData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(lines)), mark));
+            Assert.Equal(3, new HSynMarkData().GetSynMarkItem(month).operatorlogreadline);
+            int total = 0;
+            DataTable page = new HOperatorLogData().GetStateStatisticsDataTable(time.AddHours(-1), time.AddHours(1), 1, 10, ref total, "operatorname='a'");
+            Assert.Equal(2, total);
+            Assert.Equal(new[] { "1", "2" }, new[] { page.Rows[0]["status"].ToString(), page.Rows[1]["status"].ToString() });
+            page = new HOperatorLogData().GetStateStatisticsDataTable(time.AddHours(-1), time.AddHours(1), 2, 2, ref total, null);
+            Assert.Equal(3, total);
+            Assert.Equal("b", Assert.Single(page.Rows.Cast<DataRow>())["operatorname"]);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace WCClient.Code.Data
                         conn.Open();
                         new SQLiteHelper(new SQLiteCommand(conn)).Execute(template);
                     }
-                    // The password is set only on a freshly copied template, so existing files
+                    // The password is set only on a freshly created file, so existing files
                     // keep theirs.
                     if (UserHistoryPwd)
                     {

@@ -152,7 +152,14 @@ device INT,
 [trigger] INT,
 mac TEXT,
 wxnickname TEXT,
-qqnickname TEXT
+qqnickname TEXT,
+date TEXT,
+operator TEXT,
+nickname TEXT,
+account TEXT,
+replied INT,
+number INT,
+remark TEXT
 );
 CREATE TABLE synmark (
 datamonth DATETIME PRIMARY KEY,

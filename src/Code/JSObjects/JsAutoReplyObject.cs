@@ -74,7 +74,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("删除失败" + ex.ToString());
+                LogHelper.Log("删除失败" + ex.ToString());
             }
         }
 
@@ -105,7 +105,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("删除指定数据失败" + ex.ToString());
+                LogHelper.Log("删除指定数据失败" + ex.ToString());
             }
         }
 
@@ -131,7 +131,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("删除所有自动回复数据失败" + ex.ToString());
+                LogHelper.Log("删除所有自动回复数据失败" + ex.ToString());
             }
         }
 
@@ -170,7 +170,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("创建自动回复数据失败" + ex.ToString());
+                LogHelper.Log("创建自动回复数据失败" + ex.ToString());
             }
         }
 
@@ -200,7 +200,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("创建自动回复数据失败" + ex.ToString());
+                LogHelper.Log("创建自动回复数据失败" + ex.ToString());
             }
         }
 
@@ -302,7 +302,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("保存自动回复数据失败" + ex.ToString());
+                LogHelper.Log("保存自动回复数据失败" + ex.ToString());
             }
 
         }
@@ -339,7 +339,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            Loger.Log("开启脚本");
+                            LogHelper.Log("开启脚本");
                             // The runner gets the stored row, not the page payload, so unsaved
                             // edits on the page have no effect here.
                             RuningData runingData = new RuningData();
@@ -367,7 +367,7 @@ namespace WCClient.Code.JSObjects
                             runingData.memo = list[0].memo;
 
                             AutoReplyHelper.StartAutoReply(runingData);//根据账户id开启自动回复
-                            Loger.Log("开启");
+                            LogHelper.Log("开启");
                         }
                     }
                     else
@@ -379,7 +379,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Log("开启自动回复失败，请检查数据格式是否正常模板是否正确" + ex.ToString());
+                LogHelper.Log("开启自动回复失败，请检查数据格式是否正常模板是否正确" + ex.ToString());
             }
         }
 
@@ -420,13 +420,13 @@ namespace WCClient.Code.JSObjects
                     {
                         SendToHtml("StartScript", new { state = 1, message = "" });
 
-                        Loger.Log("停止");
+                        LogHelper.Log("停止");
                     }
                 });
             }
             catch (Exception ex)
             {
-                Loger.Log("停止会话失败" + ex.ToString());
+                LogHelper.Log("停止会话失败" + ex.ToString());
             }
         }
     }

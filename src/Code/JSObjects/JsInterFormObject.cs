@@ -46,7 +46,7 @@ namespace WCClient.Code.JSObjects
 						    {
 							    continue;
 						    }
-						    this.ucplayer.Browser.ExecuteJavascript("" + Config.ServerUrl + "");
+						    this.ucplayer.Browser.ExecuteJavascript("" + Config.ServerURL + "");
 						    return;
 					    }
 				    }

@@ -128,7 +128,7 @@ namespace WCClient.Code.JSObjects
 							return;
 						}
 						JObject jobject = new JObject();
-						jobject.Add("nickname", Program.AppTitle);
+						jobject.Add("nickname", AppInfo.AppTitle);
 						jobject.Add("accountId", Config.AccountID);
 						jobject.Add("operatorId", Config.OperatorID);
 						jobject.Add("operatorName", Config.OperatorName);

@@ -99,7 +99,7 @@ namespace WCClient.Code.JSObjects
                     {
                         success = true;
                         // A response without "data" throws here and ends in the catch below.
-                        OperatorBaseInfo_Callback(JsonConvert.DeserializeObject<OperatorBaseInfo>(jData["data"].ToString()));
+                        OperatorBaseInfo_Callback(JsonConvert.DeserializeObject<SimpleOperatorItem>(jData["data"].ToString()));
                     }
                     else
                     {

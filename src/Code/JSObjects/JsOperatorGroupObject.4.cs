@@ -142,7 +142,7 @@ namespace WCClient.Code.JSObjects
             {
                 // This matches the exact name but skips the record with the same id, so saving an
                 // operator under its own name passes.
-                OperatorBaseInfo pExistOperator = operatorList.FirstOrDefault(v => v.operatorname == operatorData["operatorname"].ToString() && !(v.operatorid == CheckData.Check_Long(operatorData["operatorid"])));
+                SimpleOperatorItem pExistOperator = operatorList.FirstOrDefault(v => v.operatorname == operatorData["operatorname"].ToString() && !(v.operatorid == CheckData.Check_Long(operatorData["operatorid"])));
 
                 if (pExistOperator != null)
                 {
@@ -176,7 +176,7 @@ namespace WCClient.Code.JSObjects
 
                         // The cache is filled from the submitted data rather than the response,
                         // and only once the server accepts the save.
-                        OperatorBaseInfo pOperatorInfo = JsonConvert.DeserializeObject<OperatorBaseInfo>(operatorData.ToString());
+                        SimpleOperatorItem pOperatorInfo = JsonConvert.DeserializeObject<SimpleOperatorItem>(operatorData.ToString());
 
                         SaveLocalOperator(pOperatorInfo);
                     }

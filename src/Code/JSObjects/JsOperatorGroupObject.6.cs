@@ -289,7 +289,7 @@ namespace WCClient.Code.JSObjects
                             new DataColumn("operatorid"),new DataColumn("operatorname"),new DataColumn("roleid",typeof(int)),
                             new DataColumn("groupid"),new DataColumn("maxreception")});
                         OperatorGroupItem item = JsonConvert.DeserializeObject<OperatorGroupItem>(sWebContent);
-                        foreach (OperatorBaseInfo info in item.Data)
+                        foreach (SimpleOperatorItem info in item.Data)
                         {
                             DataRow dr = dt.NewRow();
                             dr[0] = info.operatorid;

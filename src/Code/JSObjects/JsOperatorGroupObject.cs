@@ -132,7 +132,7 @@ namespace WCClient.Code.JSObjects
                         info.success = true;
                         if (info.jData[""]["JSON_OperatorList"] != null)
                         {
-                            uLvmnwDkS1K = JsonConvert.DeserializeObject<List<OperatorBaseInfo>>(info.jData[""]["JSON_OperatorList"].ToString());
+                            uLvmnwDkS1K = JsonConvert.DeserializeObject<List<SimpleOperatorItem>>(info.jData[""]["JSON_OperatorList"].ToString());
                         }
                         if (info.jData[""]["JSON_OperatorGroupList"] != null)
                         {

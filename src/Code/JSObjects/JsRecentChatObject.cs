@@ -5,6 +5,8 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsRecentChatObject : JSObject
     {
+        private frmRecentChat parentFrm;
+
         /// <summary>
         /// Keeps the hosting form so the page's script calls can reach it.
         /// </summary>

@@ -58,7 +58,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.Error(Message.FormerError + ":" + ex.ToString());
+                LogHelper.Error(Message.FormerError + ":" + ex.ToString());
             }
         }
 
@@ -76,7 +76,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception error)
             {
-                Log.Error(Message.FormerError + ":" + error.ToString());
+                LogHelper.Error(Message.FormerError + ":" + error.ToString());
             }
         }
 
@@ -88,7 +88,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Log.Error(Message.FormerError + ":" + ex.ToString());
+                LogHelper.Error(Message.FormerError + ":" + ex.ToString());
             }
         }
 
@@ -223,7 +223,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception error)
             {
-                Log.Error(Message.FormerError + ":" + error.ToString());
+                LogHelper.Error(Message.FormerError + ":" + error.ToString());
             }
         }
 

@@ -77,15 +77,15 @@ namespace WCClient.Code.JSObjects
                             thisObj.frmMain.BeginInvoke(new System.Action(delegate ()
                             {
                                 JObject jresult = new JObject();
-                                List<WXKFReplyRuleItem> items10 = new List<WXKFReplyRuleItem>();
-                                List<WXKFReplyRuleItem> items11 = new List<WXKFReplyRuleItem>();
+                                List<ReplyRuleItem> items10 = new List<ReplyRuleItem>();
+                                List<ReplyRuleItem> items11 = new List<ReplyRuleItem>();
                                 // The list is replaced on every load, so later paging sees only
                                 // the latest rules.
-                                thisObj.AutoReplyListItems = new List<WXKFReplyRuleItem>();
+                                thisObj.AutoReplyListItems = new List<ReplyRuleItem>();
 
                                 // The rule list is read from the top-level reply_list, not from
                                 // the parsed results object.
-                                List<WXKFReplyRuleItem> items = JsonConvert.DeserializeObject<List<WXKFReplyRuleItem>>(jData[ApiKey.reply_list].ToString());
+                                List<ReplyRuleItem> items = JsonConvert.DeserializeObject<List<ReplyRuleItem>>(jData[ApiKey.reply_list].ToString());
 
                                 if (items != null && items.Count > 0)
                                 {
@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
                                 }
 
                                 // The first page and the pageSize below must both use 10.
-                                IEnumerable<WXKFReplyRuleItem> firstPage = thisObj.AutoReplyListItems.Skip(0).Take(10);
+                                IEnumerable<ReplyRuleItem> firstPage = thisObj.AutoReplyListItems.Skip(0).Take(10);
 
                                 jresult.Add("kehu_reply_list", JToken.FromObject(items10));
                                 jresult.Add(ApiKey.reply_list, JToken.FromObject(firstPage));

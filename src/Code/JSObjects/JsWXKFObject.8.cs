@@ -48,7 +48,7 @@ namespace WCClient.Code.JSObjects
                             return;
                         }
 
-                        WXKFReplyRuleItem item = JsonConvert.DeserializeObject<WXKFReplyRuleItem>(jobj["data"].ToString());
+                        ReplyRuleItem item = JsonConvert.DeserializeObject<ReplyRuleItem>(jobj["data"].ToString());
                         // Only a replytype 2 rule replaces an entry; the first entry with the same
                         // id is overwritten, and an unknown id leaves the list unchanged.
                         if (item != null && item.replytype == 2)
@@ -146,7 +146,7 @@ namespace WCClient.Code.JSObjects
                             var flag2 = CheckData.Check_Bool(jobj["state"]);
                             if (flag2)
                             {
-                                var items = JsonConvert.DeserializeObject<List<WXKFReplyRuleItem>>(jobj["data"].ToString());
+                                var items = JsonConvert.DeserializeObject<List<ReplyRuleItem>>(jobj["data"].ToString());
                                 // The whole list is replaced, not merged.
                                 V5ZmdbkoDJQ = items;
 

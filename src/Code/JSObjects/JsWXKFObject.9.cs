@@ -128,11 +128,11 @@ namespace WCClient.Code.JSObjects
                 return;
             }
 
-            WXKFReplyRuleItem replyRuleItem = JsonConvert.DeserializeObject<WXKFReplyRuleItem>(jobj["replyrule"].ToString());
+            ReplyRuleItem replyRuleItem = JsonConvert.DeserializeObject<ReplyRuleItem>(jobj["replyrule"].ToString());
 
             if (replyRuleItem != null && replyRuleItem.replytype == 2)
             {
-                List<WXKFReplyRuleItem> items = new List<WXKFReplyRuleItem>();
+                List<ReplyRuleItem> items = new List<ReplyRuleItem>();
                 items.Add(replyRuleItem);
                 // The new rule is put first, and the field now holds a new list.
                 wxkfReplyRules = items.Concat(wxkfReplyRules).ToList();

@@ -88,7 +88,7 @@ namespace WCClient.Code.JSObjects
                         {
                             // Expects data to hold an array of rules. Only this branch fills the
                             // cache.
-                            replyRuleList = JsonConvert.DeserializeObject<List<WXKFReplyRuleItem>>(Convert.ToString(jobj["data"]));
+                            replyRuleList = JsonConvert.DeserializeObject<List<ReplyRuleItem>>(Convert.ToString(jobj["data"]));
                             Int32 count = replyRuleList.Count;
                             // Rounds up a partial last page, e.g. 45 rules at limit 20 give 3
                             // pages.

@@ -15,7 +15,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// Starts as null; any code reading it must handle null.
         /// </summary>
-        private List<WXKFReplyRuleItem> replyRuleItems = null;
+        private List<ReplyRuleItem> replyRuleItems = null;
 
         internal JsWXKFObject(Forms.frmSetting frm)
         {

@@ -42,7 +42,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 
@@ -71,7 +71,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 
@@ -114,7 +114,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Signature.GetSelectGroupLabel]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Signature.GetSelectGroupLabel]\r\n" + exp.ToString());
             }
         }
 
@@ -175,7 +175,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Signature.InputNameList_ExportToExcel]\t\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Signature.InputNameList_ExportToExcel]\t\r\n" + exp.ToString());
             }
         }
 
@@ -198,7 +198,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Signature.translatePath]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Signature.translatePath]\r\n" + exp.ToString());
             }
         }
 
@@ -227,7 +227,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 
@@ -256,7 +256,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 
@@ -285,7 +285,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 
@@ -314,7 +314,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception exp)
             {
-                Log.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
+                LogHelper.Error("代码执行错误[Extension.LoadData]\r\n" + exp.ToString());
             }
         }
 

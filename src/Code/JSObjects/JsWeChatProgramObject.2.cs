@@ -36,7 +36,7 @@ namespace WCClient.Code.JSObjects
 				}
 			}
 			catch (Exception ex) {
-				Loger.Error("GetExportOrderJSMethod error:" + ex.ToString());
+				LogHelper.Error("GetExportOrderJSMethod error:" + ex.ToString());
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace WCClient.Code.JSObjects
 				}
 			}
 			catch (Exception ex) {
-				Loger.Error("GetExportOrderByWxIDJSMethod error:" + ex.ToString());
+				LogHelper.Error("GetExportOrderByWxIDJSMethod error:" + ex.ToString());
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace WCClient.Code.JSObjects
 				}
 			}
 			catch (Exception ex) {
-				Loger.Error("SaveToFileByWxIDJSMethod error:" + ex.ToString());
+				LogHelper.Error("SaveToFileByWxIDJSMethod error:" + ex.ToString());
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace WCClient.Code.JSObjects
 				}
 			}
 			catch (Exception ex) {
-				Loger.Error("SetRoomNameJSMethod error:" + ex.ToString());
+				LogHelper.Error("SetRoomNameJSMethod error:" + ex.ToString());
 			}
 		}
 
@@ -166,7 +166,7 @@ namespace WCClient.Code.JSObjects
 				}
 			}
 			catch (Exception ex) {
-				Loger.Error("DelQuitRoomJSMethod error:" + ex.ToString());
+				LogHelper.Error("DelQuitRoomJSMethod error:" + ex.ToString());
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Loger.Error("AboutInfo error:" + ex.ToString());
+                LogHelper.Error("AboutInfo error:" + ex.ToString());
             }
         }
 

@@ -55,7 +55,7 @@ namespace WCClient.Code.JSObjects
                 // The exception is shown to the user and logged. Nothing is returned to the page,
                 // so the script side gets no error signal.
                 ex.ShowError("AuthorizeServiceNotifyWithDialog执行错误：" + ex.ToString());
-                Log.Error("requestSubscribeMessage执行错误：", "错误位置", ex.ToString(), "");
+                LogHelper.Error("requestSubscribeMessage执行错误：", "错误位置", ex.ToString(), "");
             }
         }
 
@@ -83,7 +83,7 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 ex.ShowError("AuthorizeServiceNotify执行错误：" + ex.ToString());
-                Log.Error("AuthorizeServiceNotify执行错误：", "错误位置", ex.ToString(), "");
+                LogHelper.Error("AuthorizeServiceNotify执行错误：", "错误位置", ex.ToString(), "");
             }
         }
 

@@ -57,7 +57,7 @@ namespace WCClient.Code.JSObjects
                         // Posts the local plugin digest list and the client version, and hands the
                         // reply to the page callback.
                         NetworkHelper.HttpPost(
-                                Config.UpdateUrl + "checkplugin.aspx",
+                                Config.UpdateURL + "checkplugin.aspx",
                                 "pluginmd5=" + FileHelper.LoocalPlugingList(clientplugpath + @"") + "&v=" + Config.ClientVersion,
                                 "",
                                 delegate(String info)

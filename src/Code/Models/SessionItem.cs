@@ -15,6 +15,7 @@ namespace WCClient.Code.Models
         public string status { get; set; }
         public long operatorid { get; set; }
         public long currentoperatorid { get; set; }
+        public long transferid { get; set; }
         public long istop { get; set; }
         public string appid { get; set; }
         public string appname { get; set; }
@@ -43,11 +44,11 @@ namespace WCClient.Code.Models
         public long user { get; set; }
 
         /// <summary>
-        /// 是否转接来的会话（有转接操作员）
+        /// 是否转接来的会话（有转接人）
         /// </summary>
         public bool IsTransfer()
         {
-            return this.currentoperatorid != 0 && this.currentoperatorid != this.operatorid;
+            return this.transferid != 0;
         }
     }
 }

@@ -10,5 +10,7 @@ namespace WCClient.Code.Models
         public long groupid { get; set; }
         public string oid { get; set; }
         public long gid { get; set; }
+        public int roleid { get; set; }
+        public int maxreception { get; set; }
     }
 }

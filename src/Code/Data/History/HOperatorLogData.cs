@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SQLite;
 using System.Threading;
 using WCClient.Code.Common;
@@ -83,6 +84,49 @@ namespace WCClient.Code.Data.History
                 rwlock.ExitWriteLock();
             }
             return isok;
+        }
+
+        /// <summary>
+        /// 按页取时间段内的坐席状态日志（page从1开始），total为符合条件的总条数
+        /// </summary>
+        public DataTable GetStateStatisticsDataTable(DateTime begin, DateTime end, int page, int pagesize, ref int total, string where)
+        {
+            DataTable dt = null;
+            if (string.IsNullOrEmpty(_ConnectionString))
+            {
+                LogHelper.Log("GetStateStatisticsDataTable 链接不能为null");
+                return dt;
+            }
+            rwlock.EnterReadLock();
+            try
+            {
+                using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
+                {
+                    conn.Open();
+                    using (SQLiteCommand command = new SQLiteCommand(conn))
+                    {
+                        SQLiteHelper sh = new SQLiteHelper(command);
+                        Dictionary<string, object> paramters = new Dictionary<string, object>();
+                        paramters.Add("@begin", begin);
+                        paramters.Add("@end", end);
+                        string condition = " where acttime>=@begin and acttime<=@end" + (string.IsNullOrEmpty(where) ? "" : " and " + where);
+                        total = CheckData.Check_Int(sh.ExecuteScalar("select count(*) from operatorlog" + condition, paramters));
+                        paramters.Add("@limit", pagesize);
+                        paramters.Add("@offset", (page - 1) * pagesize);
+                        dt = sh.Select("select * from operatorlog" + condition + " order by acttime limit @limit offset @offset", paramters);
+                    }
+                    conn.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetStateStatisticsDataTable 出现异常 " + ex.ToString());
+            }
+            finally
+            {
+                rwlock.ExitReadLock();
+            }
+            return dt;
         }
     }
 }

@@ -48,7 +48,7 @@ namespace WCClient.Code.WeiXin.Models
                         msgText = msgText.Replace("\u2005", " ");
                     }
 
-                    if (Config.GroupReplyEnabled != 1 || Config.GroupReplyList == null || Config.GroupReplyList.Count == 0)
+                    if (Config.GroupReplyEnable != 1 || Config.GroupReplyList == null || Config.GroupReplyList.Count == 0)
                     {
                         return;
                     }

@@ -1,0 +1,96 @@
+using Chromium.Event;
+using Net.HtmlUI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Windows.Forms;
+using WCClient.Code;
+using WCClient.Code.Common;
+
+namespace WCClient.Forms
+{
+    /// <summary>
+    /// 云任务(群发任务)窗口
+    /// </summary>
+    public partial class frmCloudTask : WinFormium
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        public frmCloudTask()
+        {
+            InitializeComponent();
+            this.Icon = AppInfo.GetIcon();
+            this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
+            // Returning true cancels the drag, so nothing dragged onto the page is taken.
+            this.DragHandler.OnDragEnter += (s, args) => args.SetReturnValue(true);
+        }
+
+        private void frmCloudTask_Load(object sender, EventArgs e)
+        {
+            if (AppGlobal.DevToolsEnabled())
+                SystemMenuHelper.AddDevToolsMenu(this);
+        }
+
+        /// <summary>
+        /// 页面初始化
+        /// </summary>
+        private void Chromium_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        {
+            try
+            {
+                if (!e.Frame.IsMain)
+                    return;
+                JObject f = new JObject();
+                f.Add("title", AppInfo.AppTitle);
+                f.Add("accountid", Config.AccountID);
+                f.Add("operatorid", Config.OperatorID);
+                f.Add("name", Config.OperatorName);
+                f.Add("groupid", Config.GroupID);
+                f.Add("serverurl", Config.ServerURL);
+                f.Add("uploadurl", Config.UploadURL);
+                f.Add("faceurl", Config.FaceURL);
+                f.Add("avatarurl", Config.AvatarURL);
+                f.Add("avatar", Config.Avatar);
+                f.Add("mphost", Config.MPHost);
+                f.Add("permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
+                ExecuteJavascript("AppGlobal = JSON.parse(" + JsonConvert.ToString(JsonConvert.SerializeObject(f, Formatting.None)) + ");");
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("frmCloudTask.Chromium_LoadEnd:" + ex.ToString());
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && m.WParam.ToInt32() == SystemMenuHelper.IDM_DEVTOOLS)
+            {
+                this.Chromium.ShowDevTools();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(1008, 630);
+            this.MinimumSize = new System.Drawing.Size(1024, 622);
+            this.Name = "frmCloudTask";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.Text = "frmCloudTask";
+            this.Load += new System.EventHandler(this.frmCloudTask_Load);
+            this.ResumeLayout(false);
+        }
+    }
+}

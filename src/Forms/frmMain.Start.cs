@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.JSObjects;
+using WCClient.Properties;
+
+namespace WCClient.Forms
+{
+    /// <summary>
+    /// 主窗体的启动：构造、登录、注册页面对象、加载主页面，以及启动和退出用到的字段
+    /// </summary>
+    public partial class frmMain : Formium
+    {
+        /// <summary>
+        /// 系统关闭中(登录取消或退出时为 true)，Program.Main 据此不再运行主窗体
+        /// </summary>
+        public bool SysShutDown;
+
+        /// <summary>
+        /// 会话、消息、轨迹的定时同步
+        /// </summary>
+        private SynchData synchData;
+
+        /// <summary>
+        /// 最小化前的窗口状态，还原主窗口时用
+        /// </summary>
+        private FormWindowState lastWindowState = FormWindowState.Maximized;
+
+        /// <summary>
+        /// 退出询问框(已打开时只激活)
+        /// </summary>
+        private frmConfirmBox confirmBox;
+
+        public frmMain()
+        {
+            InitializeComponent();
+
+            this.Chromium.LifeSpanHandler.OnBeforePopup += CfxBrowser1_BeforePopup;
+
+            this.RequestHandler.OnBeforeResourceLoad += CfxBrowser1_BeforeResourceLoad;
+
+            // 加载页面完成
+            this.LoadHandler.OnLoadEnd += CfxBrowser1_LoadEnd;
+
+            // 登录取消时不再打开主窗体
+            if (!CheckLogin())
+            {
+                SysShutDown = true;
+                return;
+            }
+
+            // JSObject设置成全局对象
+            this.GlobalObject.Add("jsMainTopObject", new JsMainTopObject(this));
+
+            LoadMainPage();
+        }
+
+        /// <summary>
+        /// 退出登录：关闭客户端后通知服务器，结果由 Logout(string) 处理并退出程序
+        /// </summary>
+        public void Logout()
+        {
+            ShutDown();
+            new Action(QuitAccount).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 退出程序
+        /// </summary>
+        public void Exit()
+        {
+            try
+            {
+                Application.Exit();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("退出异常：" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 账号退出：通知服务器本账号退出
+        /// </summary>
+        private void QuitAccount()
+        {
+            try
+            {
+                Dictionary<string, string> td = new Dictionary<string, string>();
+                string url = Config.ServerURL + "Quit/" + Config.AccountID.ToString() + "/" + DateTime.Now.Ticks.ToString();
+                string ret = RequestCommon.HttpGetData(url, "账号退出", td);
+
+                if (!IsHandleCreated || IsDisposed)
+                {
+                    return;
+                }
+                Logout(ret);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("账号退出异常：" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 释放托盘图标，窗体关闭时不再拦截
+        /// </summary>
+        private void MyDisplose()
+        {
+            try
+            {
+                timer1.Stop();
+                timer2.Stop();
+                notifyIcon.Visible = false;
+                notifyIcon.Dispose();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("释放资源异常：" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 托盘图标的闪烁状态(0/null 不闪烁，1、2 交替)
+        /// </summary>
+        private static void SetNotifyIconTag(NotifyIcon icon, object tag)
+        {
+            icon.Tag = tag;
+        }
+
+        /// <summary>
+        /// 托盘闪烁时与状态图标交替显示的图标(离线的灰色图标)
+        /// </summary>
+        private Icon GetFlashIcon()
+        {
+            return Resources.IconOffline;
+        }
+
+        /// <summary>
+        /// 托盘闪烁时还原的当前状态图标
+        /// </summary>
+        private Icon GetRuntimeContext()
+        {
+            switch ((EnumOperatorStatus)Config.LoginStatus)
+            {
+                case EnumOperatorStatus.busy:
+                    return Resources.IconBusy;
+                case EnumOperatorStatus.leave:
+                    return Resources.IconLeave;
+                case EnumOperatorStatus.offline:
+                    return Resources.IconOffline;
+                case EnumOperatorStatus.hide:
+                    return Resources.IconHide;
+                default:
+                    return Resources.IconOnline;
+            }
+        }
+
+        /// <summary>
+        /// 窗体图标
+        /// </summary>
+        private void InitControls()
+        {
+            this.Icon = AppInfo.GetIcon();
+        }
+
+        /// <summary>
+        /// 托盘菜单的状态项文字
+        /// </summary>
+        private void InitNotifyMenu()
+        {
+            this.mOnline.Text = Resources.MenuOnline;
+            this.mLeave.Text = Resources.MenuLeave;
+            this.mBusy.Text = Resources.MenuBusy;
+            this.mHide.Text = Resources.MenuHide;
+        }
+
+        /// <summary>
+        /// 重新读取当前客服的个人设置
+        /// </summary>
+        private void LoadUserSetting()
+        {
+            Config.UserSetting = Config.SettingManage.GetSettingItem();
+        }
+
+        /// <summary>
+        /// 检查更新：服务器版本(登录时取得)高于本地版本时在托盘提示更新地址
+        /// </summary>
+        private void CheckUpdate()
+        {
+            try
+            {
+                if (Config.ServerVersion > AppInfo.Version && !string.IsNullOrEmpty(Config.UpdateURL))
+                {
+                    if (!IsHandleCreated || IsDisposed)
+                    {
+                        return;
+                    }
+                    this.BeginInvoke(new Action(() =>
+                    {
+                        notifyIcon.ShowBalloonTip(3000, Resources.AppName, Config.UpdateURL, ToolTipIcon.Info);
+                    }));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("检查更新异常：" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 同步完成：刷新托盘状态
+        /// </summary>
+        private void OnSynchDataCompleted()
+        {
+            if (!IsHandleCreated || IsDisposed)
+            {
+                return;
+            }
+            this.BeginInvoke(new Action(RefreshOperatorStatus));
+        }
+
+        /// <summary>
+        /// 同步到新消息：窗口不在前台时托盘闪烁(SyncSessionData 按 Tag 闪烁)
+        /// </summary>
+        private void OnSynchChatCompleted()
+        {
+            if (!IsHandleCreated || IsDisposed)
+            {
+                return;
+            }
+            this.BeginInvoke(new Action(() =>
+            {
+                if (!IsBrowsing)
+                {
+                    SetNotifyIconTag(notifyIcon, 1);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// 关闭高亮显示：停止托盘闪烁
+        /// </summary>
+        private void HideHighLight()
+        {
+            SetNotifyIconTag(notifyIcon, null);
+        }
+
+        /// <summary>
+        /// 以脚本调用页面函数，参数为 JSON 文本
+        /// </summary>
+        private void AsynCallJavascript(string function, string json)
+        {
+            if (!IsHandleCreated || IsDisposed)
+            {
+                return;
+            }
+            this.BeginInvoke(new Action(() =>
+            {
+                this.ExecuteJavascript(function + "(" + json + ")");
+            }));
+        }
+
+        /// <summary>
+        /// 把 JSON 文本包成 {"data":...} 对象文本
+        /// </summary>
+        private static string WrapJsonObject(string json)
+        {
+            return "{\"data\":" + json + "}";
+        }
+
+        /// <summary>
+        /// 把会话记录转给页面
+        /// </summary>
+        private void ForwardHistoryToWeb(string json)
+        {
+            this.ExecuteJavascript("ForwardHistoryToWeb(" + json + ")");
+        }
+
+        /// <summary>
+        /// 释放页面资源：清除 CfxBrowser1_BeforeResourceLoad 缓存的图片、文件资源
+        /// </summary>
+        private void ReleaseResources()
+        {
+            this.Chromium.WebResources.Clear();
+        }
+
+        /// <summary>
+        /// 访客拉黑的参数：访客、过期类型和主窗体
+        /// </summary>
+        private sealed class StartupFlags
+        {
+            internal string visitorid;
+
+            internal int expirekind;
+
+            internal frmMain Owner;
+        }
+
+        private sealed partial class BlockStatusPoller
+        {
+            internal StartupFlags Flags;
+        }
+
+        private sealed partial class RemoveVisitorBlackSession
+        {
+            internal StartupFlags Flags;
+        }
+    }
+}

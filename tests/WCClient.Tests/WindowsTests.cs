@@ -1,0 +1,116 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The windows the main window opens (issue 14), driven through their own classes.
+    /// </summary>
+    [Collection("UI")]
+    public class WindowsTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "wcc-windows-" + Guid.NewGuid().ToString("N"));
+
+        public WindowsTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static T FindControl<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T found)
+                    return found;
+                T inner = FindControl<T>(c);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control inner in AllControls(c))
+                    yield return inner;
+            }
+        }
+
+        [Fact]
+        public void PictureIsOpenedRotatedLeftAndSaved()
+        {
+            string file = Path.Combine(dir, "wide.png");
+            using (var bmp = new Bitmap(40, 20))
+                bmp.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            string saved = Path.Combine(dir, "saved.jpg");
+
+            var viewer = new frmPictureViewer();
+            try
+            {
+                viewer.ShowLocalPicture(file);
+                Application.DoEvents();
+                PictureBox box = FindControl<PictureBox>(viewer);
+                Assert.Equal(new Size(40, 20), box.Image.Size);
+
+                // The context menu of the picture: save, rotate left, separator, rotate right.
+                ToolStripItem[] items = box.ContextMenuStrip.Items.Cast<ToolStripItem>().ToArray();
+                items[1].PerformClick();
+                Assert.Equal(new Size(20, 40), box.Image.Size);
+
+                // The save dialog is modal: the file name is typed into it once it is open.
+                // If it is still open 5 s later it is closed, so the test fails instead of hanging.
+                int ticks = 0;
+                bool typed = false;
+                var timer = new Timer { Interval = 500 };
+                timer.Tick += (s, e) =>
+                {
+                    ticks++;
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != viewer && f.Visible);
+                    if (!typed && dialog != null)
+                    {
+                        typed = true;
+                        ComboBox name = AllControls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
+                        name.Text = saved;
+                        AllControls(dialog).OfType<Button>().First(b => b.Text.IndexOf("Save", StringComparison.OrdinalIgnoreCase) >= 0).PerformClick();
+                    }
+                    else if (ticks > 10)
+                    {
+                        timer.Stop();
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != viewer).ToList())
+                            f.Close();
+                    }
+                };
+                timer.Start();
+                items[0].PerformClick();
+                timer.Dispose();
+
+                Assert.True(File.Exists(saved));
+                using (var img = Image.FromFile(saved))
+                    Assert.Equal(new Size(20, 40), img.Size);
+            }
+            finally
+            {
+                viewer.Dispose();
+            }
+        }
+    }
+}

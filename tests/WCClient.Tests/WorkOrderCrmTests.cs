@@ -1,0 +1,206 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using WCClient.Code;
+using WCClient.Code.Data;
+using WCClient.Code.Models;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    // 工单、留言、CRM、SCRM 窗口：经页面对象调用，服务器替身在本进程内
+    public partial class WorkOrderCrmTests : IDisposable
+    {
+        private readonly string dir;
+        private readonly ServerStandIn.StandInServer server = new ServerStandIn.StandInServer();
+        private readonly string oldServer = Config.ServerURL;
+
+        public WorkOrderCrmTests()
+        {
+            dir = Path.Combine(Path.GetTempPath(), "wcclient-h11-" + Guid.NewGuid().ToString("N")) + "/";
+            Directory.CreateDirectory(dir);
+            Config.CacheDir = dir;
+            Config.AccountID = 100001;
+            Config.OperatorID = 1;
+            Config.UserSetting = new SettingItem();
+            // 与登录一样，把客户端指向服务器
+            Config.ServerURL = "http://127.0.0.1:" + server.Start(0) + "/";
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            Config.ServerURL = oldServer;
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(dir, true); } catch { }
+        }
+
+        private static string WaitForScript(Form form, string start, string part = "")
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                string s = JSRegistry.Scripts(form).LastOrDefault(x => x.StartsWith(start) && x.Contains(part));
+                if (s != null) return s;
+                System.Threading.Thread.Sleep(20);
+            }
+            return null;
+        }
+
+        private static frmSCRM OpenSCRM()
+        {
+            frmSCRM frm = new frmSCRM();
+            frm.Show();
+            Application.DoEvents();
+            return frm;
+        }
+
+        // SCRM 窗口打开后页面收到初始化数据，线索提交到服务器后页面收到回调
+        [Fact]
+        public void ScrmClueIsSavedToTheServer()
+        {
+            using (frmSCRM frm = OpenSCRM())
+            {
+                Assert.NotNull(WaitForScript(frm, "onClientLoaded("));
+                JSRegistry.Call(frm, "jsSCrmObject.u_SCRMDataObjectSubmitFromJS", "{\"name\":\"clue1\",\"phone\":\"13800000000\"}");
+                Assert.NotNull(WaitForScript(frm, "CallBackDataSubmitFromJS("));
+                Assert.Contains(server.Rows("root"), r => (string)r["name"] == "clue1" && (string)r["phone"] == "13800000000");
+            }
+        }
+
+        // 线索列表：回调带回页码与每页条数；缺少页码时仍回调（数据为空）
+        [Theory]
+        [InlineData("{\"pageindex\":\"2\",\"pagesize\":\"10\"}", "{\"page\":\"2\",\"pagesize\":\"10\"")]
+        [InlineData("{\"pagesize\":\"10\"}", "CallBackDataSubmitFromJS({}")]
+        public void ScrmClueListAnswersThePage(string filter, string expected)
+        {
+            using (frmSCRM frm = OpenSCRM())
+            {
+                JSRegistry.Call(frm, "jsSCrmObject.u_SCRMDataSubmitFromJS", filter);
+                string s = WaitForScript(frm, "CallBackDataSubmitFromJS(");
+                Assert.NotNull(s);
+                Assert.Contains(expected, s);
+            }
+        }
+
+        private static frmWorkOrder Open()
+        {
+            frmWorkOrder frm = new frmWorkOrder();
+            frm.Show();
+            Application.DoEvents();
+            return frm;
+        }
+
+        private static WorkOrderItem Order(long id, int state)
+        {
+            return new WorkOrderItem { id = id, state = state, title = "t" + id, content = "c" + id, creator = 1, createtime = DateTime.Now };
+        }
+
+        // 打开工单窗口：三个页面对象都注册，页面加载后收到初始化数据
+        [Fact]
+        public void WorkOrderDeskOpensWithItsObjects()
+        {
+            using (frmWorkOrder frm = Open())
+            {
+                Assert.True(JSRegistry.Has(frm, "jsWorkOrderObject.LoadWorkOrders"));
+                Assert.True(JSRegistry.Has(frm, "jsWorkOrderLeftObject.getorderlist"));
+                Assert.True(JSRegistry.Has(frm, "jsWorkOrderDialogueObject.JSCreate"));
+                Assert.NotNull(WaitForScript(frm, "win.MpMessage.readworkorderdata("));
+            }
+        }
+
+        // 服务器上新建的工单：取数量时先同步到本地库，再在列表里出现
+        [Fact]
+        public void ServerWorkOrderSyncedCountedAndListed()
+        {
+            using (System.Net.WebClient web = new System.Net.WebClient())
+            {
+                web.UploadValues(Config.ServerURL + "_test/add", new System.Collections.Specialized.NameValueCollection
+                {
+                    { "family", "workorder" }, { "id", "41" }, { "state", "1" }, { "title", "from server" }, { "creator", "1" }
+                });
+            }
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderObject.LoadWorkOrdersCount");
+                Assert.NotNull(WaitForScript(frm, "OnLoadWorkOrdersCount("));
+                JSRegistry.Call(frm, "jsWorkOrderLeftObject.searchid", "41");
+                Assert.Contains("\"id\":41", WaitForScript(frm, "loadorderlist(", "from server"));
+            }
+        }
+
+        // 本地工单按页列出；按工单号查找只列出那一单
+        [Fact]
+        public void WorkOrdersListedAndSearchedById()
+        {
+            WorkOrderData data = new WorkOrderData();
+            Assert.True(data.AddWorkOrderItem(Order(11, 1)));
+            Assert.True(data.AddWorkOrderItem(Order(12, 2)));
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderLeftObject.init");
+                string all = WaitForScript(frm, "loadorderlist(");
+                Assert.Contains("\"id\":11", all);
+                Assert.Contains("\"id\":12", all);
+
+                JSRegistry.Call(frm, "jsWorkOrderLeftObject.searchid", "12");
+                string one = WaitForScript(frm, "loadorderlist(", "\"count\":1");
+                Assert.Contains("\"id\":12", one);
+                Assert.DoesNotContain("\"id\":11", one);
+                Assert.NotNull(frm.GetWorkOrderFromCache(12));
+            }
+        }
+
+        // frmMain.ShowWorkOrder 对已开窗口调用 ReLoadList：取出那一单交给页面
+        [Fact]
+        public void ReLoadListSendsTheOneOrder()
+        {
+            new WorkOrderData().AddWorkOrderItem(Order(21, 1));
+            using (frmWorkOrder frm = Open())
+            {
+                frm.ReLoadList(21);
+                string s = WaitForScript(frm, "win.MpMessage.loadoneworkorder(");
+                Assert.Contains("\"id\":21", s);
+            }
+        }
+
+        // 回复工单：内容提交到服务器
+        [Fact]
+        public void CommentIsPostedToTheServer()
+        {
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderDialogueObject.JSCreate", "{\"content\":\"hello\",\"orderid\":\"31\",\"replytype\":1}");
+                DateTime end = DateTime.Now.AddSeconds(10);
+                while (DateTime.Now < end && !server.Rows("root").Any(r => (string)r["content"] == "hello"))
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Contains(server.Rows("root"), r => (string)r["orderid"] == "31" && (string)r["content"] == "hello");
+            }
+        }
+
+        // 页面参数不对时什么都不做：没有参数、工单号不是数字或为 0
+        [Theory]
+        [InlineData("jsWorkOrderLeftObject.searchid", "abc")]
+        [InlineData("jsWorkOrderLeftObject.searchid", "0")]
+        [InlineData("jsWorkOrderDialogueObject.ShowWorkOrderDownloadForm", "-5")]
+        public void BadArgumentsAreIgnored(string path, string arg)
+        {
+            using (frmWorkOrder frm = Open())
+            {
+                int before = JSRegistry.Scripts(frm).Count;
+                JSRegistry.Call(frm, path, arg);
+                System.Threading.Thread.Sleep(200);
+                Application.DoEvents();
+                Assert.Equal(before, JSRegistry.Scripts(frm).Count);
+            }
+        }
+    }
+}
