@@ -15,6 +15,11 @@ namespace WCClient.Code
     /// </summary>
     public class OperatorCacheManager
     {
+        /// <summary>
+        /// 角色的缓存键前缀(KEY_ROLE + 角色ID)
+        /// </summary>
+        public const string KEY_ROLE = "role_";
+
         private static readonly ReaderWriterLockSlim LockCache = new ReaderWriterLockSlim();
         static DSOperatorCache dataCache;
         /// <summary>

@@ -19,6 +19,12 @@ namespace WCClient.Code
     public class SettingCacheManager
     {
         /// <summary>
+        /// 码表按类别查询的条件前缀(KEY_SETTING/KEY_FaceSetting + 类别值)
+        /// </summary>
+        public const string KEY_SETTING = "kind=";
+        public const string KEY_FaceSetting = "kind=";
+
+        /// <summary>
         /// Null means the cache has not been built yet. Only GetCacheList and AddCacheModel build
         /// it; every other reader treats null as empty.
         /// </summary>

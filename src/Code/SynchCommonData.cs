@@ -140,6 +140,39 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 下载客户数据(客户与客户标签，自本地的最大时间戳起).
+        /// </summary>
+        /// <param name="maxcount">下载条数</param>
+        /// <returns>下载数据</returns>
+        public static CRMContent DownLoadCrmData(int maxcount)
+        {
+            CRMContent ServerData = null;
+            CRMData crmData = new CRMData();
+            Dictionary<string, string> Data = new Dictionary<string, string>();
+            Data.Add("ticks", crmData.GetMaxTicks().ToString());
+            Data.Add("tagticks", crmData.GetTagMaxTicks().ToString());
+            Data.Add("maxcount", maxcount.ToString());
+
+            string URL = Config.ServerURL + "/CRMService.svc/CRMSynch?a=" + Config.AccountID.ToString() + "&t=" + DateTime.Now.Ticks.ToString();
+            string ServerValue = RequestCommon.HttpGetData(URL, "POST", Data);
+
+            if (string.Compare("", ServerValue) != 0)
+            {
+                JObject jo = JsonConvert.DeserializeObject(ServerValue) as JObject;
+                if (CheckData.Check_Bool(jo["exception"]))
+                {
+                    LogHelper.Log("有异常" + CheckData.Check_String(jo["message"]));
+                }
+                else
+                {
+                    ServerData = JsonConvert.DeserializeObject<CRMContent>(((Object)jo["returnvalue"]).ToString());
+                }
+            }
+
+            return ServerData;
+        }
+
+        /// <summary>
         /// 同步字典.
         /// </summary>
         private static void SynchDictionary_()

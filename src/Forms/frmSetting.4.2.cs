@@ -190,7 +190,7 @@ namespace WCClient.Forms
 			};
 			if (data != null)
 			{
-				httpItem.PostData = data.ToString(Formatting.None);
+				httpItem.Postdata = data.ToString(Formatting.None);
 			}
 			return advHttpHelper.GetHtml(httpItem);
 		}

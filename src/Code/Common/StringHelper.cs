@@ -38,6 +38,23 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
+        /// 放入查询条件的文本：单引号转义；like为true时，LIKE的通配符([ ] * %)按原字符匹配
+        /// </summary>
+        public static string SqlSafeString(string str, bool like)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return string.Empty;
+            }
+            str = str.Replace("'", "''");
+            if (like)
+            {
+                str = Regex.Replace(str, @"[\[\]\*%]", "[$0]");
+            }
+            return str;
+        }
+
+        /// <summary>
         /// 把 value 合并到以 separator 分隔的列表 source 中，已存在则不重复添加
         /// </summary>
         public static string MergeString(string source, string value, string separator)

@@ -30,7 +30,7 @@ namespace WCClient.Tests
     {
         private static int account = 5000;
         private readonly string dir;
-        private StandInServer server;
+        private readonly StandInServer server;
 
         public HistoryTests()
         {
@@ -44,6 +44,9 @@ namespace WCClient.Tests
             Config.Permission = (long)EnumOperatorPermission.k4;
             // As login leaves it: the page's start data reads the operator's settings.
             Config.UserSetting = new SettingItem();
+            // The client talks to the server stand-in, as after login.
+            server = new StandInServer();
+            Config.ServerURL = "http://127.0.0.1:" + server.Start(0) + "/";
         }
 
         public void Dispose()
@@ -56,9 +59,13 @@ namespace WCClient.Tests
                 }
             }
             Application.DoEvents();
-            if (server != null)
+            server.Stop();
+            try
             {
-                server.Stop();
+                Directory.Delete(dir, true);
+            }
+            catch (IOException)
+            {
             }
         }
 
@@ -174,9 +181,6 @@ namespace WCClient.Tests
         [Fact]
         public void SearchDownloadsHistoryIntoLocalDatabase()
         {
-            server = new StandInServer();
-            int port = server.Start(0);
-            Config.ServerURL = "http://127.0.0.1:" + port + "/";
             DateTime day = DateTime.Today;
             using (WebClient client = new WebClient())
             {
@@ -302,13 +306,12 @@ namespace WCClient.Tests
         [Fact]
         public void ReportOverRangeIsExportedToXlsx()
         {
-            server = new StandInServer();
-            Config.ServerURL = "http://127.0.0.1:" + server.Start(0) + "/";
             DateTime day = DateTime.Today;
             Assert.True(new HOperatorLogData().SaveOperatorLogData(new List<HOperatorStatusItem>
             {
                 new HOperatorStatusItem { operatorname = "admin", acttime = day.AddHours(9), status = 1 },
                 new HOperatorStatusItem { operatorname = "admin", acttime = day.AddHours(12), status = 2 },
+                new HOperatorStatusItem { operatorname = "admin", acttime = day.AddDays(-3), status = 1 },
             }));
             frmReport form = FormHelper.OpenForm<frmReport>();
             Application.DoEvents();
@@ -319,9 +322,10 @@ namespace WCClient.Tests
             JSRegistry.Call(form, "fun_executeReport", new JObject { ["filename"] = "report", ["pagesize"] = 20, ["total"] = 2 }.ToString());
             Assert.True(WaitFor(() => ScriptCount(form, "exportSuccess(") == 1));
             ISheet sheet = ReadSheet(file);
+            // A header and the two entries of the range; the older entry is left out.
             Assert.Equal(6, sheet.GetRow(0).Cells.Count);
-            Assert.NotNull(sheet.GetRow(1));
-            Assert.Contains(sheet.GetRow(1).Cells, c => c.StringCellValue == "admin");
+            Assert.NotNull(sheet.GetRow(2));
+            Assert.Null(sheet.GetRow(3));
         }
 
         // Error path: a range without rows writes no file and the page is told the export failed.
