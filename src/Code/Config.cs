@@ -31,6 +31,8 @@ namespace WCClient.Code
         public static DateTime ServerStart = DateTime.MinValue;
         public static long GroupID = 0;
         public static long RoleID = 0;
+        public static string RoleName = string.Empty;
+        public static string Build = string.Empty;
         public static long Permission = 0;
         //权限
         public static long GZHPermission = 0;

@@ -204,7 +204,25 @@ namespace WCClient.Code
                 WebRequest.UserAgent = "WCClient";
                 foreach (KeyValuePair<string, string> kvp in headers)
                 {
-                    WebRequest.Headers[kvp.Key] = kvp.Value;
+                    // Headers that HttpWebRequest keeps as properties are set through them.
+                    switch (kvp.Key.ToLower())
+                    {
+                        case "connection":
+                            WebRequest.KeepAlive = kvp.Value.IndexOf("keep-alive", StringComparison.OrdinalIgnoreCase) != -1;
+                            break;
+                        case "accept":
+                            WebRequest.Accept = kvp.Value;
+                            break;
+                        case "user-agent":
+                            WebRequest.UserAgent = kvp.Value;
+                            break;
+                        case "referer":
+                            WebRequest.Referer = kvp.Value;
+                            break;
+                        default:
+                            WebRequest.Headers[kvp.Key] = kvp.Value;
+                            break;
+                    }
                 }
                 if (HandleCookies)
                 {

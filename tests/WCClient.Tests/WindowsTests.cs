@@ -3,6 +3,10 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
 using WCClient.Forms;
 using Xunit;
 
@@ -110,6 +114,36 @@ namespace WCClient.Tests
             finally
             {
                 viewer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void MarketingPageEventListsTasksFromTheServer()
+        {
+            var server = new StandInServer();
+            int port = server.Start(0);
+            string oldUrl = Config.ServerURL;
+            Config.ServerURL = "http://127.0.0.1:" + port + "/";
+            var frm = new frmMarketing();
+            try
+            {
+                using (var web = new System.Net.WebClient())
+                    web.UploadValues(Config.ServerURL + "_test/add", new System.Collections.Specialized.NameValueCollection { { "family", "task" }, { "name", "t1" } });
+                frm.Show();
+                Application.DoEvents();
+
+                // The page's event to C#: a server command, its data and no file.
+                string reply = JSRegistry.Call(frm, "CSharpEvent", "get_tasks", "{}", "").StringValue;
+
+                JObject result = JObject.Parse(reply);
+                Assert.True((bool)result["success"]);
+                Assert.Contains(result["rows"], r => (string)r["name"] == "t1");
+            }
+            finally
+            {
+                frm.Close();
+                Config.ServerURL = oldUrl;
+                server.Stop();
             }
         }
     }

@@ -156,6 +156,22 @@ namespace WCClient.Tests
             }
         }
 
+        // 按状态搜索：只列出该状态的工单
+        [Fact]
+        public void WorkOrdersSearchedByState()
+        {
+            WorkOrderData data = new WorkOrderData();
+            data.AddWorkOrderItem(Order(61, 1));
+            data.AddWorkOrderItem(Order(62, 2));
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderLeftObject.searchorder", "{\"state\":2}");
+                string s = WaitForScript(frm, "loadorderlist(", "\"id\":62");
+                Assert.NotNull(s);
+                Assert.DoesNotContain("\"id\":61", s);
+            }
+        }
+
         // frmMain.ShowWorkOrder 对已开窗口调用 ReLoadList：取出那一单交给页面
         [Fact]
         public void ReLoadListSendsTheOneOrder()
@@ -191,6 +207,8 @@ namespace WCClient.Tests
         [InlineData("jsWorkOrderLeftObject.searchid", "abc")]
         [InlineData("jsWorkOrderLeftObject.searchid", "0")]
         [InlineData("jsWorkOrderDialogueObject.ShowWorkOrderDownloadForm", "-5")]
+        [InlineData("jsWorkOrderObject.LoadWorkOrders", "{\"action\":\"nosuch\"}")]
+        [InlineData("jsWorkOrderLeftObject.getorderlist", "null")]
         public void BadArgumentsAreIgnored(string path, string arg)
         {
             using (frmWorkOrder frm = Open())

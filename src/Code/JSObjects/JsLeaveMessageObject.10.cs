@@ -21,11 +21,11 @@ namespace WCClient.Code.JSObjects
         private frmLeaveMessage wf = null;
 
         /// <summary>
-        /// 列表条件：状态、时间段、工作室
+        /// 列表条件：状态、时间段（页面没给时不限）、工作室
         /// </summary>
         private int status = 0;
-        private DateTime begintime = DateTime.Today.AddDays(-30);
-        private DateTime endtime = DateTime.Today;
+        private DateTime begintime = DateTime.MinValue;
+        private DateTime endtime = DateTime.MaxValue;
         private long studioid = 0;
 
         /// <summary>

@@ -14,5 +14,7 @@ namespace WCClient.Code.Models
         public string plist { get; set; }
         public string gzhplist { get; set; }
         public string xcxplist { get; set; }
+        public string Setting { get; set; }
+        public string GroupRange { get; set; }
     }
 }
