@@ -213,6 +213,7 @@ namespace WCClient.Tests
         {
             using (frmWorkOrder frm = Open())
             {
+                Assert.NotNull(WaitForScript(frm, "win.MpMessage.readworkorderdata("));
                 int before = JSRegistry.Scripts(frm).Count;
                 JSRegistry.Call(frm, path, arg);
                 System.Threading.Thread.Sleep(200);
