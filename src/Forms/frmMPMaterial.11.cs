@@ -21,7 +21,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                DevToolsHook.Attach(this);
+                HotKeyHelper.Register(this);
             }
         }
 
@@ -29,10 +29,10 @@ namespace WCClient.Forms
         {
             // Default message handling runs first; the developer-tools key check only adds to it.
             base.WndProc(ref m);
-            //Hook keyUp Event
-            if (m.Msg == DevToolsHook.KeyUpMessage)
+            //Hook keyDown Event
+            if (m.Msg == HotKeyHelper.WM_KEYDOWN)
             {
-                if ((int)m.WParam == DevToolsHook.DevToolsKey)
+                if ((int)m.WParam == HotKeyHelper.VK_DEVTOOLS)
                 {
                     ((BrowserCore)Chromium).ShowDevTools();
                 }
@@ -121,7 +121,7 @@ namespace WCClient.Forms
             // postdata is null when obj is null; otherwise it is the compact JSON, URL-encoded.
             requestParams.Add("postdata", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             // The tick count makes every request URL different.
-            var url = $"{Config.MPHost}/accountapi/GetApiResult.ashx?accountid={Config.AccountID}&rnd={DateTime.Now.Ticks}&accesstoken={request_token.token}";
+            var url = $"http://{Config.MPHost}/accountapi/GetApiResult.ashx?accountid={Config.AccountID}&rnd={DateTime.Now.Ticks}&accesstoken={request_token.token}";
 
             return RequestCommon.HttpGetData(url, act, requestParams, file);
         }

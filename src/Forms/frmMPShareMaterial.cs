@@ -128,7 +128,7 @@ namespace WCClient.Forms
             // The tick count makes the query string differ between calls.
             url = string.Concat(new string[]
             {
-                    "",
+                    "http://",
                     WCClient.Code.Config.MPHost,
                     "/cgi-bin/filetransfer?account_id=",
                     WCClient.Code.Config.AccountID.ToString(),

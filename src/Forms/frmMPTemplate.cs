@@ -27,7 +27,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                DevToolsMenu.Add(this);
+                SystemMenuHelper.AddDevToolsMenu(this);
             }
         }
 
@@ -37,7 +37,7 @@ namespace WCClient.Forms
             // tools.
             base.WndProc(ref m);
 
-            if (m.Msg == DevToolsMenu.WM_SYSCOMMAND && (int)m.WParam == DevToolsMenu.IDM_DEVTOOLS)
+            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.IDM_DEVTOOLS)
             {
                 this.Chromium.ShowDevTools();
             }
@@ -96,7 +96,7 @@ namespace WCClient.Forms
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("param", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));//请求参数
 
-            string url = string.Concat(Config.MPHost,
+            string url = string.Concat("http://", Config.MPHost,
                 "?accountId=", Config.AccountID.ToString(),
                 "&used_t=", DateTime.Now.Ticks.ToString(),
                 "&access_token=", token.token);

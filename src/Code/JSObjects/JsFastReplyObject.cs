@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
 
@@ -58,7 +59,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Class1.NEq0IK(string.Concat("JsGetFastReply Error:", ex.ToString()));
+                LogHelper.Log(string.Concat("JsGetFastReply Error:", ex.ToString()));
             }
         }
 
@@ -92,7 +93,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Class1.NEq0IK(string.Concat("JsSortFastReply Error:", ex.ToString()));
+                LogHelper.Log(string.Concat("JsSortFastReply Error:", ex.ToString()));
             }
         }
 
@@ -107,7 +108,7 @@ namespace WCClient.Code.JSObjects
                     int num = this._config.ReplyTypeList.Count - 1;
                     while (num >= 0)
                     {
-                        if (this._config.ReplyTypeList[num].Id == id)
+                        if (this._config.ReplyTypeList[num].id == id)
                         {
                             this._config.ReplyTypeList.RemoveAt(num);
                         }
@@ -142,9 +143,9 @@ namespace WCClient.Code.JSObjects
                     while (i < this._config.ReplyTypeList.Count)
                     {
                         // Every category with this id gets the new name.
-                        if (this._config.ReplyTypeList[i].Id == id)
+                        if (this._config.ReplyTypeList[i].id == id)
                         {
-                            this._config.ReplyTypeList[i].Name = name;
+                            this._config.ReplyTypeList[i].name = name;
                         }
                         i++;
                     }
@@ -174,10 +175,10 @@ namespace WCClient.Code.JSObjects
                     int i = 0;
                     while (i < this._config.ReplyItemList.Count)
                     {
-                        if (this._config.ReplyItemList[i].Id == id)
+                        if (this._config.ReplyItemList[i].id == id)
                         {
-                            this._config.ReplyItemList[i].TxtMsg = value;
-                            this._config.ReplyItemList[i].SendKeys = value2;
+                            this._config.ReplyItemList[i].content = value;
+                            this._config.ReplyItemList[i].shortcut = value2;
                             // Only the first reply with this id is changed. Any later duplicates
                             // keep their old text and keys.
                             return;
@@ -197,7 +198,7 @@ namespace WCClient.Code.JSObjects
                     int num = this._config.ReplyItemList.Count - 1;
                     while (num >= 0)
                     {
-                        if (this._config.ReplyItemList[num].Id == id)
+                        if (this._config.ReplyItemList[num].id == id)
                         {
                             this._config.ReplyItemList.RemoveAt(num);
                         }
@@ -208,7 +209,7 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
-        /// When true, only entries whose Type is 0 are removed. When false, only entries whose Type
+        /// When true, only entries whose ownerid is 0 are removed. When false, only entries whose ownerid
         /// is above 0 are removed. Negative types survive both modes.
         /// </summary>
         private void RemoveByType(bool isDelEmptyValue = false)
@@ -222,12 +223,12 @@ namespace WCClient.Code.JSObjects
                     {
                         if (isDelEmptyValue)
                         {
-                            if (this._config.ReplyItemList[num].Type == 0L)
+                            if (this._config.ReplyItemList[num].ownerid == 0L)
                             {
                                 this._config.ReplyItemList.RemoveAt(num);
                             }
                         }
-                        else if (this._config.ReplyItemList[num].Type > 0L)
+                        else if (this._config.ReplyItemList[num].ownerid > 0L)
                         {
                             this._config.ReplyItemList.RemoveAt(num);
                         }
@@ -243,12 +244,12 @@ namespace WCClient.Code.JSObjects
                     {
                         if (isDelEmptyValue)
                         {
-                            if (this._config.ReplyTypeList[i].Type == 0L)
+                            if (this._config.ReplyTypeList[i].ownerid == 0L)
                             {
                                 this._config.ReplyTypeList.RemoveAt(i);
                             }
                         }
-                        else if (this._config.ReplyTypeList[i].Type > 0L)
+                        else if (this._config.ReplyTypeList[i].ownerid > 0L)
                         {
                             this._config.ReplyTypeList.RemoveAt(i);
                         }
