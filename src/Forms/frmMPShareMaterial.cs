@@ -27,6 +27,12 @@ namespace WCClient.Forms
 
         public string MediaContent { get; set; }
 
+        public frmMPShareMaterial()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += webReportBrowser_LoadEnd;
+        }
+
 
         private void frmMPShareMaterial_Load(object sender, EventArgs e)
         {

@@ -23,6 +23,14 @@ namespace WCClient.Forms
 
         public string AppData { get; set; }
 
+        public frmMPTemplate()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
+            // 页面选择模板消息并回传
+            this.GlobalObject.AddObject("jsMPTemplateObject", new Code.JSObjects.JsMPTemplateObject(this));
+        }
+
         private void frmMPTemplate_Load(object sender, EventArgs e)
         {
             if (AppGlobal.DevToolsEnabled())

@@ -124,7 +124,7 @@ namespace WCClient.Forms
 					thread.Start();
 				}
 				this.HotKeyScreenShot_Reg(false);
-				bool showGuide = string.Compare(Config.ClientType, "default") == 0 && Config.IsFirstLogin(Config.UserId);
+				bool showGuide = Settings.Default.ShowGuidePage;
 				if (showGuide)
 				{
 					this.ShowGuide();

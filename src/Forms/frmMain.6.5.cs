@@ -316,10 +316,10 @@ namespace WCClient.Forms
             result[GetLocalizedString(25596)] = null;
             // A cache hit is returned before the source-type check. Cached tags are therefore
             // served for any channel, without a request.
-            userTag = SettingCacheManager.GetCacheModel<UserTag>(string.Format(GetLocalizedString(25620), session.VisitorId, GetLocalizedString(584)), "");
+            userTag = SettingCacheManager.GetCacheModel<UserTag>(string.Format(GetLocalizedString(25620), session.visitorid, GetLocalizedString(584)), "");
             if (userTag != null)
             {
-                result[GetLocalizedString(25596)] = userTag.TagListMember == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(JsonConvert.DeserializeObject(userTag.TagListMember));
+                result[GetLocalizedString(25596)] = userTag.list == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(JsonConvert.DeserializeObject(userTag.list));
                 return;
             }
             // Only these two source types fetch tags from the service.
@@ -335,7 +335,7 @@ namespace WCClient.Forms
             }
             op = new Newtonsoft.Json.Linq.JObject();
             op[GetLocalizedString(25638)] = Convert.ToString(accessToken.token);
-            op[GetLocalizedString(9312)] = session.VisitorId;
+            op[GetLocalizedString(9312)] = session.visitorid;
             // The request helper used depends on the source type. The same request object goes to
             // both.
             if (DataIOFactory.GetCurrentSourceType(session) == XtHelper.SrcType.公众微信号)
@@ -361,14 +361,14 @@ namespace WCClient.Forms
             {
                 if (jo[GetLocalizedString(25738)].ToString() == GetLocalizedString(25748))
                 {
-                    ResetAccessToken();
+                    SettingCacheManager.ResetMPAccessToken();
                 }
                 return;
             }
             userTag = new UserTag();
-            userTag.VisitorId = session.VisitorId;
+            userTag.appid = session.visitorid;
             // The tag list is stored as a JSON string. The cache-hit branch above parses it back.
-            userTag.TagListMember = JsonConvert.SerializeObject(jo[GetLocalizedString(25774)], Formatting.None, new JsonConverter[] { Consts.DateTimeConverter });
+            userTag.list = JsonConvert.SerializeObject(jo[GetLocalizedString(25774)], Formatting.None, new JsonConverter[] { Consts.DateTimeConverter });
             SettingCacheManager.AddCacheModel<UserTag>(userTag);
             result[GetLocalizedString(25596)] = jo[GetLocalizedString(25774)] == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(jo[GetLocalizedString(25774)]);
         }

@@ -190,7 +190,7 @@ namespace WCClient.Forms
                 // Only items that are not WXMessage pass the filter, so every item left is cast to
                 // WXUser and ordered by last talk date, oldest first. Any other item type throws
                 // and ends up in the catch below.
-                var orderUsers = users.Where(i => !(i is WXMessage)).OrderBy(i => (i is WXMessage) ? ((WXMessage)i).CreateTime : WXUser.GetLastTalkDate((WXUser)i));
+                var orderUsers = users.Where(i => !(i is WXMsg)).OrderBy(i => (i is WXMsg) ? ((WXMsg)i).CreateTime : WXUser.GetLastTalkDate((WXUser)i));
 
                 foreach (var user in orderUsers)
                 {

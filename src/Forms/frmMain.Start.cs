@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Net.HtmlUI;
+using Newtonsoft.Json;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.JSObjects;
@@ -57,6 +58,43 @@ namespace WCClient.Forms
             this.GlobalObject.Add("jsMainTopObject", new JsMainTopObject(this));
 
             LoadMainPage();
+        }
+
+        /// <summary>
+        /// 当前会话的平台(Send 按 会话ID-平台 取缓存会话)
+        /// </summary>
+        private int platformId;
+
+        /// <summary>
+        /// 加载主页面(frmMain.10.6.cs 的同名方法：该文件其余成员属于另一版本，不编译)
+        /// </summary>
+        private void LoadMainPage()
+        {
+            LoadUrl(string.Concat(StringResources.StringTable.GetString(18936), Application.StartupPath, StringResources.StringTable.GetString(7868)));
+        }
+
+        /// <summary>
+        /// 资源文本(设计器和各部分共用的查找)
+        /// </summary>
+        internal static string GetLocalizedString(int id)
+        {
+            return ResourceLookup.StringTable.kfkltptokUF(id);
+        }
+
+        /// <summary>
+        /// 打开开发者工具
+        /// </summary>
+        public void ShowDevTools(IntPtr? parent = null)
+        {
+            this.Chromium.ShowDevTools(parent);
+        }
+
+        /// <summary>
+        /// 调用页面函数，参数序列化为 JSON
+        /// </summary>
+        private void InvokeScript(string function, object args)
+        {
+            this.ExecuteJavascript(function + "(" + JsonConvert.SerializeObject(args) + ")");
         }
 
         /// <summary>

@@ -103,10 +103,12 @@ namespace WCClient.Forms
                 }
                 else if (module == "fastreply")
                 {
+                    GlobalObject.GetObject("AppMemoryCleanFree").AddObject("fastReply", new JsFastReplyObject(this));
                     Execute("fastReply.init();");
                 }
                 else if (module == "autoreply_setting")
                 {
+                    GlobalObject.GetObject("AppMemoryCleanFree").AddObject("autoReply", new JsAutoReplyObject(this));
                     Execute("autoReply.init();");
                 }
                 else if (module == "autokeyword")

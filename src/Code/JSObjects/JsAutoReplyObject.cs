@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Chromium;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using WCClient.Code.Common;
 using Chromium.Remote;
 using WCClient.Forms;
 using WCClient.Code.Models;

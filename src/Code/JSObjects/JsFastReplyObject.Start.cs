@@ -76,6 +76,7 @@ namespace WCClient.Code.JSObjects
             {
                 return null;
             }
+            // 列表请求的 data 是数组，放在 rows 下返回
             return jRet["data"] as JObject ?? new JObject { ["rows"] = jRet["data"] };
         }
 
@@ -118,6 +119,8 @@ namespace WCClient.Code.JSObjects
                     {
                         nCmmxqxLLAK.Chromium.ExecuteJavascript("window.FastReply." + func + "_Callback(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
                         nCmmxqxLLAK.Chromium.ExecuteJavascript("window.Tips.Success('" + Messages.OperationSucceeded + "');");
+                        //激活常用语
+                        SynchCommonData.SynchReply();
                     }
                     else
                     {

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code.Common;
+using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
@@ -27,7 +28,7 @@ namespace WCClient.Code.JSObjects
 
                 JObject jData = null;
 
-                WinFormium v = this.bBmm6yvrskC;
+                frmSetting v = this.mainForm;
 
                 if (Config.SMSHost.Length.Equals(0))
                 {
@@ -129,7 +130,7 @@ namespace WCClient.Code.JSObjects
 
                 JObject jData = null;
 
-                WinFormium v = this.bBmm6yvrskC;
+                frmSetting v = this.mainForm;
 
                 Dictionary<string, string> dic = new Dictionary<string, string>();
 

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using WCClient.Code.Models;
 using WCClient.Code.Controls;
+using WCClient.Code.Common;
 using System.Windows.Forms;
 
 namespace WCClient.Code.JSObjects
@@ -15,12 +16,14 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// Starts as null; any code reading it must handle null.
         /// </summary>
-        private List<ReplyRuleItem> replyRuleItems = null;
+        private List<ReplyRuleItem> replyRuleList = null;
+
+        private Forms.frmSetting mainForm;
 
         internal JsWXKFObject(Forms.frmSetting frm)
         {
             // Kept so the handlers can route work to this settings form.
-            frmSetting = frm;
+            mainForm = frm;
             // Each string is the name the page script calls, so renaming one here breaks that page
             // call. Each handler below is attached to exactly one name.
             this.AddFunction("deleteRuleItem").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(DeleteRuleItem);
@@ -58,6 +61,7 @@ namespace WCClient.Code.JSObjects
                     // inside the browser callback.
                     UIHelper.Invoke(new Action(delegate
                     {
+                        WxKF_GetReplyRuleList(data.ToString(Formatting.None));
                     }), null, null);
                 }
             }
@@ -156,6 +160,7 @@ namespace WCClient.Code.JSObjects
                     }
                     UIHelper.Invoke(new Action(delegate
                     {
+                        WxKF_SaveReplyRule(data.ToString(Formatting.None));
                     }), null, null);
                 }
             }

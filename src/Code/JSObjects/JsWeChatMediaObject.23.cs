@@ -29,11 +29,11 @@ namespace WCClient.Code.JSObjects
                 if (tokenItem == null) return;
 
                 data.Add("token", tokenItem.token);
-                string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_savearticle", data, "");
-                if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
-                 t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                string result = mainForm.WeChat_Token_HttpRequest("?action=mp_savearticle", data, "");
+                if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
+                 mainForm.BeginInvoke(new Action(() =>
                     {
-                        t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript(result + "");
+                        mainForm.Chromium.Browser.GetFrame("").ExecuteJavaScript(result + "");
                     }));
             }
             catch (Exception ex) { LogHelper.Log("uploadArticle" + ex.ToString()); }
@@ -51,23 +51,23 @@ namespace WCClient.Code.JSObjects
             if (tokenItem == null) return;
 
             request.Add("token", CheckData.Check_String(tokenItem.token));
-            string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_saveimg", request, "");
+            string result = mainForm.WeChat_Token_HttpRequest("?action=mp_saveimg", request, "");
             if (string.Compare("", result) == 0) return;
             JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
-            if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
+            if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
             if (jobj == null)
             {
-                t91mn9Y1bgq.BeginInvoke(new Action(Cnim5LVZllj));
+                mainForm.BeginInvoke(new Action(Cnim5LVZllj));
                 return;
             }
             if (Convert.ToBoolean(jobj[""]))
             {
-                t91mn9Y1bgq.BeginInvoke(new Action(Dfmm5dl3H8K));
+                mainForm.BeginInvoke(new Action(Dfmm5dl3H8K));
                 return;
             }
-            t91mn9Y1bgq.BeginInvoke(new Action(() =>
+            mainForm.BeginInvoke(new Action(() =>
             {
-                t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
+                mainForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
             }));
 
         }
@@ -83,26 +83,26 @@ namespace WCClient.Code.JSObjects
                 TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(true);
                 if (tokenItem == null) return;
                 data.Add("token", tokenItem.token);
-                string result = t91mn9Y1bgq.WeChat_Token_HttpRequest("?action=mp_getmpinfo", data, "");
-                if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed == true) return;
-                t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                string result = mainForm.WeChat_Token_HttpRequest("?action=mp_getmpinfo", data, "");
+                if (mainForm.IsHandleCreated == false || mainForm.IsDisposed == true) return;
+                mainForm.BeginInvoke(new Action(() =>
                   {
                       if (string.Compare("", result) == 0) return;
                       JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
-                      if (t91mn9Y1bgq.IsHandleCreated == false || t91mn9Y1bgq.IsDisposed) return;
+                      if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
                       if (jobj == null)
                       {
-                          t91mn9Y1bgq.BeginInvoke(new Action(fO9m54lTQS7));
+                          mainForm.BeginInvoke(new Action(fO9m54lTQS7));
                           return;
                       }
                       if (Convert.ToBoolean(jobj[""]))
                       {
-                          t91mn9Y1bgq.BeginInvoke(new Action(S31m5FynK5i));
+                          mainForm.BeginInvoke(new Action(S31m5FynK5i));
                           return;
                       }
-                      t91mn9Y1bgq.BeginInvoke(new Action(() =>
+                      mainForm.BeginInvoke(new Action(() =>
                       {
-                          t91mn9Y1bgq.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
+                          mainForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("" + jobj[""].ToString() + "");
                       }));
                   }));
             }

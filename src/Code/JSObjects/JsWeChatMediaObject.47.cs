@@ -65,7 +65,7 @@ namespace WCClient.Code.JSObjects
                     }));
                     return;
                 }
-                mainForm.BeginInvoke(new Action(GetMaterialListSucceeded));
+                mainForm.BeginInvoke(new Action(() => GetMaterialListSucceeded(jobj)));
             });
         }
 

@@ -117,6 +117,17 @@ namespace WCClient.Code.Models
         /// </summary>
         public int interrupt { get; set; }
 
+        public string userId { get; set; }
+        public long maxTicks { get; set; }
+        public string operatorName { get; set; }
+        public string operatorID { get; set; }
+        public int status { get; set; }
+        public string srcContent { get; set; }
+        public string realContent { get; set; }
+        public int isQA { get; set; }
+        public string sessionSrcData { get; set; }
+        public int isAnswer { get; set; }
+
         /// <summary>
         /// Every new message, including one built by Newtonsoft.Json during deserialization, gets a
         /// fresh id and the current time. Fields absent from the input keep these values.

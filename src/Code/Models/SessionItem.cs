@@ -42,6 +42,11 @@ namespace WCClient.Code.Models
         public string Remark { get; set; }
         public long from { get; set; }
         public long user { get; set; }
+        public string userId { get; set; }
+        public int platformId { get; set; }
+        public string platformName { get; set; }
+        public string srcData { get; set; }
+        public long departmentId { get; set; }
 
         /// <summary>
         /// 是否转接来的会话（有转接人）

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.JSObjects;
+using WCClient.Code.Models;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The settings window's channel modules and the material windows (issue 11): each module's main
+    /// path through the server stand-in, which also plays the platforms' hosts (Config.*Host).
+    /// </summary>
+    [Collection("UI")]
+    public partial class ChannelsTests : IDisposable
+    {
+        private readonly StandInServer server = new StandInServer();
+        private readonly StringWriter serverLog = new StringWriter();
+
+        public ChannelsTests()
+        {
+            server.Log = TextWriter.Synchronized(serverLog);
+            int port = server.Start(0);
+            string host = "127.0.0.1:" + port;
+            // as login sets them from the server's answer
+            Config.ServerURL = "http://" + host + "/";
+            Config.MPHost = Config.WeChatHost = Config.SMSHost = Config.DYHost = Config.QYHost = host;
+            Config.WXKFHost = Config.APPKFHost = Config.BCPHost = host;
+            Config.AccountID = 100001;
+            Config.OperatorID = 1;
+            // the platforms' access tokens, as SettingCacheManager keeps them after a fetch
+            for (int kind = 0; kind < 10; kind++)
+            {
+                SettingCacheManager.AddCacheModel(new TokenItem { kind = kind, token = "t" + kind });
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        /// <summary>The server log line of the call, after waiting for it.</summary>
+        private string Served(string contains)
+        {
+            string line = null;
+            Pump(() => (line = serverLog.ToString().Split('\n').FirstOrDefault(l => l.Contains(contains))) != null);
+            Assert.True(line != null, contains + " not served; server:\n" + serverLog);
+            return line;
+        }
+
+        /// <summary>Opens the settings window and registers a module's object as LoadModule does.</summary>
+        private static frmSetting OpenModule(string name, Func<frmSetting, Chromium.WebBrowser.JSObject> create)
+        {
+            var frm = FormHelper.OpenForm<frmSetting>();
+            Application.DoEvents();
+            frm.GlobalObject.GetObject("AppMemoryCleanFree").AddObject(name, create(frm));
+            return frm;
+        }
+
+        private static string Script(Form frm, string prefix)
+        {
+            string found = null;
+            Pump(() => (found = JSRegistry.Scripts(frm).FirstOrDefault(s => s.Contains(prefix))) != null);
+            Assert.True(found != null, prefix + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)));
+            return found;
+        }
+
+        [Fact]
+        public void MaterialWindowListsAndReturnsTheChosenItem()
+        {
+            // as the chat page's caller opens it (JsMainDialogueObject: AppID, then AppData/Contenttype)
+            var frm = new frmMPMaterial { AppID = "wx1" };
+            frm.Show();
+            Application.DoEvents();
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("SetData("))));
+
+            JSRegistry.Call(frm, "jsMPMaterialObject.GetMaterialData", new JObject { ["pagecount"] = 10, ["begin"] = 1, ["media_type"] = "news" }.ToString());
+            Assert.Contains("/accountapi/GetApiResult.ashx", Served("GetApiResult"));
+
+            JSRegistry.Call(frm, "jsMPMaterialObject.RefreshToken", new JObject { ["appdata"] = "{\"id\":7}", ["content"] = "title", ["contenttype"] = 2 }.ToString());
+            Assert.Equal(DialogResult.OK, frm.DialogResult);
+            Assert.Equal("{\"id\":7}", frm.AppData);
+            Assert.Equal(2, frm.Contenttype);
+        }
+    }
+}
