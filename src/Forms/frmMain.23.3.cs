@@ -26,11 +26,13 @@ namespace WCClient.Forms
         {
             internal bool success;
 
+            internal BlockStatusPoller cdl;
+
             internal void RunExpiryNotice()
             {
                 if (!success)
                 {
-                    AppHost.MainViews.ccy.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                    cdl.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
                 }
             }
         }
@@ -136,7 +138,7 @@ namespace WCClient.Forms
 
             internal void UpdateBlockStatus()
             {
-                ScriptRunner2 runner = new ScriptRunner2();
+                ExpiryNotifier runner = new ExpiryNotifier();
 
                 runner.cdl = this;
 
@@ -190,7 +192,7 @@ namespace WCClient.Forms
 
                 // Invoke blocks this thread until the script sequence has finished on the UI
                 // thread.
-                Flags.Owner.Invoke(new Action(runner.RunScriptSequence));
+                Flags.Owner.Invoke(new Action(runner.RunExpiryNotice));
             }
         }
     }

@@ -7,6 +7,7 @@ using System.IO;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 namespace WCClient.Forms
 {

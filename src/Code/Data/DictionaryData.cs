@@ -70,7 +70,7 @@ namespace WCClient.Code.Data
                         helper.BeginTransaction();
                         try
                         {
-                            string sql = "replace into dictionary (dictid, id, kind, name, value, [Desc]) values (@dictid, @id, @kind, @name, @value, @Desc)";
+                            string sql = "replace into dictionary (dictid, id, kind, name, value, [Desc], ticks) values (@dictid, @id, @kind, @name, @value, @Desc, @ticks)";
                             Dictionary<string, object> dic = new Dictionary<string, object>();
                             foreach (DictionaryItem item in list)
                             {
@@ -81,6 +81,7 @@ namespace WCClient.Code.Data
                                 dic.Add("@name", item.name);
                                 dic.Add("@value", item.value);
                                 dic.Add("@Desc", item.Desc);
+                                dic.Add("@ticks", item.ticks);
                                 helper.Execute(sql, dic);
                             }
                             helper.Commit();

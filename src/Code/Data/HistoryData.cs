@@ -358,7 +358,7 @@ namespace WCClient.Code.Data
                         session.customid = HttpUtility.UrlDecode(fields[50]);
                         session.lastoperator = HttpUtility.UrlDecode(fields[51]);
                         session.robotchated = CheckData.Check_Int(fields[52]);
-                        session.isdel = 0;
+                        session.isdelete = 0;
 
                         int staySpan = 0;
                         // Stay time is set only when the leave time is later than the start.

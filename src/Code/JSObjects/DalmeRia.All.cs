@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
             internal void fkn()
             {
                 // The cast fails unless the object's host is a WinFormium.
-                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)fkm.fkk.XjZmYAqdw4q;
+                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)fkm.fkk.frm;
                 // On success the frame script gets the entry id, then a success message is shown
                 // and the knowledge data is resynced.
                 if (success)
@@ -79,7 +79,7 @@ namespace WCClient.Code.JSObjects
                             a.success = true;
                             // The local copy changes on this worker thread, before the page is
                             // told.
-                            fko.hiNmYqh64CK(id);
+                            fko.RemoveQuestion(id);
                         }
                         else
                         {
@@ -88,8 +88,8 @@ namespace WCClient.Code.JSObjects
                     }
                     // BeginInvoke throws without a live window handle, so the result is dropped
                     // instead.
-                    if (!fko.XjZmYAqdw4q.IsHandleCreated || fko.XjZmYAqdw4q.IsDisposed) return;
-                    fko.XjZmYAqdw4q.BeginInvoke(new System.Action(a.ShowResult));
+                    if (!fko.frm.IsHandleCreated || fko.frm.IsDisposed) return;
+                    fko.frm.BeginInvoke(new System.Action(a.ShowResult));
                 }
                 catch (System.Exception n)
                 {
@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
 
             internal void ShowResult()
             {
-                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)request.fko.XjZmYAqdw4q;
+                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)request.fko.frm;
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0
@@ -157,15 +157,15 @@ namespace WCClient.Code.JSObjects
                             a.success = true;
                             // If the id field does not parse, the server has already saved the
                             // entry, but the exception is only logged.
-                            fks.LNHmY36kQRk(VQtsM3aZbOmVg28Monmr(y1prGYaZHJJ5wiV38Vbj(data, LookupText(32050)).ToString()), y1prGYaZHJJ5wiV38Vbj(data, LookupText(360)).ToString());
+                            fks.UpdateKnowledgeTypeName(VQtsM3aZbOmVg28Monmr(y1prGYaZHJJ5wiV38Vbj(data, LookupText(32050)).ToString()), y1prGYaZHJJ5wiV38Vbj(data, LookupText(360)).ToString());
                         }
                         else
                         {
                             a.error = (string)eXe9cjaZPkSjbc65YGqW(y1prGYaZHJJ5wiV38Vbj(f, LookupText(27640)));
                         }
                     }
-                    if (!M9CfQHaZEGDkbHVqEIyL(fks.XjZmYAqdw4q) || Io3IcLaZt7ys7tumLPc4(fks.XjZmYAqdw4q)) return;
-                    eLJ5TfaZuWfi3rUbtCuM(fks.XjZmYAqdw4q, new System.Action(a.fkv));
+                    if (!M9CfQHaZEGDkbHVqEIyL(fks.frm) || Io3IcLaZt7ys7tumLPc4(fks.frm)) return;
+                    eLJ5TfaZuWfi3rUbtCuM(fks.frm, new System.Action(a.fkv));
                 }
                 catch (System.Exception ex)
                 {

@@ -25,7 +25,7 @@ namespace WCClient.Code.JSObjects
                 tb = WCClient.Code.Common.NPOIHelper.ReadToDataTable(filename, "知识库");
                 if(tb == null || tb.Rows.Count == 0)
                 {
-                    browser.BeginInvoke(new Action(ShowNoDataMessage));
+                    frm.BeginInvoke(new Action(ShowNoDataMessage));
                     return;
                 }
                 // These three columns are required; without any of them nothing is uploaded.
@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
                     || !tb.Columns.Contains("回答内容")
                     || !tb.Columns.Contains("分类1"))
                 {
-                    browser.BeginInvoke(new Action(ShowColumnErrorMessage));
+                    frm.BeginInvoke(new Action(ShowColumnErrorMessage));
                     return;
                 }
                 var jocontent = new JObject();
@@ -93,13 +93,13 @@ namespace WCClient.Code.JSObjects
                 }
                 // BeginInvoke needs a live window handle, so the result is dropped if the browser
                 // control has no handle or is disposed.
-                if (browser.IsHandleCreated && !browser.IsDisposed)
-                    browser.BeginInvoke(new Action(() => {
+                if (frm.IsHandleCreated && !frm.IsDisposed)
+                    frm.BeginInvoke(new Action(() => {
                         if (success == true)
                         {
                             //加载成功
-                            browser.Chromium.Browser.GetFrame("lrfrm").ExecuteJavaScript("app.showMsg();");
-                            browser.Chromium.ExecuteJavascript("app.showMsgTxt('" + PromptTexts.KnowledgeImportSucceeded() + "');");
+                            frm.Chromium.Browser.GetFrame("lrfrm").ExecuteJavaScript("app.showMsg();");
+                            frm.Chromium.ExecuteJavascript("app.showMsgTxt('" + PromptTexts.KnowledgeImportSucceeded() + "');");
                             // The local knowledge list is synchronised again only after a
                             // successful import, on the browser control's thread.
                             SynchCommonData.SynchKnowledge();
@@ -107,7 +107,7 @@ namespace WCClient.Code.JSObjects
                         else
                         {
                             //加载失败
-                            browser.Chromium.ExecuteJavascript("app.showErrMsgTxt('" + PromptTexts.KnowledgeImportFailed() + "');");
+                            frm.Chromium.ExecuteJavascript("app.showErrMsgTxt('" + PromptTexts.KnowledgeImportFailed() + "');");
                         }
                     }));
             }

@@ -53,16 +53,16 @@ namespace WCClient.Code.JSObjects
                         // 计算总页数
                         data.Add("totalpage", (JToken)(int)Math.Ceiling((double)recordcount / pagesize));
                         data.Add("dataList", jsondata["Message"]["Data"]);
-                        this.newStudyList = JsonConvert.DeserializeObject<List<KnowledageStudyItem>>(jsondata["Message"]["Data"].ToString());
+                        this.m_ListStudy = JsonConvert.DeserializeObject<List<KnowledageStudyItem>>(jsondata["Message"]["Data"].ToString());
                     }
                 }
-                if (this.curBrowser.IsHandleCreated && !this.curBrowser.IsDisposed)
+                if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                 {
                     // The lambda runs later on the UI thread, so its exceptions are not caught by
                     // the catch below.
-                    this.curBrowser.BeginInvoke(new Action(() =>
+                    this.frm.BeginInvoke(new Action(() =>
                     {
-                        var frame = curBrowser.Chromium.Browser.GetFrame("KnowledgeFrame");
+                        var frame = frm.Chromium.Browser.GetFrame("KnowledgeFrame");
                         if (success)
                         {
                             string json = JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None);
@@ -74,7 +74,7 @@ namespace WCClient.Code.JSObjects
                         {
                             // The message goes into the literal unescaped, so it must not contain
                             // an apostrophe.
-                            curBrowser.Chromium.ExecuteJavascript("Common.alert('" + Message.LoadDataFalue + "');");
+                            frm.Chromium.ExecuteJavascript("Common.alert('" + Message.LoadDataFalue + "');");
                         }
                     }));
                 }
@@ -115,11 +115,11 @@ namespace WCClient.Code.JSObjects
                         data.Add("dataList", jsondata["Message"]);
                     }
                 }
-                if (this.curBrowser.IsHandleCreated && !this.curBrowser.IsDisposed)
+                if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                 {
-                    this.curBrowser.BeginInvoke(new Action(() =>
+                    this.frm.BeginInvoke(new Action(() =>
                     {
-                        var frame = curBrowser.Chromium.Browser.GetFrame("KnowledgeFrame");
+                        var frame = frm.Chromium.Browser.GetFrame("KnowledgeFrame");
                         if (success)
                         {
                             string json = JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None);
@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            curBrowser.Chromium.ExecuteJavascript("Common.alert('" + Message.LoadDataFalue + "');");
+                            frm.Chromium.ExecuteJavascript("Common.alert('" + Message.LoadDataFalue + "');");
                         }
                     }));
                 }

@@ -30,7 +30,7 @@ namespace WCClient.Code.JSObjects
                 DataTable _dt = new DataTable();
                 _dt.Columns.Add(new DataColumn("KnowledgeExp", typeof(string)));
                 _dt.Columns.Add(new DataColumn("KnowledgeResolve", typeof(string)));
-                isExporting = true;
+                m_bStop = true;
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 dic.Add("begin", begin.Ticks.ToString());
                 dic.Add("end", end.Ticks.ToString());
@@ -44,7 +44,7 @@ namespace WCClient.Code.JSObjects
                     JObject jo = JsonConvert.DeserializeObject(str) as JObject;
                     // The form may have closed while the request ran; the page can no longer be
                     // scripted, so stop here.
-                    if (!hostForm.IsHandleCreated || hostForm.IsDisposed)
+                    if (!frm.IsHandleCreated || frm.IsDisposed)
                     {
                         return;
                     }
@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
                         _dt.Rows.Add(dr);
                     }
                     //通知page页当前导出进度
-                    hostForm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("exportcurr('" + string.Format(KnowledgeText.ExportProgress, 1, 1) + "');");
+                    frm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("exportcurr('" + string.Format(KnowledgeText.ExportProgress, 1, 1) + "');");
                 }
 
                 bool exportstate = false;
@@ -88,19 +88,19 @@ namespace WCClient.Code.JSObjects
                 _dymap.Add("KnowledgeResolve", "解决方案");
                 if (_dt != null && _dt.Rows.Count > 0)
                 {
-                    if (isExporting)
+                    if (m_bStop)
                     {
                         exportstate = NPOIHelper.PageSaveToXls(filename, _dt, _dymap);
                     }
                 }
-                hostForm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("exportfinish();");
-                if (isExporting & exportstate)
+                frm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("exportfinish();");
+                if (m_bStop & exportstate)
                 {
-                    hostForm.Chromium.ExecuteJavascript("$('#message').popup3s('提示','" + MessageText.ExportSucceeded + "');");
+                    frm.Chromium.ExecuteJavascript("$('#message').popup3s('提示','" + MessageText.ExportSucceeded + "');");
                 }
                 else
                 {
-                    hostForm.Chromium.ExecuteJavascript("$('#message').popup3s('错误','" + MessageText.ExportFailed + "');");
+                    frm.Chromium.ExecuteJavascript("$('#message').popup3s('错误','" + MessageText.ExportFailed + "');");
                 }
             });
         }

@@ -22,8 +22,8 @@ namespace WCClient.Code.JSObjects
             dt.Columns.Add(new DataColumn("1", typeof(string)));
             dt.Columns.Add(new DataColumn("2", typeof(string)));
             bool bNextPage = true;
-            this.m_isExporting = true;
-            while (bNextPage && this.m_isExporting)
+            this.m_bStop = true;
+            while (bNextPage && this.m_bStop)
             {
                 // Reset on each pass, so any empty or failed response ends the loop; only the
                 // branch below continues it.
@@ -42,7 +42,7 @@ namespace WCClient.Code.JSObjects
                     JObject j = Newtonsoft.Json.JsonConvert.DeserializeObject(returnstr) as JObject;
                     // The window may close during the request; then nothing more is shown or
                     // saved.
-                    if (!this.m_browser.IsHandleCreated || this.m_browser.IsDisposed)
+                    if (!this.frm.IsHandleCreated || this.frm.IsDisposed)
                     {
                         return;
                     }
@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                         if (currpage <= totalpage && currpage <= 20)
                         {
                             bNextPage = true;
-                            this.m_browser.Chromium.Browser.GetFrame("main").ExecuteJavaScript(string.Format("showTips('正在更新数据...第{0}/{1}页');", currpage, totalpage));
+                            this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript(string.Format("showTips('正在更新数据...第{0}/{1}页');", currpage, totalpage));
                         }
                     }
                 }
@@ -93,20 +93,20 @@ namespace WCClient.Code.JSObjects
             Dictionary<string, string> dicColumn = new Dictionary<string, string>();
             dicColumn.Add("1", ("创建时间"));
             dicColumn.Add("2", ("维护时间"));
-            // Skipped once m_isExporting is false, so no file is written and exportFail is
+            // Skipped once m_bStop is false, so no file is written and exportFail is
             // reported.
-            if (dt.Rows.Count > 0 && this.m_isExporting)
+            if (dt.Rows.Count > 0 && this.m_bStop)
             {
                 bSave2Xml = NPOIHelper.PageSaveToXls(filename, dt, dicColumn);
             }
             // Shown whether or not the file was saved.
-            this.m_browser.Chromium.Browser.GetFrame("main").ExecuteJavaScript("showTips('成功导出记录');");
-            if (this.m_isExporting & bSave2Xml)
+            this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("showTips('成功导出记录');");
+            if (this.m_bStop & bSave2Xml)
             {
-                this.m_browser.Chromium.ExecuteJavascript("exportSuccess('" + "导出成功" + "');");
+                this.frm.Chromium.ExecuteJavascript("exportSuccess('" + "导出成功" + "');");
                 return;
             }
-            this.m_browser.Chromium.ExecuteJavascript("exportFail('" + "导出失败" + "');");
+            this.frm.Chromium.ExecuteJavascript("exportFail('" + "导出失败" + "');");
         }
 
         public void DelKnowLedge(int id)
@@ -136,16 +136,16 @@ namespace WCClient.Code.JSObjects
                             msg = CheckData.Check_String(j["result"]);
                         }
                     }
-                    if (!this.m_browser.IsHandleCreated || this.m_browser.IsDisposed)
+                    if (!this.frm.IsHandleCreated || this.frm.IsDisposed)
                     {
                         return;
                     }
                     // Only a successful result is shown on the page.
-                    this.m_browser.BeginInvoke(new Action(() =>
+                    this.frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            this.m_browser.Chromium.Browser.GetFrame("main").ExecuteJavaScript("showTips('关键词已成功删除');");
+                            this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("showTips('关键词已成功删除');");
                         }
                     }));
                 }
@@ -155,7 +155,7 @@ namespace WCClient.Code.JSObjects
                     CommFunc.WriteErr("DelKnowLedge", ex.ToString());
                 }
             };
-            this.m_browser.BeginInvoke(doAction);
+            this.frm.BeginInvoke(doAction);
         }
     }
 }

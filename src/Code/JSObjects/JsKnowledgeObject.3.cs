@@ -5,7 +5,6 @@ namespace WCClient.Code.JSObjects
     using Chromium.Remote.Event;
     using Chromium.WebBrowser;
     using ICSharpCode.SharpZipLib.Zip;
-    using DalmeRia;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
@@ -25,8 +24,8 @@ namespace WCClient.Code.JSObjects
             {
                 if ((b.Arguments != null) && (b.Arguments.Length != 0))
                 {
-                    SendGroupContext context = new SendGroupContext();
-                    context.owner = this;
+                    aua context = new aua();
+                    context.fkk = this;
                     string s = b.Arguments[0].StringValue;
                     // The cast throws if the argument is JSON but not an object, for example an
                     // array.
@@ -37,7 +36,7 @@ namespace WCClient.Code.JSObjects
                     context.passed = jobject[DecryptString(0x26f54)].ToString();
                     // Run executes on a thread-pool thread, so the handler returns to the page
                     // before the work is done.
-                    new Action(context.Run).BeginInvoke(null, null);
+                    new Action(context.fkl).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -78,10 +77,10 @@ namespace WCClient.Code.JSObjects
             {
                 if ((b.Arguments != null) && (b.Arguments.Length != 0))
                 {
-                    EditContext context = new EditContext();
-                    context.owner = this;
+                    aue context = new aue();
+                    context.fks = this;
                     context.data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
-                    new Action(context.Run).BeginInvoke(null, null);
+                    new Action(context.fkt).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -97,15 +96,15 @@ namespace WCClient.Code.JSObjects
             {
                 if ((b.Arguments != null) && (b.Arguments.Length != 0))
                 {
-                    DelContext context = new DelContext();
-                    context.owner = this;
+                    auc context = new auc();
+                    context.fko = this;
                     // Same rule as KbDele: 0 or null stops here, and non-numeric text throws.
                     context.id = Convert.ToInt32(b.Arguments[0].StringValue);
                     if (context.id == 0)
                     {
                         return;
                     }
-                    new Action(context.Run).BeginInvoke(null, null);
+                    new Action(context.fkp).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)

@@ -7,6 +7,7 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 
 namespace WCClient.Code.JSObjects
@@ -76,7 +77,7 @@ namespace WCClient.Code.JSObjects
                     { }
                     else
                     {
-                        url = Config.WCClientUrl + "page/jump/jump.jsp?action=双向&srurl=" + url + "&enc=" + enc + "&gid=" + Config.AccountID + "&sid=" + Config.SID + "&oid=" + Config.OperatorID;
+                        url = Config.WebURL + "page/jump/jump.jsp?action=双向&srurl=" + url + "&enc=" + enc + "&gid=" + Config.AccountID + "&sid=" + Config.SID + "&oid=" + Config.OperatorID;
                     }
                     FormHelper.OpenUrl(url);
                 }
@@ -107,7 +108,7 @@ namespace WCClient.Code.JSObjects
             try {
                 if (e.Arguments != null && e.Arguments.Length > 0) {
                     string path = (string)WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
-                    WindowsAPIHelper.OpenBrowse(Config.WCClientUrl + path);
+                    WindowsAPIHelper.OpenBrowse(Config.WebURL + path);
                 }
             } catch (Exception ex) {
                 WinFormUIHelper.ShowNotifyIcon("当前操作有异常:" + ex.ToString(), 2000, Keys.None, null);
@@ -136,22 +137,22 @@ namespace WCClient.Code.JSObjects
 
         private void AddQuestion(KnowledgeQuestionItem newItem)
         {
-            if (XmnmYS35cFO == null)
+            if (m_ListQuestion == null)
             {
-                XmnmYS35cFO = new List<KnowledgeQuestionItem>();
+                m_ListQuestion = new List<KnowledgeQuestionItem>();
             }
-            XmnmYS35cFO.Add(newItem);
+            m_ListQuestion.Add(newItem);
         }
 
         private void RemoveQuestion(long kqitem_id)
         {
-            if (XmnmYS35cFO != null)
+            if (m_ListQuestion != null)
             {
-                for (int index = XmnmYS35cFO.Count - 1; index >= 0; --index)
+                for (int index = m_ListQuestion.Count - 1; index >= 0; --index)
                 {
-                    if (XmnmYS35cFO[index].kqitem_id == kqitem_id)
+                    if (m_ListQuestion[index].kqitem_id == kqitem_id)
                     {
-                        XmnmYS35cFO.RemoveAt(index);
+                        m_ListQuestion.RemoveAt(index);
                     }
                 }
             }
@@ -159,13 +160,13 @@ namespace WCClient.Code.JSObjects
 
         private void UpdateQuestion(KnowledgeQuestionItem targetItem)
         {
-            if (XmnmYS35cFO != null)
+            if (m_ListQuestion != null)
             {
-                for (int index = 0; index < XmnmYS35cFO.Count; index++)
+                for (int index = 0; index < m_ListQuestion.Count; index++)
                 {
-                    if (XmnmYS35cFO[index].kqitem_id == targetItem.kqitem_id)
+                    if (m_ListQuestion[index].kqitem_id == targetItem.kqitem_id)
                     {
-                        XmnmYS35cFO[index] = targetItem;
+                        m_ListQuestion[index] = targetItem;
                     }
                 }
             }
@@ -173,22 +174,22 @@ namespace WCClient.Code.JSObjects
 
         private void AddKnowledgeType(KnowledgeTypeItem newItem)
         {
-            if (dMDmYMsKhKi == null)
+            if (m_ListType == null)
             {
-                dMDmYMsKhKi = new List<KnowledgeTypeItem>();
+                m_ListType = new List<KnowledgeTypeItem>();
             }
-            dMDmYMsKhKi.Add(newItem);
+            m_ListType.Add(newItem);
         }
 
         private void RemoveKnowledgeType(long examtype_id)
         {
-            if (dMDmYMsKhKi != null)
+            if (m_ListType != null)
             {
-                for (int index = dMDmYMsKhKi.Count - 1; index >= 0; --index)
+                for (int index = m_ListType.Count - 1; index >= 0; --index)
                 {
-                    if (dMDmYMsKhKi[index].examtype_id == examtype_id)
+                    if (m_ListType[index].examtype_id == examtype_id)
                     {
-                        dMDmYMsKhKi.RemoveAt(index);
+                        m_ListType.RemoveAt(index);
                     }
                 }
             }
@@ -196,13 +197,13 @@ namespace WCClient.Code.JSObjects
 
         private void UpdateKnowledgeTypeName(long examtype_id, string examtype_name)
         {
-            if (dMDmYMsKhKi != null)
+            if (m_ListType != null)
             {
-                for (int index = 0; index < dMDmYMsKhKi.Count; index++)
+                for (int index = 0; index < m_ListType.Count; index++)
                 {
-                    if (dMDmYMsKhKi[index].examtype_id == examtype_id)
+                    if (m_ListType[index].examtype_id == examtype_id)
                     {
-                        dMDmYMsKhKi[index].examtype_name = examtype_name;
+                        m_ListType[index].examtype_name = examtype_name;
                     }
                 }
             }
@@ -210,13 +211,13 @@ namespace WCClient.Code.JSObjects
 
         private void RemoveStudyItem(long kw_id)
         {
-            if (eErmYjFMYYn != null)
+            if (m_ListStudy != null)
             {
-                for (int index = eErmYjFMYYn.Count - 1; index >= 0; --index)
+                for (int index = m_ListStudy.Count - 1; index >= 0; --index)
                 {
-                    if (eErmYjFMYYn[index].kw_id == kw_id)
+                    if (m_ListStudy[index].kw_id == kw_id)
                     {
-                        eErmYjFMYYn.RemoveAt(index);
+                        m_ListStudy.RemoveAt(index);
                     }
                 }
             }

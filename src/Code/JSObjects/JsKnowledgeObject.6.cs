@@ -55,7 +55,7 @@ namespace WCClient.Code.JSObjects
                             {
                                 // The stored list is built before secondtime is added, so its
                                 // items never carry that field.
-                                list_question = JsonConvert.DeserializeObject<List<KnowledgeQuestionItem>>(jdata["data"]["list"].ToString());
+                                m_ListQuestion = JsonConvert.DeserializeObject<List<KnowledgeQuestionItem>>(jdata["data"]["list"].ToString());
                                 //格式化时间：时分秒
                                 long seconds = 0;
                                 foreach (JObject jlist in jdata["data"]["list"])
@@ -72,25 +72,25 @@ namespace WCClient.Code.JSObjects
                             if (jdata["data"]["typelist"] != null)
                             {
                                 data.Add("typelist", jdata["data"]["typelist"]);
-                                list_type = JsonConvert.DeserializeObject<List<KnowledgeTypeItem>>(jdata["data"]["typelist"].ToString());
+                                m_ListType = JsonConvert.DeserializeObject<List<KnowledgeTypeItem>>(jdata["data"]["typelist"].ToString());
                             }
                         }
                     }
                     // BeginInvoke needs a live window handle, so the script is only sent while the
                     // control exists.
-                    if (_jsframe.Control.IsHandleCreated && !_jsframe.Control.IsDisposed)
+                    if (frm.IsHandleCreated && !frm.IsDisposed)
                     {
-                        _jsframe.Control.BeginInvoke(new Action(() =>
+                        frm.BeginInvoke(new Action(() =>
                         {
                             if (_isJsonp != 1 && _isJsonp != 2)
                             {
                                 // Only when _isJsonp is neither 1 nor 2 is the callback's return
                                 // value called again as a function.
-                                _frame.Browser.GetFrame("").ExecuteJavaScript("LoadknowledgeQuestions_callback(" + JsonConvert.SerializeObject(data) + ")()");
+                                frm.Chromium.Browser.GetFrame("").ExecuteJavaScript("LoadknowledgeQuestions_callback(" + JsonConvert.SerializeObject(data) + ")()");
                             }
                             else
                             {
-                                _frame.Browser.GetFrame("").ExecuteJavaScript("LoadknowledgeQuestions_callback(" + JsonConvert.SerializeObject(data) + ");");
+                                frm.Chromium.Browser.GetFrame("").ExecuteJavaScript("LoadknowledgeQuestions_callback(" + JsonConvert.SerializeObject(data) + ");");
                             }
                         }));
                     }
@@ -128,9 +128,9 @@ namespace WCClient.Code.JSObjects
                             success = true;
                         }
                     }
-                    if (_jsframe.Control.IsHandleCreated && !_jsframe.Control.IsDisposed)
+                    if (frm.IsHandleCreated && !frm.IsDisposed)
                     {
-                        _jsframe.Control.BeginInvoke(new Action(() =>
+                        frm.BeginInvoke(new Action(() =>
                         {
                             // Only when _isrefer is 1 is the callback's return value not called
                             // again.
@@ -138,11 +138,11 @@ namespace WCClient.Code.JSObjects
                             {
                                 // If the request failed, jdata is null and the page receives false
                                 // with null.
-                                _frame.Browser.GetFrame("TakeQuestion").ExecuteJavaScript("TakeKnowledgeQuestion_callback(" + (success ? "true" : "false") + "," + JsonConvert.SerializeObject(jdata, Formatting.None) + ");");
+                                frm.Chromium.Browser.GetFrame("TakeQuestion").ExecuteJavaScript("TakeKnowledgeQuestion_callback(" + (success ? "true" : "false") + "," + JsonConvert.SerializeObject(jdata, Formatting.None) + ");");
                             }
                             else
                             {
-                                _frame.Browser.GetFrame("TakeQuestion").ExecuteJavaScript("TakeKnowledgeQuestion_callback(" + (success ? "true" : "false") + "," + JsonConvert.SerializeObject(jdata, Formatting.None) + ")()");
+                                frm.Chromium.Browser.GetFrame("TakeQuestion").ExecuteJavaScript("TakeKnowledgeQuestion_callback(" + (success ? "true" : "false") + "," + JsonConvert.SerializeObject(jdata, Formatting.None) + ")()");
                             }
                         }));
                     }

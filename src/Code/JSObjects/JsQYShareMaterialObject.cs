@@ -252,27 +252,27 @@ namespace WCClient.Code.JSObjects
         #region 小工具
         private void ShowAddResultError()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowAddFailed()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowListResultError()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowTokenResetTip()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetTokenTip() + "')");
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + Tips.TokenExpired() + "')");
         }
 
         private void ShowListFailed()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageManager.GetErrorTip() + "')");
+            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
         #endregion
 

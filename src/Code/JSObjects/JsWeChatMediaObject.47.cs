@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
                 }
                 mainForm.BeginInvoke((Action)(() =>
                 {
-                    mainForm.Chromium.ExecuteJavascript("window.WebObj.Cef.wechat.DeleteMaterial_Events('" + JsResult.DeleteSuccess() + "')");
+                    mainForm.Chromium.ExecuteJavascript("window.WebObj.Cef.wechat.DeleteMaterial_Events('" + Messages.DeleteSuccess() + "')");
                     // The id is escaped for the same reason before the item is removed in the
                     // "main" frame.
                     mainForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("window.WebObj.Cef.wechat.RemoveMaterialItem('" + HttpUtility.JavaScriptStringEncode(id) + "')");

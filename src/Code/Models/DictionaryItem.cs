@@ -12,5 +12,6 @@ namespace WCClient.Code.Models
         public string Desc { get; set; }
         public string value { get; set; }
         public int num { get; set; }
+        public long ticks { get; set; }
     }
 }

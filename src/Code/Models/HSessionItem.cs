@@ -73,7 +73,6 @@ namespace WCClient.Code.Models
         public string lastoperator { get; set; }
         public int robotchated { get; set; }
         public int isdelete { get; set; }
-        public int isdel { get; set; }
         public int stayspan { get; set; }
         public int visitway { get; set; }
         public string pageurldomain { get; set; }

@@ -61,7 +61,6 @@ namespace WCClient.Code.WeiXin
         public static string GetSQLiteConnectionString(string sqlitePath)
         {
             string conn = "Data Source=" + sqlitePath + ";";
-            conn = conn + string.Format("Password={0};", Config.EncryptKey);
             return conn;
         }
 

@@ -45,8 +45,8 @@ namespace WCClient.Code.Data.History
                         try
                         {
                             string sql = @"INSERT INTO operatorlog
-                (operatorname, ip, iplocation, acttime, status, device, [trigger], mac, wxnickname, qqnickname)
-                VALUES(@operatorname, @ip, @iplocation, @acttime, @status, @device, @trigger, @mac, @wxnickname, @qqnickname)";
+                (operatorname, ip, iplocation, acttime, status, device, [trigger], mac, wxnickname, qqnickname, date, operator, nickname, account)
+                VALUES(@operatorname, @ip, @iplocation, @acttime, @status, @device, @trigger, @mac, @wxnickname, @qqnickname, @acttime, @operatorname, @wxnickname, @operatorname)";
                             Dictionary<string, object> paramters = new Dictionary<string, object>();
                             foreach (HOperatorStatusItem item in list)
                             {

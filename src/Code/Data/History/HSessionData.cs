@@ -227,10 +227,10 @@ namespace WCClient.Code.Data.History
                         try
                         {
                             string selectsql = "select * from hsession where "
-                            + (begintime == DateTime.MinValue ? " 1=1 " : "createtime>@begintime and createtime<@endtime ");
+                            + (begintime == DateTime.MinValue ? " 1=1 " : "sessionstarttime>@begintime and sessionstarttime<@endtime ");
 
                             string selcountsql = "select count(sessionid) as cc from hsession where "
-                            + (begintime == DateTime.MinValue ? " 1=1 " : "createtime>@begintime and createtime<@endtime ");
+                            + (begintime == DateTime.MinValue ? " 1=1 " : "sessionstarttime>@begintime and sessionstarttime<@endtime ");
 
                             if (!string.IsNullOrEmpty(sql))
                             {
@@ -415,7 +415,7 @@ namespace WCClient.Code.Data.History
                             if (begintime != DateTime.MinValue
                                 && endtime != DateTime.MinValue)
                             {
-                                selectsql = selectsql + " and createtime>@begintime and createtime<@endtime ";
+                                selectsql = selectsql + " and sessionstarttime>@begintime and sessionstarttime<@endtime ";
                                 parip1.Add("begintime", begintime);
                                 parip1.Add("endtime", endtime);
                             }
