@@ -467,7 +467,7 @@ namespace WCClient.Forms
                             { "LoginStatus", Config.LoginStatus },
                             { "RemeberPassword", CheckData.Check_Bool(data["RemeberPassword"]) },
                             { "Password", Config.ClientPWD },
-                            { "AutoLogin", CheckData.Check_Bool(data["AutoLogin"]) }
+                            { "AutoLogin", CheckData.Check_Bool(data["AutoLogin"]) ? 1 : 0 }
                         });
                         Config.UserSetting = settingManage.GetSettingItem();
                         Config.SettingManage = settingManage;

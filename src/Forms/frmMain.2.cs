@@ -113,9 +113,7 @@ namespace WCClient.Forms
 					WeiXinApp.Instance.OnTelsaRenChatListUpdate += new OnTelsaRenChatListUpdateHandler(this.OnTelsaRenChatListUpdate);
 					WeiXinApp.Instance.OnTelsaRenWXOffline += new OnTelsaRenWXOfflineHandler(this.OnTelsaRenWXOffline);
 					WeiXinApp.Instance.OnTelsaRenChatUpdate += new OnTelsaRenChatUpdateEventHandler(this.OnTelsaRenChatUpdate);
-					TelsaRenClient.Initialize();
 					WeiXinApp.Instance.Start();
-					WCManager.Context.Connect("telsaren");
 				}
 				if (Config.UserSetting.AutoUpdate == 1)
 				{

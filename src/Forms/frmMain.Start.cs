@@ -1,3 +1,4 @@
+using Chromium.WebBrowser;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,6 +8,10 @@ using Newtonsoft.Json;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.JSObjects;
+using WCClient.Code.Models;
+using WCClient.Code.WeiXin;
+using WCClient.Code.WeiXin.Models;
+using WCClient.Code.WeiXin.Services;
 using WCClient.Properties;
 
 namespace WCClient.Forms
@@ -325,6 +330,320 @@ namespace WCClient.Forms
         private void ReleaseResources()
         {
             this.Chromium.WebResources.Clear();
+        }
+
+        #region 个人微信(TelsaRen)事件
+
+        /// <summary>
+        /// 个人微信登录失败
+        /// </summary>
+        private void OnTelsaRenLoginFail(string error)
+        {
+            LogHelper.Log("TelsaRen 登录失败：" + error);
+        }
+
+        /// <summary>
+        /// 个人微信登录成功
+        /// </summary>
+        private void OnTelsaRenLoginSuccess()
+        {
+        }
+
+        /// <summary>
+        /// 个人微信通讯录更新
+        /// </summary>
+        private void OnTelsaRenContactUpdate()
+        {
+        }
+
+        /// <summary>
+        /// 个人微信退出登录
+        /// </summary>
+        private void OnTelsaRenLogout(string reason)
+        {
+            LogHelper.Log("TelsaRen 退出：" + reason);
+        }
+
+        /// <summary>
+        /// 个人微信消息已发出
+        /// </summary>
+        private void OnTelsaRenMsgSent(WXMsg msg, string uin)
+        {
+        }
+
+        /// <summary>
+        /// 收到个人微信消息：窗口不在前台时托盘闪烁
+        /// </summary>
+        private void OnTelsaRenMsgRecved(WXMsg msg, string uin)
+        {
+            OnSynchChatCompleted();
+        }
+
+        /// <summary>
+        /// 个人微信消息发送结果
+        /// </summary>
+        private void OnTelsaRenMsgSentResult(WXMsg msg, int status, string uin)
+        {
+        }
+
+        /// <summary>
+        /// 个人微信有新消息同步
+        /// </summary>
+        private void OnTelsaRenWXSync()
+        {
+        }
+
+        /// <summary>
+        /// 个人微信会话列表更新
+        /// </summary>
+        private void OnTelsaRenChatListUpdate()
+        {
+        }
+
+        /// <summary>
+        /// 个人微信掉线
+        /// </summary>
+        private void OnTelsaRenWXOffline(string error)
+        {
+            LogHelper.Log("TelsaRen 掉线：" + error);
+        }
+
+        /// <summary>
+        /// 个人微信群聊内容更新
+        /// </summary>
+        private void OnTelsaRenChatUpdate()
+        {
+        }
+
+        #endregion
+
+        /// <summary>
+        /// 截屏热键：截屏由外部截图工具完成，本窗体不处理热键消息，不注册(设置 ScreenShortCut 修改后也调用此处)
+        /// </summary>
+        public void HotKeyScreenShot_Reg(bool unregister)
+        {
+        }
+
+        /// <summary>
+        /// 翻译完成：把译文交给页面
+        /// </summary>
+        private void ShowTranslateResult(MessageItem msg)
+        {
+            this.ExecuteJavascript("app.showTranslateResult(" + JsonConvert.SerializeObject(new { msgid = msg.msgid, content = msg.content }) + ")");
+        }
+
+        /// <summary>
+        /// 退出前保存会话列表和消息缓存：两者只在内存中(SessionCacheManager、MessageCacheManager)，下次登录由同步重新取得，无需保存
+        /// </summary>
+        private void SaveSessionsAndMsgs()
+        {
+        }
+
+        /// <summary>
+        /// 页面元素操作
+        /// </summary>
+        private PageElement Ext()
+        {
+            return new PageElement(this);
+        }
+
+        /// <summary>
+        /// 页面元素操作：按选择器给元素加样式类
+        /// </summary>
+        private sealed class PageElement
+        {
+            private readonly frmMain owner;
+
+            internal PageElement(frmMain owner)
+            {
+                this.owner = owner;
+            }
+
+            internal void Update(string className, string selector)
+            {
+                owner.ExecuteJavascript("document.querySelectorAll(" + JsonConvert.ToString(selector) + ").forEach(function(e){e.classList.add(" + JsonConvert.ToString(className) + ");})");
+            }
+        }
+
+        /// <summary>
+        /// 当前聊天的信息(选中项和聊天状态)交给页面
+        /// </summary>
+        private void SendSelectedChatDetails()
+        {
+            try
+            {
+                Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+                data["selected"] = AppGlobal.CurrentSelected;
+                data["chatstate"] = (int)AppGlobal.CurrentSelectedKind;
+                if (this.IsDisposed || this.Disposing) return;
+                this.BeginInvoke(new Action(() =>
+                {
+                    this.ExecuteJavascript("app.onReceiveCurrentChatInfo(" + JsonConvert.SerializeObject(data) + ")");
+                }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetCompanyStateList_Error:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 当前选中项的工单信息交给页面
+        /// </summary>
+        private void SendSelectionDetailsWithWorkOrders()
+        {
+            try
+            {
+                Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+                data["selected"] = AppGlobal.CurrentSelected;
+                data["chatstate"] = (int)AppGlobal.CurrentSelectedKind;
+                if (this.IsDisposed || this.Disposing) return;
+                this.BeginInvoke(new Action(() =>
+                {
+                    this.ExecuteJavascript("app.onReceiveCurrentWorkOrderInfo(" + JsonConvert.SerializeObject(data) + ")");
+                }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetCompanyWorkOrderList_Error:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 工单更新：当前选中访客的工单重新交给页面
+        /// </summary>
+        private sealed class WorkOrderContext
+        {
+            internal string visitorid;
+
+            internal frmMain Owner;
+
+            internal void LoadWorkOrders()
+            {
+                Owner.SendSelectionDetailsWithWorkOrders();
+            }
+        }
+
+        /// <summary>
+        /// 清除超时会话：缓存超过 6000 个会话或 Balance 为 1 时，按会话超时设置清除
+        /// </summary>
+        private void MonitorSessionTimeouts()
+        {
+            try
+            {
+                //查看session是否超时
+                int iTimeout = Settings.Default.SessionTimeout < 15 ? 30 : Settings.Default.SessionTimeout;
+
+                if (SessionCacheManager.GetCacheCount<SessionItem>("") > 6000)
+                {
+                    iTimeout = 30;
+                }
+                else if (Settings.Default.Balance != 1)
+                {
+                    return;
+                }
+
+                DateTime now = new DateTime(SynchData.ServerTicks);
+                if (now == DateTime.MinValue) return;
+
+                SessionCacheManager.ClearTimeoutSessions(now.AddMinutes(0 - iTimeout));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("ClearTimeOutSessions_Error:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 窗体加载时排队的缓存动作
+        /// </summary>
+        private static class ActionCache
+        {
+            internal static class DialogueHandlers
+            {
+                internal static void HandleCachedDialogue()
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// 下载消息图片到图片缓存目录，并替换页面里的加载中图片
+        /// </summary>
+        private void DownloadMsgImage(string url, string uin, string msgid, string extension)
+        {
+            try
+            {
+                ChatService service = GlobalService.GetService(uin) as ChatService;
+                if (service == null) return;
+                string name = msgid + Resource.cstr112 + extension;
+                if (WeiXinApp.SaveMsgImage(service.GetMsgImg(msgid, false), name))
+                {
+                    ReplaceWebResource(url, Chromium.LoadFileResource(System.IO.Path.Combine(Config.CacheImageDir, name)));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("DownloadMsgImage:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 下载联系人头像，替换页面里的默认头像
+        /// </summary>
+        private void DownloadHeadImage(string url, string uin, string username)
+        {
+            try
+            {
+                ChatService service = GlobalService.GetService(uin) as ChatService;
+                Image img = service == null ? null : service.GetIcon(username);
+                if (img != null)
+                {
+                    ReplaceWebResource(url, Chromium.CreateResource(img, Resource.cstr121));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("DownloadHeadImage:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 下载群头像，替换页面里的默认头像
+        /// </summary>
+        private void DownloadRoomHeadImage(string url, string uin, string username)
+        {
+            try
+            {
+                ChatService service = GlobalService.GetService(uin) as ChatService;
+                Image img = service == null ? null : service.GetHeadImg(username);
+                if (img != null)
+                {
+                    ReplaceWebResource(url, Chromium.CreateResource(img, Resource.cstr121));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("DownloadRoomHeadImage:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 替换以 url 开头的已缓存页面资源(在界面线程)
+        /// </summary>
+        private void ReplaceWebResource(string url, WebResource resource)
+        {
+            if (resource == null || !IsHandleCreated || IsDisposed) return;
+            this.BeginInvoke(new Action(() =>
+            {
+                foreach (string key in new List<string>(Chromium.WebResources.Keys))
+                {
+                    if (key.StartsWith(url))
+                    {
+                        Chromium.WebResources[key] = resource;
+                    }
+                }
+            }));
         }
 
         /// <summary>

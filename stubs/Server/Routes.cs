@@ -13,7 +13,8 @@ namespace ServerStandIn
         List, Get, Add, Update, Remove,
         Accept, Refuse, Transfer, Close,
         Upload, ChunkUpload, Download, State, Count, ReplySync,
-        TestAdd, TestList
+        TestAdd, TestList,
+        HistoryDownload, Notify
     }
 
     /// <summary>The answer's outer shape, as the callers read it.</summary>
@@ -38,7 +39,9 @@ namespace ServerStandIn
         /// <summary>{Success, ReturnStr}: each chunk of RequestCommon.HttpChunkSendFile.</summary>
         Chunk,
         /// <summary>The data itself (a page callback's argument, a .json file, a file's bytes).</summary>
-        Raw
+        Raw,
+        /// <summary>{success, msg: data}, success true meaning "refused" (message.aspx).</summary>
+        Msg
     }
 
     public class Route
@@ -103,6 +106,9 @@ namespace ServerStandIn
             new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.7.cs:106 (file URLs answered here)
             new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.7.cs:109
             new Route("/download.php", "file", Op.Download, Style.Raw),                     // Code/JSObjects/JsMainDialogueObject.7.cs:109 (Config.DownloadURL)
+            // history download (path + account id) and notifications
+            new Route(HistoryPath, "hsession", Op.HistoryDownload, Style.Raw),             // Code/SynchHistoryData.cs:429
+            new Route("/message.aspx", "notify", Op.Notify, Style.Msg),                    // Code/JSObjects/JsNewsObject.cs:50,114,220
             // used by tests and runs only
             new Route("/_test/offer", "session", Op.TestAdd),
             new Route("/_test/message", "message", Op.TestAdd),
@@ -163,7 +169,7 @@ namespace ServerStandIn
         /// <summary>The longest route whose key is the path or a leading part of it; else one made from the path.</summary>
         public static Route FindRoute(string pathKey)
         {
-            var route = Routes.Where(r => pathKey == r.Key || pathKey.StartsWith(r.Key + "/"))
+            var route = Routes.Where(r => pathKey == r.Key || pathKey.StartsWith(r.Key + "/") || (r.Key == HistoryPath && pathKey.StartsWith(r.Key)))
                               .OrderByDescending(r => r.Key.Length).FirstOrDefault();
             if (route != null)
                 return route;

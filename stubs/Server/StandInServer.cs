@@ -73,6 +73,7 @@ namespace ServerStandIn
                 { Op.State, State }, { Op.Count, (c, f) => Reply.Ok(Rows(f).Count) }, { Op.ReplySync, ReplySync },
                 { Op.TestAdd, (c, f) => Reply.Ok(Add(f ?? c.Get("family"), c.DataFields().Where(d => d.Key != "family"), 0)) },
                 { Op.TestList, (c, f) => Reply.Ok(new JArray(Rows(c.Get("family")))) },
+                { Op.HistoryDownload, HistoryDownload }, { Op.Notify, Notify },
             };
         }
 
@@ -242,6 +243,9 @@ namespace ServerStandIn
                     break;
                 case Style.Chunk:
                     o = new JObject { ["Success"] = !r.Fail, ["ReturnStr"] = data };
+                    break;
+                case Style.Msg:
+                    o = new JObject { ["success"] = r.Fail, ["msg"] = r.Fail ? (JToken)r.Code : data };
                     break;
                 default:
                     o = new JObject { ["error"] = r.Fail, ["success"] = !r.Fail, ["code"] = r.Fail ? (JToken)r.Code : 0, ["msg"] = r.Msg, ["message"] = r.Msg, ["data"] = data };

@@ -168,7 +168,7 @@ namespace WCClient.Tests
         }
 
 
-        // CRM groups and tags are the dictionary entries of kind 1 and 2.
+        // CRM groups and tags are the dictionary entries of kind 1 and 2; the entries keep the server's ticks.
         [Fact]
         public void DictionaryGroupsAndTags()
         {
@@ -176,10 +176,12 @@ namespace WCClient.Tests
             DictionaryData data = new DictionaryData();
             data.UpdateLocalDictionary(new List<DictionaryItem>
             {
-                new DictionaryItem { dictid = 1, kind = 1, name = "group" },
-                new DictionaryItem { dictid = 2, kind = 2, name = "tag" },
-                new DictionaryItem { dictid = 3, kind = 5, name = "other" },
+                new DictionaryItem { dictid = 1, kind = 1, name = "group", ticks = 5 },
+                new DictionaryItem { dictid = 2, kind = 2, name = "tag", ticks = 7 },
+                new DictionaryItem { dictid = 3, kind = 5, name = "other", ticks = 6 },
             });
+            // The next dictionary sync asks the server for entries after the newest one kept.
+            Assert.Equal(7, data.GetMaxTicks());
             Assert.Equal(new[] { "group", "tag" }, data.GetGroupTagList().ConvertAll(d => d.name).ToArray());
             // The settings cache loads the whole local dictionary by merging this table.
             DataTable cache = new DSSettingCache().Tables["Dictionary"];
@@ -310,6 +312,9 @@ namespace WCClient.Tests
             DataTable page = new HOperatorLogData().GetStateStatisticsDataTable(time.AddHours(-1), time.AddHours(1), 1, 10, ref total, "operatorname='a'");
             Assert.Equal(2, total);
             Assert.Equal(new[] { "1", "2" }, new[] { page.Rows[0]["status"].ToString(), page.Rows[1]["status"].ToString() });
+            // The columns the report export reads are filled by the import.
+            Assert.Equal(time, CheckData.Check_DateTime(page.Rows[0]["date"]));
+            Assert.Equal(new[] { "a", "w", "a" }, new[] { page.Rows[0]["operator"].ToString(), page.Rows[0]["nickname"].ToString(), page.Rows[0]["account"].ToString() });
             page = new HOperatorLogData().GetStateStatisticsDataTable(time.AddHours(-1), time.AddHours(1), 2, 2, ref total, null);
             Assert.Equal(3, total);
             Assert.Equal("b", Assert.Single(page.Rows.Cast<DataRow>())["operatorname"]);

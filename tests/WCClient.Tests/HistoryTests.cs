@@ -178,7 +178,7 @@ namespace WCClient.Tests
 
         // A search over a range starts the history download from the server stand-in; what it
         // sends lands in the local history database and the list is bound afterwards.
-        [Fact(Skip = "waits for: the server stand-in answering SynchHistoryData's download (H6/H5); hsession.createtime is read by HSessionData.GetHSessionList/GetHistoryData but written by nobody (H4); HPinPin column missing from the hsession schema (H4)")]
+        [Fact(Skip = "waits for SynchHistoryData (H5): worker_DoWork's first line new CultureInfo(Config.GetLngFromKey(Settings.Default.Language)) throws under Mono, so no request goes out; and its first action ActionFirstHistory does not start with ActionHistoryPrefix under the hidden-string tokens, so the first answer is never saved (the server stand-in answers the download)")]
         public void SearchDownloadsHistoryIntoLocalDatabase()
         {
             DateTime day = DateTime.Today;
@@ -203,7 +203,7 @@ namespace WCClient.Tests
 
         // Searches by visitor name and by date range return the matching sessions only; a page
         // change keeps the query.
-        [Fact(Skip = "waits for: hsession.createtime is read by HSessionData.GetHSessionList/GetHistoryData but written by nobody (H4); HPinPin column missing from the hsession schema (H4); SynchHistoryData's named mutex under Mono (H5)")]
+        [Fact]
         public void SearchByVisitorAndByDateRange()
         {
             DateTime day = DateTime.Today;
@@ -239,7 +239,7 @@ namespace WCClient.Tests
 
         // Viewing a session shows its chat content in the detail panel; a call without content
         // or session is ignored.
-        [Fact(Skip = "waits for: hsession.createtime is read by HSessionData.GetHSessionList/GetHistoryData but written by nobody (H4); HPinPin column missing from the hsession schema (H4)")]
+        [Fact]
         public void SessionMessagesAreShown()
         {
             DateTime day = DateTime.Today;
@@ -256,7 +256,7 @@ namespace WCClient.Tests
 
         // Download exports the current result to the .xls the user picks; NPOI reads it back. With
         // no rows no file is written and the page is told the export failed.
-        [Fact(Skip = "waits for: hsession.createtime is read by HSessionData.GetHSessionList/GetHistoryData but written by nobody (H4); HPinPin column missing from the hsession schema (H4)")]
+        [Fact]
         public void SearchResultIsExportedToXls()
         {
             DateTime day = DateTime.Today;

@@ -146,5 +146,37 @@ namespace WCClient.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void NotificationIsListedAndMarkedRead()
+        {
+            var server = new StandInServer();
+            int port = server.Start(0);
+            string oldUrl = Config.ServerURL;
+            Config.ServerURL = "http://127.0.0.1:" + port + "/";
+            var frm = new frmNews();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+                // A "notify" row as the message centre would hold it.
+                new System.Net.WebClient().UploadValues(Config.ServerURL + "_test/add",
+                    new System.Collections.Specialized.NameValueCollection { { "family", "notify" }, { "read", "0" }, { "title", "n1" } });
+                string id = server.Rows("notify").Single()["id"].ToString();
+
+                JSRegistry.Call(frm, "jsNewsObject.notify_statistics", new JObject { ["read"] = -1, ["type"] = 3, ["txt"] = "" }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("update_notify_count("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                Assert.Contains(JSRegistry.Scripts(frm), s => s.StartsWith("update_notify_count(") && s.Contains("\"read\":0"));
+
+                JSRegistry.Call(frm, "jsNewsObject.read_notify", new JObject { ["id"] = id }.ToString());
+                Assert.True(StartTests.Pump(() => (int)server.Rows("notify").Single()["read"] == 1));
+            }
+            finally
+            {
+                frm.Close();
+                Config.ServerURL = oldUrl;
+                server.Stop();
+            }
+        }
     }
 }

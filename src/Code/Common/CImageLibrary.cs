@@ -122,6 +122,38 @@ namespace WCClient.Code.Common
             }
         }
 
+        /// <summary>
+        /// 图片文件转为JPEG图片
+        /// </summary>
+        public static Image ToJPG(string file)
+        {
+            using (Image img = Image.FromFile(file))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                SaveJpeg(img, ms, 90L);
+                return Image.FromStream(new MemoryStream(ms.ToArray()));
+            }
+        }
+
+        /// <summary>
+        /// 图片保存为JPEG文件
+        /// </summary>
+        public static void SaveFile(string toFile, Image img)
+        {
+            using (FileStream fs = new FileStream(toFile, FileMode.Create, FileAccess.Write))
+            {
+                SaveJpeg(img, fs, 90L);
+            }
+        }
+
+        /// <summary>
+        /// 缩小到宽高都不超过 size 的图片(等比，不放大)
+        /// </summary>
+        public static Image GetOutputSizeImage(Image img, int size)
+        {
+            return Resize(img, size, size);
+        }
+
         private static Image Resize(Image img, int maxWidth, int maxHeight)
         {
             double scale = Math.Min(1.0, Math.Min((double)maxWidth / img.Width, (double)maxHeight / img.Height));

@@ -178,6 +178,61 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
+        /// 数据的MD5(小写十六进制)
+        /// </summary>
+        public static string GetMd5(byte[] data)
+        {
+            MD5 md5 = new MD5CryptoServiceProvider();
+            byte[] retVal = md5.ComputeHash(data);
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < retVal.Length; i++)
+            {
+                sb.Append(retVal[i].ToString("x2"));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// 文件的MIME类型
+        /// </summary>
+        public static string GetMimeType(string fileName)
+        {
+            return System.Web.MimeMapping.GetMimeMapping(fileName);
+        }
+
+        /// <summary>
+        /// 按 chunkSize 分块时文件的块数
+        /// </summary>
+        public static int GetChunkCount(string fileName, int chunkSize)
+        {
+            long length = new FileInfo(fileName).Length;
+            return (int)((length + chunkSize - 1) / chunkSize);
+        }
+
+        /// <summary>
+        /// 读取文件的第 index 块(从0起)
+        /// </summary>
+        public static byte[] ReadChunk(string fileName, int chunkSize, int index)
+        {
+            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                fs.Seek((long)chunkSize * index, SeekOrigin.Begin);
+                byte[] buffer = new byte[Math.Min(chunkSize, fs.Length - fs.Position)];
+                int read = 0;
+                while (read < buffer.Length)
+                {
+                    int n = fs.Read(buffer, read, buffer.Length - read);
+                    if (n <= 0)
+                    {
+                        break;
+                    }
+                    read += n;
+                }
+                return buffer;
+            }
+        }
+
+        /// <summary>
         /// 获取文件MD5
         /// </summary>
         /// <param name="pathName">文件路径名</param>

@@ -22,7 +22,7 @@ namespace WCClient.Code.JSObjects
         List<KnowledgeTypeItem> m_ListType = null;
 
         /// <summary>
-        /// Starts true; StopExport is the only member shown that changes it, and it sets it to
+        /// Starts true; each export sets it to true when it starts, and StopExport sets it to
         /// false.
         /// </summary>
         bool m_bStop = true;

@@ -217,10 +217,10 @@ namespace WCClient.Code.WeiXin
             {
                 bool ok = img == null;
                 if (ok) return false;
-                string file = Path.Combine(Config.DefaultSaveIconDir, fileid + extension);
-                if (!ok && !Directory.Exists(Config.DefaultSaveIconDir))
+                string file = Path.Combine(Config.CacheAvatarDir, fileid + extension);
+                if (!ok && !Directory.Exists(Config.CacheAvatarDir))
                 {
-                    Directory.CreateDirectory(Config.DefaultSaveIconDir);
+                    Directory.CreateDirectory(Config.CacheAvatarDir);
                 }
                 if (!ok && !File.Exists(file))
                 {
@@ -241,10 +241,10 @@ namespace WCClient.Code.WeiXin
             {
                 bool ok = img == null;
                 if (ok) return false;
-                string file = Path.Combine(Config.DefaultSaveMsgImageDir, name);
-                if (!ok && !Directory.Exists(Config.DefaultSaveMsgImageDir))
+                string file = Path.Combine(Config.CacheImageDir, name);
+                if (!ok && !Directory.Exists(Config.CacheImageDir))
                 {
-                    Directory.CreateDirectory(Config.DefaultSaveMsgImageDir);
+                    Directory.CreateDirectory(Config.CacheImageDir);
                 }
                 if (!ok && !File.Exists(file))
                 {

@@ -33,13 +33,13 @@ namespace WCClient.Code.WeiXin
             MaxOnlines = 0;
             LoginWXCount = 0;
             SitePermission = 0L;
-            bkHXADXAtD = string.Empty;
-            l8aXSfo5hX = string.Empty;
-            jovXMK4oss = string.Empty;
-            Al0XOVq3Cd = string.Empty;
-            AZAXjhRpK2 = string.Empty;
-            R2MXZuPSES = 3;
-            QsHXlE5ow8 = 0;
+            RobotName = string.Empty;
+            RobotEnterReply = string.Empty;
+            RobotNoAnswerReply = string.Empty;
+            RobotReceiveSoundReply = string.Empty;
+            RobotRepeatReply = string.Empty;
+            RobotReplyDelay = 3;
+            RobotMatchMode = 0;
             SensitiveWords = string.Empty;
             FriendCategory = string.Empty;
             DefaultCategory = string.Empty;
@@ -199,6 +199,53 @@ namespace WCClient.Code.WeiXin
                     OnTelsaRenLoginFail(GetString(90402));
                 }
             }
+        }
+
+        /// <summary>
+        /// 同步出错：关闭同步并通知离线，已离线(CurrentStatus 为 4)时不再重复
+        /// </summary>
+        private void onMiCloudErrorHandler(object sender, TelsaRenSynchDataErrorEventArgs e)
+        {
+            if (CurrentStatus == 4)
+            {
+                return;
+            }
+            if (m_SynchData != null)
+            {
+                RemoveSynchSuccess(m_SynchData, miCloudDataHandler);
+                RemoveSynchError(m_SynchData, onMiCloudErrorHandler);
+                StopSynch(m_SynchData);
+                m_SynchData = null;
+            }
+            CurrentStatus = 4;
+            if (OnTelsaRenWXOffline != null)
+            {
+                OnTelsaRenWXOffline(e.Error);
+            }
+        }
+
+        /// <summary>
+        /// 同步成功：返回的数据不另作处理
+        /// </summary>
+        private void miCloudDataHandler(object sender, TelsaRenSynchDataSuccessEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// 发消息
+        /// </summary>
+        public void TelsaRenMsgSend(WXMsg msg, string uin)
+        {
+            if (OnTelsaRenMsgSent == null)
+            {
+                return;
+            }
+            OnTelsaRenMsgSent(msg, uin);
+        }
+
+        internal static object c6B6MP7W3bhhGaUQYWl1()
+        {
+            return "c6B6MP7W3bhhGaUQYWl1";
         }
 
         internal static string GetString(int id)

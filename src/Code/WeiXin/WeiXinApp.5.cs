@@ -405,6 +405,15 @@ namespace WCClient.Code.WeiXin
 
         #region 机器人设置
 
+        public static string RobotName { get; set; }
+        public static string RobotEnterReply { get; set; }
+        public static string RobotNoAnswerReply { get; set; }
+        public static string RobotReceiveSoundReply { get; set; }
+        public static string RobotRepeatReply { get; set; }
+        public static int RobotAutoReplyOnce { get; set; }
+        public static int RobotReplyDelay { get; set; }
+        public static int RobotMatchMode { get; set; }
+
         internal static void SetRobotName(string value)
         {
             RobotName = value;

@@ -41,6 +41,103 @@ namespace WCClient.Code.WeiXin.Models
         private static object _syncRoot;
         private Dictionary<string, DefenderKeyword> _defenderKeywords;
 
+        public string FriendLabel { get; set; }
+
+        static WXUser()
+        {
+            _syncRoot = new object();
+        }
+
+        public WXUser()
+        {
+            Owner = string.Empty;
+            LastMsgTime = DateTime.Now;
+            seq = 0L;
+            IconReady = false;
+            IEDiIdlSBF = string.Empty;
+            RobotMode = false;
+            RobotReceived = false;
+            NoAnswerCount = 0;
+            SoundAnswerCount = 0;
+            AcceptReply = false;
+            IsOwner = 0;
+            AutoreplyTimeoutCount = 0;
+            GroupUserInfoLoaded = false;
+            IsCall = false;
+            _msgLock = new ReaderWriterLockSlim();
+            _messages = new List<WXMsg>();
+            _msgIds = new List<string>();
+            GroupMembers = new Dictionary<string, WXUser>();
+            _msgQueue = new Queue<WXMsg>();
+            _defenderKeywords = new Dictionary<string, DefenderKeyword>();
+        }
+
+        /// <summary>
+        /// 复制一个联系人(各字段照抄)
+        /// </summary>
+        public WXUser(WXUser user)
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(WXUser).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            {
+                field.SetValue(this, field.GetValue(user));
+            }
+        }
+
+        /// <summary>
+        /// 发送消息：加入消息列表并通知发送；showOnly 为 true 时只显示不发出
+        /// </summary>
+        public void SendMsg(WXMsg msg, bool showOnly)
+        {
+            if (!showOnly)
+            {
+                new Action(() =>
+                {
+                    Code.WeiXin.Services.ChatService service = (Code.WeiXin.Services.ChatService)Code.WeiXin.Services.GlobalService.GetService(Owner);
+                    string svrMsgId = string.Empty;
+                    bool sent = service != null && service.SendMsg(msg.Content, msg.FromUserName, msg.ToUserName, msg.Type, msg.MsgId, ref svrMsgId);
+                    msg.Status = sent ? 1 : 5;
+                    if (sent)
+                    {
+                        msg.SvrMsgId = svrMsgId;
+                    }
+                }).BeginInvoke(null, null);
+            }
+            AddMsgToALL(msg);
+            LastMsgTime = msg.CreateTime;
+            if (Ajp2EIVlDi != null)
+            {
+                Ajp2EIVlDi(msg);
+            }
+            WeiXinApp.Instance.TelsaRenMsgSend(msg, string.IsNullOrEmpty(Uin) ? Owner : Uin);
+        }
+
+        /// <summary>
+        /// 发送文件：上传后按媒体消息发出
+        /// </summary>
+        public void SendFile(WXMsg msg, string filepath)
+        {
+            new Action(() =>
+            {
+                Code.WeiXin.Services.ChatService service = (Code.WeiXin.Services.ChatService)Code.WeiXin.Services.GlobalService.GetService(Owner);
+                JObject result = service == null ? null : service.UploadMedia(filepath, msg.FromUserName, msg.ToUserName);
+                if (result == null || result["MediaId"] == null)
+                {
+                    msg.Status = 5;
+                    return;
+                }
+                msg.MediaId = result["MediaId"].ToString();
+                MMechoUploadMessage(msg);
+            }).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 最后聊天时间
+        /// </summary>
+        public static DateTime GetLastTalkDate(WXUser user)
+        {
+            return user.LastMsgTime;
+        }
+
         public int id { get; set; }
         public string CName { get; set; }
         //插入/修改时间
@@ -191,11 +288,11 @@ namespace WCClient.Code.WeiXin.Models
                     {
                         if (this.UserName.Equals("filehelper"))
                         {
-                            this.icon = chatservice.GetMaleHead96(this.UserName);
+                            this.icon = chatservice.GetIcon(this.UserName);
                         }
                         else
                         {
-                            this.icon = chatservice.GetFamaleHead96(this.UserName);
+                            this.icon = chatservice.GetHeadImg(this.UserName);
                         }
                     }
                 }
@@ -296,8 +393,7 @@ namespace WCClient.Code.WeiXin.Models
             {
                 try
                 {
-                    var wcService = (Code.WeiXin.Services.ChatService)Code.WeiXin.Services.GlobalService.GetService((this).Owner);
-                    wcService.DownloadHeadIcon(FriendID, iconfile);
+                    SaveHeadImage(iconfile);
                     if (File.Exists(iconfile))
                     {
                         iconStr = iconfile;

@@ -260,6 +260,56 @@ namespace WCClient.Code.WeiXin.Services
 			this.isRequestingContact = false;
 		}
 
+		/// <summary>
+		/// 同步操作检查：同步期间轮询 WxSync，新消息经 OnSync 通知；Ret 非 0 时转为离线并通知 OnSyncStop
+		/// </summary>
+		private void SyncCheck()
+		{
+			while (this.isSyncing)
+			{
+				try
+				{
+					ChatService service = (ChatService)GlobalService.GetService(this.uin);
+					Newtonsoft.Json.Linq.JObject jo = service == null ? null : service.WxSync();
+					if (jo != null)
+					{
+						if (jo["BaseResponse"] != null && jo["BaseResponse"]["Ret"].ToString() != "0")
+						{
+							this.A6yXaOVg9i = ChatStatus.offline;
+							this.isSyncing = false;
+							if (this.OnSyncStop != null)
+							{
+								this.OnSyncStop();
+							}
+							return;
+						}
+						if (jo["AddMsgList"] != null)
+						{
+							foreach (Newtonsoft.Json.Linq.JToken m in jo["AddMsgList"])
+							{
+								WXMsg msg = new WXMsg();
+								msg.MsgId = CheckData.Check_String(m["MsgId"]);
+								msg.FromUserName = CheckData.Check_String(m["FromUserName"]);
+								msg.ToUserName = CheckData.Check_String(m["ToUserName"]);
+								msg.MsgType = CheckData.Check_Int(m["MsgType"]);
+								msg.Content = CheckData.Check_String(m["Content"]);
+								msg.CreateTime = DateTime.Now;
+								if (this.OnSync != null)
+								{
+									this.OnSync(msg.FromUserName, msg);
+								}
+							}
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					LogHelper.Log("SyncCheck_" + ex.ToString());
+				}
+				Thread.Sleep(1000);
+			}
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void StartSyncCheck()
 		{
