@@ -96,7 +96,8 @@ namespace ServerStandIn
 
         private static bool InMonth(DateTime t, DateTime month) => t.Year == month.Year && t.Month == month.Month;
 
-        /// <summary>A field as the line carries it: times as ticks, text url-encoded, missing numbers as 0.</summary>
+        /// <summary>A field as the line carries it: times as ticks, numbers as they are, text url-encoded, a missing field
+        /// empty (read as 0 or empty text).</summary>
         private static string Field(JObject row, string name, string timeField)
         {
             if (TimeFields.Contains(name))

@@ -67,7 +67,7 @@ namespace WCClient.Tests
             return line;
         }
 
-        /// <summary>Opens the settings window and registers a module's object as LoadModule does.</summary>
+        /// <summary>Opens the settings window and registers a module's object as LoadModule's wechat_setting section does.</summary>
         private static frmSetting OpenModule(string name, Func<frmSetting, Chromium.WebBrowser.JSObject> create)
         {
             var frm = FormHelper.OpenForm<frmSetting>();

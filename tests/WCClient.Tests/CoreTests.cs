@@ -157,6 +157,20 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void SessionsPastTheTimeoutAreClearedOncePerVisitor()
+        {
+            SessionCacheManager.Clear();
+            DateTime now = DateTime.Now;
+            SessionCacheManager.AddCacheModel(new WCClient.Code.Models.SessionItem { id = 1, sessionid = 1, visitorid = "v-old", tstate = 1, lastaccesstime = now.AddHours(-1) });
+            SessionCacheManager.AddCacheModel(new WCClient.Code.Models.SessionItem { id = 2, sessionid = 2, visitorid = "v-new", tstate = 1, lastaccesstime = now });
+            SessionCacheManager.AddCacheModel(new WCClient.Code.Models.SessionItem { id = 3, sessionid = 3, visitorid = "v-open", tstate = 0, lastaccesstime = now.AddHours(-1) });
+
+            Assert.Equal(new List<string> { "v-old" }, SessionCacheManager.ClearTimeoutSessions(now.AddMinutes(-10)));
+            Assert.Equal(0, SessionCacheManager.GetCacheCount<WCClient.Code.Models.SessionItem>("visitorid='v-old'"));
+            Assert.Equal(2, SessionCacheManager.GetCacheCount<WCClient.Code.Models.SessionItem>(null));
+        }
+
+        [Fact]
         public void CrmCacheKeepsOneRowPerCustomerAndUpdatesIt()
         {
             CRMCacheManager.Clear();

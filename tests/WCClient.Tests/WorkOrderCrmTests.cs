@@ -202,6 +202,21 @@ namespace WCClient.Tests
             }
         }
 
+        // 刷新已缓存的工单：服务器没有确认更新时页面显示错误，本地不变
+        [Fact]
+        public void UnconfirmedRefreshShowsTheError()
+        {
+            new WorkOrderData().AddWorkOrderItem(Order(71, 1));
+            using (frmWorkOrder frm = Open())
+            {
+                frm.ReLoadList(71);
+                Assert.NotNull(WaitForScript(frm, "win.MpMessage.loadoneworkorder(", "\"id\":71"));
+                JSRegistry.Call(frm, "jsWorkOrderDialogueObject.ShowWorkOrderDownloadForm", "71");
+                Assert.NotNull(WaitForScript(frm, "showError("));
+                Assert.DoesNotContain(JSRegistry.Scripts(frm), x => x.StartsWith("loadOrder("));
+            }
+        }
+
         // 页面参数不对时什么都不做：没有参数、工单号不是数字或为 0
         [Theory]
         [InlineData("jsWorkOrderLeftObject.searchid", "abc")]

@@ -11,6 +11,9 @@ namespace WCClient.Code.Models
         public long sessionid { get; set; }
         public string visitorid { get; set; }
         public string visitorname { get; set; }
+        public long talktime { get; set; }
+        public int tstate { get; set; }
+        public DateTime lastaccesstime { get; set; }
         public int accessway { get; set; }
         public string status { get; set; }
         public long operatorid { get; set; }
