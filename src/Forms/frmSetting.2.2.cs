@@ -94,6 +94,7 @@ namespace WCClient.Forms
                         // reach any of them once it starts.
                         // Only wechatSetting is started here. The other objects are just exposed
                         // for the page script to call.
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMedia", new JsWeChatMediaObject(this));
                         Execute("wechatSetting.init();");
                     }
                     else
