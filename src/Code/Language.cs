@@ -5,6 +5,8 @@ namespace WCClient.Code
     /// </summary>
     internal static class Language
     {
+        public static readonly string LANG_UI_GettingInformationFailed = "LANG_UI_GettingInformationFailed";
+
         internal class Lng
         {
             public static readonly Lng Instance = new Lng();

@@ -385,5 +385,14 @@ istop BIGINT,
 settime DATETIME,
 operatorid INT
 );";
+
+        public const string LeaveMessage = @"
+CREATE TABLE leavemessage (
+id INTEGER PRIMARY KEY AUTOINCREMENT,
+customid TEXT,
+notes TEXT,
+createtime TEXT,
+status INT DEFAULT 0
+);";
     }
 }

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
 using System.Web;
+using WCClient.Code.Data;
 
 namespace WCClient.Code.JSObjects
 {

@@ -18,5 +18,6 @@ namespace WCClient.Code.Models
         public string province { get; set; }
         public string city { get; set; }
         public string notes { get; set; }
+        public int status { get; set; }
     }
 }

@@ -1,0 +1,18 @@
+namespace WCClient.Code.Common
+{
+    /// <summary>
+    /// 文字取值：原文不在源码中，每项返回其自身名称作为中性标记(不含原文)
+    /// </summary>
+    internal static class TipsHelper
+    {
+        public static string GetFailedTips()
+        {
+            return "GetFailedTips";
+        }
+
+        public static string GetSuccessTips()
+        {
+            return "GetSuccessTips";
+        }
+    }
+}
