@@ -25,10 +25,19 @@ namespace WCClient.Tests
             int port = server.Start(0);
             Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
             Properties.Settings.Default.CacheFolder = cacheDir;
+            // the first-run guide is a modal window no page script closes
+            Properties.Settings.Default.ShowGuidePage = false;
         }
 
         public void Dispose()
         {
+            // a main window left open would meet the stopped server and show its error box to later tests
+            foreach (var frm in Application.OpenForms.OfType<frmMain>().ToList())
+            {
+                Config.UserSetting.CloseDotExit = false;
+                frm.Close();
+                Pump(() => frm.IsDisposed);
+            }
             server.Stop();
         }
 
@@ -56,6 +65,55 @@ namespace WCClient.Tests
                 ["LoginStatus"] = 1
             });
             return frm;
+        }
+
+        /// <summary>Runs the main window's constructor with a page script that logs in on the login page.</summary>
+        private frmMain StartMain()
+        {
+            string script = Path.Combine(cacheDir, "pagescript.txt");
+            Directory.CreateDirectory(cacheDir);
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            try
+            {
+                var frm = new frmMain();
+                Assert.False(frm.SysShutDown);
+                frm.Show();
+                Application.DoEvents();
+                return frm;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+            }
+        }
+
+        [Fact]
+        public void LoginOpensMainWindow()
+        {
+            var frm = StartMain();
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.NotNull(JSRegistry.Find("frmMain"));
+        }
+
+        [Fact]
+        public void StatusChangeReachesServer()
+        {
+            var frm = StartMain();
+            frm.ChangeStatus(EnumOperatorStatus.busy);
+            Assert.True(Pump(() => server.Rows("status").Any(r => (int)r["status"] == (int)EnumOperatorStatus.busy)));
+            Assert.True(Pump(() => Config.LoginStatus == (int)EnumOperatorStatus.busy));
+        }
+
+        [Fact]
+        public void ClosingMainWindowLogsOut()
+        {
+            var frm = StartMain();
+            Config.UserSetting.CloseDotExit = false;
+            frm.Close();
+            Assert.True(Pump(() => server.Rows("logout").Count > 0));
+            Assert.True(frm.SysShutDown);
+            Assert.True(Pump(() => frm.IsDisposed));
         }
 
         [Fact]
