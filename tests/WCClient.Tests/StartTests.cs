@@ -52,14 +52,14 @@ namespace WCClient.Tests
             return until();
         }
 
-        private static frmLogin LoginWith(string operatorName, string password)
+        private static frmLogin LoginWith(string operatorName, string password, long accountId = 100001)
         {
             var frm = new frmLogin();
             frm.Show();
             Application.DoEvents();
             JSRegistry.Call(frm, "login", new JObject
             {
-                ["AccountID"] = 100001,
+                ["AccountID"] = accountId,
                 ["OperatorName"] = operatorName,
                 ["Password"] = password,
                 ["LoginStatus"] = 1
@@ -126,12 +126,19 @@ namespace WCClient.Tests
             frm.Close();
         }
 
-        [Fact]
-        public void WrongPasswordShowsLoginFailedAndStaysOnLogin()
+        [Theory]
+        [InlineData("kefu2", "wrong", 100001, "password-error")]
+        [InlineData("expired", "123456", 100002, "expired")]
+        [InlineData("oldver", "123456", 100002, "version-expired")]
+        [InlineData("stopped", "123456", 100002, "service-stopped")]
+        [InlineData("kefu1", "123456", 100001, "network-error")]
+        public void RefusedLoginShowsLoginFailedAndStaysOnLogin(string operatorName, string password, long accountId, string code)
         {
-            var frm = LoginWith("kefu2", "wrong");
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("LoginFailed("))));
-            Assert.Contains(JSRegistry.Scripts(frm), s => s.Contains("password-error"));
+            if (code == "network-error")
+                server.Stop();
+            var frm = LoginWith(operatorName, password, accountId);
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("LoginFailed("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.Contains(JSRegistry.Scripts(frm), s => s.Contains("\"" + code + "\""));
             Assert.NotEqual(DialogResult.OK, frm.DialogResult);
             frm.Close();
         }
