@@ -126,6 +126,18 @@ namespace WCClient.Tests
             frm.Close();
         }
 
+        [Fact]
+        public void DeleteAccountRemovesItsCachedLogin()
+        {
+            var frm = LoginWith("kefu1", "123456");
+            Assert.True(Pump(() => frm.DialogResult == DialogResult.OK));
+            string dir = Path.Combine(Config.CacheDir, "100001");
+            Assert.True(Directory.Exists(dir));
+            JSRegistry.Call(frm, "deleteAccount", 100001);
+            Assert.True(Pump(() => !Directory.Exists(dir)));
+            frm.Close();
+        }
+
         [Theory]
         [InlineData("kefu2", "wrong", 100001, "password-error")]
         [InlineData("expired", "123456", 100002, "expired")]
