@@ -19,6 +19,17 @@ namespace WCClient
             }
         }
 
+        /// <summary>
+        /// 图标资源(资源文件不在源码中：与 Properties.Resources 一样用空白图标占位)
+        /// </summary>
+        internal static class Icons
+        {
+            internal static System.Drawing.Icon Logo_Icon
+            {
+                get { return WCClient.Properties.Resources.AppIcon; }
+            }
+        }
+
         internal static class SchemeHelper
         {
             /// <summary>

@@ -1007,36 +1007,36 @@ namespace WCClient.Code
 			return text;
 		}
         /// <summary>
-        /// 根据语言的KEY值返回显示名称
+        /// 根据KEY值返回语言文字：语言的KEY值返回其区域名称(用于CultureInfo)，其他KEY(文字键，原文不在源码中)返回KEY本身
         /// </summary>
         /// <param name="lng"></param>
         /// <returns></returns>
         public static string GetLngFromKey(string lng)
         {
             string result = string.Empty;
+            string key = lng;
             if (lng != null)
             {
                 // Input is lowercased first, so "English" and "Chinese" match the lowercase cases.
-                // Null or unknown input gives 简体中文.
                 lng = lng.ToLower();
             }
             switch (lng)
             {
                 case "chinese":
-                    result = "简体中文";
+                    result = "zh-CN";
                     break;
                 case "繁中":
                 case "繁體中文":
-                    result = "繁體中文";
+                    result = "zh-TW";
                     break;
                 case "翻体中文":
-                    result = "繁體中文";
+                    result = "zh-TW";
                     break;
                 case "english":
-                    result = "English";
+                    result = "en-US";
                     break;
                 default:
-                    result = "简体中文";
+                    result = key;
                     break;
             }
             return result;

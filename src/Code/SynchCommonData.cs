@@ -78,7 +78,9 @@ namespace WCClient.Code
                 if (tmfs.AddMinutes(10) < DateTime.Now) { SynchDictionary(); }
                 // The jobs stamped by tmkc, tmjz, tmhf, tmzdzz and rdsj called GetLock,
                 // SynchMessageReceiveInfo, SynchMessageSendData, SynchTaskData_Med/_Per and
-                // Cfg.Operator_Type, which stand nowhere in the program; those calls are left out.
+                // Cfg.Operator_Type, which stand nowhere in the program, under these or other
+                // names (the session/message/track polling is SynchData's, with other arguments),
+                // and nothing tells what they ask the server; those calls are left out.
             }
             catch (Exception ex)
             {
@@ -322,5 +324,49 @@ namespace WCClient.Code
         }
 
         #endregion Synch Reply
+
+        #region Synch Knowledge
+
+        /// <summary>
+        /// 开始同步知识库数据.
+        /// </summary>
+        public static void SynchKnowledge()
+        {
+            Thread loadkbthread = new Thread(new ThreadStart(SynchKnowledge_));
+            loadkbthread.IsBackground = true;
+            loadkbthread.Start();
+        }
+
+        /// <summary>
+        /// 同步知识库：知识库的增删改已由服务器确认，通知服务器同步知识库数据(本客户端不保存知识库的本地副本).
+        /// </summary>
+        private static void SynchKnowledge_()
+        {
+            try
+            {
+                if (issynend) { return; }
+
+                string URL = Config.ServerURL + "/KnowledgeService.svc/KnowledgeSynch?a=" + Config.AccountID.ToString() + "&t=" + DateTime.Now.Ticks.ToString();
+                string ServerValue = RequestCommon.HttpGetData(URL, "POST");
+
+                if (string.Compare("", ServerValue) != 0)
+                {
+                    JObject jo = JsonConvert.DeserializeObject(ServerValue) as JObject;
+                    if (jo == null || CheckData.Check_Bool(jo["exception"]))
+                    {
+                        LogHelper.Log("同步知识库发生异常：" + (jo == null ? "服务器返回数据为:" + ServerValue : "有异常" + CheckData.Check_String(jo["message"])));
+                    }
+                }
+            }
+            catch (ThreadAbortException)
+            {
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("同步知识库错误:" + ex.ToString());
+            }
+        }
+
+        #endregion Synch Knowledge
     }
 }

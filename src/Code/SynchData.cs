@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
@@ -58,6 +59,7 @@ namespace WCClient.Code
         private Timer timer;
         private int running = 0;
         private int errorCount = 0;
+        private bool firstNotify = true;
 
         public SynchData()
         {
@@ -107,12 +109,37 @@ namespace WCClient.Code
                 STicks = TTicks = MTicks = ServerTicks = now;
                 data.NoData = data.sessions.Count == 0 && data.msgs.Count == 0 && data.tracks.Count == 0;
 
+                // Sessions go into the cache before messages, so each message finds its session there.
+                foreach (SessionItem session in data.sessions)
+                    SessionCacheManager.AddCacheModel<SessionItem>(session);
+                foreach (MessageItem msg in data.msgs)
+                    MessageCacheManager.AddCacheModel<MessageItem>(msg);
+
                 if (OnSynchDataSuccess != null)
                     OnSynchDataSuccess(this, new SynchDataSuccessEventArgs() { data = data, percent = 100 });
                 if (SynchDataCompleted != null)
                     SynchDataCompleted();
                 if (data.msgs.Count > 0 && SynchChatCompleted != null)
                     SynchChatCompleted();
+
+                // Waiting visitors (sessions no operator has taken) and unread messages, for the page's counters.
+                if (data.sessions.Count > 0)
+                {
+                    int waiting = SessionCacheManager.GetCacheCount<SessionItem>("status = '0'");
+                    if (firstNotify)
+                    {
+                        if (InitUntreatedNotify != null)
+                            InitUntreatedNotify(waiting, data.sessions.Count);
+                    }
+                    else if (UpdateUntreatedNotify != null)
+                        UpdateUntreatedNotify(waiting, data.sessions.Count);
+                    firstNotify = false;
+                }
+                if (data.msgs.Count > 0)
+                {
+                    List<MessageItem> unread = MessageCacheManager.GetCacheList<MessageItem>("read = 0");
+                    AppGlobal.UnreadNotify(unread == null ? 0 : unread.Count);
+                }
             }
             catch (Exception ex)
             {

@@ -220,7 +220,8 @@ namespace WCClient.Code
             try
             {
                 // Closed first, before any early return, so the next run for this account can
-                // create the named mutex again. DoWork leaves it open for the whole run.
+                // create the named mutex again. DoWork holds it for the whole run and releases it
+                // at its end.
                 if (this.mutex != null)
                 {
                     this.mutex.Close();
@@ -305,6 +306,7 @@ namespace WCClient.Code
             BackgroundWorker backgroundWorker = sender as BackgroundWorker;
             StreamReader reader = null;
             HttpHelper http = null;
+            bool createdNew = false;
             try
             {
                 try
@@ -327,7 +329,6 @@ namespace WCClient.Code
                         e.Result = new object[] { GetText(TextCancelled) };
                         return;
                     }
-                    bool createdNew = false;
                     if (this.mutex != null)
                     {
                         this.mutex.Close();
@@ -639,6 +640,12 @@ namespace WCClient.Code
             }
             finally
             {
+                // A mutex taken here is released here, on the thread that owns it; the completed
+                // handler then closes it, so the next run for this account can take the name again.
+                if (createdNew)
+                {
+                    this.mutex.ReleaseMutex();
+                }
                 // Runs on every exit path, including cancel and error, so no response or request
                 // stays open after the run.
                 if (reader != null)

@@ -109,7 +109,7 @@ namespace WCClient.Forms
 
         //CRM SQL
         private string sql = string.Empty;
-        private string order = "CreatedOn DESC";
+        private string order = " order by createtime DESC";
         private long groupId = 0;
         private long afterTime = 0;
         private long beforeTime = 0;
@@ -139,7 +139,7 @@ namespace WCClient.Forms
 
             pageIndex = 1;
             recordCount = 0;
-            order = "CreatedOn DESC";
+            order = " order by createtime DESC";
             afterTime = 0;
             beforeTime = 0;
             sql = string.Empty;
@@ -148,21 +148,21 @@ namespace WCClient.Forms
             // order. Without statistics permission the list is limited to this operator's own
             // customers.
             if (!Code.PermissionHelper.CheckPermission(Code.Config.Permission, Code.EnumOperatorPermission.k8))//数据统计权限
-                sql += " and operatorid=" + Code.Config.OperatorID + "";
+                sql += " and owner=" + Code.Config.OperatorID + "";
 
             if (!string.IsNullOrEmpty(keyword))//搜索
-                sql += " and customerName LIKE '%" + keyword.Replace("'", "''") + "%' ";
+                sql += " and name LIKE '%" + keyword.Replace("'", "''") + "%' ";
 
             // A groupId of -1 or less drops the group filter. The starting value of 0 still
             // filters on group 0.
             if (groupId > -1)
-                sql += " and Group_id=" + groupId + "";
+                sql += " and groupid=" + groupId + "";
 
-            sql += " and deleted=0";
+            sql += " and isdel=0";
 
-            if (sql.EndsWith("and "))
+            if (sql.StartsWith(" and "))
             {
-                sql = sql.Substring(0, sql.Length - 3);
+                sql = sql.Substring(5);
             }
 
             // Runs on a thread-pool thread. The filter fields above must be set before it starts,
@@ -184,11 +184,11 @@ namespace WCClient.Forms
             // time filter.
             pageIndex = 1;
             recordCount = 0;
-            order = "CreatedOn DESC";//默认排序
+            order = " order by createtime DESC";//默认排序
             sql = string.Empty;
 
             if (!Code.PermissionHelper.CheckPermission(Code.Config.Permission, Code.EnumOperatorPermission.k8))//数据统计权限
-                sql += " and operatorid=" + Code.Config.OperatorID + "";
+                sql += " and owner=" + Code.Config.OperatorID + "";
 
             afterTime = 0;
             beforeTime = 0;
@@ -199,7 +199,7 @@ namespace WCClient.Forms
                 long timeValue = Code.Common.CheckData.Check_Int(data["MaxHappenOn"]);
 
                 // A time value of zero or less leaves both time filters off. Type 1 limits
-                // LastVisitTime to before the value, and type 2 limits CreatedOn to after it. Any
+                // updatetime to before the value, and type 2 limits createtime to after it. Any
                 // other type is ignored.
                 if (timeValue > 0)
                 {
@@ -212,22 +212,22 @@ namespace WCClient.Forms
             }
 
             if (!string.IsNullOrEmpty(keyword))//搜索
-                sql += " and customerName LIKE '%" + keyword.Replace("'", "''") + "%' ";
+                sql += " and name LIKE '%" + keyword.Replace("'", "''") + "%' ";
 
             if (afterTime > 0)
-                sql += " and CreatedOn >" + afterTime + "";
+                sql += " and createtime >" + afterTime + "";
 
             if (beforeTime > 0)
-                sql += " and LastVisitTime <" + beforeTime + " ";
+                sql += " and updatetime <" + beforeTime + " ";
 
             if (groupId > -1)
-                sql += " and Group_id=" + groupId + "";
+                sql += " and groupid=" + groupId + "";
 
-            sql += " and deleted=0";
+            sql += " and isdel=0";
 
-            if (sql.EndsWith("and "))
+            if (sql.StartsWith(" and "))
             {
-                sql = sql.Substring(0, sql.Length - 3);
+                sql = sql.Substring(5);
             }
             LoadListView();
         }

@@ -40,7 +40,7 @@ namespace WCClient.Forms
                         // Only a non-empty Msg is added to the session's message list.
                         if (string.Compare("", msg) != 0)
                         {
-                            AddSessionMessage(session.sessionid, msg);
+                            UpdateSessionCache(session.sessionid, msg);
                         }
                     }
                 }
@@ -59,7 +59,7 @@ namespace WCClient.Forms
                             // The session is reloaded from the cache by visitorid rather than
                             // taken from the parameter, so the page receives the cached copy; a
                             // cache miss passes whatever GetCacheModel returns to onTransfer.
-                            session = SessionCacheManager.GetCacheModel<SessionItem>("webchat_session_" + visitorid, "");
+                            session = SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + visitorid.Replace("'", "''") + "'", "");
                             Chromium.Browser.GetFrame("$").ExecuteJavaScript("onTransfer(" + JsonConvert.SerializeObject(session, Formatting.None) + ")");
                         }
                     }));

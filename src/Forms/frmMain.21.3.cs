@@ -20,7 +20,7 @@ namespace WCClient.Forms {
         /// Files are sent in array order. A failed BMP conversion or an oversized converted JPEG
         /// returns at once, so the files after it are never sent.
         /// </summary>
-        private void uploadFile(String[] uploads, SessionItem session, String visitorid) {
+        internal void uploadFile(String[] uploads, SessionItem session, String visitorid) {
             try {
                 bool success = false;
                 JObject json = null;
@@ -116,7 +116,7 @@ namespace WCClient.Forms {
                     value = Convert.ToString(json["data"]);
                     // An empty data value leaves the stored session info unchanged.
                     if (string.Compare("", value) != 0) {
-                        UpdateSessionInfo(session.sessionid, value);
+                        RefreshSessionCache(session.sessionid, value);
                     }
                 }
             }

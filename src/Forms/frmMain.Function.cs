@@ -63,7 +63,7 @@ namespace WCClient.Forms
         public void EndSessionRequest(string visitorid)
         {
             // Without a cached session, nothing is sent and the recent-chat record is left open.
-            var session = SessionCacheManager.GetCacheModel<SessionItem>($"session_{visitorid}_item", "");
+            var session = SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + visitorid.Replace("'", "''") + "'", "");
             if (session == null)
                 return;
             Task.Factory.StartNew(() =>
@@ -88,7 +88,7 @@ namespace WCClient.Forms
                         if (json["state"] != null)
                         {
                             var state = CheckData.Check_Int(json["state"]);
-                            SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>() { { "status", state } }, $"session_{visitorid}_item");
+                            SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>() { { "status", state } }, "visitorid = '" + visitorid.Replace("'", "''") + "'");
                         }
                     }
                     else
@@ -97,7 +97,7 @@ namespace WCClient.Forms
                         // failure message is still shown on the UI thread.
                         message = CheckData.Check_String(json["message"]);
                         if (string.Compare("", message) != 0)
-                            ShowSessionErrorMessage(session.sessionid, message);
+                            UpdateSessionCache(session.sessionid, message);
                     }
                 }
                 // BeginInvoke needs a window handle, and the form may be closed while the request
@@ -108,14 +108,14 @@ namespace WCClient.Forms
                     {
                         // The cache is read again so the web view gets the status written above.
                         // On failure it gets the unchanged cached state.
-                        session = SessionCacheManager.GetCacheModel<SessionItem>($"session_{visitorid}_item", "");
+                        session = SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + visitorid.Replace("'", "''") + "'", "");
                         this.Chromium.Browser.GetFrame("chatlist").ExecuteJavaScript($"ExtenFunction.UpdateSession({JsonConvert.SerializeObject(session, Formatting.None)})");
                         // The open chat is refreshed only when this visitor is the current
                         // selection.
                         if (string.Compare(session.visitorid, CheckData.Check_String(AppGlobal.CurrentSelected)) == 0)
                             this.Chromium.Browser.GetFrame("chatbox").ExecuteJavaScript($"ExtenFunction.UpdateCurrentSession({JsonConvert.SerializeObject(session, Formatting.None)})");
                         if (!success)
-                            this.ExecuteJavascript($"ExtenFunction.ShowMessage('{Resources.操作失败}')");
+                            this.ExecuteJavascript($"ExtenFunction.ShowMessage('{Resources.OperationFailedTip}')");
                     }));
                 }
             });

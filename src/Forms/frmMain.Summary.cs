@@ -17,6 +17,10 @@ namespace WCClient.Forms
         /// </summary>
         private sealed partial class FrameSubmitContext
         {
+            internal AcceptContext Owner;
+
+            internal bool success;
+
             internal void PushSession()
             {
                 // The cached session is pushed only when success is false.
@@ -24,10 +28,10 @@ namespace WCClient.Forms
                 {
                     // The cache key is "_SeatSession_" followed by the visitor id and a trailing
                     // underscore; a visitor id of 42 gives "_SeatSession_42_".
-                    this.Scope.session = SessionCacheManager.GetCacheModel<SessionItem>("_SeatSession_" + this.Scope.visitorid + "_", "");
+                    this.Owner.session = SessionCacheManager.GetCacheModel<SessionItem>("_SeatSession_" + this.Owner.session.visitorid + "_", "");
                     // Unindented JSON is a valid JavaScript expression, so it becomes the argument
                     // to loadSession in the frame named sessionFrame.
-                    this.Scope.Owner.Chromium.Browser.GetFrame("sessionFrame").ExecuteJavaScript("loadSession(" + JsonConvert.SerializeObject(this.Scope.session, Formatting.None) + ");");
+                    this.Owner.Owner.Chromium.Browser.GetFrame("sessionFrame").ExecuteJavaScript("loadSession(" + JsonConvert.SerializeObject(this.Owner.session, Formatting.None) + ");");
                 }
             }
         }
@@ -37,6 +41,14 @@ namespace WCClient.Forms
         /// </summary>
         private sealed partial class ServerRequestTask
         {
+            internal frmMain Owner;
+
+            internal SessionItem session;
+
+            internal long targetoperatorid;
+
+            internal string remark;
+
             internal void SendServerRequest()
             {
                 try
@@ -78,6 +90,10 @@ namespace WCClient.Forms
         /// </summary>
         private sealed partial class AcceptTransferContext
         {
+            internal frmMain Owner;
+
+            internal string sessionids;
+
             internal void LoadSessionData()
             {
                 ResponseValidator validator = new ResponseValidator();
@@ -112,6 +128,10 @@ namespace WCClient.Forms
         /// </summary>
         private sealed partial class ResponseValidator
         {
+            internal bool success;
+
+            internal JObject jData;
+
             internal void ValidateResponse()
             {
                 // success is only set to true after jData was assigned.

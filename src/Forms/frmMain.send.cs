@@ -19,6 +19,35 @@ namespace WCClient.Forms
     public partial class frmMain : Formium
     {
         /// <summary>
+        /// 发送消息(文本、图文、小程序等)：在后台线程提交，见 MaterialContext
+        /// </summary>
+        public void SendMaterialMsg(string content, int contenttype, SessionItem session, string appdata)
+        {
+            MaterialContext context = new MaterialContext();
+            context.Owner = this;
+            context.session = session;
+            context.content = content;
+            context.contenttype = contenttype;
+            context.appdata = appdata;
+            new Action(context.SubmitMessage).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 发送的图片转换后超过大小限制时提示页面
+        /// </summary>
+        private void ShowFileTooLarge()
+        {
+            ExecuteJavascript(string.Concat(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21340), dPLra1TnifENTVx3da.HEshcCKRJchEuMRVOB.NB2hQnQZ0I(), s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(8526)));
+        }
+
+        /// <summary>
+        /// 请求会话信息之后(界面线程)：requestSessionInfo 调用，原方法体未随文件保留
+        /// </summary>
+        private void OnSessionInfoRequested(SessionItem session, bool success)
+        {
+        }
+
+        /// <summary>
         /// Carries the state for sending one agent message off the UI thread. Browser and form work
         /// goes back through BeginInvoke.
         /// </summary>
@@ -90,8 +119,8 @@ namespace WCClient.Forms
                             // browser. Other errors only mark the message failed.
                             if (string.Compare(ResolveString(362540), error) == 0 || string.Compare(ResolveString(362576), error) == 0)
                             {
-                                Owner.UpdateSessionCache(session.sessionid, error);
-                                // Posted after UpdateSessionCache, so the script reads the updated
+                                Owner.RefreshSessionCache(session.sessionid, error);
+                                // Posted after RefreshSessionCache, so the script reads the updated
                                 // session.
                                 Owner.BeginInvoke(new Action(ExecuteSessionScript));
                             }
@@ -115,7 +144,7 @@ namespace WCClient.Forms
             internal void ExecuteSessionScript()
             {
                 // Replaces the field with the cached copy, so the browser gets the data
-                // UpdateSessionCache just wrote.
+                // RefreshSessionCache just wrote.
                 session = SessionCacheManager.GetCacheModel<SessionItem>(ResolveString(8102) + session.visitorid + ResolveString(382), "");
                 Owner.Chromium.Browser.GetFrame(ResolveString(17038)).ExecuteJavaScript(ResolveString(362606) + JsonConvert.SerializeObject(session, Formatting.None) + ResolveString(500));
             }
@@ -123,6 +152,20 @@ namespace WCClient.Forms
             internal static string ResolveString(int id)
             {
                 return (string)StringResources.StringTable.uh64Pyi0bfp(id);
+            }
+
+            /// <summary>
+            /// The action SubmitMessage posts to the UI thread before it caches the message; its
+            /// body did not survive with this piece.
+            /// </summary>
+            private static class ActionCache
+            {
+                internal static class ActionHolder
+                {
+                    internal static void bru()
+                    {
+                    }
+                }
             }
         }
 
@@ -182,7 +225,7 @@ namespace WCClient.Forms
                             error = CheckData.Check_String(jResult[MaterialContext.ResolveString(25266)]);
                             if (string.Compare(MaterialContext.ResolveString(21374), error) != 0)
                             {
-                                Owner.UpdateSessionCache(session.sessionid, error);
+                                Owner.RefreshSessionCache(session.sessionid, error);
                             }
                         }
                     }

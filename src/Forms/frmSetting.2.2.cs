@@ -89,12 +89,30 @@ namespace WCClient.Forms
                 {
                     if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k14))
                     {
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("webPlugin", new JsWebPluginObject(this));
                         // The account-settings page uses many scripting objects. Every one of them
                         // has to be registered before the init call below, because the page may
                         // reach any of them once it starts.
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMedia", new JsWeChatMediaObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatProgram", new JsWeChatProgramObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatManagement", new JsWeChatManagementObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMass", new JsWeChatMassObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatAddressBook", new JsWeChatAddressBookObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatTranspond", new JsWeChatTranspondObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatSetting", new JsWeChatSettingObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMoments", new JsWeChatMomentsObject(this));
+                        // Under this section "message" is bound to JsSMSObject. Under
+                        // message_setting the same name is bound to JsMessageObject. The Clear
+                        // call above keeps the two from meeting.
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("message", new JsSMSObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("douyin", new JsDouyinObject(this));
+                        // The same name and type are also registered by the "wework" section,
+                        // which has no permission check.
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("weworkParam", new JsWeWorkParamObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatQiye", new JsWeChatQiyeObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wxkf", new JsWXKFObject(this));
                         // Only wechatSetting is started here. The other objects are just exposed
                         // for the page script to call.
-                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMedia", new JsWeChatMediaObject(this));
                         Execute("wechatSetting.init();");
                     }
                     else
@@ -114,6 +132,7 @@ namespace WCClient.Forms
                 }
                 else if (module == "autokeyword")
                 {
+                    GlobalObject.GetObject("AppMemoryCleanFree").AddObject("autoKeyword", new JsAutoKeywordObject(this));
                     // parms is appended to the script text as written, after init has run. With
                     // "42" the script becomes autoKeyword.init();autoKeyword.id=42. A null or
                     // empty parms runs init alone. Whatever is passed has to be a valid script
@@ -184,6 +203,7 @@ namespace WCClient.Forms
                 {
                     if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k22))
                     {
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("knowledge", new JsKnowledgeObject(this));
                         Execute("knowledge.init();");
                     }
                     else
@@ -325,6 +345,9 @@ namespace WCClient.Forms
                 }
                 else if (module == "wework")
                 {
+                    // This is the same object that the wechat_setting section registers, but here
+                    // it is available without any right.
+                    GlobalObject.GetObject("AppMemoryCleanFree").AddObject("weworkParam", new JsWeWorkParamObject(this));
                     Execute("weworkParam.init();");
                 }
             }

@@ -366,7 +366,6 @@ namespace WCClient.Forms
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "frmSetting";
 			this.WindowState = FormWindowState.Maximized;
-			this.Load += new EventHandler(this.WaitForBrowserReady);
 			this.ResumeLayout(false);
 		}
 

@@ -11,6 +11,7 @@ namespace WCClient.Forms
     {
         public frmSetting()
         {
+            InitializeComponent();
             this.LoadHandler.OnLoadEnd += OnLoadEnd;
             // 页面菜单调用 LoadModule(module, parms) 打开各设置模块
             this.GlobalObject.AddFunction("LoadModule").Execute += OnLoadModule;

@@ -109,6 +109,15 @@ namespace ServerStandIn
             // history download (path + account id) and notifications
             new Route(HistoryPath, "hsession", Op.HistoryDownload, Style.Raw),             // Code/SynchHistoryData.cs:429
             new Route("/message.aspx", "notify", Op.Notify, Style.Msg),                    // Code/JSObjects/JsNewsObject.cs:50,114,220
+            // translation service (an outside server; the client takes its address from the TranslateURL setting):
+            // answers the first translation kept (POST /_test/add family=translation, dst=...) in the Std envelope
+            new Route("/translate", "translation", Op.Get),                                 // Code/Common/TranslateHelper.cs:71
+            // work orders, leave messages, CRM (handlers in WorkOrderCrm.cs; the msghub acts are in Acts)
+            new Route("/addworkorder", "workorder", Op.Add),                                // Forms/frmAddWorkOrder.cs:289 (kept where the sync lists orders)
+            new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.7.cs:52
+            new Route("/crmservice.svc/crmsynch", "custom", CrmSync, Style.Svc),            // Code/SynchCommonData.cs:156
+            // WeChat customer-service rules (Config.WXKFHost; handler in Channels.cs)
+            new Route("/wxkf", "wxkfrule", WxkfRule),                                      // Forms/frmSetting.WXKF.cs:20
             // used by tests and runs only
             new Route("/_test/offer", "session", Op.TestAdd),
             new Route("/_test/message", "message", Op.TestAdd),
@@ -120,7 +129,8 @@ namespace ServerStandIn
         /// by its first word (ActVerbs) and the rest as the family; failing that the route decides.</summary>
         public static readonly Dictionary<string, KeyValuePair<Op, string>> Acts = new Dictionary<string, KeyValuePair<Op, string>>(StringComparer.OrdinalIgnoreCase)
         {
-            { "get_sessions", A(Op.List, "message") },          // Code/SynchCommonData.2.cs:41 SynchMsgs: List<MessageItem>
+            { "get_sessions", A(Op.List, "session") },          // Code/SynchCommonData.2.cs:39 SynchSessions: List<SessionItem>
+            { "get_msgs", A(Op.List, "message") },              // Code/SynchCommonData.2.cs:78 SynchMsgs: List<MessageItem>
             { "get_tracks", A(Op.List, "track") },              // Code/SynchCommonData.2.cs:77
             { "get_session", A(Op.Get, "session") },            // Code/SynchCommonData.2.cs:110: one DummySessionItem
             { "get_workorders", A(Op.List, "workorder") },      // Code/SynchCommonData.2.cs:212
@@ -149,6 +159,13 @@ namespace ServerStandIn
             { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.23.cs:47
             { "请求", A(Op.Close, "session") },                  // Forms/frmMain.Function.cs:77 EndSessionRequest
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
+            { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.2.cs:115 (comment on an order, "?action=msghub")
+            { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.2.cs:27: order actions the work-order page names
+            { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
+            { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)
+            { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
+            { "editcustom", A(CrmCustom, "custom") },
+            { "delcustom", A(CrmCustom, "custom") },
         };
 
         /// <summary>First word of an act not listed above (LoadSessions, get_x, AcceptChat, del_y ...).</summary>

@@ -75,6 +75,8 @@ namespace ServerStandIn
                 { Op.TestList, (c, f) => Reply.Ok(new JArray(Rows(c.Get("family")))) },
                 { Op.HistoryDownload, HistoryDownload }, { Op.Notify, Notify },
             };
+            AddWorkOrderCrmHandlers();
+            AddChannelHandlers();
         }
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (0 picks a free port) and returns the port.</summary>

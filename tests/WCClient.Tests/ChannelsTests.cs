@@ -67,12 +67,13 @@ namespace WCClient.Tests
             return line;
         }
 
-        /// <summary>Opens the settings window and registers a module's object as LoadModule's wechat_setting section does.</summary>
-        private static frmSetting OpenModule(string name, Func<frmSetting, Chromium.WebBrowser.JSObject> create)
+        /// <summary>Opens the settings window (frmMain.ShowSetting) and loads the channel section as the page's menu does.</summary>
+        private static frmSetting OpenChannels()
         {
             var frm = FormHelper.OpenForm<frmSetting>();
             Application.DoEvents();
-            frm.GlobalObject.GetObject("AppMemoryCleanFree").AddObject(name, create(frm));
+            Config.Permission = (long)EnumOperatorPermission.k14;
+            JSRegistry.Call(frm, "LoadModule", "wechat_setting");
             return frm;
         }
 

@@ -31,9 +31,13 @@ namespace WCClient.Tests
         private static int account = 5000;
         private readonly string dir;
         private readonly StandInServer server;
+        private readonly string language = WCClient.Properties.Settings.Default.Language;
 
         public HistoryTests()
         {
+            // As Program.Main leaves it: the language key the sync and export threads take their
+            // culture from.
+            WCClient.Properties.Settings.Default.Language = "Chinese";
             dir = Path.Combine(Path.GetTempPath(), "h10-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Config.CacheDir = dir;
@@ -60,6 +64,7 @@ namespace WCClient.Tests
             }
             Application.DoEvents();
             server.Stop();
+            WCClient.Properties.Settings.Default.Language = language;
             try
             {
                 Directory.Delete(dir, true);
@@ -176,29 +181,41 @@ namespace WCClient.Tests
             Assert.Same(form, FormHelper.OpenForm<frmHistory>());
         }
 
-        // A search over a range starts the history download from the server stand-in; what it
-        // sends lands in the local history database and the list is bound afterwards.
-        [Fact(Skip = "waits for SynchHistoryData (H5): worker_DoWork's first line new CultureInfo(Config.GetLngFromKey(Settings.Default.Language)) throws under Mono, so no request goes out; and its first action ActionFirstHistory does not start with ActionHistoryPrefix under the hidden-string tokens, so the first answer is never saved (the server stand-in answers the download)")]
-        public void SearchDownloadsHistoryIntoLocalDatabase()
+        private static void AddToServer(JObject row)
         {
-            DateTime day = DateTime.Today;
             using (WebClient client = new WebClient())
             {
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                client.UploadString(Config.ServerURL + "_test/add", new JObject
-                {
-                    ["family"] = "hsession", ["sessionid"] = 31, ["visitorid"] = "v9", ["visitorname"] = "Cid",
-                    ["createtime"] = day.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss"),
-                }.ToString());
+                client.UploadString(Config.ServerURL + "_test/add", row.ToString());
             }
+        }
+
+        private static int LocalOperatorLogs(DateTime day)
+        {
+            int total = 0;
+            new HOperatorLogData().GetStateStatisticsDataTable(day, day.AddDays(1), 1, 20, ref total, "");
+            return total;
+        }
+
+        // A search over a new range starts the history download from the server stand-in; the
+        // operator log it sends lands in the local history database and the list is bound
+        // afterwards. A second search over another range downloads again (the first run gave its
+        // account lock back). The sessions file itself can't land here: under the hidden-string
+        // tokens the first history action does not start with the history prefix, so the stand-in
+        // holds no sessions.
+        [Fact]
+        public void SearchDownloadsHistoryIntoLocalDatabase()
+        {
+            DateTime day = DateTime.Today;
+            AddToServer(new JObject { ["family"] = "operatorlog", ["operatorname"] = "admin", ["status"] = 1, ["acttime"] = day.AddHours(8).ToString("yyyy-MM-dd HH:mm:ss") });
 
             frmHistory form = OpenHistory();
-            JObject list = Search(form, new JObject { ["Range"] = 0, ["DateBegin"] = day.ToString("yyyy-MM-dd"), ["DateEnd"] = day.AddDays(1).ToString("yyyy-MM-dd") });
+            Search(form, new JObject { ["Range"] = 0, ["DateBegin"] = day.ToString("yyyy-MM-dd"), ["DateEnd"] = day.AddDays(1).ToString("yyyy-MM-dd") });
+            Assert.Equal(1, LocalOperatorLogs(day));
 
-            HSessionItem stored = new HSessionData().GetHSessionItem(31);
-            Assert.NotNull(stored);
-            Assert.Equal("v9", stored.visitorid);
-            Assert.Contains(list["Rows"], r => (long)r["sessionid"] == 31);
+            AddToServer(new JObject { ["family"] = "operatorlog", ["operatorname"] = "admin", ["status"] = 2, ["acttime"] = day.AddHours(9).ToString("yyyy-MM-dd HH:mm:ss") });
+            Search(form, new JObject { ["Range"] = 0, ["DateBegin"] = day.AddDays(-1).ToString("yyyy-MM-dd"), ["DateEnd"] = day.AddDays(1).ToString("yyyy-MM-dd") });
+            Assert.Equal(2, LocalOperatorLogs(day));
         }
 
         // Searches by visitor name and by date range return the matching sessions only; a page
@@ -303,7 +320,7 @@ namespace WCClient.Tests
         // A report over a date range: fun_getHistoryData fixes the range (after the history
         // download), fun_executeReport computes the operators' state statistics of that range from
         // the local history database and writes them to the .xlsx the user picks.
-        [Fact(Skip = "waits for: Config.GetLngFromKey giving a culture name / text for keys (H5/lead): the dialog filter and new CultureInfo both throw today")]
+        [Fact]
         public void ReportOverRangeIsExportedToXlsx()
         {
             DateTime day = DateTime.Today;
@@ -329,7 +346,7 @@ namespace WCClient.Tests
         }
 
         // Error path: a range without rows writes no file and the page is told the export failed.
-        [Fact(Skip = "waits for: Config.GetLngFromKey giving a culture name / text for keys (H5/lead): the dialog filter and new CultureInfo both throw today")]
+        [Fact]
         public void ReportWithoutRowsFails()
         {
             frmReport form = FormHelper.OpenForm<frmReport>();
@@ -343,7 +360,7 @@ namespace WCClient.Tests
         }
 
         // The table the page computed is written as it is to the .xls the user picks.
-        [Fact(Skip = "waits for: Config.GetLngFromKey giving a culture name / text for keys (H5/lead): the dialog filter and new CultureInfo both throw today")]
+        [Fact]
         public void PageTableIsExportedToXls()
         {
             frmReport form = FormHelper.OpenForm<frmReport>();

@@ -15,9 +15,9 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The settings window's reply modules (quick replies, auto replies, knowledge base, reply
-    /// rules): each object registered as frmSetting.LoadModule registers its section's objects,
-    /// called as the page calls it, against the server stand-in and a fresh local database.
+    /// The settings window's reply modules (quick replies, auto replies): each section loaded
+    /// through frmSetting.LoadModule as the page's menu loads it, its object called as the page
+    /// calls it, against the server stand-in and a fresh local database.
     /// </summary>
     [Collection("UI")]
     public class RepliesTests : IDisposable
@@ -58,10 +58,10 @@ namespace WCClient.Tests
             return until();
         }
 
-        /// <summary>Registers the object under the name its section's page uses, as LoadModule does.</summary>
-        private void Register(string name, Chromium.WebBrowser.JSObject obj)
+        /// <summary>Loads a section as the page's menu does (these sections need no permission).</summary>
+        private void LoadModule(string module)
         {
-            frm.GlobalObject.GetObject("AppMemoryCleanFree").AddObject(name, obj);
+            JSRegistry.Call(frm, "LoadModule", module);
         }
 
         private void Call(string path, params object[] args)
@@ -89,7 +89,7 @@ namespace WCClient.Tests
         [Fact]
         public void QuickReplyTypeAndItemAddedSortedFoundByKindAndDeleted()
         {
-            Register("fastReply", new JsFastReplyObject(frm));
+            LoadModule("fastreply");
             const string ok = "window.FastReply.";
             const string failed = "window.Tips.Error(";
 
@@ -133,7 +133,7 @@ namespace WCClient.Tests
         [Fact]
         public void QuickReplyWithoutTitleIsNotSent()
         {
-            Register("fastReply", new JsFastReplyObject(frm));
+            LoadModule("fastreply");
             Call("fastReply.AddWxFastReply", "{\"kind\":1,\"title\":\"\",\"content\":\"x\"}");
             Call("fastReply.AddWxFastReplyType", "{\"kind\":1,\"name\":\"\"}");
             Pump(() => false, 500);
@@ -146,7 +146,7 @@ namespace WCClient.Tests
         [Fact]
         public void AutoReplyRuleCreatedStartedStoppedDeleted()
         {
-            Register("autoReply", new JsAutoReplyObject(frm));
+            LoadModule("autoreply_setting");
 
             int seen = Seen;
             Call("autoReply.CreateAutoReply", "{}");
@@ -179,7 +179,7 @@ namespace WCClient.Tests
         [Fact]
         public void AutoReplyDeleteOrStopOfAnUnknownRuleIsRefused()
         {
-            Register("autoReply", new JsAutoReplyObject(frm));
+            LoadModule("autoreply_setting");
             int seen = Seen;
             Call("autoReply.DelAutoReply", "{\"issid\":42}");
             Assert.Equal(0, (int)Arg(Next(seen, "DelAutoReply("))["state"]);

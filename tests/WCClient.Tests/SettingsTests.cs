@@ -41,7 +41,10 @@ namespace WCClient.Tests
 
         public void Dispose()
         {
-            frm.Close();
+            if (!frm.IsDisposed)
+            {
+                frm.Close();
+            }
             server.Stop();
         }
 
@@ -98,6 +101,46 @@ namespace WCClient.Tests
             return line;
         }
 
+        [Fact]
+        public void MainWindowOpensSettingsAndThePageLoadsAModule()
+        {
+            // one settings window at a time: FormHelper.OpenForm activates an open one
+            frm.Close();
+            string dir = Path.Combine(Path.GetTempPath(), "wcc-settings-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string script = Path.Combine(dir, "pagescript.txt");
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n"
+                + "frmSetting LoadModule [\"company_setting\"]\n");
+            WCClient.Properties.Settings.Default.PrivateHost = new Uri(Config.ServerURL).Authority;
+            WCClient.Properties.Settings.Default.CacheFolder = dir;
+            WCClient.Properties.Settings.Default.ShowGuidePage = false;
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            frmMain main = null;
+            frmSetting settings = null;
+            try
+            {
+                main = new frmMain();
+                main.Show();
+                Assert.True(Pump(() => JSRegistry.Scripts(main).Any(s => s.StartsWith("app.onlineState("))));
+                JSRegistry.Call(main, "jsMainTopObject.ShowSetting");
+                settings = Application.OpenForms.OfType<frmSetting>().Single();
+                Assert.True(Pump(() => JSRegistry.Scripts(settings).Contains("company.init();")), string.Join("\n", JSRegistry.Scripts(settings)));
+                Assert.True(JSRegistry.Has(settings, "AppMemoryCleanFree.company"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                settings?.Close();
+                if (main != null)
+                {
+                    // a main window left open would meet the stopped server and show its error box to later tests
+                    Config.UserSetting.CloseDotExit = false;
+                    main.Close();
+                    Pump(() => main.IsDisposed);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("company_setting", EnumOperatorPermission.k10, "company")]
         [InlineData("group_setting", EnumOperatorPermission.k11, "operatorGroup")]
@@ -113,6 +156,7 @@ namespace WCClient.Tests
         [InlineData("survey_form", EnumOperatorPermission.k40, "surveyForm")]
         [InlineData("appraise", EnumOperatorPermission.k42, "appraise")]
         [InlineData("sensitive_setting", EnumOperatorPermission.k51, "sensitive")]
+        [InlineData("wechat_setting", EnumOperatorPermission.k14, "wechatSetting")]
         public void ModuleLoadsOnlyWithItsPermission(string module, EnumOperatorPermission permission, string name)
         {
             // without the permission: the page gets the notice and no object
@@ -124,6 +168,36 @@ namespace WCClient.Tests
             LoadModule(module, permission);
             Assert.True(JSRegistry.Has(frm, "AppMemoryCleanFree." + name));
             Assert.Equal(name + ".init();", JSRegistry.Scripts(frm).Last());
+        }
+
+        [Theory]
+        [InlineData("personal_setting", "personal")]
+        [InlineData("fastreply", "fastReply")]
+        [InlineData("autoreply_setting", "autoReply")]
+        [InlineData("autokeyword", "autoKeyword")]
+        [InlineData("wework", "weworkParam")]
+        public void ModuleWithoutPermissionLoadsForEveryOperator(string module, string name)
+        {
+            Config.Permission = 0;
+            JSRegistry.Call(frm, "LoadModule", module);
+            Assert.True(JSRegistry.Has(frm, "AppMemoryCleanFree." + name));
+            Assert.Equal(name + ".init();", JSRegistry.Scripts(frm).Last());
+        }
+
+        [Fact]
+        public void AutoKeywordGetsTheIdThePageMenuPasses()
+        {
+            JSRegistry.Call(frm, "LoadModule", "autokeyword", "42");
+            Assert.Equal("autoKeyword.init();autoKeyword.id=42", JSRegistry.Scripts(frm).Last());
+        }
+
+        [Fact]
+        public void ChannelSectionRegistersEveryChannelObjectBeforeItStarts()
+        {
+            LoadModule("wechat_setting", EnumOperatorPermission.k14);
+            var names = JSRegistry.Paths(frm).Where(p => p.StartsWith("AppMemoryCleanFree.") && p.Count(c => c == '.') == 1).Select(p => p.Substring("AppMemoryCleanFree.".Length));
+            Assert.Equal(new[] { "douyin", "message", "webPlugin", "wechatAddressBook", "wechatManagement", "wechatMass", "wechatMedia", "wechatMoments",
+                "wechatProgram", "wechatQiye", "wechatSetting", "wechatTranspond", "weworkParam", "wxkf" }, names.OrderBy(n => n, StringComparer.Ordinal).ToArray());
         }
 
         [Fact]

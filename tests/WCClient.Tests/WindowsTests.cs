@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
 using WCClient.Forms;
+using WCClient.Properties;
 using Xunit;
 
 namespace WCClient.Tests
@@ -176,6 +177,153 @@ namespace WCClient.Tests
                 frm.Close();
                 Config.ServerURL = oldUrl;
                 server.Stop();
+            }
+        }
+
+        /// <summary>
+        /// From the program's start: the main window (logged in by the page script) opens each window from its menu
+        /// handler (the page's jsMainTopObject) or from the frmMain method the menu calls.
+        /// </summary>
+        [Theory]
+        [InlineData("jsMainTopObject.ShowHelp", typeof(frmHelp))]
+        [InlineData("jsMainTopObject.ShowCloudTask", typeof(frmCloudTask))]
+        [InlineData("jsMainTopObject.ShowInteractive", typeof(frmInteractive))]
+        [InlineData("ShowContacts", typeof(frmContacts))]
+        [InlineData("ShowRecentChat", typeof(frmRecentChat))]
+        [InlineData("ShowNews", typeof(frmNews))]
+        [InlineData("ShowMarketTasks", typeof(frmMarketing))]
+        [InlineData("ShowPersonalSetting", typeof(frmPersonalSetting))]
+        [InlineData("ShowAbout", typeof(frmAbout))]
+        public void MainWindowMenuOpensWindow(string menu, Type window)
+        {
+            var server = new StandInServer();
+            int port = server.Start(0);
+            Settings.Default.PrivateHost = "127.0.0.1:" + port;
+            // the logged-in program keeps using its cache folder after the test: it is not deleted
+            string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-windows-cache-" + Guid.NewGuid().ToString("N"));
+            Settings.Default.CacheFolder = cacheDir;
+            Settings.Default.ShowGuidePage = false;
+            string script = Path.Combine(dir, "pagescript.txt");
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            frmMain main = null;
+            try
+            {
+                main = new frmMain();
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                main.Show();
+                Application.DoEvents();
+
+                if (menu.StartsWith("jsMainTopObject."))
+                    JSRegistry.Call(main, menu);
+                else
+                    typeof(frmMain).GetMethod(menu).Invoke(main, null);
+
+                Assert.True(StartTests.Pump(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType() == window && f.Visible)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == window).ToList())
+                    f.Close();
+                if (main != null)
+                {
+                    Config.UserSetting.CloseDotExit = false;
+                    main.Close();
+                    StartTests.Pump(() => main.IsDisposed);
+                }
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ProxySettingIsSavedAndReadBackAfterRestart()
+        {
+            string oldFile = SettingsFileProvider.FilePath;
+            string oldAddress = Settings.Default.ProxyAddress;
+            int oldPort = Settings.Default.ProxyPort, oldUse = Settings.Default.UseProxy;
+            SettingsFileProvider.FilePath = Path.Combine(dir, "WCClient.settings.xml");
+            var frm = new frmPersonalSetting();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+                // UseProxy 0 keeps requests of later tests off the proxy.
+                JSRegistry.Call(frm, "SetProxy", new JObject
+                {
+                    ["UseProxy"] = 0, ["ProxyAddress"] = "10.0.0.8", ["ProxyPort"] = 8080,
+                    ["ProxyUsername"] = "u1", ["ProxyPassword"] = "p1"
+                }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("CallbackSaveSetting("))));
+
+                var reread = new Settings();
+                Assert.Equal("10.0.0.8", reread.ProxyAddress);
+                Assert.Equal(8080, reread.ProxyPort);
+                Assert.Equal("u1", reread.ProxyUsername);
+            }
+            finally
+            {
+                frm.Close();
+                Settings.Default.ProxyAddress = oldAddress;
+                Settings.Default.ProxyPort = oldPort;
+                Settings.Default.UseProxy = oldUse;
+                SettingsFileProvider.FilePath = oldFile;
+            }
+        }
+
+        /// <summary>
+        /// The message-list timeout the page saves: above 2880 it is saved as 720, else as given.
+        /// </summary>
+        [Theory]
+        [InlineData(3000, 720)]
+        [InlineData(2880, 2880)]
+        public void ChatListTimeoutIsSavedWithItsUpperRule(int given, int saved)
+        {
+            string oldFile = SettingsFileProvider.FilePath;
+            int oldTimeout = Settings.Default.ChatListTimeout;
+            SettingsFileProvider.FilePath = Path.Combine(dir, "WCClient.settings.xml");
+            var frm = new frmPersonalSetting();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+                JSRegistry.Call(frm, "SaveExeclipMessage", new JObject { ["paramname"] = "ChatListTimeout", ["val"] = given }.ToString());
+
+                Assert.Contains(JSRegistry.Scripts(frm), s => s.StartsWith("CallbackSaveSetting("));
+                Assert.Equal(saved, new Settings().ChatListTimeout);
+            }
+            finally
+            {
+                frm.Close();
+                Settings.Default.ChatListTimeout = oldTimeout;
+                SettingsFileProvider.FilePath = oldFile;
+            }
+        }
+
+        [Fact]
+        public void InteractiveHomeSendsClientParametersAndOpensAnActivityModule()
+        {
+            string oldHost = Config.IPlatformHost;
+            // No platform host: no token is fetched and the page gets the client parameters.
+            Config.IPlatformHost = "";
+            var frm = new frmInteractive();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+
+                JSRegistry.Call(frm, "$REQUEST.GetClientParameter");
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("$REQUEST.receiveFormClient("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                Assert.Contains(JSRegistry.Scripts(frm), s => s.StartsWith("$REQUEST.receiveFormClient(") && s.Contains("\"accountId\":" + Config.AccountID));
+
+                JSRegistry.Call(frm, "$REQUEST.LoadPresence", "redpack");
+                Assert.Contains("js/lwred/activity.html", frm.Chromium.Url);
+                Assert.False(JSRegistry.Has(frm, "$REQUEST.LoadPresence"));
+            }
+            finally
+            {
+                frm.Close();
+                Config.IPlatformHost = oldHost;
             }
         }
     }

@@ -96,6 +96,46 @@ namespace WCClient.Tests
             return frm;
         }
 
+        // 从程序的开始（页面脚本登录后的主窗口）经顶部菜单打开各窗口
+        [Theory]
+        [InlineData("ShowWorkOrder", typeof(frmWorkOrder))]
+        [InlineData("ShowLeaveMessage", typeof(frmLeaveMessage))]
+        [InlineData("ShowCRM", typeof(frmSCRM))]
+        public void WindowOpensFromTheMainMenu(string menu, Type window)
+        {
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + server.Port;
+            Properties.Settings.Default.CacheFolder = dir;
+            Properties.Settings.Default.ShowGuidePage = false;
+            string script = Path.Combine(dir, "pagescript.txt");
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            frmMain main;
+            try
+            {
+                main = new frmMain();
+                main.Show();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+            }
+            try
+            {
+                Assert.True(WaitFor(() => JSRegistry.Scripts(main).Any(x => x.StartsWith("app.onlineState("))));
+                JSRegistry.Call(main, "jsMainTopObject." + menu);
+                Assert.True(WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType() == window && f.Visible)));
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == window).ToList())
+                    f.Close();
+                // 留着的主窗口会遇到已停的服务器并弹出提示框
+                Config.UserSetting.CloseDotExit = false;
+                main.Close();
+                WaitFor(() => main.IsDisposed);
+            }
+        }
+
         private static WorkOrderItem Order(long id, int state)
         {
             return new WorkOrderItem { id = id, state = state, title = "t" + id, content = "c" + id, creator = 1, createtime = DateTime.Now };
@@ -185,20 +225,98 @@ namespace WCClient.Tests
             }
         }
 
-        // 回复工单：内容提交到服务器
+        // 服务器上的一张工单
+        private void OfferOrder(long id)
+        {
+            using (System.Net.WebClient web = new System.Net.WebClient())
+            {
+                web.UploadValues(Config.ServerURL + "_test/add", new System.Collections.Specialized.NameValueCollection
+                {
+                    { "family", "workorder" }, { "id", id.ToString() }, { "state", "1" }, { "title", "t" + id }, { "creator", "1" }
+                });
+            }
+        }
+
+        private static bool WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (DateTime.Now < end && !done())
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        // 本地工单库里符合条件的工单（没有时为空表）
+        private static System.Collections.Generic.List<WorkOrderItem> LocalOrders(string where)
+        {
+            return new WorkOrderData().GetWorkOrderList(where) ?? new System.Collections.Generic.List<WorkOrderItem>();
+        }
+
+        // 回复工单：内容提交到服务器，服务器返回的工单存入本地库
         [Fact]
         public void CommentIsPostedToTheServer()
         {
+            OfferOrder(31);
             using (frmWorkOrder frm = Open())
             {
                 JSRegistry.Call(frm, "jsWorkOrderDialogueObject.JSCreate", "{\"content\":\"hello\",\"orderid\":\"31\",\"replytype\":1}");
-                DateTime end = DateTime.Now.AddSeconds(10);
-                while (DateTime.Now < end && !server.Rows("root").Any(r => (string)r["content"] == "hello"))
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                Assert.Contains(server.Rows("root"), r => (string)r["orderid"] == "31" && (string)r["content"] == "hello");
+                Assert.True(WaitFor(() => LocalOrders("a.id=31").Count == 1));
+                Assert.Contains(server.Rows("workordermsg"), r => (string)r["orderid"] == "31" && (string)r["content"] == "hello");
+            }
+        }
+
+        // 派单、关单：服务器返回更新后的工单（updatemsg.update），存入本地库并交给页面
+        [Theory]
+        [InlineData("dispatch")]
+        [InlineData("close")]
+        public void OrderActionStoresTheServersUpdate(string act)
+        {
+            OfferOrder(51);
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderDialogueObject.OpenBrowserOrTask", "{\"act\":\"" + act + "\",\"orderid\":\"51\"}");
+                Assert.NotNull(WaitForScript(frm, "updateDatabase(", "\"id\":51"));
+                Assert.Contains(server.Rows("workorder"), r => (string)r["id"] == "51" && (string)r["act"] == act);
+                Assert.Single(LocalOrders("a.id=51"));
+                Assert.NotNull(frm.GetWorkOrderFromCache(51));
+            }
+        }
+
+        // 服务器没有这张工单（拒绝）：页面不更新，本地库不变
+        [Fact]
+        public void RefusedOrderActionChangesNothing()
+        {
+            using (frmWorkOrder frm = Open())
+            {
+                JSRegistry.Call(frm, "jsWorkOrderDialogueObject.OpenBrowserOrTask", "{\"act\":\"dispatch\",\"orderid\":\"52\"}");
+                Assert.NotNull(WaitForScript(frm, "}catch(e){}"));
+                Assert.DoesNotContain(JSRegistry.Scripts(frm), x => x.StartsWith("updateDatabase("));
+                Assert.Empty(LocalOrders("a.id=52"));
+            }
+        }
+
+        // 在聊天里发起工单（个人微信会话 "账号|联系人"）：提交到服务器，返回的工单存入本地工单库
+        [Fact]
+        public void WorkOrderCreatedFromAChat()
+        {
+            frmAddWorkOrder frm = frmAddWorkOrder.Instance;
+            try
+            {
+                frm.CreateWorkOrder("wx1|c1", (int)EnumSelectedKind.wchat, "content", "new order");
+                Application.DoEvents();
+                Assert.True(frm.Visible);
+                JSRegistry.Call(frm, "savewo", "{\"title\":\"new order\",\"content\":\"content\"}");
+                Assert.True(WaitFor(() => LocalOrders("a.title='new order'").Count == 1));
+                Assert.Contains(server.Rows("workorder"), r => (string)r["title"] == "new order" && (string)r["channel"] == "3");
+                Assert.False(frm.Visible);
+            }
+            finally
+            {
+                // 隐藏的窗口关闭即释放
+                frm.Visible = false;
+                frm.Close();
             }
         }
 
@@ -234,6 +352,100 @@ namespace WCClient.Tests
                 System.Threading.Thread.Sleep(200);
                 Application.DoEvents();
                 Assert.Equal(before, JSRegistry.Scripts(frm).Count);
+            }
+        }
+
+        private static frmLeaveMessage OpenLeaveMessage()
+        {
+            frmLeaveMessage frm = new frmLeaveMessage();
+            frm.Show();
+            Application.DoEvents();
+            return frm;
+        }
+
+        // 服务器上的一条留言（列表经 /api/LeaveMessage/List 读取）
+        private void OfferLeaveMessage()
+        {
+            using (System.Net.WebClient web = new System.Net.WebClient())
+            {
+                web.UploadValues(Config.ServerURL + "_test/add", new System.Collections.Specialized.NameValueCollection
+                {
+                    { "family", "leavemessage" }, { "id", "1" }, { "visitorid", "v1" }, { "notes", "please call" }
+                });
+            }
+        }
+
+        // 留言列出
+        [Fact]
+        public void LeaveMessagesListed()
+        {
+            OfferLeaveMessage();
+            using (frmLeaveMessage frm = OpenLeaveMessage())
+            {
+                JSRegistry.Call(frm, "jsLeaveMessageObject.LoadMessageList", "{\"pageindex\":1}");
+                Assert.Contains("please call", WaitForScript(frm, "leavemessageapp.init({"));
+            }
+        }
+
+        // 查看列表里的一条留言：带回留言与回复记录
+        [Fact]
+        public void LeaveMessageViewed()
+        {
+            OfferLeaveMessage();
+            using (System.Net.WebClient web = new System.Net.WebClient())
+            {
+                web.UploadValues(Config.ServerURL + "_test/add", new System.Collections.Specialized.NameValueCollection
+                {
+                    { "family", "send" }, { "senderid", "1" }, { "content", "called back" }
+                });
+            }
+            using (frmLeaveMessage frm = OpenLeaveMessage())
+            {
+                JSRegistry.Call(frm, "jsLeaveMessageObject.LoadMessageList", "{\"pageindex\":1}");
+                Assert.NotNull(WaitForScript(frm, "leavemessageapp.init({"));
+                JSRegistry.Call(frm, "jsLeaveMessageObject.LoadRecordItem", "1");
+                string s = WaitForScript(frm, "DisplayRecordItem(");
+                Assert.Contains("please call", s);
+                Assert.Contains("called back", s);
+            }
+        }
+
+        // 回复留言：内容提交到服务器，页面收到回调
+        [Fact]
+        public void LeaveMessageReplied()
+        {
+            using (frmLeaveMessage frm = OpenLeaveMessage())
+            {
+                JSRegistry.Call(frm, "jsLeaveMessageObject.SendMessageToCustomer", "{\"id\":1,\"content\":\"reply\",\"sendmode\":1}");
+                Assert.NotNull(WaitForScript(frm, "app.sendoamsgCallBack("));
+                Assert.Contains(server.Rows("send"), r => (string)r["senderid"] == "1" && (string)r["content"] == "reply");
+            }
+        }
+
+        // 标记留言已处理：状态提交到服务器，页面收到回调
+        [Fact]
+        public void LeaveMessageMarkedHandled()
+        {
+            using (frmLeaveMessage frm = OpenLeaveMessage())
+            {
+                JSRegistry.Call(frm, "jsLeaveMessageObject.DealLeaveMessage", "1");
+                Assert.NotNull(WaitForScript(frm, "callbackDealLeaveMessage("));
+                Assert.Contains(server.Rows("adminhandler"), r => (string)r["id"] == "1" && (string)r["state"] == "1");
+            }
+        }
+
+        // 回复内容为空或 id 不对时不发请求
+        [Theory]
+        [InlineData("{\"id\":0,\"content\":\"x\",\"sendmode\":1}")]
+        [InlineData("{\"id\":5,\"content\":\"\",\"sendmode\":1}")]
+        public void EmptyReplyIsNotSent(string arg)
+        {
+            using (frmLeaveMessage frm = OpenLeaveMessage())
+            {
+                JSRegistry.Call(frm, "jsLeaveMessageObject.SendMessageToCustomer", arg);
+                System.Threading.Thread.Sleep(300);
+                Application.DoEvents();
+                Assert.DoesNotContain(JSRegistry.Scripts(frm), x => x.StartsWith("app.sendoamsgCallBack("));
             }
         }
     }

@@ -9,5 +9,14 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsMainDialogueObject : Chromium.WebBrowser.JSObject
     {
+        /// <summary>
+        /// 对话框页面所在的主窗体
+        /// </summary>
+        private WCClient.Forms.frmMain mainForm;
+
+        internal JsMainDialogueObject(WCClient.Forms.frmMain frm)
+        {
+            mainForm = frm;
+        }
     }
 }

@@ -58,9 +58,9 @@ namespace WCClient.Code.JSObjects
                         profile.Add(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(434142), false);
                     }
                     // BeginInvoke does not wait, so the task ends before the script runs.
-                    lHnmHrYmPZk.BeginInvoke(new Action(() =>
+                    mainForm.BeginInvoke(new Action(() =>
                     {
-                        lHnmHrYmPZk.Chromium.Browser.GetFrame(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(19330)).ExecuteJavaScript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(434588) + JsonConvert.SerializeObject(profile, Formatting.None) + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(702));
+                        mainForm.Chromium.Browser.GetFrame(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(19330)).ExecuteJavaScript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(434588) + JsonConvert.SerializeObject(profile, Formatting.None) + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(702));
                     }));
                 }
                 catch (Exception ex)
@@ -87,15 +87,15 @@ namespace WCClient.Code.JSObjects
                     // The greeting is formatted with the owner's nickname. The send blocks this
                     // worker thread until it finishes.
                     bool success = service.WxAddUser(username, string.Format(GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.fehQ9WZiae(), conttext.me.NickName));
-                    lHnmHrYmPZk.BeginInvoke(new Action(() =>
+                    mainForm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            lHnmHrYmPZk.ExecuteJavascript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21278) + GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.IRxQkJTm12() + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21328));
+                            mainForm.ExecuteJavascript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21278) + GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.IRxQkJTm12() + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21328));
                         }
                         else
                         {
-                            lHnmHrYmPZk.ExecuteJavascript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21340) + GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.mVyQQoBr9Q() + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21328));
+                            mainForm.ExecuteJavascript(s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21340) + GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.mVyQQoBr9Q() + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(21328));
                         }
                     }));
                 }

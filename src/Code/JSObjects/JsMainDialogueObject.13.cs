@@ -15,23 +15,23 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                string result = Translate.TextTranslate(txt, sl, tl);
-                if (!frmmsg.IsHandleCreated || this.frmmsg.IsDisposed)
+                string result = TranslateHelper.Translate(txt, sl, tl);
+                if (!mainForm.IsHandleCreated || this.mainForm.IsDisposed)
                 {
                     return;
                 }
-                this.frmmsg.BeginInvoke(new Action(delegate()
+                this.mainForm.BeginInvoke(new Action(delegate()
                 {
                     JObject jSON = new JObject();
                     if (!string.IsNullOrEmpty(result))
                     {
                         jSON.Add("id", result);
                         string script = "setTrslate(" + JsonConvert.SerializeObject(jSON, Formatting.None) + ")";
-                        frmmsg.Chromium.Browser.GetFrame("frame").ExecuteJavaScript(script);
+                        mainForm.Chromium.Browser.GetFrame("frame").ExecuteJavaScript(script);
                     }
                     else
                     {
-                        frmmsg.Chromium.ExecuteJavascript("alert('" + "翻译失败" + "')");
+                        mainForm.Chromium.ExecuteJavascript("alert('" + "翻译失败" + "')");
                     }
                 }));
             }

@@ -286,6 +286,11 @@ namespace WCClient.Code.Models
         public string TranslateOLng;
 
         /// <summary>
+        /// 翻译服务地址(TranslateHelper.Translate 请求的外部翻译服务)
+        /// </summary>
+        public string TranslateURL;
+
+        /// <summary>
         /// 桌面触点模式：浮窗模式
         /// </summary>
         public int DisplayDesktopFloatTip;
@@ -452,6 +457,7 @@ namespace WCClient.Code.Models
             TranslateVLng = "auto|auto";
             TranslateOMsg = 0;
             TranslateOLng = "auto|auto";
+            TranslateURL = string.Empty;
             // All eight contact-point modes, both desktop and mobile, start at 1.
             DisplayDesktopFloatTip = 1;
             DisplayDesktopInviteTip = 1;

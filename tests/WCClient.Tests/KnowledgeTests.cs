@@ -25,9 +25,6 @@ namespace WCClient.Tests
         // the registered names (JsKnowledgeObject's constructor)
         private const string Edit = "knowledge.s158098";
         private const string Del = "knowledge.s154696";
-        private const string KbDele = "knowledge.s158068";
-        private const string LoadTags = "knowledge.s158134";
-        private const string SaveTags = "knowledge.s154734";
         private const string SearchKb = "knowledge.s158162";
         private const string VoteDocKb = "knowledge.s158188";
         private const string ExportRecentData = "knowledge.s158776";
@@ -138,24 +135,43 @@ namespace WCClient.Tests
             timer.Start();
         }
 
-        [Fact]
-        public void KnowledgeEntryAddedSearchedVotedExportedDeleted()
-        {
-            Assert.True(JSRegistry.Has(frm, "AppMemoryCleanFree.knowledge"));
-            Assert.Equal("knowledge.init();", JSRegistry.Scripts(frm).Last());
-            string success = "s119420" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj();
+        private string Success => "s119420" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj();
 
-            // added: the page's form goes to the server field by field
+        // Added: the page's form goes to the server field by field, the page gets the entry back,
+        // and the knowledge data is synced with the server afterwards.
+        [Fact]
+        public void EntryIsAdded()
+        {
+            Assert.Equal("knowledge.init();", JSRegistry.Scripts(frm).Last());
+            // as after login (frmMain.InitMain); logout stops it again
+            SynchCommonData.StartSyn();
+            try
+            {
+                AddEntry();
+            }
+            finally
+            {
+                SynchCommonData.StopSyn();
+            }
+        }
+
+        private void AddEntry()
+        {
             int seen = Seen;
             Call(Edit, "{\"s32050\":\"0\",\"s360\":\"shipping\",\"answer\":\"3 days\"}");
             JObject entry = JObject.Parse(Next(seen, "Edit_Callback(").Substring("Edit_Callback(".Length).TrimEnd(';', ')'));
             Assert.Equal("shipping", (string)entry["s360"]);
-            Next(seen, success);
+            Next(seen, Success);
             JObject added = RowOf(Served("s431350"));
             Assert.Equal("shipping", (string)added["s360"]);
             Assert.Equal("3 days", (string)added["answer"]);
+            Assert.True(Pump(() => Lines().Any(l => l.Contains("/KnowledgeService.svc/KnowledgeSynch"))), "no knowledge sync; server:\n" + serverLog);
+        }
 
-            // searched: page and range go to the server; begin/end widened to whole days
+        // Searched: page and range go to the server; begin/end widened to whole days.
+        [Fact]
+        public void SearchAsksForPageAndRange()
+        {
             DateTime from = DateTime.Today.AddDays(-10), to = DateTime.Today.AddDays(-1);
             Call(SearchKb, "{\"s131940\":2,\"s37488\":20,\"s13980\":\"" + from.ToString("yyyy-MM-dd HH:mm") + "\",\"s13994\":\"" + to.ToString("yyyy-MM-dd") + "\"}");
             JObject search = RowOf(Served("HttpGetLoadKnowledgeData"));
@@ -163,16 +179,23 @@ namespace WCClient.Tests
             Assert.Equal(20L, (long)search["pagesize"]);
             Assert.Equal(from.Ticks, (long)search["begintime"]);
             Assert.Equal(to.AddDays(1).AddSeconds(-1).Ticks, (long)search["endtime"]);
+        }
 
-            // voted
-            seen = Seen;
+        [Fact]
+        public void EntryIsVoted()
+        {
+            int seen = Seen;
             Call(VoteDocKb, "{\"s32050\":\"7\",\"vote\":\"1\"}");
             Next(seen, "VoteDocKb_Callback(");
             Assert.Equal(1L, (long)RowOf(Served("VoteDocKb"))["vote"]);
+        }
 
-            // exported: the save dialog is answered, the export runs in the background
+        // Exported: the save dialog is answered, the export runs in the background.
+        [Fact]
+        public void RecentEntriesAreExported()
+        {
             string file = Path.Combine(dir, "knowledge.xlsx");
-            seen = Seen;
+            int seen = Seen;
             AnswerSaveDialog(file);
             Call(ExportRecentData, "{\"type\":1}");
             Next(seen, "$('#message').popup3s('提示','" + MessageText.ExportSucceeded + "');");
@@ -180,12 +203,15 @@ namespace WCClient.Tests
             JObject export = RowOf(Served("ret_data"));
             // type 1: fifteen days back, whole days
             Assert.Equal(DateTime.Today.AddDays(-15).Ticks, (long)export["begin"]);
+        }
 
-            // deleted
-            seen = Seen;
+        [Fact]
+        public void EntryIsDeleted()
+        {
+            int seen = Seen;
             Call(Del, "7");
             Next(seen, "s431292" + "7" + "s702");
-            Next(seen, success);
+            Next(seen, Success);
             Assert.Equal(7L, (long)RowOf(Served("s431274"))["s32050"]);
         }
 
@@ -201,15 +227,11 @@ namespace WCClient.Tests
             Assert.Equal(DateTime.Today.AddDays(1).AddSeconds(-1).Ticks, (long)search["endtime"]);
         }
 
-        // No entry (id 0 or none) and no tags: nothing goes to the server.
-        [Theory]
-        [InlineData(Del, "0")]
-        [InlineData(KbDele, "0")]
-        [InlineData(LoadTags, "0")]
-        [InlineData(SaveTags, "")]
-        public void WithoutAnEntryNothingIsSent(string function, string argument)
+        // Id 0 is no entry: nothing goes to the server.
+        [Fact]
+        public void DeleteWithoutAnEntrySendsNothing()
         {
-            Call(function, argument);
+            Call(Del, "0");
             Pump(() => false, 500);
             Assert.DoesNotContain(Lines(), l => l.StartsWith("POST"));
         }

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using Net.HtmlUI;
+using WCClient.Code;
+using WCClient.Code.Models;
+
+namespace WCClient.Forms
+{
+    /// <summary>
+    /// 会话操作：接入、拒绝、转接、结束。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
+    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs、frmMain.Function.cs、frmMain.Summary.cs)
+    /// </summary>
+    public partial class frmMain : Formium
+    {
+        /// <summary>
+        /// 按访客编号取缓存的会话
+        /// </summary>
+        private static SessionItem GetCachedSession(string visitorid)
+        {
+            return SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + (visitorid ?? "").Replace("'", "''") + "'", "");
+        }
+
+        /// <summary>
+        /// 接入会话
+        /// </summary>
+        /// <param name="visitorid">访客编号</param>
+        public void AcceptChat(string visitorid)
+        {
+            SessionItem session = GetCachedSession(visitorid);
+            if (session == null)
+            {
+                return;
+            }
+            new Action(() => ConfirmTransfer(session, visitorid)).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 拒绝会话
+        /// </summary>
+        /// <param name="visitorid">访客编号</param>
+        public void RefuseChat(string visitorid)
+        {
+            SessionItem session = GetCachedSession(visitorid);
+            if (session == null)
+            {
+                return;
+            }
+            new Action(() => RejectTransfer(session, visitorid, (int)Config.OperatorID, "")).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 转接会话给其他客服
+        /// </summary>
+        /// <param name="visitorid">访客编号</param>
+        /// <param name="targetoperatorid">目标客服</param>
+        /// <param name="remark">备注</param>
+        public void TransferChat(string visitorid, long targetoperatorid, string remark)
+        {
+            SessionItem session = GetCachedSession(visitorid);
+            if (session == null || targetoperatorid == 0)
+            {
+                return;
+            }
+            ServerRequestTask task = new ServerRequestTask();
+            task.Owner = this;
+            task.session = session;
+            task.targetoperatorid = targetoperatorid;
+            task.remark = remark;
+            new Action(task.SendServerRequest).BeginInvoke(null, null);
+        }
+
+        /// <summary>
+        /// 把服务器对会话操作的回复(如会话已被接入)作为一条提示消息加入该会话的消息缓存，
+        /// 页面随后取缓存的会话时一并显示
+        /// </summary>
+        /// <param name="sessionid">会话编号</param>
+        /// <param name="msg">提示内容</param>
+        private void UpdateSessionCache(long sessionid, string msg)
+        {
+            SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = " + sessionid.ToString(), "");
+            MessageItem item = new MessageItem();
+            item.msgid = Guid.NewGuid().ToString("N");
+            item.sessionid = sessionid;
+            item.visitorid = session == null ? "" : session.visitorid;
+            item.msgtype = (int)EnumMsgType.pushfail;
+            item.content = msg;
+            item.createtime = DateTime.Now;
+            item.ticks = DateTime.Now.Ticks;
+            item.read = 1;
+            MessageCacheManager.AddCacheModel<MessageItem>(item);
+        }
+
+        /// <summary>
+        /// 结束会话
+        /// </summary>
+        /// <param name="visitorid">访客编号</param>
+        public void CloseChat(string visitorid)
+        {
+            EndSessionRequest(visitorid);
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Code.Models;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The chat desk of the main window: sessions and messages the server stand-in offers reach the caches and the page.
+    /// </summary>
+    [Collection("UI")]
+    public class DeskTests : IDisposable
+    {
+        private readonly StandInServer server = new StandInServer();
+        private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-desk-" + Guid.NewGuid().ToString("N"));
+        private readonly frmMain frm;
+
+        public DeskTests()
+        {
+            int port = server.Start(0);
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
+            Properties.Settings.Default.CacheFolder = cacheDir;
+            Properties.Settings.Default.ShowGuidePage = false;
+            string script = Path.Combine(cacheDir, "pagescript.txt");
+            Directory.CreateDirectory(cacheDir);
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            try
+            {
+                frm = new frmMain();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+            }
+            Assert.False(frm.SysShutDown);
+            frm.Show();
+            Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            foreach (var f in Application.OpenForms.OfType<frmMain>().ToList())
+            {
+                Config.UserSetting.CloseDotExit = false;
+                f.Close();
+                StartTests.Pump(() => f.IsDisposed);
+            }
+            server.Stop();
+        }
+
+        private string Scripts()
+        {
+            return string.Join("\n", JSRegistry.Scripts(frm));
+        }
+
+        [Fact]
+        public void OfferedSessionReachesCacheAndPage()
+        {
+            server.Offer(new JObject { ["visitorid"] = "vOffer", ["visitorname"] = "guest" });
+            Assert.True(StartTests.Pump(() => SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vOffer'") != null), Scripts());
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("{\"visitor\":"))), Scripts());
+            Assert.Equal("guest", SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vOffer'").visitorname);
+        }
+
+        [Fact]
+        public void DeliveredMessageRaisesAlertAndUnreadCount()
+        {
+            var session = server.Offer(new JObject { ["visitorid"] = "vMsg" });
+            server.Deliver(new JObject { ["sessionid"] = session["sessionid"], ["visitorid"] = "vMsg", ["content"] = "hello" });
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("button.action.unreadMessageTotal1}")), Scripts());
+            Assert.Equal("hello", MessageCacheManager.GetCacheModel<MessageItem>("visitorid = 'vMsg'").content);
+            // the tray icon flashes (SyncSessionData alternates its icon while the tag is set)
+            var tray = (NotifyIcon)typeof(frmMain).GetField("notifyIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frm);
+            Assert.True(StartTests.Pump(() => tray.Tag != null));
+        }
+    }
+}

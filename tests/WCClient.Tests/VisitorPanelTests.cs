@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.Models;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// Issue 8: the visitor panel beside the chat (tracks, session tag) and message translation, from the program's start.
+    /// </summary>
+    [Collection("UI")]
+    public class VisitorPanelTests : IDisposable
+    {
+        private readonly StandInServer server = new StandInServer();
+        private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-visitor-" + Guid.NewGuid().ToString("N"));
+        private readonly int port;
+
+        public VisitorPanelTests()
+        {
+            port = server.Start(0);
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
+            Properties.Settings.Default.CacheFolder = cacheDir;
+            Properties.Settings.Default.ShowGuidePage = false;
+        }
+
+        public void Dispose()
+        {
+            foreach (var frm in Application.OpenForms.OfType<frmMain>().ToList())
+            {
+                Config.UserSetting.CloseDotExit = false;
+                frm.Close();
+                Pump(() => frm.IsDisposed);
+            }
+            if (Config.UserSetting != null)
+            {
+                Config.UserSetting.TranslateURL = string.Empty;
+            }
+            server.Stop();
+        }
+
+        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        /// <summary>The main window after a login played by the page script (as StartTests does).</summary>
+        private frmMain StartMain()
+        {
+            string script = Path.Combine(cacheDir, "pagescript.txt");
+            Directory.CreateDirectory(cacheDir);
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            try
+            {
+                var frm = new frmMain();
+                frm.Show();
+                Application.DoEvents();
+                Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                return frm;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+            }
+        }
+
+        private void Seed(string family, NameValueCollection fields)
+        {
+            fields["family"] = family;
+            using (var web = new WebClient())
+            {
+                web.UploadValues("http://127.0.0.1:" + port + "/_test/add", fields);
+            }
+        }
+
+        [Fact]
+        public void SessionTagIsToldToPageAndSentToServer()
+        {
+            var frm = StartMain();
+            frm.SetSessionTag(42);
+            Assert.True(Pump(() => server.Rows("cancelshortsession").Any(r => (string)r["X-UserID"] == "42")));
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Contains("frmMain.saveSessionTag(\"\")")), string.Join("\n", JSRegistry.Scripts(frm)));
+        }
+
+        [Fact]
+        public void VisitorMessageIsTranslatedAndShown()
+        {
+            var frm = StartMain();
+            Seed("translation", new NameValueCollection { { "dst", "Good morning" } });
+            Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
+            Config.UserSetting.TranslateVLng = "en";
+            var msg = new MessageItem { msgid = "m-translate-1", content = "早上好" };
+            TranslateHelper.Translate(msg);
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.showTranslateResult(") && s.Contains("m-translate-1") && s.Contains("Good morning"))),
+                string.Join("\n", JSRegistry.Scripts(frm)));
+        }
+
+        [Fact]
+        public void TranslationWithoutServiceOrAnswerKeepsOriginal()
+        {
+            Config.UserSetting = Config.UserSetting ?? new SettingItem();
+            Config.UserSetting.TranslateURL = string.Empty;
+            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
+            // the service answers with nothing kept: no translation
+            Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
+            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
+            // the service is not reachable
+            server.Stop();
+            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
+        }
+
+        [Fact]
+        public void TracksOfSessionAreShownInOrderWithLastTicks()
+        {
+            long sessionid = DateTime.Now.Ticks;
+            foreach (long ticks in new long[] { 30, 10, 20 })
+            {
+                Assert.True(TrackCacheManager.AddCacheModel(new TmpTrackItem { sessionid = sessionid, trackid = "t" + ticks, pageurl = "http://site/p" + ticks, ticks = ticks }));
+            }
+            long maxticks = 15;
+            var tracks = TrackCacheManager.GetDisplayTracks("sessionid=" + sessionid + " AND ticks>" + maxticks, ref maxticks);
+            Assert.Equal(new[] { "t20", "t30" }, tracks.Select(t => t.trackid).ToArray());
+            Assert.Equal(30, maxticks);
+            Assert.Equal(30, TrackCacheManager.GetMaxTicks<TmpTrackItem>("sessionid=" + sessionid));
+
+            // nothing newer, or a filter the cache cannot read: no tracks, ticks kept
+            Assert.Empty(TrackCacheManager.GetDisplayTracks("sessionid=" + sessionid + " AND ticks>" + maxticks, ref maxticks));
+            Assert.Empty(TrackCacheManager.GetDisplayTracks("nosuchcolumn=1", ref maxticks));
+            Assert.Equal(30, maxticks);
+
+            Assert.True(TrackCacheManager.RemoveCacheModel<TmpTrackItem>("sessionid=" + sessionid));
+            Assert.Empty(TrackCacheManager.GetCacheList<TmpTrackItem>("sessionid=" + sessionid));
+            Assert.False(TrackCacheManager.RemoveCacheModel<TmpTrackItem>("sessionid=" + sessionid));
+        }
+    }
+}
