@@ -9,12 +9,23 @@ namespace WCClient
     internal class Resources : WCClient.Properties.Resources
     {
         /// <summary>
-        /// 常量资源。资源文件不在源码中：返回常量名作为标记(不含原值)
+        /// 常量资源。资源文件不在源码中：返回常量名作为标记(不含原值)；
+        /// 微信网页平台的地址经 HttpService 的主机设置组成(与 HttpService 的其它地址一样)
         /// </summary>
         internal static class Constants
         {
             public static object get(string name)
             {
+                switch (name)
+                {
+                    case "weixin_home_url": return WCClient.Code.WeiXin.Services.HttpService.sync_host + "/";
+                    case "weixin_api_host_url": return WCClient.Code.WeiXin.Services.HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
+                    case "weixin_push_url": return WCClient.Code.WeiXin.Services.HttpService.push_host + "/cgi-bin/mmwebwx-bin";
+                    case "weixin_file_url": return WCClient.Code.WeiXin.Services.HttpService.fileup_host + "/cgi-bin/mmwebwx-bin";
+                    case "weixin_sessionid_url": return WCClient.Code.WeiXin.Services.HttpService.login_host + "/jslogin?fun=new&lang=zh_CN&_=";
+                    case "weixin_qrcode_url": return WCClient.Code.WeiXin.Services.HttpService.login_host + "/qrcode/";
+                    case "weixin_login_check_url": return WCClient.Code.WeiXin.Services.HttpService.login_host + "/cgi-bin/mmwebwx-bin/login?loginicon=true&uuid=";
+                }
                 return name;
             }
         }

@@ -8,7 +8,7 @@ namespace WCClient.Code
 {
     /// <summary>
     /// 会话、消息、轨迹的定时增量同步：每次从已同步到的时间戳(STicks/MTicks/TTicks)向服务器取新数据，
-    /// 以 OnSynchDataSuccess 交出本次的数据(DummySynchData)。取数失败时触发 AppGlobal 的网络错误事件，
+    /// 把会话、消息放入会话缓存和消息缓存，以 OnSynchDataSuccess 交出本次的数据(DummySynchData)。取数失败时触发 AppGlobal 的网络错误事件，
     /// 时间戳不变，下次重取
     /// </summary>
     public class SynchData
@@ -126,13 +126,14 @@ namespace WCClient.Code
                 if (data.sessions.Count > 0)
                 {
                     int waiting = SessionCacheManager.GetCacheCount<SessionItem>("status = '0'");
+                    int total = SessionCacheManager.GetCacheCount<SessionItem>(null);
                     if (firstNotify)
                     {
                         if (InitUntreatedNotify != null)
-                            InitUntreatedNotify(waiting, data.sessions.Count);
+                            InitUntreatedNotify(waiting, total);
                     }
                     else if (UpdateUntreatedNotify != null)
-                        UpdateUntreatedNotify(waiting, data.sessions.Count);
+                        UpdateUntreatedNotify(waiting, total);
                     firstNotify = false;
                 }
                 if (data.msgs.Count > 0)

@@ -40,7 +40,7 @@ namespace WCClient.Forms
                         // Only a non-empty Msg is added to the session's message list.
                         if (string.Compare("", msg) != 0)
                         {
-                            UpdateSessionCache(session.sessionid, msg);
+                            AddSessionMessage(session.sessionid, msg);
                         }
                     }
                 }

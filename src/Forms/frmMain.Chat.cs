@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Net.HtmlUI;
 using WCClient.Code;
 using WCClient.Code.Models;
@@ -75,7 +74,7 @@ namespace WCClient.Forms
         /// </summary>
         /// <param name="sessionid">会话编号</param>
         /// <param name="msg">提示内容</param>
-        private void UpdateSessionCache(long sessionid, string msg)
+        private void AddSessionMessage(long sessionid, string msg)
         {
             SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = " + sessionid.ToString(), "");
             MessageItem item = new MessageItem();

@@ -97,7 +97,7 @@ namespace WCClient.Forms
                         // failure message is still shown on the UI thread.
                         message = CheckData.Check_String(json["message"]);
                         if (string.Compare("", message) != 0)
-                            UpdateSessionCache(session.sessionid, message);
+                            AddSessionMessage(session.sessionid, message);
                     }
                 }
                 // BeginInvoke needs a window handle, and the form may be closed while the request

@@ -61,6 +61,7 @@ namespace WCClient.Forms
 
             // JSObject设置成全局对象
             this.GlobalObject.Add("jsMainTopObject", new JsMainTopObject(this));
+            this.GlobalObject.Add("jsMainDialogueObject", new JsMainDialogueObject(this));
 
             LoadMainPage();
         }

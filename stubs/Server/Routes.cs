@@ -146,7 +146,7 @@ namespace ServerStandIn
             { "InvokeService", A(Op.Transfer, "session") },     // Forms/frmMain.Summary.cs:51 (VisitorID, TargetOperatorID, Remark)
             { "AcceptTransfer", A(Op.Accept, "session") },      // Forms/frmMain.16.4.cs:123
             { "RejectTransfer", A(Op.Refuse, "session") },      // Forms/frmMain.16.4.cs:87
-            { "ConfirmTransfer", A(Op.Transfer, "session") },   // Forms/frmMain.16.4.cs:24
+            { "ConfirmTransfer", A(Op.Accept, "session") },     // Forms/frmMain.16.4.cs:24 (tick, visitorid: the operator takes the session)
             { "/file/upload", A(Op.Upload, "file") },           // Forms/frmMain.21.3.cs:78
             { "/image/chunkupload", A(Op.Upload, "file") },     // Forms/frmMain.21.3.cs:71,73 (one request)
             { "/file/chunkupload", A(Op.ChunkUpload, "file") }, // Forms/frmMain.21.3.cs:76 via RequestCommon.HttpChunkSendFile

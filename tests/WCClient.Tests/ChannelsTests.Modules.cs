@@ -41,7 +41,7 @@ namespace WCClient.Tests
                 JSRegistry.Call(frm, "AppMemoryCleanFree.wxkf.saveRuleItem", new JObject { ["rule_obj"] = rule.ToString() }.ToString());
                 Script(frm, "alert('" + WCClient.Code.Common.TipText.SaveSuccess() + "');");
                 Assert.Contains("/wxkf/100001/", Served("_act=wxkfaddreplyrule"));
-                Assert.Equal("kefu1", (string)JObject.Parse((string)server.Rows("wxkfrule").Single()["rule_obj"])["accepter"]);
+                Assert.Equal("kefu1", (string)server.Rows("wxkfrule").Single()["rule_obj"]["accepter"]);
             }
             finally
             {

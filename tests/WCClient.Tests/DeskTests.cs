@@ -16,7 +16,7 @@ namespace WCClient.Tests
     /// The chat desk of the main window: sessions and messages the server stand-in offers reach the caches and the page.
     /// </summary>
     [Collection("UI")]
-    public class DeskTests : IDisposable
+    public partial class DeskTests : IDisposable
     {
         private readonly StandInServer server = new StandInServer();
         private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-desk-" + Guid.NewGuid().ToString("N"));

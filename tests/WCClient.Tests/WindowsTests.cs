@@ -7,6 +7,7 @@ using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Forms;
 using WCClient.Properties;
 using Xunit;
@@ -180,9 +181,68 @@ namespace WCClient.Tests
             }
         }
 
+        [Fact]
+        public void NotificationRangeOverNinetyDaysIsRefusedWithATip()
+        {
+            var frm = new frmNews();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+                // A chosen range (type 0) of 100 days: the page is told, nothing is asked of the server.
+                JSRegistry.Call(frm, "jsNewsObject.notify_statistics", new JObject { ["read"] = -1, ["type"] = 0, ["begin"] = "2026-01-01", ["end"] = "2026-04-11", ["txt"] = "" }.ToString());
+
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("message("))));
+                Assert.Contains(JSRegistry.Scripts(frm), s => s == "message('" + QueryTips.DateRangeTooLong() + "')");
+                Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("update_notify_count("));
+            }
+            finally
+            {
+                frm.Close();
+            }
+        }
+
         /// <summary>
-        /// From the program's start: the main window (logged in by the page script) opens each window from its menu
-        /// handler (the page's jsMainTopObject) or from the frmMain method the menu calls.
+        /// The program's start as Program.Main runs it: the main window, logged in by the page script on the login page.
+        /// </summary>
+        private frmMain StartMain(StandInServer server, bool showGuide)
+        {
+            Settings.Default.PrivateHost = "127.0.0.1:" + server.Start(0);
+            // the logged-in program keeps using its cache folder after the test: it is not deleted
+            Settings.Default.CacheFolder = Path.Combine(Path.GetTempPath(), "wcc-windows-cache-" + Guid.NewGuid().ToString("N"));
+            Settings.Default.ShowGuidePage = showGuide;
+            string script = Path.Combine(dir, "pagescript.txt");
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+            try
+            {
+                var main = new frmMain();
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                main.Show();
+                Application.DoEvents();
+                return main;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+            }
+        }
+
+        private static void CloseMain(frmMain main, StandInServer server)
+        {
+            if (main != null)
+            {
+                Config.UserSetting.CloseDotExit = false;
+                main.Close();
+                StartTests.Pump(() => main.IsDisposed);
+            }
+            server.Stop();
+            Settings.Default.ShowGuidePage = false;
+        }
+
+        /// <summary>
+        /// From the program's start: the main window opens each window from its menu handler (the page's
+        /// jsMainTopObject) or from the frmMain method the menu calls.
         /// </summary>
         [Theory]
         [InlineData("jsMainTopObject.ShowHelp", typeof(frmHelp))]
@@ -197,22 +257,10 @@ namespace WCClient.Tests
         public void MainWindowMenuOpensWindow(string menu, Type window)
         {
             var server = new StandInServer();
-            int port = server.Start(0);
-            Settings.Default.PrivateHost = "127.0.0.1:" + port;
-            // the logged-in program keeps using its cache folder after the test: it is not deleted
-            string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-windows-cache-" + Guid.NewGuid().ToString("N"));
-            Settings.Default.CacheFolder = cacheDir;
-            Settings.Default.ShowGuidePage = false;
-            string script = Path.Combine(dir, "pagescript.txt");
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
-            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
             frmMain main = null;
             try
             {
-                main = new frmMain();
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-                main.Show();
-                Application.DoEvents();
+                main = StartMain(server, false);
 
                 if (menu.StartsWith("jsMainTopObject."))
                     JSRegistry.Call(main, menu);
@@ -223,16 +271,41 @@ namespace WCClient.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == window).ToList())
                     f.Close();
-                if (main != null)
+                CloseMain(main, server);
+            }
+        }
+
+        [Fact]
+        public void FirstStartShowsTheGuidePageUntilItIsClosed()
+        {
+            var server = new StandInServer();
+            frmMain main = null;
+            // The guide is modal: it is closed from a timer once it is open (or after 10 s, so the test fails instead of hanging).
+            bool seen = false;
+            int ticks = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form guide = Application.OpenForms.OfType<frmGuidePage>().FirstOrDefault(f => f.Visible);
+                seen |= guide != null;
+                if (guide != null || ++ticks > 50)
                 {
-                    Config.UserSetting.CloseDotExit = false;
-                    main.Close();
-                    StartTests.Pump(() => main.IsDisposed);
+                    timer.Stop();
+                    guide?.Close();
                 }
-                server.Stop();
+            };
+            timer.Start();
+            try
+            {
+                main = StartMain(server, true);
+                Assert.True(StartTests.Pump(() => seen));
+            }
+            finally
+            {
+                timer.Dispose();
+                CloseMain(main, server);
             }
         }
 

@@ -17,6 +17,10 @@ namespace WCClient.Code.JSObjects
         internal JsMainDialogueObject(WCClient.Forms.frmMain frm)
         {
             mainForm = frm;
+            Add("ShowUserInfo", new Chromium.WebBrowser.JSProperty("ShowUserInfo", new System.Action<string, string, string, string>(ShowUserInfo)));
+            Add("AddUserToContact", new Chromium.WebBrowser.JSProperty("AddUserToContact", new System.Action<string, string>(AddUserToContact)));
+            Add("TranslateText", new Chromium.WebBrowser.JSProperty("TranslateText", new System.Action<string, string, string>(TranslateText)));
+            Add("OpenDLURL", new Chromium.WebBrowser.JSProperty("OpenDLURL", new System.Action<string, string>(OpenDLURL)));
         }
     }
 }
