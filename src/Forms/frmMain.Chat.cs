@@ -6,8 +6,8 @@ using WCClient.Code.Models;
 namespace WCClient.Forms
 {
     /// <summary>
-    /// 会话操作：接入、拒绝、转接、结束。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
-    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs、frmMain.Function.cs、frmMain.Summary.cs)
+    /// 会话操作：接入、拒绝、转接。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
+    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs、frmMain.Summary.cs)
     /// </summary>
     public partial class frmMain : Formium
     {
@@ -87,15 +87,6 @@ namespace WCClient.Forms
             item.ticks = DateTime.Now.Ticks;
             item.read = 1;
             MessageCacheManager.AddCacheModel<MessageItem>(item);
-        }
-
-        /// <summary>
-        /// 结束会话
-        /// </summary>
-        /// <param name="visitorid">访客编号</param>
-        public void CloseChat(string visitorid)
-        {
-            EndSessionRequest(visitorid);
         }
     }
 }

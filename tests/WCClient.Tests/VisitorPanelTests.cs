@@ -111,17 +111,28 @@ namespace WCClient.Tests
         }
 
         [Fact]
-        public void TranslationWithoutServiceOrAnswerKeepsOriginal()
+        public void DialogueTextIsTranslatedOnRequest()
         {
-            Config.UserSetting = Config.UserSetting ?? new SettingItem();
-            Config.UserSetting.TranslateURL = string.Empty;
-            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
-            // the service answers with nothing kept: no translation
+            var frm = StartMain();
+            Seed("translation", new NameValueCollection { { "dst", "Good morning" } });
             Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
-            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
-            // the service is not reachable
-            server.Stop();
-            Assert.Equal(string.Empty, TranslateHelper.Translate("早上好", "auto", "en"));
+            JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("setTrslate(") && s.Contains("Good morning"))), string.Join("\n", JSRegistry.Scripts(frm)));
+        }
+
+        [Theory]
+        [InlineData("no-setting")]
+        [InlineData("no-answer")]
+        [InlineData("unreachable")]
+        public void TranslationFailureIsReportedAndNothingShown(string failure)
+        {
+            var frm = StartMain();
+            Config.UserSetting.TranslateURL = failure == "no-setting" ? string.Empty : "http://127.0.0.1:" + port + "/translate";
+            if (failure == "unreachable")
+                server.Stop();
+            JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.Contains("alert("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("setTrslate("));
         }
 
         [Fact]

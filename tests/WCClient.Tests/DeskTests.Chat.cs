@@ -8,7 +8,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The chat actions of the main window (frmMain.Chat.cs): accept, refuse, transfer, close, against the server stand-in.
+    /// The chat actions of the main window (frmMain.Chat.cs): accept, refuse, transfer, against the server stand-in.
     /// </summary>
     public partial class DeskTests
     {
@@ -57,17 +57,12 @@ namespace WCClient.Tests
             Assert.Contains(server.Rows("transfer"), r => (string)r["Remark"] == "please take over");
         }
 
-        [Theory]
-        [InlineData("close", 2)]
-        [InlineData("refuse", 3)]
-        public void CloseAndRefuseEndTheSession(string action, int status)
+        [Fact]
+        public void RefuseEndsTheSession()
         {
-            OfferAndSync(new JObject { ["visitorid"] = "vEnd" });
-            if (action == "close")
-                frm.CloseChat("vEnd");
-            else
-                frm.RefuseChat("vEnd");
-            Assert.True(StartTests.Pump(() => (long)ServerSession("vEnd")["status"] == status));
+            OfferAndSync(new JObject { ["visitorid"] = "vRefuse" });
+            frm.RefuseChat("vRefuse");
+            Assert.True(StartTests.Pump(() => (long)ServerSession("vRefuse")["status"] == 3));
         }
     }
 }
