@@ -201,6 +201,11 @@ namespace WCClient.Code
         public static string CurrentSelected = string.Empty;
 
         /// <summary>
+        /// 客户管理窗口标题(文本不在代码中，同其他资源文本以其名称代替)
+        /// </summary>
+        public static string CRM_TITLE = "CRM_TITLE";
+
+        /// <summary>
         /// 0 until a selection sets it. Ticks here are the DateTime.Ticks scale if they come from
         /// DateTime values.
         /// </summary>

@@ -94,7 +94,7 @@ namespace WCClient.Forms
                         BlockStatusMsg status = JsonConvert.DeserializeObject<BlockStatusMsg>(json["data"].ToString());
                         if (status != null)
                         {
-                            SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>() { { "blockstatus", status.blockstatus }, { "blockexpiretime", status.blockexpiretime } }, "session_" + visitorid + "_item");
+                            SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>() { { "blockstatus", status.block }, { "blockexpiretime", status.expiretime } }, "session_" + visitorid + "_item");
                         }
                     }
                 }
@@ -102,9 +102,9 @@ namespace WCClient.Forms
 
             if (this.IsHandleCreated && !this.IsDisposed)
             {
-                // OnVisitorBlocked gets the outcome on the UI thread, whether the call succeeded
+                // ShowConnectionError gets the outcome on the UI thread, whether the call succeeded
                 // or failed.
-                this.BeginInvoke(new Action(() => OnVisitorBlocked(success)));
+                this.BeginInvoke(new Action(() => ShowConnectionError(success)));
             }
         }
     }

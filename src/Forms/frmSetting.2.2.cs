@@ -100,6 +100,7 @@ namespace WCClient.Forms
                         GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatAddressBook", new JsWeChatAddressBookObject(this));
                         GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatTranspond", new JsWeChatTranspondObject(this));
                         GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatSetting", new JsWeChatSettingObject(this));
+                        GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatDataAnalysis", new JsWeChatDataAnalysisObject(this));
                         GlobalObject.GetObject("AppMemoryCleanFree").AddObject("wechatMoments", new JsWeChatMomentsObject(this));
                         // Under this section "message" is bound to JsSMSObject. Under
                         // message_setting the same name is bound to JsMessageObject. The Clear

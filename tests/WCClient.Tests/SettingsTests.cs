@@ -196,7 +196,7 @@ namespace WCClient.Tests
         {
             LoadModule("wechat_setting", EnumOperatorPermission.k14);
             var names = JSRegistry.Paths(frm).Where(p => p.StartsWith("AppMemoryCleanFree.") && p.Count(c => c == '.') == 1).Select(p => p.Substring("AppMemoryCleanFree.".Length));
-            Assert.Equal(new[] { "douyin", "message", "webPlugin", "wechatAddressBook", "wechatManagement", "wechatMass", "wechatMedia", "wechatMoments",
+            Assert.Equal(new[] { "douyin", "message", "webPlugin", "wechatAddressBook", "wechatDataAnalysis", "wechatManagement", "wechatMass", "wechatMedia", "wechatMoments",
                 "wechatProgram", "wechatQiye", "wechatSetting", "wechatTranspond", "weworkParam", "wxkf" }, names.OrderBy(n => n, StringComparer.Ordinal).ToArray());
         }
 

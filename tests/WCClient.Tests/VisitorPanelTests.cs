@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
 using WCClient.Code.Common;
@@ -79,6 +80,17 @@ namespace WCClient.Tests
             }
         }
 
+        private static int ClosedPort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return free;
+        }
+
+        /// <summary>Keeps a row in the stand-in; called before the main window starts (a blocking request on the UI
+        /// thread while the window's workers Invoke onto it starves the stand-in's answering threads).</summary>
         private void Seed(string family, NameValueCollection fields)
         {
             fields["family"] = family;
@@ -97,11 +109,42 @@ namespace WCClient.Tests
             Assert.True(Pump(() => JSRegistry.Scripts(frm).Contains("frmMain.saveSessionTag(\"\")")), string.Join("\n", JSRegistry.Scripts(frm)));
         }
 
+        private static bool Cached(string visitorid)
+        {
+            return SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + visitorid + "'") != null;
+        }
+
+        [Fact]
+        public void VisitorIsBlacklistedAndUnblocked()
+        {
+            server.Offer(new JObject { ["visitorid"] = "vBlack", ["visitorname"] = "guest" });
+            var frm = StartMain();
+            Assert.True(Pump(() => Cached("vBlack")));
+            // a visitor without a cached session sends nothing
+            frm.AddVisitorBlack("vNobody");
+            frm.AddVisitorBlack("vBlack");
+            Assert.True(Pump(() => server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack" && r["expirekind"].ToString() == "1")));
+            Assert.DoesNotContain(server.Rows("block"), r => (string)r["visitorid"] == "vNobody");
+            frm.RemoveVisitorBlack("vBlack");
+            Assert.True(Pump(() => !server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack")));
+            Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("ShowConnectionError("));
+        }
+
+        [Fact]
+        public void UnblockRefusedByServerShowsNetworkError()
+        {
+            server.Offer(new JObject { ["visitorid"] = "vFree" });
+            var frm = StartMain();
+            Assert.True(Pump(() => Cached("vFree")));
+            frm.RemoveVisitorBlack("vFree");
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Contains("ShowConnectionError('Propt_NetworkError')")), string.Join("\n", JSRegistry.Scripts(frm)));
+        }
+
         [Fact]
         public void VisitorMessageIsTranslatedAndShown()
         {
-            var frm = StartMain();
             Seed("translation", new NameValueCollection { { "dst", "Good morning" } });
+            var frm = StartMain();
             Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
             Config.UserSetting.TranslateVLng = "en";
             var msg = new MessageItem { msgid = "m-translate-1", content = "早上好" };
@@ -113,8 +156,8 @@ namespace WCClient.Tests
         [Fact]
         public void DialogueTextIsTranslatedOnRequest()
         {
-            var frm = StartMain();
             Seed("translation", new NameValueCollection { { "dst", "Good morning" } });
+            var frm = StartMain();
             Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
             JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
             Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("setTrslate(") && s.Contains("Good morning"))), string.Join("\n", JSRegistry.Scripts(frm)));
@@ -127,9 +170,9 @@ namespace WCClient.Tests
         public void TranslationFailureIsReportedAndNothingShown(string failure)
         {
             var frm = StartMain();
-            Config.UserSetting.TranslateURL = failure == "no-setting" ? string.Empty : "http://127.0.0.1:" + port + "/translate";
-            if (failure == "unreachable")
-                server.Stop();
+            // "unreachable": a port nobody listens on (the main window keeps its server)
+            Config.UserSetting.TranslateURL = failure == "no-setting" ? string.Empty
+                : "http://127.0.0.1:" + (failure == "unreachable" ? ClosedPort() : port) + "/translate";
             JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
             Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.Contains("alert("))), string.Join("\n", JSRegistry.Scripts(frm)));
             Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("setTrslate("));

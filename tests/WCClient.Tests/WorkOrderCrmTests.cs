@@ -355,6 +355,134 @@ namespace WCClient.Tests
             }
         }
 
+        private static frmCRM OpenCRM()
+        {
+            frmCRM frm = new frmCRM();
+            frm.Show();
+            Application.DoEvents();
+            return frm;
+        }
+
+        // 页面经 $app 发给服务器的请求（动作, 客户数据），返回服务器的应答
+        private static string CrmRequest(frmCRM frm, string act, string data)
+        {
+            return JSRegistry.Call(frm, "$app.WeChatHttpRequest", act, data).StringValue;
+        }
+
+        // 页面调用 $app 的查询函数后交给页面的下一份数据（pageData=... 或 listData=...）
+        private static string NextData(frmCRM frm, string start, Action call)
+        {
+            int before = JSRegistry.Scripts(frm).Count(x => x.StartsWith(start));
+            call();
+            Assert.True(WaitFor(() => JSRegistry.Scripts(frm).Count(x => x.StartsWith(start)) > before));
+            return JSRegistry.Scripts(frm).Last(x => x.StartsWith(start));
+        }
+
+        // 开始查询：把服务器上的客户同步到本地库，再把第一页交给页面
+        private static string Search(frmCRM frm, string filter)
+        {
+            return NextData(frm, "pageData=", () => JSRegistry.Call(frm, "$app.BeginSearch", filter));
+        }
+
+        private static CustomItem LocalCustomer(string customid)
+        {
+            return new CRMData().GetCustomItem("customid='" + customid + "'", false);
+        }
+
+        // 新增客户：提交到服务器，查询时同步到本地库并列出
+        [Fact]
+        public void CrmCustomerAddedAndListed()
+        {
+            using (frmCRM frm = OpenCRM())
+            {
+                Assert.Contains("\"customid\":\"a1\"", CrmRequest(frm, "addcustom", "{\"customid\":\"a1\",\"name\":\"Alice\"}"));
+                Assert.Contains("\"name\":\"Alice\"", Search(frm, "{}"));
+                Assert.Equal("Alice", LocalCustomer("a1").name);
+            }
+        }
+
+        // 按名称查找：只列出名称含关键字的客户
+        [Fact]
+        public void CrmCustomerSearchedByName()
+        {
+            using (frmCRM frm = OpenCRM())
+            {
+                CrmRequest(frm, "addcustom", "{\"name\":\"Alice\"}");
+                CrmRequest(frm, "addcustom", "{\"name\":\"Bob\"}");
+                string s = Search(frm, "{\"From\":\"Ali\"}");
+                Assert.Contains("\"name\":\"Alice\"", s);
+                Assert.DoesNotContain("\"name\":\"Bob\"", s);
+            }
+        }
+
+        // 修改客户：服务器上的修改在下次查询时同步到本地库
+        [Fact]
+        public void CrmCustomerEdited()
+        {
+            using (frmCRM frm = OpenCRM())
+            {
+                CrmRequest(frm, "addcustom", "{\"customid\":\"a1\",\"name\":\"Alice\"}");
+                Search(frm, "{}");
+                CrmRequest(frm, "editcustom", "{\"customid\":\"a1\",\"name\":\"Alicia\",\"tel\":\"555\"}");
+                Assert.Contains("\"name\":\"Alicia\"", Search(frm, "{}"));
+                Assert.Equal("555", LocalCustomer("a1").tel);
+            }
+        }
+
+        // 删除客户：同步后本地标记为已删除，不再列出
+        [Fact]
+        public void CrmCustomerDeleted()
+        {
+            using (frmCRM frm = OpenCRM())
+            {
+                CrmRequest(frm, "addcustom", "{\"customid\":\"a1\",\"name\":\"Alice\"}");
+                Assert.Contains("\"name\":\"Alice\"", Search(frm, "{}"));
+                CrmRequest(frm, "delcustom", "{\"customid\":\"a1\"}");
+                Assert.DoesNotContain("\"name\":\"Alice\"", Search(frm, "{}"));
+                Assert.Equal(1, LocalCustomer("a1").isdel);
+            }
+        }
+
+        // 没有数据统计权限时只列出自己的客户
+        [Theory]
+        [InlineData(0L, false)]
+        [InlineData((long)EnumOperatorPermission.k8, true)]
+        public void OthersCustomersListedOnlyWithPermission(long permission, bool listed)
+        {
+            long old = Config.Permission;
+            Config.Permission = permission;
+            try
+            {
+                using (frmCRM frm = OpenCRM())
+                {
+                    CrmRequest(frm, "addcustom", "{\"name\":\"Mine\"}");
+                    CrmRequest(frm, "addcustom", "{\"name\":\"Theirs\",\"owner\":2}");
+                    string s = Search(frm, "{}");
+                    Assert.Contains("\"name\":\"Mine\"", s);
+                    Assert.Equal(listed, s.Contains("\"name\":\"Theirs\""));
+                }
+            }
+            finally
+            {
+                Config.Permission = old;
+            }
+        }
+
+        // 翻页：按页码读取本地库，20 条一页，页数向上取整
+        [Fact]
+        public void CrmPageChangeListsTheNextPage()
+        {
+            using (frmCRM frm = OpenCRM())
+            {
+                for (int i = 0; i < 21; i++)
+                    CrmRequest(frm, "addcustom", "{\"name\":\"n" + i + "\"}");
+                Assert.Contains("\"pageCount\":2", Search(frm, "{}"));
+                string s = NextData(frm, "listData=", () => JSRegistry.Call(frm, "$app.PageChange", "2"));
+                Assert.Contains("\"pageIndex\":2", s);
+                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(s, "\"customid\":").Count);
+            }
+        }
+
         private static frmLeaveMessage OpenLeaveMessage()
         {
             frmLeaveMessage frm = new frmLeaveMessage();

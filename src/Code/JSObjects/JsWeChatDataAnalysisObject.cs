@@ -417,10 +417,10 @@ namespace WCClient.Code.JSObjects
                             return;
                         request.Add("Token", token.token);
 
-                        // Operators without ViewAllData get OperatorID and GroupID added, which
+                        // Operators without k4 (query all operators' data) get OperatorID and GroupID added, which
                         // limits the search to their own operator and group. Operators with it
                         // send neither field.
-                        if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.ViewAllData))
+                        if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
                         {
                             request.Add("OperatorID", Config.OperatorID);
                             request.Add("GroupID", Config.GroupID);

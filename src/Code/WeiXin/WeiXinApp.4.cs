@@ -243,18 +243,6 @@ namespace WCClient.Code.WeiXin
             OnTelsaRenMsgSent(msg, uin);
         }
 
-        /// <summary>
-        /// 微信账号已退出：通知退出账号监听
-        /// </summary>
-        public void WXLogout(string uin)
-        {
-            if (OnTelsaRenLogout == null)
-            {
-                return;
-            }
-            OnTelsaRenLogout(uin);
-        }
-
         internal static object c6B6MP7W3bhhGaUQYWl1()
         {
             return "c6B6MP7W3bhhGaUQYWl1";

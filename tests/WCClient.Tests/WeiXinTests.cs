@@ -1,8 +1,14 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.WeiXin.Services;
+using WCClient.Forms;
 using WeiXinStandIn;
 using Xunit;
 
@@ -10,8 +16,10 @@ namespace WCClient.Tests
 {
     /// <summary>
     /// The personal WeChat link (ChatService over HttpService) against the WeChat platform stand-in
-    /// (stubs/WeiXinServer), its hosts pointed at the stand-in through HttpService's host settings.
+    /// (stubs/WeiXinServer), its hosts pointed at the stand-in through HttpService's host settings;
+    /// and the link's start from the main window.
     /// </summary>
+    [Collection("UI")]
     public class WeiXinTests : IDisposable
     {
         private readonly WeiXinServer server = new WeiXinServer();
@@ -107,6 +115,55 @@ namespace WCClient.Tests
             Assert.False(new ChatService().SendMsg("hi", "@me", "@friend02", 1, "local1", ref svrmsgid));
             Assert.Equal("unchanged", svrmsgid);
             Assert.Empty(server.Sent);
+        }
+
+        private static int LoggedLinkFailures()
+        {
+            string file = Path.Combine(LogHelper.LogDir, DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            return File.Exists(file) ? File.ReadAllLines(file).Count(l => l.Contains("TelsaRen 登录失败")) : 0;
+        }
+
+        /// <summary>
+        /// For an account bound to personal WeChat the main window's start subscribes to the link's events and
+        /// starts it; the link asks the server for its settings and its answer reaches the main window's handler
+        /// (the server stand-in has no settings answer for the link, so the answer is the login failure).
+        /// </summary>
+        [Fact]
+        public void MainWindowStartsTheLinkForABoundAccount()
+        {
+            StandInServer main = new StandInServer();
+            string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-weixin-" + Guid.NewGuid().ToString("N"));
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + main.Start(0);
+            Properties.Settings.Default.CacheFolder = cacheDir;
+            Properties.Settings.Default.ShowGuidePage = false;
+            string script = Path.Combine(cacheDir, "pagescript.txt");
+            Directory.CreateDirectory(cacheDir);
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            frmMain frm = null;
+            try
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
+                frm = new frmMain();
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                Assert.False(frm.SysShutDown);
+                // the stand-in signs accounts in unbound (miyunbind 0): bound here as that login answer would set it
+                Config.TelsaRenBind = true;
+                int before = LoggedLinkFailures();
+                frm.Show();
+                Assert.True(StartTests.Pump(() => LoggedLinkFailures() > before));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                Config.TelsaRenBind = false;
+                if (frm != null && !frm.IsDisposed)
+                {
+                    Config.UserSetting.CloseDotExit = false;
+                    frm.Close();
+                    StartTests.Pump(() => frm.IsDisposed);
+                }
+                main.Stop();
+            }
         }
     }
 }
