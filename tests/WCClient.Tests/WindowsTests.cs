@@ -245,6 +245,8 @@ namespace WCClient.Tests
         /// jsMainTopObject) or from the frmMain method the menu calls.
         /// </summary>
         [Theory]
+        [InlineData("jsMainTopObject.ShowHistory", typeof(frmHistory))]
+        [InlineData("jsMainTopObject.ShowReport", typeof(frmReport))]
         [InlineData("jsMainTopObject.ShowHelp", typeof(frmHelp))]
         [InlineData("jsMainTopObject.ShowCloudTask", typeof(frmCloudTask))]
         [InlineData("jsMainTopObject.ShowInteractive", typeof(frmInteractive))]
