@@ -35,34 +35,13 @@ namespace WCClient.Tests
         public void Dispose()
         {
             Config.Send_Pic_Size_Max = picSizeMax;
-            foreach (var frm in Application.OpenForms.OfType<frmMain>().ToList())
-            {
-                Config.UserSetting.CloseDotExit = false;
-                frm.Close();
-                StartTests.Pump(() => frm.IsDisposed);
-            }
+            StartTests.CloseMains();
             server.Stop();
         }
 
-        /// <summary>Runs the main window's constructor with a page script that logs in on the login page.</summary>
         private frmMain StartMain()
         {
-            string script = Path.Combine(cacheDir, "pagescript.txt");
-            Directory.CreateDirectory(cacheDir);
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
-            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
-            try
-            {
-                var frm = new frmMain();
-                Assert.False(frm.SysShutDown);
-                frm.Show();
-                Application.DoEvents();
-                return frm;
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-            }
+            return StartTests.StartMain(cacheDir);
         }
 
         [Fact]

@@ -31,14 +31,20 @@ namespace WCClient.Tests
 
         public void Dispose()
         {
-            // a main window left open would meet the stopped server and show its error box to later tests
+            CloseMains();
+            server.Stop();
+        }
+
+        /// <summary>Closes the main windows a test opened, as the operator would (logout); a main window left open
+        /// would meet the stopped server and show its error box to later tests.</summary>
+        internal static void CloseMains()
+        {
             foreach (var frm in Application.OpenForms.OfType<frmMain>().ToList())
             {
                 Config.UserSetting.CloseDotExit = false;
                 frm.Close();
                 Pump(() => frm.IsDisposed);
             }
-            server.Stop();
         }
 
         internal static bool Pump(Func<bool> until, int timeoutMs = 15000)
@@ -67,8 +73,9 @@ namespace WCClient.Tests
             return frm;
         }
 
-        /// <summary>Runs the main window's constructor with a page script that logs in on the login page.</summary>
-        private frmMain StartMain()
+        /// <summary>The program's start as Program.Main runs it: the main window's constructor, with a page script that
+        /// logs in on the login page.</summary>
+        internal static frmMain StartMain(string cacheDir)
         {
             string script = Path.Combine(cacheDir, "pagescript.txt");
             Directory.CreateDirectory(cacheDir);
@@ -86,6 +93,11 @@ namespace WCClient.Tests
             {
                 Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
             }
+        }
+
+        private frmMain StartMain()
+        {
+            return StartMain(cacheDir);
         }
 
         [Fact]

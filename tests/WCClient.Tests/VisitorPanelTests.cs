@@ -35,12 +35,7 @@ namespace WCClient.Tests
 
         public void Dispose()
         {
-            foreach (var frm in Application.OpenForms.OfType<frmMain>().ToList())
-            {
-                Config.UserSetting.CloseDotExit = false;
-                frm.Close();
-                Pump(() => frm.IsDisposed);
-            }
+            StartTests.CloseMains();
             if (Config.UserSetting != null)
             {
                 Config.UserSetting.TranslateURL = string.Empty;
@@ -48,36 +43,17 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
+        private static bool Pump(Func<bool> until)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!until() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return until();
+            return StartTests.Pump(until);
         }
 
         /// <summary>The main window after a login played by the page script (as StartTests does).</summary>
         private frmMain StartMain()
         {
-            string script = Path.Combine(cacheDir, "pagescript.txt");
-            Directory.CreateDirectory(cacheDir);
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
-            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
-            try
-            {
-                var frm = new frmMain();
-                frm.Show();
-                Application.DoEvents();
-                Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
-                return frm;
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-            }
+            var frm = StartTests.StartMain(cacheDir);
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            return frm;
         }
 
         private static int ClosedPort()

@@ -211,21 +211,7 @@ namespace WCClient.Tests
             // the logged-in program keeps using its cache folder after the test: it is not deleted
             Settings.Default.CacheFolder = Path.Combine(Path.GetTempPath(), "wcc-windows-cache-" + Guid.NewGuid().ToString("N"));
             Settings.Default.ShowGuidePage = showGuide;
-            string script = Path.Combine(dir, "pagescript.txt");
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
-            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
-            try
-            {
-                var main = new frmMain();
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-                main.Show();
-                Application.DoEvents();
-                return main;
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-            }
+            return StartTests.StartMain(dir);
         }
 
         private static void CloseMain(frmMain main, StandInServer server)
