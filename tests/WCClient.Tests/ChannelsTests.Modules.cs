@@ -48,30 +48,5 @@ namespace WCClient.Tests
                 frm.Close();
             }
         }
-
-        [Fact(Skip = "frmSetting.WeChat_Token_HttpRequest begins its URL with a hidden string (StringResource 10716) before Config.MPHost, so the media calls never reach the stand-in; hidden strings stay undecoded")]
-        public void MediaUploadedListedDeletedAndArticlePublished()
-        {
-            var frm = OpenChannels();
-            try
-            {
-                JSRegistry.Call(frm, "AppMemoryCleanFree.wechatMedia.uploadImg", new JObject { [""] = "iVBORw0KGgo=" }.ToString());
-                Served("_act=?action=mp_saveimg");
-
-                JSRegistry.Call(frm, "AppMemoryCleanFree.wechatMedia.asyn_GetMaterialList", new JObject { ["type"] = "image", ["offset"] = 0, ["count"] = 20 }.ToString());
-                Script(frm, "window.WebObj.Cef.wechat.GetMaterialList_Events(");
-                Served("_act=material/batchget_material");
-
-                JSRegistry.Call(frm, "AppMemoryCleanFree.wechatMedia.asyn_DeleteMaterial", new JObject { ["id"] = "m1", ["type"] = "image" }.ToString());
-                Script(frm, "window.WebObj.Cef.wechat.RemoveMaterialItem('m1')");
-
-                JSRegistry.Call(frm, "AppMemoryCleanFree.wechatMedia.uploadArticle", new JObject { ["msg_id"] = "1", ["desc"] = "d", ["content"] = "<p>hi</p>" }.ToString());
-                Served("_act=?action=mp_savearticle");
-            }
-            finally
-            {
-                frm.Close();
-            }
-        }
     }
 }
