@@ -1,40 +1,9 @@
-using Net.HtmlUI;
-using WCClient.Code.Common;
-
 namespace WCClient.Forms
 {
     /// <summary>
     /// 主窗口菜单打开的窗口
     /// </summary>
-    public class frmHelp : WinFormium
+    public class frmHelp : frmMenuWindow
     {
-        private System.ComponentModel.IContainer components = null;
-
-        public frmHelp()
-        {
-            InitializeComponent();
-            this.Icon = AppInfo.GetIcon();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.SuspendLayout();
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(800, 600);
-            this.Name = "frmHelp";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "frmHelp";
-            this.ResumeLayout(false);
-        }
     }
 }

@@ -46,66 +46,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class CRMDataTable : global::System.Data.TypedTableBase<CRMRow> {
-            
-            private global::System.Data.DataColumn columncustomid;
+        public partial class CRMDataTable : ModelDataTable<CRMRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public CRMDataTable() {
-                this.TableName = "CRM";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public CRMDataTable() : 
+                    base("CRM", typeof(global::WCClient.Code.Models.CustomItem), "customid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public CRMRow FindBycustomid(object customid) {
-                return ((CRMRow)(this.Rows.Find(new object[] {
-                            customid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                CRMDataTable cln = ((CRMDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new CRMDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columncustomid = base.Columns["customid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型CustomItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.CustomItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columncustomid = base.Columns["customid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columncustomid}, true));
+                return this.FindByKey(customid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -119,12 +71,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new CRMRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(CRMRow);
-            }
         }
         
         /// <summary>
@@ -132,13 +78,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class CRMRow : global::System.Data.DataRow {
             
-            private CRMDataTable tableCRM;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal CRMRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableCRM = ((CRMDataTable)(this.Table));
             }
         }
     }

@@ -52,66 +52,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class ChatMessageDataTable : global::System.Data.TypedTableBase<ChatMessageRow> {
-            
-            private global::System.Data.DataColumn columnmsgid;
+        public partial class ChatMessageDataTable : ModelDataTable<ChatMessageRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public ChatMessageDataTable() {
-                this.TableName = "ChatMessage";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public ChatMessageDataTable() : 
+                    base("ChatMessage", typeof(global::WCClient.Code.Models.MessageItem), "msgid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public ChatMessageRow FindBymsgid(object msgid) {
-                return ((ChatMessageRow)(this.Rows.Find(new object[] {
-                            msgid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                ChatMessageDataTable cln = ((ChatMessageDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new ChatMessageDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnmsgid = base.Columns["msgid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型MessageItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.MessageItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnmsgid = base.Columns["msgid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnmsgid}, true));
+                return this.FindByKey(msgid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -125,12 +77,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new ChatMessageRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(ChatMessageRow);
-            }
         }
         
         /// <summary>
@@ -138,13 +84,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class ChatMessageRow : global::System.Data.DataRow {
             
-            private ChatMessageDataTable tableChatMessage;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal ChatMessageRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableChatMessage = ((ChatMessageDataTable)(this.Table));
             }
         }
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]

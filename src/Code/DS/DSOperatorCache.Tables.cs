@@ -60,53 +60,12 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class OperatorsDataTable : global::System.Data.TypedTableBase<OperatorsRow> {
+        public partial class OperatorsDataTable : ModelDataTable<OperatorsRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public OperatorsDataTable() {
-                this.TableName = "Operators";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                OperatorsDataTable cln = ((OperatorsDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new OperatorsDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型DummyOperatorItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.OperatorItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
+            public OperatorsDataTable() : 
+                    base("Operators", typeof(global::WCClient.Code.Models.OperatorItem), null) {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -120,12 +79,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new OperatorsRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(OperatorsRow);
-            }
         }
         
         /// <summary>
@@ -133,13 +86,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class OperatorsRow : global::System.Data.DataRow {
             
-            private OperatorsDataTable tableOperators;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal OperatorsRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableOperators = ((OperatorsDataTable)(this.Table));
             }
         }
         
@@ -147,53 +97,12 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class OperatorRolesDataTable : global::System.Data.TypedTableBase<OperatorRolesRow> {
+        public partial class OperatorRolesDataTable : ModelDataTable<OperatorRolesRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public OperatorRolesDataTable() {
-                this.TableName = "OperatorRoles";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                OperatorRolesDataTable cln = ((OperatorRolesDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new OperatorRolesDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型RoleItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.RoleItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
+            public OperatorRolesDataTable() : 
+                    base("OperatorRoles", typeof(global::WCClient.Code.Models.RoleItem), null) {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -207,12 +116,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new OperatorRolesRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(OperatorRolesRow);
-            }
         }
         
         /// <summary>
@@ -220,13 +123,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class OperatorRolesRow : global::System.Data.DataRow {
             
-            private OperatorRolesDataTable tableOperatorRoles;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal OperatorRolesRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableOperatorRoles = ((OperatorRolesDataTable)(this.Table));
             }
         }
     }

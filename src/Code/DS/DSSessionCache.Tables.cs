@@ -74,66 +74,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class ChatSessionDataTable : global::System.Data.TypedTableBase<ChatSessionRow> {
-            
-            private global::System.Data.DataColumn columnvisitorid;
+        public partial class ChatSessionDataTable : ModelDataTable<ChatSessionRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public ChatSessionDataTable() {
-                this.TableName = "ChatSession";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public ChatSessionDataTable() : 
+                    base("ChatSession", typeof(global::WCClient.Code.Models.SessionItem), "visitorid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public ChatSessionRow FindByvisitorid(object visitorid) {
-                return ((ChatSessionRow)(this.Rows.Find(new object[] {
-                            visitorid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                ChatSessionDataTable cln = ((ChatSessionDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new ChatSessionDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnvisitorid = base.Columns["visitorid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型DummySessionItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.SessionItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnvisitorid = base.Columns["visitorid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnvisitorid}, true));
+                return this.FindByKey(visitorid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -147,12 +99,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new ChatSessionRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(ChatSessionRow);
-            }
         }
         
         /// <summary>
@@ -160,13 +106,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class ChatSessionRow : global::System.Data.DataRow {
             
-            private ChatSessionDataTable tableChatSession;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal ChatSessionRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableChatSession = ((ChatSessionDataTable)(this.Table));
             }
         }
         
@@ -174,66 +117,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class TransferSessionDataTable : global::System.Data.TypedTableBase<TransferSessionRow> {
-            
-            private global::System.Data.DataColumn columnsessionid;
+        public partial class TransferSessionDataTable : ModelDataTable<TransferSessionRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public TransferSessionDataTable() {
-                this.TableName = "TransferSession";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public TransferSessionDataTable() : 
+                    base("TransferSession", typeof(global::WCClient.Code.Models.TransferItem), "sessionid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public TransferSessionRow FindBysessionid(object sessionid) {
-                return ((TransferSessionRow)(this.Rows.Find(new object[] {
-                            sessionid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                TransferSessionDataTable cln = ((TransferSessionDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new TransferSessionDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnsessionid = base.Columns["sessionid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型TransferItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.TransferItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnsessionid = base.Columns["sessionid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnsessionid}, true));
+                return this.FindByKey(sessionid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -247,12 +142,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new TransferSessionRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(TransferSessionRow);
-            }
         }
         
         /// <summary>
@@ -260,13 +149,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class TransferSessionRow : global::System.Data.DataRow {
             
-            private TransferSessionDataTable tableTransferSession;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal TransferSessionRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableTransferSession = ((TransferSessionDataTable)(this.Table));
             }
         }
         
@@ -274,66 +160,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class CloudTaskDataTable : global::System.Data.TypedTableBase<CloudTaskRow> {
-            
-            private global::System.Data.DataColumn columnid;
+        public partial class CloudTaskDataTable : ModelDataTable<CloudTaskRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public CloudTaskDataTable() {
-                this.TableName = "CloudTask";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public CloudTaskDataTable() : 
+                    base("CloudTask", typeof(global::WCClient.Code.Models.DummyCloudTaskItem), "id") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public CloudTaskRow FindByid(object id) {
-                return ((CloudTaskRow)(this.Rows.Find(new object[] {
-                            id})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                CloudTaskDataTable cln = ((CloudTaskDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new CloudTaskDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnid = base.Columns["id"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型DummyCloudTaskItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.DummyCloudTaskItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnid = base.Columns["id"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnid}, true));
+                return this.FindByKey(id);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -347,12 +185,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new CloudTaskRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(CloudTaskRow);
-            }
         }
         
         /// <summary>
@@ -360,13 +192,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class CloudTaskRow : global::System.Data.DataRow {
             
-            private CloudTaskDataTable tableCloudTask;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal CloudTaskRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableCloudTask = ((CloudTaskDataTable)(this.Table));
             }
         }
     }

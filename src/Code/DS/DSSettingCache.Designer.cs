@@ -88,66 +88,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class DictionaryDataTable : global::System.Data.TypedTableBase<DictionaryRow> {
-            
-            private global::System.Data.DataColumn columndictid;
+        public partial class DictionaryDataTable : ModelDataTable<DictionaryRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public DictionaryDataTable() {
-                this.TableName = "Dictionary";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public DictionaryDataTable() : 
+                    base("Dictionary", typeof(global::WCClient.Code.Models.DictionaryItem), "dictid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public DictionaryRow FindBydictid(object dictid) {
-                return ((DictionaryRow)(this.Rows.Find(new object[] {
-                            dictid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                DictionaryDataTable cln = ((DictionaryDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new DictionaryDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columndictid = base.Columns["dictid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型DictionaryItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.DictionaryItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columndictid = base.Columns["dictid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columndictid}, true));
+                return this.FindByKey(dictid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -161,12 +113,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new DictionaryRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(DictionaryRow);
-            }
         }
         
         /// <summary>
@@ -174,13 +120,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class DictionaryRow : global::System.Data.DataRow {
             
-            private DictionaryDataTable tableDictionary;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal DictionaryRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableDictionary = ((DictionaryDataTable)(this.Table));
             }
         }
         
@@ -188,66 +131,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class TokensDataTable : global::System.Data.TypedTableBase<TokensRow> {
-            
-            private global::System.Data.DataColumn columnkind;
+        public partial class TokensDataTable : ModelDataTable<TokensRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public TokensDataTable() {
-                this.TableName = "Tokens";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public TokensDataTable() : 
+                    base("Tokens", typeof(global::WCClient.Code.Models.TokenItem), "kind") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public TokensRow FindBykind(object kind) {
-                return ((TokensRow)(this.Rows.Find(new object[] {
-                            kind})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                TokensDataTable cln = ((TokensDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new TokensDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnkind = base.Columns["kind"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型TokenItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.TokenItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnkind = base.Columns["kind"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnkind}, true));
+                return this.FindByKey(kind);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -261,12 +156,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new TokensRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(TokensRow);
-            }
         }
         
         /// <summary>
@@ -274,13 +163,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class TokensRow : global::System.Data.DataRow {
             
-            private TokensDataTable tableTokens;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal TokensRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableTokens = ((TokensDataTable)(this.Table));
             }
         }
         
@@ -288,66 +174,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class UserTagDataTable : global::System.Data.TypedTableBase<UserTagRow> {
-            
-            private global::System.Data.DataColumn columnappid;
+        public partial class UserTagDataTable : ModelDataTable<UserTagRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public UserTagDataTable() {
-                this.TableName = "UserTag";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public UserTagDataTable() : 
+                    base("UserTag", typeof(global::WCClient.Code.Models.UserTag), "appid") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public UserTagRow FindByappid(object appid) {
-                return ((UserTagRow)(this.Rows.Find(new object[] {
-                            appid})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                UserTagDataTable cln = ((UserTagDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new UserTagDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnappid = base.Columns["appid"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型UserTag的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.UserTag).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnappid = base.Columns["appid"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnappid}, true));
+                return this.FindByKey(appid);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -361,12 +199,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new UserTagRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(UserTagRow);
-            }
         }
         
         /// <summary>
@@ -374,13 +206,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class UserTagRow : global::System.Data.DataRow {
             
-            private UserTagDataTable tableUserTag;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal UserTagRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableUserTag = ((UserTagDataTable)(this.Table));
             }
         }
         
@@ -388,66 +217,18 @@ namespace WCClient.Code.DS {
         ///Represents the strongly named DataTable class.
         ///</summary>
         [global::System.Serializable()]
-        public partial class SelfFavoriteDataTable : global::System.Data.TypedTableBase<SelfFavoriteRow> {
-            
-            private global::System.Data.DataColumn columnid;
+        public partial class SelfFavoriteDataTable : ModelDataTable<SelfFavoriteRow> {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public SelfFavoriteDataTable() {
-                this.TableName = "SelfFavorite";
-                this.BeginInit();
-                this.InitClass();
-                this.EndInit();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public int Count {
-                get {
-                    return this.Rows.Count;
-                }
+            public SelfFavoriteDataTable() : 
+                    base("SelfFavorite", typeof(global::WCClient.Code.Models.SelfFavoriteItem), "id") {
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public SelfFavoriteRow FindByid(object id) {
-                return ((SelfFavoriteRow)(this.Rows.Find(new object[] {
-                            id})));
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            public override global::System.Data.DataTable Clone() {
-                SelfFavoriteDataTable cln = ((SelfFavoriteDataTable)(base.Clone()));
-                cln.InitVars();
-                return cln;
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Data.DataTable CreateInstance() {
-                return new SelfFavoriteDataTable();
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            internal void InitVars() {
-                this.columnid = base.Columns["id"];
-            }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            private void InitClass() {
-                // 列即缓存模型SelfFavoriteItem的属性（ModelToRow/ImportRow与RowsToModel按列名存取）
-                foreach (global::System.Reflection.PropertyInfo property in typeof(global::WCClient.Code.Models.SelfFavoriteItem).GetProperties()) {
-                    if (!base.Columns.Contains(property.Name)) {
-                        base.Columns.Add(new global::System.Data.DataColumn(property.Name, global::System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, null, global::System.Data.MappingType.Element));
-                    }
-                }
-                this.columnid = base.Columns["id"];
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnid}, true));
+                return this.FindByKey(id);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -461,12 +242,6 @@ namespace WCClient.Code.DS {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 return new SelfFavoriteRow(builder);
             }
-            
-            [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-            [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
-            protected override global::System.Type GetRowType() {
-                return typeof(SelfFavoriteRow);
-            }
         }
         
         /// <summary>
@@ -474,13 +249,10 @@ namespace WCClient.Code.DS {
         ///</summary>
         public partial class SelfFavoriteRow : global::System.Data.DataRow {
             
-            private SelfFavoriteDataTable tableSelfFavorite;
-            
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             internal SelfFavoriteRow(global::System.Data.DataRowBuilder rb) : 
                     base(rb) {
-                this.tableSelfFavorite = ((SelfFavoriteDataTable)(this.Table));
             }
         }
     }
