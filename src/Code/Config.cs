@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WCClient.Code;
+using WCClient.Code.Common;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Management;
@@ -48,6 +49,20 @@ namespace WCClient.Code
         public static string EncryptKey = "CHANGEME";
         //图片、文件大小控制
         public static long Pic_Size_Max = 3145728;  //3mb
+        /// <summary>
+        /// 选择图片对话框的文件过滤
+        /// </summary>
+        public static string GetImageFilter()
+        {
+            return "图片文件（JPG，PNG，GIf）|*.jpg;*.jpeg;*.png;*.gif";
+        }
+        /// <summary>
+        /// 图片大小上限的文本(提示图片过大时用)
+        /// </summary>
+        public static string GetPicSizeMaxText()
+        {
+            return FileHelper.CountSize(Pic_Size_Max);
+        }
         public static long Send_Pic_Size_Max = 5242880; //5mb
         public static long Style_Pic_Size_Max = 512000; //500kb
         public static long Avatar_Pic_Size_Max = 512000; //500kb 

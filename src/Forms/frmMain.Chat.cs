@@ -44,7 +44,7 @@ namespace WCClient.Forms
             {
                 return;
             }
-            new Action(() => RejectTransfer(session, visitorid, (int)Config.OperatorID, "")).BeginInvoke(null, null);
+            new Action(() => RejectTransfer(session, visitorid, (int)session.operatorid, "")).BeginInvoke(null, null);
         }
 
         /// <summary>

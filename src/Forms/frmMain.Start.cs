@@ -62,6 +62,8 @@ namespace WCClient.Forms
             // JSObject设置成全局对象
             this.GlobalObject.Add("jsMainTopObject", new JsMainTopObject(this));
             this.GlobalObject.Add("jsMainDialogueObject", new JsMainDialogueObject(this));
+            this.GlobalObject.Add("jsMainObject", new JsMainObject(this));
+            this.GlobalObject.Add("jsMainRightObject", new JsMainRightObject(this));
 
             LoadMainPage();
         }

@@ -156,12 +156,7 @@ namespace WCClient.Tests
             {
                 Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
                 Config.TelsaRenBind = false;
-                if (frm != null && !frm.IsDisposed)
-                {
-                    Config.UserSetting.CloseDotExit = false;
-                    frm.Close();
-                    StartTests.Pump(() => frm.IsDisposed);
-                }
+                StartTests.CloseMains();
                 main.Stop();
             }
         }

@@ -6,6 +6,7 @@ using Chromium.WebBrowser;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
 using WCClient.Forms;
@@ -15,7 +16,9 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsMainObject : JSObject
     {
-        private WeiXinLogin _weiXinLogin = null;
+        // 个人微信扫码登录(WeiXinLogin)随 login 一起不绑定：WeiXinLogin 不编译(它回报的 ReportWeiXinLoginState 哪里都没有)
+        // private WeiXinLogin _weiXinLogin = null;
+        private frmMain _frmMain;
         private bool _chooseFile = false;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -24,26 +27,29 @@ namespace WCClient.Code.JSObjects
             _frmMain = frm;
             // Each name passed to AddFunction is the function the page calls, so renaming one
             // breaks the page's calls until the script is changed to match.
-            AddFunction("login").Execute += new CfrV8HandlerExecuteEventHandler(login);
-            AddFunction("getExportDataList").Execute += new CfrV8HandlerExecuteEventHandler(getExportDataList);
+            // 注释掉的函数不绑定：它们的处理方法哪里都没有，主窗体也没有做同一件事的方法(个人微信登录与联系人、
+            // 手册、GDan 列表、交易筛选、导出、本地库查询、搜索、写文本、两个功能开关)，绑定即是编造；
+            // 传输列表的重发/移除/取消见 JsMainObject.Transfer.cs(不编译)
+            // AddFunction("login").Execute += new CfrV8HandlerExecuteEventHandler(login);
+            // AddFunction("getExportDataList").Execute += new CfrV8HandlerExecuteEventHandler(getExportDataList);
             AddFunction("getSessionCacheJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getSessionCacheJsonString);
-            AddFunction("getItemWithSQLiteJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getItemWithSQLiteJsonString);
+            // AddFunction("getItemWithSQLiteJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getItemWithSQLiteJsonString);
             AddFunction("getAJsCookies").Execute += new CfrV8HandlerExecuteEventHandler(getAJsCookiesString);
 
-            AddFunction("openForm").Execute += new CfrV8HandlerExecuteEventHandler(openForm);
-            AddFunction("enablekjcfun").Execute += new CfrV8HandlerExecuteEventHandler(enablekjcfun);
-            AddFunction("enableredbagfun").Execute += new CfrV8HandlerExecuteEventHandler(enableredbagfun);
+            // AddFunction("openForm").Execute += new CfrV8HandlerExecuteEventHandler(openForm);
+            // AddFunction("enablekjcfun").Execute += new CfrV8HandlerExecuteEventHandler(enablekjcfun);
+            // AddFunction("enableredbagfun").Execute += new CfrV8HandlerExecuteEventHandler(enableredbagfun);
             AddFunction("openBrowser").Execute += new CfrV8HandlerExecuteEventHandler(openBrowser);
-            AddFunction("syncInitContact").Execute += new CfrV8HandlerExecuteEventHandler(syncInitContact);
-            AddFunction("getHandBookJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getHandBookJsonList);
-            AddFunction("getGDanJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getGDanJsonList);
-            AddFunction("searchLatestContactJsonList").Execute += new CfrV8HandlerExecuteEventHandler(searchLatestContactJsonList);
-            AddFunction("getBindUsers").Execute += new CfrV8HandlerExecuteEventHandler(getBindUsers);
+            // AddFunction("syncInitContact").Execute += new CfrV8HandlerExecuteEventHandler(syncInitContact);
+            // AddFunction("getHandBookJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getHandBookJsonList);
+            // AddFunction("getGDanJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getGDanJsonList);
+            // AddFunction("searchLatestContactJsonList").Execute += new CfrV8HandlerExecuteEventHandler(searchLatestContactJsonList);
+            // AddFunction("getBindUsers").Execute += new CfrV8HandlerExecuteEventHandler(getBindUsers);
 
-            AddFunction("gotoSearch").Execute += new CfrV8HandlerExecuteEventHandler(gotoSearch);
+            // AddFunction("gotoSearch").Execute += new CfrV8HandlerExecuteEventHandler(gotoSearch);
             AddFunction("doSendFile").Execute += new CfrV8HandlerExecuteEventHandler(doSendFile);
-            AddFunction("writeText").Execute += new CfrV8HandlerExecuteEventHandler(writeText);
-            AddFunction("updateTradeSelectParams").Execute += new CfrV8HandlerExecuteEventHandler(updateTradeSelectParams);
+            // AddFunction("writeText").Execute += new CfrV8HandlerExecuteEventHandler(writeText);
+            // AddFunction("updateTradeSelectParams").Execute += new CfrV8HandlerExecuteEventHandler(updateTradeSelectParams);
             AddFunction("getTransferJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getTransferJsonList);
             AddFunction("clearSessionCache").Execute += new CfrV8HandlerExecuteEventHandler(clearSessionCache);
             AddFunction("logout").Execute += new CfrV8HandlerExecuteEventHandler(logout);
@@ -51,9 +57,9 @@ namespace WCClient.Code.JSObjects
             AddFunction("showMessage").Execute += new CfrV8HandlerExecuteEventHandler(showMessage);
             AddFunction("getConfigJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getConfigJsonString);
             AddFunction("setConfig").Execute += new CfrV8HandlerExecuteEventHandler(setConfig);
-            AddFunction("resendTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(resendTransferItems);
-            AddFunction("removeTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(removeTransferItems);
-            AddFunction("cancelTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(cancelTransferItems);
+            // AddFunction("resendTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(resendTransferItems);
+            // AddFunction("removeTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(removeTransferItems);
+            // AddFunction("cancelTransferItems").Execute += new CfrV8HandlerExecuteEventHandler(cancelTransferItems);
             AddFunction("uploadImage").Execute += new CfrV8HandlerExecuteEventHandler(uploadImage);
             AddFunction("sendMessage").Execute += new CfrV8HandlerExecuteEventHandler(sendMessage);
             AddFunction("openChat").Execute += new CfrV8HandlerExecuteEventHandler(openChat);
@@ -134,7 +140,7 @@ namespace WCClient.Code.JSObjects
                 // accepted.
                 if (fi.Length > Config.Pic_Size_Max)
                 {
-                    _frmMain.ShowTip("The picture may not be larger than " + Config.GetPicSizeMaxText() + "!");
+                    AppGlobal.DisplayTip("The picture may not be larger than " + Config.GetPicSizeMaxText() + "!", false);
                     return;
                 }
                 // Only the upload itself leaves this thread; the dialog and size check above run
@@ -148,77 +154,168 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
-        /// Argument 0 is a comma-separated list of transfer ids, for example "3,7".
+        /// 按访客编号取缓存的会话(页面的 userName 即会话的访客编号)
         /// </summary>
-        private void cancelTransferItems(object sender, CfrV8HandlerExecuteEventArgs e)
+        private static SessionItem GetSession(string visitorid)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length > 0)
-                {
-                    string ids = Convert.ToString(e.Arguments[0]);
-                    // The transfer is cancelled before its cache entry is dropped, so
-                    // CancelTransfer still sees the cached items.
-                    _frmMain.CancelTransfer(ids);
-                    removeTransferCache(ids);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog("cancelTransferItems error:" + ex.ToString());
-            }
+            return SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + (visitorid ?? "").Replace("'", "''") + "'", "");
         }
 
-        private void removeTransferItems(object sender, CfrV8HandlerExecuteEventArgs e)
+        /// <summary>
+        /// 打开访客的聊天：主窗体的 OnSelectVisitorChat(显示窗口并告诉页面)，在界面线程
+        /// </summary>
+        private void OpenChatWindow(string id)
+        {
+            _frmMain.BeginInvoke(new Action(() => AppGlobal.SelectVisitorChat(id)));
+        }
+
+        /// <summary>
+        /// 发送消息：userName 为访客编号，msgType 为内容类型；没有该访客的缓存会话时不发
+        /// </summary>
+        private void SendMessageData(JObject data)
+        {
+            string visitorid = data["userName"].ToString();
+            SessionItem session = GetSession(visitorid);
+            if (session == null)
+            {
+                return;
+            }
+            _frmMain.SendMaterialMsg(data["content"].ToString(), CheckData.Check_Int(data["msgType"]), session, null);
+        }
+
+        /// <summary>
+        /// 发送选中的图片到 userName 的会话，发完调用页面的回调
+        /// </summary>
+        private void UploadImageFile(string filename, FileInfo fi, JObject data, string successCallBack)
+        {
+            string visitorid = Convert.ToString(data["userName"]);
+            SessionItem session = GetSession(visitorid);
+            if (session == null)
+            {
+                return;
+            }
+            _frmMain.uploadFile(new string[] { filename }, session, visitorid);
+            _frmMain.BeginInvoke(new Action(() => _frmMain.ExecuteJavascript(successCallBack + "()")));
+        }
+
+        /// <summary>
+        /// 发送文件：参数0 为 {"userName":访客编号,"files":[文件路径...]}，缺一项或没有缓存会话时不发
+        /// </summary>
+        private void doSendFile(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (e.Arguments != null && e.Arguments.Length > 0)
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (data == null || data["userName"] == null || data["files"] == null)
                 {
-                    string ids = Convert.ToString(e.Arguments[0]);
-                    // Only the cached entries are removed; the transfers themselves are not
-                    // cancelled here.
-                    removeTransferCache(ids);
+                    return;
                 }
+                string visitorid = data["userName"].ToString();
+                SessionItem session = GetSession(visitorid);
+                if (session == null)
+                {
+                    return;
+                }
+                string[] files = data["files"].ToObject<string[]>();
+                new Action(() => _frmMain.uploadFile(files, session, visitorid)).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("removeTransferItems error:" + ex.ToString());
+                LogHelper.WriteLog("doSendFile error:" + ex.ToString());
             }
         }
 
         /// <summary>
-        /// Empty entries are skipped, so "3,,7," removes only 3 and 7.
+        /// 缓存的会话(JSON 数组)
         /// </summary>
-        private void removeTransferCache(string ids)
+        private void getSessionCacheJsonString(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            string[] idList = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string id in idList)
-            {
-                // The cache key is "TransferItem_" plus the id, for example "TransferItem_3".
-                SessionCacheManager.RemoveCacheModel<TransferItem>("TransferItem_" + id);
-            }
-            // The list is refreshed even when no id was removed.
-            _frmMain.RefreshTransferList();
+            e.SetReturnValue(JsonConvert.SerializeObject(SessionCacheManager.GetCacheList<SessionItem>(null, ""), Formatting.None));
         }
 
-        private void resendTransferItems(object sender, CfrV8HandlerExecuteEventArgs e)
+        /// <summary>
+        /// 缓存的转接会话(JSON 数组)
+        /// </summary>
+        private void getTransferJsonList(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            e.SetReturnValue(JsonConvert.SerializeObject(SessionCacheManager.GetCacheList<TransferItem>(null, ""), Formatting.None));
+        }
+
+        private void clearSessionCache(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            SessionCacheManager.Clear();
+        }
+
+        /// <summary>
+        /// 页面加载完时主窗体交给页面的同一个 Cookie 摘要
+        /// </summary>
+        private void getAJsCookiesString(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            e.SetReturnValue(CipherUtil.CookieToSHA1());
+        }
+
+        /// <summary>
+        /// 个人设置(JSON)，即主窗体 OnSettingUpdate 交给页面的 userSetting
+        /// </summary>
+        private void getConfigJsonString(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            e.SetReturnValue(JsonConvert.SerializeObject(Config.UserSetting, Formatting.None));
+        }
+
+        /// <summary>
+        /// 写入一项个人设置：参数0 为 {"paramname":...,"paramvalue":...}(个人设置页的写法)
+        /// </summary>
+        private void setConfig(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (e.Arguments != null && e.Arguments.Length > 0)
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (data == null || data["paramname"] == null)
                 {
-                    string ids = Convert.ToString(e.Arguments[0]);
-                    // ResendTransfer runs while the old cache entries still exist; they are
-                    // removed only after it returns.
-                    _frmMain.ResendTransfer(ids);
-                    removeTransferCache(ids);
+                    return;
                 }
+                Config.UpdateSetting(data["paramname"].ToString(), Convert.ToString(data["paramvalue"]));
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("resendTransferItems error:" + ex.ToString());
+                LogHelper.WriteLog("setConfig error:" + ex.ToString());
             }
+        }
+
+        private void openBrowser(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            if (e.Arguments != null && e.Arguments.Length > 0)
+            {
+                CheckData.OpenBrowser(Convert.ToString(e.Arguments[0]));
+            }
+        }
+
+        private void showMessage(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            if (e.Arguments != null && e.Arguments.Length > 0)
+            {
+                MessageBox.Show(_frmMain, Convert.ToString(e.Arguments[0]));
+            }
+        }
+
+        private void logout(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            _frmMain.Logout();
+        }
+
+        private void closeForm(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            _frmMain.Close();
+        }
+
+        private void minimizeForm(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            _frmMain.WindowState = FormWindowState.Minimized;
+        }
+
+        private void maximizeForm(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            _frmMain.WindowState = FormWindowState.Maximized;
         }
     }
 }

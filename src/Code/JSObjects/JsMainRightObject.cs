@@ -5,7 +5,6 @@ using WCClient.Forms;
 using Chromium;
 using Newtonsoft.Json;
 using System.Web;
-using WCClient.Code.DataAccess;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
@@ -24,34 +23,36 @@ namespace WCClient.Code.JSObjects
         {
             // Every handler reaches the main window through this reference.
             this.N16mwhpjC1f = frm;
+            // 注释掉的函数不绑定：SendSelectedMessage、MainRightFunctionA-C 的处理方法哪里都没有，名称也不说做什么；
+            // 其余几个的处理方法调用的主窗体成员哪个版本都没有，见 JsMainRightObject.Unbound.cs(不编译)
             this.AddFunction("RefreshView").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.zy1mw0vcQGc);
-            this.AddFunction("SendSelectedMessage").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.PEnmwk2IQN0);
-            this.AddFunction("MainRightFunctionA").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.RX2mwEjJSCt);
-            this.AddFunction("MainRightFunctionB").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.kZXmw94Fhve);
-            this.AddFunction("MainRightFunctionC").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.i7emwmLMHgu);
+            // this.AddFunction("SendSelectedMessage").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.PEnmwk2IQN0);
+            // this.AddFunction("MainRightFunctionA").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.RX2mwEjJSCt);
+            // this.AddFunction("MainRightFunctionB").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.kZXmw94Fhve);
+            // this.AddFunction("MainRightFunctionC").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.i7emwmLMHgu);
             // Page scripts call this handler by the name "SetMenuCount", so that name must stay as
             // it is even though the handler opens the invitation dialog.
-            this.AddFunction("SetMenuCount").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInviteDialog);
+            // this.AddFunction("SetMenuCount").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInviteDialog);
             this.AddFunction("AddVisitorBlack").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.bTRmwob2aU4);
-            this.AddFunction("MainRightFunctionD").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
-            this.AddFunction("SendMassMessage").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnSendMassMessage);
-            this.AddFunction("GetIMAvatarServerModeFromLocal").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnGetIMAvatarServerModeFromLocal);
+            // this.AddFunction("MainRightFunctionD").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
+            // this.AddFunction("SendMassMessage").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnSendMassMessage);
+            // this.AddFunction("GetIMAvatarServerModeFromLocal").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnGetIMAvatarServerModeFromLocal);
             this.AddFunction("EditVisitorBlack").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.OnEditVisitorBlack);
-            this.AddFunction("OpenAppointmentInvite").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInvite);
-            this.AddFunction("GetMessageHTML").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.OnGetMessageHtml);
+            // this.AddFunction("OpenAppointmentInvite").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInvite);
+            // this.AddFunction("GetMessageHTML").Execute +=
+            //     new CfrV8HandlerExecuteEventHandler(this.OnGetMessageHtml);
             this.AddFunction("DeleteVisitorBlack").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.n69mHuEyoWZ);
         }
@@ -59,81 +60,68 @@ namespace WCClient.Code.JSObjects
         #endregion
 
 
+        /// <summary>
+        /// 页面所在的主窗体
+        /// </summary>
+        private frmMain N16mwhpjC1f;
+
+        /// <summary>
+        /// 刷新右侧面板：主窗体把当前选中项和它的工单交给页面
+        /// </summary>
+        private void zy1mw0vcQGc(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            N16mwhpjC1f.InitRightTabContent();
+        }
+
+        /// <summary>
+        /// 拉黑访客：参数0 为 {"visitorid":...}
+        /// </summary>
+        private void bTRmwob2aU4(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                var eArgs = e.Arguments;
+                if (eArgs != null && eArgs.Length > 0)
+                {
+                    JObject data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
+                    if (data == null)
+                    {
+                        return;
+                    }
+                    N16mwhpjC1f.AddVisitorBlack((string)data["visitorid"]);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("AddVisitorBlack error: " + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 把访客移出黑名单：参数0 为 {"visitorid":...}
+        /// </summary>
+        private void n69mHuEyoWZ(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                var eArgs = e.Arguments;
+                if (eArgs != null && eArgs.Length > 0)
+                {
+                    JObject data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
+                    if (data == null)
+                    {
+                        return;
+                    }
+                    N16mwhpjC1f.RemoveVisitorBlack((string)data["visitorid"]);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("DeleteVisitorBlack error: " + ex.ToString());
+            }
+        }
+
         #region JSObject Event ハンドラ
-        private void OnGetMessageHtml(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    // The first argument must be JSON text for an object. JSON null yields null,
-                    // which is checked below. Other JSON types throw and are logged.
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    bool flag = data == null;
-                    if (!flag)
-                    {
-                        string id = (string)data["id"];
-
-                        // BeginInvoke runs the call on a thread-pool thread and returns at once,
-                        // so the script gets no result and this catch never sees errors from the
-                        // call.
-                        new Action(() =>
-                        {
-                            N16mwhpjC1f.OpenMessageInfo(id);
-                        }).BeginInvoke(null, null);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("GetMessageHTML error: " + ex.ToString());
-            }
-        }
-
-
-
-        private void OnOpenAppointmentInvite(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    bool bOk;
-                    bOk = data != null;
-                    if (bOk)
-                    {
-
-                        new Action(() =>
-                        {
-                            N16mwhpjC1f.OpenAppointmentInvite(data);
-
-                            // Both calls run in this order on the same worker thread, so AppCBNull
-                            // always follows the invite call.
-                            N16mwhpjC1f.AppCBNull();
-
-                        }).BeginInvoke(null, null);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("OpenAppointmentInvite error: " + ex.ToString());
-                // Only failures while reading the arguments reach this catch, and the page is told
-                // the form could not be filled. Errors thrown inside the queued call are never
-                // seen here.
-                N16mwhpjC1f.Browser.ExecuteJavascript(string.Concat("AppointmentInviteFillError('", frmAppointmentInvite.GetAppointmentInviteFormID(), "');"));
-            }
-        }
-
         private void OnEditVisitorBlack(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
@@ -164,164 +152,6 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 Console.WriteLine("EditVisitorBlack error: " + ex.ToString());
-            }
-        }
-
-
-
-        private void OnSendMassMessage(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    bool bOk;
-                    bOk = data != null;
-                    if (bOk)
-                    {
-                        string json;
-                        json = (string)data["visitorid"];
-                        N16mwhpjC1f.SendMassMessage(json);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("SendMassMessage error: " + ex.ToString());
-            }
-        }
-
-        private void OnGetIMAvatarServerModeFromLocal(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-                    bool bOk = data != null;
-
-                    if (bOk)
-                    {
-                        string value = (string)data["visitorid"];
-                        N16mwhpjC1f.CallbackGetIMAvatarServerModeFromLocal(value);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("GetIMAvatarServerModeFromLocal error: " + ex.ToString());
-            }
-        }
-
-        private void OnEvaluateSessionInit(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    if (data == null)
-                    {
-                        return;
-                    }
-
-                    string visitorid = (string)data["visitorid"];
-                    string sessionid = (string)data["sessionid"];
-                    // A missing or non-numeric evaluateid throws here, before anything is queued,
-                    // so nothing is sent and the error is only logged.
-                    int evaluateid = (int)data["evaluateid"];
-                    string evaluateremark = JSUtility.ToEmptyString((string)data["evaluateremark"]);
-                    string evaluate = JSUtility.ToEmptyString((string)data["evaluate"]);
-                    new Action(() =>
-                    {
-                        N16mwhpjC1f.EvaluateSessionInit(visitorid, sessionid, evaluateid, evaluateremark, evaluate);
-                    }).BeginInvoke(null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("EvaluateSessionInit error: " + ex.ToString());
-            }
-        }
-
-        private void OnOpenAppointmentInviteDialog(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    if (data == null)
-                    {
-                        return;
-                    }
-
-                    string visitorid;
-                    string id;
-
-                    visitorid = (string)data["visitorid"];
-                    id = (string)data["id"];
-                    // Both values are required. If either is missing, nothing is shown and the
-                    // page gets no notice.
-                    if (string.IsNullOrEmpty(visitorid) || string.IsNullOrEmpty(id))
-                    {
-                        return;
-                    }
-
-                    // Cache key example: visitorid "v1" gives "MessageMenu:v1:". Without a cached
-                    // session the dialog is not shown.
-                    SessionItem sessionItem = SessionCacheManager.GetCacheModel<SessionItem>(string.Concat("MessageMenu:", visitorid, ":"), "");
-                    if (sessionItem == null)
-                    {
-                        return;
-                    }
-
-                    frmAppointmentInvite frm = new frmAppointmentInvite();
-                    frm.InviteId = id;
-                    frm.CustomerName = sessionItem.CustomerName;
-                    frm.Phone = sessionItem.Phone;
-                    frm.Email = sessionItem.Email;
-                    frm.QQ = sessionItem.QQ;
-                    frm.WeChat = sessionItem.WeChat;
-                    frm.Remark = sessionItem.Remark;
-                    frm.Act = 1;
-                    // The task item is looked up by invite id with the same key pattern, for
-                    // example "CloudTaskMenu:" + id + ":".
-                    frm.CloudTaskItem = SessionCacheManager.GetCacheModel<DummyCloudTaskItem>(string.Concat("CloudTaskMenu:", id, ":"), "");
-                    // ShowDialog is modal and runs on the calling thread, so this handler does not
-                    // return to the page until the dialog closes.
-                    if (frm.ShowDialog() == DialogResult.OK)
-                    {
-                        // FormData is read on this thread before queuing, so the save uses the
-                        // values present when the dialog closed.
-                        JObject frmdata = (JObject)frm.FormData;
-                        new Action(() =>
-                        {
-                            N16mwhpjC1f.SaveAppointmentInvite(frmdata);
-                        }).BeginInvoke(null, null);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                // The log label uses the name the page calls, not the handler's name.
-                Console.WriteLine("SetMenuCount error: " + ex.ToString());
             }
         }
 
