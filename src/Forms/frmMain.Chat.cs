@@ -14,7 +14,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 按访客编号取缓存的会话
         /// </summary>
-        private static SessionItem GetCachedSession(string visitorid)
+        internal static SessionItem GetCachedSession(string visitorid)
         {
             return SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + (visitorid ?? "").Replace("'", "''") + "'", "");
         }
