@@ -28,31 +28,12 @@ namespace WCClient.Tests
             Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
             Properties.Settings.Default.CacheFolder = cacheDir;
             Properties.Settings.Default.ShowGuidePage = false;
-            string script = Path.Combine(cacheDir, "pagescript.txt");
-            Directory.CreateDirectory(cacheDir);
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
-            Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
-            try
-            {
-                frm = new frmMain();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-            }
-            Assert.False(frm.SysShutDown);
-            frm.Show();
-            Application.DoEvents();
+            frm = StartTests.StartMain(cacheDir);
         }
 
         public void Dispose()
         {
-            foreach (var f in Application.OpenForms.OfType<frmMain>().ToList())
-            {
-                Config.UserSetting.CloseDotExit = false;
-                f.Close();
-                StartTests.Pump(() => f.IsDisposed);
-            }
+            StartTests.CloseMains();
             server.Stop();
         }
 
