@@ -37,136 +37,29 @@ namespace WCClient.Code.JSObjects
             }
         }
 
+        // 以下页面调用的方法体在任何版本中都没有：构造函数的绑定保留，调用不做任何事
         private void GetOneRuleItem(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void GetRuleItemConditionTypes(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void GetActionTypesWithWX(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void RuleEditPageLoad(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void ChoiceAccepter(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void UnnamedFunction(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            try
-            {
-                if (e.Arguments != null && e.Arguments.Length != 0)
-                {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (data == null)
-                    {
-                        return;
-                    }
-                    UIHelper.Invoke(new Action(delegate
-                    {
-                    }), null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.HandleException(ex.ToString());
-            }
         }
 
         private void ShowRuleRequestFailed()
