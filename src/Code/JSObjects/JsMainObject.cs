@@ -154,14 +154,6 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
-        /// 按访客编号取缓存的会话(页面的 userName 即会话的访客编号)
-        /// </summary>
-        private static SessionItem GetSession(string visitorid)
-        {
-            return SessionCacheManager.GetCacheModel<SessionItem>("visitorid = '" + (visitorid ?? "").Replace("'", "''") + "'", "");
-        }
-
-        /// <summary>
         /// 打开访客的聊天：主窗体的 OnSelectVisitorChat(显示窗口并告诉页面)，在界面线程
         /// </summary>
         private void OpenChatWindow(string id)
@@ -175,7 +167,7 @@ namespace WCClient.Code.JSObjects
         private void SendMessageData(JObject data)
         {
             string visitorid = data["userName"].ToString();
-            SessionItem session = GetSession(visitorid);
+            SessionItem session = frmMain.GetCachedSession(visitorid);
             if (session == null)
             {
                 return;
@@ -189,7 +181,7 @@ namespace WCClient.Code.JSObjects
         private void UploadImageFile(string filename, FileInfo fi, JObject data, string successCallBack)
         {
             string visitorid = Convert.ToString(data["userName"]);
-            SessionItem session = GetSession(visitorid);
+            SessionItem session = frmMain.GetCachedSession(visitorid);
             if (session == null)
             {
                 return;
@@ -211,7 +203,7 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
                 string visitorid = data["userName"].ToString();
-                SessionItem session = GetSession(visitorid);
+                SessionItem session = frmMain.GetCachedSession(visitorid);
                 if (session == null)
                 {
                     return;
