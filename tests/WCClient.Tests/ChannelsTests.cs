@@ -47,22 +47,11 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!until() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return until();
-        }
-
         /// <summary>The server log line of the call, after waiting for it.</summary>
         private string Served(string contains)
         {
             string line = null;
-            Pump(() => (line = serverLog.ToString().Split('\n').FirstOrDefault(l => l.Contains(contains))) != null);
+            StartTests.Pump(() => (line = serverLog.ToString().Split('\n').FirstOrDefault(l => l.Contains(contains))) != null);
             Assert.True(line != null, contains + " not served; server:\n" + serverLog);
             return line;
         }
@@ -80,7 +69,7 @@ namespace WCClient.Tests
         private static string Script(Form frm, string prefix)
         {
             string found = null;
-            Pump(() => (found = JSRegistry.Scripts(frm).FirstOrDefault(s => s.Contains(prefix))) != null);
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).FirstOrDefault(s => s.Contains(prefix))) != null);
             Assert.True(found != null, prefix + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)));
             return found;
         }
@@ -92,7 +81,7 @@ namespace WCClient.Tests
             var frm = new frmMPMaterial { AppID = "wx1" };
             frm.Show();
             Application.DoEvents();
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("SetData("))));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("SetData("))));
 
             JSRegistry.Call(frm, "jsMPMaterialObject.GetMaterialData", new JObject { ["pagecount"] = 10, ["begin"] = 1, ["media_type"] = "news" }.ToString());
             Assert.Contains("/accountapi/GetApiResult.ashx", Served("GetApiResult"));

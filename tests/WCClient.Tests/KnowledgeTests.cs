@@ -59,17 +59,6 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!until() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return until();
-        }
-
         private void Call(string path, params object[] args)
         {
             JSRegistry.Call(frm, "AppMemoryCleanFree." + path, args);
@@ -81,7 +70,7 @@ namespace WCClient.Tests
         private string Next(int skip, string prefix)
         {
             string found = null;
-            Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => s.StartsWith(prefix))) != null);
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => s.StartsWith(prefix))) != null);
             Assert.True(found != null, prefix + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)) + "\nserver:\n" + serverLog);
             return found;
         }
@@ -90,7 +79,7 @@ namespace WCClient.Tests
         private string Served(string act)
         {
             string line = null;
-            Pump(() => (line = Lines().LastOrDefault(l => l.Contains(" _act=" + act + " "))) != null);
+            StartTests.Pump(() => (line = Lines().LastOrDefault(l => l.Contains(" _act=" + act + " "))) != null);
             Assert.True(line != null, act + " not served; server:\n" + serverLog);
             return line;
         }
@@ -165,7 +154,7 @@ namespace WCClient.Tests
             JObject added = RowOf(Served("s431350"));
             Assert.Equal("shipping", (string)added["s360"]);
             Assert.Equal("3 days", (string)added["answer"]);
-            Assert.True(Pump(() => Lines().Any(l => l.Contains("/KnowledgeService.svc/KnowledgeSynch"))), "no knowledge sync; server:\n" + serverLog);
+            Assert.True(StartTests.Pump(() => Lines().Any(l => l.Contains("/KnowledgeService.svc/KnowledgeSynch"))), "no knowledge sync; server:\n" + serverLog);
         }
 
         // Searched: page and range go to the server; begin/end widened to whole days.
@@ -232,7 +221,7 @@ namespace WCClient.Tests
         public void DeleteWithoutAnEntrySendsNothing()
         {
             Call(Del, "0");
-            Pump(() => false, 500);
+            StartTests.Pump(() => false, 500);
             Assert.DoesNotContain(Lines(), l => l.StartsWith("POST"));
         }
 
@@ -256,7 +245,7 @@ namespace WCClient.Tests
             timer.Start();
             int seen = Seen;
             Call(ExportRecentData, "{\"type\":2}");
-            Pump(() => false, 500);
+            StartTests.Pump(() => false, 500);
             Assert.Empty(JSRegistry.Scripts(frm).Skip(seen));
             Assert.DoesNotContain(Lines(), l => l.StartsWith("POST"));
             Assert.Empty(Directory.GetFiles(dir, "*.xlsx"));

@@ -47,17 +47,6 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!until() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return until();
-        }
-
         /// <summary>Loads a section as the page's menu does (these sections need no permission).</summary>
         private void LoadModule(string module)
         {
@@ -75,7 +64,7 @@ namespace WCClient.Tests
         private string Next(int skip, params string[] prefixes)
         {
             string found = null;
-            Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => prefixes.Any(p => s.StartsWith(p)))) != null);
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => prefixes.Any(p => s.StartsWith(p)))) != null);
             Assert.True(found != null, string.Join("|", prefixes) + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)) + "\nserver:\n" + serverLog);
             return found;
         }
@@ -136,7 +125,7 @@ namespace WCClient.Tests
             LoadModule("fastreply");
             Call("fastReply.AddWxFastReply", "{\"kind\":1,\"title\":\"\",\"content\":\"x\"}");
             Call("fastReply.AddWxFastReplyType", "{\"kind\":1,\"name\":\"\"}");
-            Pump(() => false, 500);
+            StartTests.Pump(() => false, 500);
             Assert.Empty(server.Rows("reply"));
             Assert.Empty(server.Rows("replytype"));
         }
@@ -160,7 +149,7 @@ namespace WCClient.Tests
             Assert.Equal("later", (string)row["allreply_content"]);
 
             Call("autoReply.StartAutoReply", "{\"issid\":" + id + "}");
-            Assert.True(Pump(() => AutoReplyHelper.Runing.ContainsKey(id)));
+            Assert.True(StartTests.Pump(() => AutoReplyHelper.Runing.ContainsKey(id)));
             Assert.Equal("shop", AutoReplyHelper.Runing[id].accountName);
             Assert.Equal(1.5, AutoReplyHelper.Runing[id].allreply_interval);
             Assert.Equal(1L, (long)server.Rows("autoreply").Single()["isrun"]);

@@ -48,17 +48,6 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until, int timeoutMs = 15000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!until() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return until();
-        }
-
         /// <summary>Loads a module as the page's menu does, for an operator holding that permission.</summary>
         private void LoadModule(string module, EnumOperatorPermission permission)
         {
@@ -76,7 +65,7 @@ namespace WCClient.Tests
         private string Script(string prefix, int skip = 0)
         {
             string found = null;
-            Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => s.StartsWith(prefix))) != null);
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => s.StartsWith(prefix))) != null);
             Assert.True(found != null, prefix + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)) + "\nserver:\n" + serverLog);
             return found;
         }
@@ -85,7 +74,7 @@ namespace WCClient.Tests
         private string Next(int skip, params string[] prefixes)
         {
             string found = null;
-            Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => prefixes.Any(p => s.StartsWith(p)))) != null);
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).Skip(skip).FirstOrDefault(s => prefixes.Any(p => s.StartsWith(p)))) != null);
             Assert.True(found != null, string.Join("|", prefixes) + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)) + "\nserver:\n" + serverLog);
             return found;
         }
@@ -96,7 +85,7 @@ namespace WCClient.Tests
         private string Served(string contains)
         {
             string line = null;
-            Pump(() => (line = serverLog.ToString().Split('\n').FirstOrDefault(l => l.Contains(contains))) != null);
+            StartTests.Pump(() => (line = serverLog.ToString().Split('\n').FirstOrDefault(l => l.Contains(contains))) != null);
             Assert.True(line != null, contains + " not served; server:\n" + serverLog);
             return line;
         }
@@ -121,10 +110,10 @@ namespace WCClient.Tests
             {
                 main = new frmMain();
                 main.Show();
-                Assert.True(Pump(() => JSRegistry.Scripts(main).Any(s => s.StartsWith("app.onlineState("))));
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(main).Any(s => s.StartsWith("app.onlineState("))));
                 JSRegistry.Call(main, "jsMainTopObject.ShowSetting");
                 settings = Application.OpenForms.OfType<frmSetting>().Single();
-                Assert.True(Pump(() => JSRegistry.Scripts(settings).Contains("company.init();")), string.Join("\n", JSRegistry.Scripts(settings)));
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(settings).Contains("company.init();")), string.Join("\n", JSRegistry.Scripts(settings)));
                 Assert.True(JSRegistry.Has(settings, "AppMemoryCleanFree.company"));
             }
             finally
@@ -136,7 +125,7 @@ namespace WCClient.Tests
                     // a main window left open would meet the stopped server and show its error box to later tests
                     Config.UserSetting.CloseDotExit = false;
                     main.Close();
-                    Pump(() => main.IsDisposed);
+                    StartTests.Pump(() => main.IsDisposed);
                 }
             }
         }

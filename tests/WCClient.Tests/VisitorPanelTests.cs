@@ -43,16 +43,11 @@ namespace WCClient.Tests
             server.Stop();
         }
 
-        private static bool Pump(Func<bool> until)
-        {
-            return StartTests.Pump(until);
-        }
-
         /// <summary>The main window after a login played by the page script (as StartTests does).</summary>
         private frmMain StartMain()
         {
             var frm = StartTests.StartMain(cacheDir);
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.onlineState("))), string.Join("\n", JSRegistry.Scripts(frm)));
             return frm;
         }
 
@@ -81,8 +76,8 @@ namespace WCClient.Tests
         {
             var frm = StartMain();
             frm.SetSessionTag(42);
-            Assert.True(Pump(() => server.Rows("cancelshortsession").Any(r => (string)r["X-UserID"] == "42")));
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Contains("frmMain.saveSessionTag(\"\")")), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.True(StartTests.Pump(() => server.Rows("cancelshortsession").Any(r => (string)r["X-UserID"] == "42")));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("frmMain.saveSessionTag(\"\")")), string.Join("\n", JSRegistry.Scripts(frm)));
         }
 
         private static bool Cached(string visitorid)
@@ -95,14 +90,14 @@ namespace WCClient.Tests
         {
             server.Offer(new JObject { ["visitorid"] = "vBlack", ["visitorname"] = "guest" });
             var frm = StartMain();
-            Assert.True(Pump(() => Cached("vBlack")));
+            Assert.True(StartTests.Pump(() => Cached("vBlack")));
             // a visitor without a cached session sends nothing
             frm.AddVisitorBlack("vNobody");
             frm.AddVisitorBlack("vBlack");
-            Assert.True(Pump(() => server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack" && r["expirekind"].ToString() == "1")));
+            Assert.True(StartTests.Pump(() => server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack" && r["expirekind"].ToString() == "1")));
             Assert.DoesNotContain(server.Rows("block"), r => (string)r["visitorid"] == "vNobody");
             frm.RemoveVisitorBlack("vBlack");
-            Assert.True(Pump(() => !server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack")));
+            Assert.True(StartTests.Pump(() => !server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack")));
             Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("ShowConnectionError("));
         }
 
@@ -111,9 +106,9 @@ namespace WCClient.Tests
         {
             server.Offer(new JObject { ["visitorid"] = "vFree" });
             var frm = StartMain();
-            Assert.True(Pump(() => Cached("vFree")));
+            Assert.True(StartTests.Pump(() => Cached("vFree")));
             frm.RemoveVisitorBlack("vFree");
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Contains("ShowConnectionError('Propt_NetworkError')")), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("ShowConnectionError('Propt_NetworkError')")), string.Join("\n", JSRegistry.Scripts(frm)));
         }
 
         [Fact]
@@ -125,7 +120,7 @@ namespace WCClient.Tests
             Config.UserSetting.TranslateVLng = "en";
             var msg = new MessageItem { msgid = "m-translate-1", content = "早上好" };
             TranslateHelper.Translate(msg);
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.showTranslateResult(") && s.Contains("m-translate-1") && s.Contains("Good morning"))),
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.showTranslateResult(") && s.Contains("m-translate-1") && s.Contains("Good morning"))),
                 string.Join("\n", JSRegistry.Scripts(frm)));
         }
 
@@ -136,7 +131,7 @@ namespace WCClient.Tests
             var frm = StartMain();
             Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
             JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("setTrslate(") && s.Contains("Good morning"))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("setTrslate(") && s.Contains("Good morning"))), string.Join("\n", JSRegistry.Scripts(frm)));
         }
 
         [Theory]
@@ -150,7 +145,7 @@ namespace WCClient.Tests
             Config.UserSetting.TranslateURL = failure == "no-setting" ? string.Empty
                 : "http://127.0.0.1:" + (failure == "unreachable" ? ClosedPort() : port) + "/translate";
             JSRegistry.Call(frm, "jsMainDialogueObject.TranslateText", "早上好", "auto", "en");
-            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.Contains("alert("))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.Contains("alert("))), string.Join("\n", JSRegistry.Scripts(frm)));
             Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("setTrslate("));
         }
 
