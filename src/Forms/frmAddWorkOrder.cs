@@ -250,9 +250,9 @@ namespace WCClient.Forms
                 }
                 else
                 {
-                    // The session is cached under the key prefix, then _selected, then
-                    // Config.NameSpace. A missing entry ends in an exception that is logged here.
-                    session = SessionCacheManager.GetCacheModel<SessionItem>(Resources.frmMain_chatlist_sessionkey + _selected + Config.NameSpace, "");
+                    // The session is looked up in the session cache by its visitor id, _selected.
+                    // A missing entry ends in an exception that is logged here.
+                    session = frmMain.GetCachedSession(_selected);
                     visitorid = session.visitorid;
                     JWorkOrder.Add("sessionid", (JToken)session.sessionid);
                     JWorkOrder.Add("visitorid", (JToken)visitorid);

@@ -27,7 +27,7 @@ namespace WCClient.Forms
         /// Sends the invite request on a thread-pool task and returns at once, so the caller never
         /// waits on the network.
         /// </summary>
-        private void BatchInviteToChatAsync(SessionItem session, string visitorid, int targetoperatorid, string remark)
+        internal void BatchInviteToChatAsync(SessionItem session, string visitorid, int targetoperatorid, string remark)
         {
             Task.Factory.StartNew(() =>
             {

@@ -107,5 +107,29 @@ namespace WCClient.Forms
                 this.BeginInvoke(new Action(() => ShowConnectionError(success)));
             }
         }
+
+        /// <summary>
+        /// 邀请访客评价(InviteScore 在线程池里调用)：与拉黑一样按会话提交到访客接口，失败时提示页面
+        /// </summary>
+        void SendInviteScore(string visitorid, SessionItem session)
+        {
+            bool success = false;
+            var headers = new Dictionary<string, string>();
+            headers.Add("sessionid", session.sessionid.ToString());
+            headers.Add("visitorid", visitorid);
+
+            string url = Config.ServerURL + "/api/visitor?customtoken=" + Config.AccountID + "&_=" + DateTime.Now.Ticks;
+            string result = RequestCommon.HttpGetData(url, "invitescore", headers);
+            if (string.Compare("", result) != 0)
+            {
+                JObject json = JsonConvert.DeserializeObject(result) as JObject;
+                success = json != null && !CheckData.Check_Bool(json["error"]);
+            }
+
+            if (this.IsHandleCreated && !this.IsDisposed)
+            {
+                this.BeginInvoke(new Action(() => ShowConnectionError(success)));
+            }
+        }
     }
 }

@@ -98,37 +98,6 @@ namespace WCClient.Forms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SaveCustomInfo(JObject data)
-        {
-            try
-            {
-                if (data == null)
-                {
-                    return;
-                }
-                string visitorid = (string) data["visitorid"];
-                EnumSelectedKind kind = (EnumSelectedKind) Convert.ToInt32(data["kind"]);
-                string column = (string) data["column"];
-                // The page sends the value URL-encoded, so it is decoded before saving.
-                string value = HttpUtility.UrlDecode((string) data["value"]);
-                string tagact = string.Empty;
-                long tagid = 0L;
-                // Without "tagact" the save goes out with an empty action and tagid 0; "tagid" is
-                // only read when "tagact" is present.
-                if (data["tagact"] != null)
-                {
-                    tagact = (string) data["tagact"];
-                    tagid = Convert.ToInt64(data["tagid"]);
-                }
-                new Action(() => this.SaveCustomInfoToServer(visitorid, column, value, tagact, tagid)).BeginInvoke(null, null);
-            }
-            catch (Exception exception)
-            {
-                Logger.Info("保存客户信息时发生异常:" + exception.ToString());
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveWeChatCustomInfo(JObject data)
         {
             try

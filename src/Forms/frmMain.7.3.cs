@@ -70,25 +70,6 @@ namespace WCClient.Forms
             }
         }
 
-        //互动
-        public void InviteScore(string visitorid)
-        {
-            try
-            {
-                var session = SessionCacheManager.GetCacheModel<SessionItem>($"SETTING_SESSION__{visitorid}", string.Empty);
-                if (session == null)
-                {
-                    Chromium.Browser.GetFrame("chatframe").ExecuteJavaScript("ShowMessageBox('session_fail', " + Newtonsoft.Json.JsonConvert.ToString(visitorid) + ")");
-                    return;
-                }
-
-                new System.Action(() => SendInviteScore(visitorid, session)).BeginInvoke(null, null);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog("" + ex.ToString());
-            }
-        }
         //内部聊天页面
         public void StartInnerChat(long receiver)
         {

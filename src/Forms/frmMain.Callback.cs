@@ -16,7 +16,6 @@ using Newtonsoft.Json.Serialization;
 using WCClient.Code.Data.History;
 using ICSharpCode.SharpZipLib.Zip;
 using NPOI.HSSF.UserModel;
-using WCClient.Controls;
 using System.Windows.Forms;
 
 namespace WCClient.Forms
@@ -69,44 +68,6 @@ namespace WCClient.Forms
                            this.Chromium.Browser.GetFrame("EvaluateFrame").ExecuteJavaScript("SubmitEvaluate('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(session, Newtonsoft.Json.Formatting.None)) + "',false)");
                        }
                    }));
-            }
-        }
-
-        /// <summary>
-        /// 拉黑访客
-        /// </summary>
-        private void BlockVisitor(SessionItem session, string visitorid)
-        {
-            Dictionary<string, string> parms = new Dictionary<string, string>();
-            parms.Add("sessionid", session.sessionid.ToString());
-            parms.Add("visitorid", session.visitorid);
-            parms.Add("visitorname", session.visitorname);
-            parms.Add("isblock", "1");
-            string url = Config.ServerURL + "/mobile/evaluate?accountid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-
-            string str = RequestCommon.HttpGetData(url, "/mobile/block", parms);
-            bool success = false;
-            Newtonsoft.Json.Linq.JObject json = null;
-            if (string.Compare("error", str) != 0)
-            {
-                json = JsonConvert.DeserializeObject(str) as Newtonsoft.Json.Linq.JObject;
-                if (!CheckData.Check_Bool(json["iserror"]))
-                {
-                    success = true;
-                    if (json["data"] != null)
-                    {
-                        BlockStatusMsg blockStatus = JsonConvert.DeserializeObject<BlockStatusMsg>(json["data"].ToString());
-                        if (blockStatus != null)
-                        {
-                            //更新内存里的访客屏蔽状态
-                            SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object> { { "block", blockStatus.block }, { "expiretime", blockStatus.expiretime } }, "visitor_" + visitorid + "_block");
-                        }
-                    }
-                }
-            }
-            if (this.IsHandleCreated && !this.IsDisposed)
-            {
-                this.BeginInvoke(new Action(() => ShowBlockVisitorResult(session, success)));
             }
         }
     }

@@ -64,6 +64,7 @@ namespace WCClient.Forms
             this.GlobalObject.Add("jsMainDialogueObject", new JsMainDialogueObject(this));
             this.GlobalObject.Add("jsMainObject", new JsMainObject(this));
             this.GlobalObject.Add("jsMainRightObject", new JsMainRightObject(this));
+            this.GlobalObject.Add("jsMainLeftObject", new JsMainLeftObject(this));
 
             LoadMainPage();
         }

@@ -19,6 +19,16 @@ namespace WCClient.Forms
     {
         public string AppID { get; set; }
 
+        /// <summary>
+        /// 是否企业号(页面传来的原文)
+        /// </summary>
+        public string IsQY { get; set; }
+
+        /// <summary>
+        /// 页面传来的素材
+        /// </summary>
+        public string Material { get; set; }
+
         public string MediaContent { get; set; }
 
         public frmQYShareMaterial()

@@ -14,6 +14,7 @@ namespace ServerStandIn
         private void AddChannelHandlers()
         {
             handlers.Add(WxkfRule, WxkfRuleReply);
+            handlers.Add(DouyinKeyword, DouyinKeywordReply);
         }
 
         private Reply WxkfRuleReply(Call c, string family)

@@ -97,6 +97,7 @@ namespace ServerStandIn
             new Route("/server/old/server.aspx", "session", Op.Get, Style.Result),          // Forms/frmMain_Deal.cs:55-372
             new Route("/mobile/evaluate", "evaluate", null, Style.IsError),                 // Forms/frmMain.Callback.cs:39,87
             new Route("/request", "session", null),                                         // Forms/frmMain.Function.cs:36,77 (end sessions)
+            new Route("/api/common", "session", null, Style.FlagCap),                       // Forms/frmMain.14.cs:46 (Code/Net/APIServerURLConfig: Success true means refused)
             // sending and files
             new Route("/split.ashx", "message", Op.Add, Style.Flag),                        // Forms/frmMain.send.cs:70,168
             new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.26.cs:115
@@ -116,8 +117,13 @@ namespace ServerStandIn
             new Route("/addworkorder", "workorder", Op.Add),                                // Forms/frmAddWorkOrder.cs:289 (kept where the sync lists orders)
             new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.7.cs:52
             new Route("/crmservice.svc/crmsynch", "custom", CrmSync, Style.Svc),            // Code/SynchCommonData.cs:156
+            new Route("/operator/getclueandcustomerlist", "root", ClueList, Style.Raw),     // Code/JSObjects/JsSCrmObject.6.cs:121 (the clues the SCRM page saved)
             // WeChat customer-service rules (Config.WXKFHost; handler in Channels.cs)
             new Route("/wxkf", "wxkfrule", WxkfRule),                                      // Forms/frmSetting.WXKF.cs:20
+            // Douyin keyword replies (Config.DYHost; handler in Douyin.cs)
+            new Route("/index.php", "dykeyword", DouyinKeyword),                           // Code/Common/HttpUtil.cs:33
+            // the interactive platform (Config.IPlatformHost; handler in Interactive.cs): the api is the act
+            new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.2.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.10.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
             // used by tests and runs only
             new Route("/_test/offer", "session", Op.TestAdd),
             new Route("/_test/message", "message", Op.TestAdd),
@@ -154,18 +160,27 @@ namespace ServerStandIn
             { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.21.3.cs:108
             { "/mobile/evaluate", A(Op.Add, "evaluate") },      // Forms/frmMain.Callback.cs:39
             { "/mobile/block", A(Op.Add, "block") },            // Forms/frmMain.Callback.cs:87
+            { "/API/CRM/cancel.do", A(Op.Add, "custominfo") },  // Forms/frmMain.CustomInfo.cs SaveCustomInfoToServer (visitorid, column, value, act=update)
             { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.20.4.cs:80
             { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.20.4.cs:39
+            { "invitescore", A(Op.Add, "invitescore") },        // Forms/frmMain.20.4.cs SendInviteScore (sessionid, visitorid)
             { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.23.cs:47
             { "请求", A(Op.Close, "session") },                  // Forms/frmMain.Function.cs:77 EndSessionRequest
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
+            { "SetRecentChatEnd", A(Op.Add, "recentchat") },    // Code/SynchCommonData.RecentChat.cs (app/recentChat.do): the ended recent chat is kept (visitorid, oendchat)
+            { "BatchInviteToChat", A(Op.Add, "invite") },       // Forms/frmMain.14.cs:55 BatchInviteToChatAsync (sessionid, visitorid, targetoperatorid, remark)
             { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.2.cs:115 (comment on an order, "?action=msghub")
             { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.2.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
             { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)
+            { "9MPAccessToken", A(MpToken, "token") },          // Code/SettingCacheManager.cs:477 (Tools/R.aspx): the official-account token (handlers in CloudRecent.cs)
+            { "s420218", A(RecentChatList, "recentchat") },     // Code/JSObjects/JsRecentChatOperationObject.4.cs:113 (app/recentChat.do; a hidden-string token): the kept recent chats
+            { "add_task", A(CloudTaskAdd, "task") },            // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat): kept where SynchCommonData.GetCloudTask lists "task"
+            { "del_task", A(CloudTaskRemove, "task") },         // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat)
             { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
             { "editcustom", A(CrmCustom, "custom") },
             { "delcustom", A(CrmCustom, "custom") },
+            { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.9.cs:42,92 the SCRM clue list/save (other "post" calls as before)
         };
 
         /// <summary>First word of an act not listed above (LoadSessions, get_x, AcceptChat, del_y ...).</summary>

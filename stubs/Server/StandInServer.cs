@@ -77,6 +77,7 @@ namespace ServerStandIn
             };
             AddWorkOrderCrmHandlers();
             AddChannelHandlers();
+            AddInteractiveHandlers();
         }
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (0 picks a free port) and returns the port.</summary>
@@ -464,7 +465,7 @@ namespace ServerStandIn
                 ["robotid"] = "", ["robotname"] = "", ["robotsignature"] = "", ["robotavatar"] = "",
                 // Every other host the client may call is this server too.
                 ["mphost"] = host, ["wechathost"] = host, ["wechatmode"] = 0, ["miyunbind"] = 0, ["weibohost"] = host,
-                ["iplatformhost"] = host, ["iplatformmodule"] = 0, ["smshost"] = host, ["qyhost"] = host, ["bcphost"] = host,
+                ["iplatformhost"] = "http://" + host, ["iplatformmodule"] = 0, ["smshost"] = host, ["qyhost"] = host, ["bcphost"] = host,
                 ["datahost"] = host, ["appkfhost"] = host, ["wxkfhost"] = host,
                 ["sensenable"] = 0, ["senswords"] = "", ["sensattenable"] = 0, ["sensattwords"] = "", ["sensattcolor"] = "",
                 ["sensattgroup"] = 0, ["sensattoperator"] = 0, ["sensattcurrent"] = 0,

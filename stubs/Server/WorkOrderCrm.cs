@@ -1,7 +1,7 @@
 // Stand-in for the web server WCClient talks to: the answers of the work-order desk (order actions and comments
-// posted to "?action=msghub"), of the leave-message view (its notes) and of the CRM window (customers the page
-// adds, edits and deletes, and the customer sync), whose shapes the generic handlers don't give. The paths and
-// acts that lead here are in Routes.cs.
+// posted to "?action=msghub"), of the leave-message view (its notes), of the CRM window (customers the page adds,
+// edits and deletes, and the customer sync) and of the SCRM clue export, whose shapes the generic handlers don't
+// give. The paths and acts that lead here are in Routes.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,7 @@ namespace ServerStandIn
     public partial class StandInServer
     {
         /// <summary>What the handlers of this file do (numbers past the Op names of Routes.cs).</summary>
-        public const Op OrderAction = (Op)100, LeaveNotes = (Op)101, CrmSync = (Op)102, CrmCustom = (Op)103;
+        public const Op OrderAction = (Op)100, LeaveNotes = (Op)101, CrmSync = (Op)102, CrmCustom = (Op)103, ClueList = (Op)104, ScrmUser = (Op)105;
 
         private void AddWorkOrderCrmHandlers()
         {
@@ -20,6 +20,8 @@ namespace ServerStandIn
             handlers.Add(LeaveNotes, LeaveNotesReply);
             handlers.Add(CrmSync, (c, f) => Reply.Ok(new JObject { ["CustomList"] = new JArray(Select("custom", c)), ["CustomTagList"] = new JArray() }));
             handlers.Add(CrmCustom, CrmCustomReply);
+            handlers.Add(ClueList, ClueListReply);
+            handlers.Add(ScrmUser, ScrmUserReply);
         }
 
         /// <summary>An action (the act) on a kept work order (orderid), or a comment on it (content): refused as
@@ -65,6 +67,41 @@ namespace ServerStandIn
             {
                 Style = ServerStandIn.Style.Raw,
                 Data = new JObject { ["PARAM_RESULT"] = false, ["PARAM_RECORDLIST"] = new JArray(notes) }
+            };
+        }
+
+        /// <summary>The SCRM page's clue calls (JsSCrmObject.9.cs), posted with act "post" to
+        /// "/?app=crm&amp;controller=user" and read as {success: false meaning done, msg, count}: a post with "pageindex"
+        /// lists the kept clues (family "root", of the "operatorid" it names, if any); any other keeps the posted clue
+        /// and answers it. A "post" call without app=crm is kept as the generic handler keeps it.</summary>
+        private Reply ScrmUserReply(Call c, string family)
+        {
+            family = FindRoute(c.PathKey).Family;
+            if (!string.Equals(c.Get("app"), "crm", StringComparison.OrdinalIgnoreCase))
+                return handlers[Op.Add](c, family);
+            JObject data;
+            if (c.Get("pageindex") != null)
+            {
+                string owner = c.Get("operatorid");
+                var clues = Rows(family).Where(r => owner == null || Same(r["operatorid"], owner)).ToList();
+                data = new JObject { ["success"] = false, ["msg"] = new JArray(clues), ["count"] = clues.Count };
+            }
+            else
+                data = new JObject { ["success"] = false, ["msg"] = Add(family, c.DataFields(), c.OperatorId) };
+            return new Reply { Style = ServerStandIn.Style.Raw, Data = data };
+        }
+
+        /// <summary>The clues the SCRM page saved (family "root", posted to "/?app=crm&amp;controller=user"), as
+        /// JsSCrmObject.6.cs ExportClues reads them: {isSuccess: false, listMember, memCount}; an "owner" in the post
+        /// lists only the clues of that operatorid.</summary>
+        private Reply ClueListReply(Call c, string family)
+        {
+            string owner = c.Get("owner");
+            var clues = Rows(family).Where(r => owner == null || Same(r["operatorid"], owner)).ToList();
+            return new Reply
+            {
+                Style = ServerStandIn.Style.Raw,
+                Data = new JObject { ["isSuccess"] = false, ["listMember"] = new JArray(clues), ["memCount"] = clues.Count }
             };
         }
 

@@ -58,6 +58,29 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void PageEndsTheSessionAndItsRecentChat()
+        {
+            OfferAndSync(new JObject { ["visitorid"] = "vClose" });
+            JSRegistry.Call(frm, "jsMainObject.endSessionRequest", "vClose");
+            Assert.True(StartTests.Pump(() => (long)ServerSession("vClose")["status"] == 2));
+            Assert.True(StartTests.Pump(() => server.Rows("recentchat").Any(r => (string)r["visitorid"] == "vClose" && (long)r["oendchat"] == 1)));
+            // the state the server answers goes into the cache and to the session list
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("ExtenFunction.UpdateSession(") && s.Contains("\"vClose\""))), Scripts());
+            Assert.Equal("2", SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vClose'").status);
+        }
+
+        [Fact]
+        public void EndOfSessionUnknownToServerIsNotedAndShown()
+        {
+            // a cached session the server no longer holds
+            SessionCacheManager.AddCacheModel<SessionItem>(new SessionItem { sessionid = 987654, visitorid = "vGone", status = "1" });
+            JSRegistry.Call(frm, "jsMainObject.endSessionRequest", "vGone");
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("ExtenFunction.ShowMessage("))), Scripts());
+            Assert.Equal("session-not-exist", MessageCacheManager.GetCacheModel<MessageItem>("sessionid = 987654").content);
+            Assert.Equal("1", SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vGone'").status);
+        }
+
+        [Fact]
         public void RefuseEndsTheSession()
         {
             OfferAndSync(new JObject { ["visitorid"] = "vRefuse" });

@@ -19,7 +19,7 @@ namespace WCClient.Tests
     /// Issue 8: the visitor panel beside the chat (tracks, session tag) and message translation, from the program's start.
     /// </summary>
     [Collection("UI")]
-    public class VisitorPanelTests : IDisposable
+    public partial class VisitorPanelTests : IDisposable
     {
         private readonly StandInServer server = new StandInServer();
         private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-visitor-" + Guid.NewGuid().ToString("N"));
@@ -31,6 +31,8 @@ namespace WCClient.Tests
             Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
             Properties.Settings.Default.CacheFolder = cacheDir;
             Properties.Settings.Default.ShowGuidePage = false;
+            // sessions cached by earlier tests' windows carry the same stand-in session ids
+            SessionCacheManager.Clear();
         }
 
         public void Dispose()
@@ -99,6 +101,38 @@ namespace WCClient.Tests
             frm.RemoveVisitorBlack("vBlack");
             Assert.True(StartTests.Pump(() => !server.Rows("block").Any(r => (string)r["visitorid"] == "vBlack")));
             Assert.DoesNotContain(JSRegistry.Scripts(frm), s => s.StartsWith("ShowConnectionError("));
+        }
+
+        [Fact]
+        public void SessionIsEvaluatedFromPanel()
+        {
+            server.Offer(new JObject { ["visitorid"] = "vEval" });
+            var frm = StartMain();
+            Assert.True(StartTests.Pump(() => Cached("vEval")));
+            long sessionid = SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vEval'").sessionid;
+            // a session the cache does not hold sends nothing
+            JSRegistry.Call(frm, "jsMainRightObject.MainRightFunctionD", new JObject { ["visitorid"] = "vEval", ["sessionid"] = (sessionid + 1000).ToString(), ["evaluateid"] = 2 }.ToString());
+            JSRegistry.Call(frm, "jsMainRightObject.MainRightFunctionD",
+                new JObject { ["visitorid"] = "vEval", ["sessionid"] = sessionid.ToString(), ["evaluateid"] = 3, ["evaluateremark"] = "快", ["evaluate"] = "good" }.ToString());
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("SubmitEvaluate(") && s.Contains("vEval"))), string.Join("\n", JSRegistry.Scripts(frm)));
+            var sent = Assert.Single(server.Rows("evaluate"));
+            Assert.Equal(sessionid.ToString(), (string)sent["sessionid"]);
+            Assert.Equal("3", sent["evaluateid"].ToString());
+            Assert.Equal("快", Uri.UnescapeDataString((string)sent["remark"]));
+        }
+
+        [Fact]
+        public void RemarkIsSavedFromPanel()
+        {
+            var frm = StartMain();
+            JSRegistry.Call(frm, "jsMainRightObject.SaveCustomInfo",
+                new JObject { ["visitorid"] = "vRemark", ["kind"] = 0, ["column"] = "remark", ["value"] = Uri.EscapeDataString("老客户 vip") }.ToString());
+            Assert.True(StartTests.Pump(() => server.Rows("custominfo").Any()));
+            var sent = Assert.Single(server.Rows("custominfo"));
+            Assert.Equal("vRemark", (string)sent["visitorid"]);
+            Assert.Equal("remark", (string)sent["column"]);
+            Assert.Equal("老客户 vip", Uri.UnescapeDataString(((string)sent["value"]).Replace('+', ' ')));
+            Assert.Null(sent["tagid"]);
         }
 
         [Fact]

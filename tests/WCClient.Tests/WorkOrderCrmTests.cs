@@ -68,7 +68,7 @@ namespace WCClient.Tests
             {
                 Assert.NotNull(WaitForScript(frm, "onClientLoaded("));
                 JSRegistry.Call(frm, "jsSCrmObject.u_SCRMDataObjectSubmitFromJS", "{\"name\":\"clue1\",\"phone\":\"13800000000\"}");
-                Assert.NotNull(WaitForScript(frm, "CallBackDataSubmitFromJS("));
+                Assert.NotNull(WaitForScript(frm, "CallBackDataObjectSubmitFromJS(", "clue1"));
                 Assert.Contains(server.Rows("root"), r => (string)r["name"] == "clue1" && (string)r["phone"] == "13800000000");
             }
         }
@@ -297,11 +297,19 @@ namespace WCClient.Tests
             }
         }
 
+        // 程序只有一个新建工单窗口（Instance）；前一个测试已关闭（释放）它时换一个新的
+        private static frmAddWorkOrder AddWorkOrderWindow()
+        {
+            if (frmAddWorkOrder.Instance.IsDisposed)
+                typeof(frmAddWorkOrder).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            return frmAddWorkOrder.Instance;
+        }
+
         // 在聊天里发起工单（个人微信会话 "账号|联系人"）：提交到服务器，返回的工单存入本地工单库
         [Fact]
         public void WorkOrderCreatedFromAChat()
         {
-            frmAddWorkOrder frm = frmAddWorkOrder.Instance;
+            frmAddWorkOrder frm = AddWorkOrderWindow();
             try
             {
                 frm.CreateWorkOrder("wx1|c1", (int)EnumSelectedKind.wchat, "content", "new order");

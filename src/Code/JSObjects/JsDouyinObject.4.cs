@@ -199,7 +199,7 @@ namespace WCClient.Code.JSObjects
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var arr = JsonConvert.DeserializeObject<List<DouYinParamItem>>(e.Arguments[0].ToString());
+                    var arr = JsonConvert.DeserializeObject<List<MiniParamItem>>(e.Arguments[0].ToString());
                 }
             }));
         }
@@ -213,7 +213,7 @@ namespace WCClient.Code.JSObjects
                 // The same argument is read twice, once as a raw array and once as typed items,
                 // because the report generator takes both.
                 var arr = JsonConvert.DeserializeObject<JArray>(b.Arguments[0].ToString());
-                var parmlist = JsonConvert.DeserializeObject<List<DouYinParamItem>>(b.Arguments[0].ToString());
+                var parmlist = JsonConvert.DeserializeObject<List<MiniParamItem>>(b.Arguments[0].ToString());
 
                 BeginInvokeOnMainThread((() =>
                 {

@@ -31,7 +31,7 @@ namespace WCClient.Code.JSObjects
             {
                 // The request and the callback both run later on the form's thread, so this method
                 // returns before either of them runs.
-                this.hostForm.BeginInvoke(new Action(() =>
+                this.frm.BeginInvoke(new Action(() =>
                     {
                         bool success = false;
                         JObject jData = null;
@@ -63,9 +63,9 @@ namespace WCClient.Code.JSObjects
 
                             // BeginInvoke needs a live window handle, so nothing is posted once
                             // the form is gone.
-                            if (this.hostForm.IsHandleCreated && !this.hostForm.IsDisposed)
+                            if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                             {
-                                this.hostForm.BeginInvoke(new Action(() =>
+                                this.frm.BeginInvoke(new Action(() =>
                                 {
                                     if (success)
                                     {
@@ -77,14 +77,14 @@ namespace WCClient.Code.JSObjects
                                         {
                                             int total = CheckData.Check_Int(obj_data["total"]);
                                             int totalpage = (int)Math.Ceiling((double)total / (double)num);
-                                            this.hostForm.BeginInvoke(new Action(() =>
+                                            this.frm.BeginInvoke(new Action(() =>
                                             {
                                                 // This sends the whole response, not only obj_data.
                                                 // Backslashes must be escaped before quotes, because
                                                 // the quote escaping adds backslashes of its own;
                                                 // for example it's becomes it\'s inside the
                                                 // single-quoted JS literal.
-                                                this.hostForm.Chromium.ExecuteJavascript("TurntableActvListCallback('" + JsonConvert.SerializeObject(jData, Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }).Replace("\\", "\\\\").Replace("'", "\\'") + "');");
+                                                this.frm.Chromium.ExecuteJavascript("TurntableActvListCallback('" + JsonConvert.SerializeObject(jData, Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }).Replace("\\", "\\\\").Replace("'", "\\'") + "');");
                                             }));
                                         }
                                     }
@@ -92,7 +92,7 @@ namespace WCClient.Code.JSObjects
                                     {
                                         // Failure goes to the same callback, so the page tells the
                                         // two outcomes apart by the payload.
-                                        this.hostForm.Chromium.ExecuteJavascript("TurntableActvListCallback('" + ResultJson.Fail() + "');");
+                                        this.frm.Chromium.ExecuteJavascript("TurntableActvListCallback('" + ResultJson.Fail() + "');");
                                     }
                                 }));
                             }
@@ -117,7 +117,7 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                this.hostForm.BeginInvoke(new Action(() =>
+                this.frm.BeginInvoke(new Action(() =>
                     {
                         bool success = false;
                         JObject jData = null;
@@ -144,19 +144,19 @@ namespace WCClient.Code.JSObjects
                                 success = false;
                             }
 
-                            if (this.hostForm.IsHandleCreated && !this.hostForm.IsDisposed)
+                            if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                             {
-                                this.hostForm.BeginInvoke(new Action(() =>
+                                this.frm.BeginInvoke(new Action(() =>
                                 {
                                     if (success)
                                     {
                                         // Only obj_data is sent here, unlike the list callback. It
                                         // is escaped the same way: backslashes first, then quotes.
-                                        this.hostForm.Chromium.ExecuteJavascript("TurntableActvDetailCallback('" + JsonConvert.SerializeObject(jData["obj_data"], Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }).Replace("\\", "\\\\").Replace("'", "\\'") + "');");
+                                        this.frm.Chromium.ExecuteJavascript("TurntableActvDetailCallback('" + JsonConvert.SerializeObject(jData["obj_data"], Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }).Replace("\\", "\\\\").Replace("'", "\\'") + "');");
                                     }
                                     else
                                     {
-                                        this.hostForm.Chromium.ExecuteJavascript("TurntableActvDetailCallback('" + ResultJson.Fail() + "');");
+                                        this.frm.Chromium.ExecuteJavascript("TurntableActvDetailCallback('" + ResultJson.Fail() + "');");
                                     }
                                 }));
                             }

@@ -29,145 +29,29 @@ namespace WCClient.Code.JSObjects
         {
             this.frm = frm;
 
-            this.AddFunction("TT_Function1").Execute += TT_Function1;
-            this.AddFunction("TT_Function2").Execute += TT_Function2;
-            this.AddFunction("TT_Function3").Execute += TT_Function3;
-            this.AddFunction("TT_Function4").Execute += TT_Function4;
-            this.AddFunction("TT_Function5").Execute += TT_Function5;
-            this.AddFunction("TT_Function6").Execute += TT_Function6;
-            this.AddFunction("TT_exportExcel").Execute += TT_exportExcel;
-            this.AddFunction("TT_get6Charsecode").Execute += TT_get6Charsecode;
-            this.AddFunction("TT_GetPromo_Prize_Detail").Execute += TT_GetPromo_Prize_Detail;
-            this.AddFunction("TT_Run").Execute += TT_Run;
-            this.AddFunction("TT_GetPrizeType").Execute += TT_GetPrizeType;
-            this.AddFunction("TT_GetAndDel_Print").Execute += TT_GetAndDel_Print;
-            this.AddFunction("TT_odd_draw").Execute += TT_odd_draw;
-            this.AddFunction("TT_getPrize_User_Count").Execute += TT_getPrize_User_Count;
-            this.AddFunction("TT_GetPrize_User").Execute += TT_GetPrize_User;
-            this.AddFunction("TT_getIP").Execute += TT_getIP;
-            this.AddFunction("TT_odd_sales_promo_update").Execute += TT_odd_sales_promo_update;
+            // 注释掉的函数不绑定：TT_Function1..6、导出、六位码、奖品明细/类型、打印取删、抽奖、中奖人数的处理方法哪里都没有，
+            // 其余六个调用的方法(TT_RunBody、Utility.InstantPrinter，窗体的 TT_updateGrid、BindIP、TT_odd_sales_promo_update、
+            // TT_GetPrize_User)也哪里都没有，绑定即是编造；那六个处理方法见 JsInterTurntableObject.Unbound.cs(不编译)。活动列表见 TT_updateGridData
+            // this.AddFunction("TT_Function1").Execute += TT_Function1;
+            // this.AddFunction("TT_Function2").Execute += TT_Function2;
+            // this.AddFunction("TT_Function3").Execute += TT_Function3;
+            // this.AddFunction("TT_Function4").Execute += TT_Function4;
+            // this.AddFunction("TT_Function5").Execute += TT_Function5;
+            // this.AddFunction("TT_Function6").Execute += TT_Function6;
+            // this.AddFunction("TT_exportExcel").Execute += TT_exportExcel;
+            // this.AddFunction("TT_get6Charsecode").Execute += TT_get6Charsecode;
+            // this.AddFunction("TT_GetPromo_Prize_Detail").Execute += TT_GetPromo_Prize_Detail;
+            // this.AddFunction("TT_Run").Execute += TT_Run;
+            // this.AddFunction("TT_GetPrizeType").Execute += TT_GetPrizeType;
+            // this.AddFunction("TT_GetAndDel_Print").Execute += TT_GetAndDel_Print;
+            // this.AddFunction("TT_odd_draw").Execute += TT_odd_draw;
+            // this.AddFunction("TT_getPrize_User_Count").Execute += TT_getPrize_User_Count;
+            // this.AddFunction("TT_GetPrize_User").Execute += TT_GetPrize_User;
+            // this.AddFunction("TT_getIP").Execute += TT_getIP;
+            // this.AddFunction("TT_odd_sales_promo_update").Execute += TT_odd_sales_promo_update;
             this.AddFunction("TT_updateGridData").Execute += TT_updateGridData;
-            this.AddFunction("TT_updateGrid").Execute += TT_updateGrid;
-            this.AddFunction("TT_printPrize").Execute += TT_printPrize;
-        }
-
-        private void TT_Run(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                // Runs on a thread-pool thread so the V8 handler returns at once; exceptions
-                // thrown by TT_RunBody are not caught by the catch below.
-                new Action(TT_RunBody).BeginInvoke(null, null);
-            }
-            catch (Exception x)
-            {
-                LogError("[TT_Run] [JS->C#] \n" + x.ToString());
-            }
-        }
-
-        private void TT_printPrize(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                if (e.Arguments == null || e.Arguments.Length == 0)
-                    return;
-
-
-
-                string json = null;
-                string filename = null;
-                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-
-                // A missing "json" key makes ToString throw; that is caught and logged below, and
-                // nothing is written.
-                if (data == null || data["json"].ToString() == "" || data["filename"] == null)
-                    return;
-                json = data["json"].ToString();
-                string name = data["filename"].ToString();
-
-                SaveFileDialog sd = new SaveFileDialog();
-                sd.InitialDirectory = Application.StartupPath;
-                sd.FileName = name + ".txt";
-
-                // The dialog is shown on the handler's own thread, before any background work, so
-                // cancelling leaves no file and starts nothing.
-                if (sd.ShowDialog() != DialogResult.OK)
-                    return;
-
-                filename = sd.FileName;
-
-
-
-                // Formatting, writing and opening run after this method has returned, so the outer
-                // catch never sees their exceptions.
-                new Action(() =>
-                {
-
-
-                    json = Utility.InstantPrinter(json);
-
-                    if (File.Exists(filename))
-                        File.Delete(filename);
-
-                    FileStream fs = new FileStream(filename, FileMode.Create);
-                    // The text is written in the GB2312 code page, not UTF-8, so any reader of the
-                    // file must use the same encoding.
-                    StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.GetEncoding("GB2312"));
-
-                    sw.Write(json);
-                    sw.Flush();
-                    sw.Close();
-                    fs.Close();
-
-                    Process prc = new Process();
-                    ProcessStartInfo psi = new ProcessStartInfo();
-                    psi.FileName = filename;
-                    // Shell execute opens the file with whatever program is associated with its
-                    // extension, ".txt" by default.
-                    psi.UseShellExecute = true;
-                    psi.CreateNoWindow = true;
-                    psi.WindowStyle = ProcessWindowStyle.Hidden;
-
-                    prc.StartInfo = psi;
-                    prc.Start();
-                }).BeginInvoke(null, null);
-            }
-            catch (Exception x)
-            {
-                LogError("[TT_printPrize] [JS->C#] \n" + x.ToString());
-            }           
-        }
-        private void TT_updateGrid(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                if (e.Arguments == null || e.Arguments.Length == 0)
-                    return;
-
-
-                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-
-                bool m = data == null;
-                if (m) return;
-
-                // An explicit string cast of a missing key gives null, which is passed on to the
-                // form unchanged.
-                string openid = (string)(data[@"openid"]);
-                string tid = (string)(data[@"tid"]);
-
-                // The form call runs on a thread-pool thread and the page gets no result back from
-                // this handler.
-                new Action(() =>
-                {
-                    frm.TT_updateGrid(openid, tid);
-                }).BeginInvoke(null, null);
-                  
-
-            }
-            catch (Exception x)
-            {
-                LogError("[TT_updateGrid] [JS->C#] \n" + x.ToString());
-            }
+            // this.AddFunction("TT_updateGrid").Execute += TT_updateGrid;
+            // this.AddFunction("TT_printPrize").Execute += TT_printPrize;
         }
 
 
@@ -197,7 +81,8 @@ namespace WCClient.Code.JSObjects
 
                new Action(() =>
                {
-                   frm.Updatepager(num, page, username, sort);
+                   // 窗体上没有 Updatepager：取这四个参数和 tid 的活动列表是 GetTurntableActivityList
+                   GetTurntableActivityList(num, page, username, sort, tid);
                }).BeginInvoke(null, null);
 
 
@@ -214,97 +99,5 @@ namespace WCClient.Code.JSObjects
 
         }
 
-         private void TT_getIP(object sender, CfrV8HandlerExecuteEventArgs e)
-         {
-             try
-             {
-                 if (e.Arguments == null || e.Arguments.Length == 0)
-                     return;
-
-
-                 JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-
-                 bool m = data == null;
-                 if (m) return;         
-                 // Every value, including "isblackip", is read as a string; absent keys reach
-                 // BindIP as null.
-                 string tid = (string)(data[@"tid"]);
-                 string ip = (string)(data[@"ip"]);
-                 string isblackip = (string)(data[@"isblackip"]);
-
-                 new Action(() =>
-                 {
-                     frm.BindIP(ip, isblackip, tid);
-                 }).BeginInvoke(null, null);
-                 
-             }
-             catch (Exception x)
-             {
-                 LogError("[TT_getIP] [JS->C#] \n" + x.ToString());
-             }
-         }
-
-        private void TT_odd_sales_promo_update(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                if (e.Arguments == null || e.Arguments.Length == 0)
-                    return;
-
-
-                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-
-                bool m = data == null;
-                if (m) return;
-
-                string tid = (string)(data[@"tid"]);
-                string codestate = (string)(data[@"codestate"]);
-                string prizecode = (string)(data[@"prizecode"]);
-                string ttpid = (string)(data[@"ttpid"]);
-                string id = (string)(data[@"id"]);
-
-                new Action(() =>
-                {
-                    // All five values arrive as strings or null and go to the form in this order:
-                    // tid, codestate, prizecode, ttpid, id.
-                    frm.TT_odd_sales_promo_update(tid, codestate, prizecode, ttpid,id);
-                }).BeginInvoke(null, null);
-                   
-
-            }
-            catch (Exception x)
-            {
-                LogError("[TT_odd_sales_promo_update] [JS->C#] \n" + x.ToString());
-            }
-        }
-
-        private void TT_GetPrize_User(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                if (e.Arguments == null || e.Arguments.Length == 0)
-                    return;
-
-
-                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-
-                bool m = data == null;
-
-
-                if (m) return;
-
-                var tid = (string)(data[@"tid"]);               
-                new Action(() =>
-                {
-                    frm.TT_GetPrize_User(tid);
-                }).BeginInvoke(null, null);
-                   
-
-            }
-            catch (Exception x)
-            {
-                LogError("[TT_GetPrize_User] [JS->C#] \n" + x.ToString());
-            }
-        }
     }
 }

@@ -63,6 +63,7 @@ namespace WCClient.Code.JSObjects
             AddFunction("uploadImage").Execute += new CfrV8HandlerExecuteEventHandler(uploadImage);
             AddFunction("sendMessage").Execute += new CfrV8HandlerExecuteEventHandler(sendMessage);
             AddFunction("openChat").Execute += new CfrV8HandlerExecuteEventHandler(openChat);
+            AddFunction("endSessionRequest").Execute += new CfrV8HandlerExecuteEventHandler(endSessionRequest);
             AddFunction("minimizeForm").Execute += new CfrV8HandlerExecuteEventHandler(minimizeForm);
             AddFunction("maximizeForm").Execute += new CfrV8HandlerExecuteEventHandler(maximizeForm);
         }
@@ -88,6 +89,17 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 LogHelper.WriteLog("openChat error:" + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 结束会话：参数0 为访客编号(主窗体的 EndSessionRequest)
+        /// </summary>
+        private void endSessionRequest(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            if (e.Arguments != null && e.Arguments.Length > 0)
+            {
+                _frmMain.EndSessionRequest(Convert.ToString(e.Arguments[0]));
             }
         }
 

@@ -8,9 +8,9 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // 右侧面板的预约邀请、群发、头像模式、会话评价、消息内容(原在 JsMainRightObject.cs)：它们调用的 frmMain.OpenMessageInfo、
-    // OpenAppointmentInvite、AppCBNull、SendMassMessage、CallbackGetIMAvatarServerModeFromLocal、EvaluateSessionInit、
-    // SaveAppointmentInvite 以及 frmAppointmentInvite、JSUtility 哪个版本都没有；构造函数不绑定这些函数
+    // 右侧面板的预约邀请、群发、头像模式、消息内容(原在 JsMainRightObject.cs)：它们调用的 frmMain.OpenMessageInfo、
+    // OpenAppointmentInvite、AppCBNull、SendMassMessage、CallbackGetIMAvatarServerModeFromLocal、
+    // SaveAppointmentInvite 以及 frmAppointmentInvite 哪个版本都没有；构造函数不绑定这些函数(会话评价见 JsMainRightObject.Panel.cs)
     public partial class JsMainRightObject
     {
         private void OnGetMessageHtml(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -134,41 +134,6 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 Console.WriteLine("GetIMAvatarServerModeFromLocal error: " + ex.ToString());
-            }
-        }
-
-        private void OnEvaluateSessionInit(object sender, CfrV8HandlerExecuteEventArgs e)
-        {
-            try
-            {
-                var eArgs = e.Arguments;
-                if (eArgs != null && eArgs.Length > 0)
-                {
-                    JObject data;
-
-                    data = JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString());
-
-                    if (data == null)
-                    {
-                        return;
-                    }
-
-                    string visitorid = (string)data["visitorid"];
-                    string sessionid = (string)data["sessionid"];
-                    // A missing or non-numeric evaluateid throws here, before anything is queued,
-                    // so nothing is sent and the error is only logged.
-                    int evaluateid = (int)data["evaluateid"];
-                    string evaluateremark = JSUtility.ToEmptyString((string)data["evaluateremark"]);
-                    string evaluate = JSUtility.ToEmptyString((string)data["evaluate"]);
-                    new Action(() =>
-                    {
-                        N16mwhpjC1f.EvaluateSessionInit(visitorid, sessionid, evaluateid, evaluateremark, evaluate);
-                    }).BeginInvoke(null, null);
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("EvaluateSessionInit error: " + ex.ToString());
             }
         }
 

@@ -41,8 +41,10 @@ namespace WCClient.Code.JSObjects
             //     new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInviteDialog);
             this.AddFunction("AddVisitorBlack").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.bTRmwob2aU4);
-            // this.AddFunction("MainRightFunctionD").Execute +=
-            //     new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
+            this.AddFunction("MainRightFunctionD").Execute +=
+                new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
+            this.AddFunction("SaveCustomInfo").Execute +=
+                new CfrV8HandlerExecuteEventHandler(this.OnSaveCustomInfo);
             // this.AddFunction("SendMassMessage").Execute +=
             //     new CfrV8HandlerExecuteEventHandler(this.OnSendMassMessage);
             // this.AddFunction("GetIMAvatarServerModeFromLocal").Execute +=

@@ -110,12 +110,12 @@ namespace WCClient.Code.JSObjects
 				}
 				// The request completes before this line returns, and the page is only updated
 				// afterwards on the UI thread through BeginInvoke.
-				result.ret = owner.vRZmOsNom4H.RecentChatHttpRequest(GetText(420218), postData);
+				result.ret = owner.frm.RecentChatHttpRequest(GetText(420218), postData);
 				// BeginInvoke needs a live window handle, so if the control has no handle yet or
 				// is disposed the result is dropped and the page gets no call.
-				if (owner.vRZmOsNom4H.IsHandleCreated && !owner.vRZmOsNom4H.IsDisposed)
+				if (owner.frm.IsHandleCreated && !owner.frm.IsDisposed)
 				{
-					owner.vRZmOsNom4H.BeginInvoke(new Action(result.ShowResult));
+					owner.frm.BeginInvoke(new Action(result.ShowResult));
 				}
 			}
 		}
@@ -165,7 +165,7 @@ namespace WCClient.Code.JSObjects
 				result.Add(GetText(390042), parent.data);
 				string json = result.ToString();
 				// The JSON is placed between two fixed text pieces and run in the named frame.
-				parent.owner.vRZmOsNom4H.Chromium.Browser.GetFrame(GetText(36348)).ExecuteJavaScript(GetText(420238) + json + GetText(702));
+				parent.owner.frm.Chromium.Browser.GetFrame(GetText(36348)).ExecuteJavaScript(GetText(420238) + json + GetText(702));
 			}
 		}
 
@@ -184,10 +184,10 @@ namespace WCClient.Code.JSObjects
 				result.visitorids = CheckData.Check_String(data[GetText(420316)]);
 				Dictionary<string, string> postData = new Dictionary<string, string>();
 				postData.Add(GetText(420316), result.visitorids);
-				result.ret = owner.vRZmOsNom4H.RecentChatHttpRequest(GetText(420340), postData);
-				if (owner.vRZmOsNom4H.IsHandleCreated && !owner.vRZmOsNom4H.IsDisposed)
+				result.ret = owner.frm.RecentChatHttpRequest(GetText(420340), postData);
+				if (owner.frm.IsHandleCreated && !owner.frm.IsDisposed)
 				{
-					owner.vRZmOsNom4H.BeginInvoke(new Action(result.ShowResult));
+					owner.frm.BeginInvoke(new Action(result.ShowResult));
 				}
 			}
 		}
@@ -210,7 +210,7 @@ namespace WCClient.Code.JSObjects
 				{
 					return;
 				}
-				u6NQf8VAbP9KhdCfe7Ve(KV6MUCVAHmwGWWf7COni(hyfYkgVAwXBAWdQocfnS(FcQZJiVAh7TsdwmIRXqD(parent.owner.vRZmOsNom4H)), GetText(36348)), rb4QI8VA5CPlOiUf0wTn(GetText(420356), visitorids, GetText(8526)));
+				u6NQf8VAbP9KhdCfe7Ve(KV6MUCVAHmwGWWf7COni(hyfYkgVAwXBAWdQocfnS(FcQZJiVAh7TsdwmIRXqD(parent.owner.frm)), GetText(36348)), rb4QI8VA5CPlOiUf0wTn(GetText(420356), visitorids, GetText(8526)));
 			}
 		}
 	}

@@ -7,6 +7,7 @@ using Chromium.Remote.Event;
 using System.Drawing;
 using System.Windows.Forms;
 using WCClient.Forms;
+using WCClient.Code.Common;
 using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
@@ -139,7 +140,7 @@ namespace WCClient.Code.JSObjects
                     // script, so it must not contain a single quote.
                     if (fileInfo.Length > Config.Pic_Size_Max)
                     {
-                        this.frm.Browser.ExecuteJavascript("alert('" + Config.Pic_Size_Max_Tip + "');");
+                        this.frm.Browser.ExecuteJavascript("alert('" + Config.GetPicSizeMaxText() + "');");
                         return;
                     }
                     Action act = new Action(() =>
@@ -178,7 +179,7 @@ namespace WCClient.Code.JSObjects
             string successCallBack = string.Empty;
             successCallBack = (string)obj["successCallBack"];
             OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Filter = Config.Pic_Filter;
+            ofd.Filter = Config.GetImageFilter();
             if (ofd.ShowDialog() != DialogResult.OK)
             {
                 return;
@@ -231,7 +232,7 @@ namespace WCClient.Code.JSObjects
                     frmqy.IsQY = (string)obj["isqy"];
                     // "appid" and "material" must be present. A missing key throws, and the
                     // exception is logged below.
-                    frmqy.AppId = obj["appid"].ToString();
+                    frmqy.AppID = obj["appid"].ToString();
                     frmqy.Material = obj["material"].ToString();
                     if (frmqy.ShowDialog() != DialogResult.OK)
                     {

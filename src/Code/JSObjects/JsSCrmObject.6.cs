@@ -21,6 +21,53 @@ namespace WCClient.Code.JSObjects
     public partial class JsSCrmObject : JSObject
     {
         /// <summary>
+        /// 导出记录：本次运行已导出过的条件（FileCountCache），及显示提示的窗体（chromiumUi，打开着的线索窗口）
+        /// </summary>
+        private sealed class ExportGlobal
+        {
+            public readonly List<string> FileCountCache = new List<string>();
+
+            public WCClient.Forms.frmSCRM chromiumUi
+            {
+                get { return Application.OpenForms.OfType<WCClient.Forms.frmSCRM>().FirstOrDefault(); }
+            }
+        }
+
+        private static readonly ExportGlobal global_ = new ExportGlobal();
+
+        /// <summary>
+        /// 页面提示
+        /// </summary>
+        private static class iframeFunction
+        {
+            /// <summary>
+            /// 在页面上显示提示（页面的 showTipBox 只显示提示文字）
+            /// </summary>
+            public static void ShowPopup(BrowserCore browser, string title, string content, string button)
+            {
+                browser.ExecuteJavascript("showTipBox('" + content + "')");
+            }
+        }
+
+        /// <summary>
+        /// 导出线索的窗体（即 hqJmh08I1DU）
+        /// </summary>
+        private WCClient.Forms.frmSCRM hostForm
+        {
+            get { return hqJmh08I1DU; }
+        }
+
+        /// <summary>
+        /// 导出线索（参数：条件的JSON文本）
+        /// </summary>
+        private void OnExportClues(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            if (e.Arguments == null || e.Arguments.Length == 0)
+                return;
+            ExportClues(e.Arguments[0].ToString());
+        }
+
+        /// <summary>
         /// 导出线索
         /// </summary>
         /// <param name="filter"></param>
@@ -39,6 +86,15 @@ namespace WCClient.Code.JSObjects
             {
                 global_.FileCountCache.Add(filter);
             }
+
+            //选择保存的文件
+            SaveFileDialog dsave = new SaveFileDialog();
+            dsave.Filter = "Excel(*.xls)|*.xls|Excel(*.xlsx)|*.xlsx";
+            if (dsave.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            filename = dsave.FileName;
 
             // The export runs off the UI thread. A new Thread is a foreground thread by default,
             // so a running export keeps the process alive until it finishes.
@@ -63,10 +119,10 @@ namespace WCClient.Code.JSObjects
                         filterData["pagesize"] = (i + 1).ToString();
 
                         string url = Config.ServerURL + "operator/GetClueAndCustomerList/" + Config.AccountID + "?acctoken=" + DateTime.Now.Ticks;
-                        if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.LeadsManage))
+                        if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.APIDEBUG))
                         {
-                            // Without LeadsManage, every pass overwrites any owner in the filter
-                            // with the current operator.
+                            // Without the clue permission the list uses (APIDEBUG, JsSCrmObject.9),
+                            // every pass overwrites any owner in the filter with the current operator.
                             filterData["owner"] = Config.OperatorID.ToString(); //仅查询自己的数据
                         }
 

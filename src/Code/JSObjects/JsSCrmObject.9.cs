@@ -60,7 +60,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                Net.HtmlUI.WinFormium WinForm = this.hqJmh08I1DU;
+                global::Net.HtmlUI.WinFormium WinForm = this.hqJmh08I1DU;
                 if (WinForm.IsHandleCreated)
                 {
                     this.hqJmh08I1DU.BeginInvoke(new Action(delegate
@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
             {
                 return;
             }
-            Net.HtmlUI.WinFormium WinForm2 = this.hqJmh08I1DU;
+            global::Net.HtmlUI.WinFormium WinForm2 = this.hqJmh08I1DU;
             if (WinForm2.IsHandleCreated)
             {
                 this.hqJmh08I1DU.BeginInvoke(new Action(delegate

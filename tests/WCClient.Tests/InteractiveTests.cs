@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using WCClient.Code;
+using WCClient.Code.Models;
+using WCClient.Forms;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The interactive window's activities (issue 14), from the program's start: the main window opens the window
+    /// from its menu, the page switches to an activity module and calls its page object, which asks the platform
+    /// (the server stand-in) through frmInteractive.Inter_Token_HttpRequest.
+    /// </summary>
+    [Collection("UI")]
+    public class InteractiveTests : IDisposable
+    {
+        private readonly StandInServer server = new StandInServer();
+        private readonly string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-inter-" + Guid.NewGuid().ToString("N"));
+        private readonly string host;
+
+        public InteractiveTests()
+        {
+            host = "127.0.0.1:" + server.Start(0);
+            Properties.Settings.Default.PrivateHost = host;
+            Properties.Settings.Default.CacheFolder = cacheDir;
+            Properties.Settings.Default.ShowGuidePage = false;
+        }
+
+        public void Dispose()
+        {
+            foreach (Form f in Application.OpenForms.OfType<frmInteractive>().ToList())
+                f.Close();
+            StartTests.CloseMains();
+            server.Stop();
+        }
+
+        /// <summary>Starts the program, opens the interactive window from the main window's menu and loads a module as the home page does.</summary>
+        private frmInteractive OpenModule(string module, bool token)
+        {
+            frmMain main = StartTests.StartMain(cacheDir);
+            // the platform's access token, as SettingCacheManager keeps it after a fetch (the stand-in serves none)
+            SettingCacheManager.ResetIPlatformAccessToken();
+            if (token)
+                SettingCacheManager.AddCacheModel(new TokenItem { kind = 3, token = "t3", createtime = DateTime.Now, expires_in = 7200000 });
+            JSRegistry.Call(main, "jsMainTopObject.ShowInteractive");
+            frmInteractive frm = null;
+            Assert.True(StartTests.Pump(() => (frm = Application.OpenForms.OfType<frmInteractive>().FirstOrDefault(f => f.Visible)) != null));
+            JSRegistry.Call(frm, "$REQUEST.LoadPresence", module);
+            return frm;
+        }
+
+        private static string Script(Form frm, string prefix)
+        {
+            string found = null;
+            StartTests.Pump(() => (found = JSRegistry.Scripts(frm).FirstOrDefault(s => s.StartsWith(prefix))) != null);
+            Assert.True(found != null, prefix + " not run; scripts:\n" + string.Join("\n", JSRegistry.Scripts(frm)));
+            return found;
+        }
+
+        [Fact]
+        public void TurntableActivitiesThePlatformKeepsAreListedPageByPage()
+        {
+            // the platform's own activity pages create the activities
+            using (var web = new WebClient())
+            {
+                foreach (string name in new[] { "spring wheel", "summer wheel" })
+                    web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "activity" }, { "name", name } });
+            }
+            var frm = OpenModule("turntable", true);
+            Assert.Contains("js/turntable/activity.html", frm.Chromium.Url);
+
+            // the page counts pages from 1: page 2 of one row each is the second activity
+            JSRegistry.Call(frm, "$REQUEST.TT_updateGridData", new JObject { ["num"] = 1, ["page"] = 2, ["sort"] = "", ["username"] = "", ["tid"] = "" }.ToString());
+
+            string script = Script(frm, "TurntableActvListCallback(");
+            Assert.Contains("summer wheel", script);
+            Assert.DoesNotContain("spring wheel", script);
+            Assert.Contains(@"\\""total\\"":2", script);
+        }
+
+        [Fact]
+        public void RedPacketPageListsThePlatformsBatchesAndOpensTheAddForm()
+        {
+            using (var web = new WebClient())
+                web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "redgroup" }, { "name", "new year packets" } });
+            var frm = OpenModule("redpack", true);
+            Assert.Contains("js/lwred/activity.html", frm.Chromium.Url);
+
+            string groups = JSRegistry.Call(frm, "$REQUEST.getRedGroups", "{}").StringValue;
+            Assert.Equal("new year packets", (string)JObject.Parse(groups)["data"][0]["name"]);
+
+            JSRegistry.Call(frm, "$REQUEST.openAddRedDialog", "{}");
+            Assert.Contains("js/lwred/form.html", frm.Chromium.Url);
+        }
+
+        [Fact]
+        public void FormPageListsThePlatformsFormBatches()
+        {
+            using (var web = new WebClient())
+                web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "batch" }, { "name", "visitor survey" } });
+            var frm = OpenModule("siteform", true);
+            Assert.Contains("js/form/activity.html", frm.Chromium.Url);
+
+            string batches = JSRegistry.Call(frm, "$REQUEST.getBatchList", "{}").StringValue;
+            Assert.Equal("visitor survey", (string)JObject.Parse(batches)["data"][0]["name"]);
+        }
+
+        [Fact]
+        public void TurntableListWithoutPlatformTokenTellsThePageItFailed()
+        {
+            var frm = OpenModule("turntable", false);
+
+            JSRegistry.Call(frm, "$REQUEST.TT_updateGridData", new JObject { ["num"] = 10, ["page"] = 1 }.ToString());
+
+            Assert.Equal("TurntableActvListCallback('{\"success\":false}');", Script(frm, "TurntableActvListCallback("));
+        }
+    }
+}
