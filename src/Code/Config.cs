@@ -48,6 +48,7 @@ namespace WCClient.Code
         public static string ClientPWD = string.Empty;
         public static string EncryptKey = "CHANGEME";
         //图片、文件大小控制
+        public static int MaxFileCount = 10;
         public static long Pic_Size_Max = 3145728;  //3mb
         /// <summary>
         /// 选择图片对话框的文件过滤
@@ -73,6 +74,31 @@ namespace WCClient.Code
         public static long KF_Size_Max = 1048576; //1mb
         public static long Poster_Size_Max = 614400; //600kb
         public static long App_Size_Max = 2097152; //2mb
+        /// <summary>
+        /// 选择文件对话框的文件过滤(所有文件)
+        /// </summary>
+        public static string File_Filter = "所有文件|*.*";
+        /// <summary>
+        /// 大小上限的文本(提示文件、发送图片过大时用)，发送图片的尺寸上限(宽、高各1500像素)
+        /// </summary>
+        public static string App_Size_Max_Tip = FileHelper.CountSize(App_Size_Max);
+        public static string Send_Pic_Size_Max_Tip = FileHelper.CountSize(Send_Pic_Size_Max);
+        public static string Send_Pic_Dimension_Tip = "1500x1500";
+        /// <summary>抖音上传图片的动作名(原文不在源码中，中性标记)</summary>
+        public static string Url_Douyin_UploadImg = "Url_Douyin_UploadImg";
+        /// <summary>抖音关键词报表查看页(原文不在源码中，中性标记)</summary>
+        public static string Url_DouYinKeyWords_Check = "Url_DouYinKeyWords_Check";
+        /// <summary>抖音关键词回复与群发的请求</summary>
+        public static DouyinRequest Do()
+        {
+            return new DouyinRequest();
+        }
+        /// <summary>当前客服在企业微信中的 cid(网页插件重置令牌后保存)</summary>
+        public static int OperatorCid;
+        public static void SaveOperatorCid(int cid)
+        {
+            OperatorCid = cid;
+        }
         /// <summary>
         /// 512000 bytes is 500 × 1024, or 500 KB.
         /// </summary>

@@ -18,6 +18,26 @@ namespace WCClient.Code
     /// </summary>
     public class SettingCacheManager
     {
+        /// <summary>微信客服(开源版)的令牌设置</summary>
+        public static WXKFSettingItem WXKFSetting = new WXKFSettingItem();
+
+        private static readonly Dictionary<string, SelfBuildAppSetting> selfBuildAppSettings = new Dictionary<string, SelfBuildAppSetting>();
+
+        /// <summary>按应用名取自建应用的设置，没有时新建</summary>
+        public static SelfBuildAppSetting GetASelfBuildAppCustomizeSetting(string appname)
+        {
+            lock (selfBuildAppSettings)
+            {
+                SelfBuildAppSetting setting;
+                if (!selfBuildAppSettings.TryGetValue(appname, out setting))
+                {
+                    setting = new SelfBuildAppSetting();
+                    selfBuildAppSettings.Add(appname, setting);
+                }
+                return setting;
+            }
+        }
+
         /// <summary>
         /// 码表按类别查询的条件前缀(KEY_SETTING/KEY_FaceSetting + 类别值)
         /// </summary>

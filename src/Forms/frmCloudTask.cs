@@ -6,6 +6,7 @@ using System;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.JSObjects;
 
 namespace WCClient.Forms
 {
@@ -21,6 +22,7 @@ namespace WCClient.Forms
             InitializeComponent();
             this.Icon = AppInfo.GetIcon();
             this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
+            this.GlobalObject.Add("jsMPCloudTaskObject", new JsMPCloudTaskObject(this));
             // Returning true cancels the drag, so nothing dragged onto the page is taken.
             this.DragHandler.OnDragEnter += (s, args) => args.SetReturnValue(true);
         }

@@ -18,6 +18,8 @@ namespace WCClient.Forms
         public string AppID { get; set; }
 
         public string OpenID { get; set; }
+
+        public int ID { get; set; }
         public int Contenttype { get; set; }
         public string Content { get; set; }
 

@@ -82,6 +82,7 @@ namespace WCClient.Forms
 				this.InitNotifyMenu();
 				SynchData.SynchDataCompleted += new SynchCompletedHandler(this.OnSynchDataCompleted);
 				SynchData.SynchChatCompleted += new SynchCompletedHandler(this.OnSynchChatCompleted);
+				AppGlobal.ReplySynchCompleted += new SynchCompletedHandler(this.LoadReplyData);
 				MessageCacheManager.Init();
 				this.LoadUserSetting();
 				SysShutDown = false;

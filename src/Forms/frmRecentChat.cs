@@ -27,6 +27,7 @@ namespace WCClient.Forms
             InitializeComponent();
             this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
             this.GlobalObject.Add("jsRecentChatObject", new JsRecentChatObject(this));
+            this.GlobalObject.Add("jsRecentChatOperationObject", new JsRecentChatOperationObject(this));
         }
 
         /// <summary>

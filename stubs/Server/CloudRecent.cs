@@ -17,7 +17,7 @@ namespace ServerStandIn
         public const Op RecentChatList = (Op)120, MpToken = (Op)121, CloudTaskAdd = (Op)122, CloudTaskRemove = (Op)123;
 
         /// <summary>Registers this file's handlers (by the indexer, so a second call is harmless).</summary>
-        public void AddCloudRecentHandlers()
+        private void AddCloudRecentHandlers()
         {
             handlers[RecentChatList] = RecentChatListReply;
             handlers[MpToken] = (c, f) => new Reply

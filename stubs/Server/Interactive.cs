@@ -15,10 +15,10 @@ namespace ServerStandIn
     public partial class StandInServer
     {
         /// <summary>What the handler of this file does (a number past the Op names of Routes.cs).</summary>
-        public const Op Interactive = (Op)120;
+        public const Op Interactive = (Op)130;
 
         /// <summary>Registers the handler of this file (several calls register it once).</summary>
-        public void AddInteractiveHandlers()
+        private void AddInteractiveHandlers()
         {
             handlers[Interactive] = InteractiveReply;
         }

@@ -77,6 +77,7 @@ namespace ServerStandIn
             };
             AddWorkOrderCrmHandlers();
             AddChannelHandlers();
+            AddCloudRecentHandlers();
             AddInteractiveHandlers();
         }
 

@@ -81,6 +81,18 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void PageInvitesAnOperatorIntoTheChat()
+        {
+            JObject session = OfferAndSync(new JObject { ["visitorid"] = "vInvite" });
+            JSRegistry.Call(frm, "jsMainObject.batchInviteToChatAsync", new JObject { ["visitorid"] = "vInvite", ["targetoperatorid"] = 1003, ["remark"] = "please join" }.ToString());
+            Assert.True(StartTests.Pump(() => server.Rows("invite").Any(r => (string)r["visitorid"] == "vInvite")));
+            JObject invite = server.Rows("invite").Single(r => (string)r["visitorid"] == "vInvite");
+            Assert.Equal(1003L, (long)invite["targetoperatorid"]);
+            Assert.Equal((long)session["sessionid"], (long)invite["sessionid"]);
+            Assert.Equal("please join", (string)invite["remark"]);
+        }
+
+        [Fact]
         public void RefuseEndsTheSession()
         {
             OfferAndSync(new JObject { ["visitorid"] = "vRefuse" });

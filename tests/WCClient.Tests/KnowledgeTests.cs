@@ -100,7 +100,7 @@ namespace WCClient.Tests
         /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
         /// typing a file name and pressing Save.
         /// </summary>
-        private static void AnswerSaveDialog(string path)
+        internal static void AnswerSaveDialog(string path)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>

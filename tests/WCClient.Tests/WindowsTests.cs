@@ -387,5 +387,96 @@ namespace WCClient.Tests
                 Config.IPlatformHost = oldHost;
             }
         }
+        /// <summary>
+        /// From the program's start: the recent-chat window (frmMain.ShowRecentChat) lists the recent chats the server
+        /// keeps and exports one to an Excel file. The page's keys and the list's frame and call are hidden-string
+        /// tokens, as the object reads and writes them.
+        /// </summary>
+        [Fact]
+        public void RecentChatsAreListedAndOneExported()
+        {
+            var server = new StandInServer();
+            frmMain main = null;
+            try
+            {
+                main = StartMain(server, false);
+                using (var web = new System.Net.WebClient())
+                {
+                    foreach (string name in new[] { "n1", "n2" })
+                        web.UploadValues("http://127.0.0.1:" + server.Port + "/_test/add", new System.Collections.Specialized.NameValueCollection { { "family", "recentchat" }, { "visitorname", name } });
+                }
+                main.ShowRecentChat();
+                frmRecentChat frm = null;
+                Assert.True(StartTests.Pump(() => (frm = Application.OpenForms.OfType<frmRecentChat>().FirstOrDefault(f => f.Visible)) != null));
+
+                // page 1, one chat a page
+                JSRegistry.Call(frm, "jsRecentChatOperationObject.SearchFriend", new JObject { ["s117090"] = 1, ["s37488"] = 1 }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("s420238"))), string.Join("\n", JSRegistry.Scripts(frm)));
+                string script = JSRegistry.Scripts(frm).Last(s => s.StartsWith("s420238"));
+                JObject page = JObject.Parse(script.Substring("s420238".Length, script.Length - "s420238".Length - "s702".Length));
+                Assert.Equal(2, (int)page["s187812"]);
+                Assert.Equal(2, (int)page["s390020"]);
+                JArray rows = (JArray)page["s69438"];
+                Assert.Equal("n2", (string)rows.Single()["visitorname"]);
+
+                string file = Path.Combine(dir, "recent.xls");
+                Assert.Equal(file, JSRegistry.Call(frm, "jsRecentChatOperationObject.ExportSqliteToExcel", rows.ToString(), file).StringValue);
+                using (FileStream fs = File.OpenRead(file))
+                {
+                    NPOI.SS.UserModel.ISheet sheet = new NPOI.HSSF.UserModel.HSSFWorkbook(fs).GetSheetAt(0);
+                    Assert.Equal(1, sheet.LastRowNum);
+                    Assert.Contains(sheet.GetRow(1).Cells, c => c.ToString() == "n2");
+                }
+                // a file that can't be written: nothing is saved and the page gets no file name
+                string unwritable = Path.Combine(dir, "no-such-folder", "recent.xls");
+                Assert.Equal("", JSRegistry.Call(frm, "jsRecentChatOperationObject.ExportSqliteToExcel", rows.ToString(), unwritable).StringValue);
+                Assert.False(File.Exists(unwritable));
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.OfType<frmRecentChat>().ToList())
+                    f.Close();
+                CloseMain(main, server);
+            }
+        }
+
+        /// <summary>
+        /// From the program's start: the cloud-task window (jsMainTopObject.ShowCloudTask) adds a task, lists it and
+        /// deletes it through the server.
+        /// </summary>
+        [Fact]
+        public void CloudTaskIsAddedListedAndDeleted()
+        {
+            var server = new StandInServer();
+            frmMain main = null;
+            try
+            {
+                main = StartMain(server, false);
+                JSRegistry.Call(main, "jsMainTopObject.ShowCloudTask");
+                frmCloudTask frm = null;
+                Assert.True(StartTests.Pump(() => (frm = Application.OpenForms.OfType<frmCloudTask>().FirstOrDefault(f => f.Visible)) != null));
+
+                JSRegistry.Call(frm, "jsMPCloudTaskObject.addTask", new JObject { ["appid"] = "a1", ["openid"] = "o1", ["title"] = "t1" }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("MpCloudTask_AddTaskFinish("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                long id = (long)server.Rows("task").Single()["id"];
+
+                JSRegistry.Call(frm, "jsMPCloudTaskObject.getTaskList", new JObject { ["appid"] = "a1", ["openid"] = "o1", ["apptype"] = 1, ["kind"] = 2 }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("MpCloudTask_GetTaskListFinish("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                string list = JSRegistry.Scripts(frm).Last(s => s.StartsWith("MpCloudTask_GetTaskListFinish("));
+                JObject task = (JObject)JArray.Parse(list.Substring("MpCloudTask_GetTaskListFinish(".Length).TrimEnd(')')).Single();
+                Assert.Equal(id, (long)task["id"]);
+                Assert.Equal("t1", (string)JObject.Parse((string)task["ConfigModel"])["title"]);
+
+                JSRegistry.Call(frm, "jsMPCloudTaskObject.delTask", new JObject { ["id"] = id }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("MpCloudTask_DelTaskFinish("))));
+                Assert.Empty(server.Rows("task"));
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.OfType<frmCloudTask>().ToList())
+                    f.Close();
+                CloseMain(main, server);
+            }
+        }
     }
 }

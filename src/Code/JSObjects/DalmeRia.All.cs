@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
             internal void fkn()
             {
                 // The cast fails unless the object's host is a WinFormium.
-                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)fkm.fkk.frm;
+                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)fkm.fkk.frm;
                 // On success the frame script gets the entry id, then a success message is shown
                 // and the knowledge data is resynced.
                 if (success)
@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
 
             internal void ShowResult()
             {
-                Net.HtmlUI.WinFormium form = (Net.HtmlUI.WinFormium)request.fko.frm;
+                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)request.fko.frm;
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0

@@ -286,7 +286,7 @@ namespace WCClient.Code.JSObjects
 
             internal void fkv()
             {
-                Net.HtmlUI.WinFormium form = fku.fks.frm;
+                global::Net.HtmlUI.WinFormium form = fku.fks.frm;
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0

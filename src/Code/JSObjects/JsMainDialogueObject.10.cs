@@ -20,7 +20,9 @@ namespace WCClient.Code.JSObjects
             Add("ShowUserInfo", new Chromium.WebBrowser.JSProperty("ShowUserInfo", new System.Action<string, string, string, string>(ShowUserInfo)));
             Add("AddUserToContact", new Chromium.WebBrowser.JSProperty("AddUserToContact", new System.Action<string, string>(AddUserToContact)));
             Add("TranslateText", new Chromium.WebBrowser.JSProperty("TranslateText", new System.Action<string, string, string>(TranslateText)));
+            Add("InviteScore", new Chromium.WebBrowser.JSProperty("InviteScore", new System.Action<string>(InviteScore)));
             Add("OpenDLURL", new Chromium.WebBrowser.JSProperty("OpenDLURL", new System.Action<string, string>(OpenDLURL)));
+            this.AddFunction("setItem").Execute += setItem1;
         }
     }
 }

@@ -73,16 +73,6 @@ namespace WCClient.Code.JSObjects
             frmMain.Instance.SendImage(path);
         }
         /// <summary>
-        /// 邀请评分
-        /// </summary>
-        /// <param name="number"></param>
-        /// <returns></returns>
-        public void InviteScore(string number)
-        {
-            frmMain.Instance.InviteScore(number);
-        }
-
-        /// <summary>
         /// 获取房间列表
         /// </summary>
         /// <returns></returns>

@@ -64,6 +64,7 @@ namespace WCClient.Code.JSObjects
             AddFunction("sendMessage").Execute += new CfrV8HandlerExecuteEventHandler(sendMessage);
             AddFunction("openChat").Execute += new CfrV8HandlerExecuteEventHandler(openChat);
             AddFunction("endSessionRequest").Execute += new CfrV8HandlerExecuteEventHandler(endSessionRequest);
+            AddFunction("batchInviteToChatAsync").Execute += new CfrV8HandlerExecuteEventHandler(batchInviteToChatAsync);
             AddFunction("minimizeForm").Execute += new CfrV8HandlerExecuteEventHandler(minimizeForm);
             AddFunction("maximizeForm").Execute += new CfrV8HandlerExecuteEventHandler(maximizeForm);
         }
@@ -100,6 +101,33 @@ namespace WCClient.Code.JSObjects
             if (e.Arguments != null && e.Arguments.Length > 0)
             {
                 _frmMain.EndSessionRequest(Convert.ToString(e.Arguments[0]));
+            }
+        }
+
+        /// <summary>
+        /// 邀请客服加入会话(主窗体的 BatchInviteToChatAsync)：参数0 为 {"visitorid":访客编号,"targetoperatorid":客服编号,"remark":备注}，
+        /// 缺访客编号或没有缓存会话时不发
+        /// </summary>
+        private void batchInviteToChatAsync(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (data == null || data["visitorid"] == null)
+                {
+                    return;
+                }
+                string visitorid = data["visitorid"].ToString();
+                SessionItem session = frmMain.GetCachedSession(visitorid);
+                if (session == null)
+                {
+                    return;
+                }
+                _frmMain.BatchInviteToChatAsync(session, visitorid, CheckData.Check_Int(data["targetoperatorid"]), Convert.ToString(data["remark"]));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteLog("batchInviteToChatAsync error:" + ex.ToString());
             }
         }
 

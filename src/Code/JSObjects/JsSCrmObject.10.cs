@@ -19,6 +19,7 @@ namespace WCClient.Code.JSObjects
 
             this.AddFunction("u_SCRMDataSubmitFromJS").Execute += OnDataSubmit;
             this.AddFunction("u_SCRMDataObjectSubmitFromJS").Execute += OnDataObjectSubmit;
+            this.AddFunction("ExportClues").Execute += OnExportClues;
         }
 
         /// <summary>

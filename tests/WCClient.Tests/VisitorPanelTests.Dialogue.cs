@@ -8,10 +8,8 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Issue 8: the two tests that wait for lines outside D3's files (see /work/notes/D3-for-lead.md):
-    // 1. frmMain.2.cs InitMain subscribes AppGlobal.ReplySynchCompleted to LoadReplyData;
-    // 2. jsMainDialogueObject binds InviteScore (moved from JsMainDialogueObject.7.cs).
-    // Rename to .cs when those lines are in.
+    // Issue 8 from the chat page: the evaluation request (jsMainDialogueObject.InviteScore) and a quick reply
+    // (the reply sync hands receiveReply to the page, which sends the reply found by its shortcut).
     public partial class VisitorPanelTests
     {
         [Fact]
