@@ -230,23 +230,7 @@ namespace WCClient.Forms
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string DoYinHttpRequest(string act, Dictionary<string, string> dicdata = null, string file = "")
 		{
-			TokenItem dYAccessToken = SettingCacheManager.GetDYAccessToken(true);
-			if (dYAccessToken == null)
-			{
-				return "";
-			}
-			string api = string.Concat(new object[]
-			{
-				"http://",
-				Config.DYHost,
-				"/index.php?",
-				Config.AccountID,
-				"_",
-				DateTime.Now.Ticks,
-				"_token_",
-				dYAccessToken.token
-			});
-			return RequestCommon.HttpGetData(api, act, dicdata, file);
+			return HttpUtil.DoYinHttpRequest(act, dicdata, file);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
@@ -36,7 +35,7 @@ namespace WCClient.Tests
                 Assert.Contains("\"keyword\":\"price\"", Script(frm, "{\"page\":\"1\"}("));
 
                 string file = Path.Combine(dir, "keywords.xls");
-                AnswerSaveDialog(file);
+                StartTests.AnswerSaveDialog(file);
                 JSRegistry.Call(frm, "AppMemoryCleanFree.douyin.ExportKeyWordReply", "[{\"paramname\":\"keyword\",\"paramvalue\":\"\"}]", "导出");
                 Script(frm, "alert('" + MessageText.ExportSucceeded + "');");
                 Served("_act=DouyinKeyAllWordReply");
@@ -103,30 +102,5 @@ namespace WCClient.Tests
             }
         }
 
-        /// <summary>
-        /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
-        /// typing a file name and pressing Save.
-        /// </summary>
-        private static void AnswerSaveDialog(string path)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    FieldInfo ownerField = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
-                    FileDialog dialog = ownerField == null ? null : ownerField.GetValue(f) as FileDialog;
-                    if (dialog == null)
-                    {
-                        continue;
-                    }
-                    timer.Stop();
-                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = path;
-                    ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
-                    return;
-                }
-            };
-            timer.Start();
-        }
     }
 }

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
@@ -128,34 +127,6 @@ namespace WCClient.Tests
             JSRegistry.Call(form, "jsHistoryObject.GetSessions", criteria.ToString());
             Assert.True(WaitFor(() => ScriptCount(form, "ui.bindList(") > before), "no ui.bindList");
             return LastBindList(form);
-        }
-
-        /// <summary>
-        /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
-        /// typing a file name and pressing Save.
-        /// </summary>
-        private static void AnswerSaveDialog(string path)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    FieldInfo ownerField = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
-                    FileDialog dialog = ownerField == null ? null : ownerField.GetValue(f) as FileDialog;
-                    if (dialog == null)
-                    {
-                        continue;
-                    }
-                    timer.Stop();
-                    ComboBox name = (ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                    Button save = (Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                    name.Text = path;
-                    save.PerformClick();
-                    return;
-                }
-            };
-            timer.Start();
         }
 
         private static ISheet ReadSheet(string file)
@@ -282,7 +253,7 @@ namespace WCClient.Tests
             Search(form, new JObject { ["Range"] = 0, ["DateBegin"] = day.ToString("yyyy-MM-dd"), ["DateEnd"] = day.AddDays(1).ToString("yyyy-MM-dd") });
 
             string file = Path.Combine(dir, "history.xls");
-            AnswerSaveDialog(file);
+            StartTests.AnswerSaveDialog(file);
             JSRegistry.Call(form, "jsHistoryObject.Download");
             Assert.True(WaitFor(() => ScriptCount(form, "ui.searchComplete(") == 1));
             ISheet sheet = ReadSheet(file);
@@ -293,7 +264,7 @@ namespace WCClient.Tests
 
             Search(form, new JObject { ["Range"] = 0, ["DateBegin"] = "2024-01-01", ["DateEnd"] = "2024-01-02" });
             string none = Path.Combine(dir, "none.xls");
-            AnswerSaveDialog(none);
+            StartTests.AnswerSaveDialog(none);
             JSRegistry.Call(form, "jsHistoryObject.Download");
             Assert.True(WaitFor(() => ScriptCount(form, "ui.searchComplete(") == 2));
             Assert.False(File.Exists(none));
@@ -335,7 +306,7 @@ namespace WCClient.Tests
             ReportRange(form, day.ToString("yyyy-MM-dd"), day.AddDays(1).ToString("yyyy-MM-dd"), "report.loaded()");
 
             string file = Path.Combine(dir, "report.xlsx");
-            AnswerSaveDialog(file);
+            StartTests.AnswerSaveDialog(file);
             JSRegistry.Call(form, "fun_executeReport", new JObject { ["filename"] = "report", ["pagesize"] = 20, ["total"] = 2 }.ToString());
             Assert.True(WaitFor(() => ScriptCount(form, "exportSuccess(") == 1));
             ISheet sheet = ReadSheet(file);
@@ -353,7 +324,7 @@ namespace WCClient.Tests
             Application.DoEvents();
             ReportRange(form, "2024-01-01", "2024-01-02", "report.loaded()");
             string file = Path.Combine(dir, "empty.xlsx");
-            AnswerSaveDialog(file);
+            StartTests.AnswerSaveDialog(file);
             JSRegistry.Call(form, "fun_executeReport", new JObject { ["filename"] = "report", ["pagesize"] = 20, ["total"] = 0 }.ToString());
             Assert.True(WaitFor(() => ScriptCount(form, "exportFail(") == 1));
             Assert.False(File.Exists(file));
@@ -366,7 +337,7 @@ namespace WCClient.Tests
             frmReport form = FormHelper.OpenForm<frmReport>();
             Application.DoEvents();
             string file = Path.Combine(dir, "total.xls");
-            AnswerSaveDialog(file);
+            StartTests.AnswerSaveDialog(file);
             JArray table = new JArray { new JObject { ["operator"] = "admin", ["sessions"] = "2" } };
             JSRegistry.Call(form, "fun_loadTotalChatData", new JObject { ["json"] = table.ToString(), ["filename"] = "total" }.ToString());
             Assert.True(WaitFor(() => ScriptCount(form, "exportSuccess(") == 1));

@@ -96,34 +96,6 @@ namespace WCClient.Tests
             return server.Rows(family).Last();
         }
 
-        /// <summary>
-        /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
-        /// typing a file name and pressing Save.
-        /// </summary>
-        internal static void AnswerSaveDialog(string path)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    FieldInfo ownerField = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
-                    FileDialog dialog = ownerField == null ? null : ownerField.GetValue(f) as FileDialog;
-                    if (dialog == null)
-                    {
-                        continue;
-                    }
-                    timer.Stop();
-                    ComboBox name = (ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                    Button save = (Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                    name.Text = path;
-                    save.PerformClick();
-                    return;
-                }
-            };
-            timer.Start();
-        }
-
         private string Success => "s119420" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj();
 
         // Added: the page's form goes to the server field by field, the page gets the entry back,
@@ -185,7 +157,7 @@ namespace WCClient.Tests
         {
             string file = Path.Combine(dir, "knowledge.xlsx");
             int seen = Seen;
-            AnswerSaveDialog(file);
+            StartTests.AnswerSaveDialog(file);
             Call(ExportRecentData, "{\"type\":1}");
             Next(seen, "$('#message').popup3s('提示','" + MessageText.ExportSucceeded + "');");
             Assert.True(File.Exists(file));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
@@ -33,6 +34,34 @@ namespace WCClient.Tests
         {
             CloseMains();
             server.Stop();
+        }
+
+        /// <summary>
+        /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
+        /// typing a file name and pressing Save.
+        /// </summary>
+        internal static void AnswerSaveDialog(string path)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    FieldInfo ownerField = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance);
+                    FileDialog dialog = ownerField == null ? null : ownerField.GetValue(f) as FileDialog;
+                    if (dialog == null)
+                    {
+                        continue;
+                    }
+                    timer.Stop();
+                    ComboBox name = (ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                    Button save = (Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                    name.Text = path;
+                    save.PerformClick();
+                    return;
+                }
+            };
+            timer.Start();
         }
 
         /// <summary>Closes the main windows a test opened, as the operator would (logout); a main window left open

@@ -21,7 +21,7 @@ namespace WCClient.Tests
                     JSRegistry.Call(frm, "jsSCrmObject.u_SCRMDataObjectSubmitFromJS", "{\"name\":\"clue1\",\"phone\":\"13800000000\",\"operatorid\":\"1\"}");
                     Assert.NotNull(WaitForScript(frm, "CallBackDataObjectSubmitFromJS("));
                 }
-                KnowledgeTests.AnswerSaveDialog(file);
+                StartTests.AnswerSaveDialog(file);
                 JSRegistry.Call(frm, "jsSCrmObject.ExportClues", "{\"state\":\"0\"}");
                 Assert.True(WaitForScript(frm, tip) != null, string.Join("\n", JSRegistry.Scripts(frm)));
                 Assert.Equal(saved, File.Exists(file));
