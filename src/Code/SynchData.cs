@@ -8,7 +8,7 @@ namespace WCClient.Code
 {
     /// <summary>
     /// 会话、消息、轨迹的定时增量同步：每次从已同步到的时间戳(STicks/MTicks/TTicks)向服务器取新数据，
-    /// 把会话、消息放入会话缓存和消息缓存，以 OnSynchDataSuccess 交出本次的数据(DummySynchData)。取数失败时触发 AppGlobal 的网络错误事件，
+    /// 把会话、消息、轨迹放入会话缓存、消息缓存和轨迹缓存，以 OnSynchDataSuccess 交出本次的数据(DummySynchData)。取数失败时触发 AppGlobal 的网络错误事件，
     /// 时间戳不变，下次重取
     /// </summary>
     public class SynchData
@@ -114,6 +114,8 @@ namespace WCClient.Code
                     SessionCacheManager.AddCacheModel<SessionItem>(session);
                 foreach (MessageItem msg in data.msgs)
                     MessageCacheManager.AddCacheModel<MessageItem>(msg);
+                foreach (TmpTrackItem track in data.tracks)
+                    TrackCacheManager.AddCacheModel<TmpTrackItem>(track);
 
                 if (OnSynchDataSuccess != null)
                     OnSynchDataSuccess(this, new SynchDataSuccessEventArgs() { data = data, percent = 100 });

@@ -173,6 +173,7 @@ namespace WCClient.Forms
 			{
 				this.ToggleWindow(false);
 				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app." + (visitorId ?? ""));
+				this.SelectVisitorTracks(visitorId);
 			}
 			catch (Exception ex)
 			{

@@ -98,49 +98,6 @@ namespace WCClient.Forms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SaveWeChatCustomInfo(JObject data)
-        {
-            try
-            {
-                if (data == null)
-                {
-                    return;
-                }
-                // visitorid has the form "accountId|openId", and any further segments are ignored.
-                // A value with no '|' makes split[1] throw, and the catch below logs it.
-                string str = data["visitorid"].ToString();
-                string[] split = str.Split(new char[] { '|' });
-                string accountId = split[0];
-                string openId = split[1];
-                ChatContext context = ChatContext.GetContext(accountId);
-                // An unknown account or contact ends the save silently, with no log entry.
-                if (context == null)
-                {
-                    return;
-                }
-                WXUser wx = context.GetWeiXinInfo(openId) as WXUser;
-                if (wx == null)
-                {
-                    return;
-                }
-                string column = (string) data["column"];
-                string value = HttpUtility.UrlDecode((string) data["value"]);
-                string tagact = string.Empty;
-                long tagid = 0L;
-                if (data["tagact"] != null)
-                {
-                    tagact = (string) data["tagact"];
-                    tagid = Convert.ToInt64(data["tagid"]);
-                }
-                new Action(() => this.SaveWeChatCustomInfoToServer(wx, column, value, tagact, tagid)).BeginInvoke(null, null);
-            }
-            catch (Exception exception)
-            {
-                Logger.Info("保存微信客户信息时发生异常:" + exception.ToString());
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Download(string url, string name, int accessway)
         {
             try

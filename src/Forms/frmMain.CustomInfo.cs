@@ -8,11 +8,14 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
+using WCClient.Code.WeiXin.Models;
+using WCClient.Code.WeiXin.Services;
 
 namespace WCClient.Forms
 {
     /// <summary>
     /// 访客面板的客户信息(备注、标签等)：页面对象 JsMainRightObject 的 SaveCustomInfo 交来一列的值，提交到服务器
+    /// (微信联系人的由 SaveWeChatCustomInfo 交来，按联系人提交，见 frmMain_CustomerInfo.cs 的 RequestCustomerData)
     /// </summary>
     public partial class frmMain : Formium
     {
@@ -44,6 +47,49 @@ namespace WCClient.Forms
             catch (Exception exception)
             {
                 LogHelper.WriteLog("保存客户信息时发生异常:" + exception.ToString());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SaveWeChatCustomInfo(JObject data)
+        {
+            try
+            {
+                if (data == null)
+                {
+                    return;
+                }
+                // visitorid has the form "accountId|openId", and any further segments are ignored.
+                // A value with no '|' makes split[1] throw, and the catch below logs it.
+                string str = data["visitorid"].ToString();
+                string[] split = str.Split(new char[] { '|' });
+                string accountId = split[0];
+                string openId = split[1];
+                ChatContext context = GlobalContext.GetChatContext(accountId);
+                // An unknown account or contact ends the save silently, with no log entry.
+                if (context == null)
+                {
+                    return;
+                }
+                WXUser wx = context.GetContactInAll(openId) as WXUser;
+                if (wx == null)
+                {
+                    return;
+                }
+                string column = (string) data["column"];
+                string value = HttpUtility.UrlDecode((string) data["value"]);
+                string tagact = string.Empty;
+                long tagid = 0L;
+                if (data["tagact"] != null)
+                {
+                    tagact = (string) data["tagact"];
+                    tagid = Convert.ToInt64(data["tagid"]);
+                }
+                new Action(() => this.RequestCustomerData(wx, column, value, (int) tagid, tagact)).BeginInvoke(null, null);
+            }
+            catch (Exception exception)
+            {
+                LogHelper.WriteLog("保存微信客户信息时发生异常:" + exception.ToString());
             }
         }
 

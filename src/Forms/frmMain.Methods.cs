@@ -323,42 +323,6 @@ namespace WCClient.Forms
             }
         }
         /// <summary>
-        /// 用来重新加载轨迹
-        /// </summary>
-        private void LoadAllTacksAgain()
-        {
-            if (this != null && !this.IsDisposed)
-            {
-                this.BeginInvoke(new Action(() =>
-                {
-                    try
-                    {
-                        dynamic data;
-                        if (currentsession != null)
-                        {
-                            data = new JObject();
-                            data.sessionid = currentsession.sessionid;
-                            data.visitor = currentsession;
-
-                            data.track = JToken.FromObject(TrackCacheManager.GetDisplayTracks(currentsession.visitorid + "$" + AppGlobal.CurrentSelectedTrackTicks, ref AppGlobal.CurrentSelectedTrackTicks));
-                        }
-                        else
-                        {
-                            data = null;
-                        }
-
-                        // With no session, the page receives OnLoad(null).
-                        cDoc.GetFrame("frmTracks").ExecuteJavaScript("frmTracks.OnLoad(" + JsonConvert.SerializeObject(data) + ");");
-                    }
-                    catch (Exception ex)
-                    {
-                        LogHelper.Log("LoadAllTacksAgain Error:" + ex.ToString());
-                    }
-                }));
-            }
-        }
-
-        /// <summary>
         /// 用来加载重新加载消息信息
         /// </summary>
         private void LoadAllMessagesAgain()

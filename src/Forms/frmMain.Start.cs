@@ -422,10 +422,16 @@ namespace WCClient.Forms
         #endregion
 
         /// <summary>
-        /// 截屏热键：截屏由外部截图工具完成，本窗体不处理热键消息，不注册(设置 ScreenShortCut 修改后也调用此处)
+        /// 截屏热键：注销原来的，unregister 为 false 时按设置 ScreenShortCut("修饰键|键")重新注册(设置修改后也调用此处)。
+        /// 热键消息由 WndProc 打开截图窗体(frmMain.ScreenShot.cs)
         /// </summary>
         public void HotKeyScreenShot_Reg(bool unregister)
         {
+            WinAPI.UnregisterHotKey(this, ScreenShotHotKeyId);
+            if (!unregister)
+            {
+                RegisterScreenShotHotKey(Config.UserSetting.ScreenShortCut);
+            }
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace WCClient.Forms
                             if (!string.IsNullOrEmpty(value) && string.Compare(column, "visitor") == 0
                                 && string.Compare(wx.RemarkName, value) != 0)
                             {
-                                ChatService chatService = GlobalService.GetService(wx.Owner);
+                                ChatService chatService = (ChatService)GlobalService.GetService(wx.Owner);
                                 if (chatService != null && chatService.WxEditRemark(wx.UserName, value))
                                 {
                                     wx.RemarkName = value;

@@ -64,7 +64,7 @@ namespace ServerStandIn
             else if (body.Length > 0)
                 ParseUrlEncoded(Encoding.UTF8.GetString(body), (k, v) => call.Form[k] = v);
 
-            call.Act = call.Get("_act") ?? call.Get("action", "act", "op", "method", "dowhat") ?? "";
+            call.Act = call.Get("_act") ?? call.Get("action", "act", "op", "opt", "method", "dowhat") ?? "";
             return call;
         }
 

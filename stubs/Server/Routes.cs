@@ -160,6 +160,7 @@ namespace ServerStandIn
             { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.21.3.cs:108
             { "/mobile/evaluate", A(Op.Add, "evaluate") },      // Forms/frmMain.Callback.cs:39
             { "/mobile/block", A(Op.Add, "block") },            // Forms/frmMain.Callback.cs:87
+            { "wxcmd", A(CustomerCard, "customercard") },       // Forms/frmMain_CustomerInfo.cs RequestCustomerData ("?opt=wxcmd", handler in CustomerCard.cs)
             { "/API/CRM/cancel.do", A(Op.Add, "custominfo") },  // Forms/frmMain.CustomInfo.cs SaveCustomInfoToServer (visitorid, column, value, act=update)
             { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.20.4.cs:80
             { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.20.4.cs:39

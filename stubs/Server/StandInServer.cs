@@ -79,6 +79,7 @@ namespace ServerStandIn
             AddChannelHandlers();
             AddCloudRecentHandlers();
             AddInteractiveHandlers();
+            AddCustomerCardHandlers();
         }
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (0 picks a free port) and returns the port.</summary>

@@ -11,6 +11,8 @@ using Xunit;
 
 namespace WCClient.Tests
 {
+    // Config.CacheDir is global: these run with the window tests, not beside them
+    [Collection("UI")]
     public class CoreTests
     {
         private static string NewTempDir()

@@ -37,6 +37,20 @@ namespace WCClient.Tests
         }
 
         /// <summary>
+        /// Lines of today's program log that contain the text. The log is read sharing it for writing, so the program's
+        /// own log writes (which give up on a sharing violation) aren't lost while a test waits on it.
+        /// </summary>
+        internal static int LoggedLines(string text)
+        {
+            string file = Path.Combine(WCClient.Code.Common.LogHelper.LogDir, DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            if (!File.Exists(file)) return 0;
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd().Split('\n').Count(l => l.Contains(text));
+            }
+        }
+
+        /// <summary>
         /// Answers the next save-file dialog (Mono's managed dialog) with the given path, as a user
         /// typing a file name and pressing Save.
         /// </summary>

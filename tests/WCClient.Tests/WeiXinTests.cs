@@ -117,12 +117,6 @@ namespace WCClient.Tests
             Assert.Empty(server.Sent);
         }
 
-        private static int LoggedLinkFailures()
-        {
-            string file = Path.Combine(LogHelper.LogDir, DateTime.Now.ToString("yyyy-MM-dd") + ".log");
-            return File.Exists(file) ? File.ReadAllLines(file).Count(l => l.Contains("TelsaRen 登录失败")) : 0;
-        }
-
         /// <summary>
         /// For an account bound to personal WeChat the main window's start subscribes to the link's events and
         /// starts it; the link asks the server for its settings and its answer reaches the main window's handler
@@ -148,9 +142,9 @@ namespace WCClient.Tests
                 Assert.False(frm.SysShutDown);
                 // the stand-in signs accounts in unbound (miyunbind 0): bound here as that login answer would set it
                 Config.TelsaRenBind = true;
-                int before = LoggedLinkFailures();
+                int before = StartTests.LoggedLines("TelsaRen 登录失败");
                 frm.Show();
-                Assert.True(StartTests.Pump(() => LoggedLinkFailures() > before));
+                Assert.True(StartTests.Pump(() => StartTests.LoggedLines("TelsaRen 登录失败") > before));
             }
             finally
             {

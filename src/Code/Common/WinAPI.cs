@@ -27,6 +27,8 @@ namespace WCClient.Code.Common
         private static extern bool NativeSetForegroundWindow(IntPtr hWnd);
         [DllImport("user32.dll", EntryPoint = "RegisterHotKey")]
         private static extern bool NativeRegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
+        [DllImport("user32.dll", EntryPoint = "UnregisterHotKey")]
+        private static extern bool NativeUnregisterHotKey(IntPtr hWnd, int id);
 
         /// <summary>
         /// 按窗口标题查找窗口，返回窗口句柄，找不到返回0
@@ -87,6 +89,25 @@ namespace WCClient.Code.Common
         public static bool IntPtrEqualInt(IntPtr a, IntPtr b)
         {
             return a.ToInt64() == b.ToInt64();
+        }
+
+        /// <summary>
+        /// 注册热键，按下时窗体收到 DevToolsMessage(WM_HOTKEY) 消息，WParam 为 id
+        /// </summary>
+        public static void RegisterHotKey(Form form, int id, uint modifiers, uint key)
+        {
+            if (native)
+            {
+                NativeRegisterHotKey(form.Handle, id, modifiers, key);
+            }
+        }
+
+        public static void UnregisterHotKey(Form form, int id)
+        {
+            if (native)
+            {
+                NativeUnregisterHotKey(form.Handle, id);
+            }
         }
 
         /// <summary>

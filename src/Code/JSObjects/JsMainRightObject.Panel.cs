@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace WCClient.Code.JSObjects
 {
     // 右侧面板(访客面板)里调用 frmMain 的处理方法：会话评价(原在 JsMainRightObject.cs，后移到 Unbound.cs)、
-    // 保存客户信息(SaveCustomInfo，页面函数按方法名命名)
+    // 保存客户信息(SaveCustomInfo、SaveWeChatCustomInfo，页面函数按方法名命名)
     public partial class JsMainRightObject
     {
         private void OnEvaluateSessionInit(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -60,6 +60,25 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 Console.WriteLine("SaveCustomInfo error: " + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 保存微信联系人的客户信息：参数0 为 {"visitorid":"账号|联系人","column","value"(URL 编码),"tagact","tagid"}
+        /// </summary>
+        private void OnSaveWeChatCustomInfo(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                var eArgs = e.Arguments;
+                if (eArgs != null && eArgs.Length > 0)
+                {
+                    N16mwhpjC1f.SaveWeChatCustomInfo(JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString()));
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("SaveWeChatCustomInfo error: " + ex.ToString());
             }
         }
     }

@@ -45,6 +45,8 @@ namespace WCClient.Code.JSObjects
                 new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
             this.AddFunction("SaveCustomInfo").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.OnSaveCustomInfo);
+            this.AddFunction("SaveWeChatCustomInfo").Execute +=
+                new CfrV8HandlerExecuteEventHandler(this.OnSaveWeChatCustomInfo);
             // this.AddFunction("SendMassMessage").Execute +=
             //     new CfrV8HandlerExecuteEventHandler(this.OnSendMassMessage);
             // this.AddFunction("GetIMAvatarServerModeFromLocal").Execute +=

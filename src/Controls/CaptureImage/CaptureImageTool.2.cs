@@ -200,7 +200,7 @@ namespace WCClient.Controls.CaptureImage
             // The text box is hidden only when it is visible.
             if (txtXY.Visible)
             {
-                HideTextBox();
+                HideInput();
             }
             ShapeList.Clear();
             this.Invalidate();
@@ -244,7 +244,7 @@ namespace WCClient.Controls.CaptureImage
         {
             _drawingZone.Visible = false;
             _drawingZone.Reset();
-            ResetDrawSettings();
+            HideColorSelector();
         }
 
         /// <summary>

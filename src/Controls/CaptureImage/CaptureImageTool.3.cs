@@ -16,9 +16,9 @@ namespace WCClient.Controls.CaptureImage
         private void InputTextLocation()
         {
             int x = 0, y = 0;
-            Rectangle rc = this.A59VrvBfgf.Bounds;
+            Rectangle rc = this._drawingZone.Bounds;
 
-            DrawToolsDockStyle style = this.A59VrvBfgf.ToolsDockStyle;
+            DrawToolsDockStyle style = this._drawingZone.ToolsDockStyle;
             // Top and BottomUp both place the selector above the tool bar, with a 2-pixel gap.
             if (style == DrawToolsDockStyle.Top || style == DrawToolsDockStyle.BottomUp)
             {
@@ -48,27 +48,27 @@ namespace WCClient.Controls.CaptureImage
 
         private void SetInputPos()
         {
-            Rectangle rect = uZuVjGGCDU();
-            if (!rect.Contains(yF4V4aSeZp))
+            Rectangle rect = SelectImageRect;
+            if (!rect.Contains(mouseDownPos))
             {
                 return;
             }
-            Rectangle bounds = E53V9uPaqQ(Tool.GetRectangle(yF4V4aSeZp.X, yF4V4aSeZp.Y, kZTVF9EvUW.X, kZTVF9EvUW.Y));
+            Rectangle bounds = CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, kZTVF9EvUW.X, kZTVF9EvUW.Y));
             // Shrinks the box by one pixel on each side, so a 100×40 area at (10,10) becomes 98×38
             // at (11,11).
             bounds.Inflate(-1, -1);
-            this.Oh9Vg8T6gm.Bounds = bounds;
-            this.Oh9Vg8T6gm.Text = "";
-            this.Oh9Vg8T6gm.ForeColor = qvCVDa6bey();
-            this.Oh9Vg8T6gm.Font = new Font(this.Oh9Vg8T6gm.Font.FontFamily, (float)dExV56Rh8T());
-            this.Oh9Vg8T6gm.Visible = true;
-            this.Oh9Vg8T6gm.Focus();
+            this.txtXY.Bounds = bounds;
+            this.txtXY.Text = "";
+            this.txtXY.ForeColor = qvCVDa6bey();
+            this.txtXY.Font = new Font(this.txtXY.Font.FontFamily, (float)dExV56Rh8T());
+            this.txtXY.Visible = true;
+            this.txtXY.Focus();
         }
 
         private void HideInput()
         {
-            this.Oh9Vg8T6gm.Visible = false;
-            this.Oh9Vg8T6gm.Text = string.Empty;
+            this.txtXY.Visible = false;
+            this.txtXY.Text = string.Empty;
         }
 
         private void OnMouseUp(Point end)
@@ -76,12 +76,12 @@ namespace WCClient.Controls.CaptureImage
             Color color;
             Rectangle rect;
             Point[] pointArray;
-            fCgWArShd2Q99CnyR2.oIl6Dp6Z4pU1AvriUH item;
+            TextShape item;
             DrawStyle style;
 
-            rect = uZuVjGGCDU();
-            // Releases are ignored when the press point lies outside the area from uZuVjGGCDU.
-            if (!rect.Contains(yF4V4aSeZp))
+            rect = SelectImageRect;
+            // Releases are ignored when the press point lies outside the area from SelectImageRect.
+            if (!rect.Contains(mouseDownPos))
             {
                 return;
             }
@@ -93,9 +93,9 @@ namespace WCClient.Controls.CaptureImage
                     // Shows the text box before the shape is added. The shape starts with empty
                     // text and the form's own Font.
                     this.SetInputPos();
-                    rect = E53V9uPaqQ(Tool.GetRectangle(yF4V4aSeZp.X, yF4V4aSeZp.Y, end.X, end.Y));
-                    item = new fCgWArShd2Q99CnyR2.oIl6Dp6Z4pU1AvriUH(string.Empty, this.Font, rect);
-                    KoQVBVnVSa().AddShape(Ht1R2fElX2oBhTA6cF.koPLIhVO2w0DTqTto0.Text, color, item);
+                    rect = CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y));
+                    item = new TextShape(string.Empty, this.Font, rect);
+                    ShapeList.AddShape(DrawStyle.Text, color, item);
                     return;
 
                 case DrawStyle.Line:
@@ -105,23 +105,23 @@ namespace WCClient.Controls.CaptureImage
                     {
                         return;
                     }
-                    KoQVBVnVSa().AddShape(Ht1R2fElX2oBhTA6cF.koPLIhVO2w0DTqTto0.Line, color, ouCVKoe2y0().ToArray());
+                    ShapeList.AddShape(DrawStyle.Line, color, ouCVKoe2y0().ToArray());
                     // Clearing after adding makes the next line start from an empty point list.
                     ouCVKoe2y0().Clear();
                     return;
 
                 case DrawStyle.Ellipse:
-                    KoQVBVnVSa().AddShape(Ht1R2fElX2oBhTA6cF.koPLIhVO2w0DTqTto0.Ellipse, color, (object)E53V9uPaqQ(Tool.GetRectangle(yF4V4aSeZp.X, yF4V4aSeZp.Y, end.X, end.Y)));
+                    ShapeList.AddShape(DrawStyle.Ellipse, color, (object)CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
                     return;
 
                 case DrawStyle.Rectangle:
-                    KoQVBVnVSa().AddShape(Ht1R2fElX2oBhTA6cF.koPLIhVO2w0DTqTto0.Rectangle, color, (object)E53V9uPaqQ(Tool.GetRectangle(yF4V4aSeZp.X, yF4V4aSeZp.Y, end.X, end.Y)));
+                    ShapeList.AddShape(DrawStyle.Rectangle, color, (object)CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
                     return;
 
                 case DrawStyle.Arrow:
                     // The arrow runs from the press point to the release point.
-                    pointArray = new Point[] { yF4V4aSeZp, end };
-                    KoQVBVnVSa().AddShape(Ht1R2fElX2oBhTA6cF.koPLIhVO2w0DTqTto0.Arrow, color, pointArray);
+                    pointArray = new Point[] { mouseDownPos, end };
+                    ShapeList.AddShape(DrawStyle.Arrow, color, pointArray);
                     return;
 
                 default:
@@ -133,17 +133,17 @@ namespace WCClient.Controls.CaptureImage
         {
             Rectangle rect;
             // True confines the cursor to the whole client area. False confines it to the area
-            // from uZuVjGGCDU.
+            // from SelectImageRect.
             if (fullScreen)
             {
                 rect = base.ClientRectangle;
             }
             else
             {
-                rect = uZuVjGGCDU();
+                rect = SelectImageRect;
             }
-            EBAn3AOLNdUHfvH9pv.SBHphOoekjqXynx8bE.kLhWbGxF9cdkIhotHR1 clip = new EBAn3AOLNdUHfvH9pv.SBHphOoekjqXynx8bE.kLhWbGxF9cdkIhotHR1(rect);
-            EBAn3AOLNdUHfvH9pv.SBHphOoekjqXynx8bE.Yxkb2JGNuF(ref clip);
+            CursorHelper.RECT clip = new CursorHelper.RECT(rect);
+            CursorHelper.ClipCursor(ref clip);
         }
 
         private void CaptureImageTool_Load(object sender, EventArgs e)
@@ -155,7 +155,7 @@ namespace WCClient.Controls.CaptureImage
             this.a4lVpwcgrp = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CaptureImageTool));
             this.dNRV7xKbL5 = new ToolTip(this.a4lVpwcgrp);
-            this.Oh9Vg8T6gm = new TextBox();
+            this.txtXY = new TextBox();
             this.ExMVskk7p9 = new ContextMenuStrip(this.a4lVpwcgrp);
             this.INMVaxveWB = new ToolStripMenuItem();
             this.vamVcSUqp7 = new ToolStripMenuItem();
@@ -166,12 +166,12 @@ namespace WCClient.Controls.CaptureImage
             this.UyrD9rS5BP = new ToolStripMenuItem();
             this.HPQVufyNTA = new SaveFileDialog();
             this.KAVVPq3XVk = new ColorSelector();
-            this.A59VrvBfgf = new DrawToolsControl();
+            this._drawingZone = new DrawToolsControl();
             this.ExMVskk7p9.SuspendLayout();
             base.SuspendLayout();
-            this.Oh9Vg8T6gm.BorderStyle = BorderStyle.None;
-            resources.ApplyResources(this.Oh9Vg8T6gm, "txtInput");
-            this.Oh9Vg8T6gm.Name = "txtInput";
+            this.txtXY.BorderStyle = BorderStyle.None;
+            resources.ApplyResources(this.txtXY, "txtInput");
+            this.txtXY.Name = "txtInput";
             this.ExMVskk7p9.ImageScalingSize = new Size(20, 20);
             this.ExMVskk7p9.Items.AddRange(new ToolStripItem[] { this.INMVaxveWB, this.vamVcSUqp7, this.YotVIngX7X, this.h4bVzO2Brt, this.RNaDossGJr, this.luvDmenZK5, this.UyrD9rS5BP });
             this.ExMVskk7p9.Name = "contextMenuStrip1";
@@ -195,15 +195,15 @@ namespace WCClient.Controls.CaptureImage
             this.KAVVPq3XVk.BorderStyle = BorderStyle.FixedSingle;
             resources.ApplyResources(this.KAVVPq3XVk, "csColorSelector");
             this.KAVVPq3XVk.Name = "csColorSelector";
-            this.A59VrvBfgf.BorderStyle = BorderStyle.FixedSingle;
-            resources.ApplyResources(this.A59VrvBfgf, "dtcTools");
-            this.A59VrvBfgf.TabStop = false;
-            this.A59VrvBfgf.Name = "dtcTools";
+            this._drawingZone.BorderStyle = BorderStyle.FixedSingle;
+            resources.ApplyResources(this._drawingZone, "dtcTools");
+            this._drawingZone.TabStop = false;
+            this._drawingZone.Name = "dtcTools";
             base.AutoScaleMode = AutoScaleMode.None;
             resources.ApplyResources(this, "$this");
-            base.Controls.Add(this.Oh9Vg8T6gm);
+            base.Controls.Add(this.txtXY);
             base.Controls.Add(this.KAVVPq3XVk);
-            base.Controls.Add(this.A59VrvBfgf);
+            base.Controls.Add(this._drawingZone);
             base.Name = "CaptureImageTool";
             base.Load += new EventHandler(this.CaptureImageTool_Load);
             this.ExMVskk7p9.ResumeLayout(false);

@@ -20,20 +20,20 @@ namespace WCClient.Controls.CaptureImage
                     this.Invalidate();
                     if (this.QuyVG5Vf5A() != DrawStyle.None)
                     {
-                        this.mHbVJ6Cjfh(true);
-                        this.NUeVUAA93A(e.Location);
+                        this.ClipCursor(true);
+                        this.OnMouseUp(e.Location);
                     }
-                    else if (this.WmCVla4YqN() != 0)
+                    else if (this.CursorArcDirection != 0)
                     {
-                        this.ktVV8wwgJh = this.uZuVjGGCDU();
+                        this.selectRectangle = this.SelectImageRect;
                         this.dpMVkNQihw();
-                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                        this.CursorArcDirection = AnchorPointType.None;
                     }
                 }
                 else
                 {
-                    this.CHcVvWacmR(this.c3PGIfs0M4(e.Location));
-                    Rectangle selection = this.uZuVjGGCDU();
+                    this.SelectImageRect = this.getSelectedRectangle(e.Location);
+                    Rectangle selection = this.SelectImageRect;
                     // Only a non-empty rectangle goes on to the following calls.
                     if (!selection.IsEmpty)
                     {
@@ -43,20 +43,20 @@ namespace WCClient.Controls.CaptureImage
                 }
                 // Reset after either left-button path.
                 this.VECVixcWlQ = false;
-                this.yF4V4aSeZp = Point.Empty;
+                this.mouseDownPos = Point.Empty;
             }
             else if (e.Button == MouseButtons.Right)
             {
                 if (this.sYaVSLC7xQ())
                 {
-                    this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
-                    this.nVFV0NTUd0();
-                    if (this.Oh9Vg8T6gm.Visible)
+                    this.CursorArcDirection = AnchorPointType.None;
+                    this.HideDrawingZone();
+                    if (this.txtXY.Visible)
                     {
-                        this.US6VhjKuHZ();
+                        this.HideInput();
                     }
-                    this.KoQVBVnVSa().Clear();
-                    this.CHcVvWacmR(Rectangle.Empty);
+                    this.ShapeList.Clear();
+                    this.SelectImageRect = Rectangle.Empty;
                     this.Invalidate();
                     this.Cursor = this.SelectCursor;
                 }
@@ -82,7 +82,7 @@ namespace WCClient.Controls.CaptureImage
                 }
                 else
                 {
-                    this.BDaVEO9yb4();
+                    this.InitCaptureImageTool();
                 }
             }
             else if (e.Button == MouseButtons.Right)
@@ -94,13 +94,13 @@ namespace WCClient.Controls.CaptureImage
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            if (this.uZuVjGGCDU() == Rectangle.Empty)
+            if (this.SelectImageRect == Rectangle.Empty)
             {
                 this.QgcVMdEFOU(false);
             }
             Graphics graphics = e.Graphics;
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
-            Rectangle canvs = this.uZuVjGGCDU();
+            Rectangle canvs = this.SelectImageRect;
             // Nothing more is painted for a zero-sized rectangle, not even the border, grips or
             // what dQtGRvED1t draws.
             if (canvs.Width == 0 || canvs.Height == 0)
@@ -108,7 +108,7 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
             CaptureImageToolColorTable colorTable = this.ColorTable;
-            if (this.VECVixcWlQ && (!this.sYaVSLC7xQ() || this.WmCVla4YqN() != 0))
+            if (this.VECVixcWlQ && (!this.sYaVSLC7xQ() || this.CursorArcDirection != 0))
             {
                 // Alpha 90 keeps the snapshot visible under the fill color.
                 using (SolidBrush solidBrush = new SolidBrush(Color.FromArgb(90, colorTable.FillColor)))
@@ -122,7 +122,7 @@ namespace WCClient.Controls.CaptureImage
                 graphics.DrawRectangle(pen, canvs);
                 using (SolidBrush solidBrush2 = new SolidBrush(colorTable.GripColor))
                 {
-                    foreach (Rectangle current in this.hUNVH9p8qx().Values)
+                    foreach (Rectangle current in this.SelectHelpRectList.Values)
                     {
                         graphics.FillRectangle(solidBrush2, current);
                     }
@@ -209,14 +209,14 @@ namespace WCClient.Controls.CaptureImage
                     graphics.DrawImageUnscaled(this.BackgroundImage, Point.Empty);
                     this.dQtGRvED1t(graphics);
                     graphics.Flush();
-                    Rectangle selection = this.uZuVjGGCDU();
+                    Rectangle selection = this.SelectImageRect;
                     // Bitmap rejects a zero width or height, so this relies on a non-empty
                     // rectangle.
                     Bitmap captured = new Bitmap(selection.Width, selection.Height, PixelFormat.Format32bppArgb);
                     Graphics graphics2 = Graphics.FromImage(captured);
                     // Copies the source rectangle 1:1 to the origin: a selection of (100, 50, 200,
                     // 80) yields a 200x80 image of exactly those pixels.
-                    graphics2.DrawImage(bitmap, 0, 0, this.uZuVjGGCDU(), GraphicsUnit.Pixel);
+                    graphics2.DrawImage(bitmap, 0, 0, this.SelectImageRect, GraphicsUnit.Pixel);
                     graphics2.Flush();
                     graphics2.Dispose();
                     this.r8YVN2GQy8 = captured;
@@ -227,9 +227,9 @@ namespace WCClient.Controls.CaptureImage
         private void OnTextSettingChanged(object _, EventArgs __)
         {
             // The font is applied only while text drawing is active and the text box is showing.
-            if (this.QuyVG5Vf5A() == DrawStyle.Text && this.Oh9Vg8T6gm.Visible)
+            if (this.QuyVG5Vf5A() == DrawStyle.Text && this.txtXY.Visible)
             {
-                this.Oh9Vg8T6gm.Font = this.qvCVDa6bey();
+                this.txtXY.Font = new Font(this.txtXY.Font.FontFamily, (float)this.dExV56Rh8T());
             }
         }
 
@@ -239,7 +239,7 @@ namespace WCClient.Controls.CaptureImage
             switch (selectStyle)
             {
                 case DrawStyle.None:
-                    this.ufDVqN6J3Q();
+                    this.HideColorSelector();
                     break;
                 // Shape styles show line widths and text shows font sizes.
                 case DrawStyle.Rectangle:
@@ -247,38 +247,38 @@ namespace WCClient.Controls.CaptureImage
                 case DrawStyle.Arrow:
                 case DrawStyle.Line:
                     this.KAVVPq3XVk.ShowLineWidths();
-                    this.TIfVQB0IwJ();
-                    if (this.WmCVla4YqN() != 0)
+                    this.InputTextLocation();
+                    if (this.CursorArcDirection != 0)
                     {
-                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                        this.CursorArcDirection = AnchorPointType.None;
                     }
                     break;
                 case DrawStyle.Text:
                     this.KAVVPq3XVk.ShowFontSizes();
-                    this.TIfVQB0IwJ();
-                    if (this.WmCVla4YqN() != 0)
+                    this.InputTextLocation();
+                    if (this.CursorArcDirection != 0)
                     {
-                        this.B6IVxft0Eg(MrTq1B9XanrJUAJ7Ck.i2HWbnmNB5ItpqUEq6.None);
+                        this.CursorArcDirection = AnchorPointType.None;
                     }
                     break;
             }
         }
 
         /// <summary>
-        /// Undo removes the most recent item first and falls back to BDaVEO9yb4 only once no items
+        /// Undo removes the most recent item first and falls back to InitCaptureImageTool only once no items
         /// are left.
         /// </summary>
         private void OnUndo(object _, EventArgs __)
         {
             // Checked first so Pop is never called on an empty collection.
-            if (this.KoQVBVnVSa().Count > 0)
+            if (this.ShapeList.Count > 0)
             {
-                this.KoQVBVnVSa().Pop();
+                this.ShapeList.Pop();
                 this.Invalidate();
             }
             else if (this.sYaVSLC7xQ())
             {
-                this.BDaVEO9yb4();
+                this.InitCaptureImageTool();
                 this.Invalidate();
             }
         }
