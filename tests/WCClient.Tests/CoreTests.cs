@@ -11,8 +11,6 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Config.CacheDir is global: these run with the window tests, not beside them
-    [Collection("UI")]
     public class CoreTests
     {
         private static string NewTempDir()
@@ -79,8 +77,11 @@ namespace WCClient.Tests
         public void CachedAccountsAndOperatorsAreTheNumberedFoldersNewestFirst()
         {
             string oldFolder = Settings.Default.CacheFolder;
+            long oldAccount = Config.AccountID;
             try
             {
+                // no account signed in: work a closed window left running makes no account folder here
+                Config.AccountID = 0;
                 string root = NewTempDir();
                 Config.CacheDir = root;
                 string cache = Config.CacheDir;
@@ -103,6 +104,7 @@ namespace WCClient.Tests
             finally
             {
                 Config.CacheDir = oldFolder;
+                Config.AccountID = oldAccount;
             }
         }
 
