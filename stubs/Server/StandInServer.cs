@@ -200,8 +200,6 @@ namespace ServerStandIn
                 }
                 Log?.WriteLine(call.Method + " " + call.Path + (call.Act != "" ? " _act=" + call.Act : "") + " -> " + op + " " + family
                     + (reply.Fail ? " refused: " + reply.Code : ""));
-                // one answer a connection: no client keeps a socket to reuse (a stopped stand-in's port may come back)
-                context.Response.KeepAlive = false;
                 context.Response.StatusCode = reply.HttpStatus;
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);

@@ -129,8 +129,6 @@ namespace WeiXinStandIn
                 }
                 try
                 {
-                    // one answer a connection: no client keeps a socket to reuse (a stopped stand-in's port may come back)
-                    ctx.Response.KeepAlive = false;
                     Answer(ctx);
                 }
                 catch (Exception ex)
