@@ -26,8 +26,9 @@ namespace WCClient.Tests
 
         public WeiXinTests()
         {
-            // The window tests before these leave workers blocked on Invoke to windows whose thread no longer pumps;
-            // the platform calls below need pool threads at once, not after Mono's pool has slowly grown.
+            // Workers the window tests leave behind can hold the pool's threads (likely blocked on Invoke to windows
+            // whose thread no longer pumps); the platform calls below need pool threads at once, not after Mono's
+            // pool has slowly grown (they hung for 100 s in fresh CI runs without this).
             System.Threading.ThreadPool.SetMinThreads(64, 64);
             server.Start();
             HttpService.sync_host = server.BaseUrl;
