@@ -27,9 +27,7 @@ namespace WCClient.Tests
         public DeskSendTests()
         {
             int port = server.Start(0);
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
-            Properties.Settings.Default.CacheFolder = cacheDir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            StartTests.UseStandIn(port, cacheDir);
         }
 
         public void Dispose()

@@ -28,10 +28,9 @@ namespace WCClient.Tests
 
         public InteractiveTests()
         {
-            host = "127.0.0.1:" + server.Start(0);
-            Properties.Settings.Default.PrivateHost = host;
-            Properties.Settings.Default.CacheFolder = cacheDir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            int port = server.Start(0);
+            host = "127.0.0.1:" + port;
+            StartTests.UseStandIn(port, cacheDir);
         }
 
         public void Dispose()

@@ -24,16 +24,24 @@ namespace WCClient.Tests
         public StartTests()
         {
             int port = server.Start(0);
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
-            Properties.Settings.Default.CacheFolder = cacheDir;
-            // the first-run guide is a modal window no page script closes
-            Properties.Settings.Default.ShowGuidePage = false;
+            UseStandIn(port, cacheDir);
         }
 
         public void Dispose()
         {
             CloseMains();
             server.Stop();
+        }
+
+        /// <summary>
+        /// Points the program at a stand-in server and a cache folder, as the settings file beside it would; the
+        /// first-run guide is a modal window no page script closes, so it is off.
+        /// </summary>
+        internal static void UseStandIn(int port, string cacheDir)
+        {
+            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
+            Properties.Settings.Default.CacheFolder = cacheDir;
+            Properties.Settings.Default.ShowGuidePage = false;
         }
 
         /// <summary>

@@ -28,9 +28,7 @@ namespace WCClient.Tests
         public VisitorPanelTests()
         {
             port = server.Start(0);
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + port;
-            Properties.Settings.Default.CacheFolder = cacheDir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            StartTests.UseStandIn(port, cacheDir);
             // sessions cached by earlier tests' windows carry the same stand-in session ids
             SessionCacheManager.Clear();
         }

@@ -131,9 +131,7 @@ namespace WCClient.Tests
         {
             StandInServer main = new StandInServer();
             string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-weixin-" + Guid.NewGuid().ToString("N"));
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + main.Start(0);
-            Properties.Settings.Default.CacheFolder = cacheDir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            StartTests.UseStandIn(main.Start(0), cacheDir);
             string script = Path.Combine(cacheDir, "pagescript.txt");
             Directory.CreateDirectory(cacheDir);
             File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");

@@ -13,9 +13,7 @@ namespace WCClient.Tests
         [Fact]
         public void WorkOrderCreatedFromTheChatDesk()
         {
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + server.Port;
-            Properties.Settings.Default.CacheFolder = dir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            StartTests.UseStandIn(server.Port, dir);
             frmMain main = StartTests.StartMain(dir);
             frmAddWorkOrder frm = AddWorkOrderWindow();
             try

@@ -103,9 +103,7 @@ namespace WCClient.Tests
         [InlineData("ShowCRM", typeof(frmSCRM))]
         public void WindowOpensFromTheMainMenu(string menu, Type window)
         {
-            Properties.Settings.Default.PrivateHost = "127.0.0.1:" + server.Port;
-            Properties.Settings.Default.CacheFolder = dir;
-            Properties.Settings.Default.ShowGuidePage = false;
+            StartTests.UseStandIn(server.Port, dir);
             string script = Path.Combine(dir, "pagescript.txt");
             File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
             Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
