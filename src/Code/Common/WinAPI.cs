@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace WCClient.Code.Common
 {
     /// <summary>
-    /// Windows API。非Windows系统(无user32)上改用本程序窗口实现：查找/激活本程序的窗体，闪烁与热键不做处理
+    /// Windows API。非Windows系统(无user32)上改用本程序窗口实现：查找/激活本程序的窗体，闪烁、热键与限制光标不做处理
     /// </summary>
     public static class WinAPI
     {
@@ -29,6 +29,36 @@ namespace WCClient.Code.Common
         private static extern bool NativeRegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
         [DllImport("user32.dll", EntryPoint = "UnregisterHotKey")]
         private static extern bool NativeUnregisterHotKey(IntPtr hWnd, int id);
+        [DllImport("user32.dll", EntryPoint = "ClipCursor")]
+        private static extern bool NativeClipCursor(ref RECT rect);
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RECT
+        {
+            public int Left;
+            public int Top;
+            public int Right;
+            public int Bottom;
+
+            public RECT(System.Drawing.Rectangle rect)
+            {
+                this.Left = rect.Left;
+                this.Top = rect.Top;
+                this.Right = rect.Right;
+                this.Bottom = rect.Bottom;
+            }
+        }
+
+        /// <summary>
+        /// 把光标限制在矩形内(截图时)
+        /// </summary>
+        public static void ClipCursor(ref RECT rect)
+        {
+            if (native)
+            {
+                NativeClipCursor(ref rect);
+            }
+        }
 
         /// <summary>
         /// 按窗口标题查找窗口，返回窗口句柄，找不到返回0

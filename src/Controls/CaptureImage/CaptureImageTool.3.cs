@@ -142,8 +142,8 @@ namespace WCClient.Controls.CaptureImage
             {
                 rect = SelectImageRect;
             }
-            CursorHelper.RECT clip = new CursorHelper.RECT(rect);
-            CursorHelper.ClipCursor(ref clip);
+            Code.Common.WinAPI.RECT clip = new Code.Common.WinAPI.RECT(rect);
+            Code.Common.WinAPI.ClipCursor(ref clip);
         }
 
         private void CaptureImageTool_Load(object sender, EventArgs e)
