@@ -105,7 +105,8 @@ namespace Chromium.WebBrowser
             if (!pageScriptDone)
             {
                 pageScriptDone = true;
-                Net.HtmlUI.JSRegistry.RunPageScript(this);
+                // a page calls in after its load, from the message loop: not inside the Show or Visible = true that loaded it
+                BeginInvoke(new Action(() => Net.HtmlUI.JSRegistry.RunPageScript(this)));
             }
         }
 

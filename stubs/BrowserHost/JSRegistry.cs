@@ -80,20 +80,39 @@ namespace Net.HtmlUI
         internal static void RunPageScript(BrowserCore browser)
         {
             string formName = NameOf(browser);
-            foreach (string[] line in ReadPageScript())
+            RunLines(browser, formName, ReadPageScript().FindAll(line => line[0] == formName), 0);
+        }
+
+        /// <summary>Calls the lines from the one at start on; a line "FormClassName wait N" lets N milliseconds pass
+        /// (the message loop running) before the lines after it.</summary>
+        private static void RunLines(BrowserCore browser, string formName, List<string[]> lines, int start)
+        {
+            for (int i = start; i < lines.Count; i++)
             {
-                if (line[0] != formName)
+                string[] line = lines[i];
+                if (line[1] == "wait")
                 {
-                    continue;
+                    int next = i + 1;
+                    Timer timer = new Timer { Interval = Math.Max(1, int.Parse(line[2])) };
+                    timer.Tick += (sender, e) =>
+                    {
+                        timer.Dispose();
+                        if (!browser.IsDisposed)
+                        {
+                            RunLines(browser, formName, lines, next);
+                        }
+                    };
+                    timer.Start();
+                    return;
                 }
                 string result;
                 try
                 {
                     JArray json = string.IsNullOrWhiteSpace(line[2]) ? new JArray() : JArray.Parse(line[2]);
                     CfrV8Value[] arguments = new CfrV8Value[json.Count];
-                    for (int i = 0; i < arguments.Length; i++)
+                    for (int j = 0; j < arguments.Length; j++)
                     {
-                        arguments[i] = CfrV8Value.From(json[i]);
+                        arguments[j] = CfrV8Value.From(json[j]);
                     }
                     CfrV8Value value = CallMember(Resolve(browser, line[1]), line[1], arguments);
                     result = value == null ? "undefined" : value.ToString();
