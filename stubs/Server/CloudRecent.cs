@@ -1,6 +1,7 @@
 // Stand-in for the web server WCClient talks to: the recent-chat list (frmRecentChat.RecentChatHttpRequest,
 // Config.ServerURL + "app/recentChat.do", asked by JsRecentChatOperationObject.4.cs RecentChatListState), the
-// official-account token (SettingCacheManager.GetMPAccessToken, Config.ServerURL + "Tools/R.aspx") and the cloud tasks
+// platforms' access tokens (SettingCacheManager.GetMPAccessToken and the nine getters beside it, Config.ServerURL +
+// "Tools/R.aspx?k=<account>", the act naming the kind) and the cloud tasks
 // the cloud-task window adds and deletes (JsMPCloudTaskObject.Tasks.cs, through frmCloudTask.WeChat_Token_HttpRequest)
 // and lists (SynchCommonData.GetCloudTask: the "task" rows of /clent_sync/getcloudtask.ashx). The paths and acts that
 // lead here are in Routes.cs.
@@ -14,19 +15,26 @@ namespace ServerStandIn
     public partial class StandInServer
     {
         /// <summary>What the handlers of this file do (numbers past the Op names of Routes.cs).</summary>
-        public const Op RecentChatList = (Op)120, MpToken = (Op)121, CloudTaskAdd = (Op)122, CloudTaskRemove = (Op)123;
+        public const Op RecentChatList = (Op)120, PlatformToken = (Op)121, CloudTaskAdd = (Op)122, CloudTaskRemove = (Op)123;
 
         /// <summary>Registers this file's handlers (by the indexer, so a second call is harmless).</summary>
         private void AddCloudRecentHandlers()
         {
             handlers[RecentChatList] = RecentChatListReply;
-            handlers[MpToken] = (c, f) => new Reply
-            {
-                Style = ServerStandIn.Style.Raw,
-                Data = new JObject { ["errcode"] = 0, ["items"] = new JObject { ["token"] = "token-" + c.Act, ["expires_in"] = 7200000 } }
-            };
+            handlers[PlatformToken] = PlatformTokenReply;
             handlers[CloudTaskAdd] = CloudTaskAddReply;
             handlers[CloudTaskRemove] = CloudTaskRemoveReply;
+        }
+
+        /// <summary>The token of the kind the act names for the account k, as every getter reads it: {errcode: 0, items:
+        /// {token, expires_in (milliseconds)}}; an account this server doesn't know gets {errcode, errmsg} and no token.</summary>
+        private Reply PlatformTokenReply(Call c, string family)
+        {
+            long account = c.Long("k");
+            var data = Accounts.HasAccount(account)
+                ? new JObject { ["errcode"] = 0, ["items"] = new JObject { ["token"] = "token-" + c.Act + "-" + account, ["expires_in"] = 7200000 } }
+                : new JObject { ["errcode"] = 40001, ["errmsg"] = "account-not-exist" };
+            return new Reply { Style = ServerStandIn.Style.Raw, Data = data };
         }
 
         /// <summary>The client's hidden-string token for a text id, as it goes out (the key names of the list are hidden).</summary>

@@ -118,8 +118,14 @@ namespace ServerStandIn
             new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.7.cs:52
             new Route("/crmservice.svc/crmsynch", "custom", CrmSync, Style.Svc),            // Code/SynchCommonData.cs:156
             new Route("/operator/getclueandcustomerlist", "root", ClueList, Style.Raw),     // Code/JSObjects/JsSCrmObject.6.cs:121 (the clues the SCRM page saved)
+            // settings: companies (one store for both services; the act says what to do) and operator roles (handler in StandInServer.cs)
+            new Route("/webservice/soapservice.asmx/jsonservice", "company", null),          // Code/JSObjects/JsCompanyObject.cs (insert, delete, save, set)
+            new Route("/webservice/soapservice.asmx/companyservice", "company", null),       // Code/JSObjects/JsCompanyObject.cs (list, update)
+            new Route("/app/wx/szzx/json_selectroles.do", "role", RoleAction),              // Code/JSObjects/JsOperatorRoleObject.cs
             // WeChat customer-service rules (Config.WXKFHost; handler in Channels.cs)
             new Route("/wxkf", "wxkfrule", WxkfRule),                                      // Forms/frmSetting.WXKF.cs:20
+            // WeChat data source of the data-analysis page (Config.WeChatHost; handler in Channels.cs)
+            new Route("/wechat/wedatasource", "wedatasource", WeDataSource),              // Code/JSObjects/JsWeChatDataAnalysisObject.cs (frmSetting.WeChatKfHttpRequest)
             // Douyin keyword replies (Config.DYHost; handler in Douyin.cs)
             new Route("/index.php", "dykeyword", DouyinKeyword),                           // Code/Common/HttpUtil.cs:33
             // the interactive platform (Config.IPlatformHost; handler in Interactive.cs): the api is the act
@@ -174,13 +180,24 @@ namespace ServerStandIn
             { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.2.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
             { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)
-            { "9MPAccessToken", A(MpToken, "token") },          // Code/SettingCacheManager.cs:477 (Tools/R.aspx): the official-account token (handlers in CloudRecent.cs)
+            // Code/SettingCacheManager.cs (Tools/R.aspx): the platforms' access tokens, one act a kind (handler in CloudRecent.cs)
+            { "9MPAccessToken", A(PlatformToken, "token") }, { "9WAccessToken", A(PlatformToken, "token") },
+            { "9WeiboAccessToken", A(PlatformToken, "token") }, { "9IPlatformAccessToken", A(PlatformToken, "token") },
+            { "9SMSAccessToken", A(PlatformToken, "token") }, { "9QYAccessToken", A(PlatformToken, "token") },
+            { "9DYAccessToken", A(PlatformToken, "token") }, { "9AppKFAccessToken", A(PlatformToken, "token") },
+            { "9BCPAccessToken", A(PlatformToken, "token") }, { "9WXKFAccessToken", A(PlatformToken, "token") },
             { "s420218", A(RecentChatList, "recentchat") },     // Code/JSObjects/JsRecentChatOperationObject.4.cs:113 (app/recentChat.do; a hidden-string token): the kept recent chats
             { "add_task", A(CloudTaskAdd, "task") },            // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat): kept where SynchCommonData.GetCloudTask lists "task"
             { "del_task", A(CloudTaskRemove, "task") },         // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat)
             { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
             { "editcustom", A(CrmCustom, "custom") },
             { "delcustom", A(CrmCustom, "custom") },
+            { "/JsonHandler.ashx?operate=getCompanys", A(Op.List, "company") },     // Code/JSObjects/JsCompanyObject.cs
+            { "/JsonHandler.ashx?operate=insertCompany", A(Op.Add, "company") },
+            { "/JsonHandler.ashx?operate=deleteCompany", A(Op.Remove, "company") },  // (_id)
+            { "/JsonHandler.ashx?operate=updateCompany", A(Op.Update, "company") },
+            { "/JsonHandler.ashx?operate=saveCompany", A(Op.Update, "company") },
+            { "/JsonHandler.ashx?operate=setCompany", A(Op.Update, "company") },
             { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.9.cs:42,92 the SCRM clue list/save (other "post" calls as before)
         };
 

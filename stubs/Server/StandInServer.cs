@@ -80,6 +80,7 @@ namespace ServerStandIn
             AddCloudRecentHandlers();
             AddInteractiveHandlers();
             AddCustomerCardHandlers();
+            handlers[RoleAction] = RoleReply;
         }
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (0 picks a free port) and returns the port.</summary>
@@ -313,7 +314,7 @@ namespace ServerStandIn
             return t;
         }
 
-        private static string IdKey(string family) => family == "session" ? "sessionid" : family == "message" ? "msgid" : "id";
+        private static string IdKey(string family) => family == "session" ? "sessionid" : family == "message" ? "msgid" : family == "role" ? "roleid" : "id";
 
         /// <summary>Keeps the fields as a new row of the family, with an id, the server's ticks and the poster.</summary>
         private JObject Add(string family, IEnumerable<KeyValuePair<string, JToken>> fields, long operatorId)
@@ -383,7 +384,7 @@ namespace ServerStandIn
         /// (some callers post the session id under VisitorID).</summary>
         private JObject Find(string family, Call c)
         {
-            var named = new[] { IdKey(family), "id", "sessionid", "tick", "SessionIDs", "visitorid" }
+            var named = new[] { IdKey(family), "id", "_id", "sessionid", "tick", "SessionIDs", "visitorid" }
                 .Select(k => c.Get(k)).Where(v => v != null && v != "0").ToList();
             return RowsOf(family).FirstOrDefault(r => new[] { IdKey(family), "id", "sessionid", "visitorid" }
                 .Any(k => named.Any(v => Same(r[k], v))));
@@ -448,7 +449,7 @@ namespace ServerStandIn
                 ticks = NextTicks();
             var operators = new JArray(Accounts.Operators(accountId).Select(o => new JObject
             {
-                ["id"] = o.OperatorId, ["operatorid"] = o.OperatorId, ["name"] = o.Name, ["nickname"] = o.Name,
+                ["id"] = o.OperatorId, ["operatorid"] = o.OperatorId, ["operatorname"] = o.Name,
                 ["avatar"] = "", ["groupid"] = 1, ["roleid"] = 1, ["accountid"] = accountId
             }));
             string host = c.Host;
@@ -545,16 +546,35 @@ namespace ServerStandIn
             }
         }
 
-        /// <summary>Quick replies of one channel (0 = shared, else the operator): the ReplyContent the client reads.</summary>
+        /// <summary>Quick replies of one channel (ownerid 0 = shared, else the operator): the ReplyContent the client
+        /// reads. ReplyData.SaveData replaces the channel's whole set where a flag is 1, so the lists are the whole set
+        /// and a flag is 1 when the kept rows changed since the client's: one newer than the ticks it sends, or, for
+        /// replies, another count than the one it sends (a reply deleted).</summary>
         private Reply ReplySync(Call c, string family)
         {
+            long channel = c.Long("channel"), ticks = c.Long("ticks");
+            var types = Rows("replytype").Where(r => Same(r["ownerid"] ?? 0, channel.ToString())).ToList();
+            var items = Rows("reply").Where(r => Same(r["ownerid"] ?? 0, channel.ToString())).ToList();
             return Reply.Ok(new JObject
             {
-                ["ReplyTypeList"] = new JArray(Select("replytype", c)),
-                ["ReplyItemList"] = new JArray(Select("reply", c)),
-                ["ReplyUpdate"] = 0,
-                ["ReplyTypeUpdate"] = 0
+                ["ReplyTypeList"] = new JArray(types),
+                ["ReplyItemList"] = new JArray(items),
+                ["ReplyUpdate"] = items.Count != c.Long("count") || items.Any(r => (long)r["ticks"] > ticks) ? 1 : 0,
+                ["ReplyTypeUpdate"] = types.Any(r => (long)r["ticks"] > ticks) ? 1 : 0
             });
+        }
+
+        /// <summary>The roles page posts every change to one address (JsOperatorRoleObject.cs): a list asks by GET; a
+        /// post without a roleid adds a role, one with only the roleid deletes it, one with more fields updates it.</summary>
+        public const Op RoleAction = (Op)150;
+
+        private Reply RoleReply(Call c, string family)
+        {
+            if (c.Method == "GET" || c.Act == "GET")
+                return handlers[Op.List](c, family);
+            if (c.Long("roleid") == 0)
+                return handlers[Op.Add](c, family);
+            return handlers[c.DataFields().Any(f => f.Key != "roleid") ? Op.Update : Op.Remove](c, family);
         }
 
         #endregion

@@ -1,4 +1,6 @@
+using System.Collections.Specialized;
 using System.Linq;
+using System.Net;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.JSObjects;
@@ -23,7 +25,27 @@ namespace WCClient.Tests
 
                 JSRegistry.Call(frm, "AppMemoryCleanFree.message.SendSmsData", new JObject { ["tel"] = "13800138000", ["content"] = "hello" }.ToString());
                 Script(frm, SmsTips.SendSuccessTip());
+                // with the token the stand-in handed out
                 Assert.Contains("/JSON/100001/", Served("/Sms/Send"));
+                Assert.Contains("/token/token-9SMSAccessToken-100001", Served("/Sms/Send"));
+            }
+            finally
+            {
+                frm.Close();
+            }
+        }
+
+        [Fact]
+        public void DataAnalysisSummaryShown()
+        {
+            // the platform gathers an account's figures itself
+            using (var web = new WebClient())
+                web.UploadValues(WCClient.Code.Config.ServerURL + "_test/add", new NameValueCollection { { "family", "accountsummary" }, { "WXID", "wx1" }, { "users", "12" } });
+            var frm = OpenChannels();
+            try
+            {
+                JSRegistry.Call(frm, "AppMemoryCleanFree.wechatDataAnalysis.GetAccountSummary", "{\"WXID\":\"wx1\"}");
+                Assert.Contains("\"users\": 12", Script(frm, "go.Allocation.GetAccountSummaryCallback("));
             }
             finally
             {

@@ -52,22 +52,27 @@ namespace WCClient.Tests
             }
         }
 
+        /// <summary>The corp token the plugin page hands over, as the web server gave it to the page.</summary>
+        private static string PluginToken(string token)
+        {
+            return new JObject
+            {
+                [WeChatResource.WebServerJsonParams_Result] = true,
+                [WeChatResource.ResetWeChatKFTokenCallbackParam_GetTokenInfo] = "OpenSource",
+                [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpAccessToken] = token,
+                [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpExpires] = "7200",
+                [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpCid] = "12",
+                [WeChatResource.WebServerJsonParams_data] = new JObject { ["expires"] = 7200 }
+            }.ToString();
+        }
+
         [Fact]
         public void WebPluginTokenRefreshed()
         {
             var frm = OpenChannels();
             try
             {
-                var token = new JObject
-                {
-                    [WeChatResource.WebServerJsonParams_Result] = true,
-                    [WeChatResource.ResetWeChatKFTokenCallbackParam_GetTokenInfo] = "OpenSource",
-                    [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpAccessToken] = "kf-2",
-                    [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpExpires] = "7200",
-                    [WeChatResource.ResetWeChatKFTokenCallbackParam_CorpCid] = "12",
-                    [WeChatResource.WebServerJsonParams_data] = new JObject { ["expires"] = 7200 }
-                };
-                JSRegistry.Call(frm, "AppMemoryCleanFree.webPlugin.RefreshWXKFAccessToken", token.ToString());
+                JSRegistry.Call(frm, "AppMemoryCleanFree.webPlugin.RefreshWXKFAccessToken", PluginToken("kf-2"));
                 Assert.Equal("kf-2", SettingCacheManager.WXKFSetting.WXKFAccessToken);
                 Assert.Equal(7200, SettingCacheManager.WXKFSetting.WXKFExpires);
                 Assert.Equal(12, Config.OperatorCid);
@@ -85,7 +90,7 @@ namespace WCClient.Tests
             var frm = OpenChannels();
             try
             {
-                SettingCacheManager.WXKFSetting.WXKFAccessToken = "kf-1";
+                JSRegistry.Call(frm, "AppMemoryCleanFree.webPlugin.RefreshWXKFAccessToken", PluginToken("kf-1"));
                 var refused = new JObject
                 {
                     [WeChatResource.WebServerJsonParams_Result] = false,

@@ -35,11 +35,8 @@ namespace WCClient.Tests
             Config.WXKFHost = Config.APPKFHost = Config.BCPHost = host;
             Config.AccountID = 100001;
             Config.OperatorID = 1;
-            // the platforms' access tokens, as SettingCacheManager keeps them after a fetch
-            for (int kind = 0; kind < 10; kind++)
-            {
-                SettingCacheManager.AddCacheModel(new TokenItem { kind = kind, token = "t" + kind });
-            }
+            // no token kept from an earlier test: each module fetches its platform's token from the stand-in (Tools/R.aspx)
+            SettingCacheManager.RemoveCacheModel<TokenItem>();
         }
 
         public void Dispose()

@@ -60,6 +60,7 @@ namespace WCClient.Tests
         {
             JObject data = JObject.Parse((string)Call("s167512"));
             Assert.Equal(new[] { 1001L, 1002L, 1003L }, data["s39294"].Select(o => (long)o["operatorid"]).OrderBy(i => i).ToArray());
+            Assert.Equal("kefu2", (string)data["s39294"].Single(o => (long)o["operatorid"] == 1003)["operatorname"]);
             Assert.NotEmpty(data["s22278"]);
         }
 

@@ -8,7 +8,6 @@ using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
-using WCClient.Code.Models;
 using WCClient.Forms;
 using Xunit;
 
@@ -42,13 +41,11 @@ namespace WCClient.Tests
         }
 
         /// <summary>Starts the program, opens the interactive window from the main window's menu and loads a module as the home page does.</summary>
-        private frmInteractive OpenModule(string module, bool token)
+        private frmInteractive OpenModule(string module)
         {
             frmMain main = StartTests.StartMain(cacheDir);
-            // the platform's access token, as SettingCacheManager keeps it after a fetch (the stand-in serves none)
+            // no token kept from an earlier test: the window fetches the platform's token from the stand-in (Tools/R.aspx)
             SettingCacheManager.ResetIPlatformAccessToken();
-            if (token)
-                SettingCacheManager.AddCacheModel(new TokenItem { kind = 3, token = "t3", createtime = DateTime.Now, expires_in = 7200000 });
             JSRegistry.Call(main, "jsMainTopObject.ShowInteractive");
             frmInteractive frm = null;
             Assert.True(StartTests.Pump(() => (frm = Application.OpenForms.OfType<frmInteractive>().FirstOrDefault(f => f.Visible)) != null));
@@ -73,7 +70,7 @@ namespace WCClient.Tests
                 foreach (string name in new[] { "spring wheel", "summer wheel" })
                     web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "activity" }, { "name", name } });
             }
-            var frm = OpenModule("turntable", true);
+            var frm = OpenModule("turntable");
             Assert.Contains("js/turntable/activity.html", frm.Chromium.Url);
 
             // the page counts pages from 1: page 2 of one row each is the second activity
@@ -90,7 +87,7 @@ namespace WCClient.Tests
         {
             using (var web = new WebClient())
                 web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "redgroup" }, { "name", "new year packets" } });
-            var frm = OpenModule("redpack", true);
+            var frm = OpenModule("redpack");
             Assert.Contains("js/lwred/activity.html", frm.Chromium.Url);
 
             string groups = JSRegistry.Call(frm, "$REQUEST.getRedGroups", "{}").StringValue;
@@ -105,7 +102,7 @@ namespace WCClient.Tests
         {
             using (var web = new WebClient())
                 web.UploadValues("http://" + host + "/_test/add", new NameValueCollection { { "family", "batch" }, { "name", "visitor survey" } });
-            var frm = OpenModule("siteform", true);
+            var frm = OpenModule("siteform");
             Assert.Contains("js/form/activity.html", frm.Chromium.Url);
 
             string batches = JSRegistry.Call(frm, "$REQUEST.getBatchList", "{}").StringValue;
@@ -115,11 +112,20 @@ namespace WCClient.Tests
         [Fact]
         public void TurntableListWithoutPlatformTokenTellsThePageItFailed()
         {
-            var frm = OpenModule("turntable", false);
+            var frm = OpenModule("turntable");
+            // the server hands no token to an account it doesn't know
+            SettingCacheManager.ResetIPlatformAccessToken();
+            Config.AccountID = 100009;
+            try
+            {
+                JSRegistry.Call(frm, "$REQUEST.TT_updateGridData", new JObject { ["num"] = 10, ["page"] = 1 }.ToString());
 
-            JSRegistry.Call(frm, "$REQUEST.TT_updateGridData", new JObject { ["num"] = 10, ["page"] = 1 }.ToString());
-
-            Assert.Equal("TurntableActvListCallback('{\"success\":false}');", Script(frm, "TurntableActvListCallback("));
+                Assert.Equal("TurntableActvListCallback('{\"success\":false}');", Script(frm, "TurntableActvListCallback("));
+            }
+            finally
+            {
+                Config.AccountID = 100001;
+            }
         }
     }
 }

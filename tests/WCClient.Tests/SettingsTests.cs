@@ -209,15 +209,17 @@ namespace WCClient.Tests
 
             seen = Seen;
             Call("company.getCompanys");
-            Script("setCompanys(", seen);
+            Assert.Contains("\"name\":\"c1\"", Script("setCompanys(", seen));
 
             seen = Seen;
-            Call("company.updateCompany", "{\"name\":\"c2\"}", "{\"id\":1,\"name\":\"c1\"}");
+            Call("company.updateCompany", "{\"id\":1,\"name\":\"c2\"}", "{\"id\":1,\"name\":\"c1\"}");
             Assert.Contains("\"name\":\"c2\"", Script("refreshCompany(", seen));
+            Assert.Equal("c2", (string)server.Rows("company").Single()["name"]);
 
             seen = Seen;
             Call("company.deleteCompany", "1");
             Assert.Equal("deleteCompanySuccess(1)", Script("deleteCompanySuccess(", seen));
+            Assert.Empty(server.Rows("company"));
         }
 
         [Fact]
@@ -229,13 +231,14 @@ namespace WCClient.Tests
             Assert.Contains("\"Name\":\"r1\"", Next(seen, "thisController.addRole(", "MessageBox.show("));
             seen = Seen;
             Call("operatorRole.getRoleList");
-            Assert.Contains("\"Name\":\"r1\"", Next(seen, "thisController.setRoleList(", "MessageBox.show("));
+            Assert.Contains("\"roleid\":1,\"Name\":\"r1\"", Next(seen, "thisController.setRoleList(", "MessageBox.show("));
             seen = Seen;
             Call("operatorRole.saveRole", "{\"roleid\":1,\"Name\":\"r2\"}");
             Assert.Contains("\"Name\":\"r2\"", Next(seen, "thisController.updateRole(", "MessageBox.show("));
             seen = Seen;
             Call("operatorRole.deleteRole", "1");
             Assert.Equal("thisController.deleteRole(1);", Next(seen, "thisController.deleteRole(", "MessageBox.show("));
+            Assert.Empty(server.Rows("role"));
         }
 
         [Fact]

@@ -160,6 +160,24 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void QuickRepliesKeptOnTheServerLandInTheReplyDatabaseAndReachThePage()
+        {
+            // a shared reply and one of kefu1 (1002), kept on the server before the program starts
+            using (var web = new System.Net.WebClient())
+            {
+                foreach (long owner in new[] { 0L, 1002L })
+                    web.UploadValues("http://127.0.0.1:" + server.Port + "/_test/add", new System.Collections.Specialized.NameValueCollection
+                    {
+                        { "family", "reply" }, { "ownerid", owner.ToString() }, { "title", "t" + owner }, { "content", "reply of " + owner }
+                    });
+            }
+            var frm = StartMain();
+            Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("receiveReply(") && s.Contains("reply of 1002"))), string.Join("\n", JSRegistry.Scripts(frm)));
+            Assert.Equal("reply of 0", new WCClient.Code.Data.ReplyData().GetReplyItemList(0).Single().content);
+            Assert.Equal("reply of 1002", new WCClient.Code.Data.ReplyData().GetReplyItemList(1002).Single().content);
+        }
+
+        [Fact]
         public void StatusChangeReachesServer()
         {
             var frm = StartMain();
