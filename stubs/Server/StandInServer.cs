@@ -456,7 +456,7 @@ namespace ServerStandIn
             return Reply.Ok(new JObject
             {
                 ["dummyoperators"] = operators,
-                ["groups"] = new JArray(new JObject { ["id"] = 1, ["groupid"] = 1, ["name"] = "1" }),
+                ["groups"] = new JArray(new JObject { ["id"] = 1, ["groupid"] = 1, ["groupname"] = "1" }),
                 ["roles"] = new JArray(new JObject
                 {
                     ["id"] = 1, ["roleid"] = 1, ["name"] = "1", ["permission"] = -1L, ["permission1"] = -1L, ["permission2"] = -1L, ["permission4"] = -1L
