@@ -154,35 +154,6 @@ namespace WCClient.Code
         }
 
         /// <summary>
-        /// 获取单条消息
-        /// </summary>
-        public static T GetCacheModel<T>(string where = null, string orderby = "") where T : new()
-        {
-            T model = default(T);
-            _SynLock.EnterReadLock();
-            try
-            {
-                switch (typeof(T).Name)
-                {
-                    case "MessageItem":
-                        if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
-                            return model;
-                        model = _dataCache.ChatMessage.Select(where, orderby).RowsToModel<T>();
-                        break;
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("数据库查询异常：" + ex.ToString());
-            }
-            finally
-            {
-                _SynLock.ExitReadLock();
-            }
-            return model;
-        }
-
-        /// <summary>
         /// 获取指定表的最大时间戳
         /// </summary>
         public static long GetMaxTicks<T>(string where = null) where T : new()

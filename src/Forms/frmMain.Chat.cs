@@ -6,8 +6,8 @@ using WCClient.Code.Models;
 namespace WCClient.Forms
 {
     /// <summary>
-    /// 会话操作：接入、拒绝、转接。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
-    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs、frmMain.Summary.cs)
+    /// 会话操作：接入。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
+    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs)
     /// </summary>
     public partial class frmMain : Formium
     {
@@ -31,41 +31,6 @@ namespace WCClient.Forms
                 return;
             }
             new Action(() => ConfirmTransfer(session, visitorid)).BeginInvoke(null, null);
-        }
-
-        /// <summary>
-        /// 拒绝会话
-        /// </summary>
-        /// <param name="visitorid">访客编号</param>
-        public void RefuseChat(string visitorid)
-        {
-            SessionItem session = GetCachedSession(visitorid);
-            if (session == null)
-            {
-                return;
-            }
-            new Action(() => RejectTransfer(session, visitorid, (int)session.operatorid, "")).BeginInvoke(null, null);
-        }
-
-        /// <summary>
-        /// 转接会话给其他客服
-        /// </summary>
-        /// <param name="visitorid">访客编号</param>
-        /// <param name="targetoperatorid">目标客服</param>
-        /// <param name="remark">备注</param>
-        public void TransferChat(string visitorid, long targetoperatorid, string remark)
-        {
-            SessionItem session = GetCachedSession(visitorid);
-            if (session == null || targetoperatorid == 0)
-            {
-                return;
-            }
-            ServerRequestTask task = new ServerRequestTask();
-            task.Owner = this;
-            task.session = session;
-            task.targetoperatorid = targetoperatorid;
-            task.remark = remark;
-            new Action(task.SendServerRequest).BeginInvoke(null, null);
         }
 
         /// <summary>

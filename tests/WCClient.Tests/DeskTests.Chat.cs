@@ -8,7 +8,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The chat actions of the main window (frmMain.Chat.cs): accept, refuse, transfer, against the server stand-in.
+    /// The chat actions of the main window (frmMain.Chat.cs): accept, end and invite, against the server stand-in.
     /// </summary>
     public partial class DeskTests
     {
@@ -44,17 +44,8 @@ namespace WCClient.Tests
             frm.AcceptChat("vTaken");
             Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("onTransfer("))), Scripts());
             Assert.Equal(1003L, (long)ServerSession("vTaken")["operatorid"]);
-            MessageItem note = MessageCacheManager.GetCacheModel<MessageItem>("sessionid = " + session["sessionid"]);
+            MessageItem note = MessageCacheManager.GetCacheList<MessageItem>("sessionid = " + session["sessionid"]).First();
             Assert.Contains("taken", note.content);
-        }
-
-        [Fact]
-        public void TransferMovesSessionToTargetOperator()
-        {
-            OfferAndSync(new JObject { ["visitorid"] = "vTransfer" });
-            frm.TransferChat("vTransfer", 1003, "please take over");
-            Assert.True(StartTests.Pump(() => (long)ServerSession("vTransfer")["operatorid"] == 1003));
-            Assert.Contains(server.Rows("transfer"), r => (string)r["Remark"] == "please take over");
         }
 
         [Fact]
@@ -76,7 +67,7 @@ namespace WCClient.Tests
             SessionCacheManager.AddCacheModel<SessionItem>(new SessionItem { sessionid = 987654, visitorid = "vGone", status = "1" });
             JSRegistry.Call(frm, "jsMainObject.endSessionRequest", "vGone");
             Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("ExtenFunction.ShowMessage("))), Scripts());
-            Assert.Equal("session-not-exist", MessageCacheManager.GetCacheModel<MessageItem>("sessionid = 987654").content);
+            Assert.Equal("session-not-exist", MessageCacheManager.GetCacheList<MessageItem>("sessionid = 987654").First().content);
             Assert.Equal("1", SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vGone'").status);
         }
 
@@ -90,14 +81,6 @@ namespace WCClient.Tests
             Assert.Equal(1003L, (long)invite["targetoperatorid"]);
             Assert.Equal((long)session["sessionid"], (long)invite["sessionid"]);
             Assert.Equal("please join", (string)invite["remark"]);
-        }
-
-        [Fact]
-        public void RefuseEndsTheSession()
-        {
-            OfferAndSync(new JObject { ["visitorid"] = "vRefuse" });
-            frm.RefuseChat("vRefuse");
-            Assert.True(StartTests.Pump(() => (long)ServerSession("vRefuse")["status"] == 3));
         }
     }
 }

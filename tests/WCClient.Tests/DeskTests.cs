@@ -55,7 +55,7 @@ namespace WCClient.Tests
             var session = server.Offer(new JObject { ["visitorid"] = "vMsg" });
             server.Deliver(new JObject { ["sessionid"] = session["sessionid"], ["visitorid"] = "vMsg", ["content"] = "hello" });
             Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("button.action.unreadMessageTotal1}")), Scripts());
-            Assert.Equal("hello", MessageCacheManager.GetCacheModel<MessageItem>("visitorid = 'vMsg'").content);
+            Assert.Equal("hello", MessageCacheManager.GetCacheList<MessageItem>("visitorid = 'vMsg'").First().content);
             // the tray icon flashes (SyncSessionData alternates its icon while the tag is set)
             var tray = (NotifyIcon)typeof(frmMain).GetField("notifyIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frm);
             Assert.True(StartTests.Pump(() => tray.Tag != null));

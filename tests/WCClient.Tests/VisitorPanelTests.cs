@@ -144,19 +144,6 @@ namespace WCClient.Tests
         }
 
         [Fact]
-        public void VisitorMessageIsTranslatedAndShown()
-        {
-            Seed("translation", new NameValueCollection { { "dst", "Good morning" } });
-            var frm = StartMain();
-            Config.UserSetting.TranslateURL = "http://127.0.0.1:" + port + "/translate";
-            Config.UserSetting.TranslateVLng = "en";
-            var msg = new MessageItem { msgid = "m-translate-1", content = "早上好" };
-            TranslateHelper.Translate(msg);
-            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.showTranslateResult(") && s.Contains("m-translate-1") && s.Contains("Good morning"))),
-                string.Join("\n", JSRegistry.Scripts(frm)));
-        }
-
-        [Fact]
         public void DialogueTextIsTranslatedOnRequest()
         {
             Seed("translation", new NameValueCollection { { "dst", "Good morning" } });

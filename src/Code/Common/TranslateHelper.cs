@@ -22,35 +22,6 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
-        /// 翻译访客消息(后台线程)，译文放在消息内容里，完成后通知 AppGlobal.AutoTranslateCompleted
-        /// </summary>
-        public static void Translate(MessageItem msg)
-        {
-            ThreadPool.QueueUserWorkItem(delegate
-            {
-                try
-                {
-                    string translated = Translate(msg.content, "auto", Config.UserSetting.TranslateVLng);
-                    // 翻译失败时不通知，页面保留原文
-                    if (string.IsNullOrEmpty(translated))
-                    {
-                        return;
-                    }
-                    MessageItem result = new MessageItem();
-                    result.msgid = msg.msgid;
-                    result.sessionid = msg.sessionid;
-                    result.visitorid = msg.visitorid;
-                    result.content = translated;
-                    AppGlobal.AutoTranslateCompleted(result);
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.Log("翻译出错:" + ex.ToString());
-                }
-            });
-        }
-
-        /// <summary>
         /// 翻译文本，未设置服务地址、请求失败或服务返回错误时返回空串(调用方保留原文)
         /// </summary>
         /// <param name="text">原文</param>
