@@ -450,6 +450,24 @@ namespace WCClient.Properties
             }
         }
 
+        ///<summary>微信网页平台的地址(含http://)，不为空时个人微信的各接口都发往该地址(HttpService)</summary>
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string WeiXinHost
+        {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return ((string)(this["WeiXinHost"]));
+            }
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                this["WeiXinHost"] = value;
+            }
+        }
+
         ///<summary>调度服务器地址(含http://)</summary>
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         [global::System.Configuration.UserScopedSettingAttribute()]

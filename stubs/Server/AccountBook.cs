@@ -9,7 +9,7 @@ using System.Text;
 
 namespace ServerStandIn
 {
-    /// <summary>The accounts file: one operator a line, "accountid operatorname password operatorid [code]".</summary>
+    /// <summary>The accounts file: one operator a line, "accountid operatorname password operatorid [code] [wxbound]".</summary>
     public class AccountBook
     {
         public class Entry
@@ -20,6 +20,8 @@ namespace ServerStandIn
             public long OperatorId;
             /// <summary>Login error answered for this operator once the password is right (expired, version-expired, ...).</summary>
             public string Code;
+            /// <summary>Bound to personal WeChat (the word "wxbound" after the operator id): login answers miyunbind 1.</summary>
+            public bool WeiXinBound;
         }
 
         private readonly List<Entry> entries = new List<Entry>();
@@ -46,7 +48,8 @@ namespace ServerStandIn
                     Name = f[1],
                     Password = f[2],
                     OperatorId = long.Parse(f[3]),
-                    Code = f.Length > 4 ? f[4] : null
+                    Code = f.Skip(4).FirstOrDefault(w => w != "wxbound"),
+                    WeiXinBound = f.Skip(4).Contains("wxbound")
                 });
             }
             return book;

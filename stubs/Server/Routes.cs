@@ -124,6 +124,8 @@ namespace ServerStandIn
             new Route("/index.php", "dykeyword", DouyinKeyword),                           // Code/Common/HttpUtil.cs:33
             // the interactive platform (Config.IPlatformHost; handler in Interactive.cs): the api is the act
             new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.2.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.10.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
+            // the personal-WeChat link's account registration after the QR login (WeiXinApp.ServerURL; handler in WeiXinLink.cs)
+            new Route("/app/webwx/api/login", "weixinaccount", WeiXinAccountLogin, Style.Raw), // Code/WeiXin/WeiXinLogin.cs DoLogin
             // used by tests and runs only
             new Route("/_test/offer", "session", Op.TestAdd),
             new Route("/_test/message", "message", Op.TestAdd),
@@ -181,6 +183,7 @@ namespace ServerStandIn
             { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
             { "editcustom", A(CrmCustom, "custom") },
             { "delcustom", A(CrmCustom, "custom") },
+            { "s89706", A(WeiXinStart, "weixinstart") },    // Code/WeiXin/WeiXinApp.4.cs Start (a hidden-string token): the link's settings (WeiXinLink.cs)
             { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.9.cs:42,92 the SCRM clue list/save (other "post" calls as before)
         };
 

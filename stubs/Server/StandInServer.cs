@@ -80,6 +80,7 @@ namespace ServerStandIn
             AddCloudRecentHandlers();
             AddInteractiveHandlers();
             AddCustomerCardHandlers();
+            AddWeiXinLinkHandlers();
         }
 
         /// <summary>Starts listening on http://127.0.0.1:port/ (0 picks a free port) and returns the port.</summary>
@@ -466,7 +467,7 @@ namespace ServerStandIn
                 ["visiblefields"] = "", ["fieldsname"] = "",
                 ["robotid"] = "", ["robotname"] = "", ["robotsignature"] = "", ["robotavatar"] = "",
                 // Every other host the client may call is this server too.
-                ["mphost"] = host, ["wechathost"] = host, ["wechatmode"] = 0, ["miyunbind"] = 0, ["weibohost"] = host,
+                ["mphost"] = host, ["wechathost"] = host, ["wechatmode"] = 0, ["miyunbind"] = entry.WeiXinBound ? 1 : 0, ["weibohost"] = host,
                 ["iplatformhost"] = "http://" + host, ["iplatformmodule"] = 0, ["smshost"] = host, ["qyhost"] = host, ["bcphost"] = host,
                 ["datahost"] = host, ["appkfhost"] = host, ["wxkfhost"] = host,
                 ["sensenable"] = 0, ["senswords"] = "", ["sensattenable"] = 0, ["sensattwords"] = "", ["sensattcolor"] = "",

@@ -1,6 +1,8 @@
 // Stand-in for the WeChat web platform that the personal WeChat link (src/Code/WeiXin: ChatService over HttpService)
-// calls: QR login (session uuid, QR image, login-status progression, ticket page with the session cookies), the contact
-// list, message sync (with messages a test injects) and send (recorded and answered with a server message id).
+// calls: QR login (session uuid, QR image, login-status progression, ticket page with the session cookies, init with the
+// signed-in user and the recent chats), the contact list, message sync (with messages a test injects) and send (recorded
+// and answered with a server message id). The phone's part (scan, then confirm) is played by the status polls: the first
+// poll waits, the second is the scan, the third and later the confirmation.
 // An HttpListener on 127.0.0.1. Where the client reads a reply through its hidden-string lookups, the reply carries the
 // lookup's neutral token for that id ("s" + id, see Token), since that is what the client looks for.
 using System;
@@ -37,6 +39,9 @@ namespace WeiXinStandIn
         public string QRUuid { get; private set; }
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>Where each request is written as one line (the program sets standard output); null writes nothing.</summary>
+        public TextWriter Log { get; set; }
 
         /// <summary>The contact list answered to webwxgetcontact.</summary>
         public List<JObject> Contacts { get; } = new List<JObject>();
@@ -100,12 +105,16 @@ namespace WeiXinStandIn
             return msg;
         }
 
-        public void Start()
+        /// <summary>Starts listening on http://127.0.0.1:port (0 picks a free port).</summary>
+        public void Start(int port = 0)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             BaseUrl = "http://127.0.0.1:" + port;
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
@@ -155,6 +164,13 @@ namespace WeiXinStandIn
                 }
             }
             string name = path.Substring(path.LastIndexOf('/') + 1);
+            Log?.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + (body.Length > 0 ? " " + body : ""));
+            // The init path is the client's hidden-string token (its api host + Token(97948) + query).
+            if (path.Contains(Token(97948)))
+            {
+                Json(ctx, Init());
+                return;
+            }
             if (path.Contains("/qrcode/"))
             {
                 QRCodeEncoder encoder = new QRCodeEncoder();
@@ -171,6 +187,8 @@ namespace WeiXinStandIn
             switch (name)
             {
                 case "jslogin":
+                    // A new QR session: the phone has not scanned it yet.
+                    Interlocked.Exchange(ref loginPolls, 0);
                     Text(ctx, "window.QRLogin.code = 200; window.QRLogin.uuid = \"" + QRUuid + "\";");
                     return;
                 case "login":
@@ -262,6 +280,28 @@ namespace WeiXinStandIn
             }
             return "window.code=200;" + Token(96580) + Token(96440) + BaseUrl
                 + "/cgi-bin/mmwebwx-bin/webwxnewloginpage?ticket=T0001&uuid=" + QRUuid + "&lang=zh_CN&scan=1";
+        }
+
+        /// <summary>webwxinit: the signed-in user, the sync keys (also under the tokens the client's init reads them by)
+        /// and the recent chats (ChatSet), the first contact being one.</summary>
+        private JObject Init()
+        {
+            JObject key = new JObject { ["Key"] = 1, ["Val"] = syncKey };
+            JObject me = Contact("@me", "Me", "me");
+            me["Uin"] = long.Parse(Uin);
+            string chatSet;
+            lock (sync)
+            {
+                chatSet = (Contacts.Count > 0 ? (string)Contacts[0]["UserName"] + "," : "") + "filehelper";
+            }
+            return new JObject
+            {
+                ["BaseResponse"] = Ok(),
+                ["User"] = me,
+                ["SyncKey"] = new JObject { ["Count"] = 1, ["List"] = new JArray(key) },
+                [Token(90572)] = new JObject { [Token(100100)] = new JArray(new JObject { [Token(100112)] = 1, [Token(100122)] = syncKey }) },
+                ["ChatSet"] = chatSet
+            };
         }
 
         private static JObject Ok()

@@ -3,10 +3,12 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Forms;
 using WeiXinStandIn;
@@ -31,10 +33,8 @@ namespace WCClient.Tests
             // pool has slowly grown (they hung for 100 s in fresh CI runs without this).
             System.Threading.ThreadPool.SetMinThreads(64, 64);
             server.Start();
-            HttpService.sync_host = server.BaseUrl;
-            HttpService.login_host = server.BaseUrl;
-            HttpService.push_host = server.BaseUrl;
-            HttpService.fileup_host = server.BaseUrl;
+            // as the WeiXinHost setting beside the program does
+            HttpService.UseHost(server.BaseUrl);
         }
 
         public void Dispose()
@@ -122,35 +122,60 @@ namespace WCClient.Tests
         }
 
         /// <summary>
-        /// For an account bound to personal WeChat the main window's start subscribes to the link's events and
-        /// starts it; the link asks the server for its settings and its answer reaches the main window's handler
-        /// (the server stand-in has no settings answer for the link, so the answer is the login failure).
+        /// From the program's start, for an operator the accounts file binds to personal WeChat: the main window's start
+        /// fetches the link's settings (its server is the stand-in), the main page's QR login reports the QR code, the
+        /// phone's scan and its confirmation, and hands the signed-in account on, so the panel's customer card of one of
+        /// its contacts and a message to another reach the stand-ins.
         /// </summary>
         [Fact]
-        public void MainWindowStartsTheLinkForABoundAccount()
+        public void QRLoginFromTheMainPageSignsTheAccountIn()
         {
             StandInServer main = new StandInServer();
             string cacheDir = Path.Combine(Path.GetTempPath(), "wcc-weixin-" + Guid.NewGuid().ToString("N"));
             StartTests.UseStandIn(main.Start(0), cacheDir);
             string script = Path.Combine(cacheDir, "pagescript.txt");
             Directory.CreateDirectory(cacheDir);
-            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100001,\"OperatorName\":\"kefu1\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
+            File.WriteAllText(script, "frmLogin login [{\"AccountID\":100003,\"OperatorName\":\"wxkefu\",\"Password\":\"123456\",\"LoginStatus\":1}]\n");
             frmMain frm = null;
             try
             {
                 Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", script);
                 frm = new frmMain();
                 Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
-                Assert.False(frm.SysShutDown);
-                // the stand-in signs accounts in unbound (miyunbind 0): bound here as that login answer would set it
-                Config.TelsaRenBind = true;
-                int before = StartTests.LoggedLines("TelsaRen 登录失败");
+                Assert.True(Config.TelsaRenBind);
                 frm.Show();
-                Assert.True(StartTests.Pump(() => StartTests.LoggedLines("TelsaRen 登录失败") > before));
+                Assert.True(StartTests.Pump(() => WeiXinApp.ServerURL == "http://127.0.0.1:" + main.Port));
+
+                JSRegistry.Call(frm, "jsMainObject.login");
+                Func<int[]> states = () => JSRegistry.Scripts(frm).Where(s => s.StartsWith("callScanstate("))
+                    .Select(s => (int)JObject.Parse(s.Substring(14, s.Length - 15))["state"]).ToArray();
+                Assert.True(StartTests.Pump(() => states().Contains(5)), string.Join("\n", JSRegistry.Scripts(frm)));
+                Assert.Equal(new[] { 0, 1, 5 }, states());
+
+                string contacts = JSRegistry.Call(frm, "jsMainObject.syncInitContact").ToString();
+                Assert.Equal(new[] { "@friend01", "@friend02" }, JArray.Parse(contacts).Select(c => (string)c["UserName"]).ToArray());
+                // an account or contact not signed in gets no card
+                JSRegistry.Call(frm, "jsMainRightObject.SaveWeChatCustomInfo", new JObject { ["visitorid"] = "nosuchuin|@friend01", ["column"] = "remark", ["value"] = "x" }.ToString());
+                JSRegistry.Call(frm, "jsMainRightObject.SaveWeChatCustomInfo", new JObject { ["visitorid"] = WeiXinServer.Uin + "|@nobody", ["column"] = "remark", ["value"] = "y" }.ToString());
+                JSRegistry.Call(frm, "jsMainRightObject.SaveWeChatCustomInfo", new JObject { ["visitorid"] = WeiXinServer.Uin + "|@friend01", ["column"] = "remark", ["value"] = "vip%20customer", ["tagact"] = "add", ["tagid"] = 5 }.ToString());
+                string card = null;
+                Assert.True(StartTests.Pump(() => (card = JSRegistry.Scripts(frm).FirstOrDefault(s => s.StartsWith("app.pushCardData("))) != null));
+                JObject sent = Assert.Single(main.Rows("customercard"));
+                Assert.Equal(WeiXinServer.Uin, (string)sent["openid"]);
+                Assert.Equal("Friend One", (string)sent["name"]);
+                Assert.Equal(5, (int)sent["tagid"]);
+                Assert.Equal("vip customer", (string)JObject.Parse(card.Substring(17, card.Length - 18))["remark"]);
+
+                JSRegistry.Call(frm, "jsMainObject.sendMessage", new JObject { ["userName"] = WeiXinServer.Uin + "|@friend02", ["msgType"] = 1, ["content"] = "hello from the page" }.ToString());
+                Assert.True(StartTests.Pump(() => server.Sent.Count > 0));
+                Assert.Equal("@friend02", (string)server.Sent.Single()["ToUserName"]);
+                Assert.Equal("hello from the page", (string)server.Sent.Single()["Content"]);
             }
             finally
             {
                 Environment.SetEnvironmentVariable("HTMLUI_PAGE_SCRIPT", null);
+                GlobalContext.RemoveChatContext(WeiXinServer.Uin);
+                GlobalService.RemoveService(WeiXinServer.Uin);
                 Config.TelsaRenBind = false;
                 StartTests.CloseMains();
                 main.Stop();

@@ -16,8 +16,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsMainObject : JSObject
     {
-        // 个人微信扫码登录(WeiXinLogin)随 login 一起不绑定：WeiXinLogin 不编译(它回报的 ReportWeiXinLoginState 哪里都没有)
-        // private WeiXinLogin _weiXinLogin = null;
+        private WeiXinLogin _weiXinLogin = null;
         private frmMain _frmMain;
         private bool _chooseFile = false;
 
@@ -27,10 +26,11 @@ namespace WCClient.Code.JSObjects
             _frmMain = frm;
             // Each name passed to AddFunction is the function the page calls, so renaming one
             // breaks the page's calls until the script is changed to match.
-            // 注释掉的函数不绑定：它们的处理方法哪里都没有，主窗体也没有做同一件事的方法(个人微信登录与联系人、
+            // 注释掉的函数不绑定：它们的处理方法哪里都没有，主窗体也没有做同一件事的方法(绑定用户列表、
             // 手册、GDan 列表、交易筛选、导出、本地库查询、搜索、写文本、两个功能开关)，绑定即是编造；
+            // 个人微信扫码登录及其联系人见 JsMainObject.WeiXin.cs；
             // 传输列表的重发/移除/取消见 JsMainObject.Transfer.cs(不编译)
-            // AddFunction("login").Execute += new CfrV8HandlerExecuteEventHandler(login);
+            AddFunction("login").Execute += new CfrV8HandlerExecuteEventHandler(login);
             // AddFunction("getExportDataList").Execute += new CfrV8HandlerExecuteEventHandler(getExportDataList);
             AddFunction("getSessionCacheJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getSessionCacheJsonString);
             // AddFunction("getItemWithSQLiteJsonString").Execute += new CfrV8HandlerExecuteEventHandler(getItemWithSQLiteJsonString);
@@ -40,10 +40,10 @@ namespace WCClient.Code.JSObjects
             // AddFunction("enablekjcfun").Execute += new CfrV8HandlerExecuteEventHandler(enablekjcfun);
             // AddFunction("enableredbagfun").Execute += new CfrV8HandlerExecuteEventHandler(enableredbagfun);
             AddFunction("openBrowser").Execute += new CfrV8HandlerExecuteEventHandler(openBrowser);
-            // AddFunction("syncInitContact").Execute += new CfrV8HandlerExecuteEventHandler(syncInitContact);
+            AddFunction("syncInitContact").Execute += new CfrV8HandlerExecuteEventHandler(syncInitContact);
             // AddFunction("getHandBookJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getHandBookJsonList);
             // AddFunction("getGDanJsonList").Execute += new CfrV8HandlerExecuteEventHandler(getGDanJsonList);
-            // AddFunction("searchLatestContactJsonList").Execute += new CfrV8HandlerExecuteEventHandler(searchLatestContactJsonList);
+            AddFunction("searchLatestContactJsonList").Execute += new CfrV8HandlerExecuteEventHandler(searchLatestContactJsonList);
             // AddFunction("getBindUsers").Execute += new CfrV8HandlerExecuteEventHandler(getBindUsers);
 
             // AddFunction("gotoSearch").Execute += new CfrV8HandlerExecuteEventHandler(gotoSearch);
@@ -202,7 +202,8 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
-        /// 发送消息：userName 为访客编号，msgType 为内容类型；没有该访客的缓存会话时不发
+        /// 发送消息：userName 为访客编号，msgType 为内容类型；不是缓存的会话时，userName 为 "微信号uin|联系人" 的个人微信
+        /// 联系人经其微信号发出(WXUser.SendMsg)，两者都不是时不发
         /// </summary>
         private void SendMessageData(JObject data)
         {
@@ -210,6 +211,7 @@ namespace WCClient.Code.JSObjects
             SessionItem session = frmMain.GetCachedSession(visitorid);
             if (session == null)
             {
+                SendWeiXinMessage(visitorid, CheckData.Check_Int(data["msgType"]), data["content"].ToString());
                 return;
             }
             _frmMain.SendMaterialMsg(data["content"].ToString(), CheckData.Check_Int(data["msgType"]), session, null);

@@ -1,7 +1,11 @@
+using System.Collections.Generic;
+using WCClient.Code.WeiXin.Models;
+using WCClient.Code.WeiXin.Services;
+
 namespace WCClient.Code.WeiXin
 {
     /// <summary>
-    /// 左侧面板(JsMainLeftObject)的个人微信登录、退出
+    /// 左侧面板(JsMainLeftObject)的个人微信登录、退出；扫码登录(WeiXinLogin)成功后登记该微信号
     /// </summary>
     public partial class WeiXinApp
     {
@@ -11,6 +15,37 @@ namespace WCClient.Code.WeiXin
         public void Login()
         {
             Start();
+        }
+
+        /// <summary>
+        /// 扫码登录成功(WeiXinLogin)：按 uin 登记聊天服务和聊天上下文(联系人即登录时的同一列表)，
+        /// 通知登录成功、联系人和会话列表已有
+        /// </summary>
+        public void WXLogin(ChatService service, WXUser me, int seq, List<string> chatSets, List<object> contact_all, List<WXUser> contact_latest, bool restoreChatList)
+        {
+            string uin = service.uin;
+            GlobalService.AddService(uin, service);
+            ChatContext context = new ChatContext();
+            context.uin = uin;
+            context.seq = seq;
+            context.me = me;
+            context.Contact_All = contact_all;
+            context.InitLatest(contact_latest);
+            context.RestoreChatList = restoreChatList;
+            context.Status = ChatStatus.Chatting;
+            GlobalContext.AddChatContext(uin, context);
+            if (OnTelsaRenLoginSuccess != null)
+            {
+                OnTelsaRenLoginSuccess();
+            }
+            if (OnTelsaRenContactUpdate != null)
+            {
+                OnTelsaRenContactUpdate();
+            }
+            if (OnTelsaRenChatListUpdate != null)
+            {
+                OnTelsaRenChatListUpdate();
+            }
         }
 
         /// <summary>

@@ -112,6 +112,13 @@ namespace WCClient.Code.WeiXin.Services
 				this._file_url = LookupString(95722);
 				this._push_url = LookupString(95660);
 			}
+			// Hosts set by the settings file (HttpService.UseHost) stand for every regional host.
+			if (HttpService.HostSet)
+			{
+				this._api_host_url = (string)WCClient.Resources.Constants.get("weixin_api_host_url");
+				this._file_url = (string)WCClient.Resources.Constants.get("weixin_file_url");
+				this._push_url = (string)WCClient.Resources.Constants.get("weixin_push_url");
+			}
 			return text3;
 		}
 

@@ -10,10 +10,10 @@ namespace WCClient.Code.WeiXin.Services
     {
         public void InitSyncKey(JObject data)
         {
-            // The sync keys are replaced only when this value is not "0"; on "0" the stored keys
-            // stay as they are. Nothing here catches, so a response without a SyncKey node throws
-            // to the caller.
-            if (data["SyncKey"]["UNREADABLE_KEY"].ToString() != "0")
+            // The sync keys are replaced only when their count is not "0" (the count the caller,
+            // WeiXinLogin, checks too); on "0" the stored keys stay as they are. Nothing here
+            // catches, so a response without a SyncKey node throws to the caller.
+            if (data["SyncKey"]["Count"].ToString() != "0")
             {
                 // Cleared first so keys from an earlier sync do not linger beside the new list.
                 this.formatDict.Clear();

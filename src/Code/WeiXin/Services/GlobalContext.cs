@@ -38,6 +38,14 @@ namespace WCClient.Code.WeiXin.Services
             return GlobalService.GetService(uin) as ChatService;
         }
 
+        public static void AddChatContext(string uin, ChatContext context)
+        {
+            lock (_contexts)
+            {
+                _contexts[uin ?? string.Empty] = context;
+            }
+        }
+
         public static void RemoveChatContext(string uin)
         {
             lock (_contexts)

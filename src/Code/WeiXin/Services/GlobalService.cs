@@ -21,6 +21,14 @@ namespace WCClient.Code.WeiXin.Services
             }
         }
 
+        public static void AddService(string uin, object service)
+        {
+            lock (_services)
+            {
+                _services[uin ?? string.Empty] = service;
+            }
+        }
+
         public static void RemoveService(string uin)
         {
             lock (_services)

@@ -31,6 +31,32 @@ namespace WCClient.Code.WeiXin.Services
         /// </summary>
         public static string push_host = "https://webpush.wx.qq.com";
 
+        /// <summary>
+        /// 各主机是否由设置指定(UseHost)：指定时扫码登录后不再换成按跳转地址选出的地区主机(ChatService.LoginCheck)
+        /// </summary>
+        public static bool HostSet { get; private set; }
+
+        /// <summary>
+        /// 程序目录下设置文件的 WeiXinHost 不为空时，微信网页平台的各主机都是它
+        /// </summary>
+        static HttpService()
+        {
+            string host = WCClient.Properties.Settings.Default.WeiXinHost;
+            if (!string.IsNullOrEmpty(host))
+            {
+                UseHost(host);
+            }
+        }
+
+        /// <summary>
+        /// 微信网页平台的各主机(接口、文件上传、扫码登录、消息检查)都用同一地址
+        /// </summary>
+        public static void UseHost(string host)
+        {
+            sync_host = fileup_host = login_host = push_host = host.Trim().TrimEnd('/');
+            HostSet = true;
+        }
+
         public static string icon_url
         {
             get { return sync_host + "/cgi-bin/mmwebwx-bin/webwxgeticon"; }
