@@ -20,10 +20,10 @@ namespace ServerStandIn
         /// <summary>Registers this file's handlers (by the indexer, so a second call is harmless).</summary>
         private void AddCloudRecentHandlers()
         {
-            handlers[RecentChatList] = RecentChatListReply;
-            handlers[PlatformToken] = PlatformTokenReply;
-            handlers[CloudTaskAdd] = CloudTaskAddReply;
-            handlers[CloudTaskRemove] = CloudTaskRemoveReply;
+            handlers.Add(RecentChatList, RecentChatListReply);
+            handlers.Add(PlatformToken, PlatformTokenReply);
+            handlers.Add(CloudTaskAdd, CloudTaskAddReply);
+            handlers.Add(CloudTaskRemove, CloudTaskRemoveReply);
         }
 
         /// <summary>The token of the kind the act names for the account k, as every getter reads it: {errcode: 0, items:

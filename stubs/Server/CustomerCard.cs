@@ -15,7 +15,7 @@ namespace ServerStandIn
 
         private void AddCustomerCardHandlers()
         {
-            handlers[CustomerCard] = CustomerCardReply;
+            handlers.Add(CustomerCard, CustomerCardReply);
         }
 
         private Reply CustomerCardReply(Call c, string family)

@@ -20,7 +20,7 @@ namespace ServerStandIn
         /// <summary>Registers the handler of this file (several calls register it once).</summary>
         private void AddInteractiveHandlers()
         {
-            handlers[Interactive] = InteractiveReply;
+            handlers.Add(Interactive, InteractiveReply);
         }
 
         private Reply InteractiveReply(Call c, string family)

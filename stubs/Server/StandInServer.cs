@@ -80,7 +80,7 @@ namespace ServerStandIn
             AddCloudRecentHandlers();
             AddInteractiveHandlers();
             AddCustomerCardHandlers();
-            handlers[RoleAction] = RoleReply;
+            handlers.Add(RoleAction, RoleReply);
             AddWeiXinLinkHandlers();
         }
 

@@ -12,15 +12,15 @@ namespace ServerStandIn
     public partial class StandInServer
     {
         /// <summary>What the handlers of this file do (numbers past the Op names of Routes.cs).</summary>
-        public const Op WeiXinStart = (Op)150, WeiXinAccountLogin = (Op)151;
+        public const Op WeiXinStart = (Op)160, WeiXinAccountLogin = (Op)161;
 
         private const string KeyFailed = "s27622", KeyData = "s27676", KeyMessage = "s27640";
         private const string KeyLinkOperator = "s89730", KeyMaxOnlines = "s89772", KeyLinkCount = "s89796", KeyLinkServer = "s18840", KeyLinkSession = "s59176";
 
         private void AddWeiXinLinkHandlers()
         {
-            handlers[WeiXinStart] = WeiXinStartReply;
-            handlers[WeiXinAccountLogin] = WeiXinAccountReply;
+            handlers.Add(WeiXinStart, WeiXinStartReply);
+            handlers.Add(WeiXinAccountLogin, WeiXinAccountReply);
         }
 
         /// <summary>The link's settings for the operator who asks (_operatorid); refused unless that operator is bound.</summary>
