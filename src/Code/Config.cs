@@ -106,10 +106,6 @@ namespace WCClient.Code
         public static int TranslateText_Length_Max = 1000;
         //设置管理的实例
         public static Data.SettingData SettingManage;
-        /// <summary>
-        /// 会话缓存键的后缀。原文不在源码中：取名称作为标记
-        /// </summary>
-        public static string NameSpace = "NameSpace";
         public static string ServiceURL = "http://127.0.0.1/WC_PHP/Service/82477"; 
         public static string ServerURL = string.Empty;
         public static int ServerVersion = 0;

@@ -26,19 +26,5 @@ namespace WCClient.Code
         public const String PARAM_RECORDLIST = "PARAM_RECORDLIST";
         public const String PARAM_MSG = "PARAM_MSG";
         public const String QuickSendSettingPrefix = "QuickSendSettingPrefix";
-        public const String result_key_errno = "result_key_errno";
-        public const String result_errdata_key_data = "result_errdata_key_data";
-        public const String js_root_frame_name = "js_root_frame_name";
-        public const String api_request_key_multicall = "api_request_key_multicall";
-        public const String api_request_key_callback = "api_request_key_callback";
-        public const String Server_PortalCommon = "Server_PortalCommon";
-        public const String RESULT_EXT_DATA = "RESULT_EXT_DATA";
-        public const String UserPersonChatSession = "UserPersonChatSession";
-        public const String SysMessageBgColors = "SysMessageBgColors";
-        public const String DIC_REFERRERTYPE = "DIC_REFERRERTYPE";
-        public const String UniqueID = "UniqueID";
-        public const String Owner = "Owner";
-        public const String SessionKind = "SessionKind";
-        public const String ORDERSTATUS_MyOrder = "ORDERSTATUS_MyOrder";
     }
 }

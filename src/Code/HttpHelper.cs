@@ -43,11 +43,6 @@ namespace WCClient.Code
         public HttpWebRequest WebRequest;
         public HttpWebResponse WebResponse;
 
-        public void AddHeader(string name, string value)
-        {
-            headers[name] = value;
-        }
-
         public void AddPostKey(string key, string value)
         {
             if (value == null)
@@ -66,14 +61,6 @@ namespace WCClient.Code
                 }
                 Write(HttpUtility.UrlEncode(key) + "=" + HttpUtility.UrlEncode(value));
             }
-        }
-
-        /// <summary>
-        /// 原样加入一段表单内容(表单编码时为 key=value 形式)
-        /// </summary>
-        public void AddPostField(string field, string value)
-        {
-            AddPostKey(field, value);
         }
 
         /// <summary>
@@ -161,34 +148,6 @@ namespace WCClient.Code
                 }
             }
             return new StreamReader(stream, encoding);
-        }
-
-        /// <summary>
-        /// 下载地址内容到文件
-        /// </summary>
-        public bool DownloadFile(string url, string fileName)
-        {
-            try
-            {
-                using (Stream stream = GetResponseStream(url))
-                {
-                    if (stream == null)
-                    {
-                        return false;
-                    }
-                    using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
-                    {
-                        stream.CopyTo(fs);
-                    }
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Error = true;
-                ErrorMsg = ex.Message;
-                return false;
-            }
         }
 
         private Stream GetResponseStream(string url)

@@ -46,30 +46,6 @@ namespace WCClient.Code
         }
 
         /// <summary>
-        /// 清理缓存
-        /// </summary>
-        public static void Clear()
-        {
-            _SynLock.EnterWriteLock();
-            try
-            {
-                if (_dataCache != null)
-                {
-                    _dataCache.Clear();
-                    _dataCache.AcceptChanges();
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("清理数据库缓存异常：" + ex.ToString());
-            }
-            finally
-            {
-                _SynLock.ExitWriteLock();
-            }
-        }
-
-        /// <summary>
         /// 缓存消息，msgid相同的消息存在时更新该消息
         /// </summary>
         public static bool AddCacheModel<T>(T item) where T : new()
@@ -212,67 +188,6 @@ namespace WCClient.Code
         }
 
         /// <summary>
-        /// 展示的消息:获取时间最大的数据
-        /// </summary>
-        public static List<MessageItem> GetDisplayMessages(string where, ref long maxticks, string orderby = "ticks ASC")
-        {
-            List<MessageItem> listData = new List<MessageItem>();
-            _SynLock.EnterReadLock();
-            try
-            {
-                if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
-                    return listData;
-                listData = _dataCache.ChatMessage.Select(where, orderby).RowsToList<MessageItem>();
-                if (listData.Count > 0)
-                {
-                    maxticks = listData[listData.Count - 1].ticks;
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("数据库查询异常：" + ex.ToString());
-            }
-            finally
-            {
-                _SynLock.ExitReadLock();
-            }
-            return listData;
-        }
-
-        /// <summary>
-        /// 访客更早的消息(按时间倒序)，minticks大于0时只取该时间之前的消息；没有时返回null
-        /// </summary>
-        public static List<MessageItem> GetMoreMesages(string visitorid, long minticks = 0)
-        {
-            List<MessageItem> listData = null;
-            _SynLock.EnterReadLock();
-            try
-            {
-                if (_dataCache.MoreMessage == null || _dataCache.MoreMessage.Rows.Count == 0)
-                    return listData;
-                string where = "visitorid='" + (visitorid ?? "").Replace("'", "''") + "'";
-                if (minticks > 0)
-                {
-                    where += " AND createtime < #" + new DateTime(minticks).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#";
-                }
-                var rows = _dataCache.MoreMessage.Select(where, "createtime DESC");
-                if (rows.Length > 0)
-                {
-                    listData = rows.RowsToList<MessageItem>();
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("数据库查询异常：" + ex.ToString());
-            }
-            finally
-            {
-                _SynLock.ExitReadLock();
-            }
-            return listData;
-        }
-
-        /// <summary>
         /// 删除会话的消息
         /// </summary>
         public static bool ClearMessages(long sessionid, string visitorid)
@@ -291,40 +206,6 @@ namespace WCClient.Code
             catch (Exception ex)
             {
                 LogHelper.Log("删除访客消息异常：" + ex.ToString());
-                return false;
-            }
-            finally
-            {
-                _SynLock.ExitWriteLock();
-            }
-        }
-
-        /// <summary>
-        /// 删除缓存中的消息
-        /// </summary>
-        /// <param name="where">删除的条件,为空表示所有数据</param>
-        public static bool RemoveCacheModel<T>(string where = null) where T : new()
-        {
-            _SynLock.EnterWriteLock();
-            try
-            {
-                switch (typeof(T).Name)
-                {
-                    case "MessageItem":
-                        var rows = _dataCache.ChatMessage.Select(where);
-                        if (rows == null || rows.Length == 0)
-                        {
-                            return false;
-                        }
-                        for (int i = 0; i < rows.Length; i++) rows[i].Delete();
-                        break;
-                }
-                if (_dataCache.HasChanges()) _dataCache.AcceptChanges();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("数据库缓存RemoveCacheModel异常：" + ex.ToString());
                 return false;
             }
             finally

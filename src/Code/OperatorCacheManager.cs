@@ -76,30 +76,6 @@ namespace WCClient.Code
             return match.Success ? GetKeyColumn(table) + "=" + match.Groups[1].Value : where;
         }
 
-        /// <summary>
-        /// 清除缓存数据
-        /// </summary>
-        public static void Clear()
-        {
-            try
-            {
-                LockCache.EnterWriteLock();
-                if (dataCache != null)
-                {
-                    dataCache.Clear();
-                    dataCache.AcceptChanges();
-                }
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("清除缓存数据异常:" + ex.ToString());
-            }
-            finally
-            {
-                LockCache.ExitWriteLock();
-            }
-        }
-
         #region 单条数据
 
         /// <summary>
@@ -175,44 +151,6 @@ namespace WCClient.Code
             foreach (var item in list)
             {
                 AddCacheModel<T>(item);
-            }
-        }
-
-        public static bool UpdateCacheModel<T>(Dictionary<string, object> dicData, string where = null) where T : new()
-        {
-            LockCache.EnterWriteLock();
-            try
-            {
-                DataTable table = GetTable(typeof(T).Name);
-                if (table != null)
-                {
-                    DataColumnCollection columns = table.Columns;
-                    DataRow[] rows = table.Select(where);
-                    if (rows == null || rows.Length == 0) return false;
-
-                    foreach (DataRow dr in rows)
-                    {
-                        for (int i = 0; i < columns.Count; i++)
-                        {
-                            object tmp = "";
-                            if (dicData.TryGetValue(columns[i].ColumnName, out tmp))
-                            {
-                                dr[columns[i].ColumnName] = tmp;
-                            }
-                        }
-                    }
-                }
-                if (dataCache.HasChanges()) dataCache.AcceptChanges();
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("更新缓存数据异常:" + ex.ToString());
-                return false;
-            }
-            finally
-            {
-                LockCache.ExitWriteLock();
             }
         }
 

@@ -39,10 +39,9 @@ namespace WCClient.Code
         }
 
         /// <summary>
-        /// 码表按类别查询的条件前缀(KEY_SETTING/KEY_FaceSetting + 类别值)
+        /// 码表按类别查询的条件前缀(KEY_SETTING + 类别值)
         /// </summary>
         public const string KEY_SETTING = "kind=";
-        public const string KEY_FaceSetting = "kind=";
 
         /// <summary>
         /// Null means the cache has not been built yet. Only GetCacheList and AddCacheModel build

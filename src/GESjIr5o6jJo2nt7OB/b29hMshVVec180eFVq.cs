@@ -5,24 +5,9 @@ namespace GESjIr5o6jJo2nt7OB
     /// </summary>
     internal static class b29hMshVVec180eFVq
     {
-        public static string JyQqUJhDJf()
-        {
-            return "JyQqUJhDJf";
-        }
-
         public static string IRxQkJTm12()
         {
             return "IRxQkJTm12";
-        }
-
-        public static string SQ7QSqfEoW()
-        {
-            return "SQ7QSqfEoW";
-        }
-
-        public static string XUq4LCxA5Q()
-        {
-            return "XUq4LCxA5Q";
         }
 
         public static string aBdQFly75t()

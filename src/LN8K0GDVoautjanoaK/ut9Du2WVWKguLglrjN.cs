@@ -25,29 +25,9 @@ namespace LN8K0GDVoautjanoaK
             return "MQJ6C9iUfv";
         }
 
-        public static string Q9uJ8VRVfl()
-        {
-            return "Q9uJ8VRVfl";
-        }
-
         public static string TTGJMBQpdy()
         {
             return "TTGJMBQpdy";
-        }
-
-        public static string TfA6LobDrp()
-        {
-            return "TfA6LobDrp";
-        }
-
-        public static string TumJ0fsBDN()
-        {
-            return "TumJ0fsBDN";
-        }
-
-        public static string UoPABbvbAW()
-        {
-            return "UoPABbvbAW";
         }
 
         public static string YNbSp7Z7Dc()
@@ -65,24 +45,9 @@ namespace LN8K0GDVoautjanoaK
             return "bKG6DM7QKo";
         }
 
-        public static string p0tSBTGZBY()
-        {
-            return "p0tSBTGZBY";
-        }
-
-        public static string sHZJRRdhtO()
-        {
-            return "sHZJRRdhtO";
-        }
-
         public static string sp26HBaKm5()
         {
             return "sp26HBaKm5";
-        }
-
-        public static string zNtJK8jiJJ()
-        {
-            return "zNtJK8jiJJ";
         }
     }
 }

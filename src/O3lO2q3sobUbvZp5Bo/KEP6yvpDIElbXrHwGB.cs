@@ -9,10 +9,5 @@ namespace O3lO2q3sobUbvZp5Bo
         {
             return "SPm9NwNiFR";
         }
-
-        public static string AppTitle
-        {
-            get { return "AppTitle"; }
-        }
     }
 }

@@ -11,7 +11,6 @@ namespace WCClient.Properties
     internal class Resources
     {
         private static global::System.Resources.ResourceManager resourceMan;
-        private static global::System.Globalization.CultureInfo resourceCulture;
 
         internal Resources()
         {
@@ -30,12 +29,6 @@ namespace WCClient.Properties
                 }
                 return resourceMan;
             }
-        }
-
-        internal static global::System.Globalization.CultureInfo Culture
-        {
-            get { return resourceCulture; }
-            set { resourceCulture = value; }
         }
 
         /// <summary>
@@ -88,11 +81,6 @@ namespace WCClient.Properties
             }
         }
 
-        internal static Bitmap logo
-        {
-            get { return BlankBitmap(); }
-        }
-
         internal static Bitmap DefaultHead
         {
             get { return BlankBitmap(); }
@@ -108,21 +96,6 @@ namespace WCClient.Properties
             get { return BlankBitmap(); }
         }
 
-        internal static Bitmap SplashDefault
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap SplashChinese
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap SplashEnglish
-        {
-            get { return BlankBitmap(); }
-        }
-
         internal static Bitmap kyd
         {
             get { return BlankBitmap(); }
@@ -134,36 +107,6 @@ namespace WCClient.Properties
         }
 
         internal static Bitmap kyd_zhtw
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap setting
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap min
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap max
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap close
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap toggle_on
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap toggle_off
         {
             get { return BlankBitmap(); }
         }
@@ -188,31 +131,6 @@ namespace WCClient.Properties
             get { return BlankBitmap(); }
         }
 
-        internal static Bitmap Language_CN
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap Language_EN
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap LoginForm
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap LoginForm1
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap LoginForm2
-        {
-            get { return BlankBitmap(); }
-        }
-
         internal static Icon AppIcon
         {
             get { return BlankIcon(); }
@@ -229,31 +147,6 @@ namespace WCClient.Properties
         }
 
         internal static Icon Meeting128
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon StatusOnline
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon StatusBusy
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon StatusHide
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon StatusLeave
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon StatusOffline
         {
             get { return BlankIcon(); }
         }
@@ -293,36 +186,6 @@ namespace WCClient.Properties
             get { return "ChatOfflineTip"; }
         }
 
-        internal static string CreateOperatorGroup
-        {
-            get { return "CreateOperatorGroup"; }
-        }
-
-        internal static string CreateOperatorGroupFailed
-        {
-            get { return "CreateOperatorGroupFailed"; }
-        }
-
-        internal static string DeleteOperatorGroup
-        {
-            get { return "DeleteOperatorGroup"; }
-        }
-
-        internal static string DeleteOperatorGroupFailed
-        {
-            get { return "DeleteOperatorGroupFailed"; }
-        }
-
-        internal static string ErrorGetSvrData
-        {
-            get { return "ErrorGetSvrData"; }
-        }
-
-        internal static string HideWindow
-        {
-            get { return "HideWindow"; }
-        }
-
         internal static string MenuBusy
         {
             get { return "MenuBusy"; }
@@ -336,11 +199,6 @@ namespace WCClient.Properties
         internal static string MenuLeave
         {
             get { return "MenuLeave"; }
-        }
-
-        internal static string MenuOffline
-        {
-            get { return "MenuOffline"; }
         }
 
         internal static string MenuOnline
@@ -363,171 +221,6 @@ namespace WCClient.Properties
             get { return "OperationFailedTip"; }
         }
 
-        internal static string OperatorGroupSheetName
-        {
-            get { return "OperatorGroupSheetName"; }
-        }
-
-        internal static string PictureFilter
-        {
-            get { return "PictureFilter"; }
-        }
-
-        internal static string ReplyRuleDeleteRepeatTip
-        {
-            get { return "ReplyRuleDeleteRepeatTip"; }
-        }
-
-        internal static string ReplyRuleDeleteTip
-        {
-            get { return "ReplyRuleDeleteTip"; }
-        }
-
-        internal static string ReplyRuleRepeatTip
-        {
-            get { return "ReplyRuleRepeatTip"; }
-        }
-
-        internal static string ReplyRuleSaveTip
-        {
-            get { return "ReplyRuleSaveTip"; }
-        }
-
-        internal static string SendImageCountExceeded
-        {
-            get { return "SendImageCountExceeded"; }
-        }
-
-        internal static string SendImageSizeExceeded
-        {
-            get { return "SendImageSizeExceeded"; }
-        }
-
-        internal static string ShowWindow
-        {
-            get { return "ShowWindow"; }
-        }
-
-        internal static string StringAccountLoggedIn
-        {
-            get { return "StringAccountLoggedIn"; }
-        }
-
-        internal static string StringLoginFailed
-        {
-            get { return "StringLoginFailed"; }
-        }
-
-        internal static string StringLoginTimeout
-        {
-            get { return "StringLoginTimeout"; }
-        }
-
-        internal static string StringLoginTip1
-        {
-            get { return "StringLoginTip1"; }
-        }
-
-        internal static string StringLoginTip2
-        {
-            get { return "StringLoginTip2"; }
-        }
-
-        internal static string StringLoginTip3
-        {
-            get { return "StringLoginTip3"; }
-        }
-
-        internal static string StringLoginTip4
-        {
-            get { return "StringLoginTip4"; }
-        }
-
-        internal static string StringLoginTip5
-        {
-            get { return "StringLoginTip5"; }
-        }
-
-        internal static string StringLoginTip6
-        {
-            get { return "StringLoginTip6"; }
-        }
-
-        internal static string StringLoginTip7
-        {
-            get { return "StringLoginTip7"; }
-        }
-
-        internal static string StringLoginTip8
-        {
-            get { return "StringLoginTip8"; }
-        }
-
-        internal static string StringLoginTip9
-        {
-            get { return "StringLoginTip9"; }
-        }
-
-        internal static string StringLoginTip10
-        {
-            get { return "StringLoginTip10"; }
-        }
-
-        internal static string StringNetworkError
-        {
-            get { return "StringNetworkError"; }
-        }
-
-        internal static string StringNoResponse
-        {
-            get { return "StringNoResponse"; }
-        }
-
-        internal static string StringServerError
-        {
-            get { return "StringServerError"; }
-        }
-
-        internal static string StringWindowTitleFormat
-        {
-            get { return "StringWindowTitleFormat"; }
-        }
-
-        internal static string SwitchOff
-        {
-            get { return "SwitchOff"; }
-        }
-
-        internal static string SwitchOn
-        {
-            get { return "SwitchOn"; }
-        }
-
-        internal static string TitleFormat
-        {
-            get { return "TitleFormat"; }
-        }
-
-        internal static string TrayTextFormat
-        {
-            get { return "TrayTextFormat"; }
-        }
-
-        internal static string UpdateOperatorGroup
-        {
-            get { return "UpdateOperatorGroup"; }
-        }
-
-        internal static string UpdateOperatorGroupFailed
-        {
-            get { return "UpdateOperatorGroupFailed"; }
-        }
-
-        internal static string stringManualVisitSynch
-        {
-            get { return "stringManualVisitSynch"; }
-        }
-
         internal static string CreateWOSaveError
         {
             get { return "CreateWOSaveError"; }
@@ -536,21 +229,6 @@ namespace WCClient.Properties
         internal static string CreateWorkOrderClickError
         {
             get { return "CreateWorkOrderClickError"; }
-        }
-
-        internal static string CrmExportFileName
-        {
-            get { return "CrmExportFileName"; }
-        }
-
-        internal static string CrmExportNoPermission
-        {
-            get { return "CrmExportNoPermission"; }
-        }
-
-        internal static string CrmExportProgress
-        {
-            get { return "CrmExportProgress"; }
         }
 
         internal static string DownLoadFail
@@ -578,71 +256,6 @@ namespace WCClient.Properties
             get { return "Error"; }
         }
 
-        internal static string ExcelFileFilter
-        {
-            get { return "ExcelFileFilter"; }
-        }
-
-        internal static string Exception_Application_SynchError
-        {
-            get { return "Exception_Application_SynchError"; }
-        }
-
-        internal static string Exception_CreatorName_Empty
-        {
-            get { return "Exception_CreatorName_Empty"; }
-        }
-
-        internal static string Exception_Database_Corrupted
-        {
-            get { return "Exception_Database_Corrupted"; }
-        }
-
-        internal static string Exception_Database_Flash
-        {
-            get { return "Exception_Database_Flash"; }
-        }
-
-        internal static string Exception_Database_Locked
-        {
-            get { return "Exception_Database_Locked"; }
-        }
-
-        internal static string Exception_Database_VersionsNoMatch
-        {
-            get { return "Exception_Database_VersionsNoMatch"; }
-        }
-
-        internal static string Exception_File_Broken
-        {
-            get { return "Exception_File_Broken"; }
-        }
-
-        internal static string Exception_File_NotExist
-        {
-            get { return "Exception_File_NotExist"; }
-        }
-
-        internal static string Exception_User_Empty
-        {
-            get { return "Exception_User_Empty"; }
-        }
-
-        internal static string ExportFailed
-        {
-            get { return "ExportFailed"; }
-        }
-
-        internal static string ExportProgressFormat
-        {
-            get { return "ExportProgressFormat"; }
-        }
-
-        internal static string ExportSucceeded
-        {
-            get { return "ExportSucceeded"; }
-        }
-
         internal static string FrmChatRecord_InitializeComponent_formAddWorkOrder
         {
             get { return "FrmChatRecord_InitializeComponent_formAddWorkOrder"; }
@@ -656,11 +269,6 @@ namespace WCClient.Properties
         internal static string FtmAddWorkOrder_funck_getfilePicTooLarge
         {
             get { return "FtmAddWorkOrder_funck_getfilePicTooLarge"; }
-        }
-
-        internal static string GetBonusFailed
-        {
-            get { return "GetBonusFailed"; }
         }
 
         internal static string IDS_RESETING_SUCCESS
@@ -683,39 +291,9 @@ namespace WCClient.Properties
             get { return "IMGTag"; }
         }
 
-        internal static string IconFilter
-        {
-            get { return "IconFilter"; }
-        }
-
-        internal static string IconTooLarge
-        {
-            get { return "IconTooLarge"; }
-        }
-
-        internal static string InvalidPictureType
-        {
-            get { return "InvalidPictureType"; }
-        }
-
-        internal static string LoadData
-        {
-            get { return "LoadData"; }
-        }
-
-        internal static string LoadingDate
-        {
-            get { return "LoadingDate"; }
-        }
-
         internal static string MainTitleFormat
         {
             get { return "MainTitleFormat"; }
-        }
-
-        internal static string MenuAbout
-        {
-            get { return "MenuAbout"; }
         }
 
         internal static string MenuExit
@@ -723,84 +301,9 @@ namespace WCClient.Properties
             get { return "MenuExit"; }
         }
 
-        internal static string MenuSetting
-        {
-            get { return "MenuSetting"; }
-        }
-
         internal static string MenuShowMain
         {
             get { return "MenuShowMain"; }
-        }
-
-        internal static string MenuStatus
-        {
-            get { return "MenuStatus"; }
-        }
-
-        internal static string Message
-        {
-            get { return "Message"; }
-        }
-
-        internal static string MsgType1
-        {
-            get { return "MsgType1"; }
-        }
-
-        internal static string MsgType2
-        {
-            get { return "MsgType2"; }
-        }
-
-        internal static string MsgType3
-        {
-            get { return "MsgType3"; }
-        }
-
-        internal static string MsgType4
-        {
-            get { return "MsgType4"; }
-        }
-
-        internal static string MsgType5
-        {
-            get { return "MsgType5"; }
-        }
-
-        internal static string MsgType6
-        {
-            get { return "MsgType6"; }
-        }
-
-        internal static string MsgType7
-        {
-            get { return "MsgType7"; }
-        }
-
-        internal static string MsgType8
-        {
-            get { return "MsgType8"; }
-        }
-
-        internal static string MsgType11
-        {
-            get { return "MsgType11"; }
-        }
-
-        internal static string MsgType13
-        {
-            get { return "MsgType13"; }
-        }
-
-        internal static string MsgType14
-        {
-            get { return "MsgType14"; }
-        }
-
-        internal static string MsgType16
-        {
-            get { return "MsgType16"; }
         }
 
         internal static string NotifyTitleFormat
@@ -818,16 +321,6 @@ namespace WCClient.Properties
             get { return "OperationSucceeded"; }
         }
 
-        internal static string PictureTooLarge
-        {
-            get { return "PictureTooLarge"; }
-        }
-
-        internal static string RequestOpenIdFailed
-        {
-            get { return "RequestOpenIdFailed"; }
-        }
-
         internal static string RotateImageFail
         {
             get { return "RotateImageFail"; }
@@ -843,16 +336,6 @@ namespace WCClient.Properties
             get { return "SaveImageFail"; }
         }
 
-        internal static string SavePicture
-        {
-            get { return "SavePicture"; }
-        }
-
-        internal static string ServiceTip
-        {
-            get { return "ServiceTip"; }
-        }
-
         internal static string UploadPicError
         {
             get { return "UploadPicError"; }
@@ -866,36 +349,6 @@ namespace WCClient.Properties
         internal static string ViewerTip
         {
             get { return "ViewerTip"; }
-        }
-
-        internal static Bitmap voice
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap phone
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap remind
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Bitmap wechat
-        {
-            get { return BlankBitmap(); }
-        }
-
-        internal static Icon sess_chat
-        {
-            get { return BlankIcon(); }
-        }
-
-        internal static Icon sess_chat_new
-        {
-            get { return BlankIcon(); }
         }
 
         internal static string wx_user_ticket
@@ -931,11 +384,6 @@ namespace WCClient.Properties
         internal static string lang
         {
             get { return "lang"; }
-        }
-
-        internal static string Protocol_Local_Sound
-        {
-            get { return "Protocol_Local_Sound"; }
         }
 
         internal static string statusnotify_pass_ticket
@@ -976,56 +424,6 @@ namespace WCClient.Properties
         internal static string logout_sid
         {
             get { return "logout_sid"; }
-        }
-
-        internal static string frmMain_chatlist_sessionkey
-        {
-            get { return "frmMain_chatlist_sessionkey"; }
-        }
-
-        internal static string SContainer_19246
-        {
-            get { return "SContainer_19246"; }
-        }
-
-        internal static string SContainer_20094
-        {
-            get { return "SContainer_20094"; }
-        }
-
-        internal static string SContainer_27596
-        {
-            get { return "SContainer_27596"; }
-        }
-
-        internal static string SContainer_27622
-        {
-            get { return "SContainer_27622"; }
-        }
-
-        internal static string SContainer_27676
-        {
-            get { return "SContainer_27676"; }
-        }
-
-        internal static string SContainer_173044
-        {
-            get { return "SContainer_173044"; }
-        }
-
-        internal static string SContainer_173062
-        {
-            get { return "SContainer_173062"; }
-        }
-
-        internal static string SContainer_173086
-        {
-            get { return "SContainer_173086"; }
-        }
-
-        internal static string SContainer_441052
-        {
-            get { return "SContainer_441052"; }
         }
     }
 }

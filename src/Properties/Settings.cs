@@ -504,78 +504,6 @@ namespace WCClient.Properties
             }
         }
 
-        ///<summary>会话过期时间(分钟)</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("30")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public int SessionExpired
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((int)(this["SessionExpired"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["SessionExpired"] = value;
-            }
-        }
-
-        ///<summary>自动清除过期会话</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("0")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public int AutoClearSession
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((int)(this["AutoClearSession"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["AutoClearSession"] = value;
-            }
-        }
-
-        ///<summary>自动清除超时会话</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("0")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public int AutoClearTimeoutSession
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((int)(this["AutoClearTimeoutSession"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["AutoClearTimeoutSession"] = value;
-            }
-        }
-
-        ///<summary>会话过滤</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("0")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public int SessionFilter
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((int)(this["SessionFilter"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["SessionFilter"] = value;
-            }
-        }
-
         ///<summary>按接待量分配</summary>
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         [global::System.Configuration.UserScopedSettingAttribute()]
@@ -591,42 +519,6 @@ namespace WCClient.Properties
             set
             {
                 this["Balance"] = value;
-            }
-        }
-
-        ///<summary>文件保存目录</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public string SaveFileDir
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((string)(this["SaveFileDir"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["SaveFileDir"] = value;
-            }
-        }
-
-        ///<summary>会话访问超时时间(分钟)</summary>
-        [global::System.Configuration.DefaultSettingValueAttribute("30")]
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public int AccessTime
-        {
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get
-            {
-                return ((int)(this["AccessTime"]));
-            }
-            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set
-            {
-                this["AccessTime"] = value;
             }
         }
 

@@ -43,15 +43,6 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
-        /// 按JPEG质量(0-100)压缩图片并保存为文件
-        /// </summary>
-        public static void Compress(string file, string toFile, long quality)
-        {
-            byte[] data = CompressToBytes(file, quality);
-            File.WriteAllBytes(toFile, data);
-        }
-
-        /// <summary>
         /// 缩略图：等比缩小到不超过 maxWidth x maxHeight(不放大)，返回JPEG数据
         /// </summary>
         public static byte[] GetThumbnail(string file, int maxWidth, int maxHeight)
@@ -63,14 +54,6 @@ namespace WCClient.Code.Common
                 SaveJpeg(thumb, ms, 90L);
                 return ms.ToArray();
             }
-        }
-
-        /// <summary>
-        /// 缩略图保存为JPEG文件
-        /// </summary>
-        public static void GetThumbnail(string file, string toFile, int maxWidth, int maxHeight)
-        {
-            File.WriteAllBytes(toFile, GetThumbnail(file, maxWidth, maxHeight));
         }
 
         /// <summary>

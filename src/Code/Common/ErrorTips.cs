@@ -5,79 +5,9 @@ namespace WCClient.Code.Common
     /// </summary>
     internal static class ErrorTips
     {
-        public static string DataError()
-        {
-            return "DataError";
-        }
-
-        public static string LoginError1()
-        {
-            return "LoginError1";
-        }
-
-        public static string LoginError2()
-        {
-            return "LoginError2";
-        }
-
-        public static string LoginError3()
-        {
-            return "LoginError3";
-        }
-
-        public static string LoginError4()
-        {
-            return "LoginError4";
-        }
-
-        public static string LoginError5()
-        {
-            return "LoginError5";
-        }
-
-        public static string LoginError6()
-        {
-            return "LoginError6";
-        }
-
-        public static string LoginError7()
-        {
-            return "LoginError7";
-        }
-
-        public static string LoginError8()
-        {
-            return "LoginError8";
-        }
-
-        public static string LoginError9()
-        {
-            return "LoginError9";
-        }
-
-        public static string LoginException()
-        {
-            return "LoginException";
-        }
-
-        public static string NetworkError()
-        {
-            return "NetworkError";
-        }
-
         public static string RequestFailed()
         {
             return "RequestFailed";
-        }
-
-        public static string ServerError()
-        {
-            return "ServerError";
-        }
-
-        public static string UnknownError()
-        {
-            return "UnknownError";
         }
     }
 }

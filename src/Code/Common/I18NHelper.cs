@@ -15,21 +15,6 @@ namespace WCClient.Code.Common
             return "ExportSuccessMsg";
         }
 
-        public static string GetFailedText()
-        {
-            return "GetFailedText";
-        }
-
-        public static string GetOperateSuccessText()
-        {
-            return "GetOperateSuccessText";
-        }
-
-        public static string GetQuerySuccessText()
-        {
-            return "GetQuerySuccessText";
-        }
-
         public static string NoDataWarningMsg()
         {
             return "NoDataWarningMsg";

@@ -5,21 +5,6 @@ namespace WCClient.Code.Common
     /// </summary>
     internal static class LangText
     {
-        public static string GetFavoriteSuccess()
-        {
-            return "GetFavoriteSuccess";
-        }
-
-        public static string GetLoadFailed()
-        {
-            return "GetLoadFailed";
-        }
-
-        public static string GetServerError()
-        {
-            return "GetServerError";
-        }
-
         public static string Loading()
         {
             return "Loading";
@@ -28,26 +13,6 @@ namespace WCClient.Code.Common
         public static string Searching()
         {
             return "Searching";
-        }
-
-        public static string SoundFileFilter()
-        {
-            return "SoundFileFilter";
-        }
-
-        public static string SoundFileTooLarge()
-        {
-            return "SoundFileTooLarge";
-        }
-
-        public static string UpdateFailed()
-        {
-            return "UpdateFailed";
-        }
-
-        public static string UpdateSucceeded()
-        {
-            return "UpdateSucceeded";
         }
     }
 }

@@ -5,41 +5,6 @@ namespace WCClient.Code.Common
     /// </summary>
     internal static class LanguageResource
     {
-        public static string DeleteSuccess()
-        {
-            return "DeleteSuccess";
-        }
-
-        public static string GetBlockFailedText()
-        {
-            return "GetBlockFailedText";
-        }
-
-        public static string GroupNotEmpty()
-        {
-            return "GroupNotEmpty";
-        }
-
-        public static string SaveSuccess()
-        {
-            return "SaveSuccess";
-        }
-
-        public static string UnknownError()
-        {
-            return "UnknownError";
-        }
-
-        public static string UpdateFailed()
-        {
-            return "UpdateFailed";
-        }
-
-        public static string UpdateSuccess()
-        {
-            return "UpdateSuccess";
-        }
-
         public static string connectmessage
         {
             get { return "connectmessage"; }

@@ -19,15 +19,5 @@ namespace WCClient.Code.Common
         {
             return "SaveSuccess";
         }
-
-        public static string OperationFailed
-        {
-            get { return "OperationFailed"; }
-        }
-
-        public static string OperationSucceeded
-        {
-            get { return "OperationSucceeded"; }
-        }
     }
 }

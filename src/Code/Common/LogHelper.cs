@@ -24,28 +24,10 @@ namespace WCClient.Code.Common
         }
 
         public static void WriteLog(string message) { Write("INFO", message); }
-        public static void Common(string message) { Write("INFO", message); }
-        public static void AppendSystemLog(string message) { Write("SYSTEM", message); }
-        public static void Report(string message) { Write("REPORT", message); }
         public static void WriteDebug(string message) { Write("DEBUG", message); }
-        public static void ErrorLogDebug(string message) { Write("DEBUG", message); }
-        public static void ForceWriteLine(string message) { Write("INFO", message); }
-        public static void ForceWriteLine(string title, string message) { Write("INFO", title + ":" + message); }
         public static void Error(string message) { Write("ERROR", message); }
-        public static void Error(string message, string detail) { Write("ERROR", message + ":" + detail); }
-        public static void Error(string message, Exception ex) { Write("ERROR", message + ":" + ex); }
         public static void WriteError(string message) { Write("ERROR", message); }
-        public static void WriteError(string message, Exception ex) { Write("ERROR", message + ":" + ex); }
-        public static void ErrorLog(string message, Exception ex) { Write("ERROR", message + ":" + ex); }
         public static void HandleException(string message) { Write("ERROR", message); }
-
-        /// <summary>
-        /// 系统类型（日志所在的运行环境）
-        /// </summary>
-        public static string get_sys_type()
-        {
-            return Environment.OSVersion.Platform.ToString();
-        }
 
         private static void Write(string level, string message)
         {

@@ -89,55 +89,5 @@ namespace WCClient.Code.Common
         {
             return "VersionExpired";
         }
-
-        public static string AccountNotFound
-        {
-            get { return "AccountNotFound"; }
-        }
-
-        public static string IPRestricted
-        {
-            get { return "IPRestricted"; }
-        }
-
-        public static string InvalidResponse
-        {
-            get { return "InvalidResponse"; }
-        }
-
-        public static string LoginException
-        {
-            get { return "LoginException"; }
-        }
-
-        public static string LoginServiceError
-        {
-            get { return "LoginServiceError"; }
-        }
-
-        public static string MachineRestricted
-        {
-            get { return "MachineRestricted"; }
-        }
-
-        public static string OperatorDisabled
-        {
-            get { return "OperatorDisabled"; }
-        }
-
-        public static string OperatorLimit
-        {
-            get { return "OperatorLimit"; }
-        }
-
-        public static string PasswordErrorLimit
-        {
-            get { return "PasswordErrorLimit"; }
-        }
-
-        public static string VerifyCodeError
-        {
-            get { return "VerifyCodeError"; }
-        }
     }
 }

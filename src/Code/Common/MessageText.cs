@@ -15,11 +15,6 @@ namespace WCClient.Code.Common
             return "AlreadyExists";
         }
 
-        public static string BindSucceeded()
-        {
-            return "BindSucceeded";
-        }
-
         public static string DeleteSucceeded()
         {
             return "DeleteSucceeded";
@@ -28,36 +23,6 @@ namespace WCClient.Code.Common
         public static string Failed()
         {
             return "Failed";
-        }
-
-        public static string GetDefaultMessage()
-        {
-            return "GetDefaultMessage";
-        }
-
-        public static string GetFailedText()
-        {
-            return "GetFailedText";
-        }
-
-        public static string GetKnownErrorText()
-        {
-            return "GetKnownErrorText";
-        }
-
-        public static string GetLoadedText()
-        {
-            return "GetLoadedText";
-        }
-
-        public static string GetMatchedCodeMessage()
-        {
-            return "GetMatchedCodeMessage";
-        }
-
-        public static string GetSavedText()
-        {
-            return "GetSavedText";
         }
 
         public static string LoadFailed()
@@ -90,16 +55,6 @@ namespace WCClient.Code.Common
             return "SaveSucceeded";
         }
 
-        public static string UnbindSucceeded()
-        {
-            return "UnbindSucceeded";
-        }
-
-        public static string UnknownError()
-        {
-            return "UnknownError";
-        }
-
         public static string UpdateSucceeded()
         {
             return "UpdateSucceeded";
@@ -123,11 +78,6 @@ namespace WCClient.Code.Common
         public static string ExportSucceeded
         {
             get { return "ExportSucceeded"; }
-        }
-
-        public static string Success
-        {
-            get { return "Success"; }
         }
     }
 }

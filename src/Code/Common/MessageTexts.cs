@@ -9,30 +9,5 @@ namespace WCClient.Code.Common
         {
             return "GetDefaultErrorText";
         }
-
-        public static string GetErrorTextA()
-        {
-            return "GetErrorTextA";
-        }
-
-        public static string GetErrorTextB()
-        {
-            return "GetErrorTextB";
-        }
-
-        public static string GetErrorTextC()
-        {
-            return "GetErrorTextC";
-        }
-
-        public static string GetSuccessText()
-        {
-            return "GetSuccessText";
-        }
-
-        public static string Default
-        {
-            get { return "Default"; }
-        }
     }
 }

@@ -20,21 +20,6 @@ namespace WCClient.Code.Common
             return "DeleteSuccess";
         }
 
-        public static string KnowledgeEmpty()
-        {
-            return "KnowledgeEmpty";
-        }
-
-        public static string KnowledgeLoadFailed()
-        {
-            return "KnowledgeLoadFailed";
-        }
-
-        public static string KnowledgeLoaded()
-        {
-            return "KnowledgeLoaded";
-        }
-
         public static string LoadFailed()
         {
             return "LoadFailed";

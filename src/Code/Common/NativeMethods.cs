@@ -7,17 +7,8 @@ namespace WCClient.Code.Common
     /// </summary>
     public static class NativeMethods
     {
-        public const int WM_SYSCOMMAND = SystemMenuHelper.WM_SYSCOMMAND;
-        public const int IDM_DEVTOOLS = SystemMenuHelper.IDM_DEVTOOLS;
-        public const int WM_KEYDOWN = 0x0100;
-        public const int VK_F12 = (int)Keys.F12;
         public const int WM_LBUTTONDBLCLK = 0x0203;
         public const int HTCAPTION = 2;
-
-        public static void AddDevToolsMenu(Form form)
-        {
-            SystemMenuHelper.AddDevToolsMenu(form);
-        }
 
         public static void EnableDevTools(Form form)
         {

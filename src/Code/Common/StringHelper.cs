@@ -20,11 +20,6 @@ namespace WCClient.Code.Common
             return BitConverter.ToInt64(buffer, 0).ToString();
         }
 
-        public static bool IsNullOrEmpty(string str)
-        {
-            return string.IsNullOrEmpty(str);
-        }
-
         /// <summary>
         /// 拼在SQL字符串中的值：单引号转义
         /// </summary>
@@ -54,27 +49,6 @@ namespace WCClient.Code.Common
             return str;
         }
 
-        /// <summary>
-        /// 把 value 合并到以 separator 分隔的列表 source 中，已存在则不重复添加
-        /// </summary>
-        public static string MergeString(string source, string value, string separator)
-        {
-            if (string.IsNullOrEmpty(value))
-            {
-                return source ?? string.Empty;
-            }
-            if (string.IsNullOrEmpty(source))
-            {
-                return value;
-            }
-            string[] arr = source.Split(new string[] { separator }, StringSplitOptions.RemoveEmptyEntries);
-            if (Array.IndexOf(arr, value) != -1)
-            {
-                return source;
-            }
-            return source + separator + value;
-        }
-
         public static string Trim(string str, char c)
         {
             if (string.IsNullOrEmpty(str))
@@ -95,20 +69,6 @@ namespace WCClient.Code.Common
             }
             string[] arr = str.Split(new char[] { c }, StringSplitOptions.RemoveEmptyEntries);
             return arr.Length > 0 ? arr[0] : string.Empty;
-        }
-
-        /// <summary>
-        /// 去掉HTML标记，返回文本
-        /// </summary>
-        public static string HtmlToTxt(string html)
-        {
-            if (string.IsNullOrEmpty(html))
-            {
-                return string.Empty;
-            }
-            string text = Regex.Replace(html, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
-            text = Regex.Replace(text, @"<[^>]*>", string.Empty);
-            return HttpUtility.HtmlDecode(text);
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ namespace WCClient.Code.Common
     {
         public const int WM_SYSCOMMAND = SystemMenuHelper.WM_SYSCOMMAND;
         public const int WindowMessage = SystemMenuHelper.WM_SYSCOMMAND;
-        public const int MenuMessage = SystemMenuHelper.WM_SYSCOMMAND;
         public const int IDM_DEVTOOLS = SystemMenuHelper.IDM_DEVTOOLS;
         public const int DevToolsCommand = SystemMenuHelper.IDM_DEVTOOLS;
 
@@ -19,11 +18,6 @@ namespace WCClient.Code.Common
         }
 
         public static void AppendDevToolsItem(Form form)
-        {
-            SystemMenuHelper.AddDevToolsMenu(form);
-        }
-
-        public static void Attach(Form form)
         {
             SystemMenuHelper.AddDevToolsMenu(form);
         }

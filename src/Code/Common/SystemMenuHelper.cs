@@ -11,8 +11,6 @@ namespace WCClient.Code.Common
     {
         public const int WM_SYSCOMMAND = 0x0112;
         public const int IDM_DEVTOOLS = 0x1000;
-        public const int DevToolsMenuId = IDM_DEVTOOLS;
-        public const int DevToolsItemId = IDM_DEVTOOLS;
 
         private const int MF_STRING = 0x0000;
         private const int MF_SEPARATOR = 0x0800;
@@ -36,16 +34,6 @@ namespace WCClient.Code.Common
             IntPtr menu = GetSystemMenu(form.Handle, false);
             AppendMenu(menu, MF_SEPARATOR, 0, string.Empty);
             AppendMenu(menu, MF_STRING, IDM_DEVTOOLS, "DevTools");
-        }
-
-        public static void AddDevToolsItem(Form form)
-        {
-            AddDevToolsMenu(form);
-        }
-
-        public static void AppendDevToolsMenu(Form form)
-        {
-            AddDevToolsMenu(form);
         }
     }
 }

@@ -20,11 +20,6 @@ namespace WCClient.Code.Common
             return "GetFailedTip";
         }
 
-        public static string GetPicTooLargeTip()
-        {
-            return "GetPicTooLargeTip";
-        }
-
         public static string GetSubSuccessTip()
         {
             return "GetSubSuccessTip";
@@ -33,16 +28,6 @@ namespace WCClient.Code.Common
         public static string GetTokenExpiredTip()
         {
             return "GetTokenExpiredTip";
-        }
-
-        public static string SaveFailed()
-        {
-            return "SaveFailed";
-        }
-
-        public static string SaveSucceeded()
-        {
-            return "SaveSucceeded";
         }
     }
 }

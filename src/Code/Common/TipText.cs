@@ -5,26 +5,6 @@ namespace WCClient.Code.Common
     /// </summary>
     internal static class TipText
     {
-        public static string GetDownloadFailed()
-        {
-            return "GetDownloadFailed";
-        }
-
-        public static string KnowledgeFailure()
-        {
-            return "KnowledgeFailure";
-        }
-
-        public static string KnowledgeSpecialFailure()
-        {
-            return "KnowledgeSpecialFailure";
-        }
-
-        public static string KnowledgeSuccess()
-        {
-            return "KnowledgeSuccess";
-        }
-
         public static string LoadFailed()
         {
             return "LoadFailed";
@@ -35,16 +15,6 @@ namespace WCClient.Code.Common
             return "LoginExpired";
         }
 
-        public static string NameExists()
-        {
-            return "NameExists";
-        }
-
-        public static string QuestionnaireFailure()
-        {
-            return "QuestionnaireFailure";
-        }
-
         public static string SaveFailed()
         {
             return "SaveFailed";
@@ -53,31 +23,6 @@ namespace WCClient.Code.Common
         public static string SaveSuccess()
         {
             return "SaveSuccess";
-        }
-
-        public static string SendFailed()
-        {
-            return "SendFailed";
-        }
-
-        public static string SendLimited()
-        {
-            return "SendLimited";
-        }
-
-        public static string SendSucceeded()
-        {
-            return "SendSucceeded";
-        }
-
-        public static string KfSizeOverLimit
-        {
-            get { return "KfSizeOverLimit"; }
-        }
-
-        public static string PicSizeOverLimit
-        {
-            get { return "PicSizeOverLimit"; }
         }
     }
 }

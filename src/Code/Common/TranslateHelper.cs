@@ -14,14 +14,6 @@ namespace WCClient.Code.Common
     public class TranslateHelper
     {
         /// <summary>
-        /// 是否需要翻译：非空且不超过可翻译的最大长度
-        /// </summary>
-        public static bool NeedTranslate(string text)
-        {
-            return !string.IsNullOrWhiteSpace(text) && text.Length <= Config.TranslateText_Length_Max;
-        }
-
-        /// <summary>
         /// 翻译文本，未设置服务地址、请求失败或服务返回错误时返回空串(调用方保留原文)
         /// </summary>
         /// <param name="text">原文</param>

@@ -19,12 +19,6 @@ namespace WCClient.Code.Common
 
         [DllImport("user32.dll", EntryPoint = "FindWindow", CharSet = CharSet.Unicode)]
         private static extern int NativeFindWindow(string lpClassName, string lpWindowName);
-        [DllImport("user32.dll", EntryPoint = "FlashWindow")]
-        private static extern bool NativeFlashWindow(IntPtr hWnd, bool bInvert);
-        [DllImport("user32.dll", EntryPoint = "GetActiveWindow")]
-        private static extern IntPtr NativeGetActiveWindow();
-        [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
-        private static extern bool NativeSetForegroundWindow(IntPtr hWnd);
         [DllImport("user32.dll", EntryPoint = "RegisterHotKey")]
         private static extern bool NativeRegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
         [DllImport("user32.dll", EntryPoint = "UnregisterHotKey")]
@@ -77,48 +71,6 @@ namespace WCClient.Code.Common
                 }
             }
             return 0;
-        }
-
-        public static void FlashWindow(IntPtr hWnd, bool invert)
-        {
-            if (native)
-            {
-                NativeFlashWindow(hWnd, invert);
-            }
-        }
-
-        public static IntPtr GetActiveWindow()
-        {
-            if (native)
-            {
-                return NativeGetActiveWindow();
-            }
-            Form form = Form.ActiveForm;
-            return form == null ? IntPtr.Zero : form.Handle;
-        }
-
-        public static void SetForegroundWindow(int hWnd)
-        {
-            SetForegroundWindow(new IntPtr(hWnd));
-        }
-
-        public static void SetForegroundWindow(IntPtr hWnd)
-        {
-            if (native)
-            {
-                NativeSetForegroundWindow(hWnd);
-                return;
-            }
-            Form form = Control.FromHandle(hWnd) as Form;
-            if (form != null)
-            {
-                form.Activate();
-            }
-        }
-
-        public static bool IntPtrEqualInt(IntPtr a, IntPtr b)
-        {
-            return a.ToInt64() == b.ToInt64();
         }
 
         /// <summary>

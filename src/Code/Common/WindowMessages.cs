@@ -15,16 +15,6 @@ namespace WCClient.Code.Common
             public const int KeyDownMessage = WinAPI.DevToolsMessage;
             public const int F12Key = WinAPI.DevToolsKey;
 
-            public static void EnableDevToolsKey(Form form)
-            {
-                WinAPI.RegisterDevToolsHotKey(form);
-            }
-
-            public static void RegisterDevToolsKey(Form form)
-            {
-                WinAPI.RegisterDevToolsHotKey(form);
-            }
-
             public static void smZnGj916U(Form form)
             {
                 WinAPI.RegisterDevToolsHotKey(form);

@@ -50,13 +50,5 @@ namespace WCClient.Code.Models
         public string platformName { get; set; }
         public string srcData { get; set; }
         public long departmentId { get; set; }
-
-        /// <summary>
-        /// 是否转接来的会话（有转接人）
-        /// </summary>
-        public bool IsTransfer()
-        {
-            return this.transferid != 0;
-        }
     }
 }

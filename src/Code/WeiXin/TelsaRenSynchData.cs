@@ -37,12 +37,6 @@ namespace WCClient.Code.WeiXin
         public event OnTelsaRenSynchDataSuccessHandler OnSuccess;
         public event OnTelsaRenSynchDataErrorHandler OnError;
 
-        public event OnTelsaRenSynchDataErrorHandler ErrorHandler
-        {
-            add { OnError += value; }
-            remove { OnError -= value; }
-        }
-
         // 同步间隔(毫秒)
         private const int SynchInterval = 5000;
         private readonly Queue<SyncWXMsg> _msgs = new Queue<SyncWXMsg>();
@@ -89,16 +83,6 @@ namespace WCClient.Code.WeiXin
         public void Stop()
         {
             _running = false;
-        }
-
-        public void StopSynch()
-        {
-            Stop();
-        }
-
-        public void RemoveSynchDataSuccessHandler(OnTelsaRenSynchDataSuccessHandler handler)
-        {
-            OnSuccess -= handler;
         }
 
         private void Synch()

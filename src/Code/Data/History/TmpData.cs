@@ -130,23 +130,5 @@ namespace WCClient.Code.Data.History
             }
             return list;
         }
-
-        /// <summary>
-        /// 访客（或两坐席间）的会话及各自的消息
-        /// </summary>
-        public List<TmpSessionData> GetHistoryData(string visitorid, long initiator = 0, long receiver = 0)
-        {
-            List<TmpSessionData> retList = new List<TmpSessionData>();
-            string where = (initiator == 0 && receiver == 0) ? null : "initiator=@initiator and receiver=@receiver";
-            foreach (HSessionItem session in GetHistorySessions(visitorid, where, initiator, receiver))
-            {
-                TmpSessionData sessionData = new TmpSessionData();
-                sessionData.session = session;
-                sessionData.msgs = GetMessageBySessionId(session.sessionid.ToString());
-                sessionData.tracks = new List<TmpTrackItem>();
-                retList.Add(sessionData);
-            }
-            return retList;
-        }
     }
 }

@@ -19,17 +19,6 @@ namespace WCClient.Code.WeiXin.Models
         public string displayname { get; set; }
         public int islocalmsg { get; set; }
         public string coworker { get; set; }
-        public string MsgId { get; set; }
-        public DateTime CreateTime { get; set; }
-        public string Content { get; set; }
-        public int Type { get; set; }
-        public int Kind { get; set; }
-        public int AppMsgType { get; set; }
-        public string Owner { get; set; }
-        public string OwnerNickName { get; set; }
-        public string NickName { get; set; }
-        public string DisplayName { get; set; }
-        public string GroupUser { get; set; }
         public string OperatorID { get; set; }
         public string OperatorName { get; set; }
     }

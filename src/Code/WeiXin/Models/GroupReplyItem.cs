@@ -7,15 +7,5 @@ namespace WCClient.Code.WeiXin.Models
     {
         public string Keywords { get; set; }
         public string ReplyContent { get; set; }
-
-        public string GetContent()
-        {
-            return Keywords;
-        }
-
-        public string GetUrl()
-        {
-            return ReplyContent;
-        }
     }
 }

@@ -56,72 +56,12 @@ namespace WCClient.Code.WeiXin.Models
         public string CaseSensitive { get; set; }
         public int RobotType { get; set; }
 
-        public int getMsgType()
-        {
-            return Type;
-        }
-
-        public string getTextContent()
-        {
-            return Content;
-        }
-
-        public void setTextContent(string text)
-        {
-            Content = text;
-        }
-
-        public DateTime getCreateTime()
-        {
-            return CreateTime;
-        }
-
-        public void setCreateTime(DateTime time)
-        {
-            CreateTime = time;
-        }
-
-        public string getFromUser()
-        {
-            return FromUserName;
-        }
-
-        public void setFrom(string userName)
-        {
-            FromUserName = userName;
-        }
-
-        public void setMsgID(string msgId)
-        {
-            MsgId = msgId;
-        }
-
-        public void setIsSend(int isSend)
-        {
-            IsSend = isSend;
-        }
-
-        public void setCaseSensitive(string userName)
-        {
-            CaseSensitive = userName;
-        }
-
-        public void setRobotType(int robotType)
-        {
-            RobotType = robotType;
-        }
-
         /// <summary>
         /// 消息的显示文字，最长 maxlength 个字
         /// </summary>
         public object GetContent(int maxlength, string self)
         {
             return GlobalHelper.GetMsgText(this, maxlength, self);
-        }
-
-        public object Clone()
-        {
-            return MemberwiseClone();
         }
     }
 }

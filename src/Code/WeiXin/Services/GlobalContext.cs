@@ -33,11 +33,6 @@ namespace WCClient.Code.WeiXin.Services
             }
         }
 
-        public static ChatService GetChatService(string uin)
-        {
-            return GlobalService.GetService(uin) as ChatService;
-        }
-
         public static void AddChatContext(string uin, ChatContext context)
         {
             lock (_contexts)

@@ -36,27 +36,5 @@ namespace WCClient.Code.WeiXin.Services
                 _services.Remove(uin ?? string.Empty);
             }
         }
-
-        /// <summary>
-        /// 发出的消息记录
-        /// </summary>
-        public static class ChatLog
-        {
-            public static void AddMsgLog(WXMsg msg, string uin)
-            {
-                LogHelper.Log("WeiXin " + uin + " send " + msg.MsgId + " type " + msg.Type + " to " + msg.ToUserName);
-            }
-        }
-
-        /// <summary>
-        /// 消息上传到服务器
-        /// </summary>
-        public static class SyncWorker
-        {
-            public static void SendSyncMsg(SyncWXMsg msg)
-            {
-                TelsaRenSynchData.Instance.AddSyncWXMsg(msg);
-            }
-        }
     }
 }
