@@ -36,6 +36,8 @@ namespace ServerStandIn
         Result,
         /// <summary>{iserror, msg, data}: /mobile/*.</summary>
         IsError,
+        /// <summary>{isError, error, data}, error holding the refusal's code: the operator roles.</summary>
+        IsErrorCode,
         /// <summary>{Success, ReturnStr}: each chunk of RequestCommon.HttpChunkSendFile.</summary>
         Chunk,
         /// <summary>The data itself (a page callback's argument, a .json file, a file's bytes).</summary>
@@ -121,7 +123,7 @@ namespace ServerStandIn
             // settings: companies (one store for both services; the act says what to do) and operator roles (handler in StandInServer.cs)
             new Route("/webservice/soapservice.asmx/jsonservice", "company", null),          // Code/JSObjects/JsCompanyObject.cs (insert, delete, save, set)
             new Route("/webservice/soapservice.asmx/companyservice", "company", null),       // Code/JSObjects/JsCompanyObject.cs (list, update)
-            new Route("/app/wx/szzx/json_selectroles.do", "role", RoleAction),              // Code/JSObjects/JsOperatorRoleObject.cs
+            new Route("/app/wx/szzx/json_selectroles.do", "role", RoleAction, Style.IsErrorCode), // Code/JSObjects/JsOperatorRoleObject.cs:154,309,424,513,621
             // WeChat customer-service rules (Config.WXKFHost; handler in Channels.cs)
             new Route("/wxkf", "wxkfrule", WxkfRule),                                      // Forms/frmSetting.WXKF.cs:20
             // WeChat data source of the data-analysis page (Config.WeChatHost; handler in Channels.cs)

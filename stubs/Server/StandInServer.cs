@@ -248,6 +248,9 @@ namespace ServerStandIn
                 case Style.IsError:
                     o = new JObject { ["iserror"] = r.Fail, ["msg"] = r.Msg, ["data"] = data };
                     break;
+                case Style.IsErrorCode:
+                    o = new JObject { ["isError"] = r.Fail, ["error"] = r.Fail ? r.Code : "", ["data"] = data };
+                    break;
                 case Style.Chunk:
                     o = new JObject { ["Success"] = !r.Fail, ["ReturnStr"] = data };
                     break;
@@ -566,7 +569,8 @@ namespace ServerStandIn
         }
 
         /// <summary>The roles page posts every change to one address (JsOperatorRoleObject.cs): a list asks by GET; a
-        /// post without a roleid adds a role, one with only the roleid deletes it, one with more fields updates it.</summary>
+        /// post without a roleid adds a role, one with only the roleid deletes it, one with more fields updates it. Each
+        /// answer is {isError, error, data} (Style.IsErrorCode): isError true when refused, the reason under error.</summary>
         public const Op RoleAction = (Op)150;
 
         private Reply RoleReply(Call c, string family)

@@ -239,6 +239,10 @@ namespace WCClient.Tests
             Call("operatorRole.deleteRole", "1");
             Assert.Equal("thisController.deleteRole(1);", Next(seen, "thisController.deleteRole(", "MessageBox.show("));
             Assert.Empty(server.Rows("role"));
+            // deleted already: the server refuses (isError) and the page gets the warning
+            seen = Seen;
+            Call("operatorRole.deleteRole", "1");
+            Assert.StartsWith("MessageBox.show(\"warning\",", Next(seen, "thisController.deleteRole(", "MessageBox.show("));
         }
 
         [Fact]
