@@ -62,6 +62,22 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void HomePageGetsTheOperatorsParametersWithThePlatformAccount()
+        {
+            var frm = OpenModule("home");
+            Assert.Contains("js/home/activity.html", frm.Chromium.Url);
+
+            // the home page asks the platform for its account (getToken) before handing the page its parameters
+            JSRegistry.Call(frm, "$REQUEST.GetClientParameter");
+
+            string script = Script(frm, "$REQUEST.receiveFormClient(");
+            JObject parameters = JObject.Parse(script.Substring("$REQUEST.receiveFormClient(".Length).TrimEnd(';', ')'));
+            Assert.Equal("kefu1", (string)parameters["operatorName"]);
+            Assert.Equal(1002, (long)parameters["operatorId"]);
+            Assert.Equal(JTokenType.Object, parameters["gateWayUrl"].Type);
+        }
+
+        [Fact]
         public void TurntableActivitiesThePlatformKeepsAreListedPageByPage()
         {
             // the platform's own activity pages create the activities
