@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.Models;
 using WCClient.Code.WeiXin;
 using WCClient.Code.WeiXin.Services;
 using WCClient.Forms;
@@ -125,7 +126,7 @@ namespace WCClient.Tests
         /// From the program's start, for an operator the accounts file binds to personal WeChat: the main window's start
         /// fetches the link's settings (its server is the stand-in), the main page's QR login reports the QR code, the
         /// phone's scan and its confirmation, and hands the signed-in account on, so the panel's customer card of one of
-        /// its contacts and a message to another reach the stand-ins.
+        /// its contacts (kept in the local CRM cache under its customid) and a message to another reach the stand-ins.
         /// </summary>
         [Fact]
         public void QRLoginFromTheMainPageSignsTheAccountIn()
@@ -165,6 +166,16 @@ namespace WCClient.Tests
                 Assert.Equal("Friend One", (string)sent["name"]);
                 Assert.Equal(5, (int)sent["tagid"]);
                 Assert.Equal("vip customer", (string)JObject.Parse(card.Substring(17, card.Length - 18))["remark"]);
+                // a second save of the contact's card: the same customer, kept once in the local CRM cache
+                JSRegistry.Call(frm, "jsMainRightObject.SaveWeChatCustomInfo", new JObject { ["visitorid"] = WeiXinServer.Uin + "|@friend01", ["column"] = "tel", ["value"] = "12345" }.ToString());
+                string[] cards = null;
+                Assert.True(StartTests.Pump(() => (cards = JSRegistry.Scripts(frm).Where(s => s.StartsWith("app.pushCardData(")).ToArray()).Length == 2));
+                string[] customids = cards.Select(s => (string)JObject.Parse(s.Substring(17, s.Length - 18))["customid"]).Distinct().ToArray();
+                Assert.False(string.IsNullOrEmpty(Assert.Single(customids)));
+                Assert.Single(main.Rows("customercard"));
+                CustomItem cached = Assert.Single(CRMCacheManager.GetCacheList<CustomItem>("customid='" + customids[0] + "'"));
+                Assert.Equal("vip customer", cached.remark);
+                Assert.Equal("12345", cached.tel);
 
                 JSRegistry.Call(frm, "jsMainObject.sendMessage", new JObject { ["userName"] = WeiXinServer.Uin + "|@friend02", ["msgType"] = 1, ["content"] = "hello from the page" }.ToString());
                 Assert.True(StartTests.Pump(() => server.Sent.Count > 0));
