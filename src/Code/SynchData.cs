@@ -140,7 +140,8 @@ namespace WCClient.Code
                 }
                 if (data.msgs.Count > 0)
                 {
-                    List<MessageItem> unread = MessageCacheManager.GetCacheList<MessageItem>("read = 0");
+                    // The operator's own messages (msgtype 2, as frmMain.send.cs caches what it sends) are not unread.
+                    List<MessageItem> unread = MessageCacheManager.GetCacheList<MessageItem>("read = 0 AND msgtype <> 2");
                     AppGlobal.UnreadNotify(unread == null ? 0 : unread.Count);
                 }
             }

@@ -99,7 +99,7 @@ namespace ServerStandIn
             new Route("/request", "session", null),                                         // Forms/frmMain.Function.cs:36,77 (end sessions)
             new Route("/api/common", "session", null, Style.FlagCap),                       // Forms/frmMain.14.cs:46 (Code/Net/APIServerURLConfig: Success true means refused)
             // sending and files
-            new Route("/split.ashx", "message", Op.Add, Style.Flag),                        // Forms/frmMain.send.cs:70,168
+            new Route("/split.ashx", "message", OperatorSend, Style.Flag),                  // Forms/frmMain.send.cs:70,168
             new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.26.cs:115
             new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.21.3.cs:71-80
             new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.21.3.cs:108

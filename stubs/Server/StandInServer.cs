@@ -1,6 +1,7 @@
 // Stand-in for the web server WCClient talks to (dispatch /ds/get, api/login and the "_act" posts), which in real
 // use relays to chat platforms and other machines. An HttpListener on 127.0.0.1 that keeps what is posted in memory,
-// as rows by family (session, message, status, file, ...), and lists them back in the envelope each caller reads.
+// as rows by family (session, message, status, file, ...), and lists them back in the envelope each caller reads
+// (a message the operator sends is kept as msgtype 2, the operator's own).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,6 +82,7 @@ namespace ServerStandIn
             AddInteractiveHandlers();
             AddCustomerCardHandlers();
             handlers.Add(RoleAction, RoleReply);
+            handlers.Add(OperatorSend, OperatorSendReply);
             AddWeiXinLinkHandlers();
         }
 
@@ -643,6 +645,17 @@ namespace ServerStandIn
             record.Add(new KeyValuePair<string, JToken>("fromoperatorid", c.OperatorId));
             Add("transfer", record, c.OperatorId);
             return Reply.Ok(moved);
+        }
+
+        /// <summary>A message the operator sends (frmMain.send.cs SubmitMessage posts it to split.ashx) is kept with
+        /// msgtype 2, the operator's own, as the client caches it; a visitor's message keeps what it came with.</summary>
+        public const Op OperatorSend = (Op)151;
+
+        private Reply OperatorSendReply(Call c, string family)
+        {
+            var fields = c.DataFields().ToList();
+            fields.Add(new KeyValuePair<string, JToken>("msgtype", 2));
+            return Reply.Ok(Add(family, fields, c.OperatorId));
         }
 
         #endregion

@@ -59,6 +59,11 @@ namespace WCClient.Tests
             // the tray icon flashes (SyncSessionData alternates its icon while the tag is set)
             var tray = (NotifyIcon)typeof(frmMain).GetField("notifyIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frm);
             Assert.True(StartTests.Pump(() => tray.Tag != null));
+            // the operator's reply, cached when sent and brought back by the next sync, is not unread
+            JSRegistry.Call(frm, "jsMainObject.sendMessage", new JObject { ["userName"] = "vMsg", ["msgType"] = 1, ["content"] = "hi" }.ToString());
+            Assert.True(StartTests.Pump(() => MessageCacheManager.GetCacheList<MessageItem>("content = 'hi'").Count == 2
+                && JSRegistry.Scripts(frm).Count(s => s.Contains("unreadMessageTotal")) == 2), Scripts());
+            Assert.All(JSRegistry.Scripts(frm).Where(s => s.Contains("unreadMessageTotal")), s => Assert.Contains("unreadMessageTotal1}", s));
         }
     }
 }
