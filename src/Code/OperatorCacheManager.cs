@@ -68,11 +68,11 @@ namespace WCClient.Code
         }
 
         /// <summary>
-        /// 缓存键(如 operator_1001、role_1)转为按主键查询的条件，其他条件原样返回
+        /// 缓存键(如 operator_1001、role_1、role-1、Rid1 或单独的 1)转为按主键查询的条件，其他条件原样返回
         /// </summary>
         private static string KeyToWhere(DataTable table, string where)
         {
-            var match = System.Text.RegularExpressions.Regex.Match(where ?? string.Empty, @"^[A-Za-z]+_(\d+)$");
+            var match = System.Text.RegularExpressions.Regex.Match(where ?? string.Empty, @"^(?:[A-Za-z]+[-_]?)?(\d+)$");
             return match.Success ? GetKeyColumn(table) + "=" + match.Groups[1].Value : where;
         }
 

@@ -75,6 +75,9 @@ namespace WCClient.Tests
             Assert.Equal("kefu1", (string)parameters["operatorName"]);
             Assert.Equal(1002, (long)parameters["operatorId"]);
             Assert.Equal(JTokenType.Object, parameters["gateWayUrl"].Type);
+            // the page's key "role-" + id finds the role the login cached (the stand-in's role 1, permission -1)
+            Assert.Equal(PermissionHelper.GetOperatorPermissionString(-1), (string)parameters["roleid"]);
+            Assert.NotEqual("", (string)parameters["roleid"]);
         }
 
         [Fact]
