@@ -331,6 +331,7 @@ namespace BrowserBridge
 					if (ruleState.jobj == null)
 					{
 						InvokeOnControl(bridge.Host, new Action(bridge.SendOpenedStatus));
+						return;
 					}
 					InvokeOnControl(bridge.Host, new Action(ruleState.ApplyAltReplyRule));
 				}
