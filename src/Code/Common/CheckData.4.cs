@@ -205,7 +205,7 @@ namespace WCClient.Code.Common
             }
             else if (_url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || _url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
-                str = "";
+                str = GetDomain(_url.Substring(_url.IndexOf(Uri.SchemeDelimiter, StringComparison.Ordinal) + Uri.SchemeDelimiter.Length));
             }
             else
             {
