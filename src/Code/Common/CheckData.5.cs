@@ -167,9 +167,9 @@ namespace WCClient.Code.Common
             DataTable mediaData = new DataTable("Test");
             for (int z = 0; z < ps.Length; z++)
             {
-                // Each column takes its property's type. DataColumn rejects Nullable<> types, so a
-                // model with such a property throws here.
-                mediaData.Columns.Add(ps[z].Name, ps[z].PropertyType);
+                // Each column takes its property's type. DataColumn rejects Nullable<> types, so
+                // those use their underlying type.
+                mediaData.Columns.Add(ps[z].Name, Nullable.GetUnderlyingType(ps[z].PropertyType) ?? ps[z].PropertyType);
             }
 
             object[] keys = new object[ps.Length];
@@ -604,9 +604,12 @@ namespace WCClient.Code.Common
                         }
                         else if (typeof(DateTime) == pi.PropertyType)
                         {
-                            // Unlike SetProperty, a DateTime field here is always read as a tick
-                            // count, so date text passes through Check_Long.
-                            dic.Add(pi.Name, new DateTime(Check_Long(valueObj)));
+                            // As in SetProperty, text holding '-' or ':' goes to Check_DateTime,
+                            // and anything else is read as a tick count.
+                            if (str.IndexOf("-") > -1 || str.IndexOf(":") > -1)
+                                dic.Add(pi.Name, Check_DateTime(valueObj));
+                            else
+                                dic.Add(pi.Name, new DateTime(Check_Long(valueObj)));
                         }
                         else if (typeof(string) == pi.PropertyType)
                         {
@@ -658,8 +661,12 @@ namespace WCClient.Code.Common
                     }
                     else if (typeof(DateTime) == pi.PropertyType)
                     {
-                        // A DateTime is always read as a tick count, as in FormToDic.
-                        dic.Add(pi.Name, new DateTime(Check_Long(valueObj)));
+                        // As in FormToDic, text holding '-' or ':' is a date, and anything else is
+                        // a tick count.
+                        if (valueObj.ToString().IndexOf("-") > -1 || valueObj.ToString().IndexOf(":") > -1)
+                            dic.Add(pi.Name, Check_DateTime(valueObj.ToString()));
+                        else
+                            dic.Add(pi.Name, new DateTime(Check_Long(valueObj)));
                     }
                     else if (typeof(string) == pi.PropertyType)
                     {
@@ -711,11 +718,10 @@ namespace WCClient.Code.Common
             {
                 return false;
             }
-            // "[^http]" is a character class, so the first character must not be 'h', 't' or 'p'
-            // (case-sensitive). After that, one of the listed extensions must be followed by "?".
-            // "page.aspx?id=1" fails on its leading 'p', "x/page.aspx?id=1" passes, and
-            // "x/page.aspx" fails without the "?".
-            return Regex.IsMatch(url, @"^[^http].*\.(aspx|asp|js|html|htm|xls|doc|zip|rar|pdf|xaml|act|json)\?.*");
+            // The text must not start with "http" (case-sensitive). After that, one of the listed
+            // extensions must be followed by "?". "page.aspx?id=1" and "x/page.aspx?id=1" pass,
+            // and "x/page.aspx" fails without the "?".
+            return Regex.IsMatch(url, @"^(?!http).*\.(aspx|asp|js|html|htm|xls|doc|zip|rar|pdf|xaml|act|json)\?.*");
         }
         /// <summary>
         /// 是否图片格式
