@@ -11,20 +11,20 @@ namespace WCClient.Code.Common
             {
                 return "";
             }
-            html = Regex.Replace(html, "<iframe.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<iframe[^>]*?>[\\s\\S]*?<\\/iframe>", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<iframe.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<script[^>]*?>.*?<\\/script>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<noscript[^>]*?>[\\s\\S]*?<\\/noscript>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<noscript>[\\s\\S]*?<\\/noscript>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<a[^>]*>(.*?)</a>", "$1", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "<scripe.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<scripe[^>]*?>[\\s\\S]*?<\\/scripe>", "<script>", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "<script.*", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<scripe.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<script[^>]*?>[\\s\\S]*?<\\/script>", "", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "<style.*", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<script.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<style[^>]*?>[\\s\\S]*?<\\/style>", "", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "<textarea.*", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<style.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<textarea[^>]*?>[\\s\\S]*?<\\/textarea>", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<textarea.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<noscript.*", "", RegexOptions.IgnoreCase);
             string text = html;
             return text;
@@ -38,7 +38,7 @@ namespace WCClient.Code.Common
             }
             html = Regex.Replace(html, "<textarea[^>]*?>.*?<\\/textarea>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<br\\s*(?:\\/)?>", "<br>", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "<textarea[^>]*?>[\\s\\S]*?<\\/script>", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<textarea[^>]*?>[\\s\\S]*?<\\/textarea>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<head[^>]*?>[\\s\\S]*?<\\/head>", "");
             string text = html;
             return text;
@@ -56,7 +56,7 @@ namespace WCClient.Code.Common
             {
                 "<iframe.*",
                 "<iframe[^>]*?>[\\s\\S]*?<\\/script>",
-                "<a[^>]*>(.*?)</a>",
+                "<a(?![^>]*target=\"_blank\")[^>]*>(.*?)</a>",
                 "<scripe.*",
                 "<scripe[^>]*?>[\\s\\S]*?<\\/scripe>",
                 "<script.*",
@@ -80,7 +80,7 @@ namespace WCClient.Code.Common
             string imgFormat = "<img style=\"max-width:100%;height:auto!important;\" src=\"{0}\"/>";
             while (match.Success)
             {
-                html = html.Replace(match.Groups[0].Value, string.Format(imgFormat, match.Groups[1].Value, match.Groups[2].Value));
+                html = html.Replace(match.Groups[0].Value, string.Format(imgFormat, match.Groups["imgUrl"].Value, match.Groups["imgStyle"].Value));
                 match = match.NextMatch();
             }
             if (onlyface)
@@ -109,6 +109,7 @@ namespace WCClient.Code.Common
                 return "";
             }
             html = Regex.Replace(html, "<scripe[^>]*?>.*?<\\/scripe>", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<a[^>]*>(.*?)</a>", "$1", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<br\\s*(?:\\/)?>", "<br>", RegexOptions.IgnoreCase);
             string[] array = new string[]
             {
@@ -137,7 +138,7 @@ namespace WCClient.Code.Common
             string imgFormat = "<img style=\"max-width:100%;height:auto!important;\" src=\"{0}\"/>";
             while (match.Success)
             {
-                html = html.Replace(match.Groups[0].Value, string.Format(imgFormat, match.Groups[1].Value, match.Groups[2].Value));
+                html = html.Replace(match.Groups[0].Value, string.Format(imgFormat, match.Groups["imgUrl"].Value, match.Groups["imgStyle"].Value));
                 match = match.NextMatch();
             }
             if (onlyface)
@@ -162,10 +163,10 @@ namespace WCClient.Code.Common
         public static string ClearHtmlExceptA(string html)
         {
             string text = ")";
-            string pattern = "(?!<(a" + text + "\"[\\x00-\\xff]*?)>";
-            html = Regex.Replace(html, pattern, "");
-            html = Regex.Replace(html, "(?!</(a))>", "", RegexOptions.IgnoreCase);
-            html = Regex.Replace(html, "(?!</(a))>", "", RegexOptions.IgnoreCase);
+            string pattern = "<(?!/?(a" + text + "\\b)[^>]*>";
+            html = Regex.Replace(html, pattern, "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "(?<!<(a\\b[^<>]*|/a\\s*))>", "", RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "(?<!<(a\\b[^<>]*|/a\\s*))>", "", RegexOptions.IgnoreCase);
             string result = html;
             return result;
         }
