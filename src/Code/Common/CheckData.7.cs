@@ -121,7 +121,7 @@ namespace WCClient.Code.Common
                 {
                     return result;
                 }
-                shortcut = shortcut.Replace("Alt+", "");
+                shortcut = shortcut.Trim();
                 string[] array = shortcut.Split(new char[]
                 {
                     '+'
