@@ -29,10 +29,9 @@ namespace WCClient.Code.Common
             if (!string.IsNullOrEmpty(str))
             {
                 // Null and empty input both return an empty string, never null.
-                str1 = str.Replace(">", "&gt").Replace("<", "&lt")
+                str1 = str.Replace("&", "&amp;").Replace(">", "&gt;").Replace("<", "&lt;")
                           .Replace("\"", "&quot;")
-                          .Replace("'", "''")
-                          .Replace("&", "&amp;");
+                          .Replace("'", "''");
             }
             return str1;
         }
@@ -49,8 +48,8 @@ namespace WCClient.Code.Common
                 // Null and empty input both return an empty string, never null.
                 str1 = str.Replace("''", "'").Replace("&amp;", "&")
                  .Replace("&quot;", "\"")
-                .Replace("&lt", "<")
-                .Replace("&gt", ">");
+                .Replace("&lt;", "<").Replace("&lt", "<")
+                .Replace("&gt;", ">").Replace("&gt", ">");
             }
             return str1;
         }
@@ -140,7 +139,7 @@ namespace WCClient.Code.Common
             // The list includes a single space, quotes, "&" and ">", so any input containing one
             // of these is flagged.
             xssList.AddRange(new string[] { "--", ";--", "\"", "';--", "\";--", "'", "&", "');--", "\");--", "%27", "/**/", "..", "<HEAD", "<HTML", " ", "');--" });
-            xssList.AddRange(new string[] { "onmouseout", "script:", "eval\\(", "expression\\(", "javascript:", "background:url", "onclick", "onkeyup", "applet" });
+            xssList.AddRange(new string[] { "onmouseout", "script:", "eval(", "expression(", "javascript:", "background:url", "onclick", "onkeyup", "applet" });
             // Only for these two account ids are the extra words left out of the list.
             if (accountid != 100000 && accountid != 111111)
             {
@@ -204,7 +203,7 @@ namespace WCClient.Code.Common
                 {
                     ReturnValue = (Boolean)_o;
                 }
-                else if (string.Compare(_o.ToString(), "ON") == 0)
+                else if (string.Compare(_o.ToString(), "ON", StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     ReturnValue = true;
                 }
