@@ -12,6 +12,9 @@ namespace WCClient.Code.Common
         [DllImport("user32.dll")]
         private static extern IntPtr GetDC(HandleRef hWnd);
 
+        [DllImport("user32.dll")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
         [DllImport("Gdi32.dll")]
         private static extern int GetDeviceCaps(
             IntPtr hdc,
@@ -42,6 +45,7 @@ namespace WCClient.Code.Common
                 Windowhdc = GetDC(new HandleRef(null, IntPtr.Zero));
                 // 88 is LOGPIXELSX, the horizontal dots per inch.
                 int dip = GetDeviceCaps(Windowhdc, 88);
+                ReleaseDC(IntPtr.Zero, Windowhdc);
                 return dip;
             }
         }
@@ -61,6 +65,7 @@ namespace WCClient.Code.Common
                 Windowhdc = GetDC(new HandleRef(null, IntPtr.Zero));
                 // 90 is LOGPIXELSY, the vertical dots per inch.
                 int dip = GetDeviceCaps(Windowhdc, 90);
+                ReleaseDC(IntPtr.Zero, Windowhdc);
                 return dip;
             }
         }
