@@ -57,7 +57,10 @@ namespace WCClient.Code.Common
                 if (lStartPos > 0) //第二次以上连接
                     webRequest.AddRange((int)lStartPos); //设置指针位置
 
-                stream = webRequest.GetResponse().GetResponseStream();
+                System.Net.HttpWebResponse webResponse = (System.Net.HttpWebResponse)webRequest.GetResponse();
+                if (lStartPos > 0 && webResponse.StatusCode != System.Net.HttpStatusCode.PartialContent)
+                    fs.SetLength(0); //服务器未按范围返回，从头写入
+                stream = webResponse.GetResponseStream();
                 intSize = stream.Read(btContent, 0, 512);
                 while (intSize > 0)
                 {
@@ -109,7 +112,10 @@ namespace WCClient.Code.Common
                 //判断是否是第一次连接
                 if (lStartPos > 0) //第二次以上连接
                     Myrq.AddRange((int)lStartPos); //设置指针位置
-                st = Myrq.GetResponse().GetResponseStream();
+                System.Net.HttpWebResponse Myrp = (System.Net.HttpWebResponse)Myrq.GetResponse();
+                if (lStartPos > 0 && Myrp.StatusCode != System.Net.HttpStatusCode.PartialContent)
+                    fs.SetLength(0); //服务器未按范围返回，从头写入
+                st = Myrp.GetResponseStream();
                 int bytLong;
                 byte[] btContent = new byte[512];
                 bytLong = st.Read(btContent, 0, btContent.Length);
@@ -411,6 +417,7 @@ namespace WCClient.Code.Common
                             length = s.Read(read, 0, read.Length);
                         }
                         fs_response.Close();
+                        fs_response = null;
                         s.Close();
                     }
                 }
@@ -421,7 +428,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                if (fs_response != null) fs_response.Close();
+                if (fs_response != null) { fs_response.Close(); File.Delete(resultPath); }
                 LogHelper.Log("下载图片出错，url：" + url + "，错误信息：" + ex.ToString());
             }
 
@@ -514,6 +521,7 @@ namespace WCClient.Code.Common
                         contentSize = ns.Read(btArray, 0, btArray.Length);
                     }
                     fs.Close();
+                    fs = null;
                     ns.Close();
                     return true;
                 }
@@ -524,7 +532,7 @@ namespace WCClient.Code.Common
             }
             catch (Exception ex)
             {
-                if (fs != null) fs.Close();
+                if (fs != null) { fs.Close(); File.Delete(savefile); }
                 LogHelper.Log("下载长图失败，url：" + url + "，错误信息：" + ex.ToString());
                 return false;
             }
