@@ -302,13 +302,13 @@ namespace WCClient.Code.Common
                 fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 // A freshly opened stream is at position 0, so seeking from Current lands at the
                 // absolute block offset.
-                fs.Seek(bufferSize * index, SeekOrigin.Current);
+                fs.Seek((long)bufferSize * index, SeekOrigin.Current);
                 int len = fs.Read(buf, 0, bufferSize);
                 // Trims the buffer to the bytes actually read, so the last block comes back
                 // shorter and an index past the end gives an empty array.
                 Array.Resize<byte>(ref buf, len);
             }
-            catch { }
+            catch { buf = null; }
             finally
             {
                 if (fs != null)
@@ -324,7 +324,7 @@ namespace WCClient.Code.Common
             {
                 // The offset is taken from the full block size before bufferSize is shrunk below,
                 // so the last block still starts at index * bufferSize.
-                int seek = bufferSize * index;
+                long seek = (long)bufferSize * index;
                 // A file no larger than one block is read whole as a single block of fileSize
                 // bytes.
                 if (fileSize <= bufferSize)
@@ -334,7 +334,7 @@ namespace WCClient.Code.Common
                     // Last block size, e.g. fileSize 2500, bufferSize 1024, totalBuffer 3, index 2
                     // gives 2500 - 2048 = 452 bytes.
                     if (totalBuffer - 1 == index) //最后一个循环了
-                        bufferSize = (int)(fileSize - bufferSize * index);
+                        bufferSize = (int)(fileSize - (long)bufferSize * index);
                 }
 
                 buf = new byte[bufferSize];
@@ -342,7 +342,7 @@ namespace WCClient.Code.Common
                 fs.Seek(seek, SeekOrigin.Current);
                 int len = fs.Read(buf, 0, bufferSize);
             }
-            catch { }
+            catch { buf = null; }
             finally
             {
                 if (fs != null)
@@ -368,7 +368,7 @@ namespace WCClient.Code.Common
                     fs = new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
                     // Blocks are placed by index, so they can be written in any order; writing
                     // past the current end lengthens the file.
-                    fs.Seek(bufferSize * index, SeekOrigin.Current);
+                    fs.Seek((long)bufferSize * index, SeekOrigin.Current);
                     fs.Write(buffer, 0, buffer.Length);
                     b = true;
                 }
@@ -435,9 +435,9 @@ namespace WCClient.Code.Common
         {
             try
             {
-                // Opened with default sharing, which asks for write access and fails while another
-                // process is writing the file.
-                FileStream file = new FileStream(fileName, System.IO.FileMode.Open);
+                // Opened with default sharing, which fails while another process is writing the
+                // file.
+                FileStream file = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read);
                 MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
                 file.Close();
