@@ -59,7 +59,7 @@ namespace WCClient.Code.Common
 		public EncodedVA EncodeVideo(VAFile input, string encodingCommand, string outputFile,bool getVideoThumbnail)
 		{
 			EncodedVA encodedVA = new EncodedVA();
-			this.Arguments = string.Format(" -i \"{0}\" {1} \"{2}\"", input.Path, encodingCommand, outputFile);
+			this.Arguments = string.Format(" -y -i \"{0}\" {1} \"{2}\"", input.Path, encodingCommand, outputFile);
 			string output = this.ProcessExecute(this.Arguments);
 			encodedVA.EncodingLog = output;
 			encodedVA.EncodedVideoPath = outputFile;
@@ -122,7 +122,7 @@ namespace WCClient.Code.Common
 			}
 			else
 			{
-				this.Arguments = string.Format("async xml {0} threads : {1} encodingCommand {2} outputFile {3}", new object[]
+				this.Arguments = string.Format(" -i \"{0}\" -threads {1} {2} \"{3}\"", new object[]
 				{
 					input.Path,
 					threadCount.ToString(),
@@ -188,7 +188,7 @@ namespace WCClient.Code.Common
 				input.AudioBitRate = 128.0;
 			}
 			// Bitrates are written with a "k" suffix, for example 2000 becomes "2000k".
-			string text = string.Format("{0} vbitrate {1} audiobitrate {2}", treadCount.ToString(), input.VideoBitRate.ToString() + "k", input.AudioBitRate.ToString() + "k");
+			string text = string.Format("-threads {0} -b:v {1} -b:a {2}", treadCount.ToString(), input.VideoBitRate.ToString() + "k", input.AudioBitRate.ToString() + "k");
 			this._encVa = new EncodedVA();
 			this._encVa.EncodedVideoPath = outputFile;
 			this._caller = caller;
@@ -326,7 +326,7 @@ namespace WCClient.Code.Common
 		{
 			// These input flags must match the PCM layout written by ConvertMp3ToPcm and
 			// ConvertSilkToPcm.
-			string cmd = string.Format(" -f s16le -ar 24000 -ac 1 -i \"{0}\" \"{1}\"", inputfile, outfile);
+			string cmd = string.Format(" -y -f s16le -ar 24000 -ac 1 -i \"{0}\" \"{1}\"", inputfile, outfile);
 			VAEncoder.ProcessExecute(cmd, codec);
 			return File.Exists(outfile);
 		}
@@ -515,7 +515,7 @@ namespace WCClient.Code.Common
 					e.Data,
 					Environment.NewLine
 				});
-				bool flag2 = e.Data.StartsWith("frame=");
+				bool flag2 = e.Data.StartsWith("frame=") || e.Data.StartsWith("size=");
 				if (!flag2)
 				{
 					this.errcount++;
@@ -530,7 +530,7 @@ namespace WCClient.Code.Common
 				this.errcount++;
 			}
 			// The job is killed once more than 100 stderr events in a row are neither a "frame="
-			// progress line nor real data. Each progress line resets the count to 0, and a null
+			// or "size=" progress line nor real data. Each progress line resets the count to 0, and a null
 			// event (end of stream) also counts.
 			bool flag3 = this.errcount > 100;
 			if (flag3)
@@ -803,7 +803,7 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private string ParseRawAudioFormat(string rawInfo)
 		{
-			Regex regex = new Regex("(?<=Stream\\s).+Audio.+$", RegexOptions.Compiled);
+			Regex regex = new Regex("(?<=Stream\\s).+Audio.+$", RegexOptions.Compiled | RegexOptions.Multiline);
 			Match match = regex.Match(rawInfo);
 			string result;
 			bool flag = !match.Success;
@@ -848,7 +848,7 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private string ParseRawVideoFormat(string rawInfo)
 		{
-			Regex regex = new Regex("(?<=Stream\\s).+Video.+$", RegexOptions.Compiled);
+			Regex regex = new Regex("(?<=Stream\\s).+Video.+$", RegexOptions.Compiled | RegexOptions.Multiline);
 			Match match = regex.Match(rawInfo);
 			string result;
 			bool flag = !match.Success;
