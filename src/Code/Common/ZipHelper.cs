@@ -101,6 +101,11 @@ namespace WCClient.Code.Common
                             {
                                 continue;
                             }
+                            if (entry.IsDirectory)
+                            {
+                                Directory.CreateDirectory(currentfile);
+                                continue;
+                            }
                             FileInfo fi = new FileInfo(currentfile);
                             if (!Directory.Exists(fi.DirectoryName))
                             {
