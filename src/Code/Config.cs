@@ -491,7 +491,7 @@ namespace WCClient.Code
         {
             get
             {
-                return ServerURL + "upload/upload.php?accountid=" + AccountID + "2";
+                return ServerURL + "upload/upload.php?accountid=" + AccountID;
             }
         }
         public static int ChatTypeBest_O
