@@ -13,7 +13,7 @@ namespace WCClient.Code.DS {
         /// <summary>
         ///Represents strongly named DataRow class.
         ///</summary>
-        public class CloudTaskRow : global::System.Data.DataRow {
+        public partial class CloudTaskRow : global::System.Data.DataRow {
             
             private CloudTaskDataTable tableCloudTask;
 
