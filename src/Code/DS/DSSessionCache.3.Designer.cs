@@ -35,7 +35,7 @@ namespace WCClient.Code.DS
                 base.Columns.Add(this.columnTaskType);
                 this.columnDownloadType = new global::System.Data.DataColumn("DownloadType", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnDownloadType);
-                this.columnBytesLength = new global::System.Data.DataColumn("BytesLength", typeof(global::System.DateTime), null, global::System.Data.MappingType.Element);
+                this.columnBytesLength = new global::System.Data.DataColumn("BytesLength", typeof(long), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnBytesLength);
                 this.columnStartTime = new global::System.Data.DataColumn("StartTime", typeof(int), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnStartTime);
