@@ -277,6 +277,7 @@ namespace WCClient.Code.Data {
                             helper.Update("custom", dicData, "customid", id);
                         }
                         catch (Exception e1) {
+                            res = false;
                             LogHelper.Log("修改客户信息时出现异常:" + e1.ToString());
                         }
                         conn.Close();
