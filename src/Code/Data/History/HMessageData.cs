@@ -278,6 +278,8 @@ namespace WCClient.Code.Data.History
             catch (Exception ex)
             {
                 LogHelper.Log("AddHMessageList 访问消息库，添加 出现异常 " + ex.ToString());
+                if (rwlock.IsWriteLockHeld)
+                    rwlock.ExitWriteLock();
             }
 
 
@@ -369,6 +371,8 @@ namespace WCClient.Code.Data.History
             catch (Exception ex)
             {
                 LogHelper.Log("AddHMessageListByReply 访问消息库，添加 出现异常 " + ex.ToString());
+                if (rwlock.IsWriteLockHeld)
+                    rwlock.ExitWriteLock();
             }
 
 
@@ -535,7 +539,7 @@ namespace WCClient.Code.Data.History
                             item = new StatisticsTransferItem();
                             item.transferchat = CheckData.Check_Int(sh.ExecuteScalar(sql, paramters));
 
-                            sql = "SELECT count(*) FROM messagelog where eventid in(100,101,102) ";
+                            sql = "SELECT count(*) FROM messagelog where eventid in(100,101,102) and createtime>@begin and createtime<@end ";
                             sql += " and transferkfid=" + operatorid.ToString();
 
                             item.transferedchat = CheckData.Check_Int(sh.ExecuteScalar(sql, paramters));
