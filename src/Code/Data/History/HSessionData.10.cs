@@ -140,7 +140,7 @@ namespace WCClient.Code.Data.History
                                     sql = "SELECT COUNT(1) TOTALNUM FROM HSESSION WHERE STATUS IN (SELECT ID FROM CFG_SERVICE_STATUS WHERE STYLE='1') AND STATUS<>ACTIVE"
                                         + " AND PERSONALEVALUATIONTAG IS NOT NULL"
                                         + " AND PERSONALEVALUATIONTAG<>''"
-                                        + " AND PERSONALEVALUATIONTAG IN ('好评','中评','差评')";
+                                        + " AND PERSONALEVALUATIONTAG IN ('好评','中评','差评') AND BEGINTIME>=@begin AND BEGINTIME<=@end";
                                     sql = sql + (string.IsNullOrEmpty(where) ? "" : " AND " + where + " ");
 
                                     items.EvaluateCount = helper.ExecuteScalar<int>(sql, sqlparam);
@@ -148,19 +148,19 @@ namespace WCClient.Code.Data.History
                                     if (items.EvaluateCount > 0 && items.ClientTotalNum > 0)
                                     {
                                         sql = "SELECT COUNT(1) TOTALNUM FROM HSESSION WHERE STATUS IN (SELECT ID FROM CFG_SERVICE_STATUS WHERE STYLE='1') AND STATUS<>ACTIVE"
-                                            + " AND PERSONALEVALUATIONTAG IN ('好评')";
+                                            + " AND PERSONALEVALUATIONTAG IN ('好评') AND BEGINTIME>=@begin AND BEGINTIME<=@end";
                                         sql = sql + (string.IsNullOrEmpty(where) ? "" : " AND " + where + " ");
 
                                         items.ClientEvaluateGoodNum = helper.ExecuteScalar<int>(sql, sqlparam);
 
                                         sql = "SELECT COUNT(1) TOTALNUM FROM HSESSION WHERE STATUS IN (SELECT ID FROM CFG_SERVICE_STATUS WHERE STYLE='1') AND STATUS<>ACTIVE"
-                                            + " AND PERSONALEVALUATIONTAG IN ('中评')";
+                                            + " AND PERSONALEVALUATIONTAG IN ('中评') AND BEGINTIME>=@begin AND BEGINTIME<=@end";
                                         sql = sql + (string.IsNullOrEmpty(where) ? "" : " AND " + where + " ");
 
                                         items.ClientEvaluateMiddleNum = helper.ExecuteScalar<int>(sql, sqlparam);
 
                                         sql = "SELECT COUNT(1) TOTALNUM FROM HSESSION WHERE STATUS IN (SELECT ID FROM CFG_SERVICE_STATUS WHERE STYLE='1') AND STATUS<>ACTIVE"
-                                            + " AND PERSONALEVALUATIONTAG IN ('差评')";
+                                            + " AND PERSONALEVALUATIONTAG IN ('差评') AND BEGINTIME>=@begin AND BEGINTIME<=@end";
                                         sql = sql + (string.IsNullOrEmpty(where) ? "" : " AND " + where + " ");
 
                                         items.ClientEvaluateBadNum = helper.ExecuteScalar<int>(sql, sqlparam);
