@@ -173,7 +173,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             string operatorwhere = string.Empty;
                                             if (receptionstatus == 1)
                                             {
-                                                operatorwhere = " operatorids LIKE '%" + item + "|%' ";
+                                                operatorwhere = " ('|' || operatorids) LIKE '%|" + item + "|%' ";
                                             }
                                             else if (receptionstatus == 2)
                                             {
@@ -181,35 +181,35 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             }
                                             else if (receptionstatus == 3)
                                             {
-                                                operatorwhere = " operatorids LIKE '%" + item + "|%' ";
+                                                operatorwhere = " ('|' || operatorids) LIKE '%|" + item + "|%' ";
                                             }
 
                                             StatisticsAppraiseItem model = new StatisticsAppraiseItem();
                                             model.operatorid = CheckData.Check_Long(item);
 
                                             //总接次
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end ";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end ";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.chatcount = helper.ExecuteScalar<int>(sql, map);
 
 
                                             //无交工量
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end AND valid = 0 ";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND valid = 0 ";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.invalidcount = helper.ExecuteScalar<int>(sql, map);
 
                                             //一般
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 1 ";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 1 ";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.generalcount = helper.ExecuteScalar<int>(sql, map);
 
                                             //满意
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 2 ";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 2 ";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.goodcount = helper.ExecuteScalar<int>(sql, map);
 
                                             //非常满意
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 3 ";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 3 ";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.bestcount = helper.ExecuteScalar<int>(sql, map);
 
@@ -218,11 +218,11 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             if (statustype == "" || statustype == null || statustype.IndexOf("3") > -1)
                                             {
                                                 //正常状态持续时间
-                                                sql = @"SELECT SUM(strftime('%s',endtime) - strftime('%s',begintime)) FROM OperatorStatusLog WHERE {0} AND statustype=3 AND begintime BETWEEN @begin AND @end ";
+                                                sql = @"SELECT SUM(strftime('%s',endtime) - strftime('%s',begintime)) FROM OperatorStatusLog WHERE statustype=3 AND begintime BETWEEN @begin AND @end ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.vcount = CheckData.Check_Int(helper.ExecuteScalar(sql, map));
                                                 //正常状态时会话次数
-                                                sql = @"SELECT SUM(chatcount) FROM OperatorStatusLog WHERE {0} AND statustype=3 AND begintime BETWEEN @begin AND @end ";
+                                                sql = @"SELECT SUM(chatcount) FROM OperatorStatusLog WHERE statustype=3 AND begintime BETWEEN @begin AND @end ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.ocount = CheckData.Check_Int(helper.ExecuteScalar(sql, map));
 
@@ -230,7 +230,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             }
 
                                             //评价量
-                                            sql = @"SELECT COUNT(1) FROM HSession WHERE {0}  AND buildtime BETWEEN @begin AND @end AND scorelevel != ''";
+                                            sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND scorelevel != ''";
                                             sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                             model.scorecount = helper.ExecuteScalar<int>(sql, map);
 
@@ -239,24 +239,24 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             if (model.scorecount > 0 && model.chatcount > 0)
                                             {
                                                 //好评
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0}  AND buildtime BETWEEN @begin AND @end AND scorelevel = '5' ";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND scorelevel = '5' ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.scoregood = helper.ExecuteScalar<int>(sql, map);
 
                                                 //中评
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0}  AND buildtime BETWEEN @begin AND @end AND scorelevel = '3' ";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND scorelevel = '3' ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.scoregeneral = helper.ExecuteScalar<int>(sql, map);
 
                                                 //差评
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0}  AND buildtime BETWEEN @begin AND @end AND scorelevel = '1' ";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND scorelevel = '1' ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.scorebad = helper.ExecuteScalar<int>(sql, map);
 
                                                 //评价率
                                                 model.scorerate = (CheckData.Check_Double(model.scorecount) / CheckData.Check_Double(model.chatcount) * 100).ToString("f2") + "%";
 
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0}  AND buildtime BETWEEN @begin AND @end AND oscorelevel != ''";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end AND oscorelevel != ''";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 model.oscoredcount = CheckData.Check_Int(helper.ExecuteScalar(sql, map));
                                                 if (model.oscoredcount > 0)
@@ -375,7 +375,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             string operatorwhere = string.Empty;
                                             if (receptionstatus == 1)
                                             {
-                                                operatorwhere = " operatorids LIKE '%" + item + "|%' ";
+                                                operatorwhere = " ('|' || operatorids) LIKE '%|" + item + "|%' ";
                                             }
                                             else if (receptionstatus == 2)
                                             {
@@ -383,7 +383,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                             }
                                             else if (receptionstatus == 3)
                                             {
-                                                operatorwhere = " operatorids LIKE '%" + item + "|%' ";
+                                                operatorwhere = " ('|' || operatorids) LIKE '%|" + item + "|%' ";
                                             }
 
                                             for (; t <= end; t = t.AddDays(1))
@@ -391,20 +391,20 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
                                                 map1["@begin"] = t;
                                                 map1["@end"] = t.AddDays(1).AddSeconds(-1);
                                                 StatisticsReceptionItem subitem = new StatisticsReceptionItem();
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 subitem.visitorcount = helper.ExecuteScalar<int>(sql, map1);
 
                                                 //总接次
-                                                sql = @"SELECT COUNT(1) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end ";
+                                                sql = @"SELECT COUNT(1) FROM HSession WHERE buildtime BETWEEN @begin AND @end ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 subitem.chatcount = helper.ExecuteScalar<int>(sql, map1);
 
-                                                sql = @"SELECT SUM(msgcount) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end ";
+                                                sql = @"SELECT SUM(msgcount) FROM HSession WHERE buildtime BETWEEN @begin AND @end ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 int chatmsgcount = CheckData.Check_Int(helper.ExecuteScalar(sql, map1));
 
-                                                sql = @"SELECT SUM(autoreplycount) FROM HSession WHERE {0} AND buildtime BETWEEN @begin AND @end ";
+                                                sql = @"SELECT SUM(autoreplycount) FROM HSession WHERE buildtime BETWEEN @begin AND @end ";
                                                 sql += string.IsNullOrEmpty(operatorwhere) ? "" : " AND (" + operatorwhere + ")";
                                                 int chatmsgautocount = CheckData.Check_Int(helper.ExecuteScalar(sql, map1));
 
