@@ -145,6 +145,7 @@ namespace WCClient.Code.Data.History {
                             string strSql = string.Empty;
                             pmtDict["begtime"] = begin;
                             pmtDict["endtime"] = end;
+                            pmtDict["curid"] = Config.RobotID;
                             strSql = @"select COUNT(0) from tb_custom as a where a.createtime between @begtime and @endtime ";
                             strSql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                             int visitorcount = hisDll.ExecuteScalar<int>(strSql, pmtDict);
