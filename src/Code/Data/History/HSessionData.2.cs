@@ -130,7 +130,7 @@ namespace WCClient.Code.Data.History
                                 dic.Add("@initiator", initiator);
                                 dic.Add("@receiver", receiver);
                             }
-                            if (!string.IsNullOrEmpty(where)) st = st + " where " + where;
+                            if (!string.IsNullOrEmpty(where)) st = st + ((initiator == 0 && receiver == 0) ? " and " : " where ") + where;
                             // Appended last so any filter text comes before the ordering clause.
                             st = st + " order by sessionstarttime desc";
                             DataTable dt = helper.Select(st, dic);
@@ -171,7 +171,7 @@ namespace WCClient.Code.Data.History
                 return rd;
             }
             // Write mode on the lock shared with the read methods in this class. It is released in
-            // the transaction's finally block below.
+            // the finally block of the outer try below.
             wKrmFmgSd2s.EnterWriteLock();
             string sql = "";
             try
@@ -506,12 +506,12 @@ namespace WCClient.Code.Data.History
                             // The connection is closed here so it is released whether the batch
                             // committed or was rolled back.
                             if (conn.State == System.Data.ConnectionState.Open) conn.Close();
-                            wKrmFmgSd2s.ExitWriteLock();
                         }
                     }
                 }
             }
             catch (Exception ex) { LogHelper.Log("【插入记录出现异常】" + ex.ToString()); }
+            finally { wKrmFmgSd2s.ExitWriteLock(); }
             return rd;
         }
     }
