@@ -134,11 +134,11 @@ namespace WCClient.Code.Data.History
                                     {
                                         if (msgitem.msgtype == (int)MessageType.MM_DATA_XML_TFBANK)
                                         {
-                                            content = @"<a href='" + picurl + @"' target='_blank'>[链接：" + title + "]";
+                                            content = @"<a href='" + picurl + @"' target='_blank'>[链接：" + title + "]</a>";
                                         }
                                         else
                                         {
-                                            content = @"<a href='" + picurl + @"' target='_blank'>[公众号链接：" + title + "]";
+                                            content = @"<a href='" + picurl + @"' target='_blank'>[公众号链接：" + title + "]</a>";
                                         }
 
                                     }
@@ -173,7 +173,7 @@ namespace WCClient.Code.Data.History
                             }
                             catch (Exception) { }
 
-                            substr = substr + @"<div class=\'form-group\'><span class=\'msg_span\' style=\'white-space:nowrap;\'>时间：" + msgitem.createtime + content + @"'>";
+                            substr = substr + @"<div class='form-group'><span class='msg_span' style='white-space:nowrap;'>时间：" + msgitem.createtime + @"</span>" + content + @"</div>";
                         }
 
                     }
@@ -268,7 +268,7 @@ namespace WCClient.Code.Data.History
                 {
                     foreach (JProperty j in jo.Properties())
                     {
-                        tempform += "[BR]" + j.Name + "：" + j.Value.ToString();
+                        tempform += "[BR]" + HttpUtility.HtmlEncode(j.Name) + "：" + HttpUtility.HtmlEncode(j.Value.ToString());
                     }
                 }
                 tempform += "</div>";
