@@ -68,7 +68,7 @@ namespace WCClient.Code.Data.History
                                 model.visitorcount = sqlHelper.ExecuteScalar<int>(commandText, dictPara);
                                 if (model.visitorcount == 0)
                                 {
-                                    return null;
+                                    continue;
                                 }
                                 commandText = Agm0O2xlrXeyA4AtOK4.I39m704EPVs(284928) + sourceInt.ToString();
                                 commandText += string.IsNullOrEmpty(where) ? "" : Agm0O2xlrXeyA4AtOK4.I39m704EPVs(186862) + where + Agm0O2xlrXeyA4AtOK4.I39m704EPVs(20094);
