@@ -107,7 +107,7 @@ namespace WCClient.Code.Data.History
                                 }
 
                                 //十、主动邀请次数    customcount
-                                sql = @"select sum(visitor) from sessiondata 
+                                sql = @"select sum(customcount) from sessiondata 
                                         where logindate >= @begin and logindate <= @end  and KeyWord = @keyword";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " order by visitorcount desc";
                                 item.customcount = sqliteHelper.ExecuteScalar<int>(sql, ht);
@@ -119,7 +119,7 @@ namespace WCClient.Code.Data.History
                                 }
 
                                 //十一、sql语句11 session   进线次数    chatcount
-                                sql = @"select sum(visitor) from sessiondata where logindate >= @begin and logindate <= @end  and KeyWord = @keyword";
+                                sql = @"select sum(chatcount) from sessiondata where logindate >= @begin and logindate <= @end  and KeyWord = @keyword";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " order by visitorcount desc";
                                 item.chatcount = sqliteHelper.ExecuteScalar<int>(sql, ht);
 
