@@ -66,6 +66,7 @@ namespace WCClient.Code.Data.History
                                 //--访问人数--
                                 sql = "SELECT count(*) AS landingpagedomain FROM (SELECT distinct(visitor_id) AS landingpagedomain,landingpagedomain FROM v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += ")";
                                 item.visitorcount = helper.ExecuteScalar<int>(sql, paramDic);
                                 if (item.visitorcount == 0)//如果访客人数没有数据，则可能总体的访客人数也没有数据，跳出循环，结束
                                 {
@@ -74,14 +75,17 @@ namespace WCClient.Code.Data.History
                                 //--访问数--
                                 sql = "SELECT count(*) AS landingpagedomain FROM (SELECT distinct(visit_id) AS landingpagedomain,landingpagedomain FROM v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += ")";
                                 item.visitcount = helper.ExecuteScalar<int>(sql, paramDic);
                                 //--浏览页面数（浏览量）--
                                 sql = "SELECT count(*) AS landingpagedomain FROM (SELECT distinct(id) AS landingpagedomain,landingpagedomain FROM v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += ")";
                                 item.pagecount = CheckData.Check_Int(helper.ExecuteScalar(sql, paramDic));
                                 //--访问IP
                                 sql = "SELECT count(*) AS landingpagedomain FROM (SELECT distinct(ip) AS landingpagedomain,landingpagedomain FROM v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += ")";
                                 item.ipcount = helper.ExecuteScalar<int>(sql, paramDic);
                                 //--平均访问页数
                                 if (item.pagecount > 0 && item.visitorcount > 0)
@@ -91,6 +95,7 @@ namespace WCClient.Code.Data.History
                                 //--跳出数
                                 sql = "select count(*) as jumpcount from (select visit_id, count(visit_id) as pagecount  from v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += " group by visit_id having pagecount=1)";
                                 item.jumpcount = helper.ExecuteScalar<int>(sql, paramDic);
                                 if (item.jumpcount > 0 && item.visitcount > 0)
                                 {
@@ -99,6 +104,7 @@ namespace WCClient.Code.Data.History
                                 //--发起会话--
                                 sql = "select count(*) as customcount from (select visit_id, count(visit_id) as pagecount from v_lstat where created_on>=@begin and created_on<=@end and landingpagedomain=@landingpagedomain and custom=1";
                                 sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "");
+                                sql += " group by visit_id)";
                                 item.customcount = helper.ExecuteScalar<int>(sql, paramDic);
                                 if (item.customcount > 0 && item.visitorcount > 0)
                                 {
