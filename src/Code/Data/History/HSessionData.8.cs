@@ -50,22 +50,24 @@ namespace WCClient.Code.Data.History
                                 sql = "select count(0) from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end)";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 item.visitorcount = access.ExecuteScalar<int>(sql, prams);
-                                if(item.visitorcount == 0) return null;
+                                if(item.visitorcount == 0) continue;
                                 sql = "select sum(sum) from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end)";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 item.visitcount = access.ExecuteScalar<int>(sql, prams);
                                 sql = "select sum(pagecount) from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end)";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 item.pagecount = CheckData.Check_Int(access.ExecuteScalar(sql, prams));
-                                sql = "select count(0) from (select ipaddress from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end) group by ipaddress)";
+                                sql = "select count(0) from (select ipaddress from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end)";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
+                                sql += " group by ipaddress)";
                                 item.ipcount = access.ExecuteScalar<int>(sql, prams);
                                 if (item.pagecount > 0 && item.visitorcount > 0)
                                 {
                                     item.avgpagecount = Math.Ceiling((double)item.pagecount / (double)item.visitorcount);
                                 }
-                                sql = "select count(0) from (select ipaddress,count(0) as sum from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end) group by ipaddress having (sum = 1))";
+                                sql = "select count(0) from (select ipaddress,count(0) as sum from hsession where sfrom_type=@sfrom and (btime>=@begin and etime<@end)";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
+                                sql += " group by ipaddress having (sum = 1))";
                                 item.jumpcount = access.ExecuteScalar<int>(sql, prams);
                                 if (item.jumpcount > 0 && item.visitcount > 0)
                                 {
@@ -266,6 +268,9 @@ namespace WCClient.Code.Data.History
                             sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                             item.olddialogue = access.ExecuteScalar<int>(sql, prams);
 
+                            sql = "select count(0) from hsession where has=1 and (btime>=@begin and etime<@end)";
+                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
+                            item.validcustom = access.ExecuteScalar<int>(sql, prams);
                             item.validolddialoguechat = item.validcustom + item.olddialogue;
                         }
                         catch (Exception ex)
