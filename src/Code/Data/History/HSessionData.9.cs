@@ -254,7 +254,7 @@ namespace WCClient.Code.Data.History
                             foreach (DictionaryItem item in evaluatetypes)
                             {
                                 stc=new StatisticEvaluate();
-                                sql = "select count(*) from session where evaluator>0 and evaluatetype=" + item.dictid.ToString();
+                                sql = "select count(*) from session where evaluator>0 and evaluatetype=" + item.dictid.ToString() + " and begin>=@begin and begin<=@end";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 temCount=CheckData.Check_Int(helper.ExecuteScalar(sql, dic));
 
@@ -268,7 +268,7 @@ namespace WCClient.Code.Data.History
 
                             //无评价
                             stc=new StatisticEvaluate();
-                            sql = "select count(*) from session where (evaluator=0 or evaluator is null)";
+                            sql = "select count(*) from session where (evaluator=0 or evaluator is null) and begin>=@begin and begin<=@end";
                             sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                             temCount=CheckData.Check_Int(helper.ExecuteScalar(sql, dic));
 
