@@ -185,7 +185,6 @@ namespace WCClient.Code.Data.History
                             trans.Dispose();
                             if (conn.State == ConnectionState.Open)
                                 conn.Close();
-                            m_lock.ExitWriteLock();
                         }
                     }
                 }
@@ -194,6 +193,10 @@ namespace WCClient.Code.Data.History
             {
                 result = false;
                 LogHelper.Log("HSessionData UpdateSession  is failed," + ex.ToString());
+            }
+            finally
+            {
+                m_lock.ExitWriteLock();
             }
 
             return result;
