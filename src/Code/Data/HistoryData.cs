@@ -357,7 +357,7 @@ namespace WCClient.Code.Data
                         session.chatstarttime = CheckData.TicksToDateTime(fields[49]);
                         session.customid = HttpUtility.UrlDecode(fields[50]);
                         session.lastoperator = HttpUtility.UrlDecode(fields[51]);
-                        session.robotchated = CheckData.Check_Int(fields[52]);
+                        session.robotchated = fields.Length > 52 ? CheckData.Check_Int(fields[52]) : 0;
                         session.isdelete = 0;
 
                         int staySpan = 0;
