@@ -417,10 +417,9 @@ namespace WCClient.Code.Data
 							}
 							if (items != null && items.Count > 0)
 							{
-								// This column list has no buttons column. Because REPLACE
-								// re-inserts the row, a row replaced here loses any buttons value
-								// written by SaveData.
-								sQLString = "replace into reply([id], [typeid],[title],[content],[shortcut],[ownerid],[seq],[keywords],[contenttype],[contenttitle],[contentlink],[coverimage],[summary],[ticks],[isdel]) values(@id, @typeid, @title, @content, @shortcut, @ownerid, @seq, @keywords, @contenttype, @contenttitle, @contentlink, @coverimage, @summary, @ticks, @isdel)";
+								// Because REPLACE re-inserts the row, buttons falls back to the
+								// stored value when the item carries none.
+								sQLString = "replace into reply([id], [typeid],[title],[content],[shortcut],[ownerid],[seq],[keywords],[contenttype],[contenttitle],[contentlink],[coverimage],[summary],[ticks],[isdel],[buttons]) values(@id, @typeid, @title, @content, @shortcut, @ownerid, @seq, @keywords, @contenttype, @contenttitle, @contentlink, @coverimage, @summary, @ticks, @isdel, coalesce(@buttons, (select buttons from reply where id=@id)))";
 								foreach (ReplyItem item in items)
 								{
 									paramsDict.Clear();
@@ -439,6 +438,7 @@ namespace WCClient.Code.Data
 									paramsDict.Add("summary", item.summary);
 									paramsDict.Add("ticks", item.ticks);
 									paramsDict.Add("isdel", item.isdel);
+									paramsDict.Add("buttons", item.buttons);
 									sQLiteCommand.Parameters.Clear();
 									sQLiteHelper.Execute(sQLString, paramsDict);
 								}
@@ -533,7 +533,7 @@ namespace WCClient.Code.Data
 								// the owner's replies.
 								if (content.ReplyItemList != null && content.ReplyItemList.Count > 0)
 								{
-									// Only this path writes the buttons column.
+									// This path writes the buttons column as given.
 									sQLString = "replace into reply([id], [typeid],[title],[content],[shortcut],[ownerid],[seq],[keywords],[contenttype],[contenttitle],[contentlink],[coverimage],[summary],[ticks],[isdel],[buttons]) values(@id, @typeid, @title, @content, @shortcut, @ownerid, @seq, @keywords, @contenttype, @contenttitle, @contentlink, @coverimage, @summary, @ticks, @isdel, @buttons)";
 									foreach (ReplyItem replyItem in content.ReplyItemList)
 									{
