@@ -407,6 +407,7 @@ namespace WCClient.Code.Data
                         catch (Exception ex)
                         {
                             WCClient.Code.Common.LogHelper.Log("WorkOrderData - UpdateWorkOrderColumns：" + ex.ToString());
+                            result = false;
                         }
 
                         conn.Close();
