@@ -106,7 +106,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("", reData) != 0)
                 {
                     dataObj = JsonConvert.DeserializeObject(reData) as JObject;
-                    if (!CheckData.Check_Bool(dataObj["success"]))
+                    if (CheckData.Check_Bool(dataObj["success"]))
                     {
                         success = true;
                     }
