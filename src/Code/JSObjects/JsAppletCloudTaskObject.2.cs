@@ -58,6 +58,8 @@ namespace WCClient.Code.JSObjects
                     // returned.
                     new Action(() =>
                     {
+                        try
+                        {
                         var requestUri = jsonObject["url"].ToString();
                         var requestData = jsonObject["data"] as JObject;
 
@@ -70,6 +72,12 @@ namespace WCClient.Code.JSObjects
                         // name.
                         toWebBrowserCustomEvent.Detail.Data = JObject.Parse($@"{{""eventName"":""analysisApplet_{jsonObject["rid"]}"",""result"":{{""value"":{content}}}}}");
                         toWebBrowserCustomEvent.Dispatch();//js监听回调
+                        }
+                        catch (Exception innerEx)
+                        {
+                            LogHelper.ForceWriteLine($"请求小程序云开发任务接口出错：{innerEx.ToString()}");
+                            hostForm.Chromium.ExecuteJavascript($@"dalmeriaRemindMessage({{""type"":""error"",""title"":""出错提示"",""message"":""{ErrorMessages.RequestFailed}""}})");
+                        }
                     }).BeginInvoke(null, null);
                 }
             }
