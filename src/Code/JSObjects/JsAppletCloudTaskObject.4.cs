@@ -105,27 +105,39 @@ namespace WCClient.Code.JSObjects
             try
             {
                 TokenItem tokenItem = null;
-                // With a window handle, the work is marshalled to the UI thread, so the HTTP
-                // request blocks the UI. Without one, it runs on the caller's thread.
+                // With a window handle, the HTTP request runs on a background task and only the
+                // page callback is marshalled to the UI thread. Without one, it runs on the caller's thread.
                 if (mainform.IsHandleCreated)
                 {
-                    mainform.BeginInvoke(new Action(() =>
+                    Task.Factory.StartNew(() =>
                     {
-                        tokenItem = SettingCacheManager.GetMPAccessToken();
-                        if (tokenItem == null) tokenItem = SettingCacheManager.GetMPAccessToken(true);
+                        try
+                        {
+                            tokenItem = SettingCacheManager.GetMPAccessToken();
+                            if (tokenItem == null) tokenItem = SettingCacheManager.GetMPAccessToken(true);
 
-                        JObject param = new JObject();
-                        param.Add("token", tokenItem.token);
-                        param.Add("data", data["item"].ToString());
-                        var ret = mainform.WeChatProgramClientHttpRequest("RemoveWxOpenTimingTask", param, "");
-                        var cacheData = CheckData.Check_String(data["config"]["id"]);
+                            JObject param = new JObject();
+                            param.Add("token", tokenItem.token);
+                            param.Add("data", data["item"].ToString());
+                            var ret = mainform.WeChatProgramClientHttpRequest("RemoveWxOpenTimingTask", param, "");
+                            var cacheData = CheckData.Check_String(data["config"]["id"]);
 
-                        // The cache entry is keyed by config.id and is cleared whatever the
-                        // service returned. The page receives the raw response.
-                        SessionCacheManager.RemoveCacheModel<DummyCloudTaskItem>($"wcgzh_dummycloudtask_{cacheData}");
+                            // The cache entry is keyed by config.id and is cleared whatever the
+                            // service returned. The page receives the raw response.
+                            SessionCacheManager.RemoveCacheModel<DummyCloudTaskItem>($"wcgzh_dummycloudtask_{cacheData}");
 
-                        var retvalue = mainform.Chromium.ExecuteJavascript("RemoveListItemSuccess('" + HttpUtility.JavaScriptStringEncode(ret) + "');");
-                    }));
+                            if (!mainform.IsHandleCreated || mainform.IsDisposed) return;
+
+                            mainform.BeginInvoke(new Action(() =>
+                            {
+                                var retvalue = mainform.Chromium.ExecuteJavascript("RemoveListItemSuccess('" + HttpUtility.JavaScriptStringEncode(ret) + "');");
+                            }));
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Log("_RemoveAppletCloudTaskData:" + ex.ToString());
+                        }
+                    });
 
                 }
                 else
