@@ -146,7 +146,7 @@ namespace WCClient.Code.JSObjects
                         frmweapp.ITEM_TYPE = data.Value<int>("type");
                         frmweapp.link = data.Value<string>("link");
                         frmweapp.url = data.Value<string>("url");
-                        if (frmweapp.DialogResult != DialogResult.OK)
+                        if (frmweapp.DialogResult != DialogResult.None)
                         {
                             return;
                         }
@@ -186,7 +186,12 @@ namespace WCClient.Code.JSObjects
                 // set there.
                 file = new System.Windows.Forms.OpenFileDialog();
                 file.Filter = Config.UploadFileFilter;
-                if (file.ShowDialog() != DialogResult.OK)
+                DialogResult result = DialogResult.Cancel;
+                this.frm.Invoke(new Action(() =>
+                {
+                    result = file.ShowDialog();
+                }));
+                if (result != DialogResult.OK)
                 {
                     return;
                 }
