@@ -41,11 +41,11 @@ namespace WCClient.Code.JSObjects
                             dic.Add("OperatorID", Config.OperatorID.ToString());
 
                             string result = RequestCommon.HttpGetData(strURL, null, dic);
-                            // If the response is not a JSON object, jo is null and the next line
-                            // throws before any message is shown.
+                            // If the response is not a JSON object, jo is null and the error
+                            // layer is shown.
                             JObject jo = JsonConvert.DeserializeObject(result) as JObject;
                             // Success requires the code to be exactly the string "200".
-                            if (string.Compare(CheckData.Check_String(jo["code"]), "200") == 0)
+                            if (jo != null && string.Compare(CheckData.Check_String(jo["code"]), "200") == 0)
                             {
                                 string s = string.Empty;
                                 if (!CheckData.Check_Bool(jo["data"]))
@@ -123,6 +123,8 @@ namespace WCClient.Code.JSObjects
                             dic.Add("OperatorID", Config.OperatorID.ToString());
                             string result = RequestCommon.HttpGetData(strURL, null, dic);
                             JObject jo = JsonConvert.DeserializeObject(result) as JObject;
+                            try
+                            {
                             if (string.Compare(CheckData.Check_String(jo["code"]), "200") == 0)
                             {
                                 Dictionary<string, string> dicData = new Dictionary<string, string>();
@@ -146,6 +148,11 @@ namespace WCClient.Code.JSObjects
                                 {
                                     success = true;
                                 }
+                            }
+                            }
+                            catch (Exception)
+                            {
+                                success = false;
                             }
 
                             if (this.TM8mhXXHygQ.IsHandleCreated && !this.TM8mhXXHygQ.IsDisposed)
