@@ -37,7 +37,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("check_expiredate_error", result) != 0)    //查询数据库时表明登录已过期
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
-                    if (CheckData.Check_Bool(jData[JsonKey.Success]))
+                    if (!CheckData.Check_Bool(jData[JsonKey.Success]))
                     {
                         error = CheckData.Check_String(jData[JsonKey.Error]);
                     }
@@ -116,7 +116,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("check_expiredate_error", result) != 0)    //查询数据库时表明登录已过期
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
-                    if (CheckData.Check_Bool(jData[JsonKey.Success]))
+                    if (!CheckData.Check_Bool(jData[JsonKey.Success]))
                     {
                         error = CheckData.Check_String(jData[JsonKey.Error]);
                     }
