@@ -196,6 +196,11 @@ namespace WCClient.Code.JSObjects
                     SearchParam param = new SearchParam();
                     param.id = id;
                     paramList = helpe.pubGet(param);//获取指定帐号的自动回复数据
+                    if (paramList == null || paramList.Count == 0)
+                    {
+                        SendToHtml("CreateAutoReply", new { state = 0, message = "未获取该条数据" });
+                        return;
+                    }
                     SendToHtml("CreateAutoReply", new { state = 1, message = "", data = paramList[0] });
                 });
             }
