@@ -46,9 +46,9 @@ namespace WCClient.Code.JSObjects
                         Url = "api/appHome";
                     }
                 }
-                // Account values go in raw; the whole path and query is then encoded as one value
+                // The account name is encoded on its own; the whole path and query is then encoded as one value
                 // of the outer "url" parameter.
-                Url += "?a=1&AccountID=" + Config.AccountID + "&AccountName=" + Config.OperatorName + "&source=client";
+                Url += "?a=1&AccountID=" + Config.AccountID + "&AccountName=" + System.Web.HttpUtility.UrlEncode(Config.OperatorName) + "&source=client";
                 string openUrl = "http://cloud.example/task?url=" + System.Web.HttpUtility.UrlEncode(Url);
                 if (string.Compare(ClientInfo.Version, "4.0.1.3") != 0)
                 {
