@@ -123,7 +123,7 @@ namespace WCClient.Code.JSObjects
                 joParam.Add("field5", field5);
                 joParam.Add("operatorId", Config.OperatorID);
 
-                var upResult = this.Chromium.WeChatHttpRequest(ApiUrl.UploadFile, joParam, filename);
+                var upResult = this.Chromium.WeChatHttpRequest(ApiUrl.UploadFile, joParam, ofd.FileName);
                 // An exact "{}" reply ends the upload without notifying the page.
                 if (string.Compare("{}", upResult) == 0)
                     return;
