@@ -172,7 +172,7 @@ namespace WCClient.Code.JSObjects
             query.Add("success", success);
             query.Add("entity_output", outputFile);
             this.hostForm.BeginInvoke(new System.Action(delegate {
-                hostForm.ExecuteJavascript("window.TransformVideoCallback('" + success.ToString().ToLower() + "','" + query.ToString() + "');");
+                hostForm.ExecuteJavascript("window.TransformVideoCallback('" + success.ToString().ToLower() + "','" + query.ToString(Newtonsoft.Json.Formatting.None) + "');");
             }));
         }
         /// <summary>
@@ -217,7 +217,7 @@ namespace WCClient.Code.JSObjects
             query.Add("entity_output", entity_output);
             this.hostForm.BeginInvoke(new System.Action(delegate
             {
-                hostForm.ExecuteJavascript("window.TransformAudioCallback('" + success.ToString().ToLower() + "','" + query.ToString() + "');");
+                hostForm.ExecuteJavascript("window.TransformAudioCallback('" + success.ToString().ToLower() + "','" + query.ToString(Newtonsoft.Json.Formatting.None) + "');");
             }));
         }
     }
