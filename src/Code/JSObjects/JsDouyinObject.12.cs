@@ -96,7 +96,7 @@ namespace WCClient.Code.JSObjects
                     if (json2 != "")
                     {
                         m_jData = JsonConvert.DeserializeObject<JObject>(json2);
-                        if (m_jData != null && !CheckData.Check_Bool(m_jData["success"]))
+                        if (m_jData != null && CheckData.Check_Bool(m_jData["success"]))
                         {
                             success = true;
                         }
@@ -201,7 +201,7 @@ namespace WCClient.Code.JSObjects
                     if (json2 != "")
                     {
                         m_jData = JsonConvert.DeserializeObject<JObject>(json2);
-                        if (m_jData != null && !CheckData.Check_Bool(m_jData["success"]))
+                        if (m_jData != null && CheckData.Check_Bool(m_jData["success"]))
                         {
                             success = true;
                         }
