@@ -63,7 +63,7 @@ namespace WCClient.Code.JSObjects
                     {
                         if (def.success == false)
                         {
-                            gCOmqM7ZSS7.Chromium.ExecuteJavascript("douyinHistoryPage.uploadList(" + "error" + ",1)");
+                            gCOmqM7ZSS7.Chromium.ExecuteJavascript("douyinHistoryPage.uploadList(" + "'error'" + ",1)");
                         }
                         else
                         {
