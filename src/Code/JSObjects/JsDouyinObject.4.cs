@@ -243,7 +243,7 @@ namespace WCClient.Code.JSObjects
                     {
                         // On failure the page's exception callback receives the action name and
                         // the exception text as two string arguments.
-                        Frame.ExecuteJavaScript($"{WxStaticVariable.ExceptionCallBack}(\"{GetParameters(1).ToString()}\",\"{ex.ToString() }\")", "", 0);
+                        Frame.ExecuteJavaScript($"{WxStaticVariable.ExceptionCallBack}({JsonConvert.SerializeObject(GetParameters(1).ToString())},{JsonConvert.SerializeObject(ex.ToString())})", "", 0);
                     }
                 }));
             }
