@@ -345,6 +345,7 @@ namespace WCClient.Code.JSObjects
             // Either side over 1500 rejects the image. The limit is inclusive: 1500x1500 passes,
             // and 1501x10 fails.
             var isPass2 = bmp.Height > 1500 || bmp.Width > 1500;
+            bmp.Dispose();
             if (isPass2)
             {
                 BoxShow("上传图片尺寸太大，已超过 width 1500px & height 1500px ，请修改后重新上传。");
