@@ -439,7 +439,7 @@ namespace WCClient.Code.JSObjects
         public void TranDouYinAct(JObject jobj)
         {
 
-            bool isok = false;
+            bool isok = true;
             string roleMsg = "";
             Dictionary<string, string> p = new Dictionary<string, string>();
             p.Clear();
