@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
         public void RequestReplyContent(int index)
         {
             if (!this.hostForm.IsHandleCreated) return;
-            this.hostForm.BeginInvoke(new Action(delegate ()
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(delegate (object state)
             {
                 try
                 {
