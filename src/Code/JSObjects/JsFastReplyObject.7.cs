@@ -26,7 +26,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("", result) != 0)
                 {
                     var json = Newtonsoft.Json.JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
-                    if (!Code.Common.CheckData.Check_Bool(json["success"]))
+                    if (Code.Common.CheckData.Check_Bool(json["success"]))
                     {
                         success = true;
                         this.UpdateDicDataByAction(id);
@@ -90,7 +90,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("", result) != 0)
                 {
                     var json = Newtonsoft.Json.JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
-                    if (!Code.Common.CheckData.Check_Bool(json["success"]))
+                    if (Code.Common.CheckData.Check_Bool(json["success"]))
                     {
                         success = true;
                         this.UpdateDicDataByType(iid, iType);
