@@ -236,6 +236,12 @@ namespace WCClient.Code.JSObjects
         {
             var state = new qk();
             state.dep = this;
+
+            if (e.Arguments == null || e.Arguments.Length == 0)
+            {
+                return;
+            }
+
             state.data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
 
             // The JSON text "null" parses to null, and nothing is started.
@@ -249,6 +255,12 @@ namespace WCClient.Code.JSObjects
         {
             var state = new qm();
             state.det = this;
+
+            if (e.Arguments == null || e.Arguments.Length == 0)
+            {
+                return;
+            }
+
             state.data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
 
             // The JSON text "null" parses to null, and nothing is started.
