@@ -101,9 +101,9 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(WCConstDefine.ActionResult, getResult) != 0)
                 {
                     result = JsonConvert.DeserializeObject(getResult) as JObject;
-                    // A false KEY_RESULT_FLAG is treated as success, and a missing flag counts as
-                    // false too.
-                    if (!CheckData.Check_Bool(result["KEY_RESULT_FLAG"]))
+                    // A true KEY_RESULT_FLAG is treated as success, and a missing flag counts as
+                    // false.
+                    if (CheckData.Check_Bool(result["KEY_RESULT_FLAG"]))
                     {
                         success = true;
                         if (result[WCConstDefine.JsonContent]["vip"] != null)
