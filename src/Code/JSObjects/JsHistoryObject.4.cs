@@ -112,7 +112,10 @@ namespace WCClient.Code.JSObjects
                 }
                 var sessList = HistoryDB.Query(string.Format("select * from HSession where createtime>={0} and createtime<={1} {2} order by {3}", begin_, end_, sql,order));
                 if (sessList == null)
+                {
+                    HostForm.Chromium.ExecuteJavascript("EndLoadData()");
                     return;
+                }
                 var jsonstr = JsonConvert.SerializeObject(sessList, Newtonsoft.Json.Formatting.None);
                 HostForm.InvokeOnWinformUIThreadAsync((Control control) =>
                 {
@@ -190,8 +193,12 @@ namespace WCClient.Code.JSObjects
 
             var item = (HSessionItem)HistoryDB.QueryObject<HSessionItem>("select a.id_ , a.appid, a.openid, a.accessway, v.* from HSession a left join Visitor v on a.visitorid = v.vid where visitorid = @visitorid",
                 new List<System.Data.SQLite.SQLiteParameter>() { new System.Data.SQLite.SQLiteParameter("@visitorid", visitorid) });
-            var visitor = (CustomItem)HistoryDB.QueryObject<CustomItem>("select id_ , lastvisittime , pvcount , realname , sex , age,id_num , mobile , email , qq , vip , tags , photo , fields , groupid ,sysremark from Visitor where vid = @visitorid",
+            var visitor = (CustomItem)HistoryDB.QueryObject<CustomItem>("select id_ , name , lastvisittime , pvcount , realname , sex , age,id_num , mobile , email , qq , vip , tags , photo , fields , groupid ,sysremark from Visitor where vid = @visitorid",
                 new List<System.Data.SQLite.SQLiteParameter>() { new System.Data.SQLite.SQLiteParameter("@visitorid", visitorid) });
+            if (visitor != null && string.Compare(column, "name") == 0)
+            {
+                visitor.name = value;
+            }
             success = item != null;
             if (!success)
             {
