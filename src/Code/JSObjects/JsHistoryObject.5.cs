@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
                             }
                             // A row without a formation gives a null here and ends up as an empty
                             // cell.
-                            var cells = ((DictionaryItem)data.Rows[i]["Cells"]);
+                            var cells = data.Rows[i]["Cells"] as DictionaryItem;
                             data.Rows[i]["code"] = CheckData.Check_String(data.Rows[i]["SelfId"]);
                             data.Rows[i]["timea"] = CheckData.Check_String(data.Rows[i]["Begin"]);
                             data.Rows[i]["timeb"] = CheckData.Check_String(data.Rows[i]["End"]);
