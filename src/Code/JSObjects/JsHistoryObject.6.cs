@@ -62,7 +62,7 @@ namespace WCClient.Code.JSObjects
                 headers.Add("Field37", "Field37");
 
                 // The total row count is returned, and pageCount comes back through the ref
-                // argument. If it is 0, the loop never runs, success stays false and the failure
+                // argument. If it is 0, the loop never runs, data stays null and the no-data
                 // text is shown.
                 totalCount = new HSessionData().GetHistoryDataPage(pageSize, begin, end, sql, ref pageCount);
                 for (int page = 1; page <= pageCount; page++)
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
         {
             // The failure check comes before the empty check, so a failed write is reported even
             // when there were no rows. The loading indicator stays visible in that case.
-            if (!success)
+            if (!success && data != null)
             {
                 HostForm.Chromium.ExecuteJavascript("$('.percent').html('" + ExportMessages.ExportFailed() + "');");
                 return;
