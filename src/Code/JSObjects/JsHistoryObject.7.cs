@@ -274,6 +274,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         public void ExportChat(string sessionids, string querykey, string querystate, int querygid, string querytext, int fqlid, int querymode, string secondSearch)
         {
+            bool syncEntered = false;
             try
             {
                 // A null or empty result skips the whole export and reaches the throw below.
@@ -297,6 +298,7 @@ namespace WCClient.Code.JSObjects
                     // Waits until X4ymxGffoUP.sync is free, then enters it for the export.
                     LockSlim.WaitLockSlim(X4ymxGffoUP.sync);
                     X4ymxGffoUP.sync.Enter();
+                    syncEntered = true;
                     int successCount = 0;
                     int failNum = 0;
 
@@ -352,13 +354,14 @@ namespace WCClient.Code.JSObjects
                             string savename_notime = visitorname + "_" + sID + "_" + DateTime.Now.ToString("yyyy-MM-dd-HHmmss", System.Globalization.CultureInfo.CurrentCulture);
                             savename = PathHelper.fileNameParse(PathHelper.pathFileNameEscapeChar(savename));
                             savename_notime = PathHelper.fileNameParse(PathHelper.pathFileNameEscapeChar(savename_notime));
-                            // Finds a name not yet used as a key in Dic_visitorname by trying the
-                            // bare name, then name2, name3 and so on. For example, if "Ann" is
+                            // Finds a name whose stripped form below is not yet used as a key in
+                            // Dic_visitorname by trying the bare name, then name2, name3 and so
+                            // on. For example, if "Ann" is
                             // taken the result is "Ann2". The counter stops at 1000, and after
                             // that the last candidate is used even if it is taken.
                             string _vjid = visitorname;
                             int _n = 1;
-                            while (ServerResource.Dic_visitorname.Keys.Contains(_vjid) && _n < 1000)
+                            while (ServerResource.Dic_visitorname.Keys.Contains(VisitorKey(visitorname, _n)) && _n < 1000)
                             {
                                 _n++;
                                 _vjid = visitorname + _n;
@@ -375,11 +378,12 @@ namespace WCClient.Code.JSObjects
                             }
                             visitorname = vname;
                             Dictionary<string, string> dicvisobj = new Dictionary<string, string>() { { "visitorid", visitorid }, { "visitorname", visitorname } };
-                            // Dictionary.Add throws ArgumentException when the key already exists,
-                            // for instance a visitorid registered by an earlier export. That
+                            // An entry for a visitorid registered by an earlier export is
+                            // replaced. Dictionary.Add throws ArgumentException when the name key
+                            // already exists. That
                             // exception lands in the per-session catch, which logs the id to
                             // failid.txt.
-                            ServerResource.Dic_visitorname.Add(visitorid, dicvisobj);
+                            ServerResource.Dic_visitorname[visitorid] = dicvisobj;
                             ServerResource.Dic_visitorname.Add(visitorname, dicvisobj);
                             bd.visitorName = visitorname;
 
@@ -427,6 +431,7 @@ namespace WCClient.Code.JSObjects
 
 
 
+                            successCount++;
                         }
                         catch (Exception ce)
                         {
@@ -575,6 +580,10 @@ namespace WCClient.Code.JSObjects
                 LogHelper.Log("Export-chat-error:" + ex.ToString());
                 X4ymxGffoUP.Chromium.ExecuteJavascript("WCOnlineObject.overlaylogShow({type:'lsdh',state:'success',msg:'导出错误~',autotime:5000})");
             }
+            finally
+            {
+                if (syncEntered) X4ymxGffoUP.sync.Exit();
+            }
 
         }
 
@@ -719,6 +728,8 @@ namespace WCClient.Code.JSObjects
                                 // Held while rows are read so the table is not changed under the
                                 // loop.
                                 sync.Enter();
+                                try
+                                {
                                 int startkey = start;
                                 int queryTotal = 0;
                                 queryTotal = ServerResource.DataTable_Histories.Rows.Count;
@@ -751,7 +762,11 @@ namespace WCClient.Code.JSObjects
                                     hitem.IP = (string)row["ip"];
                                     hsessions.Add(hitem);
                                 }
+                                }
+                                finally
+                                {
                                 sync.Exit();
+                                }
                                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(hsessions, Formatting.None);
                                 // JsonConvert.ToString with a single-quote delimiter yields a
                                 // single-quoted, escaped JavaScript string literal. This lets the
@@ -799,6 +814,19 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
+        /// Gives the key that a visitor name takes for counter n, as the export builds it.
+        /// </summary>
+        private static string VisitorKey(string name, int n)
+        {
+            string key = System.Text.RegularExpressions.Regex.Replace(n > 1 ? name + n : name, @"[^0-9a-zA-Z]+", "");
+            if (string.IsNullOrEmpty(key))
+            {
+                key += n;
+            }
+            return key;
+        }
+
+        /// <summary>
         /// 加密语言包
         /// </summary>
         /// <returns></returns>
@@ -829,7 +857,7 @@ namespace WCClient.Code.JSObjects
                 {
                     if (!X4ymxGffoUP.IsDisposed && X4ymxGffoUP.IsHandleCreated)
                     {
-                        X4ymxGffoUP.BeginInvoke(new Action(delegate
+                        X4ymxGffoUP.Invoke(new Action(delegate
                         {
                             HMessageData hdata = new HMessageData();
                             List<string> list = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(tags);
@@ -898,7 +926,7 @@ namespace WCClient.Code.JSObjects
                 {
                     if (!X4ymxGffoUP.IsDisposed && X4ymxGffoUP.IsHandleCreated)
                     {
-                        X4ymxGffoUP.BeginInvoke(new Action(delegate
+                        X4ymxGffoUP.Invoke(new Action(delegate
                         {
                             HMessageData hdata = new HMessageData();
                             // visitorids is split on "|", and each key returned by GetVisiterItem
@@ -977,7 +1005,7 @@ namespace WCClient.Code.JSObjects
                 {
                     if (!X4ymxGffoUP.IsDisposed && X4ymxGffoUP.IsHandleCreated)
                     {
-                        X4ymxGffoUP.BeginInvoke(new Action(delegate
+                        X4ymxGffoUP.Invoke(new Action(delegate
                         {
                             string _visitorid = visitorid;
                             // The work order result decides between an action log entry and a
