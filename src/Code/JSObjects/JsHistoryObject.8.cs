@@ -99,7 +99,7 @@ namespace WCClient.Code.JSObjects
                     LogHelper.Log("语音路径无效");
                     return;
                 }
-                if (Path.GetExtension(voice) == "_1")
+                if (voice.EndsWith("_1"))
                 {
                     if (!File.Exists(visitorid))
                     {
