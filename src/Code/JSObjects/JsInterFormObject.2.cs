@@ -189,9 +189,10 @@ namespace WCClient.Code.JSObjects
 					// EndInvoke. The try/catch here covers only argument parsing and the date
 					// checks.
 					new Action (delegate {
+						try {
 						var bi = GetBusinessInterface ();
 						// Single throws if no form type, or more than one, matches formid. The
-						// throw happens on the worker thread, so the catch below never sees it.
+						// throw happens on the worker thread and is logged by this delegate's catch.
 						var formrowtype = bi.FormService.FormTypes.Single (x => x.FormType == formid).FormRowType;
 						var formname = bi.FormService.GetFormDescription (formid);
 
@@ -231,6 +232,9 @@ namespace WCClient.Code.JSObjects
 							records = recordvals,
 							pager = PagingHelper.ToDirectDBPagerJS (subformPagger.Pagging, "form-pagination", 7),
 						});
+						} catch (Exception ex) {
+							WriteLog (StringResources.Get (132022) + ex.ToString ());
+						}
 					}).BeginInvoke (null, null);
 				}
 			} catch (Exception ex) {
