@@ -143,7 +143,7 @@ namespace WCClient.Code.JSObjects
                         ChatService chat = (ChatService)GlobalService.GetService(values[0]);
                         Image img = chat.GetMsgImg(filename, false);
 
-                        success = WeiXinApp.SaveMsgImage(img, filename + "." + ext);
+                        success = WeiXinApp.SaveMsgImage(img, filename + (string.Compare(ext, "") == 0 ? ".image" : ".") + ext);
                     }
 
                     this.frmMain.BeginInvoke(new Action(() =>
