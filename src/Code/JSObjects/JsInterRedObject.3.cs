@@ -43,7 +43,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // BeginInvoke throws without a window handle or after disposal, so the module
                 // switch is skipped then.
-                if (mainWin.IsHandleCreated && !mainWin.IsDisposed)
+                if (success && mainWin.IsHandleCreated && !mainWin.IsDisposed)
                 {
                     // LoadModule works on the window, so it is queued onto the UI thread.
                     mainWin.BeginInvoke(new Action(() =>
