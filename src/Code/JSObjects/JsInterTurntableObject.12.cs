@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace WCClient.Code.JSObjects
 {
-    public class JsInterTurntableObject : JSObject
+    public partial class JsInterTurntableObject : JSObject
     {
         /// <summary>
         /// Registers with the message manager on construction. Nothing here unsubscribes, so each
