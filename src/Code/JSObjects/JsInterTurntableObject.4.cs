@@ -147,7 +147,7 @@ namespace WCClient.Code.JSObjects
                     if (string.Compare(string.Empty, request) != 0 && string.Compare("errcode", request) != 0)
                     {
                         jData = JsonConvert.DeserializeObject(request) as JObject;
-                        if (!CheckData.Check_Bool(jData["success"]))
+                        if (CheckData.Check_Bool(jData["success"]))
                         {
                             success = true;
                         }
@@ -207,7 +207,7 @@ namespace WCClient.Code.JSObjects
                     if (string.Compare(string.Empty, request) != 0 && string.Compare("errcode", request) != 0)
                     {
                         jData = JsonConvert.DeserializeObject(request) as JObject;
-                        if (!CheckData.Check_Bool(jData["success"]))
+                        if (CheckData.Check_Bool(jData["success"]))
                         {
                             success = true;
                         }
