@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("error", result) != 0 && string.Compare("null", result) != 0)
                 {
                     jsondata = JsonConvert.DeserializeObject(result) as JObject;
-                    if (!CheckData.Check_Bool(jsondata["success"]))
+                    if (CheckData.Check_Bool(jsondata["success"]))
                     {
                         success = true;
                     }
@@ -124,7 +124,7 @@ namespace WCClient.Code.JSObjects
                 {
                     mydm30F23Pl.BeginInvoke(new Action(delegate
                     {
-                        this.mydm30F23Pl.Chromium.ExecuteJavascript(string.Format("GetPhoneNumSuccess('{0}','{1}','{2}');", success, show_url, 0));
+                        this.mydm30F23Pl.Chromium.ExecuteJavascript(string.Format("GetPhoneNumSuccess('{0}',{1},'{2}');", success, JsonConvert.ToString(show_url, '\''), 0));
                     }));
                 }
             }
