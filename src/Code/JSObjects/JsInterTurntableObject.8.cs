@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                             {
                                 if (jData == null)
                                 {
-                                    mydm30F23Pl.Chromium.ExecuteJavascript(successCallBack + "(" + "返回数据出错" + ")");
+                                    mydm30F23Pl.Chromium.ExecuteJavascript(successCallBack + "(" + "'返回数据出错'" + ")");
                                 }
                                 else
                                 {
