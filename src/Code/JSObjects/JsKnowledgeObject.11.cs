@@ -56,14 +56,14 @@ namespace WCClient.Code.JSObjects
                             // record keeps the same keys.
                             kdata.Add("匹配比例", tb.Columns.Contains("匹配比例") ? CheckData.Check_Int(r["匹配比例"]) : 0);
                             kdata.Add("匹配类型", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["匹配类型"])) : string.Empty);
-                            kdata.Add("分类2", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["分类2"])) : string.Empty);
-                            kdata.Add("分类3", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["分类3"])) : string.Empty);
-                            kdata.Add("素材IDS", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["素材IDS"])) : string.Empty);
-                            kdata.Add("实体文本1", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["实体文本1"])) : string.Empty);
-                            kdata.Add("实体文本2", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["实体文本2"])) : string.Empty);
-                            kdata.Add("场景号", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["场景号"])) : string.Empty);
-                            kdata.Add("备注", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["备注"])) : string.Empty);
-                            kdata.Add("上传音频", tb.Columns.Contains("匹配类型") ? HttpUtility.UrlEncode(CheckData.Check_String(r["上传音频"])) : string.Empty);
+                            kdata.Add("分类2", tb.Columns.Contains("分类2") ? HttpUtility.UrlEncode(CheckData.Check_String(r["分类2"])) : string.Empty);
+                            kdata.Add("分类3", tb.Columns.Contains("分类3") ? HttpUtility.UrlEncode(CheckData.Check_String(r["分类3"])) : string.Empty);
+                            kdata.Add("素材IDS", tb.Columns.Contains("素材IDS") ? HttpUtility.UrlEncode(CheckData.Check_String(r["素材IDS"])) : string.Empty);
+                            kdata.Add("实体文本1", tb.Columns.Contains("实体文本1") ? HttpUtility.UrlEncode(CheckData.Check_String(r["实体文本1"])) : string.Empty);
+                            kdata.Add("实体文本2", tb.Columns.Contains("实体文本2") ? HttpUtility.UrlEncode(CheckData.Check_String(r["实体文本2"])) : string.Empty);
+                            kdata.Add("场景号", tb.Columns.Contains("场景号") ? HttpUtility.UrlEncode(CheckData.Check_String(r["场景号"])) : string.Empty);
+                            kdata.Add("备注", tb.Columns.Contains("备注") ? HttpUtility.UrlEncode(CheckData.Check_String(r["备注"])) : string.Empty);
+                            kdata.Add("上传音频", tb.Columns.Contains("上传音频") ? HttpUtility.UrlEncode(CheckData.Check_String(r["上传音频"])) : string.Empty);
                             kdata.Add("优先级", r.Table.Columns.Contains("优先级") ? HttpUtility.UrlEncode(CheckData.Check_String(r["优先级"])) : string.Empty);
                             jolist.Add(kdata);
                         }
@@ -86,7 +86,7 @@ namespace WCClient.Code.JSObjects
                 {
                     //返回为字符串为对象
                     JObject resultObj = JsonConvert.DeserializeObject(resultstr) as JObject;
-                    if (CheckData.Check_Bool(resultObj["success"]) == false)
+                    if (CheckData.Check_Bool(resultObj["success"]) == true)
                     {
                         success = true;
                     }
