@@ -68,7 +68,7 @@ namespace WCClient.Code.JSObjects
                             string json = JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None);
                             // Quoting with a single quote makes a JavaScript string literal, so
                             // the page receives JSON text, not an object.
-                            frame.ExecuteJavaScript("alert(" + JsonConvert.ToString(json, '\'') + ")");
+                            frame.ExecuteJavaScript("LoadNextKnowledgeData" + "(" + JsonConvert.ToString(json, '\'') + ")");
                         }
                         else
                         {
