@@ -66,7 +66,8 @@ namespace WCClient.Code.JSObjects
                 }
                 string url = (string)(data["url"]);
                 string enc = (string)(data["enc"]);
-                int appforward = int.Parse(data["appforward"].ToString());
+                int appforward;
+                int.TryParse(Convert.ToString(data["appforward"]), out appforward);
                 if (string.IsNullOrEmpty(url))
                 {
                     return;
