@@ -32,7 +32,7 @@ namespace WCClient.Code.JSObjects
                 if (String.Compare("error", strrtn) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(strrtn) as JObject;
-                    success = !CheckData.Check_Bool(jData["success"]);
+                    success = CheckData.Check_Bool(jData["success"]);
                 }
                 else
                     success = false;
