@@ -61,9 +61,9 @@ namespace WCClient.Code.JSObjects
                                 foreach (JObject jlist in jdata["data"]["list"])
                                 {
                                     seconds = CheckData.Check_Long(jlist["minutes"]);
-                                    // The number is taken as DateTime ticks (100 ns units), and
-                                    // "hh" is the 12-hour clock hour.
-                                    jlist.Add("secondtime", new DateTime(seconds).ToString("hh:mm:ss"));
+                                    // The number is taken as a count of seconds and shown as
+                                    // total hours, minutes and seconds.
+                                    jlist.Add("secondtime", string.Format("{0:00}:{1:00}:{2:00}", seconds / 3600, (seconds / 60) % 60, seconds % 60));
                                 }
                             }
                             // This is added even when recordcount is 0, so the page always gets
