@@ -210,7 +210,7 @@ namespace WCClient.Code.JSObjects
 
                         jData = JsonConvert.DeserializeObject(strResult) as JObject;
 
-                        if (!CheckData.Check_Bool(jData["success"]))
+                        if (CheckData.Check_Bool(jData["success"]))
 
                         {
 
@@ -244,7 +244,7 @@ namespace WCClient.Code.JSObjects
 
                                 {
 
-                                    mainForm.Chromium.Browser.GetFrame(GlobalVariable.jsMainFrame).ExecuteJavaScript("SearchGlobalKnowledge_Callback(true," + JsonConvert.SerializeObject(data, Formatting.None) + ");");
+                                    mainForm.Chromium.Browser.GetFrame(GlobalVariable.jsMainFrame).ExecuteJavaScript("SearchGlobalKnowledge_Callback(true," + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
 
                                 }
 
@@ -252,7 +252,7 @@ namespace WCClient.Code.JSObjects
 
                                 {
 
-                                    mainForm.Chromium.ExecuteJavascript("WebService_Callback(false," + JsonConvert.SerializeObject(string.IsNullOrEmpty(error) ? SystemLang.GetSystemLang().GetCommnetText("19192") : error) + ");");
+                                    mainForm.Chromium.ExecuteJavascript("SearchGlobalKnowledge_Callback(false," + JsonConvert.SerializeObject(string.IsNullOrEmpty(error) ? SystemLang.GetSystemLang().GetCommnetText("19192") : error) + ");");
 
                                 }
 
@@ -323,7 +323,7 @@ namespace WCClient.Code.JSObjects
 
                         jData = JsonConvert.DeserializeObject(strResult) as JObject;
 
-                        if (!CheckData.Check_Bool(jData["success"]))
+                        if (CheckData.Check_Bool(jData["success"]))
 
                         {
 
