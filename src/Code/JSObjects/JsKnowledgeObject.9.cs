@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("", resp) != 0)
                 {
                     rdatas = JsonConvert.DeserializeObject(resp) as JObject;
-                    if (!CheckData.Check_Bool(rdatas["data.success"]))
+                    if (CheckData.Check_Bool(rdatas.SelectToken("data.success")))
                     {
                         success = true;
                     }
