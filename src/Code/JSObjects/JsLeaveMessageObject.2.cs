@@ -185,7 +185,7 @@ private void InitProcess()
             try
             {
                 Dictionary<string, string> dici = new Dictionary<string, string>();
-                dici.Add(KeyConst.REQUEST_PAGEINDEX_NAME, KeyConst.REQUEST_ACTION_VALUE_5);
+                dici.Add(KeyConst.REQUEST_ACTION_NAME, KeyConst.REQUEST_ACTION_VALUE_5);
                 dici.Add(KeyConst.REQUEST_DATEBEGIN_NAME, MyrmYupOeJj.ToString(KeyConst.DATE_FORMAT_NORMAL));
                 dici.Add(KeyConst.REQUEST_DATEEND_NAME, jLFmYPcPnxK.ToString(KeyConst.DATE_FORMAT_NORMAL));
                 bool authFlag = CommonHelper.JudgeAuth(Config.Permission, EnumOperatorPermission.k46);
