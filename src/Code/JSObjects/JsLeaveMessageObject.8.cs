@@ -97,6 +97,7 @@ namespace WCClient.Code.JSObjects
                 postData.Add("pathField", pathValue);
                 postData.Add("modeField", sendmode.ToString());
                 results = PostLeaveMessage(postData);
+                success = false;
 
                 if (string.Compare("emptyResult", results) != 0)
                 {
