@@ -97,6 +97,7 @@ namespace WCClient.Code.JSObjects
 
                             jobj["name"] = fi.Name;
                             jobj["filename"] = fi.Name;
+                            e.SetReturnValue(CfrV8Value.CreateString(jobj.ToString()));
                         }
                     }
                 }
@@ -214,10 +215,10 @@ namespace WCClient.Code.JSObjects
                     string rs = WC_WebView_Main.Instance.WeChat_Token_HttpRequest("userapi/task_add", TaskParams);
 
                     // Reloads the add-task view once the request has returned.
-                    new Action(() =>
+                    WC_WebView_Main.Instance.UIInvoke(() =>
                     {
                         WC_WebView_Main.Instance.mpcloudTask.AddTask_Ready();
-                    }).BeginInvoke(null, null);
+                    });
 
                 }
 
@@ -276,7 +277,7 @@ namespace WCClient.Code.JSObjects
                         // Type 1 opens the add-task page with the returned token and does not save
                         // it. Any other type saves the token first, so later requests use the
                         // refreshed one.
-                        if (TaskParams["type"].ToString() == "1")
+                        if (TaskParams["type"] != null && TaskParams["type"].ToString() == "1")
                         {
                             // 紧急发送时，web端自动跳转
                             string url = "http:" + Config.MPCloud_Server + "/?access_token=" + access_token + "&passport=" + Token.passport + "#taskAdd";
@@ -331,10 +332,10 @@ namespace WCClient.Code.JSObjects
             // This runs after every outcome, including errors. The 200 ms pause delays the list
             // reload until after the notice has been queued.
             Thread.Sleep(200);
-            new Action(() =>
+            WC_WebView_Main.Instance.UIInvoke(() =>
             {
                 WC_WebView_Main.Instance.mpcloudTask.backtasklist();
-            }).BeginInvoke(null, null);
+            });
         }
 
 
