@@ -118,6 +118,7 @@ namespace WCClient.Code.JSObjects
                         }
 
                         JsonConvert.DeserializeObject(CheckData.Check_String(loginObj["data"]));
+                        turmObPpApp.BeginInvoke(new Action(ShowChangeMPSuccess));
                     }).BeginInvoke(null, null);
                 }
             }
