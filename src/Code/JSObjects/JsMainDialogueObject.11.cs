@@ -76,7 +76,7 @@ namespace WCClient.Code.JSObjects
             {
                 var conttext = GlobalContext.GetChatContext(username);
 
-                var chatService = GlobalService.GetService(uin);
+                var chatService = GlobalService.GetService(username);
                 if (chatService == null) return;
 
                 var success = chatService.WxVerifyUser(username, ticket);
