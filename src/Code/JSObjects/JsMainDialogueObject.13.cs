@@ -41,7 +41,7 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                if (!url.StartsWith("http:")) url = Config.UploadURL + url;
+                if (!url.StartsWith("http:") && !url.StartsWith("https:")) url = Config.UploadURL + url;
                 DownLoadFile.DownloadFile(savepath, url);
 
             }
