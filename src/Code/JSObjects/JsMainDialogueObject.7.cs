@@ -92,6 +92,13 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
+                    var root = Path.GetFullPath(Config.ProgramMMPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if (!Path.GetFullPath(savepath).StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                    {
+                        LogHelper.Log("DownloadFile: path not allowed " + savepath);
+                        return;
+                    }
+
                     if (!url.StartsWith(Config.DownloadURL, StringComparison.OrdinalIgnoreCase) && !url.StartsWith("/uploadfile/", StringComparison.OrdinalIgnoreCase))
                     {
                         var filename = Path.GetFileName(savepath);
