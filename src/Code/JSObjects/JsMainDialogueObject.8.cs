@@ -112,7 +112,7 @@ namespace WCClient.Code.JSObjects
 
                     if (context.Status == ChatStatus.offline)
                     {
-                        this.lHnmHrYmPZk.ExecuteJavascript("SetUserInfo('" + dPLra1TnifENTVx3da.HEshcCKRJchEuMRVOB.eGW3UJRBwb() + "");
+                        this.lHnmHrYmPZk.ExecuteJavascript("SetUserInfo('" + dPLra1TnifENTVx3da.HEshcCKRJchEuMRVOB.eGW3UJRBwb() + "');");
                         return;
                     }
 
