@@ -74,7 +74,7 @@ namespace WCClient.Code.JSObjects
                             //获取聊天对话层的Form
                             var frame = formium.Chromium.Browser.GetFrame(MainContext.MainContext.GetPageName("sethtml.htm"));
                             //执行js
-                            frame.ExecuteJavaScript("VWeChatCallback('VADialogueAudioCallback','{\"success\":true,\"mp3url\":\"" + mp3url + "\",\"msgid\":\"" + msgid + "\"}');");
+                            frame.ExecuteJavaScript("VWeChatCallback('VADialogueAudioCallback','{\"success\":true,\"mp3url\":\"" + mp3url.Replace("\\", "\\\\") + "\",\"msgid\":\"" + msgid + "\"}');");
                         });
 
                     }
@@ -135,7 +135,7 @@ namespace WCClient.Code.JSObjects
                     var frame = formium.Chromium.Browser.GetFrame(MainContext.MainContext.GetPageName("sethtml.htm"));
                     
                     //执行js
-                    frame.ExecuteJavaScript("VWeChatCallback('VADialogueAudioCallback','{\"success\":true,\"mp3url\":\"" + mp3url + "\",\"msgid\":\"" + msgid + "\"}');");
+                    frame.ExecuteJavaScript("VWeChatCallback('VADialogueAudioCallback','{\"success\":true,\"mp3url\":\"" + mp3url.Replace("\\", "\\\\") + "\",\"msgid\":\"" + msgid + "\"}');");
                 });
                
             }
