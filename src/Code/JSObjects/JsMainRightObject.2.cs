@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                 jdata.Add("context", JToken.FromObject(context.me.TmpUser));
 
                 List<CacheMsgItem> ls = null;
-                ls = CacheMsgManage.GetCacheDataLastPage(context.uin + "|" + user + "|", "");
+                ls = CacheMsgManage.GetCacheDataLastPage(context.uin + "|" + chatuin + "|", "");
 
                 jdata.Add("list", JToken.FromObject(ls));
 
@@ -124,7 +124,7 @@ namespace WCClient.Code.JSObjects
                     mgr = true;
 
                 string urlstr = string.Empty;
-                urlstr = MyDocument.WuXinWorkOrder(workorderid.ToString(), mgr ? "&mgr=1&opeid=" + Config.OperatorID + Config.OperatorID + "&orgid=" + Config.OperatorID : "");
+                urlstr = MyDocument.WuXinWorkOrder(workorderid.ToString(), mgr ? "&mgr=1&opeid=" + Config.OperatorID + "&orgid=" + Config.AccountID : "");
 
                 // The lookup runs on the calling thread; only the page updates are queued to the
                 // UI thread.
