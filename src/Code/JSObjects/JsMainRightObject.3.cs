@@ -85,7 +85,7 @@ namespace WCClient.Code.JSObjects
                 {
                     string result = "";
 
-                    if (!string.IsNullOrEmpty(CheckData.Check_String(frmdata["postdata"])))
+                    if (!string.IsNullOrEmpty(CheckData.Check_String(frmdata["postdata64"])))
                     {
                         string postdata = CheckData.Check_String(frmdata["postdata64"]);
                         // The body arrives as base64 and is decoded as UTF-8. An invalid base64
@@ -95,12 +95,12 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        result = this.WeChatProgramClientHttpRequest("getheadimage", frmdata, "");
+                        result = this.WeChatProgramClientHttpRequest("getheadimage", frmdata, CheckData.Check_String(frmdata["postdata"]));
                     }
 
                     fm.BeginInvoke(new Action(() =>
                     {
-                        JObject resobj = JsonConvert.DeserializeObject(result) as JObject;
+                        JObject resobj = (JsonConvert.DeserializeObject(result) as JObject) ?? new JObject();
                         string code = CheckData.Check_String(resobj["code"]);
 
                         if (!string.IsNullOrEmpty(CheckData.Check_String(resobj["data"])))
