@@ -99,7 +99,7 @@ namespace WCClient.Code.JSObjects
                     // The session detail comes only from the first history entry, and chatInfoItem
                     // stays null when there is none.
                     chatInfoItem = _tmpSessionData.GetHSessionItem(list[0].session.sessionid);
-                    data.Add("session", JToken.FromObject(chatInfoItem));
+                    data.Add("session", chatInfoItem == null ? null : JToken.FromObject(chatInfoItem));
                     jarray = new JArray();
                     foreach (TmpSessionData item in list)
                     {
