@@ -17,8 +17,8 @@ namespace WCClient.Code.JSObjects
     {
         public void jsSendMessage(JObject data)
         {
-            // Runs in the background; this try only covers work done here, not the lambda given to
-            // BeginInvoke, which runs later on the UI thread.
+            // Runs in the background; this try covers the send and the per-recipient logging, but
+            // not RefreshMessageList, which runs later on the UI thread.
             Task.Factory.StartNew(() =>
             {
                 try
@@ -58,7 +58,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    parentForm.BeginInvoke(new Action(() =>
+                    new Action(() =>
                     {
                         string userid = string.Empty;
                         // users comes from the page as JSON text, not as an array.
@@ -114,7 +114,7 @@ namespace WCClient.Code.JSObjects
                         }
 
                         parentForm.BeginInvoke(new Action(RefreshMessageList));
-                    }));
+                    }).Invoke();
                 }
                 catch (Exception ex)
                 {
