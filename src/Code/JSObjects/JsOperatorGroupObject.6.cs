@@ -38,7 +38,7 @@ namespace WCClient.Code.JSObjects
                     if (string.Compare(Config.successCode, sWebContent) != 0)
                     {
                         jData = JsonConvert.DeserializeObject(sWebContent) as JObject;
-                        if (!CheckData.Check_Bool(jData["success"]))
+                        if (CheckData.Check_Bool(jData["success"]))
                         {
                             success = true;
                             SetOperatorGroup(JsonConvert.DeserializeObject<OperatorGroupItem>(jData["Data"].ToString()));
@@ -277,7 +277,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(type, "1") == 0)
                     sServiceUrl = Config.ServerURL + Config.GetOperatorGroupDropDownAPI + "?account=" + Config.AccountID + "&do=1";
                 string sWebContent = Common.RequestCommon.HttpGetData(sServiceUrl, EnumKernelMethod.GetData.ToString(), dic);
-                if (string.Compare(Config.successCode, sWebContent) == 0)
+                if (string.Compare(Config.successCode, sWebContent) != 0)
                 {
                     try
                     {
@@ -304,9 +304,9 @@ namespace WCClient.Code.JSObjects
                         dicCallback.Add("Result", sWebContent);
                         dicCallback.Add("Data", dt);
                         CommonFun.JSExecuteCallback(Browser.Chromium, "GetOperatorGroupCallback", dicCallback);
-                        // Returning here is the only way to skip the failure alert. A reply that
-                        // does not match, or any exception while building the table, falls through
-                        // to it.
+                        // Returning here is the only way to skip the failure alert. A reply equal
+                        // to Config.successCode, or any exception while building the table, falls
+                        // through to it.
                         return;
                     }
                     catch (Exception ex)
@@ -314,7 +314,7 @@ namespace WCClient.Code.JSObjects
                         LogHelper.Log(LanguageReader.GetText(EnumLanguage.FailureSystemLog) + ex.ToString());
                     }
                 }
-                // Reached when the reply differs from Config.successCode or the table could not be
+                // Reached when the reply equals Config.successCode or the table could not be
                 // built.
                 CommonFun.JSAlert(Browser.Chromium, LanguageReader.GetText(EnumLanguage.FailureSystemPrompt));
             };
