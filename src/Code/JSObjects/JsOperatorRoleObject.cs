@@ -347,7 +347,7 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     task.owner.settingForm.Chromium.Browser.GetFrame("app").ExecuteJavaScript("thisController.updateRole(" + JsonConvert.SerializeObject(task.data, Newtonsoft.Json.Formatting.None) + ");");
-                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.KshArHIhaI() + "\");");
+                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.KshArHIhaI() + "');");
                     SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_jssz, EnumActionSub.update, "修改角色成功", "");
                 }
                 else
@@ -459,7 +459,7 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     task.owner.settingForm.Chromium.Browser.GetFrame("app").ExecuteJavaScript("thisController.updateRole(" + JsonConvert.SerializeObject(task.role, Newtonsoft.Json.Formatting.None) + ");");
-                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.KshArHIhaI() + "\");");
+                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.KshArHIhaI() + "');");
                     SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_jssz, EnumActionSub.update, "修改角色成功", task.id.ToString());
                 }
                 else
@@ -545,7 +545,7 @@ namespace WCClient.Code.JSObjects
                 {
                     // The id is passed to the page as a bare number literal.
                     task.owner.settingForm.Chromium.Browser.GetFrame("app").ExecuteJavaScript("thisController.deleteRole(" + task.id.ToString() + ");");
-                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "\");");
+                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "');");
                     SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_jssz, EnumActionSub.add, "新增角色成功", "");
                 }
                 else
@@ -571,7 +571,7 @@ namespace WCClient.Code.JSObjects
                     // The page receives the server's data node, the same object that was added to
                     // the cache.
                     task.owner.settingForm.Chromium.Browser.GetFrame("app").ExecuteJavaScript("thisController.addRole(" + JsonConvert.SerializeObject(jData["data"], Newtonsoft.Json.Formatting.None) + ");");
-                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.sp26HBaKm5() + "\");");
+                    task.owner.settingForm.Chromium.ExecuteJavascript("thisController.show404('/app/wx/account/user/edit.do?aid=" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.sp26HBaKm5() + "');");
                     SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_jssz, EnumActionSub.add, "新增角色成功", "");
                 }
                 else
