@@ -62,6 +62,8 @@ namespace WCClient.Code.JSObjects
                     // callback returns at once and the UI stays responsive.
                     new Action(() =>
                     {
+                        try
+                        {
                         string appid = f.AppID;
 
                         int pagecount = CheckData.Check_Int(d["pagecount"]);
@@ -148,6 +150,15 @@ namespace WCClient.Code.JSObjects
                             }));
                         }
 
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Log("调用保存缩略图接口错误：" + ex.ToString());
+                            if (f.IsHandleCreated && !f.IsDisposed)
+                            {
+                                f.BeginInvoke(new Action(ShowListResultError));
+                            }
+                        }
                     }).BeginInvoke(null, null);
                 }
             }
