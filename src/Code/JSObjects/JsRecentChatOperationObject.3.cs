@@ -63,7 +63,7 @@ namespace WCClient.Code.JSObjects
             else
             {
                 action_type = (string)CheckData.Check_String(dataJson["action_type"]);
-                if (dataJson["action_type"].ToString() == "web_file")
+                if (Convert.ToString(dataJson["action_type"]) == "web_file")
                 {
                     // Only web_file failures check text_message: "mf" takes the select-send
                     // failure path, and any other value takes the ordinary one.
@@ -77,12 +77,12 @@ namespace WCClient.Code.JSObjects
                     }
                     formium.Chromium.ExecuteJavascript("g_webPlugin.OperationResultStyle('" + GetSendFailedText() + "');");
                 }
-                else if (dataJson["action_type"].ToString() == "photo")
+                else if (Convert.ToString(dataJson["action_type"]) == "photo")
                 {
                     HandleSendFailure();
                     formium.Chromium.ExecuteJavascript("g_webPlugin.OperationResultStyle('" + GetSendFailedText() + "');");
                 }
-                else if (dataJson["action_type"].ToString() == "video_file")
+                else if (Convert.ToString(dataJson["action_type"]) == "video_file")
                 {
                     formium.Chromium.ExecuteJavascript("g_webPlugin.OperationResultStyle('" + GetUnsupportedText() + "');");
                 }
