@@ -37,7 +37,7 @@ namespace WCClient.Code.JSObjects
                     if (!string.IsNullOrEmpty(result))
                     {
                         obj = JsonConvert.DeserializeObject<JObject>(result);
-                        if (!CheckData.Check_Bool(obj["success"]))
+                        if (CheckData.Check_Bool(obj["success"]))
                         {
                             success = true;
                         }
@@ -123,7 +123,7 @@ namespace WCClient.Code.JSObjects
                     this.Browser.BeginInvoke(new Action(OnQyUploadResultEmpty));
                     return;
                 }
-                if (!CheckData.Check_Bool(jobj["success"]))
+                if (CheckData.Check_Bool(jobj["success"]))
                 {
                     this.Browser.BeginInvoke(new Action(() => OnQyUploadSucceeded(jobj, successCallBack)));
                     return;
