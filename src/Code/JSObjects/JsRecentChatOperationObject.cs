@@ -163,6 +163,8 @@ namespace WCClient.Code.JSObjects
         /// <param name="e">事件参数</param>
         private void DirectSendPicMessage(object sender, CfrV8HandlerExecuteEventArgs e)
         {
+            try
+            {
             if (e.Arguments == null || e.Arguments.Length == 0)
             {
                 return;
@@ -208,6 +210,11 @@ namespace WCClient.Code.JSObjects
                 SendPicMessage(obj, filename, successCallBack);
             });
             act.BeginInvoke(null, null);
+            }
+            catch (Exception exp)
+            {
+                LogHelper.WriteError("DirectSendPicMessage Error:" + exp.ToString());
+            }
         }
 
         /// <summary>
