@@ -64,6 +64,9 @@ namespace WCClient.Code.JSObjects
                         totalitem.customcount += item.customcount;
                         totalitem.customrate += item.customrate;
                     }
+                    totalitem.avgonlinetime /= routestatlist.Count;
+                    totalitem.avgchatduration /= routestatlist.Count;
+                    totalitem.avgpagecount /= routestatlist.Count;
                     // Each rate is set only when its guard holds, otherwise the field keeps its
                     // default. For example, 25 chats over 200 visitors gives "12.50%".
                     if (totalitem.chatcount > 0 && totalitem.visitorcount > 0)
@@ -85,6 +88,10 @@ namespace WCClient.Code.JSObjects
                     if (totalitem.customcount > 0)
                     {
                         totalitem.customrate = (CheckData.Check_Double(totalitem.customcount) / CheckData.Check_Double(totalitem.visitorcount) * 100).ToString("F2") + "%";
+                    }
+                    else
+                    {
+                        totalitem.customrate = new StatisticsItem().customrate;
                     }
                 }
                 report.Add("statustype", (JToken)statustype);
