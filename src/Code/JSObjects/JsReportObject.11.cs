@@ -149,7 +149,7 @@ namespace WCClient.Code.JSObjects
                 // The page is updated through BeginInvoke on the browser's thread. Nothing is sent
                 // once the control is gone or has no handle.
                 if (!this.browser.IsHandleCreated || this.browser.IsDisposed) return;
-                this.browser.BeginInvoke(new Action(() => this.browser.Chromium.ExecuteJavascript("receiveReport(" + "appraise" + "," + JsonConvert.SerializeObject((object)report, Formatting.None) + ")")));
+                this.browser.BeginInvoke(new Action(() => this.browser.Chromium.ExecuteJavascript("receiveReport(" + "'appraise'" + "," + JsonConvert.SerializeObject((object)report, Formatting.None) + ")")));
             }
             catch (Exception ex)
             {
