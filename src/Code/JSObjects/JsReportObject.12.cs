@@ -325,10 +325,13 @@ namespace WCClient.Code.JSObjects
                 }
                 else
                 {
-                    templates = rectp.Data.OrderByDescending(g => g.tempid).Take(1).ToList();
-                    obj["maxId"] = templates[0].tempid;
-                    templates = rectp.Data.OrderBy(g => g.tempid).Take(1).ToList();
-                    obj["minId"] = templates[0].tempid;
+                    var ordered = rectp.Data.OrderByDescending(g => g.tempid).Take(1).ToList();
+                    if (ordered.Count > 0)
+                    {
+                        obj["maxId"] = ordered[0].tempid;
+                        ordered = rectp.Data.OrderBy(g => g.tempid).Take(1).ToList();
+                        obj["minId"] = ordered[0].tempid;
+                    }
                 }
                 obj["templates"] = JToken.FromObject(templates);
                 CallJsMethod("onQueryTemplateListPanelInit", obj);
@@ -464,7 +467,7 @@ namespace WCClient.Code.JSObjects
                         CallJsMethod("onLoadTnputTemplatePanel", temp);
                     }
                 }
-                else
+                else if (tp != null)
                 {
                     temp["attach"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(tp.attach));
                     temp["tempclass"] = tp.tempclass;
