@@ -138,11 +138,11 @@ namespace WCClient.Code.JSObjects
 								}
 								else if (this.gqd.accountmode == 2)
 								{
-									s = " and h.s_groupid = '" + operatorItem.operatorid.ToString().Replace("'", "''") + "' ";
+									s = " and h.s_groupid = '" + operatorItem.groupid.ToString().Replace("'", "''") + "' ";
 								}
 								else if (this.gqd.accountmode == 3)
 								{
-									s = " and h.s_operatorname = '" + operatorItem.operatorid.ToString().Replace("'", "''") + "'";
+									s = " and h.s_operatorname = '" + (operatorItem.operatorname ?? string.Empty).Replace("'", "''") + "'";
 								}
 								statisticsServiceItem2.operatorid = operatorItem.operatorid;
 								StatisticsServiceItem statisticsServiceItem3 = (StatisticsServiceItem)hsessionData.GetServicedItem(this.gqd.starttime, this.gqd.endtime, s, this.statustype);
