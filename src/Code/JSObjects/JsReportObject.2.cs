@@ -100,7 +100,8 @@ namespace WCClient.Code.JSObjects
         private string getSqlLike(string a)
         {
             if (string.IsNullOrEmpty(N9jmKATeMQf) && string.IsNullOrEmpty(CeCmKMZ5xpq)
-                && string.IsNullOrEmpty(KpLmKS5uWN3) && string.IsNullOrEmpty(d1KmKjRxvPc))
+                && string.IsNullOrEmpty(KpLmKS5uWN3) && string.IsNullOrEmpty(d1KmKjRxvPc)
+                && string.IsNullOrEmpty(AGLmKOfAIJJ))
             {
                 return a;
             }
