@@ -61,18 +61,20 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        title.Add("UserName", "星期三");
-                        title.Add("FileMsgCount", "周三聊天次数");
-                        title.Add("GroupReceiveMsgCount", "周三群次数");
-                        title.Add("FriendReceiveMsgCount", "周三好友次数");
-                        title.Add("GroupSendMsgCount", "周二群发言");
-                        title.Add("FriendSendMsgCount", "周三好友发言");
-                        title.Add("TotalSpanHours", "周二发言间隔小时");
-                        title.Add("TotalSpanMinutes", "周三发言间隔分钟");
-                        title.Add("AvgSpanHours", "周二平均发言间隔小时");
-                        title.Add("AvgSpanMinutes", "周二平均发言间隔分钟");
-                        title.Add("TotalWord", "周二发言字数");
-                        title.Add("AvgWord", "周二平均字数");
+                        string[] dayNames = { "日", "一", "二", "三", "四", "五", "六" };
+                        string d = dayNames[(int)DateTime.Now.DayOfWeek];
+                        title.Add("UserName", "星期" + d);
+                        title.Add("FileMsgCount", "周" + d + "聊天次数");
+                        title.Add("GroupReceiveMsgCount", "周" + d + "群次数");
+                        title.Add("FriendReceiveMsgCount", "周" + d + "好友次数");
+                        title.Add("GroupSendMsgCount", "周" + d + "群发言");
+                        title.Add("FriendSendMsgCount", "周" + d + "好友发言");
+                        title.Add("TotalSpanHours", "周" + d + "发言间隔小时");
+                        title.Add("TotalSpanMinutes", "周" + d + "发言间隔分钟");
+                        title.Add("AvgSpanHours", "周" + d + "平均发言间隔小时");
+                        title.Add("AvgSpanMinutes", "周" + d + "平均发言间隔分钟");
+                        title.Add("TotalWord", "周" + d + "发言字数");
+                        title.Add("AvgWord", "周" + d + "平均字数");
                     }
                     JObject report = new JObject();
 
