@@ -75,11 +75,11 @@ namespace WCClient.Code.JSObjects
                                 for (var i = 0; i < data.Count; i++)
                                 {
                                     // Each row's share of the summed valid chats. For example,
-                                    // vcount 3 with a total of 12 gives "25.00%". A ValidMethod
+                                    // validchat 3 with a total of 12 gives "25.00%". A ValidMethod
                                     // other than "chat" or "message" leaves validchatrate as it
                                     // came.
                                     data[i].validchatrate =
-                                        (data[i].vcount*100.0/validtotal).ToString("0.00") + "%";
+                                        (data[i].validchat*100.0/validtotal).ToString("0.00") + "%";
                                 }
                                 break;
                             case "message":
