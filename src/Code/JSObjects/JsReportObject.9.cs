@@ -76,7 +76,7 @@ namespace WCClient.Code.JSObjects
                         total.acceptcount = total.acceptcount + item.acceptcount;
                         total.invalidvisitorcount = total.invalidvisitorcount + item.invalidvisitorcount;
 
-                        total.invalidratio = total.invalidratio + item.invalidratio;
+                        total.invalidratio = new StatisticsItem().invalidratio;
 
                     }
 
