@@ -115,8 +115,9 @@ namespace WCClient.Code.JSObjects
 
                     for (var i = 0; i < 20; i++) //默认循环20次
                     {
-                        // Each pass sends i + 1 in "pagesize" while "startindex" stays at 1.
-                        filterData["pagesize"] = (i + 1).ToString();
+                        // Each pass sends i + 1 in "startindex" with a "pagesize" of 500.
+                        filterData["startindex"] = (i + 1).ToString();
+                        filterData["pagesize"] = "500";
 
                         string url = Config.ServerURL + "operator/GetClueAndCustomerList/" + Config.AccountID + "?acctoken=" + DateTime.Now.Ticks;
                         if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.APIDEBUG))
