@@ -43,7 +43,7 @@ namespace WCClient.Code.JSObjects
                     if (!IsPathInVoiceDir(voiceDir, mp3File) || !IsPathInVoiceDir(voiceDir, Path.Combine(voiceDir, msgid + ".silk")))
                     {
                         LogHelper.Log("PlayVoice 语音文件名无效");
-                        // Returns without calling back into the page, as do the other early exits.
+                        // Returns without calling back into the page.
                         return;
                     }
 
@@ -62,7 +62,7 @@ namespace WCClient.Code.JSObjects
                             if (downLoadFailed)
                             {
                                 LogHelper.Log("PlayVoice 下载语音文件失败");
-                                return;
+                                goto notify;
                             }
                         }
 
@@ -75,7 +75,7 @@ namespace WCClient.Code.JSObjects
                         if (encodeFailed)
                         {
                             LogHelper.Log("PlayVoice 语音转码失败");
-                            return;
+                            goto notify;
                         }
                     }
 
@@ -88,6 +88,7 @@ namespace WCClient.Code.JSObjects
 
                 success = true;
 
+            notify:
                 mainFrm.BeginInvoke(new Action(() =>
                 {
                     if (success)
