@@ -70,13 +70,13 @@ namespace WCClient.Code.JSObjects
             try
             {
                 string url = deptid;
-                // The two sentinel dept ids are passed to the browser unchanged as the "URL". Any
-                // other value builds a VisitorList search link carrying the account, SID and
-                // operator from Config.
-                if (!string.Equals(deptid, Constant.AllDeptId, StringComparison.OrdinalIgnoreCase) && !string.Equals(deptid, Constant.SelectDeptId, StringComparison.OrdinalIgnoreCase))
+                // The two sentinel dept ids are sent as an empty DeptID. Every value builds a
+                // VisitorList search link carrying the account, SID and operator from Config.
+                if (string.Equals(deptid, Constant.AllDeptId, StringComparison.OrdinalIgnoreCase) || string.Equals(deptid, Constant.SelectDeptId, StringComparison.OrdinalIgnoreCase))
                 {
-                    url = Config.ServerHost + "Visitor/VisitorList?comefrom=search&DeptID=" + deptid + "&sing=" + sing + "&AccountID=" + Config.AccountID + "&SID=" + Config.SID + "&OperatorID=" + Config.OperatorID;
+                    deptid = string.Empty;
                 }
+                url = Config.ServerHost + "Visitor/VisitorList?comefrom=search&DeptID=" + deptid + "&sing=" + sing + "&AccountID=" + Config.AccountID + "&SID=" + Config.SID + "&OperatorID=" + Config.OperatorID;
                 Tools.OpenIEBrowser(url);
             }
             catch (Exception ex)
