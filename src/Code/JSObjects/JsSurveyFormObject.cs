@@ -243,7 +243,7 @@ namespace WCClient.Code.JSObjects
                     // space.
                     FormRef.Chromium.Browser.GetFrame("mainframe").ExecuteJavaScript(@"document.getElementsByTagName(""iframe"")[0].contentWindow.postMessage( {
                     type: 'SettingMainFormData: ',
-                    param1: '" + JsonConvert.SerializeObject(data, Formatting.None) + "',   }, '*');");
+                    param1: " + JsonConvert.ToString(JsonConvert.SerializeObject(data, Formatting.None), '\'') + ",   }, '*');");
                 }));
             }
             catch (Exception err)
