@@ -146,9 +146,9 @@ namespace WCClient.Code.JSObjects
                     LogHelper.Log("GetWXKFAutoReplyList 异常：" + e.ToString());
                 }
             };
-            // BeginInvoke queues the callback on the form's thread, so the HTTP request itself
-            // also runs there; the inner BeginInvoke calls queue a further step after it.
-            thisObj.frmMain.BeginInvoke(callback);
+            // The callback runs on a thread-pool thread, so the HTTP request stays off the form's
+            // thread; the inner BeginInvoke calls queue the UI steps on the form's thread.
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate (object state) { callback(); });
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace WCClient.Code.JSObjects
                     LogHelper.Log("ListWXKFAutoReply失败!!" + ex.ToString());
                 }
             };
-            this.frmMain.BeginInvoke(callback);
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate (object state) { callback(); });
         }
     }
 }
