@@ -86,6 +86,7 @@ namespace WCClient.Code.JSObjects
                                     break;
                                 }
                             }
+                            wxkfReplyRules.Insert(0, replyRuleItem);
                         }
 
                         mainForm.Chromium.ExecuteJavascript(StringTable.Get(119420) + ReplyRuleStore.GetReplyRuleList() + StringTable.Get(8526));
