@@ -37,12 +37,22 @@ namespace WCClient.Code.JSObjects
                 paradic["rule_json"] = CheckData.Check_String(data["rule_json"]);
                 // Blocks the calling thread until the server answers.
                 string text = mainForm.WXKFHttpRequest("wxkfupdatereplyrule", paradic);
-                isNewRecord = text.CompareTo("{\"Result\":0, \"message\" : \"\"}") == 0;
-                if (mainForm.IsHandleCreated)
+                // The server accepts the rule with a nonzero Result, as WxKF_SaveReplyRule reads the
+                // same answer; an answer that is not a JSON object counts as refused.
+                JObject result = null;
+                try
+                {
+                    result = JsonConvert.DeserializeObject(text) as JObject;
+                }
+                catch (JsonException)
+                {
+                }
+                isNewRecord = result != null && Convert.ToBoolean(result["Result"]);
+                if (isNewRecord && mainForm.IsHandleCreated)
                 {
                     mainForm.BeginInvoke(new System.Action(() =>
                     {
-                        // Refreshes with the success text whatever the response. The URL and 13750
+                        // Refreshes with the success text once the server accepts the rule. The URL and 13750
                         // only label script errors reported by the browser.
                         mainForm.Chromium.Browser.GetFrame(CSDefine.JSBaseFun).ExecuteJavaScript($"RefreshReplyList('操作成功！');", CSDefine.CefUrlPath_Home, 13750);
                     })
