@@ -37,10 +37,20 @@ namespace WCClient.Code.JSObjects
                 Dictionary<string, string> paradic = new Dictionary<string, string>();
                 paradic["rule_json"] = CheckData.Check_String(data["rule_json"]);
                 string text = mainForm.WXKFHttpRequest("wxkfaddreplyrule", paradic);
-                isNewRecord = text.CompareTo("{\"Result\":0, \"message\" : \"\"}") == 0;
-                // The refresh is queued whatever the server answered, and only a created handle is
-                // checked.
-                if (mainForm.IsHandleCreated)
+                // The server accepts the rule with a nonzero Result, as WxKF_SaveReplyRule reads the
+                // same answer; an answer that is not a JSON object counts as refused.
+                JObject result = null;
+                try
+                {
+                    result = JsonConvert.DeserializeObject(text) as JObject;
+                }
+                catch (JsonException)
+                {
+                }
+                isNewRecord = result != null && Convert.ToBoolean(result["Result"]);
+                // The refresh is queued only when the server accepted the rule, and only a created
+                // handle is checked.
+                if (isNewRecord && mainForm.IsHandleCreated)
                 {
                     mainForm.BeginInvoke((Action)delegate
                 {
