@@ -148,7 +148,14 @@ namespace WCClient.Code.JSObjects
             // false.
             if (string.Compare(string.Empty, result) != 0)
             {
-                jObject = JsonConvert.DeserializeObject(result) as JObject;
+                try
+                {
+                    jObject = JsonConvert.DeserializeObject(result) as JObject;
+                }
+                catch (JsonException)
+                {
+                    jObject = null;
+                }
             }
             if (jObject == null)
             {
@@ -162,7 +169,7 @@ namespace WCClient.Code.JSObjects
             {
                 errcode = CheckData.Check_String(jObject["errcode"]);
                 string message = ErrorMessages.GetDefault();
-                string code = jObject["errcode"].ToString();
+                string code = errcode;
                 if (code == "unauthorized")
                 {
                     materialForm.Chromium.ExecuteJavascript("ShowMessage('" + ErrorMessages.GetUnauthorized() + "')");
