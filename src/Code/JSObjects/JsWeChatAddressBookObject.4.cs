@@ -26,6 +26,9 @@ namespace WCClient.Code.JSObjects
                 // Cleared before any old sync thread is aborted, and set back to true only just
                 // before a new sync thread starts, so it stays false whenever the request fails or
                 // returns early.
+                if (!mWcClient.IsHandleCreated || mWcClient.IsDisposed) return;
+                mWcClient.Invoke(new Action(() =>
+                {
                 mIsContactSyncing = false;
                 if (mContactThread != null && mContactThread.IsAlive)
                 {
@@ -43,6 +46,7 @@ namespace WCClient.Code.JSObjects
                         mContactThread = null;
                     }
                 }
+                }));
 
                 string uin = CheckData.Check_String(data["str_22268"]);
                 string value = CheckData.Check_String(data["str_421766"]);
@@ -77,6 +81,16 @@ namespace WCClient.Code.JSObjects
                     threadparam.Add("str_421824", content);
                     threadparam.Add("str_22268", uin);
 
+                    if (mContactThread != null && mContactThread.IsAlive)
+                    {
+                        try
+                        {
+                            mContactThread.Abort();
+                        }
+                        catch
+                        {
+                        }
+                    }
                     mIsContactSyncing = true;
                     mContactThread = new Thread(new ParameterizedThreadStart(SyncContactProc));
                     mContactThread.Start(threadparam);
@@ -145,7 +159,7 @@ namespace WCClient.Code.JSObjects
                     reqparam.Add("groupid", Config.GroupID);
                 }
 
-                string ret = mWcClient.WeChatKfHttpRequest("url_localcenter", "/common/RequestApi.aspx", reqparam, "");
+                string ret = mWcClient.WeChatKfHttpRequest("url_localcenter", method, reqparam, "");
                 if (!mWcClient.IsHandleCreated || mWcClient.IsDisposed) return;
 
                 mWcClient.BeginInvoke(new Action(() =>
