@@ -545,12 +545,24 @@ namespace WCClient.Code.JSObjects
             }
             else
             {
-                // Any other content must be a JSON object. A JSON array or scalar makes this null,
-                // and the next line then throws.
-                JObjectData = JsonConvert.DeserializeObject(Content) as JObject;
+                // Any other content must be a JSON object. Anything else gets the generic
+                // prompt and an empty object with success false.
+                try
+                {
+                    JObjectData = JsonConvert.DeserializeObject(Content) as JObject;
+                }
+                catch (Exception)
+                {
+                    JObjectData = null;
+                }
+                if (JObjectData == null)
+                {
+                    JObjectData = new JObject();
+                    settingForm.Chromium.ExecuteJavascript("alert('" + message + "');");
+                }
                 // The reply counts as a success whenever CheckData.Check_Bool does not read
                 // IsError as true.
-                if (!CheckData.Check_Bool(JObjectData["IsError"]))
+                else if (!CheckData.Check_Bool(JObjectData["IsError"]))
                 {
                     success = true;
                 }
