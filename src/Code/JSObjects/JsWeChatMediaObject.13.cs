@@ -164,7 +164,7 @@ namespace WCClient.Code.JSObjects
                     // The dialog opens only after the request passes, so a bad request never shows
                     // it.
                     OpenFileDialog ofd = new OpenFileDialog();
-                    ofd.Filter = MmFileFilter.imgfilter;
+                    ofd.Filter = Config.File_Filter;
                     if (ofd.ShowDialog() != DialogResult.OK)
                     {
                         return;
