@@ -131,7 +131,15 @@ namespace WCClient.Code.JSObjects
 
                 MediaListResult result = new MediaListResult();
                 result.options = options;
-                JObject obj_jsonData = JsonConvert.DeserializeObject(json_strData) as JObject;
+                JObject obj_jsonData = null;
+                try
+                {
+                    obj_jsonData = JsonConvert.DeserializeObject(json_strData) as JObject;
+                }
+                catch (JsonException)
+                {
+                    obj_jsonData = null;
+                }
                 // Every path below calls Invoke, which needs a live window handle, so stop if the
                 // form closed or lost its handle while the request ran.
                 if (!owner.form.IsHandleCreated || owner.form.IsDisposed)
