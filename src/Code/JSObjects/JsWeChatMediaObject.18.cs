@@ -18,9 +18,9 @@ namespace WCClient.Code.JSObjects
     {
         public void uploadImage(JObject data)
         {
-            // Invoke runs the whole body on the UI thread and blocks the caller until it finishes,
-            // including the HTTP request.
-            this.WinFormium.Invoke(new Action(() =>
+            // The body, including the HTTP request, runs on a background task so the UI thread
+            // and the caller are not blocked.
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 string local_id = (string)CheckData.Check_String(data["local_id"]);
                 string kind = (string)CheckData.Check_String(data["kind"]);
@@ -76,7 +76,7 @@ namespace WCClient.Code.JSObjects
                         this.WinFormium.Chromium.Browser.GetFrame("wx_img_frame").ExecuteJavaScript(
                             "MyMedia.uploadCallback(" + JsonConvert.ToString((string)CheckData.Check_String(obj_data["url"])) + "," + JsonConvert.ToString(kind) + ")")));
                 }
-            }));
+            });
         }
 
         private void ShowMediaResult(JObject data, JObject jobj)
