@@ -129,7 +129,7 @@ namespace WCClient.Code.JSObjects
                 }
                 webBrowser.BeginInvoke(new Action(() =>
                 {
-                    webBrowser.Chromium.Browser.GetFrame("main").ExecuteJavaScript("uploadMediaFileAsyncFail('" + jobj["msg"].ToString() + "')");
+                    webBrowser.Chromium.Browser.GetFrame("main").ExecuteJavaScript("uploadMediaFileAsyncFail(" + JsonConvert.ToString(jobj["msg"].ToString()) + ")");
                 }));
             });
             task.Start();
@@ -259,7 +259,7 @@ namespace WCClient.Code.JSObjects
                 }
                 webBrowser.BeginInvoke(new Action(() =>
                 {
-                    webBrowser.Chromium.ExecuteJavascript("uploadMediaFileOpenWidCallback('" + CheckData.Check_String(jobj["data"]) + "');");
+                    webBrowser.Chromium.ExecuteJavascript("uploadMediaFileOpenWidCallback(" + JsonConvert.ToString(CheckData.Check_String(jobj["data"])) + ");");
                 }));
             });
             task.Start();
