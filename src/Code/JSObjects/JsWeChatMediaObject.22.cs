@@ -127,15 +127,26 @@ namespace WCClient.Code.JSObjects
                 // pages.
                 int totalpage = (int)Math.Ceiling(total / (double)count);
 
+                // The items text is parsed as JSON and written out again, so only a JSON value
+                // reaches the script. If that fails, the page gets no callback.
+                string items;
+                try
+                {
+                    items = Newtonsoft.Json.Linq.JToken.Parse(CheckData.Check_String(obj_data["item"])).ToString(Formatting.None);
+                }
+                catch (JsonReaderException)
+                {
+                    return;
+                }
+
                 this.mainForm.BeginInvoke(new Action(() =>
                 {
 
-                    // The items text is inserted raw into the script as a literal, so it must be
-                    // valid JavaScript. The arguments are items, page count, total and current
-                    // page.
+                    // The items JSON is inserted into the script as a literal. The arguments are
+                    // items, page count, total and current page.
                     this.mainForm.Chromium.Browser.GetFrame("wx_media").ExecuteJavaScript(
                         "$.fn.init_media("
-                        + CheckData.Check_String(obj_data["item"]) + "," +
+                        + items + "," +
                         totalpage.ToString() + "," +
                         total.ToString() + "," +
                         number.ToString()
