@@ -53,7 +53,7 @@ namespace WCClient.Code.JSObjects
                 byte[] b1 = ds.Tables[0].Rows[i]["Buffer"] as byte[];
                 // Encoding.Default is the machine's ANSI code page, so the decoded text depends on
                 // the system locale.
-                string resstr = System.Text.Encoding.Default.GetString(b1);//把ascii转成文本
+                string resstr = b1 == null ? "" : System.Text.Encoding.Default.GetString(b1);//把ascii转成文本
                 model.Buffer = resstr;
                 model.ImageMessage = CheckData.Check_String(resstr);
                 datalist.Add(model);
@@ -117,7 +117,15 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                JObject getuserjobj = JsonConvert.DeserializeObject(strGetUserRequest) as JObject;
+                JObject getuserjobj = null;
+                try
+                {
+                    getuserjobj = JsonConvert.DeserializeObject(strGetUserRequest) as JObject;
+                }
+                catch (JsonException)
+                {
+                    getuserjobj = null;
+                }
                 // BeginInvoke throws when the form has no handle or is disposed, so this check
                 // must stay ahead of every BeginInvoke below.
                 if (!myForm.IsHandleCreated || myForm.IsDisposed)
@@ -162,7 +170,15 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                JObject getuserjobj = JsonConvert.DeserializeObject(strGetUserRequest) as JObject;
+                JObject getuserjobj = null;
+                try
+                {
+                    getuserjobj = JsonConvert.DeserializeObject(strGetUserRequest) as JObject;
+                }
+                catch (JsonException)
+                {
+                    getuserjobj = null;
+                }
                 if (!myForm.IsHandleCreated || myForm.IsDisposed)
                 {
                     return;
