@@ -68,7 +68,15 @@ namespace WCClient.Code.JSObjects
             {
                 return;
             }
-            JObject res = JsonConvert.DeserializeObject(result) as JObject;
+            JObject res;
+            try
+            {
+                res = JsonConvert.DeserializeObject(result) as JObject;
+            }
+            catch (JsonException)
+            {
+                res = null;
+            }
             // BeginInvoke below needs a live window handle, so results are dropped once the form
             // is gone or before it exists.
             if (!mainForm.IsHandleCreated || mainForm.IsDisposed)
