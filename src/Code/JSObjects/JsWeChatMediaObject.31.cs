@@ -145,6 +145,8 @@ namespace WCClient.Code.JSObjects
                     TokenItem token = SettingCacheManager.GetMPAccessToken(true);
                     if (token == null)
                     {
+                        owner.form.Browser.Browser.GetFrame(ProgressFrameName).ExecuteJavascript(HideProgressScript);
+                        owner.form.Browser.ExecuteJavascript(FailedScriptStart + Resources.ExportFailed + ScriptEnd);
                         return;
                     }
                     // The indexer overwrites the token on each page, where JObject.Add would throw
@@ -154,14 +156,16 @@ namespace WCClient.Code.JSObjects
                     if (string.Compare(EmptyResponse, ret) != 0)
                     {
                         JObject retdata = JsonConvert.DeserializeObject(ret) as JObject;
-                        // Every return inside this loop ends Run without saving and without
-                        // running the closing scripts below.
+                        // Every return inside this loop ends Run without saving; apart from the
+                        // closed form case, each first hides progress and reports failure.
                         if (!owner.form.IsHandleCreated || owner.form.IsDisposed)
                         {
                             return;
                         }
                         if (retdata == null)
                         {
+                            owner.form.Browser.Browser.GetFrame(ProgressFrameName).ExecuteJavascript(HideProgressScript);
+                            owner.form.Browser.ExecuteJavascript(FailedScriptStart + Resources.ExportFailed + ScriptEnd);
                             return;
                         }
                         if ((bool)retdata[ErrorKey])
@@ -171,6 +175,8 @@ namespace WCClient.Code.JSObjects
                             {
                                 SettingCacheManager.ClearMPAccessToken();
                             }
+                            owner.form.Browser.Browser.GetFrame(ProgressFrameName).ExecuteJavascript(HideProgressScript);
+                            owner.form.Browser.ExecuteJavascript(FailedScriptStart + Resources.ExportFailed + ScriptEnd);
                             return;
                         }
                         // The data field holds JSON text rather than a nested object, so it is
@@ -212,7 +218,7 @@ namespace WCClient.Code.JSObjects
                                     {
                                         // Tag ids are comma-separated, while group ids are
                                         // pipe-separated; each piece must parse as an integer.
-                                        string[] tagIds = row[TagIdsKey].ToString().Split(new char[] { ',' });
+                                        string[] tagIds = row[TagIdsKey].ToString().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                         foreach (JToken tag in owner.tags)
                                         {
                                             for (int y = 0; y < tagIds.Length; y++)
@@ -238,7 +244,7 @@ namespace WCClient.Code.JSObjects
 
                                     if (owner.groups != null)
                                     {
-                                        string[] groupIds = row[GroupIdsKey].ToString().Split(new char[] { '|' });
+                                        string[] groupIds = row[GroupIdsKey].ToString().Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                                         foreach (JToken group in owner.groups)
                                         {
                                             for (int y = 0; y < groupIds.Length; y++)
