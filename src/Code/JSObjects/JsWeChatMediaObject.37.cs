@@ -114,7 +114,8 @@ namespace WCClient.Code.JSObjects
         [JSInvokable("WeChat_MP_Media_Material_BatchGetMaterial_Wait")]
         public JObject WeChat_MP_Media_Material_BatchGetMaterial_Wait(string jsonData)
         {
-            WxResult wxh = WechatScheduleWork.WeChat_MP_Media_Material_BatchGetMaterial(name: CheckData.Check_String(jsonData), product  : Product);
+            JObject data = (JObject)JsonConvert.DeserializeObject(jsonData);
+            WxResult wxh = WechatScheduleWork.WeChat_MP_Media_Material_BatchGetMaterial(name: CheckData.Check_String(data[WxField.AccountName]), product  : Product, Number: (int)data[WxField.WCF_Segmentation_Number], Index: (int)data[WxField.Index]);
             JObject obj = new JObject();
             obj.Add("err_code", JToken.FromObject(wxh.err_code));
             obj.Add("err_message", JToken.FromObject(wxh.err_message));
