@@ -118,6 +118,10 @@ namespace WCClient.Code.JSObjects
                     // Falls back to the cached token; JObject.Add throws if data already has an
                     // "AccessToken" property.
                     var tk = SettingCacheManager.GetMPAccessToken();
+                    if (tk == null)
+                    {
+                        return;
+                    }
                     data.Add("AccessToken", (String)tk.token);
                     mainForm.WeChatHttpRequest((string)"https://api.weixin.qq.com/cgi-bin/material/batchget_material", data, "");
                 }
