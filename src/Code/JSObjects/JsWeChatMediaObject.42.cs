@@ -21,7 +21,7 @@ namespace WCClient.Code.JSObjects
 		{
 			if (mainForm.IsHandleCreated)
 			{
-				mainForm.BeginInvoke(new Action(delegate ()
+				System.Threading.Tasks.Task.Run(new Action(delegate ()
 				{
 					string text = mainForm.WeChat_Token_HttpRequest("", data, "");
 					if (string.Compare("", text) == 0)
