@@ -52,10 +52,12 @@ namespace WCClient.Code.JSObjects
 				{
 					nextPage = false;
 					TokenItem token = SettingCacheManager.GetMPAccessToken(true);
-					// Each return below leaves the whole worker, so the loading overlay stays up
-					// and no result message is shown.
+					// Each return below leaves the whole worker; on a failed request the loading
+					// overlay is hidden and an error message is shown first.
 					if (token == null)
 					{
+						ChromiumBrowser.Browser.GetFrame("data").ExecuteJavaScript("hideLoading();");
+						ChromiumBrowser.ExecuteJavascript("showError('" + WindowData.ExportFailTip + "');");
 						return;
 					}
 					param["token"] = (string)CheckData.Check_String(token.token);
@@ -65,13 +67,23 @@ namespace WCClient.Code.JSObjects
 					bool flag = string.Compare("{\"base_resp\":{\"ret\":-6}}", result) != 0;
 					if (flag)
 					{
-						JObject obj = JsonConvert.DeserializeObject(result) as JObject;
+						JObject obj = null;
+						try
+						{
+							obj = JsonConvert.DeserializeObject(result) as JObject;
+						}
+						catch (JsonException)
+						{
+							obj = null;
+						}
 						if (!this.hostForm.IsHandleCreated || this.hostForm.IsDisposed)
 						{
 							return;
 						}
 						if (obj == null)
 						{
+							ChromiumBrowser.Browser.GetFrame("data").ExecuteJavaScript("hideLoading();");
+							ChromiumBrowser.ExecuteJavascript("showError('" + WindowData.ExportFailTip + "');");
 							return;
 						}
 						if (Convert.ToBoolean(obj["error"]))
@@ -82,6 +94,8 @@ namespace WCClient.Code.JSObjects
 								// this run still ends.
 								SettingCacheManager.ResetMPAccessToken();
 							}
+							ChromiumBrowser.Browser.GetFrame("data").ExecuteJavaScript("hideLoading();");
+							ChromiumBrowser.ExecuteJavascript("showError('" + WindowData.ExportFailTip + "');");
 							return;
 						}
 						JObject searchResult = JsonConvert.DeserializeObject((string)CheckData.Check_String(obj["result"])) as JObject;
