@@ -18,9 +18,9 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         public void GetMedia(JObject data)
         {
-            // The whole body, including the blocking HTTP request, is queued onto t91mn9Y1bgq's
-            // thread, so GetMedia returns to the page at once and the result comes back later.
-            t91mn9Y1bgq.BeginInvoke(new Action(() =>
+            // The whole body, including the blocking HTTP request, runs on a worker thread,
+            // so GetMedia returns to the page at once and the result comes back later.
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 string type = (string)CheckData.Check_String(data["type"]);
                 string fileid = (string)CheckData.Check_String(data["fileid"]);
@@ -113,7 +113,7 @@ namespace WCClient.Code.JSObjects
                             "OnMediaStatusLoaded(" + mediaArg + ")");
                     }));
                 }
-            }));
+            });
         }
         private static string ToJsonLiteral(string json)
         {
@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         public void GetUserMaterialList(JObject data)
         {
-            t91mn9Y1bgq.BeginInvoke(new Action(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 string type = (string)CheckData.Check_String(data["type"]);
                 int number = CheckData.Check_Int(data["number"]);
@@ -224,7 +224,7 @@ namespace WCClient.Code.JSObjects
                         }));
                     }
                 }
-            }));
+            });
         }
 
     }
