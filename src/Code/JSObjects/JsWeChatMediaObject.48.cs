@@ -33,7 +33,15 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                JObject jobj = JsonConvert.DeserializeObject(json) as JObject;
+                JObject jobj;
+                try
+                {
+                    jobj = JsonConvert.DeserializeObject(json) as JObject;
+                }
+                catch (JsonException)
+                {
+                    jobj = null;
+                }
                 // BeginInvoke needs a live window handle, so the thread stops here once the form
                 // is gone.
                 if (!hostForm.IsHandleCreated || hostForm.IsDisposed)
