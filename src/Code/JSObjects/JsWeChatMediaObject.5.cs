@@ -33,17 +33,16 @@ namespace WCClient.Code.JSObjects
                     // and is assigned as it stands.
                     if (data != null)
                     {
-                        // This lambda runs on a thread-pool thread after the handler has returned,
-                        // so the surrounding catch never sees its exceptions, and EndInvoke is
-                        // never called to surface them.
-                        new Action(() =>
+                        // This lambda runs on the owner's UI thread after the handler has returned,
+                        // so the surrounding catch never sees its exceptions.
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             // The url is read inside the lambda, so a missing "url" key throws
                             // there rather than in the handler's try block.
                             this.owner.htmlView2.PageSwitch.trigger("set",0);
                             this.owner.htmlView2.Url = data["url"].ToString();
                             this.owner.htmlView2.BrowserHistory.addForwardHistory(data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }catch (Exception ex)
@@ -68,7 +67,7 @@ namespace WCClient.Code.JSObjects
                     // given it.
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             frmInternetUploadMedia frm = new frmInternetUploadMedia();
                             // A Form can only be hosted inside another control once TopLevel is
@@ -81,7 +80,7 @@ namespace WCClient.Code.JSObjects
                             // "set" is raised with 2.
                             this.owner.htmlView2.PageSwitch.UpdateData(new Chromium.Remote.CfrV8Value[] { CfrV8Value.CreateInt(1)});
                             this.owner.htmlView2.PageSwitch.trigger("set", 2,frm);
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
@@ -103,14 +102,14 @@ namespace WCClient.Code.JSObjects
                     var data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             this.owner.htmlView2.PageSwitch.UpdateData(new Chromium.Remote.CfrV8Value[] { CfrV8Value.CreateInt(1) });
 
                             this.owner.htmlView2.PageSwitch.trigger("set", 2);
                             this.owner.htmlView2.Url = data["url"].ToString();
                             this.owner.htmlView2.BrowserHistory.addForwardHistory(data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
@@ -132,13 +131,13 @@ namespace WCClient.Code.JSObjects
                     var data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             this.owner.htmlView2.PageSwitch.UpdateData(new Chromium.Remote.CfrV8Value[] { CfrV8Value.CreateInt(1) });
                             this.owner.htmlView2.PageSwitch.trigger("set", 2);
                             this.owner.htmlView2.Url = data["url"].ToString();
                             this.owner.htmlView2.BrowserHistory.addForwardHistory(data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
@@ -161,12 +160,12 @@ namespace WCClient.Code.JSObjects
                     var data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             this.owner.htmlView2.PageSwitch.trigger("set", 0);
                             this.owner.htmlView2.Url = data["url"].ToString();
                             this.owner.htmlView2.BrowserHistory.addForwardHistory(data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
@@ -188,12 +187,12 @@ namespace WCClient.Code.JSObjects
                     var data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             this.owner.htmlView2.PageSwitch.trigger("set", 0);
                             this.owner.htmlView2.Url = data["url"].ToString();
                             this.owner.htmlView2.BrowserHistory.addForwardHistory(data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
