@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
         public void WeChatClientHttpRequest(JObject data)
         {
                     //执行新任务
-                    mainFrm.BeginInvoke(new Action(() =>
+                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(state =>
                     {
                         try {
                             String result = "";
