@@ -34,6 +34,8 @@ namespace WCClient.Code.JSObjects
                     {
                         Thread.Sleep(100);
                     }
+                    try
+                    {
                     result = this.FormClientWindow.WeChatProgramClientHttpRequest("passport.data.getMPAccessToken", data, "");
                     this.FormClientWindow.BeginInvoke(new Action(() =>
                     {
@@ -47,6 +49,11 @@ namespace WCClient.Code.JSObjects
                         this.FormClientWindow.Chromium.ExecuteJavascript("showMessage('" + LangResource.MPAccessTokenLoaded + "');");
                         this.FormClientWindow.Chromium.Browser.GetFrame("contentFrame").ExecuteJavaScript("setMPAccessToken('" + HttpUtility.JavaScriptStringEncode(json["result"].ToString()) + "')");
                     }));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Log("GetMPAccessToken error: " + ex.ToString());
+                    }
                 });
             }
             catch (Exception ex)
