@@ -41,7 +41,7 @@ namespace WCClient.Code.JSObjects
                             myWF.Chromium.ExecuteJavascript("JsForm.msg('" + PromptTexts.DaDaResult + "');");
                             CfxBrowser br = myWF.Chromium.Browser;
                             CfxFrame frame = br.GetFrame("gxsg_JS_OBJ");
-                            frame.ExecuteJavaScript("jscb_dada(" + JsonConvert.ToString(data["IsSuccess"].ToString().TrimEnd(new char[] { ',' })) + ");");
+                            frame.ExecuteJavaScript("jscb_dada(" + JsonConvert.ToString(jo["IsSuccess"].ToString().TrimEnd(new char[] { ',' })) + ");");
                         }
                     }));
                 }
