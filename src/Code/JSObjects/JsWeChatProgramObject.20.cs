@@ -162,7 +162,7 @@ namespace WCClient.Code.JSObjects
                     {
                         string ret = this.mainForm.WeChatProgramHttpRequest(DataFlagHelper.UploadOpenAccountFileSuccess, data, ofd.FileName);
                         int errcode = string.Compare("0", ret);
-                        if (errcode == 0)
+                        if (errcode != 0)
                         {
                             JObject jData = JsonConvert.DeserializeObject(ret) as JObject;
                             string error = CheckData.Check_String(jData["Filename"]);
