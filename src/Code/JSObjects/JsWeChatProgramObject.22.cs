@@ -63,7 +63,7 @@ namespace WCClient.Code.JSObjects
                 if (result != null)
                 {
                     JObject json = JsonConvert.DeserializeObject(result) as JObject;
-                    if (json != null)
+                    if (json != null && json["data"] is JObject)
                     {
                         var name = CheckData.Check_String(json["data"]["name"]);
                         var file = CheckData.Check_String(json["data"]["file"]);
