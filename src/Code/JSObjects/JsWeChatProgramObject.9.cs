@@ -142,9 +142,9 @@ namespace WCClient.Code.JSObjects
                     string strReturn = Main.Instance.httpHelper.WeChatProgramClientHttpRequest(Constant.WeChatProgramServerUrl + "onlinedatahandler.ashx", jsonpost);
                     if (strReturn.IndexOf("\"code\":\"0\"") != -1)
                     {
-                        // The page total is the element count of the first response divided by
+                        // The page total is the element count of the first response's list divided by
                         // pagesize, rounded up. For example, 45 users at pagesize 20 give 3 pages.
-                        int totalpage = (int)Math.Ceiling((double)((JArray)JToken.Parse(strReturn)).Count / int.Parse(pagesize));
+                        int totalpage = (int)Math.Ceiling((double)((JArray)JToken.Parse(strReturn)["resultdata"]["list"]).Count / int.Parse(pagesize));
                         // A page number beyond the total produces no file and no message. A
                         // non-numeric page number ends in the error dialog.
                         if (int.Parse(number) <= totalpage)
@@ -160,7 +160,7 @@ namespace WCClient.Code.JSObjects
                             jsonpost.Add("startpage", (int.Parse(number) - 1) * int.Parse(pagesize));
                             jsonpost.Add("shannongetonlineuserlist", "");
                             strReturn = Main.Instance.httpHelper.WeChatProgramClientHttpRequest(Constant.WeChatProgramServerUrl + "onlinedatahandler.ashx", jsonpost);
-                            DataTable dtReturn = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(strReturn);
+                            JObject dtReturn = JToken.Parse(strReturn) as JObject;
                             if (dtReturn != null)
                             {
                                 JArray list = JToken.Parse(strReturn)["resultdata"]["list"] as JArray;
