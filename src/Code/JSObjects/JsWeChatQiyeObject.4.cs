@@ -90,7 +90,9 @@ namespace WCClient.Code.JSObjects
                     }
                     // The "as" cast gives null when the body is valid JSON but not an object. That
                     // case gets the retry tip.
-                    JObject jobj = JsonConvert.DeserializeObject(http.Html) as JObject;
+                    JObject jobj = null;
+                    try { jobj = JsonConvert.DeserializeObject(http.Html) as JObject; }
+                    catch (JsonException exp) { LogHelper.Log("managerMemberQrcodeToken 解析异常:" + exp.ToString()); }
                     // The form is checked again here because it may have closed while the request
                     // was waiting.
                     if (!this.HZSmSbtJwYM.IsHandleCreated) return;
@@ -140,7 +142,9 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    JObject jobj = JsonConvert.DeserializeObject(http.Html) as JObject;
+                    JObject jobj = null;
+                    try { jobj = JsonConvert.DeserializeObject(http.Html) as JObject; }
+                    catch (JsonException exp) { LogHelper.Log("managerHeadImg 解析异常:" + exp.ToString()); }
                     if (!this.HZSmSbtJwYM.IsHandleCreated) return;
                     if (this.HZSmSbtJwYM.IsDisposed) return;
                     if (jobj == null)
