@@ -223,6 +223,16 @@ namespace WCClient.Code.JSObjects
             JObject datajobj = new JObject();
 
             string filePath = (string)(data["file_path"]);
+            string basePath = System.IO.Path.GetFullPath(Application.StartupPath);
+            if (!basePath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+            {
+                basePath += System.IO.Path.DirectorySeparatorChar;
+            }
+            filePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(basePath, filePath));
+            if (!filePath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             datajobj.Add("image",(string) (_window.getUploadData(filePath)));
 
             string param = (data["enterFrameUrl"])+ Function_Name;
