@@ -41,7 +41,7 @@ namespace WCClient.Code.JSObjects
                 if (String.Compare(LocaleBehavior.FALSE, res) != 0)
                 {
                     data = JsonConvert.DeserializeObject(res) as JObject;
-                    if (!CheckData.Check_Bool(data["success"]))
+                    if (CheckData.Check_Bool(data["success"]))
                     {
                         success = true;
                     }
@@ -95,7 +95,7 @@ namespace WCClient.Code.JSObjects
                 if (String.Compare(LocaleBehavior.FALSE, res) != 0)
                 {
                     result = JsonConvert.DeserializeObject(res) as JObject;
-                    if (!CheckData.Check_Bool(result["success"]))
+                    if (CheckData.Check_Bool(result["success"]))
                     {
                         success = true;
                     }
