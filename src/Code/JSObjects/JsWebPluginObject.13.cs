@@ -104,7 +104,7 @@ namespace WCClient.Code.JSObjects
                             {
                                 // Only the "offline" error gets the known-error tip; every other
                                 // failure gets the generic fail tip.
-                                if (jData[Msg.error].ToString() == "offline")
+                                if (Convert.ToString(jData[Msg.error]) == "offline")
                                 {
                                     doc.Chromium.ExecuteJavascript("WeChatClient.httpFail('" + TipMessage.GetKnownErrorTip() + "')");
                                 }
