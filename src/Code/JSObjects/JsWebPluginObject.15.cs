@@ -23,7 +23,7 @@ namespace WCClient.Code.JSObjects
                 JObject jData = null;
                 string error = string.Empty;
                 jData = JsonConvert.DeserializeObject(xcxresult) as JObject;
-                if (!CheckData.Check_Bool(jData["success"]))
+                if (CheckData.Check_Bool(jData["success"]))
                     success = true;
                 else
                     error = CheckData.Check_String(jData["error"]);
