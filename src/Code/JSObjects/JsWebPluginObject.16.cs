@@ -91,9 +91,10 @@ namespace WCClient.Code.JSObjects
                 CorpExpires = CheckData.Check_String(jData[WeChatResource.ResetWeChatKFTokenCallbackParam_CorpExpires]);
             }
 
-            // Saving runs before the form check and whatever the result flag says, so the token is
+            // Saving runs before the form check and only on a successful result, so the token is
             // stored even when the page can no longer be told.
-            Save_RefreshWXKFAccessToken(jData);
+            if (success)
+                Save_RefreshWXKFAccessToken(jData);
 
             if (hostForm.IsHandleCreated != true || hostForm.IsDisposed)
                 return;
