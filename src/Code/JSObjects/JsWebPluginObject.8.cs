@@ -57,7 +57,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare("", result) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
-                    if (!CheckData.Check_Bool(jData["success"]))
+                    if (CheckData.Check_Bool(jData["success"]))
                     {
                         success = true;
                     }
@@ -66,7 +66,7 @@ namespace WCClient.Code.JSObjects
                         error = CheckData.Check_String(jData[""]);
                     }
                 }
-                success = true;
+                success = success && jData != null;
                 // BeginInvoke needs a created window handle, so nothing is posted once the window
                 // is gone.
                 if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
