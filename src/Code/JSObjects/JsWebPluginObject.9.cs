@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(jsonData, "") != 0)
                 {
                     jData = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(jsonData);
-                    if (CheckData.Check_Bool(jData["success"]) == false)
+                    if (CheckData.Check_Bool(jData["success"]) == true)
                     {
                         success = true;
                     }
