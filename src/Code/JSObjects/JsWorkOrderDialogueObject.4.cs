@@ -165,6 +165,8 @@ namespace WCClient.Code.JSObjects
             {
                 new System.Threading.Thread(() =>
                 {
+                    try
+                    {
                     var updatemsg = new WorkOrderUpdateMsg();
                     bool success = false;
                     JObject update = new JObject();
@@ -202,6 +204,11 @@ namespace WCClient.Code.JSObjects
                             JsonConvert.SerializeObject(updatemsg, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) +
                             ");"
                         );
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Log("切换群组时发生错误：" + ex.ToString());
                     }
                 }).Start();
             }
