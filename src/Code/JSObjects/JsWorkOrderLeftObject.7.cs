@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                 data.Add("success", success ? 1 : 0);
                 data.Add("flag", success ? GoEasySuccess : error);
 
-                HostForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("exportData('ImportWorkOrderLefts','" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + "');");
+                HostForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("exportData('ImportWorkOrderLefts'," + JsonConvert.ToString(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + ");");
                 if (success)
                 {
                     // Only successful exports are logged, after the page has been told.
