@@ -114,14 +114,27 @@ namespace WCClient.Code.JSObjects
                     // The export runs on a thread-pool thread so the page callback returns at
                     // once. That is what lets a later stop call be handled while rows are still
                     // being written.
+                    exportIsStop = false;
                     new Action(() =>
                     {
                         string error = string.Empty;
-                        ExportToExcel(filename,
-                            data["WORKORDER"].ToObject<List<WorkOrderItem>>(),
-                            data["SOURCE"].ToObject<List<WorkOrderSourceItem>>(),
-                            data["MESSAGE"].ToObject<List<WorkOrderMessageItem>>(),
-                            ref error);
+                        try
+                        {
+                            if (!ExportToExcel(filename,
+                                data["WORKORDER"].ToObject<List<WorkOrderItem>>(),
+                                data["SOURCE"].ToObject<List<WorkOrderSourceItem>>(),
+                                data["MESSAGE"].ToObject<List<WorkOrderMessageItem>>(),
+                                ref error))
+                            {
+                                string msg = "导出异常！" + error;
+                                frm.BeginInvoke(new Action(() => ShowErrorMessage(msg)));
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            string msg = "导出异常！" + ex.ToString();
+                            frm.BeginInvoke(new Action(() => ShowErrorMessage(msg)));
+                        }
 
                         // The flag is cleared only here, after the export has finished, stopped or
                         // failed, because ExportToExcel catches its own exceptions. The next
