@@ -132,7 +132,7 @@ namespace WCClient.Code.JSObjects
                     this.where = "CreateID_OP=" + Config.OperatorID.ToString();
 
                 else if (string.Compare(act, "getStatusTab4") == 0)
-                    this.where = "Status=7" + (onlyOwn ? " AND (CreateID_OP=" + Config.OperatorID.ToString() + " OR UpdateID_OP=" + Config.OperatorID.ToString() + ")" : "");
+                    this.where = "Status=7" + (onlyOwn ? " AND (CreateID_OP=" + Config.OperatorID.ToString() + " OR AssignID_OP=" + Config.OperatorID.ToString() + " OR UpdateID_OP=" + Config.OperatorID.ToString() + ")" : "");
 
                 else if (string.Compare(act, "getStatusTab5") == 0)
                     this.where = "Status=8" + (onlyOwn ? " AND (CreateID_OP=" + Config.OperatorID.ToString() + " OR AssignID_OP=" + Config.OperatorID.ToString() + " OR UpdateID_OP=" + Config.OperatorID.ToString() + ")" : "");
