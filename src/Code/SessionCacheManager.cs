@@ -625,8 +625,8 @@ namespace WCClient.Code
                     MessageCacheManager.ClearMessages(fkey, servicer);
                     //删除轨迹
                     TrackCacheManager.ClearTracks(fkey, servicer);
-                    //删除同名转移列表
-                    DataRow[] delRows = CacheSession.TransferSession.Select("fkey=" + fkey + " and visitor*='" + EscapeFilter(servicer) + "'");
+                    //删除同名转移列表（转移表按 sessionid 存取，没有 fkey、visitorid 列）
+                    DataRow[] delRows = CacheSession.TransferSession.Select("sessionid=" + fkey);
                     for (int j = 0; j < delRows.Length; j++)
                     {
                         delRows[j].Delete();
