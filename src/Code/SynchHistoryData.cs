@@ -252,6 +252,12 @@ namespace WCClient.Code
                         LogHelper.Log(GetText(TextFailLogPrefix) + result[1].ToString());
                         return;
                     }
+                    // A retryable error runs the same month again.
+                    if (this.loading && !this.Cancel)
+                    {
+                        this.Cmd_CheckSynReady();
+                    }
+                    return;
                 }
                 else if (string.Compare(result[0].ToString(), GetText(TextOk)) == 0)
                 {
@@ -286,7 +292,7 @@ namespace WCClient.Code
                 }
                 // The worker already reports not busy inside its completed handler, so this can
                 // start the next run. Stop clears loading to break the chain.
-                if (this.loading)
+                if (this.loading && !this.Cancel)
                 {
                     this.Cmd_CheckSynReady();
                 }
@@ -588,9 +594,9 @@ namespace WCClient.Code
                                 }
                                 else
                                 {
-                                    // A failed save ends this month's loop, and the run still
-                                    // reports Ok.
-                                    action = GetText(ActionFinished);
+                                    // A failed save ends this month's run as an error.
+                                    e.Result = new object[] { GetText(TextError), action };
+                                    return;
                                 }
                             }
                             else if (string.Compare(action, GetText(ActionEditLog)) == 0)
@@ -600,7 +606,12 @@ namespace WCClient.Code
                                 item.editlogticks = ticks;
                                 saved = HistoryData.SaveEditLogData(output, item);
                                 output.Close();
-                                action = saved ? GetText(ActionOperatorLog) : GetText(ActionFinished);
+                                if (!saved)
+                                {
+                                    e.Result = new object[] { GetText(TextError), action };
+                                    return;
+                                }
+                                action = GetText(ActionOperatorLog);
                             }
                             else if (string.Compare(action, GetText(ActionOperatorLog)) == 0)
                             {
@@ -609,7 +620,12 @@ namespace WCClient.Code
                                 item.operatorlogticks = ticks;
                                 saved = HistoryData.SaveOperatorLogData(output, item);
                                 output.Close();
-                                action = saved ? GetText(ActionReplyLog) : GetText(ActionFinished);
+                                if (!saved)
+                                {
+                                    e.Result = new object[] { GetText(TextError), action };
+                                    return;
+                                }
+                                action = GetText(ActionReplyLog);
                             }
                             else if (string.Compare(action, GetText(ActionReplyLog)) == 0)
                             {
