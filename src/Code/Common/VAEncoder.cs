@@ -239,7 +239,7 @@ namespace WCClient.Code.Common
 				this.GetVideoInfo(input);
 			}
 			EncodedVA encodedVA = new EncodedVA();
-			this.Arguments = string.Format(" -i \"{0}\" {1} \"{2}\"", input.Path, encodingCommand, outputFile);
+			this.Arguments = string.Format(" -y -i \"{0}\" {1} \"{2}\"", input.Path, encodingCommand, outputFile);
 			string output = this.ProcessExecute(this.Arguments);
 			encodedVA.EncodingLog = output;
 			encodedVA.EncodedVideoPath = outputFile;
