@@ -149,6 +149,38 @@ namespace WCClient.Tests
             }
         }
 
+        // The marketing page's start config: the server's domain and the avatar upload address of
+        // the signed-in account.
+        [Fact]
+        public void MarketingPageGetsServerDomainAndAvatarUrl()
+        {
+            string oldWeb = Config.WebURL, oldServer = Config.ServerURL;
+            long oldAccount = Config.AccountID;
+            var oldSetting = Config.UserSetting;
+            Config.WebURL = "http://web.example.com/wc/";
+            Config.ServerURL = "http://127.0.0.1:1/";
+            Config.AccountID = 123456;
+            Config.UserSetting = oldSetting ?? new WCClient.Code.Models.SettingItem();
+            var frm = new frmMarketing();
+            try
+            {
+                frm.Show();
+                Application.DoEvents();
+                string script = JSRegistry.Scripts(frm).Last(s => s.StartsWith("initConfig("));
+                JObject config = JObject.Parse(script.Substring("initConfig(".Length, script.Length - "initConfig(".Length - 1));
+                Assert.Equal("web.example.com", (string)config["serverProvider"]);
+                Assert.Equal("http://127.0.0.1:1/upload/upload.php?accountid=123456", (string)config["avatarURL"]);
+            }
+            finally
+            {
+                frm.Close();
+                Config.WebURL = oldWeb;
+                Config.ServerURL = oldServer;
+                Config.AccountID = oldAccount;
+                Config.UserSetting = oldSetting;
+            }
+        }
+
         [Fact]
         public void NotificationIsListedAndMarkedRead()
         {
