@@ -119,6 +119,16 @@ namespace WCClient.Tests
             Assert.Equal("", CheckData.HotKeyString("0|65"));
         }
 
+        // 个人设置：带 Alt 的快捷键保留 Alt 修饰键
+        [Fact]
+        public void ShortcutKeepsAlt()
+        {
+            int modifiers = 0, key = 0;
+            Assert.True(CheckData.Check_ShortCut("Control+Alt+A", ref modifiers, ref key));
+            Assert.Equal(3, modifiers);
+            Assert.Equal("Control + Alt + A", CheckData.HotKeyString(modifiers + "|" + key));
+        }
+
         [Fact]
         public void HeadImgUrlSeqReadsEncodedQuery()
         {
