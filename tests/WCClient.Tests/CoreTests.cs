@@ -175,6 +175,18 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void EveryTimedOutSessionIsClearedAndReturned()
+        {
+            SessionCacheManager.Clear();
+            DateTime now = DateTime.Now;
+            SessionCacheManager.AddCacheModel(new WCClient.Code.Models.SessionItem { id = 1, sessionid = 1, visitorid = "v-a", tstate = 1, lastaccesstime = now.AddHours(-2) });
+            SessionCacheManager.AddCacheModel(new WCClient.Code.Models.SessionItem { id = 2, sessionid = 2, visitorid = "v-b", tstate = 1, lastaccesstime = now.AddHours(-1) });
+
+            Assert.Equal(new List<string> { "v-b", "v-a" }, SessionCacheManager.ClearTimeoutSessions(now.AddMinutes(-10)));
+            Assert.Equal(0, SessionCacheManager.GetCacheCount<WCClient.Code.Models.SessionItem>(null));
+        }
+
+        [Fact]
         public void CrmCacheKeepsOneRowPerCustomerAndUpdatesIt()
         {
             CRMCacheManager.Clear();
