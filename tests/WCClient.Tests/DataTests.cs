@@ -226,6 +226,23 @@ namespace WCClient.Tests
             Assert.Null(data.GetReplyItemList(8));
         }
 
+        // Quick replies: a later merge of a reply that carries no buttons keeps the buttons the
+        // snapshot stored.
+        [Fact]
+        public void ReplyMergeKeepsStoredButtons()
+        {
+            UseFreshAccount();
+            ReplyData data = new ReplyData();
+            ReplyContent content = new ReplyContent();
+            content.ReplyUpdate = 1;
+            content.ReplyItemList = new List<ReplyItem> { new ReplyItem { id = 2, title = "hi", content = "hello", ownerid = 9, ticks = 6, buttons = "[\"b1\"]" } };
+            Assert.True(data.SaveData(content, 9));
+            Assert.True(data.UpdateLocalData(null, new List<ReplyItem> { new ReplyItem { id = 2, title = "hi", content = "hello2", ownerid = 9, ticks = 7 } }));
+            ReplyItem read = Assert.Single(data.GetReplyItemList(9));
+            Assert.Equal("hello2", read.content);
+            Assert.Equal("[\"b1\"]", read.buttons);
+        }
+
         // Sync marks: the first save of a month inserts, later saves update in place, and each
         // kind of mark keeps the others' columns.
         [Fact]
@@ -271,6 +288,20 @@ namespace WCClient.Tests
             Assert.Equal(3, sessions.GetHSessionItem(100).evaluateid);
         }
 
+        // History: the visitor's sessions are read back with a filter condition too.
+        [Fact]
+        public void HistorySessionsOfAVisitorAreFiltered()
+        {
+            UseFreshAccount();
+            HSessionData sessions = new HSessionData();
+            Assert.True(sessions.AddHSessionList(new List<HSessionItem>
+            {
+                new HSessionItem { sessionid = 100, visitorid = "v1", lastoperator = "a", sessionstarttime = new DateTime(2024, 3, 2), createtime = new DateTime(2024, 3, 2) },
+                new HSessionItem { sessionid = 101, visitorid = "v1", lastoperator = "b", sessionstarttime = new DateTime(2024, 3, 3), createtime = new DateTime(2024, 3, 3) },
+            }));
+            Assert.Equal(100, Assert.Single(sessions.GetHistorySessions("v1", "lastoperator='a'")).sessionid);
+        }
+
         // History sync: an exported session line (space-separated URL-encoded fields, its messages
         // in field 41) is imported into the history store, and the month's mark advances by the
         // lines read.
@@ -291,6 +322,25 @@ namespace WCClient.Tests
             Assert.True(HistoryData.SaveHistoryData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(string.Join(" ", fields) + "\n")), mark));
             Assert.Equal("v1", new HSessionData().GetHSessionItem(100).visitorid);
             Assert.Equal("hello", Assert.Single(new HMessageData().GetMessageBySessionId("100")).content);
+            Assert.Equal(1, new HSynMarkData().GetSynMarkItem(month).historyreadline);
+        }
+
+        // History sync: a session line of 52 fields (no robot field) is imported too.
+        [Fact]
+        public void HistoryImportTakesLinesOf52Fields()
+        {
+            UseFreshAccount();
+            DateTime time = new DateTime(2024, 3, 2, 10, 0, 0);
+            string[] fields = new string[52];
+            for (int i = 0; i < fields.Length; i++) fields[i] = "0";
+            fields[0] = "100";
+            fields[1] = "v1";
+            fields[3] = time.Ticks.ToString();
+            fields[31] = "";
+            DateTime month = new DateTime(2024, 3, 1);
+            HistorySynMarkItem mark = new HSynMarkData().GetSynMarkItem(month);
+            Assert.True(HistoryData.SaveHistoryData(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(string.Join(" ", fields) + "\n")), mark));
+            Assert.Equal("v1", new HSessionData().GetHSessionItem(100).visitorid);
             Assert.Equal(1, new HSynMarkData().GetSynMarkItem(month).historyreadline);
         }
 
