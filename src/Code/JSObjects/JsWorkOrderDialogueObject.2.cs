@@ -87,9 +87,9 @@ namespace WCClient.Code.JSObjects
                     }
                     catch (Exception ex)
                     {
-                        // Single quotes are escaped so the message stays inside the JavaScript
+                        // The text is serialized so quotes and line breaks stay inside the JavaScript
                         // string literal.
-                        workOrderForm.Chromium.ExecuteJavascript("alert('" + ex.ToString().Replace("'", "\\'") + "')");
+                        workOrderForm.Chromium.ExecuteJavascript("alert(" + Newtonsoft.Json.JsonConvert.SerializeObject(ex.ToString()) + ")");
                     }
                 }));
             }
