@@ -194,7 +194,9 @@ namespace WCClient.Code.JSObjects
             // Each side may be at most 1500 pixels, inclusive. For example, 1500x1500 passes,
             // while 1501x800 is refused. Dimensions are checked before the byte size, so an image
             // failing both limits shows only the dimension tip.
-            if (img.Width > 1500 || img.Height > 1500)
+            bool tooLarge = img.Width > 1500 || img.Height > 1500;
+            img.Dispose();
+            if (tooLarge)
             {
                 this.frm.Browser.ExecuteJavascript("alert('" + Config.Send_Pic_Dimension_Tip + "');");
                 return;
