@@ -176,5 +176,14 @@ namespace WCClient.Tests
             Call("autoReply.StopAutoReply", "{\"issid\":42,\"state\":0}");
             Assert.Equal(0, (int)Arg(Next(seen, "StartScript("))["state"]);
         }
+
+        [Fact]
+        public void AutoReplyEditOfAnUnknownRuleIsAnswered()
+        {
+            LoadModule("autoreply_setting");
+            int seen = Seen;
+            Call("autoReply.GetAutoReply", "{\"issid\":42}");
+            Assert.Equal(0, (int)Arg(Next(seen, "CreateAutoReply("))["state"]);
+        }
     }
 }
