@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                             // appMsgStashToken comes from the page's own request and is passed
                             // back unchanged, so the page can match the reply to its item.
                             frm.Chromium.ExecuteJavascript(
-                             "FillData('" + HttpUtility.JavaScriptStringEncode(jobj["dest_url"].ToString()) + "','" + HttpUtility.JavaScriptStringEncode(CheckData.Check_String(data["appMsgStashToken"])) + "')");
+                             "FillData('" + HttpUtility.JavaScriptStringEncode(CheckData.Check_String(jobj["dest_url"])) + "','" + HttpUtility.JavaScriptStringEncode(CheckData.Check_String(data["appMsgStashToken"])) + "')");
                         }));
                     }).BeginInvoke(null, null);
                 }
