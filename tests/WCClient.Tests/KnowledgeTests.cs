@@ -5,6 +5,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using ServerStandIn;
 using WCClient.Code;
 using WCClient.Code.Common;
@@ -28,6 +30,7 @@ namespace WCClient.Tests
         private const string SearchKb = "knowledge.s158162";
         private const string VoteDocKb = "knowledge.s158188";
         private const string ExportRecentData = "knowledge.s158776";
+        private const string OpenImportFile = "knowledge.s158540";
 
         private static int account = 7000;
         private readonly StandInServer server = new StandInServer();
@@ -140,6 +143,37 @@ namespace WCClient.Tests
             Assert.Equal(20L, (long)search["pagesize"]);
             Assert.Equal(from.Ticks, (long)search["begintime"]);
             Assert.Equal(to.AddDays(1).AddSeconds(-1).Ticks, (long)search["endtime"]);
+        }
+
+        // Imported from a sheet with a match-type column but no remarks column: the rows go to
+        // the server, and its success is shown as success.
+        [Fact]
+        public void SheetIsImported()
+        {
+            string file = Path.Combine(dir, "import.xlsx");
+            IWorkbook book = new XSSFWorkbook();
+            ISheet sheet = book.CreateSheet("知识库");
+            string[] head = { "文本问法", "回答内容", "分类1", "匹配类型", "分类2" };
+            string[] row = { "shipping", "3 days", "orders", "1", "post" };
+            for (int r = 0; r < 2; r++)
+            {
+                IRow line = sheet.CreateRow(r);
+                for (int c = 0; c < head.Length; c++)
+                {
+                    line.CreateCell(c).SetCellValue(r == 0 ? head[c] : row[c]);
+                }
+            }
+            using (FileStream fs = File.Create(file))
+            {
+                book.Write(fs);
+            }
+            int seen = Seen;
+            StartTests.AnswerSaveDialog(file);
+            Call(OpenImportFile);
+            string shown = null;
+            StartTests.Pump(() => (shown = JSRegistry.Scripts(frm).Skip(seen).FirstOrDefault(s => s.StartsWith("app.showMsgTxt(") || s.StartsWith("app.showErrMsgTxt("))) != null);
+            Assert.StartsWith("app.showMsgTxt(", shown);
+            Assert.Contains(Lines(), l => l.Contains("/wechat/batch/knowledge _act=POST"));
         }
 
         [Fact]
