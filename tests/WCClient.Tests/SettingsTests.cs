@@ -245,6 +245,18 @@ namespace WCClient.Tests
             Assert.StartsWith("MessageBox.show(\"warning\",", Next(seen, "thisController.deleteRole(", "MessageBox.show("));
         }
 
+        // After a role is added the page is sent to the role's edit address in a script that parses.
+        [Fact]
+        public void OperatorRoleAddedOpensTheEditAddress()
+        {
+            LoadModule("operator_role", EnumOperatorPermission.k12);
+            int seen = Seen;
+            Call("operatorRole.getPermissionItemList", "{\"Name\":\"r1\"}");
+            string open = Next(seen, "thisController.show404(", "MessageBox.show(");
+            Assert.StartsWith("thisController.show404('/app/wx/account/user/edit.do?aid=", open);
+            Assert.EndsWith("');", open);
+        }
+
         [Fact]
         public void LabelAddListChangeDelete()
         {
