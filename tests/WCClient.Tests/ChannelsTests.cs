@@ -88,5 +88,17 @@ namespace WCClient.Tests
             Assert.Equal("{\"id\":7}", frm.AppData);
             Assert.Equal(2, frm.Contenttype);
         }
+
+        // A details reply without dest_url fills the item with an empty address.
+        [Fact]
+        public void MaterialDetailsWithoutAnAddressFillAnEmptyOne()
+        {
+            var frm = new frmMPMaterial { AppID = "wx1" };
+            frm.Show();
+            Application.DoEvents();
+            JSRegistry.Call(frm, "jsMPMaterialObject.GetMaterialDetails", new JObject { ["appMsgStashToken"] = "t1" }.ToString());
+            Assert.Equal("FillData('','t1')", Script(frm, "FillData("));
+            frm.Close();
+        }
     }
 }
