@@ -89,6 +89,18 @@ namespace WCClient.Tests
             Assert.Equal(2, frm.Contenttype);
         }
 
+        // A material change the server accepts is confirmed on the page.
+        [Fact]
+        public void TemplateMaterialChangeIsConfirmed()
+        {
+            var frm = new frmMPTemplate { AppID = "wx1" };
+            frm.Show();
+            Application.DoEvents();
+            JSRegistry.Call(frm, "jsMPTemplateObject.ChangeMPEvent", "{\"id\":7}");
+            Script(frm, "showSuccess(");
+            frm.Close();
+        }
+
         // A details reply without dest_url fills the item with an empty address.
         [Fact]
         public void MaterialDetailsWithoutAnAddressFillAnEmptyOne()
