@@ -156,7 +156,18 @@ namespace WCClient.Code.JSObjects
             string errcode = string.Empty;
             if (string.Compare("", ret) != 0)
             {
-                jobj = JsonConvert.DeserializeObject(ret) as JObject;
+                try
+                {
+                    jobj = JsonConvert.DeserializeObject(ret) as JObject;
+                }
+                catch (JsonException)
+                {
+                    jobj = null;
+                }
+                if (jobj == null)
+                {
+                    return null;
+                }
                 if (!CheckData.Check_Bool(jobj["err"]))
                 {
                     success = true;
