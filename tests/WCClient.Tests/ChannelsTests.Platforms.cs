@@ -107,5 +107,29 @@ namespace WCClient.Tests
             }
         }
 
+        // 刷新被拒但回复里仍带着令牌来源：缓存的令牌不变，页面得知失败
+        [Fact]
+        public void WebPluginTokenRefusalNamingItsSourceKeepsTheToken()
+        {
+            var frm = OpenChannels();
+            try
+            {
+                JSRegistry.Call(frm, "AppMemoryCleanFree.webPlugin.RefreshWXKFAccessToken", PluginToken("kf-1"));
+                var refused = new JObject
+                {
+                    [WeChatResource.WebServerJsonParams_Result] = false,
+                    [WeChatResource.ResetWeChatKFTokenCallbackParam_GetTokenInfo] = "OpenSource"
+                };
+                JSRegistry.Call(frm, "AppMemoryCleanFree.webPlugin.RefreshWXKFAccessToken", refused.ToString());
+                Script(frm, WeChatResource.Chromium_MainFrame_ConfiGetCorpInfoCallBack);
+                Assert.Equal("kf-1", SettingCacheManager.WXKFSetting.WXKFAccessToken);
+                Assert.Equal(7200, SettingCacheManager.WXKFSetting.WXKFExpires);
+            }
+            finally
+            {
+                frm.Close();
+            }
+        }
+
     }
 }
