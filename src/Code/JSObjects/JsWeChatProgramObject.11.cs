@@ -75,7 +75,7 @@ namespace WCClient.Code.JSObjects
         public void WeChatClientHttpRequest_WXClient(JObject data)
         {
                     //执行新任务
-                    mainFrm.BeginInvoke(new Action(() =>
+                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(state =>
                     {
                         try {
                             String result = "";
