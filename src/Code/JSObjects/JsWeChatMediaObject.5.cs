@@ -326,13 +326,13 @@ namespace WCClient.Code.JSObjects
                     var data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (data != null && !string.IsNullOrEmpty(data["url"].ToString()))
                     {
-                        new Action(() =>
+                        this.owner.BeginInvoke(new Action(() =>
                         {
                             // The switch is set through page script here rather than through
                             // htmlView2.PageSwitch as the other handlers do.
                             this.owner.ExecuteJs("cyriVik.pageSwitch.trigger('set', 0);");
                             this.owner.ShowView_Source("view-source:"+ data["url"].ToString());
-                        }).BeginInvoke(null, null);
+                        }));
                     }
                 }
             }
