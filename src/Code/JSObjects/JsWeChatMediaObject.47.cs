@@ -40,7 +40,15 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                JObject jobj = JsonConvert.DeserializeObject(html) as JObject;
+                JObject jobj = null;
+                try
+                {
+                    jobj = JsonConvert.DeserializeObject(html) as JObject;
+                }
+                catch (JsonException)
+                {
+                    jobj = null;
+                }
                 // BeginInvoke needs a live window handle, so this check comes before any result is
                 // sent to the page.
                 if (!mainForm.IsHandleCreated || mainForm.IsDisposed)
@@ -93,7 +101,15 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                JObject jobj = JsonConvert.DeserializeObject(html) as JObject;
+                JObject jobj = null;
+                try
+                {
+                    jobj = JsonConvert.DeserializeObject(html) as JObject;
+                }
+                catch (JsonException)
+                {
+                    jobj = null;
+                }
                 if (!mainForm.IsHandleCreated || mainForm.IsDisposed)
                 {
                     return;
