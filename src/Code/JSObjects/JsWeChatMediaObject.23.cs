@@ -53,7 +53,15 @@ namespace WCClient.Code.JSObjects
             request.Add("token", CheckData.Check_String(tokenItem.token));
             string result = mainForm.WeChat_Token_HttpRequest("?action=mp_saveimg", request, "");
             if (string.Compare("", result) == 0) return;
-            JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
+            JObject jobj = null;
+            try
+            {
+                jobj = JsonConvert.DeserializeObject(result) as JObject;
+            }
+            catch (JsonException)
+            {
+                jobj = null;
+            }
             if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
             if (jobj == null)
             {
@@ -88,7 +96,15 @@ namespace WCClient.Code.JSObjects
                 mainForm.BeginInvoke(new Action(() =>
                   {
                       if (string.Compare("", result) == 0) return;
-                      JObject jobj = JsonConvert.DeserializeObject(result) as JObject;
+                      JObject jobj = null;
+                      try
+                      {
+                          jobj = JsonConvert.DeserializeObject(result) as JObject;
+                      }
+                      catch (JsonException)
+                      {
+                          jobj = null;
+                      }
                       if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
                       if (jobj == null)
                       {
