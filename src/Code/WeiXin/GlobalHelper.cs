@@ -333,7 +333,7 @@ namespace WCClient.Code.WeiXin
                     hash = new Hashtable();
                     try
                     {
-                        JObject json = JsonConvert.DeserializeObject(qqFaceJsonPath) as JObject;
+                        JObject json = JsonConvert.DeserializeObject(File.ReadAllText(qqFaceJsonPath)) as JObject;
                         if(json != null)
                         {
                             IEnumerable<JProperty> properties = json.Properties();
@@ -381,7 +381,7 @@ namespace WCClient.Code.WeiXin
                     _emojiHash = new Hashtable();
                     _QQEmojiHash = new Hashtable();
                    
-                    JObject json = JsonConvert.DeserializeObject(emotionJsonPath) as JObject;
+                    JObject json = JsonConvert.DeserializeObject(File.ReadAllText(emotionJsonPath)) as JObject;
                     if(json != null)
                     {
                         IEnumerable<JProperty> properties = json.Properties();
