@@ -236,6 +236,10 @@ namespace WCClient.Code.WeiXin
                                     sQLiteCommand2.Parameters.Add(hsv);
                                     SQLiteParameter hsw = new SQLiteParameter("@delflag", System.Data.DbType.Int32);
                                     sQLiteCommand2.Parameters.Add(hsw);
+                                    SQLiteParameter hsx = new SQLiteParameter("@uin2", System.Data.DbType.String);
+                                    sQLiteCommand2.Parameters.Add(hsx);
+                                    SQLiteParameter hsy = new SQLiteParameter("@UserName2", System.Data.DbType.String);
+                                    sQLiteCommand2.Parameters.Add(hsy);
                                     object value = DBNull.Value;
                                     hsw.Value = value;
                                     hsv.Value = value;
@@ -302,6 +306,9 @@ namespace WCClient.Code.WeiXin
                                         hsu.Value = ((string.IsNullOrEmpty(current.Uin) || string.Compare(current.Uin, current.Owner) != 0) ? 0 : 1);
                                         hsv.Value = current.Seq;
                                         hsw.Value = current.delflag;
+                                        sQLiteCommand2.ExecuteNonQuery();
+                                        hsx.Value = current.Uin;
+                                        hsy.Value = CheckData.Check_String(current.UserName);
                                         sQLiteCommand2.CommandText = "\r\n                                    INSERT OR REPLACE INTO usernames   (\r\n                                        rowid ,username\r\n                                    ) VALUES (\r\n                                        @uin2 ,@UserName2\r\n                                    )";
                                         sQLiteCommand2.ExecuteNonQuery();
                                     }
@@ -889,6 +896,10 @@ namespace WCClient.Code.WeiXin
                             using (SQLiteCommand sQLiteCommand = new SQLiteCommand(sQLiteConnection))
                             {
                                 string str = "select * from WUser";
+                                if (!string.IsNullOrEmpty(owner))
+                                {
+                                    str += " where Owner=@owner";
+                                }
                                 sQLiteCommand.CommandText = str;
                                 SQLiteParameter p = sQLiteCommand.Parameters.Add("@owner", System.Data.DbType.String);
                                 p.Value = owner;
@@ -1097,11 +1108,11 @@ namespace WCClient.Code.WeiXin
                                 {
                                     if (!string.IsNullOrEmpty(alias))
                                     {
-                                        str += " where Alias=@Alias";
+                                        str += (seq > 0 ? " and" : " where") + " Alias=@Alias";
                                     }
                                     else
                                     {
-                                        str += " where NickName=@NickName and Owner=@Owner";
+                                        str += (seq > 0 ? " and" : " where") + " NickName=@NickName and Owner=@Owner";
                                     }
                                 }
                                 sQLiteCommand.CommandText = str;
