@@ -71,7 +71,7 @@ namespace WCClient.Code.WeiXin.Models
                                 {
                                     System.Drawing.Image image = CImageLibrary.GetOutputSizeImage(img, 75);
                                     image.Save(ms, ImageFormat.Jpeg);
-                                    GlobalHelper.MsgImages.Add(fileid, "" + Convert.ToBase64String(ms.GetBuffer()));
+                                    GlobalHelper.MsgImages.Add(fileid, "" + Convert.ToBase64String(ms.ToArray()));
                                 }
                             }
                         }
