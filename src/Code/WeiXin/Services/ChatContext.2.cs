@@ -487,18 +487,19 @@ namespace WCClient.Code.WeiXin.Services
                               orderby a.LastMsgTime descending
                               select a;
 
+                int topCount = 0;
                 foreach (WXUser item in rltUser)
                 {
                     if (item == null)
                     {
                         continue;
                     }
-                    // Each pinned chat is inserted at index 0 as it is met in newest-first order,
-                    // so the pinned block ends up reversed. With pinned A at time 30 and B at time
-                    // 20, plus unpinned C at 25, the result is B, A, C.
+                    // Each pinned chat is inserted just after the pinned chats already placed, so
+                    // the pinned block keeps newest-first order. With pinned A at time 30 and B at
+                    // time 20, plus unpinned C at 25, the result is A, B, C.
                     if (item.isTop())
                     {
-                        returnList.Insert(0, item);
+                        returnList.Insert(topCount++, item);
                     }
                     else
                     {
