@@ -90,10 +90,9 @@ namespace WCClient.Code.WeiXin.Services
                         #region 解析modcontactlist群联系人信息
 
                         var Contacts = new Dictionary<string, WXUser>();//新加入的联系人的合集
-                        // Parsed only when the count is exactly "1". Any other value leaves
-                        // ModContactList unread in this poll; the delete and message lists below
+                        // Parsed when the count is above 0; the delete and message lists below
                         // follow the same rule.
-                        if (jo["ModContactCount"] != null && jo["ModContactCount"].ToString().Equals("1"))
+                        if (jo["ModContactCount"] != null && Convert.ToInt32(jo["ModContactCount"].ToString()) > 0)
                         {
                             var username = string.Empty;
                             object ouser = null;
@@ -244,7 +243,7 @@ namespace WCClient.Code.WeiXin.Services
 
                         #region 解析delcontactlist
 
-                        if (jo["DelContactCount"] != null && jo["DelContactCount"].ToString().Equals("1"))
+                        if (jo["DelContactCount"] != null && Convert.ToInt32(jo["DelContactCount"].ToString()) > 0)
                         {
                             var t = string.Empty;
                             object o = null;
@@ -272,7 +271,7 @@ namespace WCClient.Code.WeiXin.Services
 
                         #region 解析addmsglist
 
-                        if (jo["AddMsgListCount"] != null && jo["AddMsgListCount"].ToString().Equals("1"))
+                        if (jo["AddMsgListCount"] != null && Convert.ToInt32(jo["AddMsgListCount"].ToString()) > 0)
                         {
                             // Set when any message changes the recent-chat list, so the refresh
                             // below runs at most once per response.
