@@ -50,7 +50,7 @@ namespace WCClient.Code.WeiXin.Services
                     JObject jObject = JsonConvert.DeserializeObject(data) as JObject;
                     // The stored keys are replaced only when Ret is "0". On any other reply the
                     // old keys stay, so the next call sends them again.
-                    if (((jObject != null) ? jObject["SyncKey"]["Ret"].ToString() : null) == "0")
+                    if (jObject != null && jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0")
                     {
                         // The list is cleared before it is refilled, so keys the server no longer
                         // returns are dropped rather than kept alongside the new ones.
