@@ -25,17 +25,17 @@ namespace WCClient.Code.WeiXin.Services
                     return false;
                 }
 
-                // The body is assembled by plain concatenation, so msg.content, from and to go
-                // into the JSON and XML exactly as given. LocalID is sent both as LocalID and as
-                // ClientMsgId.
+                // The body is assembled by plain concatenation. msg.content is escaped for XML and
+                // then for JSON; from and to go into the JSON exactly as given. LocalID is sent
+                // both as LocalID and as ClientMsgId.
                 var body = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value
                     + ",\"Sid\":\"" + sidCookie.Value
                     + "\",\"Skey\":\"" + this.skey
                     + "\",\"DeviceID\":\"" + RandomDeviceID
-                    + "\"},\"Msg\":{\"Type\":6,\"Content\":\"<appmsg appid='YOUR_APP_ID' sdkver=''><title>" + msg.content
+                    + "\"},\"Msg\":{\"Type\":6,\"Content\":\"<appmsg appid='YOUR_APP_ID' sdkver=''><title>" + HttpUtility.JavaScriptStringEncode(System.Security.SecurityElement.Escape(msg.content))
                     + "</title><des></des><action></action><type>6</type><content></content><url></url><lowurl></lowurl><appattach><totallen>" + msg.length
                     + "</totallen><attachid>" + msg.MsgId
-                    + "</attachid><fileext>" + Path.GetExtension(msg.content).Replace(".", "")
+                    + "</attachid><fileext>" + HttpUtility.JavaScriptStringEncode(System.Security.SecurityElement.Escape(Path.GetExtension(msg.content).Replace(".", "")))
                     + "</fileext></appattach><extinfo></extinfo></appmsg>\",\"FromUserName\":\"" + msg.from
                     + "\",\"ToUserName\":\"" + msg.to
                     + "\",\"LocalID\":\"" + msg.LocalID
