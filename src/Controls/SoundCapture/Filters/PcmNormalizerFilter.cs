@@ -24,26 +24,29 @@ namespace WCClient.Controls.SoundCapture.Filters {
 		}
 
 		/// <summary>
-		/// Scans every byte for the peak, rewinds, then scales each byte so the peak becomes 255.
+		/// Scans every byte for the peak distance from the 128 midpoint, rewinds, then scales each
+		/// byte about 128 so the peak distance becomes 127.
 		/// </summary>
 		private void Process8Bit(BinaryReader input, BinaryWriter output) {
 			var inputLength = input.BaseStream.Length;
-			byte max = 0;
+			int max = 0;
 
 			for (long i = 0; i < inputLength; ++i) {
-				var value = input.ReadByte();
+				var value = input.ReadByte() - 128;
 
 				if (value > max)
 					max = value;
+				else if (-value > max)
+					max = -value;
 			}
 
 			input.BaseStream.Seek(0, SeekOrigin.Begin);
 
-			// Silent input would divide by zero, so the same number of zero bytes is written
+			// Silent input would divide by zero, so the same number of midpoint bytes is written
 			// instead.
 			if (max == 0) {
 				for (long i = 0; i < inputLength; ++i)
-					output.Write((byte)0);
+					output.Write((byte)128);
 
 				return;
 			}
@@ -51,8 +54,8 @@ namespace WCClient.Controls.SoundCapture.Filters {
 			for (long i = 0; i < inputLength; ++i) {
 				var value = input.ReadByte();
 
-				// With peak 128, value 64 gives 255 * 64 / 128 = 127.
-				output.Write((byte)(255 * value / max));
+				// With peak distance 64, value 96 gives 128 + 127 * -32 / 64 = 65.
+				output.Write((byte)(128 + 127 * (value - 128) / max));
 			}
 		}
 
