@@ -167,14 +167,22 @@ namespace WCClient.Forms
         // body is written before GetResponse sends it.
         stream = webRequest.GetRequestStream();
         stream.Write(buffer, 0, buffer.Length);
-        HttpWebResponse httpWebResponse = (HttpWebResponse) webRequest.GetResponse();
-        StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), encoding);
-        string str = streamReader.ReadToEnd();
-        return str;
+        stream.Close();
+        using (HttpWebResponse httpWebResponse = (HttpWebResponse) webRequest.GetResponse())
+        using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), encoding))
+        {
+          string str = streamReader.ReadToEnd();
+          return str;
+        }
       }
       catch (Exception)
       {
         throw;
+      }
+      finally
+      {
+        if (stream != null)
+          stream.Close();
       }
     }
 
