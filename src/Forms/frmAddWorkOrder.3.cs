@@ -410,6 +410,11 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("GlobalObject_UploadWorkOrder exception: " + ex.ToString());
+
+                        if (this.IsHandleCreated && !this.IsDisposed)
+                        {
+                            this.BeginInvoke(new Action(() => AppGlobal.DisplayTip(OperationFailedTip.Text(), false)));
+                        }
                     }
                 }));
             }
@@ -544,11 +549,14 @@ namespace WCClient.Forms
 
         /// <summary>
         /// A visible window is hidden instead of closed, which keeps the instance usable. A window
-        /// that is already hidden closes normally.
+        /// that is already hidden, or closed by application exit or system shutdown, closes normally.
         /// </summary>
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!this.Visible)
+            if (!this.Visible
+                || e.CloseReason == CloseReason.ApplicationExitCall
+                || e.CloseReason == CloseReason.WindowsShutDown
+                || e.CloseReason == CloseReason.TaskManagerClosing)
             {
                 return;
             }
