@@ -300,6 +300,13 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("SaveWorkOrder_Error:" + ex.ToString());
+                        if (this.IsHandleCreated && !this.IsDisposed)
+                        {
+                            this.BeginInvoke(new Action(delegate
+                            {
+                                AppGlobal.DisplayTip(FailureText.Get(), false);
+                            }));
+                        }
                     }
                 }).BeginInvoke(null, null);
             }
