@@ -117,6 +117,7 @@ namespace WCClient.Forms
         private int pageIndex = 1;//页码
         private int pageSize = 20;//每页条数
         private string keyword = string.Empty;
+        private int loadVersion = 0;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BeginSearch(JObject data)
@@ -167,6 +168,7 @@ namespace WCClient.Forms
 
             // Runs on a thread-pool thread. The filter fields above must be set before it starts,
             // because the tag and list reload that follows uses them.
+            System.Threading.Interlocked.Increment(ref loadVersion);
             new Action(SyncData).BeginInvoke(null, null);
         }
 
@@ -236,6 +238,7 @@ namespace WCClient.Forms
         private void LoadListView()
         {
             this.Chromium.ExecuteJavascript("bodyIframe.contentWindow.goTop();");
+            System.Threading.Interlocked.Increment(ref loadVersion);
             new Action(LoadData).BeginInvoke(null, null);
         }
 
@@ -243,6 +246,7 @@ namespace WCClient.Forms
         private void LoadTagListView()
         {
             this.Chromium.ExecuteJavascript("bodyIframe.contentWindow.goTop();");
+            System.Threading.Interlocked.Increment(ref loadVersion);
             new Action(TagLoadData).BeginInvoke(null, null);
         }
 
@@ -312,28 +316,36 @@ namespace WCClient.Forms
         {
             try
             {
+                int version = System.Threading.Thread.VolatileRead(ref loadVersion);
+                string listSql = sql;
+                string listOrder = order;
+                int listPageIndex = pageIndex;
+                int count = 0;
                 JObject pageData = new JObject();
                 var data = new CRMData();
-                // recordCount is filled through ref with the total number of matches, not the size
+                // count is filled through ref with the total number of matches, not the size
                 // of this page.
-                List<CustomItem> pageList = data.GetCustomList(pageIndex, pageSize, ref recordCount, sql, order);
+                List<CustomItem> pageList = data.GetCustomList(listPageIndex, pageSize, ref count, listSql, listOrder);
 
                 // An empty page is sent as null rows rather than an empty array.
                 pageData.Add("rows", pageList == null || pageList.Count == 0 ? null : JToken.FromObject(pageList));
-                pageData.Add("total", recordCount);
-                pageData.Add("pageIndex", pageIndex);
+                pageData.Add("total", count);
+                pageData.Add("pageIndex", listPageIndex);
                 pageData.Add("pageSize", pageSize);
-                pageData.Add("currentPage", pageIndex);
+                pageData.Add("currentPage", listPageIndex);
                 // Rounds up. For example, 45 records at 20 per page give 3 pages, and 0 records
                 // give 0 pages.
-                pageData.Add("pageCount", (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                pageData.Add("recordCount", recordCount);
+                pageData.Add("pageCount", (int)Math.Ceiling((double)count / (double)pageSize));
+                pageData.Add("recordCount", count);
 
                 if (!IsHandleCreated || IsDisposed)
                     return;
 
                 this.BeginInvoke(new Action(delegate
                 {
+                    if (version != System.Threading.Thread.VolatileRead(ref loadVersion))
+                        return;
+                    recordCount = count;
                     // The script must run on the UI thread, so the JSON built on the worker thread
                     // is passed back through BeginInvoke.
                     this.Chromium.ExecuteJavascript("listData=" + JsonConvert.SerializeObject(pageData, Formatting.None, new JsonConverter[]
@@ -354,13 +366,18 @@ namespace WCClient.Forms
         {
             try
             {
+                int version = System.Threading.Thread.VolatileRead(ref loadVersion);
+                string listSql = sql;
+                string listOrder = order;
+                int listPageIndex = pageIndex;
+                int count = 0;
                 JObject pageData = new JObject();
                 var data = new CRMData();
                 List<DictionaryItem> dictionaryTagList = new DictionaryData().GetGroupTagList();//加载客户群组列表
 
                 if (dictionaryTagList != null && dictionaryTagList.Count > 0)
                 {
-                    dictionaryTagList = data.GetGroupTagCount(dictionaryTagList, sql);
+                    dictionaryTagList = data.GetGroupTagCount(dictionaryTagList, listSql);
                     // Tags are counted against the same filter as the list, then sorted by count,
                     // highest first.
                     dictionaryTagList = dictionaryTagList.OrderByDescending(e => e.num).ToList();
@@ -368,21 +385,24 @@ namespace WCClient.Forms
 
                 pageData.Add("tags", JToken.FromObject(dictionaryTagList));
 
-                List<CustomItem> pageList = data.GetCustomList(pageIndex, pageSize, ref recordCount, sql, order);
+                List<CustomItem> pageList = data.GetCustomList(listPageIndex, pageSize, ref count, listSql, listOrder);
 
                 pageData.Add("rows", pageList == null || pageList.Count == 0 ? null : JToken.FromObject(pageList));
-                pageData.Add("total", recordCount);
-                pageData.Add("pageIndex", pageIndex);
+                pageData.Add("total", count);
+                pageData.Add("pageIndex", listPageIndex);
                 pageData.Add("pageSize", pageSize);
-                pageData.Add("currentPage", pageIndex);
-                pageData.Add("pageCount", (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                pageData.Add("recordCount", recordCount);
+                pageData.Add("currentPage", listPageIndex);
+                pageData.Add("pageCount", (int)Math.Ceiling((double)count / (double)pageSize));
+                pageData.Add("recordCount", count);
 
                 if (!IsHandleCreated || IsDisposed)
                     return;
 
                 this.BeginInvoke(new Action(delegate
                 {
+                    if (version != System.Threading.Thread.VolatileRead(ref loadVersion))
+                        return;
+                    recordCount = count;
                     this.Chromium.ExecuteJavascript("pageData=" + JsonConvert.SerializeObject(pageData, Formatting.None, new JsonConverter[]
                     {
                         Code.Consts.DateTimeConverter
