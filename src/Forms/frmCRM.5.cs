@@ -86,9 +86,9 @@ namespace WCClient.Forms
 
                 params1.Add("dictionarys", JToken.FromObject(cacheList));
 
-                // The JSON is embedded in a single-quoted JavaScript string, and setdata receives
+                // The JSON is embedded as an escaped JavaScript string literal, and setdata receives
                 // it as text.
-                this.ExecuteJavascript("setdata('" + JsonConvert.SerializeObject(params1, Newtonsoft.Json.Formatting.None) + "');");
+                this.ExecuteJavascript("setdata(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(params1, Newtonsoft.Json.Formatting.None)) + ");");
             }
             catch (Exception e1)
             {
@@ -395,7 +395,7 @@ namespace WCClient.Forms
                     tags = tags.OrderByDescending(t => t.num).ToList();
                 }
 
-                data.Add(LookupText(12766), JToken.FromObject(tags));
+                data.Add(LookupText(12766), JToken.FromObject(tags ?? new List<DictionaryItem>()));
 
                 List<CustomItem> custs = crmdata.GetCustomList(PageIndex, PageSize, ref DataCount, sql, order);
 
