@@ -88,7 +88,7 @@ namespace WCClient.Forms
                             // e.g. ".../iconfont/a/b.woff" maps to "a/b.woff" under
                             // Config.CacheVoiceDir.
                             strLocalFile = Path.Combine(Config.CacheVoiceDir, e.Request.Url.Replace("https://res.wx.qq.com/t/wx_fed/microapp_operation/res/lib/iconfont/", ""));
-                            if (File.Exists(strLocalFile))
+                            if (File.Exists(strLocalFile) && IsUnderDir(Config.CacheVoiceDir, strLocalFile))
                             {
                                 WebResource resource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, strLocalFile));
                                 if (resource != null)
@@ -106,7 +106,7 @@ namespace WCClient.Forms
                         if (!this.Chromium.WebResources.ContainsKey(e.Request.Url))
                         {
                             strLocalFile2 = Path.Combine(Config.CacheVideoDir, e.Request.Url.Replace("https://u.wpn.qq.com/t/wx_fed/microapp_operation/audio/", ""));
-                            if (File.Exists(strLocalFile2))
+                            if (File.Exists(strLocalFile2) && IsUnderDir(Config.CacheVideoDir, strLocalFile2))
                             {
                                 WebResource resource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, strLocalFile2));
                                 if (resource != null)
@@ -173,6 +173,12 @@ namespace WCClient.Forms
             // The guard skips the call on pages that don't define initGlobelObject. The serialized
             // JSON is passed to it as an object literal.
             this.ExecuteJavascript("window.initGlobelObject && initGlobelObject(" + JsonConvert.SerializeObject(obj, Formatting.None) + ")");
+        }
+
+        private static bool IsUnderDir(string dir, string file)
+        {
+            string root = Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(file).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
         protected override void WndProc(ref Message m)
