@@ -89,7 +89,7 @@ namespace WCClient.Forms
                         }
                     }
                 }
-                else if (args.Request.Url.StartsWith("http://localhost/"))
+                if (args.Request.Url.StartsWith("http://localhost/"))
                 {
                     if (!Chromium.WebResources.ContainsKey(args.Request.Url))
                     {
