@@ -534,8 +534,8 @@ namespace WCClient.Forms
                 }
                 catch (Exception ex)
                 {
-                    // Only exceptions with this message reach the page as code 103. All others are
-                    // only logged, and the page gets no init_chat call.
+                    // Exceptions with this message reach the page as code 103 with the login
+                    // exception tip. All others reach it as code 103 with the unknown error tip.
                     if (ex.Message.IndexOf("no message available") > -1)
                     {
                         if (!this.IsHandleCreated || this.IsDisposed)
@@ -546,6 +546,15 @@ namespace WCClient.Forms
                         {
                             error.code = "103";
                             error.tip = LoginLang.LoginException;
+                            ExecuteJavascript("$('#qr_container').show();init_chat(" + JsonConvert.SerializeObject(error, Formatting.None) + ");");
+                        }));
+                    }
+                    else if (this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(delegate
+                        {
+                            error.code = "103";
+                            error.tip = LoginLang.UnknownError;
                             ExecuteJavascript("$('#qr_container').show();init_chat(" + JsonConvert.SerializeObject(error, Formatting.None) + ");");
                         }));
                     }
