@@ -518,8 +518,8 @@ namespace WCClient.Forms
                 }
                 catch (Exception ex)
                 {
-                    // Only exceptions whose message contains this marker produce a message on the
-                    // page. Every other exception is only logged, and the page shows nothing.
+                    // Exceptions whose message contains this marker produce the login exception
+                    // message on the page. Every other exception shows the unknown-error tip.
                     if (ex.Message.IndexOf("<374578>") > -1)
                     {
                         if (!IsHandleCreated || IsDisposed) return;
@@ -527,6 +527,15 @@ namespace WCClient.Forms
                         {
                             error.code = "<374632>";
                             error.tip = ErrorTips.LoginException();
+                            ExecuteJavascript("ShowErrorTip(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
+                        }));
+                    }
+                    else if (IsHandleCreated && !IsDisposed)
+                    {
+                        BeginInvoke(new Action(() =>
+                        {
+                            if (loginCanceled) return;
+                            error.tip = ErrorTips.UnknownError();
                             ExecuteJavascript("ShowErrorTip(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
                         }));
                     }
