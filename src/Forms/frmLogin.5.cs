@@ -451,6 +451,18 @@ namespace WCClient.Forms
                         }
                         ));
                     }
+                    else if (this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(
+                        () =>
+                        {
+                            if (isLoginCancelled)
+                                return;
+                            error.tip = ErrorTips.DkdmeLo8vM();
+                            this.ExecuteJavascript(GetStringById(16618) + JsonConvert.SerializeObject(error, Formatting.None) + GetStringById(500));
+                        }
+                        ));
+                    }
                     LogHelper.Log(GetStringById(359368) + ex.ToString()); //加入错误日志
                 }
             }).BeginInvoke(null, null);
