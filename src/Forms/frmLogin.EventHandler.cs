@@ -370,6 +370,18 @@ namespace WCClient.Forms
                         this.ExecuteJavascript("login_return(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
                     }));
                 }
+                else if (this.IsHandleCreated && !this.IsDisposed)
+                {
+                    this.BeginInvoke(new MethodInvoker(delegate
+                    {
+                        if (this.loginCanceled)
+                        {
+                            return;
+                        }
+                        error.tip = Properties.Resources.StringLoginFailed;
+                        this.ExecuteJavascript("login_return(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
+                    }));
+                }
                 LogHelper.Log("[Login] 登录异常 " + ex.ToString());
             }
         }
