@@ -579,6 +579,18 @@ namespace WCClient.Forms
                             this.ExecuteJavascript("LoginFailed(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
                         }));
                     }
+                    else if (this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(() =>
+                        {
+                            if (this.isCancel)
+                                return;
+
+                            error.code = string.Empty;
+                            error.tip = LoginLang.UnknownError();
+                            this.ExecuteJavascript("LoginFailed(" + JsonConvert.SerializeObject(error, Formatting.None) + ")");
+                        }));
+                    }
                     LogHelper.Log("登录异常：" + ex.ToString());
                 }
             }).BeginInvoke(null, null);
