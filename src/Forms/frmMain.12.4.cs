@@ -152,10 +152,9 @@ namespace WCClient.Forms
                                 continue;
                             }
 
-                            // This dereferences session without a null check. A kefurefer message
-                            // for an uncached session throws here, and the outer catch ends the
-                            // whole batch.
-                            chatremindMessage = $"{session.visitor}请求了接入";
+                            // A kefurefer message for an uncached session gets an empty visitor
+                            // name here.
+                            chatremindMessage = $"{session?.visitor}请求了接入";
                         }
 
                         // Because discardkefurefer is always true, every kefurefer message ends
