@@ -21,9 +21,11 @@ namespace WCClient.Forms
             /// </summary>
             internal void ProcessMessage()
             {
+                CacheUpdater cacheUpdater = null;
+                var cached = false;
                 try
                 {
-                    var cacheUpdater = new CacheUpdater();
+                    cacheUpdater = new CacheUpdater();
                     cacheUpdater.msg = new Code.Models.MessageItem();
                     cacheUpdater.msg.content = content;
                     cacheUpdater.msg.sessionid = session.sessionid;
@@ -39,8 +41,9 @@ namespace WCClient.Forms
                     // reuse the same instance.
                     bzs.BeginInvoke(ActionCache.bvt ?? (ActionCache.bvt = new Action(ActionCache.DialogueHandlers.bwe)));
                     // The message is cached with state 1 before the request. If anything below
-                    // throws, only a log entry is written and the message stays at state 1.
+                    // throws, the error is logged and the message is marked 2.
                     Code.MessageCacheManager.AddCacheModel<Code.Models.MessageItem>(cacheUpdater.msg);
+                    cached = true;
 
                     var dic = new Dictionary<string, string>();
                     dic.Add(GetResourceString(23600), cacheUpdater.msg.clientmsgid);
@@ -92,6 +95,11 @@ namespace WCClient.Forms
                 catch (Exception ex)
                 {
                     Code.Common.LogHelper.Log(GetResourceString(368286) + ex.ToString());
+                    if (cached && bzs.IsHandleCreated && !bzs.IsDisposed)
+                    {
+                        cacheUpdater.success = false;
+                        bzs.BeginInvoke(new Action(cacheUpdater.UpdateMessageCache));
+                    }
                 }
             }
 
