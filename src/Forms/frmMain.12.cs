@@ -123,7 +123,7 @@ namespace WCClient.Forms
                         {
                             Dictionary<string, object> update = new Dictionary<string, object>();
                             update.Add("LastMsgAbstract", kv.Value.Item2);
-                            update.Add("LastMsgType", kv.Value.Item1);
+                            update.Add("LastMessageID", kv.Value.Item1);
                             SessionCacheManager.UpdateCacheModel<SessionItem>(update, " SessionID = " + kv.Key);
                         }
                     }
