@@ -23,9 +23,9 @@ namespace WCClient.Forms
             // BeginInvoke.
             Task.Factory.StartNew(() =>
             {
+                MessageItem msg = new MessageItem();
                 try
                 {
-                    MessageItem msg = new MessageItem();
                     bool success = false;
 
                     msg.content = content;
@@ -108,9 +108,17 @@ namespace WCClient.Forms
                 }
                 catch (Exception exc)
                 {
-                    // Any exception is only logged. The cached message then keeps state 1, because
-                    // the state update is never reached.
+                    // Any exception is logged and the cached message is marked failed (state 2).
                     WCClient.Code.Common.LogHelper.Log("Send Msg Error:" + exc.ToString());
+                    if (this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(() =>
+                        {
+                            Dictionary<string, object> values = new Dictionary<string, object>();
+                            values.Add("state", 2);
+                            MessageCacheManager.UpdateCacheModel<MessageItem>(values, "msgid='" + msg.msgid + "'");
+                        }));
+                    }
                 }
             });
         }
