@@ -147,7 +147,7 @@ namespace WCClient.Forms
                             // avatar changes never reach the cached message list.
                             var copy = (WXMsg)msg.Clone();
 
-                            var m = Regex.Match(copy.txtMessage, @"<iframe [^(></iframe>)]*[^><]*></iframe>", RegexOptions.IgnoreCase);
+                            var m = Regex.Match(copy.txtMessage, @"<iframe ([^(></iframe>)]*[^><]*)></iframe>", RegexOptions.IgnoreCase);
 
                             if (m.Success)
                             {
