@@ -74,7 +74,14 @@ namespace WCClient.Forms
                     {
                         this.BeginInvoke(new Action(() =>
                         {
-                            ExecuteJavaScript($"showMsg(true, null, '转接访客成功');");
+                            if (success)
+                            {
+                                ExecuteJavaScript($"showMsg(true, null, '转接访客成功');");
+                            }
+                            else
+                            {
+                                ExecuteJavaScript($"showMsg(false, null, '转接访客失败');");
+                            }
                         }));
                     }
                 }
@@ -189,7 +196,14 @@ namespace WCClient.Forms
                     {
                         this.BeginInvoke(new Action(() =>
                         {
-                            ExecuteJavaScript($"showMsg(true, null, '发送成功');");
+                            if (success)
+                            {
+                                ExecuteJavaScript($"showMsg(true, null, '发送成功');");
+                            }
+                            else
+                            {
+                                ExecuteJavaScript($"showMsg(false, null, '发送失败');");
+                            }
                         }));
                     }
                 }
