@@ -52,7 +52,7 @@ namespace WCClient.Forms
                     if (success)
                     {
                         JObject jContent = jData[WcLang.ReqData_Content] as JObject;
-                        if (jContent.Count > 0)
+                        if (jContent != null && jContent.Count > 0)
                         {
                         }
                     }
