@@ -189,7 +189,7 @@ namespace WCClient.Forms
                         {
                             JObject data = jData[@""] as JObject;
 
-                            if (data.Count > 0)
+                            if (data != null && data.Count > 0)
                             {
                             }
                         }
