@@ -44,8 +44,8 @@ namespace WCClient.Forms
                     // jData is read only here, where success guarantees it was parsed.
                     if (success)
                     {
-                        var contactList = jData["ContactList"] as Newtonsoft.Json.Linq.JObject;
-                        if (contactList.Count > 0)
+                        var contactList = jData["ContactList"] as Newtonsoft.Json.Linq.JArray;
+                        if (contactList != null && contactList.Count > 0)
                         {
                         }
                     }
