@@ -58,7 +58,7 @@ namespace WCClient.Forms
                 Scope.session = (WCClient.Code.Models.SessionItem)SessionCacheManager.GetCacheModel<SessionItem>((string)("UserCache//" + Scope.Visitor.visitorid + "//session.txt"), "");
                 Scope.Visitor.Form.Chromium.Browser.GetFrame("main").ExecuteJavaScript((string)$"openModal('{ToSingleQuotedJsContent((object)Scope.session)}');");
 
-                var isSelected = string.Compare(Scope.session.visitorid, CheckData.Check_String(AppGlobal.CurrentSelected)) == 0;
+                var isSelected = string.Compare(Scope.session?.visitorid, CheckData.Check_String(AppGlobal.CurrentSelected)) == 0;
                 if (isSelected)
                 {
                     Scope.Visitor.Form.Chromium.Browser.GetFrame(LookupString(17580)).ExecuteJavaScript(LookupString(24262) + ToSingleQuotedJsContent((object)Scope.session) + "');");
