@@ -137,7 +137,7 @@ namespace WCClient.Forms
                     {
                         // A "data" value that is not a JSON object gives null here.
                         JObject list = jData["data"] as JObject;
-                        if (list.Count > 0)
+                        if (list != null && list.Count > 0)
                         {
                         }
                     }
