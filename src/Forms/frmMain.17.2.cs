@@ -78,7 +78,7 @@ namespace WCClient.Forms
 
                     BeginInvoke(new Action(() =>
                     {
-                        if (!success)
+                        if (!success || cfq == null)
                         {
                             return;
                         }
