@@ -12,6 +12,6 @@ namespace WCClient.Forms {
     /// Main agent window; deriving from Formium hosts its interface in the embedded Chromium
     /// browser shell.
     /// </summary>
-    public class frmMain : Formium {
+    public partial class frmMain : Formium {
     }
 }
