@@ -24,7 +24,7 @@ using WCClient.Forms;
 
 namespace WCClient.Forms
 {
-	public class frmMain : Formium
+	public partial class frmMain : Formium
 	{
 		private void RefreshRemarkName(string visitorid, long tagid, string column, string value, string tagact)
 		{
