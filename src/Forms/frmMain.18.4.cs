@@ -153,21 +153,31 @@ namespace WCClient.Forms
                 // A reply of "0" leaves success false and shows no message.
                 if (string.Compare("0", str4) != 0)
                 {
-                    obj2 = JsonConvert.DeserializeObject(str4) as JObject;
-                    // This uses the same test as the upload loop: a false "filename" field means
-                    // success.
-                    if (!CheckData.Check_Bool(obj2["filename"]))
+                    try
                     {
-                        success = true;
-                    }
-                    else
-                    {
-                        filet = (string) obj2["msg"];
-                        // An empty "msg" is not shown.
-                        if (string.Compare("", filet) != 0)
+                        obj2 = JsonConvert.DeserializeObject(str4) as JObject;
+                        // This uses the same test as the upload loop: a false "filename" field means
+                        // success.
+                        if (obj2 == null)
                         {
-                            this.ShowSessionMessage(session.sessionid, filet);
                         }
+                        else if (!CheckData.Check_Bool(obj2["filename"]))
+                        {
+                            success = true;
+                        }
+                        else
+                        {
+                            filet = (string) obj2["msg"];
+                            // An empty "msg" is not shown.
+                            if (string.Compare("", filet) != 0)
+                            {
+                                this.ShowSessionMessage(session.sessionid, filet);
+                            }
+                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        WCClient.Code.Common.LogHelper.Log("DownLoadFileMoreEnd:" + exception.ToString());
                     }
                 }
                 if (this.IsHandleCreated && !this.IsDisposed)
