@@ -11,7 +11,7 @@ namespace WCClient.Forms
     using WCClient.Code.Common;
     using WCClient.Code.Models;
 
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         private const string ConvertExtension = "[convert-extension]";
         private const string CompressedFilePrefix = "[compressed-prefix]";
