@@ -25,7 +25,7 @@ namespace WCClient.Forms
     /// <summary>
     /// 微信主UI界面窗口
     /// </summary>
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         /// <summary>
         /// Sends one contact field to the CRM server, caches the returned customer record, renames
