@@ -11,7 +11,7 @@ using WCClient.Code.Models;
 
 namespace WCClient.Forms
 {
-	public class frmMain: Formium
+	public partial class frmMain: Formium
     {
 		private sealed class UploadTask
 		{
