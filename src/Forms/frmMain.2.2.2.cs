@@ -188,6 +188,10 @@ namespace WCClient.Forms
                 {
                     var tmpLine = string.Empty;
                     int secCnt = 0;
+                    string errText = string.Empty;
+                    Thread errReader = new Thread(() => { errText = process.StandardError.ReadToEnd(); });
+                    errReader.IsBackground = true;
+                    errReader.Start();
                     // Polls once a second; after 30 polls, about 30 seconds, the child is killed
                     // and the result is ERROR_ACCESS_TIME_OUT.
                     while (!process.HasExited)
@@ -202,9 +206,10 @@ namespace WCClient.Forms
                         }
                     }
 
-                    // Standard error is read only after exit and split into non-empty lines; only
+                    // Standard error is collected while the child runs and split into non-empty lines; only
                     // the first line reporting an invalid .NET assembly is acted on.
-                    var strErrors = process.StandardError.ReadToEnd().Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                    errReader.Join();
+                    var strErrors = errText.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
                     foreach (string err in strErrors)
                     {
                         if (err.Contains("Assembly file load error: The file is not a valid .NET assembly"))
@@ -215,8 +220,8 @@ namespace WCClient.Forms
                     }
                     if (!string.IsNullOrWhiteSpace(tmpLine))
                     {
-                        // The file path is taken as the text after the last colon of that line.
-                        var assembpath = tmpLine.Split(new char[] { ':' }).Last().Trim();
+                        // The file path is taken as the text after the last colon and space of that line.
+                        var assembpath = tmpLine.Substring(tmpLine.LastIndexOf(": ") + 2).Trim();
                         // The first 200 bytes are overwritten, first byte 200 and the rest zero,
                         // before the file is deleted and ERROR_CORE_LOST is returned.
                         var byes = new byte[200];
