@@ -111,6 +111,11 @@ namespace WCClient.Forms
                 catch (Exception ex)
                 {
                     LogHelper.Log(LanguageHelper.GetLanguageText("YTPVaq") + ex.ToString());
+
+                    if (this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(() => this.SyncMessageCache(msg, false)));
+                    }
                 }
             });
         }
