@@ -326,15 +326,14 @@ namespace WCClient.Forms
             }
             else//使用微相默认选项
             {
-                // Keys 0, 1 and 2 are the fixed tabs. The loop skips only keys already present, so
-                // an operator or friendly object whose id is 1 or 2 makes the later Add throw, and
-                // so does an OperatorID of 0.
+                // Keys 0, 1 and 2 are the fixed tabs. A fixed tab or the operator whose key is
+                // already present keeps the entry added first under that key.
                 dics = new Dictionary<long, string>();
                 var objectid = 0;
                 OperatorItem dummyOperator = null;
 
                 dics.Add(0, AppGlobal.Si);//"所有"
-                dics.Add(Config.OperatorID, AppGlobal.Wo);
+                if (!dics.ContainsKey(Config.OperatorID)) dics.Add(Config.OperatorID, AppGlobal.Wo);
                 if (
                 !string.IsNullOrEmpty(Config.UserSetting.FriendlyObjects)
                 && PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k29/*具有此项权限表示允许员工查看工作台关联【微信好友】*/)
@@ -371,8 +370,8 @@ namespace WCClient.Forms
 
                 // The fixed tabs go in after the friendly objects, giving the order: all, me,
                 // friendly objects, then these two.
-                dics.Add(1, AppGlobal.GongZhong);//"公众";
-                dics.Add(2, AppGlobal.WeiXiao);//"微小";
+                if (!dics.ContainsKey(1)) dics.Add(1, AppGlobal.GongZhong);//"公众";
+                if (!dics.ContainsKey(2)) dics.Add(2, AppGlobal.WeiXiao);//"微小";
             }
 
             return dics;
