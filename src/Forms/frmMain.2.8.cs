@@ -215,8 +215,8 @@ namespace WCClient.Forms
                     }
                 }                         
                 
-                dics.Add(1, ProfileHost.SystemInfo.GetSystemInfoTitle());
-                dics.Add(2, ProfileHost.SystemInfo.GetWorkOrderTitle());
+                dics[1] = ProfileHost.SystemInfo.GetSystemInfoTitle();
+                dics[2] = ProfileHost.SystemInfo.GetWorkOrderTitle();
             }
 
             return dics;
@@ -371,7 +371,7 @@ namespace WCClient.Forms
                     return;
                 }
                 string content = (string)ReadData(path);
-                Chromium.Browser.GetFrame(LookupString(17082)).ExecuteJavascript(string.Concat(LookupString(21012), content, LookupString(7868)));
+                Chromium.Browser.GetFrame(LookupString(17082)).ExecuteJavascript(string.Concat(LookupString(21012), HttpUtility.JavaScriptStringEncode(content), LookupString(7868)));
             }
             catch (Exception ex)
             {
