@@ -185,7 +185,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app.sessionId.clearAll");
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app.sessionId.clearAll()");
 			}
 			catch (Exception ex)
 			{
