@@ -276,7 +276,8 @@ namespace WCClient.Forms
 
 
             // The visitor id is also used as the contact id for this lookup.
-            WXUser user = GlobalContext.GetChatContext(visitorid).GetContactInAll(visitorid) as WXUser;
+            ChatContext statusContext = GlobalContext.GetChatContext(visitorid);
+            WXUser user = statusContext == null ? null : statusContext.GetContactInAll(visitorid) as WXUser;
             if (user == null)
             {
                 if (this.IsHandleCreated && !this.IsDisposed)
