@@ -114,7 +114,7 @@ namespace WCClient.Forms
                 {
                     BeginInvoke(new Action(() =>
                     {
-                        if (!success)
+                        if (success)
                         {
                             frmMsgbox msgbox = new frmMsgbox();
                             msgbox.ShowSendSuccessTip("图片发送成功！");
