@@ -41,11 +41,22 @@ namespace WCClient.Forms
                 // A null or empty reply leaves success false, so the page is still refreshed.
                 if (!string.IsNullOrEmpty(json))
                 {
-                    jsonObj = JsonConvert.DeserializeObject(json) as JObject;
+                    try
+                    {
+                        jsonObj = JsonConvert.DeserializeObject(json) as JObject;
+                    }
+                    catch (JsonException)
+                    {
+                        jsonObj = null;
+                    }
 
+                    // A reply that is not a JSON object is treated like an empty reply.
+                    if (jsonObj == null)
+                    {
+                    }
                     // When the reply's success field does not read as true, success is set and the
                     // refresh below is skipped.
-                    if (!CheckData.Check_Bool(jsonObj["success"]))
+                    else if (!CheckData.Check_Bool(jsonObj["success"]))
                     {
                         success = true;
                     }
