@@ -34,8 +34,9 @@ namespace WCClient.Forms
 
                 // If the response is not a JSON object, the indexer throws and the catch below
                 // only logs it, so the page gets no callback.
-                bool success = CheckData.Check_Bool((JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject)["success"]);
-                Code.Models.SessionItem session = null;
+                Newtonsoft.Json.Linq.JObject jo = JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
+                bool success = CheckData.Check_Bool(jo["success"]);
+                Code.Models.SessionItem session = success ? jo["data"].ToObject<Code.Models.SessionItem>() : null;
                 // BeginInvoke needs a live window handle, so skip the UI hand-off once the form is
                 // gone or not yet created.
                 if (!this.IsHandleCreated || this.IsDisposed)
@@ -47,10 +48,10 @@ namespace WCClient.Forms
                         // On a failed server lookup, fall back to the session cached under "vc" +
                         // visitorID + "_session".
                         session = Code.SessionCacheManager.GetCacheModel<Code.Models.SessionItem>("vc" + visitorID + "_session", "");
-                        // JavaScriptStringEncode escapes quotes so the JSON fits in the
-                        // single-quoted script literal; a null session serializes as "null".
-                        this.Chromium.Browser.GetFrame("ifrGetSession").ExecuteJavaScript("WCClient_CallBack('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(session, Formatting.None)) + "')");
                     }
+                    // JavaScriptStringEncode escapes quotes so the JSON fits in the
+                    // single-quoted script literal; a null session serializes as "null".
+                    this.Chromium.Browser.GetFrame("ifrGetSession").ExecuteJavaScript("WCClient_CallBack('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(session, Formatting.None)) + "')");
                 }));
             }
             catch (Exception ex)
