@@ -15,7 +15,7 @@ using WCClient.Code.WeiXin.Services;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         #region 系统操作
         /// <summary>
