@@ -80,11 +80,11 @@ namespace WCClient.Forms
 						{
 							if (success)
 							{
-								this.Chromium.Browser.GetFrame("Message").ExecuteJavaScript("function(){alert(window.Lang[\"data_14\"]);}");
+								this.Chromium.Browser.GetFrame("Message").ExecuteJavaScript("(function(){alert(window.Lang[\"data_14\"]);})();");
 							}
 							else
 							{
-								this.Chromium.Browser.GetFrame("Message").ExecuteJavaScript("function(){alert(window.Lang[\"data_15\"]);}");
+								this.Chromium.Browser.GetFrame("Message").ExecuteJavaScript("(function(){alert(window.Lang[\"data_15\"]);})();");
 							}
 						}));
 					})).Start();
