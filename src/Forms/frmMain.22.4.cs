@@ -44,10 +44,11 @@ namespace WCClient.Forms
                 // Only the exact, case-sensitive text "Fail" skips parsing.
                 if (string.Compare("Fail", evaluateStr) != 0)
                 {
-                    var evaluateJosn = JsonConvert.DeserializeObject(evaluateStr) as JObject;
+                    JObject evaluateJosn = null;
+                    try { evaluateJosn = JsonConvert.DeserializeObject(evaluateStr) as JObject; } catch (JsonException) { }
                     // Only a response whose "result" reads as false counts as success and triggers
                     // the cache and history updates.
-                    if (!CheckData.Check_Bool(evaluateJosn["result"]))
+                    if (evaluateJosn != null && !CheckData.Check_Bool(evaluateJosn["result"]))
                     {
                         success = true;
                         // The session cache, the history table and the temp data each get the same
