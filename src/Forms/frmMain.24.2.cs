@@ -291,7 +291,7 @@ namespace WCClient.Forms
                         sendobj.SetSenMsg(String);
                         int result = SDK_SendMsg(sendobj.SenMsg);//发送之后就要在本地消息附近添加表示。
 
-                        if (num != 0)
+                        if (result == 0)
                         {
                             SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>() { { "unreadcount", 0 }, { "lastmessage", AppConfig.Instance.SessionColseMsg }, { "lastmsgtime", DateTime.Now } }, currentsession.userid + "$" + currentsession.visitorid);
                         }
