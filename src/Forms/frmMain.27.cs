@@ -13,7 +13,7 @@ namespace WCClient.Forms
     /// <summary>
     /// 客户端主窗体
     /// </summary>
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         /// <summary>
         /// 从缓存重新读取会话并刷新页面
