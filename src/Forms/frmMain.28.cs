@@ -24,16 +24,17 @@ namespace WCClient.Forms
 
         /// <summary>
         /// Runs the whole send on a background task. Only the code passed to BeginInvoke touches
-        /// the form or the browser. Any exception is logged and swallowed, and the caller is never
-        /// told.
+        /// the form or the browser. Any exception is logged, and the message is marked as failed
+        /// and reported to the page.
         /// </summary>
         private void sendMessage(SessionItem session, string content, int contenttype, string appdata)
         {
             Task.Factory.StartNew(() =>
             {
+                MessageItem msg = null;
                 try
                 {
-                    MessageItem msg = new MessageItem();
+                    msg = new MessageItem();
                     bool success;
                     msg.content = content;
                     msg.sessionid = session.sessionid;
@@ -104,9 +105,17 @@ namespace WCClient.Forms
                 }
                 catch (Exception ex)
                 {
-                    // This also catches a response that is not valid JSON. No state update
-                    // follows.
+                    // This also catches a response that is not valid JSON. The message is then
+                    // marked as failed.
                     LogHelper.Log("sendMessage error:" + ex.ToString());
+                    if (msg != null && IsHandleCreated && !IsDisposed)
+                    {
+                        BeginInvoke(new Action(() =>
+                        {
+                            MessageCacheManager.UpdateCacheModel<MessageItem>(new Dictionary<string, object> { { "state", 2 } }, "_" + msg.msgid + "_");
+                            showMsgResult(null, msg.clientmsgid, false);
+                        }));
+                    }
                 }
             });
         }
