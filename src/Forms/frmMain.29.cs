@@ -7,7 +7,7 @@ using Db = WCClient.Controllers.Db;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Net.HtmlUI.Formium
+    public partial class frmMain : Net.HtmlUI.Formium
     {
         private sealed class StringJoiner
         {
