@@ -236,8 +236,8 @@ namespace WCClient.Forms
                 }
                 // Keys 1 and 2 stand for the Others and Unassigned groups and are added after the
                 // agent ids.
-                dics.Add(1L, ChatListText.Others());
-                dics.Add(2L, ChatListText.Unassigned());
+                dics[1L] = ChatListText.Others();
+                dics[2L] = ChatListText.Unassigned();
             }
             return dics;
         }
