@@ -188,7 +188,7 @@ namespace WCClient.Forms
                 {
                     JObject jo = new JObject();
                     jo.Add("user", JsonConvert.SerializeObject(GetAppSettings()));
-                    ExecuteJavascript("webview('" + JsonConvert.SerializeObject(jo, Formatting.None) + "')");
+                    ExecuteJavascript("webview(" + JsonConvert.ToString(JsonConvert.SerializeObject(jo, Formatting.None)) + ")");
                 }
             }
             catch (Exception ex)
