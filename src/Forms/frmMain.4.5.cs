@@ -166,7 +166,7 @@ namespace WCClient.Forms
 				// download page, which also receives the account, SID and operator ID.
 				if (!url.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase) && !url.EndsWith(".mp3.aspx", StringComparison.OrdinalIgnoreCase))
 				{
-					url = Config.CurrentBasePath + "inc/download.aspx?url=" + url + "&name=" + HttpUtility.UrlEncode(name) + "&accountid=" + Config.AccountID + "&sid=" +
+					url = Config.CurrentBasePath + "inc/download.aspx?url=" + HttpUtility.UrlEncode(url) + "&name=" + HttpUtility.UrlEncode(name) + "&accountid=" + Config.AccountID + "&sid=" +
 						  Config.SID + "&operatorid=" + Config.OperatorID;
 				}
 				else
