@@ -384,7 +384,7 @@ namespace WCClient.Forms
                 {
                     // While auto-reply is on, Status is reset to 0 before the branch on
                     // SessionStatus.
-                    SessionCacheManager.UpdateCacheModel(new Dictionary<string, object>() {{ "Status" , 0 }}, $"AND VisitorID='{EscapeSql(visitorid)}'");
+                    SessionCacheManager.UpdateCacheModel(new Dictionary<string, object>() {{ "Status" , 0 }}, $"VisitorID='{EscapeSql(visitorid)}'");
                 }
 
                 // Status 3: the page is told 10 right away. The cache is set to closed in the
