@@ -109,7 +109,7 @@ namespace WCClient.Forms
                     && !url.StartsWith(HttpHelper.HTTPSHeader, StringComparison.OrdinalIgnoreCase);
                 if (flag)
                 {
-                    url = string.Concat(new object[] { Config.ServerURL, "?url=", url, "&urlfilename=", Uri.EscapeUriString(name), "&AccountID=", Config.AccountID, "&SID=", Config.SID, "&OperatorID=", Config.OperatorID });
+                    url = string.Concat(new object[] { Config.ServerURL, "?url=", Uri.EscapeDataString(url), "&urlfilename=", Uri.EscapeDataString(name), "&AccountID=", Config.AccountID, "&SID=", Config.SID, "&OperatorID=", Config.OperatorID });
                 }
                 Uri uri;
                 // Only an absolute http or https address reaches Process.Start, so the shell opens
