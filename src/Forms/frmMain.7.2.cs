@@ -84,7 +84,7 @@ namespace WCClient.Forms
                     }
                     else if (kind == (int)EnumSelectedKind.telephone)
                     {
-                        wb.ExecuteJavaScript("melnevex.direct.telephone('" + visitorid + "',"+ value + ")");
+                        wb.ExecuteJavaScript("melnevex.direct.telephone('" + visitorid + "',"+ JsonConvert.SerializeObject(value) + ")");
                     }
                     else
                     {
@@ -146,7 +146,7 @@ namespace WCClient.Forms
             {
                 if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
-                    url = PELMELORRoot.GLOBAL_DOMAIN + "/proxyweb.aspx?act=direction&url=" + url + "&name=" + Uri.EscapeDataString(name) + "&AccountID=" + Config.AccountID + "&SID=" + Config.SID + "&OperatorID=" + Config.OperatorID;
+                    url = PELMELORRoot.GLOBAL_DOMAIN + "/proxyweb.aspx?act=direction&url=" + Uri.EscapeDataString(url) + "&name=" + Uri.EscapeDataString(name) + "&AccountID=" + Config.AccountID + "&SID=" + Config.SID + "&OperatorID=" + Config.OperatorID;
                 }
 
                 ProcessHelper.Run(url);
