@@ -114,7 +114,7 @@ namespace WCClient.Forms {
                 if (string.IsNullOrEmpty(sessionids)) return;
 
                 new Action(delegate {
-                    this.Chromium.Browser.GetFrame("sessionframe").ExecuteJavascript(sessionids);
+                    this.Chromium.Browser.GetFrame("sessionframe").ExecuteJavascript(string.Format("sessionids={0}", JsString(sessionids)));
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) {
@@ -128,7 +128,7 @@ namespace WCClient.Forms {
                 if (string.IsNullOrEmpty(sessionids)) return;
 
                 new Action(delegate {
-                    this.Chromium.Browser.GetFrame("sessionframe").ExecuteJavascript(sessionids);
+                    this.Chromium.Browser.GetFrame("sessionframe").ExecuteJavascript(string.Format("sessionids={0}", JsString(sessionids)));
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) {
