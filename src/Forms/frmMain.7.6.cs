@@ -156,7 +156,7 @@ namespace WCClient.Forms
             // Cached so the next call for the same member is answered by the lookup above.
             usertagmodel = new WCClient.Code.Models.UserTag();
             usertagmodel.MEMBERID = session.MEMBERID;
-            usertagmodel.MEMBERINFO = json.SelectToken("result.memberinfo").ToString(Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter);
+            usertagmodel.MEMBERINFO = json.SelectToken("result.memberinfo") == null ? null : json.SelectToken("result.memberinfo").ToString(Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter);
 
             WCClient.Code.SettingCacheManager.AddCacheModel<WCClient.Code.Models.UserTag>(usertagmodel);
 
