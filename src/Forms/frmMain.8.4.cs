@@ -211,6 +211,11 @@ namespace WCClient.Forms
             tagact = dbHelper.GetTagValue(tagid, tagact);
 
             var session = SessionCacheManager.GetCacheModel<SessionItem>(Config.SessionFormat(visitorid), "");
+            if (session == null)
+            {
+              MsgHelper.AppendLog(this.GetScriptClient(), $"访客 {visitorid} 不存在！");
+              return;
+            }
             session.lastTagID = tagid;
 
             SessionCacheManager.Save(session);
