@@ -158,6 +158,7 @@ namespace WCClient.Forms
 
                     this.Invoke(new Action(() =>
                     {
+                        WebBrowser.ExecuteScriptAsync("Client.callChatWindow", data.ToString(Formatting.None));
                         WebBrowser.ExecuteScriptAsync("Client.chatwindowEnd");
                     }));
                 }
