@@ -357,7 +357,8 @@ namespace WCClient.Forms
             cache_visitor = SettingCacheManager.GetCacheModel<UserTag>(AppGlobal.CurrentCorpid + "_" + item.visitorid + "_UserTag", "");
             if (cache_visitor != null)
             {
-                data["mobile_info"] = cache_visitor.mobile_info == null ? null : JToken.FromObject(JsonConvert.DeserializeObject(cache_visitor.mobile_info));
+                object cached_info = cache_visitor.mobile_info == null ? null : JsonConvert.DeserializeObject(cache_visitor.mobile_info);
+                data["mobile_info"] = cached_info == null ? null : JToken.FromObject(cached_info);
                 return;
             }
             // Only UserBasic 3 and 4 have a server lookup. Any other kind keeps a null
