@@ -470,7 +470,6 @@ namespace WCClient.Forms
                             // post. A non-JSON body or a missing "status" key throws, and the
                             // catch below reports it.
                             var setstatus_result = setstatus.Item1 && JToken.Parse(setstatus.Item2).ToObject<JObject>()["status"].ToObject<Boolean>();
-                            setstatus_result = true;
                             
                             ExecJS(setstatus_result ? "$.cc.retrylogin()" : $"$.cc.hideconfirm({JsString(vid)},{JsString(Language._Label_Queing_WaitSession)})");
                         }
