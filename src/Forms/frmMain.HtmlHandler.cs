@@ -86,9 +86,9 @@ namespace WCClient.Forms
             json["MIRefusedDelay"] = Config.MIRefusedDelay;
 
             
-            // Evaluated as one script: the JSON text first, then ApiFactory.initSystemCfg(), which
-            // runs last.
-            this.AsynCallJavascript($"eval" ,json.ToString(Newtonsoft.Json.Formatting.None) + ";ApiFactory.initSystemCfg()");
+            // Evaluated as one script: the JSON text is passed as the argument of
+            // ApiFactory.initSystemCfg().
+            this.AsynCallJavascript($"eval" ,"ApiFactory.initSystemCfg(" + json.ToString(Newtonsoft.Json.Formatting.None) + ")");
         }
     }
 }
