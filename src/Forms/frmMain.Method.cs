@@ -32,11 +32,6 @@ namespace WCClient.Forms
             {
                 var filename = uploads[i];
 
-                // The upload dialog is shown for each file before its checks, so it appears for
-                // files skipped or rejected below as well. Serializing the name gives a quoted,
-                // escaped JavaScript string literal.
-                CallBack(this, $"showSendUploadDialog({JsonConvert.SerializeObject(filename)})");
-
                 // When session.session is 1 the whole remaining batch is abandoned, not only this
                 // file.
                 if (session.session == 1)
@@ -86,6 +81,7 @@ namespace WCClient.Forms
                             CallBack(this, $"showInfoMessage('超出允许发送的视屏大小，窗口最大发送300M')");
                             continue;
                         }
+                        CallBack(this, $"showSendUploadDialog({JsonConvert.SerializeObject(filename)})");
                         continue;
                     }
 
@@ -118,6 +114,10 @@ namespace WCClient.Forms
                         return;
                     }
                 }
+
+                // The upload dialog is shown only for a file that passed its checks. Serializing
+                // the name gives a quoted, escaped JavaScript string literal.
+                CallBack(this, $"showSendUploadDialog({JsonConvert.SerializeObject(filename)})");
             }
         }
 
