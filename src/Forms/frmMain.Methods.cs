@@ -348,10 +348,11 @@ namespace WCClient.Forms
                         {
                             data = null;
                         }
-                        HintMoreMsg.HintMsgMore(MessageCacheManager.GetMoreMesages(currentsession.visitorid));
+                        if (currentsession != null)
+                            HintMoreMsg.HintMsgMore(MessageCacheManager.GetMoreMesages(currentsession.visitorid));
                         if (!AppGlobal.IsSoftOpenStatus)
                         {
-                            cDoc.GetFrame("frmMessages").ExecuteJavaScript("" + JsonConvert.SerializeObject(data) + ");");
+                            cDoc.GetFrame("frmMessages").ExecuteJavaScript("frmMessages.OnLoad(" + JsonConvert.SerializeObject(data) + ");");
                             //还要初始化更多历史。
                             cDoc.GetFrame("frmMessages").ExecuteJavaScript("InitMoreActionButtons();");
                         }
