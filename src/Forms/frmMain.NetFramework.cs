@@ -14,6 +14,8 @@ namespace WCClient.Forms
 {
     public partial class frmMain : Formium
     {
+        private readonly object acceptChatSync = new object();
+
         #region 重新推送消息
 
         /// <summary>
@@ -86,10 +88,11 @@ namespace WCClient.Forms
         /// <param name="visitorid">访客id</param>
         public void AcceptChat(string visitorid)
         {
-            // AcceptChatFunc takes no arguments and reads these fields, so they must be set before
-            // the background call starts. A later call overwrites them for every pending one.
+            // AcceptChatFunc takes no arguments and reads these fields, so each background call sets
+            // them again from its own values, one call at a time.
             this.visitorid = visitorid;
-            this.session = SessionCacheManager.GetCacheModel<SessionItem>("VisitorID=@VisitorID", visitorid);
+            SessionItem acceptSession = SessionCacheManager.GetCacheModel<SessionItem>("VisitorID=@VisitorID", visitorid);
+            this.session = acceptSession;
 
             if (this.session == null)
             {
@@ -97,7 +100,15 @@ namespace WCClient.Forms
                 return;
             }
 
-            new Action(AcceptChatFunc).BeginInvoke(null, null);
+            new Action(() =>
+            {
+                lock (acceptChatSync)
+                {
+                    this.visitorid = visitorid;
+                    this.session = acceptSession;
+                    AcceptChatFunc();
+                }
+            }).BeginInvoke(null, null);
         }
         #endregion
         #region 转组内其它坐席
