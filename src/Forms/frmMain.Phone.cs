@@ -31,6 +31,8 @@ namespace WCClient.Forms
                 }
                 Invoke((Action)(async () =>
                 {
+                    try
+                    {
                     SocketMessage msg = new SocketMessage("invitescore")
                     {
                         ReceiveId = session.receive_id,
@@ -48,6 +50,11 @@ namespace WCClient.Forms
                     else
                     {
                         this.ShowScript(Languages.GetConfigText(LangKeys.InviteEvaluateFail), visitorid + "_1");
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Error("此方法会被接待中心调用：" + ex.ToString());
                     }
                 }));
             }
