@@ -243,6 +243,21 @@ namespace WCClient.Forms
                 // A bare throw keeps the original stack trace.
                 throw;
             }
+            finally
+            {
+                if (streamReader != null)
+                {
+                    streamReader.Close();
+                }
+                if (httpWebResponse != null)
+                {
+                    httpWebResponse.Close();
+                }
+                if (requestStream != null)
+                {
+                    requestStream.Close();
+                }
+            }
         }
 
         #region Windows 窗体设计器生成的代码
