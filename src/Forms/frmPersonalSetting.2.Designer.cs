@@ -118,7 +118,7 @@ namespace WCClient.Forms
                 settings.Add(settingname, destname);
                 Config.UpdateSettings(settings);
 
-                ExecuteJavascript("app.setFile('" + JsonConvert.SerializeObject(paramlist, Formatting.None) + "')");
+                ExecuteJavascript("app.setFile(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(paramlist, Formatting.None)) + ")");
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace WCClient.Forms
                 param.Add("displayinputstate", JToken.FromObject(Settings.Default.DisplayInputState));
                 param.Add("autosynchhistory", JToken.FromObject(Settings.Default.AutoSynchHistory));
 
-                ExecuteJavascript("app.initSettings('" + JsonConvert.SerializeObject(param, Formatting.None) + "')");
+                ExecuteJavascript("app.initSettings(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(param, Formatting.None)) + ")");
             }
             catch (Exception ex)
             {
