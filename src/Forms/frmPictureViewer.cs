@@ -78,7 +78,7 @@ namespace WCClient.Forms
                 var filename = string.Empty;
                 // With no '/', LastIndexOf gives -1, so the whole string is kept.
                 filename = src.Substring(src.LastIndexOf('/') + 1);
-                // Drops the query string, so "a.png?x=1" caches as "a.png".
+                // Drops the query string, so "a.png?x=1" is checked as "a.png".
                 if (filename.Contains("?") && filename.Split('?').Length != 0)
                 {
                     filename = filename.Split('?')[0];
@@ -89,6 +89,11 @@ namespace WCClient.Forms
                     // replaced by the MD5 of src. The same URL then always maps to the same cache
                     // file.
                     filename = Encryption.GetMD5(src) + ".jpg";
+                }
+                else
+                {
+                    // Image names keep their extension; the name itself becomes the MD5 of src.
+                    filename = Encryption.GetMD5(src) + Path.GetExtension(filename);
                 }
                 this.Text = Resources.ViewerTip;
 
@@ -282,12 +287,13 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// While visible, closing only hides the window and cancels, so the Instance form is
-        /// reused. Once hidden, a close goes through.
+        /// While visible, a close only hides the window and cancels, so the Instance form is
+        /// reused. Once hidden, or at application exit or shutdown, a close goes through.
         /// </summary>
         private void frmPictureDisplay_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!this.Visible)
+            if (!this.Visible || e.CloseReason == CloseReason.ApplicationExitCall
+                || e.CloseReason == CloseReason.WindowsShutDown || e.CloseReason == CloseReason.TaskManagerClosing)
             {
                 return;
             }
