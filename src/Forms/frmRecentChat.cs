@@ -125,6 +125,10 @@ namespace WCClient.Forms
                 // default argument.
                 token = Code.SettingCacheManager.GetMPAccessToken();
             }
+            if (token == null)
+            {
+                return "";
+            }
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             // The payload is compact JSON that is then URL-encoded. A null obj puts a null value
             // under "data" instead of leaving the key out.
