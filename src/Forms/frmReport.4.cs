@@ -375,7 +375,7 @@ namespace WCClient.Forms
                             headers.Add("date", Config.GetLngFromKey("frmReport.ColumnDate"));
                             headers.Add("operator", Config.GetLngFromKey("frmReport.ColumnOperator"));
                             headers.Add("status_text", Config.GetLngFromKey("frmReport.ColumnStatus"));
-                            headers.Add("remark", "remark");
+                            headers.Add("nickname", "nickname");
                             headers.Add("replied_text", Config.GetLngFromKey("frmReport.ColumnReplied"));
                             headers.Add("number", Config.GetLngFromKey("frmReport.ColumnNumber"));
                             bool success = false;
