@@ -322,7 +322,7 @@ namespace WCClient.Forms
                     titles.Add("operatorname", HXCFWin.StateStatistics.StateStatisticsForm.OperatorName);
                     titles.Add("groupname", HXCFWin.StateStatistics.StateStatisticsForm.GroupName);
                     titles.Add("stateStr", HXCFWin.StateStatistics.StateStatisticsForm.StateStr);
-                    titles.Add("begintime", "begintime");
+                    titles.Add("onlinetime", "begintime");
                     titles.Add("dur", HXCFWin.StateStatistics.StateStatisticsForm.Dur);
                     titles.Add("lastbegintime", HXCFWin.StateStatistics.StateStatisticsForm.LastBeginTime);
 
