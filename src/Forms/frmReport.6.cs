@@ -98,7 +98,7 @@ namespace WCClient.Forms
                     // An uncached role gives an empty permission string rather than null.
                     jo.Add("permission", roleItem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleItem.permission));
                     List<DictionaryItem> dictionaryItems = SettingCacheManager.GetCacheList<DictionaryItem>("Dictionary_" + 4, "");
-                    jo.Add("cbaceData", JToken.FromObject(dictionaryItems));
+                    jo.Add("cbaceData", dictionaryItems == null ? null : JToken.FromObject(dictionaryItems));
                     List<OperatorGroupItem> operatorGroupItem = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
                     // Cache misses reach the page as JSON null, not as an empty array.
                     jo.Add("groupList", (operatorGroupItem == null) ? null : JToken.FromObject(operatorGroupItem));
