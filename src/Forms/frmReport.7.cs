@@ -249,6 +249,7 @@ namespace WCClient.Forms
                 LogHelper.Log(@"加载模块报表时出现异常：" + ex.ToString());
             }
         }
+        private bool historySyncFailed = false;
         /// <summary>
         /// 开始下载报表
         /// </summary>
@@ -257,7 +258,7 @@ namespace WCClient.Forms
         public void StartDownLoad(DateTime begin, DateTime end)
         {
             //本地统计的时间范围与用户选择的时间一样时不再执行下载
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            if (begin == HistoryStartTime && end == HistoryEndTime && !historySyncFailed)
             {
                 // The same range as the last request needs no sync, so the page just re-runs its
                 // callback.
@@ -269,6 +270,7 @@ namespace WCClient.Forms
             // early even while a download is running.
             HistoryStartTime = begin;
             HistoryEndTime = end;
+            historySyncFailed = false;
 
             //刚同步完数据且已下载的范围包含开始时间时，直接使用已有的数据
             if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue &&
@@ -341,6 +343,8 @@ namespace WCClient.Forms
         {
             // A failed sync still runs the callback, so the page reloads from whatever data is
             // held locally.
+            // The range is kept for the export, but a repeat request for it downloads again.
+            historySyncFailed = true;
             this.Chromium.ExecuteJavascript(this.CallBackJS);
         }
         private void OnHistorySyncCompleted()
