@@ -24,10 +24,16 @@ namespace WCClient.Forms
     public partial class frmSetting :WinFormium
     {
         /// <summary>
-        /// Body of the latest locally served request. GetResourceHandler sets it, and the header
-        /// and read callbacks send it back.
+        /// Body of the latest locally served request. GetResourceHandler sets it; the header
+        /// and read callbacks send back the copy stored for their own handler.
         /// </summary>
         private byte[] responseData;
+
+        /// <summary>
+        /// Body and read position of each locally served request, keyed by its resource handler.
+        /// </summary>
+        private readonly Dictionary<object, byte[]> handlerData = new Dictionary<object, byte[]>();
+        private readonly Dictionary<object, int> handlerOffsets = new Dictionary<object, int>();
 
         private void set_wx_main_url(string url)
         {
@@ -97,9 +103,15 @@ namespace WCClient.Forms
 
             // The body is UTF-8 encoded here, so its byte count is what the headers report and
             // what the read copies.
-            responseData = Encoding.UTF8.GetBytes(Code.Config.AllocUrl(e.Request.Url));
+            byte[] data = Encoding.UTF8.GetBytes(Code.Config.AllocUrl(e.Request.Url));
+            responseData = data;
 
             CfxResourceHandler resourceHandler = new CfxResourceHandler();
+            lock (handlerData)
+            {
+                handlerData[resourceHandler] = data;
+                handlerOffsets[resourceHandler] = 0;
+            }
 
             resourceHandler.ProcessRequest += new CfxProcessRequestEventHandler(OnProcessRequest);
 
@@ -126,17 +138,44 @@ namespace WCClient.Forms
 
         private void OnReadResponse(object sender, CfxReadResponseEventArgs e)
         {
-            byte[] dataBytes = responseData;
-            // The whole body is handed over in a single read.
-            e.BytesRead = dataBytes.Length;
-            Marshal.Copy(dataBytes, 0, e.DataOut, dataBytes.Length);
+            byte[] dataBytes;
+            int offset;
+            lock (handlerData)
+            {
+                dataBytes = handlerData[sender];
+                offset = handlerOffsets[sender];
+            }
+            // The body is handed over in pieces no larger than the buffer supplied.
+            int count = Math.Min(e.BytesToRead, dataBytes.Length - offset);
+            if (count <= 0)
+            {
+                lock (handlerData)
+                {
+                    handlerData.Remove(sender);
+                    handlerOffsets.Remove(sender);
+                }
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(dataBytes, offset, e.DataOut, count);
+            lock (handlerData)
+            {
+                handlerOffsets[sender] = offset + count;
+            }
+            e.BytesRead = count;
             e.SetReturnValue(true);
         }
 
         private void OnGetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
         {
             // This is a length in bytes, and it must match what OnReadResponse copies.
-            e.ResponseLength = responseData.Length;
+            byte[] data;
+            lock (handlerData)
+            {
+                data = handlerData[sender];
+            }
+            e.ResponseLength = data.Length;
             e.Response.MimeType = GetString(42948);
             e.Response.Status = 200;
         }
