@@ -70,13 +70,36 @@ namespace WCClient.Forms
                 {
                     handler = new CfxResourceHandler();
                     // Embedded resources are looked up by file name without extension, so
-                    // ".../upload/index.html" reads the resource "index". The bytes are kept in
-                    // one field shared by every intercepted request, so a later request replaces
-                    // them.
-                    this.handlerData = (byte[]) Properties.Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                    // ".../upload/index.html" reads the resource "index". The bytes and read
+                    // position belong to this handler alone.
+                    byte[] data = (byte[]) Properties.Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                    if (data == null)
+                    {
+                        e.SetReturnValue(null);
+                        return;
+                    }
+                    int offset = 0;
                     handler.OnProcessRequest += new CfxProcessRequestEventHandler(this.OnProcessRequest);
-                    handler.OnReadResponse += new CfxReadResponseEventHandler(this.OnReadResponse);
-                    handler.OnGetResponseHeaders += new CfxGetResponseHeadersEventHandler(this.OnGetResponseHeaders);
+                    handler.OnReadResponse += (s, args) =>
+                    {
+                        int count = Math.Min(args.BytesToRead, data.Length - offset);
+                        if (count <= 0)
+                        {
+                            args.BytesRead = 0;
+                            args.SetReturnValue(false);
+                            return;
+                        }
+                        Marshal.Copy(data, offset, args.DataOut, count);
+                        offset += count;
+                        args.BytesRead = count;
+                        args.SetReturnValue(true);
+                    };
+                    handler.OnGetResponseHeaders += (s, args) =>
+                    {
+                        args.Response.MimeType = "text/html; charset=utf-8";
+                        args.ResponseLength = (long) data.Length;
+                        args.Response.Status = 200;
+                    };
                     e.SetReturnValue(handler);
                 }
                 else
