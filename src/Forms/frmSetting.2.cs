@@ -20,10 +20,13 @@ namespace WCClient.Forms
     public partial class frmSetting : Net.HtmlUI.WinFormium
     {
         /// <summary>
-        /// Holds the bytes of the latest resHost request. The header and read handlers use whatever
-        /// it holds when they run, so it is shared by every resource request this form serves.
+        /// Holds the bytes of the latest resHost request. The header and read handlers use the
+        /// bytes kept for their own handler in resourceContents.
         /// </summary>
         private byte[] content;
+
+        private readonly Dictionary<object, byte[]> resourceContents = new Dictionary<object, byte[]>();
+        private readonly Dictionary<object, int> readOffsets = new Dictionary<object, int>();
 
         /// <summary>
         /// 获取服务器设置
@@ -158,7 +161,14 @@ namespace WCClient.Forms
                 }
 
                 content = (byte[])Resources.ResourceManager.GetObject(e.Url.Replace("resHost://", ""));
+                if (content == null)
+                {
+                    e.SetReturnValue(null);
+                    return;
+                }
                 handler = new CfxResourceHandler();
+                resourceContents[handler] = content;
+                readOffsets[handler] = 0;
                 handler.GetResponseHeaders += HandlerGetResponseHeaders;
                 handler.ReadResponse += HandlerReadResponse;
                 handler.ProcessRequest += HandlerProcessRequest;
@@ -188,10 +198,22 @@ namespace WCClient.Forms
         {
             byte[] File;
 
-            File = content;
-            // The whole resource is copied in one call and BytesRead reports its full length.
-            Marshal.Copy(File, 0, e.DataOut, File.Length);
-            e.BytesRead = File.Length;
+            File = resourceContents[sender];
+            int offset;
+            readOffsets.TryGetValue(sender, out offset);
+            // The resource is copied in pieces no larger than the browser's buffer.
+            int count = Math.Min(e.BytesToRead, File.Length - offset);
+            if (count <= 0)
+            {
+                resourceContents.Remove(sender);
+                readOffsets.Remove(sender);
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(File, offset, e.DataOut, count);
+            readOffsets[sender] = offset + count;
+            e.BytesRead = count;
 
             e.SetReturnValue(true);
         }
@@ -202,8 +224,8 @@ namespace WCClient.Forms
             e.ResponseHeaders.StatusCode = 200;
             e.ResponseHeaders.MimeType = "text/html";
             // Every resource is answered as 200 text/html. The return value is the response
-            // length, taken from the same shared buffer that is read afterwards.
-            e.SetReturnValue(content.Length);
+            // length, taken from this handler's own buffer that is read afterwards.
+            e.SetReturnValue(resourceContents[sender].Length);
 
         }
 
@@ -288,9 +310,9 @@ namespace WCClient.Forms
                 //服务器版本
                 obj.Add("ServerVersion", Config.ServerVersion);
 
-                // Single quotes are escaped because the JSON is placed inside a single-quoted
+                // Backslashes and single quotes are escaped because the JSON is placed inside a single-quoted
                 // JavaScript string literal passed to SetEnv.
-                otherThis.ExecuteJavaScript("SetEnv('" + obj.ToString(Formatting.None).Replace("'", "\\'") + CommonJs.ScriptLoadingPrext);
+                otherThis.ExecuteJavaScript("SetEnv('" + obj.ToString(Formatting.None).Replace("\\", "\\\\").Replace("'", "\\'") + CommonJs.ScriptLoadingPrext);
                 return;
             }
             catch (Exception ex)
