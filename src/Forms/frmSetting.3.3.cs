@@ -17,6 +17,9 @@ namespace WCClient.Forms
     /// </summary>
     public partial class frmSetting : Net.HtmlUI.WinFormium
     {
+        private readonly Dictionary<object, byte[]> pageData = new Dictionary<object, byte[]>();
+        private readonly Dictionary<object, int> pageReadOffsets = new Dictionary<object, int>();
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RunPageScriptWithArgA(string a)
         {
@@ -66,11 +69,18 @@ ExecuteScriptAsync(script);
                     // A request path maps to a resource name by turning every "/" into "_" and
                     // dropping ".html", so "/pages/setting.html" looks up "_pages_setting".
                     var file = filePath.Replace("/", "_").Replace(".html", "");
-                    // Data holds the bytes of the latest page request, and the handlers below read
-                    // this field when Chromium calls them, not when they are created.
+                    // Data holds the bytes of the latest page request; the handlers below read the
+                    // bytes kept for their own handler in pageData.
                     Data = (byte[])resourceManager.GetObject(file);
+                    if (Data == null)
+                    {
+                        e.SetReturnValue(null);
+                        return;
+                    }
 
                     var resourceHandler = new Chromium.CfxResourceHandler();
+                    pageData[resourceHandler] = Data;
+                    pageReadOffsets[resourceHandler] = 0;
 
                     resourceHandler.ProcessRequest += OnProcessRequest;
                     resourceHandler.GetResponseHeaders += OnGetResponseHeaders;
@@ -105,10 +115,21 @@ ExecuteScriptAsync(script);
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnReadResponse(object sender, CfxReadResponseEventArgs e)
         {
-            var data = Data;
-            // The whole page goes out in one read, so BytesRead is the full length of Data.
-            e.BytesRead = data.Length;
-            System.Runtime.InteropServices.Marshal.Copy(data, 0, e.DataOut, data.Length);
+            var data = pageData[sender];
+            int offset = pageReadOffsets[sender];
+            // The page goes out in pieces no larger than the buffer Chromium supplies.
+            int count = Math.Min(e.BytesToRead, data.Length - offset);
+            if (count <= 0)
+            {
+                pageData.Remove(sender);
+                pageReadOffsets.Remove(sender);
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            System.Runtime.InteropServices.Marshal.Copy(data, offset, e.DataOut, count);
+            pageReadOffsets[sender] = offset + count;
+            e.BytesRead = count;
             e.SetReturnValue(true);
         }
 
@@ -116,7 +137,7 @@ ExecuteScriptAsync(script);
         private void OnGetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
         {
             // ResponseLength tells Chromium how many bytes to expect from the read.
-            e.ResponseLength = Data.Length;
+            e.ResponseLength = pageData[sender].Length;
             e.Response.MimeType = "text/html";
             e.Response.Status = 200;
         }
