@@ -28,7 +28,8 @@ namespace WCClient.Forms
                             //获取文件名
                             string file_path = Path.Combine(LoginPageCachePath, e.Request.Url.Replace("https://res.wx.qq.com/zh_CN/", ""));
                             // 判断文件是否存在
-                            bool file_s = File.Exists(file_path);
+                            string cache_root = Path.GetFullPath(LoginPageCachePath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                            bool file_s = Path.GetFullPath(file_path).StartsWith(cache_root, StringComparison.OrdinalIgnoreCase) && File.Exists(file_path);
 
                             if (file_s)
                             {
@@ -49,7 +50,8 @@ namespace WCClient.Forms
                             //获取文件名
                             string file_path = Path.Combine(WebStoreCachePath, e.Request.Url.Replace("http://res.wx.qq.com/wxa/storebucket/", ""));
                             // 判断文件是否存在
-                            bool b_file_exists = File.Exists(file_path);
+                            string store_root = Path.GetFullPath(WebStoreCachePath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                            bool b_file_exists = Path.GetFullPath(file_path).StartsWith(store_root, StringComparison.OrdinalIgnoreCase) && File.Exists(file_path);
 
                             if (b_file_exists)
                             {
@@ -71,6 +73,7 @@ namespace WCClient.Forms
             {
 
                 WriteLog(string.Concat(" OnBeforeResourceLoad 拦截资源 返回自定义资源数据失败 ", ex.ToString()));
+                e.Callback.Continue(true);
             }
         }
 
