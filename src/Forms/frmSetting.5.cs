@@ -79,6 +79,7 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 WriteLog("|WebView_OnBeforeResourceLoad Exception|" + ex);
+                e.Callback.Continue(true);
             }
         }
 
