@@ -15,7 +15,7 @@ using WCClient.Properties;
 
 namespace WCClient.Forms
 {
-	public class frmSetting : WinFormium
+	public partial class frmSetting : WinFormium
 	{
 		//響應資源處理程序
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -34,7 +34,8 @@ namespace WCClient.Forms
 						if (!this.Chromium.WebResources.ContainsKey(url))
 						{
 							string path = Path.Combine(Constant.ViewDirectory, url.Replace(Constant.ViewUrl, ""));
-							if (File.Exists(path))
+							string root = Path.GetFullPath(Constant.ViewDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+							if (Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase) && File.Exists(path))
 							{
 								WebResource resource = this.Chromium.CreateFileResource(Path.Combine(Constant.ViewDirectory, path));
 								if (resource != null)
@@ -49,7 +50,8 @@ namespace WCClient.Forms
 						if (!this.Chromium.WebResources.ContainsKey(url))
 						{
 							string path = Path.Combine(Constant.ResourceDirectory, url.Replace(Constant.ResourceUrl, ""));
-							if (File.Exists(path))
+							string root = Path.GetFullPath(Constant.ResourceDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+							if (Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase) && File.Exists(path))
 							{
 								WebResource resource = this.Chromium.CreateFileResource(Path.Combine(Constant.ResourceDirectory, path));
 								if (resource != null)
@@ -65,6 +67,7 @@ namespace WCClient.Forms
 			catch (Exception ex)
 			{
 				MessageBox.Show("HandlerOnBeforeResourceLoad" + ex.ToString());
+				e.Callback.Continue(true);
 			}
 		}
 
