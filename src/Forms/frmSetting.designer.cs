@@ -17,6 +17,8 @@ namespace WCClient.Forms
     {
         byte[] content;
         int contentOffset;
+        Dictionary<object, byte[]> handlerContents = new Dictionary<object, byte[]>();
+        Dictionary<object, int> handlerOffsets = new Dictionary<object, int>();
         public string GetSettings(List<SettingParam> parms, long groupid = 1)
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
@@ -149,9 +151,13 @@ namespace WCClient.Forms
 
                 else
                 {
-                    content = Encoding.UTF8.GetBytes(RequestCommon.HttpGet(e.Request.Url));
-                    contentOffset = 0;
+                    byte[] requestContent = Encoding.UTF8.GetBytes(RequestCommon.HttpGet(e.Request.Url));
                     CfxResourceHandler cr = new CfxResourceHandler();
+                    lock (handlerContents)
+                    {
+                        handlerContents[cr] = requestContent;
+                        handlerOffsets[cr] = 0;
+                    }
                     cr.ProcessRequest += new CfxProcessRequestEventHandler(frmSetting_OnProcessRequest);
                     cr.GetResponseHeaders += new CfxGetResponseHeadersEventHandler(cr_OnGetResponseHeaders);
                     cr.ReadResponse += new CfxReadResponseEventHandler(cr_OnReadResponse);
@@ -170,7 +176,12 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void  cr_OnGetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
         {
-            e.ResponseLength = content.Length;
+            byte[] c;
+            lock (handlerContents)
+            {
+                c = handlerContents[sender];
+            }
+            e.ResponseLength = c.Length;
             e.Response.MimeType = "application/json";
             e.Response.Status = 200;
         }
@@ -179,17 +190,30 @@ namespace WCClient.Forms
         private void cr_OnReadResponse(object sender, CfxReadResponseEventArgs e)
         {
             byte[] c = null;
-            c = content;
-            int count = Math.Min(c.Length - contentOffset, e.BytesToRead);
+            int offset;
+            lock (handlerContents)
+            {
+                c = handlerContents[sender];
+                offset = handlerOffsets[sender];
+            }
+            int count = Math.Min(c.Length - offset, e.BytesToRead);
             if (count <= 0)
             {
+                lock (handlerContents)
+                {
+                    handlerContents.Remove(sender);
+                    handlerOffsets.Remove(sender);
+                }
                 e.BytesRead = 0;
                 e.SetReturnValue(false);
                 return;
             }
             e.BytesRead = count;
-            Marshal.Copy(c, contentOffset, e.DataOut, count);
-            contentOffset += count;
+            Marshal.Copy(c, offset, e.DataOut, count);
+            lock (handlerContents)
+            {
+                handlerOffsets[sender] = offset + count;
+            }
             e.SetReturnValue(true);
         }
     }
