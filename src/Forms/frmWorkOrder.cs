@@ -334,7 +334,7 @@ namespace WCClient.Forms
                 data.Add("CustomerFieldsName", Config.CustomerFieldsName);
                 data.Add("customerfieldsvisible", Config.CustomerVisibleFields);
                 var replyitems = SettingCacheManager.GetCacheList<DictionaryItem>(SettingCacheManager.KEY_FaceSetting + (int)FaceSetting.Category.QuickReply, "");
-                data.Add("quickreplylist", JToken.FromObject(replyitems));
+                data.Add("quickreplylist", replyitems == null ? null : JToken.FromObject(replyitems));
                 // Selected is sent as it is when the page finishes loading, not when the form is
                 // created.
                 data.Add("selected", JToken.FromObject(Selected));
