@@ -31,6 +31,8 @@ namespace OQ3X1lxqX1iS99GYY14
                     this.cqGmlQ9xE9S.BeginInvoke( new Action( ukbmlkcIKFe ) ) ;
                     return ;
                 }
+
+                filename = ofd.FileName ;
             }
 
             string title = CheckData.Check_String( data[ "title" ] ) ;
@@ -41,7 +43,7 @@ namespace OQ3X1lxqX1iS99GYY14
             string ext = string.Empty ;
 
             if( ofd.SafeFileName.LastIndexOf( '.' ) > -1 )
-                ext = ofd.SafeFileName.Substring( 0 , ofd.SafeFileName.LastIndexOf( '.' ) ) ;
+                ext = ofd.SafeFileName.Substring( ofd.SafeFileName.LastIndexOf( '.' ) ) ;
 
             jpost.Add( "title" , title ) ;
             jpost.Add( "desc" , desc ) ;
