@@ -127,7 +127,7 @@ namespace ScriptBridge
 			/// </summary>
 			internal void ApplyReplyRules()
 			{
-				if (CheckData.Check_Bool(Payload[StringTable.Mp4RidGITrB(27432)]))
+				if (!CheckData.Check_Bool(Payload[StringTable.Mp4RidGITrB(27432)]))
 				{
 					ReplyRuleItem item = JsonConvert.DeserializeObject<ReplyRuleItem>(Payload[StringTable.Mp4RidGITrB(27486)].ToString());
 					// Only rules with replytype 2 join the local list. Other types still get the
