@@ -47,10 +47,11 @@ namespace WCClient.Code.Common
                     bool isSecond = false;
                     foreach (ICell item in headerRow.Cells)
                     {
-                        isSecond = !keys.ContainsKey(item.StringCellValue);
+                        string name = item.CellType == CellType.Numeric ? item.NumericCellValue.ToString() : item.StringCellValue;
+                        isSecond = !keys.ContainsKey(name);
                         if (isSecond)
                         {
-                            keys.Add(item.StringCellValue, item.ColumnIndex);
+                            keys.Add(name, item.ColumnIndex);
                         }
                     }
                     if (keys.Count == 0)
@@ -66,16 +67,19 @@ namespace WCClient.Code.Common
                     }
                     ICell cell = null;
                     object objValue = null;
+                    List<int> cols = keys.Values.ToList();
 
                     // Row 0 holds the headers. LastRowNum is zero-based and inclusive, so the loop
                     // runs to it with <=.
                     for (int i = 1; i <= sheet.LastRowNum; i++)
                     {
                         headerRow = sheet.GetRow(i);
+                        if (headerRow == null)
+                            continue;
                         DataRow dtrow = dt.NewRow();
                         for (int j = 0; j < keys.Count; j++)
                         {
-                            cell = headerRow.GetCell(j);
+                            cell = headerRow.GetCell(cols[j]);
                             if (cell == null)
                                 objValue = DBNull.Value;
                             else
@@ -105,10 +109,11 @@ namespace WCClient.Code.Common
                                             objValue = cell.NumericCellValue;
                                         }
                                         break;
-                                    // Formula, error and any other cell types are read through
+                                    // Numeric formulas give their cached number. Other formula,
+                                    // error and any other cell types are read through
                                     // StringCellValue.
                                     default:
-                                        objValue = cell.StringCellValue;
+                                        objValue = cell.CellType == CellType.Formula && cell.CachedFormulaResultType == CellType.Numeric ? (object)cell.NumericCellValue : cell.StringCellValue;
                                         break;
                                 }
                             }
@@ -155,10 +160,11 @@ namespace WCClient.Code.Common
                     bool isSecond = false;
                     foreach (ICell item in headerRow.Cells)
                     {
-                        isSecond = !keys.ContainsKey(item.StringCellValue);
+                        string name = item.CellType == CellType.Numeric ? item.NumericCellValue.ToString() : item.StringCellValue;
+                        isSecond = !keys.ContainsKey(name);
                         if (isSecond)
                         {
-                            keys.Add(item.StringCellValue, item.ColumnIndex);
+                            keys.Add(name, item.ColumnIndex);
                         }
                     }
                     if (keys.Count == 0)
@@ -172,13 +178,16 @@ namespace WCClient.Code.Common
                     }
                     ICell cell = null;
                     object objValue = null;
+                    List<int> cols = keys.Values.ToList();
                     for (int i = 1; i <= sheet.LastRowNum; i++)
                     {
                         headerRow = sheet.GetRow(i);
+                        if (headerRow == null)
+                            continue;
                         DataRow dtrow = dt.NewRow();
                         for (int j = 0; j < keys.Count; j++)
                         {
-                            cell = headerRow.GetCell(j);
+                            cell = headerRow.GetCell(cols[j]);
                             if (cell == null)
                                 objValue = DBNull.Value;
                             else
@@ -205,7 +214,7 @@ namespace WCClient.Code.Common
                                         }
                                         break;
                                     default:
-                                        objValue = cell.StringCellValue;
+                                        objValue = cell.CellType == CellType.Formula && cell.CachedFormulaResultType == CellType.Numeric ? (object)cell.NumericCellValue : cell.StringCellValue;
                                         break;
                                 }
                             }
@@ -522,14 +531,7 @@ namespace WCClient.Code.Common
                                         cell = dataRow.CreateCell(index, CellType.Numeric);
                                         DateTime dtime = Convert.ToDateTime(columnValue);
                                         cell.SetCellValue(dtime);
-                                        if (dtime.Hour > 0)
-                                        {
-                                            cell.CellStyle = formatdoublestyle;
-                                        }
-                                        else
-                                        {
-                                            cell.CellStyle = formatlongstyle;
-                                        }
+                                        cell.CellStyle = formatdatestyle;
                                         break;
                                     case "System.String":
                                         cell = dataRow.CreateCell(index, CellType.String);
