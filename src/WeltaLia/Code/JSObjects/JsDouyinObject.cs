@@ -192,6 +192,17 @@ namespace WeltaLia.Code.JSObjects
                 if (CheckData.Check_Bool(success))
                 {
                     jData = JsonConvert.DeserializeObject<JObject>(data);
+                    Action b = delegate
+                    {
+                        if (mainForm.Chromium != null && jData != null)
+                        {
+                            mainForm.Chromium.Browser.GetFrame("douyin1688").ExecuteJavaScript("douyinRequestCallback(" + JsonConvert.ToString(jData["data"]?.ToString(), '\'') + ")");
+                        }
+                    };
+                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    {
+                        mainForm.BeginInvoke(b);
+                    }
                 }
                 else
                 {
@@ -242,6 +253,17 @@ namespace WeltaLia.Code.JSObjects
                 if (CheckData.Check_Bool(success))
                 {
                     jData = JsonConvert.DeserializeObject<JObject>(data);
+                    Action b = delegate
+                    {
+                        if (mainForm.Chromium != null && jData != null)
+                        {
+                            mainForm.Chromium.Browser.GetFrame("douyin1688").ExecuteJavaScript("douyinRequestCallback(" + JsonConvert.ToString(jData["data"]?.ToString(), '\'') + ")");
+                        }
+                    };
+                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    {
+                        mainForm.BeginInvoke(b);
+                    }
                 }
                 else
                 {
