@@ -35,9 +35,9 @@ namespace WeltaLia.Code.JSObjects
                         {
                             this.form.Chromium.ExecuteJavascript(string.Concat(new object[]
                             {
-                         "show_url(",
+                         "show_url(\"",
                          show_url,
-                         ")"
+                         "\")"
                             }));
                         }));
                     }
