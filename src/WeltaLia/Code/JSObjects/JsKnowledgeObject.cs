@@ -33,7 +33,7 @@ namespace WeltaLia.Code.JSObjects
                     if (string.Compare("", result) != 0)
                     {
                         data = JsonConvert.DeserializeObject(result) as JObject;
-                        if (!CheckData.Check_Bool(data["success"]))
+                        if (CheckData.Check_Bool(data["success"]))
                         {
                             success = true;
 
@@ -93,7 +93,7 @@ namespace WeltaLia.Code.JSObjects
                     if (string.Compare("", result) != 0)
                     {
                         data = JsonConvert.DeserializeObject(result) as JObject;
-                        if (!CheckData.Check_Bool(data["success"]))
+                        if (CheckData.Check_Bool(data["success"]))
                         {
                             success = true;
 
