@@ -210,7 +210,7 @@ namespace WeltaLia.Code.JSObjects
                 {
                     avl obj = new avl();
                     obj.fng = this;
-                    obj.id = Convert.ToInt64(e.Arguments[0]);
+                    obj.id = Convert.ToInt64(e.Arguments[0].ToString());
                     if (obj.id == 0L)
                     {
                         return;
