@@ -198,8 +198,10 @@ namespace WeltaLia.Code.JSObjects
                 JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null)
                     return;
-                // Unlike the other handlers, this dialog is built and shown outside Invoke, on
-                // whatever thread the handler runs on.
+                // Like the other handlers, this dialog is built and shown inside Invoke.
+                DialogResult result = DialogResult.None;
+                Invoke(new Action(() =>
+                {
                 frmMPShareMaterial frmmp = new frmMPShareMaterial();
                 frmmp.Title = data["title"].ToString();
                 // A missing "type" or "platform" key yields a null token, and
@@ -207,9 +209,11 @@ namespace WeltaLia.Code.JSObjects
                 // missing "title" key does throw, and the catch only logs it.
                 frmmp.Type = Convert.ToInt32(data["type"]);
                 frmmp.Platform = Convert.ToInt32(data["platform"]);
+                result = frmmp.ShowDialog();
+                }));
                 // ShowDialog blocks this handler until the picker closes. Only an OK result opens
                 // the material library; any other result ends the call.
-                if (frmmp.ShowDialog() != DialogResult.OK)
+                if (result != DialogResult.OK)
                     return;
                 // Control.Invoke throws when the handle is not yet created or the form is
                 // disposed, so this guard drops the follow-up window silently instead.
