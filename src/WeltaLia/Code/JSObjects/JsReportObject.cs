@@ -136,6 +136,14 @@ namespace WeltaLia.Code.JSObjects
                     {
                         SimpleOperatorItem op = operators.FirstOrDefault(p => p.operatorid == receptionlist[i].operatorid);
 
+                        if (i == 0 && op == null)
+                        {
+                            foreach (StatisticsReceptionItem item2 in receptionlist[i].receptionlist)
+                            {
+                                operatornames.Add(item2.time);
+                            }
+                        }
+
                         // Only the first 20 matched operators get per-operator totals. The
                         // per-slot totals below still include every matched operator, past the
                         // first 20 too.
@@ -213,7 +221,7 @@ namespace WeltaLia.Code.JSObjects
                     {
                         // The whole report goes to the page as one single-quoted JSON string
                         // argument.
-                        mmmm.Chromium.ExecuteJavascript("screenReportbotton('" + JsonConvert.SerializeObject(report, Formatting.None) + "')");
+                        mmmm.Chromium.ExecuteJavascript("screenReportbotton(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ")");
                     }));
                 }
             }
