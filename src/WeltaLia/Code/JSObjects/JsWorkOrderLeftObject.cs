@@ -69,7 +69,7 @@ namespace WeltaLia.Code.JSObjects
                 }
                 save = new OpenFileDialog();
                 // Cancelling or closing the dialog ends the call quietly.
-                bool res = save.ShowDialog() != DialogResult.OK;
+                bool res = (bool)this.BrowserControl.Invoke(new Func<bool>(() => save.ShowDialog(this.BrowserControl.FindForm()) != DialogResult.OK));
                 if (res)
                 {
                     return;
@@ -81,7 +81,7 @@ namespace WeltaLia.Code.JSObjects
                 if (outsize)
                 {
                     // Owning the message box by the browser's form keeps it in front of the panel.
-                    MessageBox.Show(this.BrowserControl.FindForm(), string.Concat("", Config.Config.Pic_Size_Max, ""));
+                    this.BrowserControl.Invoke(new Action(() => MessageBox.Show(this.BrowserControl.FindForm(), string.Concat("", Config.Config.Pic_Size_Max, ""))));
                     return;
                 }
                 new Action(() =>
