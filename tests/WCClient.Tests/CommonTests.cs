@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Linq;
@@ -171,6 +172,41 @@ namespace WCClient.Tests
             MemoryStream output = new MemoryStream();
             ZipHelper.UnZip(new MemoryStream(zipped.ToArray()), output);
             Assert.Equal(0, output.Length);
+        }
+
+        // 导入表中间有一整行空行：其后的行照样读出
+        [Fact]
+        public void SheetReadKeepsRowsAfterAnEmptyRow()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "wcc-npoi-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            NPOI.SS.UserModel.IWorkbook book = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            NPOI.SS.UserModel.ISheet sheet = book.CreateSheet("Sheet1");
+            string[][] rows = { new[] { "name", "answer" }, new[] { "shipping", "3 days" }, null, new[] { "refund", "7 days" } };
+            for (int r = 0; r < rows.Length; r++)
+            {
+                if (rows[r] == null)
+                {
+                    continue;
+                }
+                NPOI.SS.UserModel.IRow line = sheet.CreateRow(r);
+                for (int c = 0; c < rows[r].Length; c++)
+                {
+                    line.CreateCell(c).SetCellValue(rows[r][c]);
+                }
+            }
+            using (FileStream fs = File.Create(file))
+            {
+                book.Write(fs);
+            }
+            try
+            {
+                System.Data.DataTable dt = NPOIHelper.ReadToDataTable(file, "Sheet1");
+                Assert.Equal(new[] { "shipping", "refund" }, dt.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["name"]).ToArray());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
