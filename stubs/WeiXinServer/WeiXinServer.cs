@@ -237,7 +237,7 @@ namespace WeiXinStandIn
                         ["BaseResponse"] = Ok(),
                         ["AddMsgCount"] = msgs.Count,
                         ["AddMsgList"] = msgs,
-                        ["SyncKey"] = new JObject { ["Ret"] = 0, ["Count"] = 1, ["List"] = new JArray(key) }
+                        ["SyncKey"] = new JObject { ["Count"] = 1, ["List"] = new JArray(key) }
                     });
                     return;
                 case "webwxsendmsg":
