@@ -65,9 +65,11 @@ namespace WCClient.Forms
             /// </summary>
             internal void SubmitMessage()
             {
+                MessageUpdateContext update = null;
+                bool cached = false;
                 try
                 {
-                    MessageUpdateContext update = new MessageUpdateContext();
+                    update = new MessageUpdateContext();
                     update.msg = new MessageItem();
                     update.msg.content = content;
                     update.msg.sessionid = session.sessionid;
@@ -83,6 +85,7 @@ namespace WCClient.Forms
                     // Added before the request, so the message stays in the cache even if the
                     // request fails or throws.
                     MessageCacheManager.AddCacheModel<MessageItem>(update.msg);
+                    cached = true;
 
                     Dictionary<string, string> parameters = new Dictionary<string, string>();
                     parameters.Add("clientmsgid", update.msg.clientmsgid);
@@ -136,8 +139,13 @@ namespace WCClient.Forms
                 }
                 catch (Exception ex)
                 {
-                    // An exception also leaves the cached message at state 1.
+                    // An exception after caching marks the message failed (2).
                     LogHelper.Log(ResolveString(362760) + ex.ToString());
+                    if (cached && Owner.IsHandleCreated && !Owner.IsDisposed)
+                    {
+                        update.success = false;
+                        Owner.BeginInvoke(new Action(update.UpdateCacheEntry));
+                    }
                 }
             }
 
