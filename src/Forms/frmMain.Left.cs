@@ -49,7 +49,7 @@ namespace WCClient.Forms
             {
                 dics.Add(0L, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.ha4QTMyGsS());
             }
-            dics.Add(Config.OperatorID, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.r8w0ud11yW());
+            if (!dics.ContainsKey(Config.OperatorID)) dics.Add(Config.OperatorID, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.r8w0ud11yW());
             if (allowed)
             {
                 foreach (string item in friendlyObjects.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
@@ -69,8 +69,8 @@ namespace WCClient.Forms
             {
                 return dics.Count > 1 ? dics : null;
             }
-            dics.Add(1L, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.sG9QdgSbkI());
-            dics.Add(2L, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.aBdQFly75t());
+            if (!dics.ContainsKey(1L)) dics.Add(1L, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.sG9QdgSbkI());
+            if (!dics.ContainsKey(2L)) dics.Add(2L, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.aBdQFly75t());
             return dics;
         }
     }
