@@ -105,6 +105,27 @@ namespace WCClient.Tests
             Assert.Equal(keys ?? "null", keys == null ? json : string.Join(",", JObject.Parse(json).Properties().Select(p => p.Name)));
         }
 
+        /// <summary>A followed operator whose id is a fixed tab's key (here the robot, id 2) keeps its tab and the list is still sent.</summary>
+        [Fact]
+        public void FollowedIdOfAFixedTabStillRefreshesTheChatList()
+        {
+            string robotId = Config.RobotID;
+            try
+            {
+                Config.RobotID = "2";
+                Properties.Settings.Default.ChatListStyle = 1;
+                Config.UpdateSetting("FriendlyObjects", "2");
+                Call("s167624");
+                Assert.True(PageGot(s => s.StartsWith("app.refreshChatList(")), Scripts());
+                string json = JSRegistry.Scripts(frm).Last(s => s.StartsWith("app.refreshChatList(")).Substring("app.refreshChatList(".Length).TrimEnd(')');
+                Assert.Equal("0,1002,2,1", string.Join(",", JObject.Parse(json).Properties().Select(p => p.Name)));
+            }
+            finally
+            {
+                Config.RobotID = robotId;
+            }
+        }
+
         [Fact]
         public void FollowedOperatorsAreSavedAndTheListRefreshed()
         {
