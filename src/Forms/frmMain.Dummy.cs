@@ -265,10 +265,9 @@ namespace WCClient.Forms
                 operators = new Dictionary<long, string>();
                 int id = 0;
                 OperatorItem item = null;
-                // Key 0 goes in first. Dictionary.Add throws on an existing key, so this depends
-                // on Config.OperatorID not being 0.
+                // Key 0 goes in first. A key already present keeps the entry added first under it.
                 operators.Add(0, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.ha4QTMyGsS());
-                operators.Add(Config.OperatorID, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.r8w0ud11yW());
+                if (!operators.ContainsKey(Config.OperatorID)) operators.Add(Config.OperatorID, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.r8w0ud11yW());
                 if (!string.IsNullOrEmpty(Config.UserSetting.FriendlyObjects) && Code.PermissionHelper.CheckPermission(Config.Permission, Code.EnumOperatorPermission.k29))
                 {
                     string[] ids = Config.UserSetting.FriendlyObjects.Split(new char[1] { '|' }, StringSplitOptions.RemoveEmptyEntries);
@@ -296,10 +295,10 @@ namespace WCClient.Forms
                         }
                     }
                 }
-                // Keys 1 and 2 are added last with Add, which throws if a configured operator or
-                // the current operator already used 1 or 2.
-                operators.Add(1, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.sG9QdgSbkI());
-                operators.Add(2, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.aBdQFly75t());
+                // Keys 1 and 2 are added last, unless a configured operator or the current
+                // operator already used 1 or 2.
+                if (!operators.ContainsKey(1)) operators.Add(1, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.sG9QdgSbkI());
+                if (!operators.ContainsKey(2)) operators.Add(2, GESjIr5o6jJo2nt7OB.b29hMshVVec180eFVq.aBdQFly75t());
             }
             return operators;
         }
