@@ -103,8 +103,16 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                // An exception skips the status update entirely.
+                // An exception, such as a reply that is not a JSON object, marks the message failed.
                 WCClient.Code.Common.LogHelper.Log("翻译原文消息" + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                {
+                    this.BeginInvoke(new Action(() =>
+                    {
+                        Code.MessageCacheManager.UpdateCacheModel<MessageItem>(new Dictionary<string, object> { { "status", 3 } }, string.Concat("message_", msg.msgid, ""));
+                        Chromium.Browser.GetFrame("MainContent").ExecuteJavaScript(string.Concat("window.parent.SessionChat.MessageDIVManager.UpdateMessageStatus(", JsonConvert.SerializeObject(new JObject { { "clientmsgid", msg.clientmsgid }, { "status", 3 } }, Formatting.None), ");"));
+                    }));
+                }
             }
         }
     }
