@@ -102,7 +102,7 @@ namespace WCClient.Code.JSObjects
                     if (!url.StartsWith(Config.DownloadURL, StringComparison.OrdinalIgnoreCase) && !url.StartsWith("/uploadfile/", StringComparison.OrdinalIgnoreCase))
                     {
                         var filename = Path.GetFileName(savepath);
-                        url = Config.DownloadURL + "/downloadfile.aspx?url=" + url + "&file=" + filename + "&accountid=" + Config.AccountID.ToString() + "&sid=" + Config.SID.ToString() + "&operid=" + Config.OperatorID.ToString();
+                        url = Config.DownloadURL + "/downloadfile.aspx?url=" + HttpUtility.UrlEncode(url) + "&file=" + HttpUtility.UrlEncode(filename) + "&accountid=" + Config.AccountID.ToString() + "&sid=" + Config.SID.ToString() + "&operid=" + Config.OperatorID.ToString();
                     }
 
                     DownLoadFile.DownloadFile(url, savepath);
