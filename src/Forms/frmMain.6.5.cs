@@ -319,7 +319,8 @@ namespace WCClient.Forms
             userTag = SettingCacheManager.GetCacheModel<UserTag>(string.Format(GetLocalizedString(25620), session.visitorid, GetLocalizedString(584)), "");
             if (userTag != null)
             {
-                result[GetLocalizedString(25596)] = userTag.list == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(JsonConvert.DeserializeObject(userTag.list));
+                object cachedList = userTag.list == null ? null : JsonConvert.DeserializeObject(userTag.list);
+                result[GetLocalizedString(25596)] = cachedList == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(cachedList);
                 return;
             }
             // Only these two source types fetch tags from the service.
