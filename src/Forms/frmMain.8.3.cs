@@ -391,7 +391,8 @@ namespace WCClient.Forms
             // at most once while the cache keeps the entry.
             if (userTag != null)
             {
-                data[""] = userTag.Tags == null ? null : JToken.FromObject(JsonConvert.DeserializeObject(userTag.Tags));
+                object cachedTags = userTag.Tags == null ? null : JsonConvert.DeserializeObject(userTag.Tags);
+                data[""] = cachedTags == null ? null : JToken.FromObject(cachedTags);
                 return;
             }
 
