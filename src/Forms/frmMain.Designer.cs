@@ -114,7 +114,8 @@ namespace WCClient.Forms {
             visitorInfoJson["weChatTags"] = null;
             UserTag tag = SettingCacheManager.GetCacheModel<UserTag>(string.Concat("weChat-", session.Account, "-usertags"), "");
             if (tag != null) {
-                visitorInfoJson["weChatTags"] = tag.Tags == null ? null : JToken.FromObject(JsonConvert.DeserializeObject(tag.Tags));
+                object cachedTags = tag.Tags == null ? null : JsonConvert.DeserializeObject(tag.Tags);
+                visitorInfoJson["weChatTags"] = cachedTags == null ? null : JToken.FromObject(cachedTags);
                 return;
             }
             if (session.SourceID != 3 && session.SourceID != 4) {
