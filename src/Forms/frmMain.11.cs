@@ -71,7 +71,7 @@ namespace WCClient.Forms
             }
             tag = new UserTag();
             tag.UserName = session.UserName;
-            tag.AuthenticationInfo = res["Result"].ToString(Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter);
+            tag.AuthenticationInfo = res["Result"] == null ? null : res["Result"].ToString(Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter);
             SettingCacheManager.AddCacheModel<UserTag>(tag);
             jobj[KeyConsts.ErrorString] = (res["Result"] == null) ? null : JToken.FromObject(res["Result"]);
         }
