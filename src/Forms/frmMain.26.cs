@@ -135,14 +135,16 @@ namespace WCClient.Forms
                             success = true;
                         }
                     }
-                    // The callback runs on the UI thread for both success and failure. It is not
-                    // reached if an exception is thrown, which is only logged.
+                    // The callback runs on the UI thread for both success and failure; an
+                    // exception reports failure too.
                     if (this.IsHandleCreated && !this.IsDisposed)
                         this.BeginInvoke(new Action(() => this.sendMessageCallback(success, session, msg)));
                 }
                 catch (Exception e)
                 {
                     LogHelper.Log("sendMessage Exception:" + e.ToString());
+                    if (this.IsHandleCreated && !this.IsDisposed)
+                        this.BeginInvoke(new Action(() => this.sendMessageCallback(false, session, msg)));
                 }
             });
             th.IsBackground = true;
