@@ -333,6 +333,10 @@ namespace WCClient.Forms
                 string log = Resources.CreateWOSaveError;
                 log += ex.ToString();
                 LogHelper.Log(log);
+                if (this.IsHandleCreated && !this.IsDisposed)
+                {
+                    this.BeginInvoke(new Action(() => AppGlobal.DisplayTip(Resources.OperationFailed, false)));
+                }
             }
         }
         /// <summary>
@@ -457,9 +461,10 @@ namespace WCClient.Forms
 
         private void OnWindowClosing(object sender, FormClosingEventArgs e)
         {
-            // A visible window is hidden and the close is cancelled. Only a window that is already
-            // hidden actually closes and is disposed.
-            if (this.Visible)
+            // A visible window is hidden and the close is cancelled, except at application exit or
+            // shutdown. Otherwise only a window that is already hidden closes and is disposed.
+            if (this.Visible && e.CloseReason != CloseReason.ApplicationExitCall
+                && e.CloseReason != CloseReason.WindowsShutDown && e.CloseReason != CloseReason.TaskManagerClosing)
             {
                 this.Visible = false;
                 e.Cancel = true;
