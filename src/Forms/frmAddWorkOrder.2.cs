@@ -285,6 +285,13 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("SaveSetting error: " + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                {
+                    this.BeginInvoke(new Action(delegate
+                    {
+                        WCClient.Code.AppGlobal.DisplayTip("操作失败，请稍后重试！", false);
+                    }));
+                }
             }
         }
 
@@ -338,7 +345,8 @@ namespace WCClient.Forms
         {
             // The first close only hides the window and cancels, so the shared instance survives.
             // A close arriving while already hidden, such as at application exit, goes through.
-            if (this.Visible == false)
+            if (this.Visible == false || e.CloseReason == CloseReason.ApplicationExitCall
+                || e.CloseReason == CloseReason.WindowsShutDown || e.CloseReason == CloseReason.TaskManagerClosing)
                 return;
             else
             {
