@@ -426,6 +426,10 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("JSHandler_VisitorCallBack:" + ex.ToString());
+                        if (this.IsHandleCreated && !this.IsDisposed)
+                        {
+                            this.BeginInvoke(new Action(() => AppGlobal.DisplayTip((string)IGnkK44VuV9cttidsx.NoRa135oAqeIEPy3QZ.DuoLUd8oHH(), false)));
+                        }
                     }
                 }).BeginInvoke(null, null);
             }
@@ -444,7 +448,8 @@ namespace WCClient.Forms
         {
             // While visible, closing is turned into hiding so the shared instance stays usable. A
             // hidden form, for example at application exit, closes normally.
-            if (this.Visible)
+            if (this.Visible && b.CloseReason != CloseReason.ApplicationExitCall
+                && b.CloseReason != CloseReason.WindowsShutDown && b.CloseReason != CloseReason.TaskManagerClosing)
             {
                 this.Visible = false;
                 b.Cancel = true;
