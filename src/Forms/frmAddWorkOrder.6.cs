@@ -251,7 +251,8 @@ namespace WCClient.Forms
 		{
 			// Closing a visible window only hides it, so the shared instance stays usable. A
 			// window that is already hidden closes normally.
-			if (this.Visible)
+			if (this.Visible && e.CloseReason != CloseReason.ApplicationExitCall
+				&& e.CloseReason != CloseReason.WindowsShutDown && e.CloseReason != CloseReason.TaskManagerClosing)
 			{
 				this.Visible = false;
 				e.Cancel = true;
@@ -491,6 +492,10 @@ namespace WCClient.Forms
 				catch (Exception exception)
 				{
 					LogHelper.Log(GetResourceString(8150) + exception.ToString());
+					if (this.owner.IsHandleCreated && !this.owner.IsDisposed)
+					{
+						this.owner.BeginInvoke(new Action(new FormRefresher { loader = this }.RefreshWorkOrders));
+					}
 				}
 			}
 		}
