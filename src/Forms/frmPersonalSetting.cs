@@ -127,7 +127,7 @@ namespace WCClient.Forms
                 parameters.Add(soundColumnName, tofilename);
                 Config.UpdateSettings(parameters);
 
-                this.ExecuteJavascript($"CallbackSetting('selectsound','{Newtonsoft.Json.JsonConvert.SerializeObject(param, Newtonsoft.Json.Formatting.None)}')");
+                this.ExecuteJavascript($"CallbackSetting('selectsound',{Newtonsoft.Json.JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(param, Newtonsoft.Json.Formatting.None))})");
             }
             catch (Exception ex)
             {
@@ -469,7 +469,7 @@ namespace WCClient.Forms
                 //消息轮询拉取历史消息
                 param.Add("AutoSynchHistory", (Newtonsoft.Json.Linq.JToken)Settings.Default.AutoSynchHistory);
 
-                this.ExecuteJavascript($"CallbackSetting('initdata','{Newtonsoft.Json.JsonConvert.SerializeObject(param, Newtonsoft.Json.Formatting.None)}')");
+                this.ExecuteJavascript($"CallbackSetting('initdata',{Newtonsoft.Json.JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(param, Newtonsoft.Json.Formatting.None))})");
             }
             catch (Exception ex)
             {
