@@ -189,6 +189,10 @@ namespace WCClient.Code
             {
                 token = SettingCacheManager.GetMPAccessToken();
             }
+            if (token == null)
+            {
+                return "";
+            }
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             string URL = "https://" + Config.MPHost + "/wechatprogram/help.do?accountId=" + Config.AccountID + "&_rts=" + DateTime.Now.Ticks + "&accesstoken=" + token.token;
