@@ -102,6 +102,8 @@ namespace WCClient.Forms
             // The second lookup, with true, runs only when the cached one returns null.
             if (isNull)
                 token = SettingCacheManager.GetMPAccessToken(true);
+            if (token == null)
+                return "";
 
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("param", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));//请求参数
