@@ -126,6 +126,10 @@ namespace WCClient.Forms
             {
                 tokenItem = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (tokenItem == null)
+            {
+                return "";
+            }
             string url;
             Dictionary<string, string> kvData = new Dictionary<string, string>();
             // The JSON is URL-encoded into one form field. A null obj leaves form_data with a null
