@@ -117,6 +117,10 @@ namespace WCClient.Forms
             {
                 request_token = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (request_token == null)
+            {
+                return "";
+            }
             var requestParams = new Dictionary<string, string>();
             // postdata is null when obj is null; otherwise it is the compact JSON, URL-encoded.
             requestParams.Add("postdata", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
