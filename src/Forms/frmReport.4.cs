@@ -32,6 +32,7 @@ namespace WCClient.Forms
         /// 导出历史数据开始时间
         /// </summary>
         private DateTime HistoryStartTime = DateTime.MinValue;
+        private bool historySyncFailed = false;
         /// <summary>
         /// 时间校验
         /// </summary>
@@ -100,7 +101,7 @@ namespace WCClient.Forms
         {
                 // Asking again for the same range as the last request skips the sync and only runs
                 // the page callback.
-                if (begin == HistoryStartTime && end == HistoryEndTime)
+                if (begin == HistoryStartTime && end == HistoryEndTime && !historySyncFailed)
                 {
                     Chromium.ExecuteJavascript(CallBackJS);
                     return;
@@ -109,6 +110,7 @@ namespace WCClient.Forms
                 // the last history request.
                 HistoryStartTime = begin;
                 HistoryEndTime = end;
+                historySyncFailed = false;
                 // Detach before starting so repeated requests never leave a handler attached
                 // twice. A double subscription would run the callback twice. Removing a handler
                 // that is not attached does nothing.
@@ -143,6 +145,8 @@ namespace WCClient.Forms
         /// </summary>
         private void OnHistorySyncFail(object sender)
         {
+            // The range is kept for the export, but a repeat request for it downloads again.
+            historySyncFailed = true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
 
