@@ -511,10 +511,11 @@ namespace WCClient.Forms
         }
         private DateTime HistoryStartTime = DateTime.MinValue;
         private DateTime HistoryEndTime = DateTime.MinValue;
+        private bool historySyncFailed = false;
         public void StartDownLoad(DateTime begin, DateTime end)
         {
             //与上次的搜索条件相同则认为不须要重新搜索
-            if (HistoryStartTime == begin && HistoryEndTime == end)
+            if (HistoryStartTime == begin && HistoryEndTime == end && !historySyncFailed)
             {
                 //回调JS
                 Chromium.ExecuteJavascript(CallBackJS);
@@ -522,6 +523,7 @@ namespace WCClient.Forms
             }
             HistoryStartTime = begin;
             HistoryEndTime = end;
+            historySyncFailed = false;
             // Handlers are removed before every start so a second request cannot add a second
             // subscription. Removal by a new delegate works because delegates compare equal by
             // target and method.
@@ -550,6 +552,8 @@ namespace WCClient.Forms
 
         void SynchHistoryData_SyncFail(object sender)
         {
+            // The range is kept for the export, but a repeat request for it downloads again.
+            historySyncFailed = true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
 
