@@ -25,6 +25,7 @@ namespace WCClient.Forms
         private string CallBackJS = "";
 
         private DateTime HistoryStartTime = DateTime.MinValue;
+        private bool historySyncFailed = false;
 
         private DateTime HistoryEndTime = DateTime.MinValue;
 
@@ -202,13 +203,14 @@ namespace WCClient.Forms
         {
             // A request for exactly the same range as the previous one skips syncing and only runs
             // the page's callback.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            if (begin == HistoryStartTime && end == HistoryEndTime && !historySyncFailed)
             {
                 Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
             HistoryStartTime = begin;
             HistoryEndTime = end;
+            historySyncFailed = false;
             if ((AppGlobal.SyncHistoryMinTime != DateTime.MinValue) && (AppGlobal.SyncHistoryMaxTime != DateTime.MinValue))
             {
                 // The stored data counts as current only if the synced range already starts at or
@@ -262,6 +264,8 @@ namespace WCClient.Forms
 
         private void OnHistorySyncFail(object sender)
         {
+            // The range is kept for the export, but a repeat request for it downloads again.
+            historySyncFailed = true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
 
