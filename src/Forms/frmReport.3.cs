@@ -141,7 +141,7 @@ namespace WCClient.Forms
         /// </summary>
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            if (begin == HistoryStartTime && end == HistoryEndTime && !historySyncFailed)
             {
                 this.Chromium.ExecuteJavascript(CallBackJS);
                 return;
@@ -149,6 +149,7 @@ namespace WCClient.Forms
 
             HistoryStartTime = begin;
             HistoryEndTime = end;
+            historySyncFailed = false;
 
             //取消订阅
             AppGlobal.HistorySyncCompleted -= CompletedCallBack;
@@ -192,9 +193,12 @@ namespace WCClient.Forms
             this.Chromium.ExecuteJavascript(StringsHelper.Trans(37338) + data + StringsHelper.Trans(8428));
         }
 
+        private bool historySyncFailed = false;
+
         private void HistoryFailedCallBack(object o)
         {
             // 回调客户端历史记录下载失败
+            historySyncFailed = true;
             this.Chromium.ExecuteJavascript(CallBackJS);
         }
 
