@@ -388,13 +388,14 @@ namespace WCClient.Forms
         {
             // The same range as the previous request runs the callback at once, without a new
             // sync.
-            if(begin==HistoryStartTime && end==HistoryEndTime)
+            if(begin==HistoryStartTime && end==HistoryEndTime && !historySyncFailed)
             {
                 Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
             HistoryStartTime=begin;
             HistoryEndTime=end;
+            historySyncFailed=false;
             // Handlers are removed before Start so that repeated downloads never attach them
             // twice. They are attached again only when a sync actually started.
             WCClient.Code.AppGlobal.HistorySyncCompleted-=HistorySyncCompleted;
@@ -418,8 +419,10 @@ namespace WCClient.Forms
         {
             Chromium.ExecuteJavascript("showProgress('"+b+"');");
         }
+        bool historySyncFailed=false;
         void HistorySyncFail(object a)
         {
+            historySyncFailed=true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
         void HistorySyncCompleted()
