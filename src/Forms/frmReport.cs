@@ -234,7 +234,7 @@ namespace WCClient.Forms
                             headers.Add("operatoraccount", ReportHeaderResource.OperatorAccount);
                             headers.Add("operatorname", ReportHeaderResource.OperatorName);
                             headers.Add("statusname", ReportHeaderResource.ChatState);
-                            headers.Add("account", "account");
+                            headers.Add("nickname", "nickname");
                             headers.Add("flagname", ReportHeaderResource.ChatFlag);
                             headers.Add("createtime", ReportHeaderResource.ChatTime);
                             bool isok=false;
