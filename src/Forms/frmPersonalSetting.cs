@@ -175,8 +175,9 @@ namespace WCClient.Forms
                     if (!this.Chromium.WebResources.ContainsKey(e.Request.Url))
                     {
                         string filepath = Path.Combine(Config.CacheVoiceDir, e.Request.Url.Replace("http://127.0.0.1:64210/file/?filepath", ""));
+                        string voiceRoot = Path.GetFullPath(Config.CacheVoiceDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
-                        if (File.Exists(filepath))
+                        if (File.Exists(filepath) && Path.GetFullPath(filepath).StartsWith(voiceRoot, StringComparison.OrdinalIgnoreCase))
                         {
                             Chromium.WebBrowser.WebResource webresource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, filepath));
                             if (webresource != null)
