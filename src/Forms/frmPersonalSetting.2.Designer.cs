@@ -143,7 +143,8 @@ namespace WCClient.Forms
                 if (IsLocalUrl && !((BrowserCore)Chromium).WebResources.ContainsKey(e.Request.Url))
                 {
                     string fileName = Path.Combine(Config.CacheVoiceDir, e.Request.Url.Replace("file:///voice/", ""));
-                    if (File.Exists(fileName))
+                    string voiceRoot = Path.GetFullPath(Config.CacheVoiceDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if (File.Exists(fileName) && Path.GetFullPath(fileName).StartsWith(voiceRoot, StringComparison.OrdinalIgnoreCase))
                     {
                         var wr = (WebResource)((BrowserCore)Chromium).GetLocalFile(Path.Combine(Config.CacheVoiceDir, fileName));
                         if (wr != null)
