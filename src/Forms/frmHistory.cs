@@ -549,6 +549,8 @@ namespace WCClient.Forms
 
         private void AppGlobal_HistorySyncFail(object sender)
         {
+            // The range was not synced, so a repeat search for it downloads again.
+            HistoryStartTime = DateTime.MinValue;
             this.ExecQuery();
         }
 
