@@ -235,5 +235,47 @@ namespace WCClient.Tests
             Assert.NotEqual(DialogResult.OK, frm.DialogResult);
             frm.Close();
         }
+
+        // A login answer the client cannot read (a plain page instead of the packed answer) ends
+        // the attempt with LoginFailed, so the login page does not wait forever.
+        [Fact]
+        public void UnreadableLoginAnswerShowsLoginFailed()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        var context = listener.GetContext();
+                        byte[] page = System.Text.Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
+                        context.Response.OutputStream.Write(page, 0, page.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                UseStandIn(port, cacheDir);
+                var frm = LoginWith("kefu1", "123456");
+                Assert.True(Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("LoginFailed("))), string.Join("\n", JSRegistry.Scripts(frm)));
+                Assert.NotEqual(DialogResult.OK, frm.DialogResult);
+                frm.Close();
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
     }
 }
