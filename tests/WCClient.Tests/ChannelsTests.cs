@@ -15,7 +15,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The settings window's channel modules and the material windows (issue 11): each module's main
+    /// The settings window's channel modules and the material windows: each module's main
     /// path through the server stand-in, which also plays the platforms' hosts (Config.*Host).
     /// </summary>
     [Collection("UI")]

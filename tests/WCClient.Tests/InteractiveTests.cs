@@ -14,7 +14,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The interactive window's activities (issue 14), from the program's start: the main window opens the window
+    /// The interactive window's activities, from the program's start: the main window opens the window
     /// from its menu, the page switches to an activity module and calls its page object, which asks the platform
     /// (the server stand-in) through frmInteractive.Inter_Token_HttpRequest.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Issue 8 from the chat page: the evaluation request (jsMainDialogueObject.InviteScore) and a quick reply
+    // From the chat page: the evaluation request (jsMainDialogueObject.InviteScore) and a quick reply
     // (the reply sync hands receiveReply to the page, which sends the reply found by its shortcut).
     public partial class VisitorPanelTests
     {

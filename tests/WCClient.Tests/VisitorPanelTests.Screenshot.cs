@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Issue 8: the screenshot hotkey opens the capture tool over the desktop; the area the operator selects is saved
+    // The screenshot hotkey opens the capture tool over the desktop; the area the operator selects is saved
     // as a png in the image cache and its path handed to the chat page.
     public partial class VisitorPanelTests
     {

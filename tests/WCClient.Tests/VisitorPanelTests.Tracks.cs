@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Issue 8: the visitor panel's tracks. The sync keeps the tracks the stand-in holds; selecting a session as the
+    // The visitor panel's tracks. The sync keeps the tracks the stand-in holds; selecting a session as the
     // page does (jsMainObject.openChat) hands that session's tracks to the panel's frame (frmTracks.OnLoad).
     public partial class VisitorPanelTests
     {

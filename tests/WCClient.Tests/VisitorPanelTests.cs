@@ -16,7 +16,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// Issue 8: the visitor panel beside the chat (tracks, session tag) and message translation, from the program's start.
+    /// The visitor panel beside the chat (tracks, session tag) and message translation, from the program's start.
     /// </summary>
     [Collection("UI")]
     public partial class VisitorPanelTests : IDisposable

@@ -15,7 +15,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The windows the main window opens (issue 14), driven through their own classes.
+    /// The windows the main window opens, driven through their own classes.
     /// </summary>
     [Collection("UI")]
     public class WindowsTests : IDisposable
