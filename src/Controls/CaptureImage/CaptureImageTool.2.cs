@@ -198,7 +198,7 @@ namespace WCClient.Controls.CaptureImage
             CursorArcDirection = AnchorPointType.None;
             HideDrawingZone();
             // The text box is hidden only when it is visible.
-            if (txtXY.Visible)
+            if (txtInput.Visible)
             {
                 HideInput();
             }

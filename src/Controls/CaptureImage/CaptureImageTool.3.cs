@@ -9,8 +9,8 @@ namespace WCClient.Controls.CaptureImage
     {
         static CaptureImageTool()
         {
-            tIlVCUB664 = new Font("微软雅黑", 12f, FontStyle.Bold, GraphicsUnit.Point, (byte)0);
-            PBHV1LIYtS = "按 Alt 选择窗口";
+            textFont = new Font("微软雅黑", 12f, FontStyle.Bold, GraphicsUnit.Point, (byte)0);
+            tipText = "按 Alt 选择窗口";
         }
 
         private void InputTextLocation()
@@ -23,7 +23,7 @@ namespace WCClient.Controls.CaptureImage
             if (style == DrawToolsDockStyle.Top || style == DrawToolsDockStyle.BottomUp)
             {
                 x = rc.X;
-                y = rc.Y - this.KAVVPq3XVk.Height - 2;
+                y = rc.Y - this.colorSelector.Height - 2;
             }
             else if (style == DrawToolsDockStyle.Bottom)
             {
@@ -31,19 +31,19 @@ namespace WCClient.Controls.CaptureImage
                 y = rc.Bottom + 2;
             }
             // Any other dock style leaves the selector at the form's origin.
-            this.KAVVPq3XVk.Location = new Point(x, y);
-            this.KAVVPq3XVk.Visible = true;
+            this.colorSelector.Location = new Point(x, y);
+            this.colorSelector.Visible = true;
         }
 
         private void HideColorSelector()
         {
             // Skips the repaint when the selector is already hidden.
-            if (!this.KAVVPq3XVk.Visible)
+            if (!this.colorSelector.Visible)
             {
                 return;
             }
-            this.KAVVPq3XVk.Visible = false;
-            this.KAVVPq3XVk.Invalidate();
+            this.colorSelector.Visible = false;
+            this.colorSelector.Invalidate();
         }
 
         private void SetInputPos()
@@ -53,22 +53,22 @@ namespace WCClient.Controls.CaptureImage
             {
                 return;
             }
-            Rectangle bounds = CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, kZTVF9EvUW.X, kZTVF9EvUW.Y));
+            Rectangle bounds = CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, mouseCurrentPos.X, mouseCurrentPos.Y));
             // Shrinks the box by one pixel on each side, so a 100×40 area at (10,10) becomes 98×38
             // at (11,11).
             bounds.Inflate(-1, -1);
-            this.txtXY.Bounds = bounds;
-            this.txtXY.Text = "";
-            this.txtXY.ForeColor = qvCVDa6bey();
-            this.txtXY.Font = new Font(this.txtXY.Font.FontFamily, (float)dExV56Rh8T());
-            this.txtXY.Visible = true;
-            this.txtXY.Focus();
+            this.txtInput.Bounds = bounds;
+            this.txtInput.Text = "";
+            this.txtInput.ForeColor = GetSelectedColor();
+            this.txtInput.Font = new Font(this.txtInput.Font.FontFamily, (float)GetFontSize());
+            this.txtInput.Visible = true;
+            this.txtInput.Focus();
         }
 
         private void HideInput()
         {
-            this.txtXY.Visible = false;
-            this.txtXY.Text = string.Empty;
+            this.txtInput.Visible = false;
+            this.txtInput.Text = string.Empty;
         }
 
         private void OnMouseUp(Point end)
@@ -85,8 +85,8 @@ namespace WCClient.Controls.CaptureImage
             {
                 return;
             }
-            color = qvCVDa6bey();
-            style = QuyVG5Vf5A();
+            color = GetSelectedColor();
+            style = GetDrawStyle();
             switch (style)
             {
                 case DrawStyle.Text:
@@ -101,13 +101,13 @@ namespace WCClient.Controls.CaptureImage
                 case DrawStyle.Line:
                     // A line needs at least two collected points. With fewer, nothing is added and
                     // the points are kept for the next release.
-                    if (ouCVKoe2y0().Count < 2)
+                    if (GetLinePoints().Count < 2)
                     {
                         return;
                     }
-                    ShapeList.AddShape(DrawStyle.Line, color, ouCVKoe2y0().ToArray());
+                    ShapeList.AddShape(DrawStyle.Line, color, GetLinePoints().ToArray());
                     // Clearing after adding makes the next line start from an empty point list.
-                    ouCVKoe2y0().Clear();
+                    GetLinePoints().Clear();
                     return;
 
                 case DrawStyle.Ellipse:
@@ -152,61 +152,61 @@ namespace WCClient.Controls.CaptureImage
 
         private void InitializeComponent()
         {
-            this.a4lVpwcgrp = new System.ComponentModel.Container();
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CaptureImageTool));
-            this.dNRV7xKbL5 = new ToolTip(this.a4lVpwcgrp);
-            this.txtXY = new TextBox();
-            this.ExMVskk7p9 = new ContextMenuStrip(this.a4lVpwcgrp);
-            this.INMVaxveWB = new ToolStripMenuItem();
-            this.vamVcSUqp7 = new ToolStripMenuItem();
-            this.YotVIngX7X = new ToolStripSeparator();
-            this.h4bVzO2Brt = new ToolStripMenuItem();
-            this.RNaDossGJr = new ToolStripMenuItem();
-            this.luvDmenZK5 = new ToolStripSeparator();
-            this.UyrD9rS5BP = new ToolStripMenuItem();
-            this.HPQVufyNTA = new SaveFileDialog();
-            this.KAVVPq3XVk = new ColorSelector();
+            this.toolTip = new ToolTip(this.components);
+            this.txtInput = new TextBox();
+            this.contextMenuStrip = new ContextMenuStrip(this.components);
+            this.exitToolStripMenuItem = new ToolStripMenuItem();
+            this.saveToolStripMenuItem = new ToolStripMenuItem();
+            this.toolStripSeparator1 = new ToolStripSeparator();
+            this.optionsToolStripMenuItem = new ToolStripMenuItem();
+            this.copyToolStripMenuItem = new ToolStripMenuItem();
+            this.toolStripSeparator2 = new ToolStripSeparator();
+            this.customToolStripMenuItem = new ToolStripMenuItem();
+            this.sfdMain = new SaveFileDialog();
+            this.colorSelector = new ColorSelector();
             this._drawingZone = new DrawToolsControl();
-            this.ExMVskk7p9.SuspendLayout();
+            this.contextMenuStrip.SuspendLayout();
             base.SuspendLayout();
-            this.txtXY.BorderStyle = BorderStyle.None;
-            resources.ApplyResources(this.txtXY, "txtInput");
-            this.txtXY.Name = "txtInput";
-            this.ExMVskk7p9.ImageScalingSize = new Size(20, 20);
-            this.ExMVskk7p9.Items.AddRange(new ToolStripItem[] { this.INMVaxveWB, this.vamVcSUqp7, this.YotVIngX7X, this.h4bVzO2Brt, this.RNaDossGJr, this.luvDmenZK5, this.UyrD9rS5BP });
-            this.ExMVskk7p9.Name = "contextMenuStrip1";
-            resources.ApplyResources(this.ExMVskk7p9, "contextMenuStrip1");
-            resources.ApplyResources(this.INMVaxveWB, "退出ToolStripMenuItem");
-            this.INMVaxveWB.Name = "退出ToolStripMenuItem";
-            this.vamVcSUqp7.Name = "保存ToolStripMenuItem";
-            resources.ApplyResources(this.vamVcSUqp7, "保存ToolStripMenuItem");
-            this.YotVIngX7X.Name = "toolStripSeparator1";
-            resources.ApplyResources(this.YotVIngX7X, "toolStripSeparator1");
-            resources.ApplyResources(this.h4bVzO2Brt, "选项ToolStripMenuItem");
-            this.h4bVzO2Brt.Name = "选项ToolStripMenuItem";
-            resources.ApplyResources(this.RNaDossGJr, "复制ToolStripMenuItem");
-            this.RNaDossGJr.Name = "复制ToolStripMenuItem";
-            this.luvDmenZK5.Name = "toolStripSeparator2";
-            resources.ApplyResources(this.luvDmenZK5, "toolStripSeparator2");
-            resources.ApplyResources(this.UyrD9rS5BP, "自定义ToolStripMenuItem");
-            this.UyrD9rS5BP.Name = "自定义ToolStripMenuItem";
-            this.HPQVufyNTA.DefaultExt = "png";
-            resources.ApplyResources(this.HPQVufyNTA, "sfdMain");
-            this.KAVVPq3XVk.BorderStyle = BorderStyle.FixedSingle;
-            resources.ApplyResources(this.KAVVPq3XVk, "csColorSelector");
-            this.KAVVPq3XVk.Name = "csColorSelector";
+            this.txtInput.BorderStyle = BorderStyle.None;
+            resources.ApplyResources(this.txtInput, "txtInput");
+            this.txtInput.Name = "txtInput";
+            this.contextMenuStrip.ImageScalingSize = new Size(20, 20);
+            this.contextMenuStrip.Items.AddRange(new ToolStripItem[] { this.exitToolStripMenuItem, this.saveToolStripMenuItem, this.toolStripSeparator1, this.optionsToolStripMenuItem, this.copyToolStripMenuItem, this.toolStripSeparator2, this.customToolStripMenuItem });
+            this.contextMenuStrip.Name = "contextMenuStrip1";
+            resources.ApplyResources(this.contextMenuStrip, "contextMenuStrip1");
+            resources.ApplyResources(this.exitToolStripMenuItem, "退出ToolStripMenuItem");
+            this.exitToolStripMenuItem.Name = "退出ToolStripMenuItem";
+            this.saveToolStripMenuItem.Name = "保存ToolStripMenuItem";
+            resources.ApplyResources(this.saveToolStripMenuItem, "保存ToolStripMenuItem");
+            this.toolStripSeparator1.Name = "toolStripSeparator1";
+            resources.ApplyResources(this.toolStripSeparator1, "toolStripSeparator1");
+            resources.ApplyResources(this.optionsToolStripMenuItem, "选项ToolStripMenuItem");
+            this.optionsToolStripMenuItem.Name = "选项ToolStripMenuItem";
+            resources.ApplyResources(this.copyToolStripMenuItem, "复制ToolStripMenuItem");
+            this.copyToolStripMenuItem.Name = "复制ToolStripMenuItem";
+            this.toolStripSeparator2.Name = "toolStripSeparator2";
+            resources.ApplyResources(this.toolStripSeparator2, "toolStripSeparator2");
+            resources.ApplyResources(this.customToolStripMenuItem, "自定义ToolStripMenuItem");
+            this.customToolStripMenuItem.Name = "自定义ToolStripMenuItem";
+            this.sfdMain.DefaultExt = "png";
+            resources.ApplyResources(this.sfdMain, "sfdMain");
+            this.colorSelector.BorderStyle = BorderStyle.FixedSingle;
+            resources.ApplyResources(this.colorSelector, "csColorSelector");
+            this.colorSelector.Name = "csColorSelector";
             this._drawingZone.BorderStyle = BorderStyle.FixedSingle;
             resources.ApplyResources(this._drawingZone, "dtcTools");
             this._drawingZone.TabStop = false;
             this._drawingZone.Name = "dtcTools";
             base.AutoScaleMode = AutoScaleMode.None;
             resources.ApplyResources(this, "$this");
-            base.Controls.Add(this.txtXY);
-            base.Controls.Add(this.KAVVPq3XVk);
+            base.Controls.Add(this.txtInput);
+            base.Controls.Add(this.colorSelector);
             base.Controls.Add(this._drawingZone);
             base.Name = "CaptureImageTool";
             base.Load += new EventHandler(this.CaptureImageTool_Load);
-            this.ExMVskk7p9.ResumeLayout(false);
+            this.contextMenuStrip.ResumeLayout(false);
             base.ResumeLayout(false);
             base.PerformLayout();
         }
@@ -214,9 +214,9 @@ namespace WCClient.Controls.CaptureImage
         protected override void Dispose(bool disposing)
         {
             // The container owns the tooltip and context menu, so disposing it releases both.
-            if (disposing && (this.a4lVpwcgrp != null))
+            if (disposing && (this.components != null))
             {
-                this.a4lVpwcgrp.Dispose();
+                this.components.Dispose();
             }
             base.Dispose(disposing);
         }

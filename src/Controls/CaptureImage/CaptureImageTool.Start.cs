@@ -12,22 +12,22 @@ namespace WCClient.Controls.CaptureImage
     /// </summary>
     public partial class CaptureImageTool : Form
     {
-        private static Font tIlVCUB664;
-        private static string PBHV1LIYtS;
+        private static Font textFont;
+        private static string tipText;
 
-        private IContainer a4lVpwcgrp;
-        private ToolTip dNRV7xKbL5;
-        private TextBox txtXY;
-        private ContextMenuStrip ExMVskk7p9;
-        private ToolStripMenuItem INMVaxveWB;
-        private ToolStripMenuItem vamVcSUqp7;
-        private ToolStripSeparator YotVIngX7X;
-        private ToolStripMenuItem h4bVzO2Brt;
-        private ToolStripMenuItem RNaDossGJr;
-        private ToolStripSeparator luvDmenZK5;
-        private ToolStripMenuItem UyrD9rS5BP;
-        private SaveFileDialog HPQVufyNTA;
-        private ColorSelector KAVVPq3XVk;
+        private IContainer components;
+        private ToolTip toolTip;
+        private TextBox txtInput;
+        private ContextMenuStrip contextMenuStrip;
+        private ToolStripMenuItem exitToolStripMenuItem;
+        private ToolStripMenuItem saveToolStripMenuItem;
+        private ToolStripSeparator toolStripSeparator1;
+        private ToolStripMenuItem optionsToolStripMenuItem;
+        private ToolStripMenuItem copyToolStripMenuItem;
+        private ToolStripSeparator toolStripSeparator2;
+        private ToolStripMenuItem customToolStripMenuItem;
+        private SaveFileDialog sfdMain;
+        private ColorSelector colorSelector;
         private DrawToolsControl _drawingZone;
 
         /// <summary>
@@ -41,11 +41,11 @@ namespace WCClient.Controls.CaptureImage
         /// <summary>
         /// 鼠标当前点/抬起点(画图形的终点)
         /// </summary>
-        private Point kZTVF9EvUW;
+        private Point mouseCurrentPos;
         /// <summary>
         /// 左键按下中
         /// </summary>
-        private bool VECVixcWlQ;
+        private bool leftButtonDown;
         /// <summary>
         /// 已选好区域
         /// </summary>
@@ -53,21 +53,21 @@ namespace WCClient.Controls.CaptureImage
         /// <summary>
         /// 桌面截图(窗体背景)
         /// </summary>
-        private Bitmap LVtVtsPOKc;
+        private Bitmap desktopImage;
         /// <summary>
         /// 完成时截下的图片
         /// </summary>
-        private Bitmap r8YVN2GQy8;
-        private Dictionary<AnchorPointType, Rectangle> B8LVyZDQm8 = new Dictionary<AnchorPointType, Rectangle>();
-        private List<Point> BDvVWdgv5Y = new List<Point>();
-        private ShapeList lGmVLN1wec = new ShapeList();
-        private CaptureImageToolColorTable esxVdXawYF = new CaptureImageToolColorTable();
+        private Bitmap capturedImage;
+        private Dictionary<AnchorPointType, Rectangle> _selectHelpRectList = new Dictionary<AnchorPointType, Rectangle>();
+        private List<Point> linePoints = new List<Point>();
+        private ShapeList _shapeList = new ShapeList();
+        private CaptureImageToolColorTable _colorTable = new CaptureImageToolColorTable();
 
         public CaptureImageTool()
         {
             this.InitializeComponent();
-            this.LVtVtsPOKc = GetDestopImage2();
-            this.BackgroundImage = this.LVtVtsPOKc;
+            this.desktopImage = GetDestopImage2();
+            this.BackgroundImage = this.desktopImage;
             this.FormBorderStyle = FormBorderStyle.None;
             this.StartPosition = FormStartPosition.Manual;
             this.Bounds = Screen.PrimaryScreen.Bounds;
@@ -75,12 +75,12 @@ namespace WCClient.Controls.CaptureImage
             this.TopMost = true;
             this.DoubleBuffered = true;
             this.Cursor = this.SelectCursor;
-            this.txtXY.Visible = false;
-            this.KAVVPq3XVk.Visible = false;
+            this.txtInput.Visible = false;
+            this.colorSelector.Visible = false;
             this._drawingZone.Visible = false;
             this._drawingZone.DrawStyleChanged += new EventHandler(this.OnDrawStyleChanged);
             this._drawingZone.Undo += new EventHandler(this.OnUndo);
-            this.KAVVPq3XVk.TextSettingChanged += new EventHandler(this.OnTextSettingChanged);
+            this.colorSelector.TextSettingChanged += new EventHandler(this.OnTextSettingChanged);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace WCClient.Controls.CaptureImage
         /// </summary>
         public Image Image
         {
-            get { return this.r8YVN2GQy8; }
+            get { return this.capturedImage; }
         }
 
         private Rectangle SelectImageRect { get; set; }
@@ -97,17 +97,17 @@ namespace WCClient.Controls.CaptureImage
 
         private Dictionary<AnchorPointType, Rectangle> SelectHelpRectList
         {
-            get { return this.B8LVyZDQm8; }
+            get { return this._selectHelpRectList; }
         }
 
         private ShapeList ShapeList
         {
-            get { return this.lGmVLN1wec; }
+            get { return this._shapeList; }
         }
 
         private CaptureImageToolColorTable ColorTable
         {
-            get { return this.esxVdXawYF; }
+            get { return this._colorTable; }
         }
 
         private Cursor SelectCursor
@@ -115,43 +115,43 @@ namespace WCClient.Controls.CaptureImage
             get { return Cursors.Cross; }
         }
 
-        private bool sYaVSLC7xQ()
+        private bool IsImageSelected()
         {
             return this.selectedImage;
         }
 
-        private void QgcVMdEFOU(bool selected)
+        private void SetImageSelected(bool selected)
         {
             this.selectedImage = selected;
         }
 
-        private DrawStyle QuyVG5Vf5A()
+        private DrawStyle GetDrawStyle()
         {
             return this._drawingZone.DrawStyle;
         }
 
-        private Color qvCVDa6bey()
+        private Color GetSelectedColor()
         {
-            return this.KAVVPq3XVk.SelectedColor;
+            return this.colorSelector.SelectedColor;
         }
 
-        private int dExV56Rh8T()
+        private int GetFontSize()
         {
-            return this.KAVVPq3XVk.FontSize;
+            return this.colorSelector.FontSize;
         }
 
         /// <summary>
         /// 画线条时经过的点
         /// </summary>
-        private List<Point> ouCVKoe2y0()
+        private List<Point> GetLinePoints()
         {
-            return this.BDvVWdgv5Y;
+            return this.linePoints;
         }
 
         /// <summary>
         /// 区域选好(或移动、调整完)后：建立边角点，显示绘制工具栏
         /// </summary>
-        private void dpMVkNQihw()
+        private void FinishSelection()
         {
             this.BuildPointSelectHelpRect();
             this.SetDrawingZoneLocation();
@@ -160,7 +160,7 @@ namespace WCClient.Controls.CaptureImage
         /// <summary>
         /// 画已画的图形
         /// </summary>
-        private void dQtGRvED1t(Graphics g)
+        private void DrawShapes(Graphics g)
         {
             this.ShapeList.Draw(g);
         }
@@ -168,15 +168,15 @@ namespace WCClient.Controls.CaptureImage
         /// <summary>
         /// 画正在画的图形(按下点到 end)，与 OnMouseUp(Point) 抬起时添加的相同
         /// </summary>
-        private void ib7Gev06ih(Graphics g, Point end)
+        private void DrawCurrentShape(Graphics g, Point end)
         {
-            if (!this.VECVixcWlQ || !this.SelectImageRect.Contains(this.mouseDownPos))
+            if (!this.leftButtonDown || !this.SelectImageRect.Contains(this.mouseDownPos))
             {
                 return;
             }
-            Color color = this.qvCVDa6bey();
+            Color color = this.GetSelectedColor();
             Rectangle rect = this.CheckRectangle(UtilsHelper.GetRectangle(this.mouseDownPos.X, this.mouseDownPos.Y, end.X, end.Y));
-            switch (this.QuyVG5Vf5A())
+            switch (this.GetDrawStyle())
             {
                 case DrawStyle.Rectangle:
                 case DrawStyle.Text:
@@ -189,9 +189,9 @@ namespace WCClient.Controls.CaptureImage
                     ShapeList.DrawShape(g, DrawStyle.Arrow, color, new Point[] { this.mouseDownPos, end });
                     break;
                 case DrawStyle.Line:
-                    if (this.ouCVKoe2y0().Count > 1)
+                    if (this.GetLinePoints().Count > 1)
                     {
-                        ShapeList.DrawShape(g, DrawStyle.Line, color, this.ouCVKoe2y0().ToArray());
+                        ShapeList.DrawShape(g, DrawStyle.Line, color, this.GetLinePoints().ToArray());
                     }
                     break;
             }
@@ -204,22 +204,22 @@ namespace WCClient.Controls.CaptureImage
             {
                 return;
             }
-            this.VECVixcWlQ = true;
+            this.leftButtonDown = true;
             this.mouseDownPos = e.Location;
-            this.kZTVF9EvUW = e.Location;
-            if (!this.sYaVSLC7xQ())
+            this.mouseCurrentPos = e.Location;
+            if (!this.IsImageSelected())
             {
                 return;
             }
-            if (this.QuyVG5Vf5A() != DrawStyle.None)
+            if (this.GetDrawStyle() != DrawStyle.None)
             {
                 // 画图形时光标限制在选择区域内
                 if (this.SelectImageRect.Contains(e.Location))
                 {
                     this.ClipCursor(false);
-                    if (this.QuyVG5Vf5A() == DrawStyle.Line)
+                    if (this.GetDrawStyle() == DrawStyle.Line)
                     {
-                        this.ouCVKoe2y0().Add(e.Location);
+                        this.GetLinePoints().Add(e.Location);
                     }
                 }
             }
@@ -232,25 +232,25 @@ namespace WCClient.Controls.CaptureImage
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (!this.VECVixcWlQ)
+            if (!this.leftButtonDown)
             {
-                if (this.sYaVSLC7xQ() && this.QuyVG5Vf5A() == DrawStyle.None)
+                if (this.IsImageSelected() && this.GetDrawStyle() == DrawStyle.None)
                 {
                     this.SetCursor(e.Location);
                 }
                 return;
             }
-            if (!this.sYaVSLC7xQ())
+            if (!this.IsImageSelected())
             {
                 this.SelectImageRect = this.getSelectedRectangle(e.Location);
                 this.BuildPointSelectHelpRect();
             }
-            else if (this.QuyVG5Vf5A() != DrawStyle.None)
+            else if (this.GetDrawStyle() != DrawStyle.None)
             {
-                this.kZTVF9EvUW = e.Location;
-                if (this.QuyVG5Vf5A() == DrawStyle.Line && this.SelectImageRect.Contains(this.mouseDownPos))
+                this.mouseCurrentPos = e.Location;
+                if (this.GetDrawStyle() == DrawStyle.Line && this.SelectImageRect.Contains(this.mouseDownPos))
                 {
-                    this.ouCVKoe2y0().Add(e.Location);
+                    this.GetLinePoints().Add(e.Location);
                 }
             }
             else if (this.CursorArcDirection != AnchorPointType.None)

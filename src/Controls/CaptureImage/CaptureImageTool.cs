@@ -14,11 +14,11 @@ namespace WCClient.Controls.CaptureImage
             base.OnMouseUp(e);
             if (e.Button == MouseButtons.Left)
             {
-                if (this.sYaVSLC7xQ())
+                if (this.IsImageSelected())
                 {
-                    this.kZTVF9EvUW = e.Location;
+                    this.mouseCurrentPos = e.Location;
                     this.Invalidate();
-                    if (this.QuyVG5Vf5A() != DrawStyle.None)
+                    if (this.GetDrawStyle() != DrawStyle.None)
                     {
                         this.ClipCursor(true);
                         this.OnMouseUp(e.Location);
@@ -26,7 +26,7 @@ namespace WCClient.Controls.CaptureImage
                     else if (this.CursorArcDirection != 0)
                     {
                         this.selectRectangle = this.SelectImageRect;
-                        this.dpMVkNQihw();
+                        this.FinishSelection();
                         this.CursorArcDirection = AnchorPointType.None;
                     }
                 }
@@ -37,21 +37,21 @@ namespace WCClient.Controls.CaptureImage
                     // Only a non-empty rectangle goes on to the following calls.
                     if (!selection.IsEmpty)
                     {
-                        this.QgcVMdEFOU(true);
-                        this.dpMVkNQihw();
+                        this.SetImageSelected(true);
+                        this.FinishSelection();
                     }
                 }
                 // Reset after either left-button path.
-                this.VECVixcWlQ = false;
+                this.leftButtonDown = false;
                 this.mouseDownPos = Point.Empty;
             }
             else if (e.Button == MouseButtons.Right)
             {
-                if (this.sYaVSLC7xQ())
+                if (this.IsImageSelected())
                 {
                     this.CursorArcDirection = AnchorPointType.None;
                     this.HideDrawingZone();
-                    if (this.txtXY.Visible)
+                    if (this.txtInput.Visible)
                     {
                         this.HideInput();
                     }
@@ -73,7 +73,7 @@ namespace WCClient.Controls.CaptureImage
             base.OnMouseDoubleClick(e);
             if (e.Button == MouseButtons.Left)
             {
-                if (this.sYaVSLC7xQ())
+                if (this.IsImageSelected())
                 {
                     // Rendering comes before setting DialogResult, so the image is ready when the
                     // modal form closes.
@@ -96,19 +96,19 @@ namespace WCClient.Controls.CaptureImage
             base.OnPaint(e);
             if (this.SelectImageRect == Rectangle.Empty)
             {
-                this.QgcVMdEFOU(false);
+                this.SetImageSelected(false);
             }
             Graphics graphics = e.Graphics;
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             Rectangle canvs = this.SelectImageRect;
             // Nothing more is painted for a zero-sized rectangle, not even the border, grips or
-            // what dQtGRvED1t draws.
+            // what DrawShapes draws.
             if (canvs.Width == 0 || canvs.Height == 0)
             {
                 return;
             }
             CaptureImageToolColorTable colorTable = this.ColorTable;
-            if (this.VECVixcWlQ && (!this.sYaVSLC7xQ() || this.CursorArcDirection != 0))
+            if (this.leftButtonDown && (!this.IsImageSelected() || this.CursorArcDirection != 0))
             {
                 // Alpha 90 keeps the snapshot visible under the fill color.
                 using (SolidBrush solidBrush = new SolidBrush(Color.FromArgb(90, colorTable.FillColor)))
@@ -128,33 +128,33 @@ namespace WCClient.Controls.CaptureImage
                     }
                 }
             }
-            this.dQtGRvED1t(graphics);
-            if (this.QuyVG5Vf5A() != DrawStyle.None)
+            this.DrawShapes(graphics);
+            if (this.GetDrawStyle() != DrawStyle.None)
             {
-                this.ib7Gev06ih(graphics, this.kZTVF9EvUW);
+                this.DrawCurrentShape(graphics, this.mouseCurrentPos);
             }
         }
 
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
-            if (this.B8LVyZDQm8 != null)
+            if (this._selectHelpRectList != null)
             {
-                this.B8LVyZDQm8.Clear();
-                this.B8LVyZDQm8 = null;
+                this._selectHelpRectList.Clear();
+                this._selectHelpRectList = null;
             }
-            if (this.LVtVtsPOKc != null)
+            if (this.desktopImage != null)
             {
-                this.LVtVtsPOKc.Dispose();
-                this.LVtVtsPOKc = null;
+                this.desktopImage.Dispose();
+                this.desktopImage = null;
             }
-            if (this.BDvVWdgv5Y != null)
+            if (this.linePoints != null)
             {
-                this.BDvVWdgv5Y.Clear();
-                this.BDvVWdgv5Y = null;
+                this.linePoints.Clear();
+                this.linePoints = null;
             }
-            this.lGmVLN1wec = null;
-            this.esxVdXawYF = null;
+            this._shapeList = null;
+            this._colorTable = null;
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace WCClient.Controls.CaptureImage
         private void DrawName(Graphics g, Rectangle canvs)
         {
             string s = string.Format("{0}x{1}", canvs.Width, canvs.Height);
-            Size size = TextRenderer.MeasureText(s, CaptureImageTool.tIlVCUB664);
+            Size size = TextRenderer.MeasureText(s, CaptureImageTool.textFont);
             Rectangle parentFormRectangle = this.ClientRectangle;
             int x;
             // Near the right edge the label is pinned 3px inside the edge: with Right 1920 and a
@@ -190,13 +190,13 @@ namespace WCClient.Controls.CaptureImage
             }
             Rectangle rectangle = new Rectangle(x, y, size.Width, size.Height);
             g.FillRectangle(Brushes.Black, rectangle);
-            TextRenderer.DrawText(g, s, CaptureImageTool.tIlVCUB664, rectangle, Color.White);
+            TextRenderer.DrawText(g, s, CaptureImageTool.textFont, rectangle, Color.White);
         }
 
         /// <summary>
-        /// Builds a form-sized composite of the background snapshot plus everything dQtGRvED1t
+        /// Builds a form-sized composite of the background snapshot plus everything DrawShapes
         /// paints, then copies only the selected rectangle out of it. The finished bitmap is kept
-        /// in r8YVN2GQy8 and is not disposed here; only the intermediate form-sized bitmap is.
+        /// in capturedImage and is not disposed here; only the intermediate form-sized bitmap is.
         /// </summary>
         private void RenderCaptureImage()
         {
@@ -207,7 +207,7 @@ namespace WCClient.Controls.CaptureImage
                     graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     graphics.SmoothingMode = SmoothingMode.AntiAlias;
                     graphics.DrawImageUnscaled(this.BackgroundImage, Point.Empty);
-                    this.dQtGRvED1t(graphics);
+                    this.DrawShapes(graphics);
                     graphics.Flush();
                     Rectangle selection = this.SelectImageRect;
                     // Bitmap rejects a zero width or height, so this relies on a non-empty
@@ -219,7 +219,7 @@ namespace WCClient.Controls.CaptureImage
                     graphics2.DrawImage(bitmap, 0, 0, this.SelectImageRect, GraphicsUnit.Pixel);
                     graphics2.Flush();
                     graphics2.Dispose();
-                    this.r8YVN2GQy8 = captured;
+                    this.capturedImage = captured;
                 }
             }
         }
@@ -227,15 +227,15 @@ namespace WCClient.Controls.CaptureImage
         private void OnTextSettingChanged(object _, EventArgs __)
         {
             // The font is applied only while text drawing is active and the text box is showing.
-            if (this.QuyVG5Vf5A() == DrawStyle.Text && this.txtXY.Visible)
+            if (this.GetDrawStyle() == DrawStyle.Text && this.txtInput.Visible)
             {
-                this.txtXY.Font = new Font(this.txtXY.Font.FontFamily, (float)this.dExV56Rh8T());
+                this.txtInput.Font = new Font(this.txtInput.Font.FontFamily, (float)this.GetFontSize());
             }
         }
 
         private void OnDrawStyleChanged(object _, EventArgs __)
         {
-            DrawStyle selectStyle = this.QuyVG5Vf5A();
+            DrawStyle selectStyle = this.GetDrawStyle();
             switch (selectStyle)
             {
                 case DrawStyle.None:
@@ -246,7 +246,7 @@ namespace WCClient.Controls.CaptureImage
                 case DrawStyle.Ellipse:
                 case DrawStyle.Arrow:
                 case DrawStyle.Line:
-                    this.KAVVPq3XVk.ShowLineWidths();
+                    this.colorSelector.ShowLineWidths();
                     this.InputTextLocation();
                     if (this.CursorArcDirection != 0)
                     {
@@ -254,7 +254,7 @@ namespace WCClient.Controls.CaptureImage
                     }
                     break;
                 case DrawStyle.Text:
-                    this.KAVVPq3XVk.ShowFontSizes();
+                    this.colorSelector.ShowFontSizes();
                     this.InputTextLocation();
                     if (this.CursorArcDirection != 0)
                     {
@@ -276,7 +276,7 @@ namespace WCClient.Controls.CaptureImage
                 this.ShapeList.Pop();
                 this.Invalidate();
             }
-            else if (this.sYaVSLC7xQ())
+            else if (this.IsImageSelected())
             {
                 this.InitCaptureImageTool();
                 this.Invalidate();
