@@ -23,7 +23,7 @@ namespace WCClient.Controls.CaptureImage
                         this.ClipCursor(true);
                         this.OnMouseUp(e.Location);
                     }
-                    else if (this.CursorArcDirection != 0)
+                    else if (this.CursorArcDirection != AnchorPointType.None)
                     {
                         this.selectRectangle = this.SelectImageRect;
                         this.FinishSelection();
@@ -108,7 +108,7 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
             CaptureImageToolColorTable colorTable = this.ColorTable;
-            if (this.leftButtonDown && (!this.IsImageSelected() || this.CursorArcDirection != 0))
+            if (this.leftButtonDown && (!this.IsImageSelected() || this.CursorArcDirection != AnchorPointType.None))
             {
                 // Alpha 90 keeps the snapshot visible under the fill color.
                 using (SolidBrush solidBrush = new SolidBrush(Color.FromArgb(90, colorTable.FillColor)))
@@ -248,7 +248,7 @@ namespace WCClient.Controls.CaptureImage
                 case DrawStyle.Line:
                     this.colorSelector.ShowLineWidths();
                     this.InputTextLocation();
-                    if (this.CursorArcDirection != 0)
+                    if (this.CursorArcDirection != AnchorPointType.None)
                     {
                         this.CursorArcDirection = AnchorPointType.None;
                     }
@@ -256,7 +256,7 @@ namespace WCClient.Controls.CaptureImage
                 case DrawStyle.Text:
                     this.colorSelector.ShowFontSizes();
                     this.InputTextLocation();
-                    if (this.CursorArcDirection != 0)
+                    if (this.CursorArcDirection != AnchorPointType.None)
                     {
                         this.CursorArcDirection = AnchorPointType.None;
                     }
