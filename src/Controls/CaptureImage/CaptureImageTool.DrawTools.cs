@@ -48,8 +48,7 @@ namespace WCClient.Controls.CaptureImage
 
         private void SetInputPos()
         {
-            Rectangle rect = SelectImageRect;
-            if (!rect.Contains(mouseDownPos))
+            if (!SelectImageRect.Contains(mouseDownPos))
             {
                 return;
             }
@@ -75,9 +74,6 @@ namespace WCClient.Controls.CaptureImage
         {
             Color color;
             Rectangle rect;
-            Point[] pointArray;
-            TextShape item;
-            DrawStyle style;
 
             rect = SelectImageRect;
             // Releases are ignored when the press point lies outside the area from SelectImageRect.
@@ -86,16 +82,14 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
             color = GetSelectedColor();
-            style = GetDrawStyle();
-            switch (style)
+            switch (GetDrawStyle())
             {
                 case DrawStyle.Text:
                     // Shows the text box before the shape is added. The shape starts with empty
                     // text and the form's own Font.
                     this.SetInputPos();
                     rect = CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y));
-                    item = new TextShape(string.Empty, this.Font, rect);
-                    ShapeList.AddShape(DrawStyle.Text, color, item);
+                    ShapeList.AddShape(DrawStyle.Text, color, new TextShape(string.Empty, this.Font, rect));
                     return;
 
                 case DrawStyle.Line:
@@ -111,17 +105,16 @@ namespace WCClient.Controls.CaptureImage
                     return;
 
                 case DrawStyle.Ellipse:
-                    ShapeList.AddShape(DrawStyle.Ellipse, color, (object)CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
+                    ShapeList.AddShape(DrawStyle.Ellipse, color, CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
                     return;
 
                 case DrawStyle.Rectangle:
-                    ShapeList.AddShape(DrawStyle.Rectangle, color, (object)CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
+                    ShapeList.AddShape(DrawStyle.Rectangle, color, CheckRectangle(UtilsHelper.GetRectangle(mouseDownPos.X, mouseDownPos.Y, end.X, end.Y)));
                     return;
 
                 case DrawStyle.Arrow:
                     // The arrow runs from the press point to the release point.
-                    pointArray = new Point[] { mouseDownPos, end };
-                    ShapeList.AddShape(DrawStyle.Arrow, color, pointArray);
+                    ShapeList.AddShape(DrawStyle.Arrow, color, new Point[] { mouseDownPos, end });
                     return;
 
                 default:

@@ -80,8 +80,7 @@ namespace WCClient.Controls.CaptureImage
             // resize and not a move.
             foreach (AnchorPointType item in SelectHelpRectList.Keys)
             {
-                Rectangle rect = SelectHelpRectList[item];
-                if (rect.Contains(mousePos))
+                if (SelectHelpRectList[item].Contains(mousePos))
                 {
                     CursorArcDirection = item;
                     break;
@@ -90,8 +89,7 @@ namespace WCClient.Controls.CaptureImage
 
             if (CursorArcDirection == AnchorPointType.None)
             {
-                Rectangle rect = SelectImageRect;
-                if (rect.Contains(mousePos))
+                if (SelectImageRect.Contains(mousePos))
                 {
                     CursorArcDirection = AnchorPointType.Move;
                 }

@@ -33,9 +33,8 @@ namespace WCClient.Controls.CaptureImage
                 else
                 {
                     this.SelectImageRect = this.getSelectedRectangle(e.Location);
-                    Rectangle selection = this.SelectImageRect;
                     // Only a non-empty rectangle goes on to the following calls.
-                    if (!selection.IsEmpty)
+                    if (!this.SelectImageRect.IsEmpty)
                     {
                         this.SetImageSelected(true);
                         this.FinishSelection();
@@ -235,8 +234,7 @@ namespace WCClient.Controls.CaptureImage
 
         private void OnDrawStyleChanged(object _, EventArgs __)
         {
-            DrawStyle selectStyle = this.GetDrawStyle();
-            switch (selectStyle)
+            switch (this.GetDrawStyle())
             {
                 case DrawStyle.None:
                     this.HideColorSelector();
