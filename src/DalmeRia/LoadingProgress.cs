@@ -64,36 +64,31 @@ namespace DalmeRia
         {
             // Steps shrink by band so the bar slows near the end. From 0: 16.2, 32.4, then +10.2
             // to 73.2, +8.6 to 90.4, +0.2 until 95, then +0.04 until 100, then it stops changing.
-            bool a = Progress < 30d;
-            if (a)
+            if (Progress < 30d)
             {
                 Progress += 16.2;
             }
             else
             {
-                bool b = Progress < 65d;
-                if (b)
+                if (Progress < 65d)
                 {
                     Progress += 10.2;
                 }
                 else
                 {
-                    bool c = Progress < 85d;
-                    if (c)
+                    if (Progress < 85d)
                     {
                         Progress += 8.6;
                     }
                     else
                     {
-                        bool d = Progress < 95d;
-                        if (d)
+                        if (Progress < 95d)
                         {
                             Progress += 0.2;
                         }
                         else
                         {
-                            bool e = Progress < 100d;
-                            if (e)
+                            if (Progress < 100d)
                             {
                                 Progress += 0.04;
                             }
