@@ -60,8 +60,8 @@ namespace WCClient
                 {
                     if (System.Globalization.DateTimeFormatInfo.CurrentInfo != null)
                     {
-                        var lngsnp = System.Globalization.DateTimeFormatInfo.CurrentInfo.GetType();
-                        var field = lngsnp.GetField("_isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                        var formatInfoType = System.Globalization.DateTimeFormatInfo.CurrentInfo.GetType();
+                        var field = formatInfoType.GetField("_isReadOnly", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                         if (field != null)
                             field.SetValue(System.Globalization.DateTimeFormatInfo.CurrentInfo, "yyyy-MM-dd");
                     }
