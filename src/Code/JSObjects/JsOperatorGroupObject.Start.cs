@@ -14,14 +14,14 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsOperatorGroupObject : JSObject
     {
-        private frmSetting FtdmnGC7bV6;
-        private List<SimpleOperatorItem> uLvmnwDkS1K;
-        private List<OperatorGroupItem> WPVmnBJcstp;
-        private List<RoleItem> gfEmnfo0pLF;
+        private frmSetting settingForm;
+        private List<SimpleOperatorItem> operatorList;
+        private List<OperatorGroupItem> operatorGroupList;
+        private List<RoleItem> roleList;
 
         internal JsOperatorGroupObject(frmSetting frm)
         {
-            this.FtdmnGC7bV6 = frm;
+            this.settingForm = frm;
             this.AddFunction("AddOperatorGroup").Execute += AddOperatorGroup;
             this.AddFunction("GetOperatorGroups").Execute += GetOperatorGroups;
             this.AddFunction("DelOperatorGroups").Execute += DelOperatorGroups;
@@ -56,46 +56,46 @@ namespace WCClient.Code.JSObjects
         private void ShowResult(bool success, string successScript, string message)
         {
             //执行操作每次都检查网页是否已经去除或防止关闭导致的窗体释放后的异常
-            if (!FtdmnGC7bV6.IsHandleCreated || FtdmnGC7bV6.IsDisposed)
+            if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
             {
                 return;
             }
-            FtdmnGC7bV6.BeginInvoke(new Action(() =>
+            settingForm.BeginInvoke(new Action(() =>
             {
                 if (success)
                 {
-                    FtdmnGC7bV6.Chromium.ExecuteJavascript("actionResult({error:'false',errmsg:'" + message + "'})");
+                    settingForm.Chromium.ExecuteJavascript("actionResult({error:'false',errmsg:'" + message + "'})");
                     if (!string.IsNullOrEmpty(successScript))
                     {
-                        FtdmnGC7bV6.Chromium.Browser.GetFrame("content").ExecuteJavaScript(successScript);
+                        settingForm.Chromium.Browser.GetFrame("content").ExecuteJavaScript(successScript);
                     }
                 }
                 else
                 {
-                    FtdmnGC7bV6.Chromium.ExecuteJavascript("actionResult({error:'true',errmsg:'" + MessageText.Failed() + "'})");
+                    settingForm.Chromium.ExecuteJavascript("actionResult({error:'true',errmsg:'" + MessageText.Failed() + "'})");
                 }
             }));
         }
 
         //添加分组
-        private sealed partial class big
+        private sealed partial class AddGroupTask
         {
-            public JsOperatorGroupObject gmh;
+            public JsOperatorGroupObject owner;
             public JObject result;
 
             //客服名称为空时同样提交分组
-            public void gmi()
+            public void RunWithEmptyName()
             {
-                gmj();
+                Run();
             }
 
-            public void gmj()
+            public void Run()
             {
                 try
                 {
                     JObject jData;
                     bool success = PostGroup("AddOperatorGroup", result, out jData);
-                    gmh.ShowResult(success, success ? "insertOperatorGroupSuccess(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ")" : null, MessageText.AddSucceeded());
+                    owner.ShowResult(success, success ? "insertOperatorGroupSuccess(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ")" : null, MessageText.AddSucceeded());
                 }
                 catch (Exception ex)
                 {
@@ -105,32 +105,32 @@ namespace WCClient.Code.JSObjects
         }
 
         //添加客服到默认分组
-        private sealed partial class bih
+        private sealed partial class DefaultGroupTask
         {
-            public big gml;
+            public AddGroupTask addTask;
             public long operatorid;
 
-            public void gmm()
+            public void Run()
             {
-                gml.gmj();
+                addTask.Run();
             }
         }
 
         //导出Excel
-        private sealed partial class bil
+        private sealed partial class ExportTask
         {
-            public JsOperatorGroupObject gmt;
+            public JsOperatorGroupObject owner;
             public string savefilename;
 
-            public void gmu()
+            public void Run()
             {
                 try
                 {
                     Dictionary<string, string> titles = new Dictionary<string, string>();
                     titles.Add("groupid", "groupid");
                     titles.Add("groupname", "groupname");
-                    bool success = NPOIHelper.ChartDataSaveToXls(savefilename, gmt.WPVmnBJcstp, titles);
-                    gmt.ShowResult(success, null, I18NHelper.ExportSuccessMsg());
+                    bool success = NPOIHelper.ChartDataSaveToXls(savefilename, owner.operatorGroupList, titles);
+                    owner.ShowResult(success, null, I18NHelper.ExportSuccessMsg());
                 }
                 catch (Exception ex)
                 {
@@ -140,18 +140,18 @@ namespace WCClient.Code.JSObjects
         }
 
         //删除分组
-        private sealed partial class bin
+        private sealed partial class DeleteGroupTask
         {
-            public JsOperatorGroupObject gmx;
+            public JsOperatorGroupObject owner;
             public JObject result;
 
-            public void gmy()
+            public void Run()
             {
                 try
                 {
                     JObject jData;
                     bool success = PostGroup("DelOperatorGroups", result, out jData);
-                    gmx.ShowResult(success, "deleteOperatorGroupSuccess(" + JsonConvert.SerializeObject(result, Formatting.None) + ")", MessageText.DeleteSucceeded());
+                    owner.ShowResult(success, "deleteOperatorGroupSuccess(" + JsonConvert.SerializeObject(result, Formatting.None) + ")", MessageText.DeleteSucceeded());
                 }
                 catch (Exception ex)
                 {
@@ -161,25 +161,25 @@ namespace WCClient.Code.JSObjects
         }
 
         //加载分组列表的结果
-        private sealed partial class bip
+        private sealed partial class LoadGroupsResult
         {
-            public JsOperatorGroupObject gnb;
+            public JsOperatorGroupObject owner;
             public bool success;
             public JObject jData;
 
-            public void gnc()
+            public void Show()
             {
                 if (success)
                 {
                     JObject data = new JObject();
-                    data["operators"] = gnb.uLvmnwDkS1K == null ? null : JToken.FromObject(gnb.uLvmnwDkS1K);
-                    data["groups"] = gnb.WPVmnBJcstp == null ? null : JToken.FromObject(gnb.WPVmnBJcstp);
-                    data["roles"] = gnb.gfEmnfo0pLF == null ? null : JToken.FromObject(gnb.gfEmnfo0pLF);
-                    gnb.FtdmnGC7bV6.Chromium.Browser.GetFrame("content").ExecuteJavaScript("setOperatorGroups(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
+                    data["operators"] = owner.operatorList == null ? null : JToken.FromObject(owner.operatorList);
+                    data["groups"] = owner.operatorGroupList == null ? null : JToken.FromObject(owner.operatorGroupList);
+                    data["roles"] = owner.roleList == null ? null : JToken.FromObject(owner.roleList);
+                    owner.settingForm.Chromium.Browser.GetFrame("content").ExecuteJavaScript("setOperatorGroups(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
                 }
                 else
                 {
-                    gnb.FtdmnGC7bV6.Chromium.ExecuteJavascript("actionResult({error:'true',errmsg:'" + MessageText.LoadFailed() + "'})");
+                    owner.settingForm.Chromium.ExecuteJavascript("actionResult({error:'true',errmsg:'" + MessageText.LoadFailed() + "'})");
                 }
             }
         }

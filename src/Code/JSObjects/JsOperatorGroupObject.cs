@@ -20,35 +20,35 @@ namespace WCClient.Code.JSObjects
                 return;
             try
             {
-                var request = new big();
-                request.gmh = this;
+                var request = new AddGroupTask();
+                request.owner = this;
                 // Malformed JSON throws and is only logged.
                 request.result = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
                 if (request.result["OperatorName"] != null && string.Compare(request.result["OperatorName"].ToString(), "default") == 0)
                 {
-                    var operatorGroup = new bih();
-                    operatorGroup.gml = request;
-                    operatorGroup.operatorid = CheckData.Check_Long(operatorGroup.gml.result["OperatorID"]);
+                    var operatorGroup = new DefaultGroupTask();
+                    operatorGroup.addTask = request;
+                    operatorGroup.operatorid = CheckData.Check_Long(operatorGroup.addTask.result["OperatorID"]);
                     // This one ID gets a no-permission message and no request is started.
                     if (operatorGroup.operatorid == 1000L)
                     {
-                        FtdmnGC7bV6.Chromium.ExecuteJavascript("" + LangStringResource.NOPERMISSION_ADDOPERATORGROUP + "");
+                        settingForm.Chromium.ExecuteJavascript("" + LangStringResource.NOPERMISSION_ADDOPERATORGROUP + "");
                         return;
                     }
                     // BeginInvoke without EndInvoke means an exception thrown inside the queued
                     // work is never rethrown here, so it does not reach the catch below.
-                    new Action(operatorGroup.gmm).BeginInvoke(null, null);
+                    new Action(operatorGroup.Run).BeginInvoke(null, null);
                     return;
                 }
 
                 if (request.result["OperatorName"] != null && string.Compare(request.result["OperatorName"].ToString(), "") == 0)
                 {
-                    new Action(request.gmi).BeginInvoke(null, null);
+                    new Action(request.RunWithEmptyName).BeginInvoke(null, null);
                     return;
                 }
 
-                new Action(request.gmj).BeginInvoke(null, null);
+                new Action(request.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -60,8 +60,8 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                var export = new bil();
-                export.gmt = this;
+                var export = new ExportTask();
+                export.owner = this;
 
                 SaveFileDialog dlg = new SaveFileDialog();
 
@@ -71,7 +71,7 @@ namespace WCClient.Code.JSObjects
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     export.savefilename = (string)dlg.FileName;
-                    new Action(export.gmu).BeginInvoke(null, null);
+                    new Action(export.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex)
@@ -84,15 +84,15 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                var request = new bin();
-                request.gmx = this;
+                var request = new DeleteGroupTask();
+                request.owner = this;
                 // With no arguments this throws and ends in the catch. A JSON null payload gives a
                 // null result and nothing is sent.
                 request.result = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (request.result == null)
                     return;
 
-                new Action(request.gmy).BeginInvoke(null, null);
+                new Action(request.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -111,8 +111,8 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                var info = new bip();
-                info.gnb = this;
+                var info = new LoadGroupsResult();
+                info.owner = this;
                 // Appending the current ticks makes every GET URL distinct, so a cached earlier
                 // response is not reused.
                 string getUrl = Config.ServerURL + "" + Config.AccountID.ToString() + "&r=" + DateTime.Now.Ticks.ToString();
@@ -132,24 +132,24 @@ namespace WCClient.Code.JSObjects
                         info.success = true;
                         if (info.jData[""]["JSON_OperatorList"] != null)
                         {
-                            uLvmnwDkS1K = JsonConvert.DeserializeObject<List<SimpleOperatorItem>>(info.jData[""]["JSON_OperatorList"].ToString());
+                            operatorList = JsonConvert.DeserializeObject<List<SimpleOperatorItem>>(info.jData[""]["JSON_OperatorList"].ToString());
                         }
                         if (info.jData[""]["JSON_OperatorGroupList"] != null)
                         {
-                            WPVmnBJcstp = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(info.jData[""]["JSON_OperatorGroupList"].ToString());
+                            operatorGroupList = JsonConvert.DeserializeObject<List<OperatorGroupItem>>(info.jData[""]["JSON_OperatorGroupList"].ToString());
                         }
                         if (info.jData[""]["JSON_RoleList"] != null)
                         {
-                            gfEmnfo0pLF = JsonConvert.DeserializeObject<List<RoleItem>>(info.jData[""]["JSON_RoleList"].ToString());
+                            roleList = JsonConvert.DeserializeObject<List<RoleItem>>(info.jData[""]["JSON_RoleList"].ToString());
                         }
                     }
                 }
 
                 // BeginInvoke on a control without a live handle throws, so the result is posted
                 // only while the form still exists.
-                if (FtdmnGC7bV6.IsHandleCreated && !FtdmnGC7bV6.IsDisposed)
+                if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                 {
-                    FtdmnGC7bV6.BeginInvoke(new Action(info.gnc));
+                    settingForm.BeginInvoke(new Action(info.Show));
                 }
             }
             catch (Exception ex)
@@ -161,7 +161,7 @@ namespace WCClient.Code.JSObjects
         private sealed partial class bhy
         {
             public JObject result;
-            public JsOperatorGroupObject glr;
+            public JsOperatorGroupObject owner;
         }
     }
 }
