@@ -134,7 +134,7 @@ namespace WCClient.Code.JSObjects
 
 			internal void ShowResult()
 			{
-				JObject response = parent.owner.H3WmOy31v8Q(ret, chattype);
+				JObject response = parent.owner.ParseResponse(ret, chattype);
 				// When this check fails, nothing is sent back to the page.
 				if (!CheckData.Check_Bool(response[GetText(8476)]))
 				{
@@ -177,7 +177,7 @@ namespace WCClient.Code.JSObjects
 
 			internal void Run()
 			{
-				ajy result = new ajy();
+				VisitorQueryResult result = new VisitorQueryResult();
 				result.parent = this;
 				result.ret = string.Empty;
 				result.chattype = CheckData.Check_String(data[GetText(420190)]);
@@ -192,7 +192,7 @@ namespace WCClient.Code.JSObjects
 			}
 		}
 
-		private sealed partial class ajy
+		private sealed partial class VisitorQueryResult
 		{
 			public string ret;
 
@@ -204,13 +204,13 @@ namespace WCClient.Code.JSObjects
 
 			internal void ShowResult()
 			{
-				JObject response = parent.owner.H3WmOy31v8Q(ret, chattype);
-				bool success = uxThQQVAdihPR9M7Fu6O(response[GetText(8476)]);
+				JObject response = parent.owner.ParseResponse(ret, chattype);
+				bool success = ToBool(response[GetText(8476)]);
 				if (!success)
 				{
 					return;
 				}
-				u6NQf8VAbP9KhdCfe7Ve(KV6MUCVAHmwGWWf7COni(hyfYkgVAwXBAWdQocfnS(FcQZJiVAh7TsdwmIRXqD(parent.owner.frm)), GetText(36348)), rb4QI8VA5CPlOiUf0wTn(GetText(420356), visitorids, GetText(8526)));
+				ExecuteScript(GetFrame(GetBrowser(GetChromium(parent.owner.frm)), GetText(36348)), ConcatStrings(GetText(420356), visitorids, GetText(8526)));
 			}
 		}
 	}

@@ -93,7 +93,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 服务端返回的文本转为JSON对象；不是JSON对象时为空对象(其结果标志为假)
         /// </summary>
-        private JObject H3WmOy31v8Q(string ret, string chattype)
+        private JObject ParseResponse(string ret, string chattype)
         {
             JObject response = null;
             try
@@ -157,36 +157,36 @@ namespace WCClient.Code.JSObjects
 
         #endregion
 
-        private sealed partial class ajy
+        private sealed partial class VisitorQueryResult
         {
-            private static bool uxThQQVAdihPR9M7Fu6O(object value)
+            private static bool ToBool(object value)
             {
                 return CheckData.Check_Bool(value);
             }
 
-            private static BrowserCore FcQZJiVAh7TsdwmIRXqD(frmRecentChat frm)
+            private static BrowserCore GetChromium(frmRecentChat frm)
             {
                 return frm.Chromium;
             }
 
-            private static CfxBrowser hyfYkgVAwXBAWdQocfnS(BrowserCore chromium)
+            private static CfxBrowser GetBrowser(BrowserCore chromium)
             {
                 return chromium.Browser;
             }
 
-            private static CfxFrame KV6MUCVAHmwGWWf7COni(CfxBrowser browser, string name)
+            private static CfxFrame GetFrame(CfxBrowser browser, string name)
             {
                 return browser.GetFrame(name);
             }
 
-            private static void u6NQf8VAbP9KhdCfe7Ve(CfxFrame frame, string code)
+            private static void ExecuteScript(CfxFrame frame, string code)
             {
                 frame.ExecuteJavaScript(code, null, 0);
             }
 
-            private static string rb4QI8VA5CPlOiUf0wTn(string a, string b, string c)
+            private static string ConcatStrings(string first, string second, string third)
             {
-                return string.Concat(a, b, c);
+                return string.Concat(first, second, third);
             }
         }
     }
