@@ -11,11 +11,11 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsSCrmObject : JSObject
     {
-        private frmSCRM hqJmh08I1DU = null;
+        private frmSCRM scrmForm = null;
 
         internal JsSCrmObject(frmSCRM frm)
         {
-            hqJmh08I1DU = frm;
+            scrmForm = frm;
 
             this.AddFunction("u_SCRMDataSubmitFromJS").Execute += OnDataSubmit;
             this.AddFunction("u_SCRMDataObjectSubmitFromJS").Execute += OnDataObjectSubmit;

@@ -192,7 +192,7 @@ namespace WCClient.Code.JSObjects
             bool donot = (!Config.Permission.Contains(EnumOperatorPermission.k7));
             if (donot)
             {
-                hqJmh08I1DU.Browser.ExecuteJavascript("" + Lang.NoPermissionTip + "");
+                scrmForm.Browser.ExecuteJavascript("" + Lang.NoPermissionTip + "");
                 return;
             }
 
@@ -214,7 +214,7 @@ namespace WCClient.Code.JSObjects
             // The chosen path is captured before the background work starts, and the service
             // writes the spreadsheet there.
             filename = d.FileName;
-            hqJmh08I1DU.Browser.ExecuteJavascript("" + Lang.ExportingTip + "");
+            scrmForm.Browser.ExecuteJavascript("" + Lang.ExportingTip + "");
 
             string filter = (string)e.Arguments[0];
 
@@ -245,7 +245,7 @@ namespace WCClient.Code.JSObjects
             bool donot = (!Config.Permission.Contains(EnumOperatorPermission.k7));
             if (donot)
             {
-                hqJmh08I1DU.Browser.ExecuteJavascript("" + Lang.NoPermissionTip + "");
+                scrmForm.Browser.ExecuteJavascript("" + Lang.NoPermissionTip + "");
                 return;
             }
 
@@ -264,7 +264,7 @@ namespace WCClient.Code.JSObjects
             }
 
             filename = d.FileName;
-            hqJmh08I1DU.Browser.ExecuteJavascript("" + Lang.ExportingTip + "");
+            scrmForm.Browser.ExecuteJavascript("" + Lang.ExportingTip + "");
 
             string filter = (string)e.Arguments[0];
 

@@ -50,11 +50,11 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>
-        /// 导出线索的窗体（即 hqJmh08I1DU）
+        /// 导出线索的窗体（即 scrmForm）
         /// </summary>
         private WCClient.Forms.frmSCRM hostForm
         {
-            get { return hqJmh08I1DU; }
+            get { return scrmForm; }
         }
 
         /// <summary>

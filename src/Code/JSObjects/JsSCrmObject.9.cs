@@ -56,14 +56,14 @@ namespace WCClient.Code.JSObjects
                 {
                     WCClient.Code.Common.LogHelper.Log("227.带入参数 提交数据到接口 JS传入的参数String类型    错误:" + ex.ToString());
                 }
-                if (this.hqJmh08I1DU.IsDisposed)
+                if (this.scrmForm.IsDisposed)
                 {
                     return;
                 }
-                global::Net.HtmlUI.WinFormium WinForm = this.hqJmh08I1DU;
+                global::Net.HtmlUI.WinFormium WinForm = this.scrmForm;
                 if (WinForm.IsHandleCreated)
                 {
-                    this.hqJmh08I1DU.BeginInvoke(new Action(delegate
+                    this.scrmForm.BeginInvoke(new Action(delegate
                     {
                         WinForm.Chromium.ExecuteJavascript("CallBackDataSubmitFromJS(" + JsonConvert.SerializeObject(jdata) + ")");
                     }));
@@ -105,14 +105,14 @@ namespace WCClient.Code.JSObjects
             {
                 WCClient.Code.Common.LogHelper.Log("228.带入参数 提交数据到接口 JS传入的参数是Object    错误:" + ex.ToString());
             }
-            if (this.hqJmh08I1DU.IsDisposed)
+            if (this.scrmForm.IsDisposed)
             {
                 return;
             }
-            global::Net.HtmlUI.WinFormium WinForm2 = this.hqJmh08I1DU;
+            global::Net.HtmlUI.WinFormium WinForm2 = this.scrmForm;
             if (WinForm2.IsHandleCreated)
             {
-                this.hqJmh08I1DU.BeginInvoke(new Action(delegate
+                this.scrmForm.BeginInvoke(new Action(delegate
                 {
                     if (success)
                     {

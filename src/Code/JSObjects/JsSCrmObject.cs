@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
             this["openLocalUrl"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(CY1m3RdjkDO);
             this["attachEventListenerForImage"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(CCam3IqvCps);
             this["attachEventListenerForFileInput"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(Cv0m3zLC7OB);
-            hqJmh08I1DU = frm;
+            scrmForm = frm;
             this["sendChatMessage"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(OnSendChatMessage);
             this["openQQLink"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(OnOpenQQLink);
             this["openAddMemoWindow"].ExecuteEvent  += new CfrV8HandlerExecuteEventHandler(OnOpenAddMemoWindow);

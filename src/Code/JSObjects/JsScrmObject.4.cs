@@ -21,7 +21,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         public void ConnectCRM(string filter)
         {
-            FrmSCrmShowWeb form = hqJmh08I1DU as FrmSCrmShowWeb;
+            FrmSCrmShowWeb form = scrmForm as FrmSCrmShowWeb;
 
             if (form != null && !form.WebView.IsDisposed)
             {
@@ -54,18 +54,18 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke needs a live window handle, so the page is left alone once the
                     // form is closed or not yet shown.
-                    if (hqJmh08I1DU.IsHandleCreated && !hqJmh08I1DU.IsDisposed)
+                    if (scrmForm.IsHandleCreated && !scrmForm.IsDisposed)
                     {
-                        hqJmh08I1DU.BeginInvoke(new Action(() =>
+                        scrmForm.BeginInvoke(new Action(() =>
                         {
                             if (success)
                             {
-                                ((WinFormium)hqJmh08I1DU).Chromium.ExecuteJavascript(Str(404592) + RI9rMYFyoMH56L87Bi.fNwy4QbERupawDiy8X.KQ99xkYdCa() + Str(8526));
-                                ((WinFormium)hqJmh08I1DU).Chromium.ExecuteJavascript(Str(404642));
+                                ((WinFormium)scrmForm).Chromium.ExecuteJavascript(Str(404592) + RI9rMYFyoMH56L87Bi.fNwy4QbERupawDiy8X.KQ99xkYdCa() + Str(8526));
+                                ((WinFormium)scrmForm).Chromium.ExecuteJavascript(Str(404642));
                             }
                             else
                             {
-                                ((WinFormium)hqJmh08I1DU).Chromium.ExecuteJavascript(Str(120976) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + Str(8526));
+                                ((WinFormium)scrmForm).Chromium.ExecuteJavascript(Str(120976) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + Str(8526));
                             }
                         }));
                     }
@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         public void CrmClueList(string filter)
         {
-            FrmSCrmShowWeb form = hqJmh08I1DU as FrmSCrmShowWeb;
+            FrmSCrmShowWeb form = scrmForm as FrmSCrmShowWeb;
 
             if (form != null && !form.WebView.IsDisposed)
             {
@@ -129,13 +129,13 @@ namespace WCClient.Code.JSObjects
                         LogHelper.Log(Str(404702) + ex.ToString());
                     }
 
-                    if (hqJmh08I1DU.IsHandleCreated && !hqJmh08I1DU.IsDisposed)
+                    if (scrmForm.IsHandleCreated && !scrmForm.IsDisposed)
                     {
                         // The page callback runs only if it is defined as a function, so a page
                         // without it gets no script error.
-                        hqJmh08I1DU.BeginInvoke(new Action(() =>
+                        scrmForm.BeginInvoke(new Action(() =>
                         {
-                            ((WinFormium)hqJmh08I1DU).Chromium.ExecuteJavascript(string.Format(@"if(typeof({0}) == 'function') {0}({1});",
+                            ((WinFormium)scrmForm).Chromium.ExecuteJavascript(string.Format(@"if(typeof({0}) == 'function') {0}({1});",
                         vCH5TLBA1Xhflh7DmKAH(), JsonConvert.SerializeObject(jdata)));
                         }));
                     }
