@@ -65,12 +65,12 @@ namespace WCClient.Code.JSObjects
             if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
             if (jobj == null)
             {
-                mainForm.BeginInvoke(new Action(Cnim5LVZllj));
+                mainForm.BeginInvoke(new Action(UploadImageNoResponse));
                 return;
             }
             if (Convert.ToBoolean(jobj[""]))
             {
-                mainForm.BeginInvoke(new Action(Dfmm5dl3H8K));
+                mainForm.BeginInvoke(new Action(UploadImageFailed));
                 return;
             }
             mainForm.BeginInvoke(new Action(() =>
@@ -108,12 +108,12 @@ namespace WCClient.Code.JSObjects
                       if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
                       if (jobj == null)
                       {
-                          mainForm.BeginInvoke(new Action(fO9m54lTQS7));
+                          mainForm.BeginInvoke(new Action(GetMPInfoNoResponse));
                           return;
                       }
                       if (Convert.ToBoolean(jobj[""]))
                       {
-                          mainForm.BeginInvoke(new Action(S31m5FynK5i));
+                          mainForm.BeginInvoke(new Action(GetMPInfoFailed));
                           return;
                       }
                       mainForm.BeginInvoke(new Action(() =>

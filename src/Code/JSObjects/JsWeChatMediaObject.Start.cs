@@ -74,25 +74,25 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>上传图片：无应答</summary>
-        private void Cnim5LVZllj()
+        private void UploadImageNoResponse()
         {
             mainForm.Chromium.ExecuteJavascript("alert('" + Tips.RequestFailed() + "');");
         }
 
         /// <summary>上传图片：服务器报错</summary>
-        private void Dfmm5dl3H8K()
+        private void UploadImageFailed()
         {
             mainForm.Chromium.ExecuteJavascript("alert('" + TipText.SaveFailed() + "');");
         }
 
         /// <summary>公众号资料：无应答</summary>
-        private void fO9m54lTQS7()
+        private void GetMPInfoNoResponse()
         {
             mainForm.Chromium.ExecuteJavascript("alert('" + Tips.RequestFailed() + "');");
         }
 
         /// <summary>公众号资料：服务器报错</summary>
-        private void S31m5FynK5i()
+        private void GetMPInfoFailed()
         {
             mainForm.Chromium.ExecuteJavascript("alert('" + TipText.LoadFailed() + "');");
         }
