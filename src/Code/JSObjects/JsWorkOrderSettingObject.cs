@@ -14,7 +14,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsWorkOrderSettingObject : JSObject
     {
-        private Forms.frmSetting FnAmlKbCofO;
+        private Forms.frmSetting settingForm;
         /// <summary>
         /// Local copy of the column list. It stays null until loadWorkOrderColumns succeeds, and
         /// until then add, edit and remove leave it untouched.
@@ -27,7 +27,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         internal JsWorkOrderSettingObject(Forms.frmSetting frm)
         {
-            this.FnAmlKbCofO = frm;
+            this.settingForm = frm;
             this.AddFunction("getWorkOrderColumn").Execute += getWorkOrderColumn;
             this.AddFunction("addWorkOrderColumn").Execute += addWorkOrderColumn;
             this.AddFunction("editWorkOrderColumn").Execute += editWorkOrderColumn;
@@ -95,7 +95,7 @@ namespace WCClient.Code.JSObjects
                         // The sort data is sent as a one-element list through UpdateSettings, not
                         // through the column API. The local column list is not changed.
                         items.Add(data);
-                        string strResult = FnAmlKbCofO.UpdateSettings(items, 1);
+                        string strResult = settingForm.UpdateSettings(items, 1);
                         bool success = false;
                         // Only the exact string "error" counts as a failed request. Any other
                         // reply is parsed as JSON.
@@ -112,17 +112,17 @@ namespace WCClient.Code.JSObjects
 
                         // Control.BeginInvoke throws if the form has no handle or is disposed. In
                         // that case the page is simply not told the outcome.
-                        if (FnAmlKbCofO.IsHandleCreated && !FnAmlKbCofO.IsDisposed)
+                        if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                         {
-                            this.FnAmlKbCofO.BeginInvoke(new System.Action(() =>
+                            this.settingForm.BeginInvoke(new System.Action(() =>
                             {
                                 if (success)
                                 {
-                                    this.FnAmlKbCofO.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.bKG6DM7QKo() + "');");
+                                    this.settingForm.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.bKG6DM7QKo() + "');");
                                 }
                                 else
                                 {
-                                    this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
+                                    this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
                                 }
                             }));
                         }
@@ -179,25 +179,25 @@ namespace WCClient.Code.JSObjects
                             }
                         }
 
-                        if (FnAmlKbCofO.IsHandleCreated && !FnAmlKbCofO.IsDisposed)
+                        if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                         {
-                            this.FnAmlKbCofO.BeginInvoke(new System.Action(() =>
+                            this.settingForm.BeginInvoke(new System.Action(() =>
                             {
                                 if (success)
                                 {
                                     // Column callbacks go to the frame named "setting". The
                                     // success and error notices go to the browser's main script
                                     // context.
-                                    this.FnAmlKbCofO.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("removeColumnByEnd(" + id.ToString() + ");");
-                                    this.FnAmlKbCofO.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "');");
+                                    this.settingForm.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("removeColumnByEnd(" + id.ToString() + ");");
+                                    this.settingForm.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "');");
                                 }
                                 else if (string.Compare(retError, "inuse") == 0)
                                 {
-                                    this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy() + "');");
+                                    this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy() + "');");
                                 }
                                 else
                                 {
-                                    this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
+                                    this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
                                 }
                             }));
                         }
@@ -249,21 +249,21 @@ namespace WCClient.Code.JSObjects
                             }
                         }
 
-                        if (!FnAmlKbCofO.IsHandleCreated || FnAmlKbCofO.IsDisposed)
+                        if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                             return;
 
-                        this.FnAmlKbCofO.BeginInvoke(new System.Action(() =>
+                        this.settingForm.BeginInvoke(new System.Action(() =>
                         {
                             if (success)
                             {
                                 // The serialized JObject is a valid JavaScript object literal, so
                                 // it is passed directly as the argument.
-                                this.FnAmlKbCofO.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("editColumnByEnd(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
-                                this.FnAmlKbCofO.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "');");
+                                this.settingForm.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("editColumnByEnd(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
+                                this.settingForm.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + "');");
                             }
                             else
                             {
-                                this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
+                                this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
                             }
                         }));
                     }
@@ -316,21 +316,21 @@ namespace WCClient.Code.JSObjects
                             }
                         }
 
-                        if (!FnAmlKbCofO.IsHandleCreated || FnAmlKbCofO.IsDisposed)
+                        if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                             return;
 
-                        this.FnAmlKbCofO.BeginInvoke(new System.Action(() =>
+                        this.settingForm.BeginInvoke(new System.Action(() =>
                         {
                             if (success)
                             {
                                 // The page receives the server's "data" object, not the object it
                                 // sent.
-                                this.FnAmlKbCofO.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("addColumnByEnd(" + JsonConvert.SerializeObject(result["data"], Formatting.None) + ");");
-                                this.FnAmlKbCofO.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.sp26HBaKm5() + "');");
+                                this.settingForm.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("addColumnByEnd(" + JsonConvert.SerializeObject(result["data"], Formatting.None) + ");");
+                                this.settingForm.Chromium.ExecuteJavascript("showSuccess('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.sp26HBaKm5() + "');");
                             }
                             else
                             {
-                                this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
+                                this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "');");
                             }
                         }));
                     }
@@ -379,17 +379,17 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (FnAmlKbCofO.IsHandleCreated && !FnAmlKbCofO.IsDisposed)
+                if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                 {
-                    this.FnAmlKbCofO.BeginInvoke(new System.Action(() =>
+                    this.settingForm.BeginInvoke(new System.Action(() =>
                     {
                         if (success)
                         {
-                            this.FnAmlKbCofO.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("getColumnsByEnd(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
+                            this.settingForm.Chromium.Browser.GetFrame("setting").ExecuteJavaScript("getColumnsByEnd(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
                         }
                         else
                         {
-                            this.FnAmlKbCofO.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.MQJ6C9iUfv() + "');");
+                            this.settingForm.Chromium.ExecuteJavascript("showError('" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.MQJ6C9iUfv() + "');");
                         }
                     }));
                 }
