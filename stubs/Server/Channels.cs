@@ -1,7 +1,7 @@
 // Stand-in for the WeChat customer-service platform (Config.WXKFHost) that the settings window's WXKF rule page
 // posts to (frmSetting.WXKFHttpRequest: "/wxkf/" + account + ticks + token, the act says what to do). Rules are
-// kept as "wxkfrule" rows; a save is answered with {Result} beside the Std fields (JsWXKFObject.6.cs and
-// JsWXKFObject.____.cs read "Result"), the rule list with the rows as data (JsWXKFObject.____.2.cs).
+// kept as "wxkfrule" rows; a save is answered with {Result} beside the Std fields (JsWXKFObject.SaveAndListRules.cs and
+// JsWXKFObject.AddRule.cs read "Result"), the rule list with the rows as data (JsWXKFObject.GetRuleList.cs).
 // Also the WeChat data source (Config.WeChatHost) of the settings window's data-analysis page
 // (frmSetting.WeChatKfHttpRequest: "/wechat/weDataSource/" + account + ticks + token, the act names the figure,
 // "postdata" its arguments): the platform gathers the figures of a WeChat account (WXID) itself, so a run keeps them

@@ -1,5 +1,5 @@
 // Stand-in for the web server WCClient talks to: the recent-chat list (frmRecentChat.RecentChatHttpRequest,
-// Config.ServerURL + "app/recentChat.do", asked by JsRecentChatOperationObject.4.cs RecentChatListState), the
+// Config.ServerURL + "app/recentChat.do", asked by JsRecentChatOperationObject.Queries.cs RecentChatListState), the
 // platforms' access tokens (SettingCacheManager.GetMPAccessToken and the nine getters beside it, Config.ServerURL +
 // "Tools/R.aspx?k=<account>", the act naming the kind) and the cloud tasks
 // the cloud-task window adds and deletes (JsMPCloudTaskObject.Tasks.cs, through frmCloudTask.WeChat_Token_HttpRequest)

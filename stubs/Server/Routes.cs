@@ -119,7 +119,7 @@ namespace ServerStandIn
             new Route("/addworkorder", "workorder", Op.Add),                                // Forms/frmAddWorkOrder.cs:289 (kept where the sync lists orders)
             new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.7.cs:52
             new Route("/crmservice.svc/crmsynch", "custom", CrmSync, Style.Svc),            // Code/SynchCommonData.cs:156
-            new Route("/operator/getclueandcustomerlist", "root", ClueList, Style.Raw),     // Code/JSObjects/JsSCrmObject.6.cs:121 (the clues the SCRM page saved)
+            new Route("/operator/getclueandcustomerlist", "root", ClueList, Style.Raw),     // Code/JSObjects/JsSCrmObject.Export.cs:121 (the clues the SCRM page saved)
             // settings: companies (one store for both services; the act says what to do) and operator roles (handler in StandInServer.cs)
             new Route("/webservice/soapservice.asmx/jsonservice", "company", null),          // Code/JSObjects/JsCompanyObject.cs (insert, delete, save, set)
             new Route("/webservice/soapservice.asmx/companyservice", "company", null),       // Code/JSObjects/JsCompanyObject.cs (list, update)
@@ -180,8 +180,8 @@ namespace ServerStandIn
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
             { "SetRecentChatEnd", A(Op.Add, "recentchat") },    // Code/SynchCommonData.RecentChat.cs (app/recentChat.do): the ended recent chat is kept (visitorid, oendchat)
             { "BatchInviteToChat", A(Op.Add, "invite") },       // Forms/frmMain.14.cs:55 BatchInviteToChatAsync (sessionid, visitorid, targetoperatorid, remark)
-            { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.2.cs:115 (comment on an order, "?action=msghub")
-            { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.2.cs:27: order actions the work-order page names
+            { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.Requests.cs:115 (comment on an order, "?action=msghub")
+            { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.Requests.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
             { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)
             // Code/SettingCacheManager.cs (Tools/R.aspx): the platforms' access tokens, one act a kind (handler in CloudRecent.cs)
@@ -190,7 +190,7 @@ namespace ServerStandIn
             { "9SMSAccessToken", A(PlatformToken, "token") }, { "9QYAccessToken", A(PlatformToken, "token") },
             { "9DYAccessToken", A(PlatformToken, "token") }, { "9AppKFAccessToken", A(PlatformToken, "token") },
             { "9BCPAccessToken", A(PlatformToken, "token") }, { "9WXKFAccessToken", A(PlatformToken, "token") },
-            { "s420218", A(RecentChatList, "recentchat") },     // Code/JSObjects/JsRecentChatOperationObject.4.cs:113 (app/recentChat.do; a hidden-string token): the kept recent chats
+            { "s420218", A(RecentChatList, "recentchat") },     // Code/JSObjects/JsRecentChatOperationObject.Queries.cs:113 (app/recentChat.do; a hidden-string token): the kept recent chats
             { "add_task", A(CloudTaskAdd, "task") },            // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat): kept where SynchCommonData.GetCloudTask lists "task"
             { "del_task", A(CloudTaskRemove, "task") },         // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat)
             { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
@@ -203,7 +203,7 @@ namespace ServerStandIn
             { "/JsonHandler.ashx?operate=saveCompany", A(Op.Update, "company") },
             { "/JsonHandler.ashx?operate=setCompany", A(Op.Update, "company") },
             { "s89706", A(WeiXinStart, "weixinstart") },    // Code/WeiXin/WeiXinApp.4.cs Start (a hidden-string token): the link's settings (WeiXinLink.cs)
-            { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.9.cs:42,92 the SCRM clue list/save (other "post" calls as before)
+            { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.Submit.cs:42,92 the SCRM clue list/save (other "post" calls as before)
         };
 
         /// <summary>First word of an act not listed above (LoadSessions, get_x, AcceptChat, del_y ...).</summary>

@@ -27,7 +27,7 @@ namespace ServerStandIn
         /// <summary>An action (the act) on a kept work order (orderid), or a comment on it (content): refused as
         /// {success: true, status} when no such order is kept; else the order, stamped with the act, and the comment,
         /// kept as a "workordermsg" row, answered as {success: false, updatemsg: {update, msg}}
-        /// (JsWorkOrderDialogueObject.2.cs GetData/PostData).</summary>
+        /// (JsWorkOrderDialogueObject.Requests.cs GetData/PostData).</summary>
         private Reply OrderActionReply(Call c, string family)
         {
             JObject order;
@@ -70,7 +70,7 @@ namespace ServerStandIn
             };
         }
 
-        /// <summary>The SCRM page's clue calls (JsSCrmObject.9.cs), posted with act "post" to
+        /// <summary>The SCRM page's clue calls (JsSCrmObject.Submit.cs), posted with act "post" to
         /// "/?app=crm&amp;controller=user" and read as {success: false meaning done, msg, count}: a post with "pageindex"
         /// lists the kept clues (family "root", of the "operatorid" it names, if any); any other keeps the posted clue
         /// and answers it. A "post" call without app=crm is kept as the generic handler keeps it.</summary>
@@ -92,7 +92,7 @@ namespace ServerStandIn
         }
 
         /// <summary>The clues the SCRM page saved (family "root", posted to "/?app=crm&amp;controller=user"), as
-        /// JsSCrmObject.6.cs ExportClues reads them: {isSuccess: false, listMember, memCount}; an "owner" in the post
+        /// JsSCrmObject.Export.cs ExportClues reads them: {isSuccess: false, listMember, memCount}; an "owner" in the post
         /// lists only the clues of that operatorid.</summary>
         private Reply ClueListReply(Call c, string family)
         {
