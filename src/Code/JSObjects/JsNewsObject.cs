@@ -268,16 +268,16 @@ namespace WCClient.Code.JSObjects
             this.frmNew.Chromium.ExecuteJavascript(string.Concat("message('", QueryTips.DateRangeTooLong(), "')"));
         }
 
-        private NotificationItem SetNotifyRead(string replacement, int item)
+        private NotificationItem SetNotifyRead(string id, int read)
         {
             NotificationItem res = null;
-            if (!string.IsNullOrEmpty(replacement) && this.lstNotify != null)
+            if (!string.IsNullOrEmpty(id) && this.lstNotify != null)
             {
                 for (int i = 0; i < lstNotify.Count; i++)
                 {
-                    if ((string)this.lstNotify[i].id == replacement)
+                    if ((string)this.lstNotify[i].id == id)
                     {
-                        this.lstNotify[i].read = item;
+                        this.lstNotify[i].read = read;
                         res = this.lstNotify[i];
                         break;
                     }
@@ -286,14 +286,14 @@ namespace WCClient.Code.JSObjects
             return res;
         }
 
-        private NotificationItem FindNotify(string replacement)
+        private NotificationItem FindNotify(string id)
         {
             NotificationItem res = null;
-            if (!string.IsNullOrEmpty(replacement) && this.lstNotify != null)
+            if (!string.IsNullOrEmpty(id) && this.lstNotify != null)
             {
                 for (int i = 0; i < lstNotify.Count; i++)
                 {
-                    if ((string)this.lstNotify[i].id == replacement)
+                    if ((string)this.lstNotify[i].id == id)
                     {
                         return this.lstNotify[i];
                     }
