@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
             #region 修改公众号素材
             this.AddFunction("modifyMaterial").Execute += new CfrV8HandlerExecuteEventHandler(modifyMaterial_Execute);
 
-            this.f = frm;
+            this.materialForm = frm;
             #endregion
 
 
@@ -48,12 +48,12 @@ namespace WCClient.Code.JSObjects
                 // Calls with no arguments do nothing.
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject d = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                    if (d == null)
+                    JObject query = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    if (query == null)
                     {
                         return;
                     }
-                    if (string.IsNullOrEmpty(f.AppID))
+                    if (string.IsNullOrEmpty(materialForm.AppID))
                     {
                         return;
                     }
@@ -64,16 +64,16 @@ namespace WCClient.Code.JSObjects
                     {
                         try
                         {
-                        string appid = f.AppID;
+                        string appid = materialForm.AppID;
 
-                        int pagecount = CheckData.Check_Int(d["pagecount"]);
+                        int pagecount = CheckData.Check_Int(query["pagecount"]);
                         // A page size of 0 falls back to 15, which also keeps the page-count
                         // division below from dividing by zero.
                         pagecount = pagecount == 0 ? 15 : pagecount;
-                        int pageindex = CheckData.Check_Int(d["offset"]);
-                        string media_type = CheckData.Check_String(d["type"]);
-                        string keyword = CheckData.Check_String(d["keyword"]);
-                        string sort = CheckData.Check_String(d["sort"]);
+                        int pageindex = CheckData.Check_Int(query["offset"]);
+                        string media_type = CheckData.Check_String(query["type"]);
+                        string keyword = CheckData.Check_String(query["keyword"]);
+                        string sort = CheckData.Check_String(query["sort"]);
 
                         var json = new JObject();
 
@@ -95,7 +95,7 @@ namespace WCClient.Code.JSObjects
                             url = "/API/queryHistoryList";
                         }
 
-                        var res = f.Http_Qy_Post(url, json);
+                        var res = materialForm.Http_Qy_Post(url, json);
                         if (res == null)
                         {
                             return;
@@ -104,14 +104,14 @@ namespace WCClient.Code.JSObjects
                         JObject result = JsonConvert.DeserializeObject(res.Html) as JObject;
                         // The request ran on a pool thread and the dialog may have closed
                         // meanwhile; BeginInvoke needs a live window handle.
-                        if (!f.IsHandleCreated || f.IsDisposed)
+                        if (!materialForm.IsHandleCreated || materialForm.IsDisposed)
                         {
                             return;
                         }
 
                         if (result == null)
                         {
-                            f.BeginInvoke(new Action(ShowListResultError));
+                            materialForm.BeginInvoke(new Action(ShowListResultError));
                             return;
                         }
 
@@ -122,11 +122,11 @@ namespace WCClient.Code.JSObjects
                             if (result["errcode"].ToString() == "token_expired")
                             {
                                 SettingCacheManager.ResetMPAccessToken();
-                                f.BeginInvoke(new Action(ShowTokenResetTip));
+                                materialForm.BeginInvoke(new Action(ShowTokenResetTip));
                             }
                             else
                             {
-                                f.BeginInvoke(new Action(ShowListFailed));
+                                materialForm.BeginInvoke(new Action(ShowListFailed));
                             }
                             return;
                         }
@@ -141,12 +141,12 @@ namespace WCClient.Code.JSObjects
 
                             // Script calls are marshalled back to the form's thread because the
                             // browser control belongs to it.
-                            f.BeginInvoke(new Action(() =>
+                            materialForm.BeginInvoke(new Action(() =>
                             {
                                 // The item value is spliced in as a raw script literal, while
                                 // media_type goes through JsonConvert.ToString with a single quote
                                 // so it is escaped inside the string.
-                                f.Chromium.ExecuteJavascript("LoadMaterialList(" + CheckData.Check_String(obj_data["item"]) + "," + pageindex.ToString() + "," + totalpage.ToString() + "," + total.ToString() + "," + JsonConvert.ToString(media_type, '\'') + ",'" + pagecount.ToString() + "')");
+                                materialForm.Chromium.ExecuteJavascript("LoadMaterialList(" + CheckData.Check_String(obj_data["item"]) + "," + pageindex.ToString() + "," + totalpage.ToString() + "," + total.ToString() + "," + JsonConvert.ToString(media_type, '\'') + ",'" + pagecount.ToString() + "')");
                             }));
                         }
 
@@ -154,9 +154,9 @@ namespace WCClient.Code.JSObjects
                         catch (Exception ex)
                         {
                             LogHelper.Log("调用保存缩略图接口错误：" + ex.ToString());
-                            if (f.IsHandleCreated && !f.IsDisposed)
+                            if (materialForm.IsHandleCreated && !materialForm.IsDisposed)
                             {
-                                f.BeginInvoke(new Action(ShowListResultError));
+                                materialForm.BeginInvoke(new Action(ShowListResultError));
                             }
                         }
                     }).BeginInvoke(null, null);
@@ -181,7 +181,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    if (f.AppID == "")
+                    if (materialForm.AppID == "")
                     {
                         return;
                     }
@@ -190,36 +190,36 @@ namespace WCClient.Code.JSObjects
                     {
                         // JObject.Add throws if the page already supplied appid, while accountId
                         // is set by indexer and so replaces any value the page sent.
-                        data.Add("appid", f.AppID);
+                        data.Add("appid", materialForm.AppID);
                         data["accountId"] = Config.AccountID;
 
-                        var res = f.Http_Qy_Post("/API/addMaterial", data);
+                        var res = materialForm.Http_Qy_Post("/API/addMaterial", data);
                         if (res == null)
                         {
                             return;
                         }
 
                         JObject jobj = JsonConvert.DeserializeObject(res.Html) as JObject;
-                        if (!f.IsHandleCreated || f.IsDisposed)
+                        if (!materialForm.IsHandleCreated || materialForm.IsDisposed)
                         {
                             return;
                         }
 
                         if (jobj == null)
                         {
-                            f.BeginInvoke(new Action(ShowAddResultError));
+                            materialForm.BeginInvoke(new Action(ShowAddResultError));
                         }
                         else if (Convert.ToBoolean(jobj["error"]))
                         {
-                            f.BeginInvoke(new Action(ShowAddFailed));
+                            materialForm.BeginInvoke(new Action(ShowAddFailed));
                         }
                         else
                         {
-                            f.BeginInvoke(new Action(() =>
+                            materialForm.BeginInvoke(new Action(() =>
                             {
                                 // The media value the page sent is passed back with the result so
                                 // the page can match the reply to its request.
-                                f.Chromium.ExecuteJavascript("AddMaterialResult(" + jobj["result"].ToString() + "," + JsonConvert.ToString(CheckData.Check_String(data["media"]), '\'') + ")");
+                                materialForm.Chromium.ExecuteJavascript("AddMaterialResult(" + jobj["result"].ToString() + "," + JsonConvert.ToString(CheckData.Check_String(data["media"]), '\'') + ")");
                             }));
                         }
 
@@ -247,9 +247,9 @@ namespace WCClient.Code.JSObjects
                     }
                     // MediaContent is set before the dialog result so the caller sees the chosen
                     // item once the dialog returns OK.
-                    f.MediaContent = CheckData.Check_String(jobj["data"]);
-                    f.DialogResult = DialogResult.OK;
-                    f.Close();
+                    materialForm.MediaContent = CheckData.Check_String(jobj["data"]);
+                    materialForm.DialogResult = DialogResult.OK;
+                    materialForm.Close();
                 }
             }
             catch (Exception ex)
@@ -263,32 +263,32 @@ namespace WCClient.Code.JSObjects
         #region 小工具
         private void ShowAddResultError()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
+            materialForm.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowAddFailed()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
+            materialForm.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowListResultError()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
+            materialForm.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
 
         private void ShowTokenResetTip()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + Tips.TokenExpired() + "')");
+            materialForm.Chromium.ExecuteJavascript("ReloadDataList100('" + Tips.TokenExpired() + "')");
         }
 
         private void ShowListFailed()
         {
-            f.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
+            materialForm.Chromium.ExecuteJavascript("ReloadDataList100('" + MessageTexts.GetDefaultErrorText() + "')");
         }
         #endregion
 
         #region 变量
-        private Forms.frmQYShareMaterial f;
+        private Forms.frmQYShareMaterial materialForm;
         #endregion
     }
 }
