@@ -44,8 +44,7 @@ namespace WCClient.Code.JSObjects
                     string text = mainForm.WXKFHttpRequest("wxkfaddreplyrule", paradic, "");
                     // Only a response identical to this text, character for character, skips every
                     // notice. Any other text, even with different spacing, goes on to be parsed.
-                    bool isNewRecord = string.Compare("{\"Result\":0, \"message\" : \"\"}", text) != 0;
-                    if (isNewRecord)
+                    if (string.Compare("{\"Result\":0, \"message\" : \"\"}", text) != 0)
                     {
                         JObject result = JsonConvert.DeserializeObject(text) as JObject;
                         // BeginInvoke needs a live window handle, so a closed form ends the task
