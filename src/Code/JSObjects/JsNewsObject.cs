@@ -275,7 +275,7 @@ namespace WCClient.Code.JSObjects
             {
                 for (int i = 0; i < lstNotify.Count; i++)
                 {
-                    if ((string)this.lstNotify[i].id == id)
+                    if (this.lstNotify[i].id == id)
                     {
                         this.lstNotify[i].read = read;
                         res = this.lstNotify[i];
@@ -293,7 +293,7 @@ namespace WCClient.Code.JSObjects
             {
                 for (int i = 0; i < lstNotify.Count; i++)
                 {
-                    if ((string)this.lstNotify[i].id == id)
+                    if (this.lstNotify[i].id == id)
                     {
                         return this.lstNotify[i];
                     }

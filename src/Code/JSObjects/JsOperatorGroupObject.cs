@@ -70,7 +70,7 @@ namespace WCClient.Code.JSObjects
                 // Cancelling the dialog starts no export.
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    export.savefilename = (string)dlg.FileName;
+                    export.savefilename = dlg.FileName;
                     new Action(export.Run).BeginInvoke(null, null);
                 }
             }

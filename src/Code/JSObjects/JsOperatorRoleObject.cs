@@ -52,9 +52,9 @@ namespace WCClient.Code.JSObjects
                     SavePermissionTask circleParam = new SavePermissionTask();
                     circleParam.owner = this;
                     circleParam.id = CheckData.Check_Long((e.Arguments[0].StringValue));
-                    circleParam.plist = (string)e.Arguments[1].StringValue;
-                    circleParam.gzhplist = (string)e.Arguments[2].StringValue;
-                    circleParam.xcxplist = (string)e.Arguments[3].StringValue;
+                    circleParam.plist = e.Arguments[1].StringValue;
+                    circleParam.gzhplist = e.Arguments[2].StringValue;
+                    circleParam.xcxplist = e.Arguments[3].StringValue;
                     // GetRoleById returns the instance held in roleList, so the plist fields set
                     // on success in SavePermissionTask.Run change the cached role directly.
                     circleParam.role = GetRoleById(circleParam.id);

@@ -82,7 +82,7 @@ namespace WCClient.Code.JSObjects
 
                 if (search == null || search.Count == 0) { return; }
 
-                var act = (string)CheckData.Check_String(search["action"]);
+                var act = CheckData.Check_String(search["action"]);
 
                 if (string.IsNullOrEmpty(act)) { return; }
 
