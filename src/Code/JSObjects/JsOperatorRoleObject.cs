@@ -49,28 +49,28 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 1)//执行参数不为空
                 {
                     // 声明变量
-                    SavePermissionTask circleParam = new SavePermissionTask();
-                    circleParam.owner = this;
-                    circleParam.id = CheckData.Check_Long((e.Arguments[0].StringValue));
-                    circleParam.plist = e.Arguments[1].StringValue;
-                    circleParam.gzhplist = e.Arguments[2].StringValue;
-                    circleParam.xcxplist = e.Arguments[3].StringValue;
+                    SavePermissionTask task = new SavePermissionTask();
+                    task.owner = this;
+                    task.id = CheckData.Check_Long((e.Arguments[0].StringValue));
+                    task.plist = e.Arguments[1].StringValue;
+                    task.gzhplist = e.Arguments[2].StringValue;
+                    task.xcxplist = e.Arguments[3].StringValue;
                     // GetRoleById returns the instance held in roleList, so the plist fields set
                     // on success in SavePermissionTask.Run change the cached role directly.
-                    circleParam.role = GetRoleById(circleParam.id);
+                    task.role = GetRoleById(task.id);
 
                     // If the list has not been loaded or has no role with this id, nothing is sent
                     // and the page gets no reply.
-                    if (circleParam.role == null)
+                    if (task.role == null)
                         return;
                     // The permission strings are turned into numbers before the task starts. The
                     // strings themselves are kept and stored on the cached role on success.
-                    circleParam.permission = PermissionHelper.GetOperatorPermission(circleParam.plist);
-                    circleParam.gzhpermission = PermissionHelper.GetGZHPermission(circleParam.gzhplist);
-                    circleParam.xcxpermission = PermissionHelper.GetXCXPermission(circleParam.xcxplist);
+                    task.permission = PermissionHelper.GetOperatorPermission(task.plist);
+                    task.gzhpermission = PermissionHelper.GetGZHPermission(task.gzhplist);
+                    task.xcxpermission = PermissionHelper.GetXCXPermission(task.xcxplist);
                     // Runs on a thread-pool thread so the HTTP call does not hold up the browser
                     // callback; the result returns through settingForm.BeginInvoke.
-                    new Action(circleParam.Run).BeginInvoke(null, null);
+                    new Action(task.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -86,12 +86,12 @@ namespace WCClient.Code.JSObjects
             if (e.Arguments != null && e.Arguments.Length > 0)//执行参数不为空
             {
                 // 声明变量
-                AddRoleTask circleParam = new AddRoleTask();
-                circleParam.owner = this;
+                AddRoleTask task = new AddRoleTask();
+                task.owner = this;
                 // The first argument's text must be a JSON object; each of its properties is
                 // posted as one name/value pair.
-                circleParam.result = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                new Action(circleParam.Run).BeginInvoke(null, null);
+                task.result = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                new Action(task.Run).BeginInvoke(null, null);
             }
 
             return;
@@ -102,10 +102,10 @@ namespace WCClient.Code.JSObjects
             if (e.Arguments != null && e.Arguments.Length > 0)//执行参数不为空
             {
                 // 声明变量
-                DeleteRoleTask circleParam = new DeleteRoleTask();
-                circleParam.owner = this;
-                circleParam.id = CheckData.Check_Long((e.Arguments[0].ToString()));
-                new Action(circleParam.Run).BeginInvoke(null, null);
+                DeleteRoleTask task = new DeleteRoleTask();
+                task.owner = this;
+                task.id = CheckData.Check_Long((e.Arguments[0].ToString()));
+                new Action(task.Run).BeginInvoke(null, null);
             }
             return;
         }
@@ -115,10 +115,10 @@ namespace WCClient.Code.JSObjects
             if (e.Arguments != null && e.Arguments.Length > 0)//执行参数不为空
             {
                 // 声明变量
-                UpdateRoleTask circleParam = new UpdateRoleTask();
-                circleParam.owner = this;
-                circleParam.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                new Action(circleParam.Run).BeginInvoke(null, null);
+                UpdateRoleTask task = new UpdateRoleTask();
+                task.owner = this;
+                task.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                new Action(task.Run).BeginInvoke(null, null);
             }
 
             return;
@@ -136,14 +136,14 @@ namespace WCClient.Code.JSObjects
             try
             {
                 // 设置请求url
-                RoleListResult circleParam = new RoleListResult();
-                circleParam.owner = this;
+                RoleListResult reply = new RoleListResult();
+                reply.owner = this;
                 // ncpp carries the current tick count, so no two requests share the same URL.
                 string url = Config.ServerURL + "/app/wx/szzx/json_selectRoles.do?aid=" + Config.AccountID.ToString() + "&ncpp=" + DateTime.Now.Ticks.ToString();
                 // 调用API接口获得数据
                 string responseText = RequestCommon.HttpGetData(url, "GET", null);
                 // Stays false on an empty response, which leads to the warning message.
-                circleParam.success = false;
+                reply.success = false;
 
                 // 解析json数据
                 JObject jObject = null;
@@ -156,7 +156,7 @@ namespace WCClient.Code.JSObjects
                     // 判断配置成功
                     if (!isError)
                     {
-                        circleParam.success = true;
+                        reply.success = true;
                         // Replaces the whole cache; later add, update and delete calls edit this
                         // list in place.
                         roleList = JsonConvert.DeserializeObject<List<RoleItem>>(jObject["data"].ToString());
@@ -177,7 +177,7 @@ namespace WCClient.Code.JSObjects
                 // Control.BeginInvoke throws without a window handle, so the result is dropped
                 // when the form is not yet shown or already gone.
                 if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
-                    this.settingForm.BeginInvoke(new Action(circleParam.Show));
+                    this.settingForm.BeginInvoke(new Action(reply.Show));
             }
             catch (Exception exception)
             {
@@ -281,8 +281,8 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    UpdateRoleResult circleParam = new UpdateRoleResult();
-                    circleParam.task = this;
+                    UpdateRoleResult reply = new UpdateRoleResult();
+                    reply.task = this;
                     //声明提交post请求数据
                     Dictionary<string, string> postDate = new Dictionary<string, string>();
                     IEnumerable<JProperty> allProperties = data.Properties();
@@ -298,9 +298,9 @@ namespace WCClient.Code.JSObjects
                     string url = Config.ServerURL + "/app/wx/szzx/json_selectRoles.do?aid=" + Config.AccountID.ToString() + "&ncpp=" + DateTime.Now.Ticks.ToString();
                     // 调用API接口获得数据
                     string responseText = RequestCommon.HttpGetData(url, "POST", postDate);
-                    circleParam.success = false;
+                    reply.success = false;
                     JObject jObject = null;
-                    circleParam.error = string.Empty;
+                    reply.error = string.Empty;
 
                     if (string.Compare("", responseText) != 0)
                     {
@@ -311,7 +311,7 @@ namespace WCClient.Code.JSObjects
                         // 判断配置成功
                         if (!isError)
                         {
-                            circleParam.success = true;
+                            reply.success = true;
                             // The cached role is built from the fields that were submitted, not
                             // from the server response.
                             RoleItem role = JsonConvert.DeserializeObject<RoleItem>(data.ToString());
@@ -319,11 +319,11 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            circleParam.error = CheckData.Check_String(jObject["error"]);
+                            reply.error = CheckData.Check_String(jObject["error"]);
                         }
                     }
                     if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
-                        owner.settingForm.BeginInvoke(new Action(circleParam.Show));
+                        owner.settingForm.BeginInvoke(new Action(reply.Show));
                 }
                 catch (Exception exception)
                 {
@@ -397,8 +397,8 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    SavePermissionResult circleParam = new SavePermissionResult();
-                    circleParam.task = this;
+                    SavePermissionResult reply = new SavePermissionResult();
+                    reply.task = this;
 
                     //声明提交post请求数据
                     Dictionary<string, string> postDate = new Dictionary<string, string>();
@@ -412,11 +412,11 @@ namespace WCClient.Code.JSObjects
                     string url = Config.ServerURL + "/app/wx/szzx/json_selectRoles.do?aid=" + Config.AccountID.ToString() + "&ncpp=" + DateTime.Now.Ticks.ToString();
                     // 调用API接口获得数据
                     string responseText = RequestCommon.HttpGetData(url, "POST", postDate);
-                    circleParam.success = false;
+                    reply.success = false;
 
                     // 解析json数据
                     JObject jObject = null;
-                    circleParam.error = string.Empty;
+                    reply.error = string.Empty;
                     if (string.Compare("", responseText) != 0)
                     {
                         jObject = JsonConvert.DeserializeObject(responseText) as JObject;
@@ -426,18 +426,18 @@ namespace WCClient.Code.JSObjects
                         // 判断配置成功
                         if (!isError)
                         {
-                            circleParam.success = true;
+                            reply.success = true;
                             role.plist = plist;
                             role.gzhplist = gzhplist;
                             role.xcxplist = xcxplist;
                         }
                         else
                         {
-                            circleParam.error = CheckData.Check_String(jObject["error"]);
+                            reply.error = CheckData.Check_String(jObject["error"]);
                         }
                     }
                     if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
-                        owner.settingForm.BeginInvoke(new Action(circleParam.Show));
+                        owner.settingForm.BeginInvoke(new Action(reply.Show));
                 }
                 catch (Exception exception)
                 {
@@ -494,8 +494,8 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    DeleteRoleResult circleParam = new DeleteRoleResult();
-                    circleParam.task = this;
+                    DeleteRoleResult reply = new DeleteRoleResult();
+                    reply.task = this;
                     //声明提交post请求数据
                     Dictionary<string, string> postDate = new Dictionary<string, string>();
                     postDate.Add("roleid", id.ToString());
@@ -503,26 +503,26 @@ namespace WCClient.Code.JSObjects
                     string url = Config.ServerURL + "/app/wx/szzx/json_selectRoles.do?aid=" + Config.AccountID.ToString() + "&ncpp=" + DateTime.Now.Ticks.ToString();
                     // 调用API接口获得数据
                     string responseText = RequestCommon.HttpGetData(url, "POST", postDate);
-                    circleParam.success = false;
+                    reply.success = false;
                     // 解析json数据
                     JObject jObject = null;
-                    circleParam.error = string.Empty;
+                    reply.error = string.Empty;
                     if (string.Compare("", responseText) != 0)
                     {
                         jObject = JsonConvert.DeserializeObject(responseText) as JObject;
                         bool isError = CheckData.Check_Bool(jObject["isError"]);
                         if (!isError)
                         {
-                            circleParam.success = true;
+                            reply.success = true;
                             owner.deleteRoleCache(id);
                         }
                         else
                         {
-                            circleParam.error = CheckData.Check_String(jObject["error"]);
+                            reply.error = CheckData.Check_String(jObject["error"]);
                         }
                     }
                     if (this.owner.settingForm.IsHandleCreated && !this.owner.settingForm.IsDisposed)
-                        this.owner.settingForm.BeginInvoke(new Action(circleParam.Show));
+                        this.owner.settingForm.BeginInvoke(new Action(reply.Show));
                 }
                 catch (Exception exception)
                 {
@@ -594,8 +594,8 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    AddRoleResult circleParam = new AddRoleResult();
-                    circleParam.task = this;
+                    AddRoleResult reply = new AddRoleResult();
+                    reply.task = this;
                     //声明提交post请求数据
                     Dictionary<string, string> postDate = new Dictionary<string, string>();
                     IEnumerable<Newtonsoft.Json.Linq.JProperty> allProperties = result.Properties();
@@ -608,32 +608,32 @@ namespace WCClient.Code.JSObjects
                     string url = Config.ServerURL + "/app/wx/szzx/json_selectRoles.do?aid=" + Config.AccountID.ToString() + "&ncpp=" + DateTime.Now.Ticks.ToString();
                     // 调用API接口获得数据
                     string responseText = RequestCommon.HttpGetData(url, "POST", postDate);
-                    circleParam.success = false;
-                    circleParam.jData = null;
-                    circleParam.error = string.Empty;
+                    reply.success = false;
+                    reply.jData = null;
+                    reply.error = string.Empty;
 
                     if (string.Compare("", responseText) != 0)
                     {
                         // The parsed reply is kept so that Show can send its data node to the
                         // page.
-                        circleParam.jData = JsonConvert.DeserializeObject(responseText) as JObject;
+                        reply.jData = JsonConvert.DeserializeObject(responseText) as JObject;
                         // 判断是否配置失败
-                        bool isError = CheckData.Check_Bool(circleParam.jData["isError"]);
+                        bool isError = CheckData.Check_Bool(reply.jData["isError"]);
 
                         // 判断配置成功
                         if (!isError)
                         {
-                            circleParam.success = true;
+                            reply.success = true;
                             // addRoleCache drops this role if the list was never loaded.
-                            owner.addRoleCache(JsonConvert.DeserializeObject<RoleItem>(circleParam.jData["data"].ToString()));
+                            owner.addRoleCache(JsonConvert.DeserializeObject<RoleItem>(reply.jData["data"].ToString()));
                         }
                         else
                         {
-                            circleParam.error = CheckData.Check_String(circleParam.jData["error"]);
+                            reply.error = CheckData.Check_String(reply.jData["error"]);
                         }
                     }
                     if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
-                        owner.settingForm.BeginInvoke(new Action(circleParam.Show));
+                        owner.settingForm.BeginInvoke(new Action(reply.Show));
 
 
                 }
