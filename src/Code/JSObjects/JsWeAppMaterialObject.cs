@@ -30,13 +30,13 @@ namespace WCClient.Code.JSObjects
         }
 
         //保存
-        private void JsSaveContent(object A_0, CfrV8HandlerExecuteEventArgs A_1)
+        private void JsSaveContent(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (A_1.Arguments != null && A_1.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(A_1.Arguments[0].ToString());
+                    var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     // DeserializeObject gives null for the text "null", and then nothing is
                     // changed and the window stays open.
                     if (data == null)
@@ -60,13 +60,13 @@ namespace WCClient.Code.JSObjects
         }
 
         //分页查询素材
-        private void JsGetContent(object A_0, CfrV8HandlerExecuteEventArgs A_1)
+        private void JsGetContent(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (A_1.Arguments != null && A_1.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(A_1.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -202,13 +202,13 @@ namespace WCClient.Code.JSObjects
         }
 
         //保存调用
-        private void JsSaveAndSend(object A_0, CfrV8HandlerExecuteEventArgs A_1)
+        private void JsSaveAndSend(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (A_1.Arguments != null && A_1.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject jdata = JsonConvert.DeserializeObject<JObject>(A_1.Arguments[0].ToString());
+                    JObject jdata = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (jdata == null)
                     {
                         return;
