@@ -180,7 +180,7 @@ namespace ServerStandIn
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
             { "SetRecentChatEnd", A(Op.Add, "recentchat") },    // Code/SynchCommonData.RecentChat.cs (app/recentChat.do): the ended recent chat is kept (visitorid, oendchat)
             { "BatchInviteToChat", A(Op.Add, "invite") },       // Forms/frmMain.14.cs:55 BatchInviteToChatAsync (sessionid, visitorid, targetoperatorid, remark)
-            { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.Requests.cs:115 (comment on an order, "?action=msghub")
+            { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.Requests.cs:114 (comment on an order, "?action=msghub")
             { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.Requests.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
             { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)

@@ -32,10 +32,9 @@ namespace WCClient.Code.JSObjects
                 // false.
                 if (string.Compare("success", result) != 0)
                 {
-                    var jsonserializer = Newtonsoft.Json.JsonConvert.DeserializeObject(result);
                     // A reply that is a JSON array or value gives null here; the indexing below
                     // then throws and the error is only logged.
-                    var jobject = jsonserializer as Newtonsoft.Json.Linq.JObject;
+                    var jobject = Newtonsoft.Json.JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
                     if (!CheckData.Check_Bool(jobject["success"]))
                     {
                         // A missing "updatemsg" field throws on ToString and ends in the outer
@@ -118,8 +117,7 @@ namespace WCClient.Code.JSObjects
                 WorkOrderUpdateMsg updatemsg = null;
                 if (string.Compare("success", result) != 0)
                 {
-                    var jsonserializer = Newtonsoft.Json.JsonConvert.DeserializeObject(result);
-                    var jobject = jsonserializer as Newtonsoft.Json.Linq.JObject;
+                    var jobject = Newtonsoft.Json.JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
                     if (!CheckData.Check_Bool(jobject["success"]))
                     {
                         updatemsg = Newtonsoft.Json.JsonConvert.DeserializeObject<WorkOrderUpdateMsg>(jobject["updatemsg"].ToString());

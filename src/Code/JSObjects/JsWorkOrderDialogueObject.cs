@@ -121,8 +121,7 @@ namespace WCClient.Code.JSObjects
                 WorkOrderUpdateMsg updatemsg = null;
                 // The tick count makes every request URL different, so a cached response is never
                 // reused.
-                string[] array = { Config.ServerURL, "?_aid=", Config.AccountID.ToString(), "&_t=", DateTime.Now.Ticks.ToString() };
-                string reqURI = string.Concat(array);
+                string reqURI = string.Concat(Config.ServerURL, "?_aid=", Config.AccountID.ToString(), "&_t=", DateTime.Now.Ticks.ToString());
                 string msg = RequestCommon.HttpGetData(reqURI, WorkOrderUpdateControlChecker.WorkOrderDownloadMethod,
                     new Dictionary<string, string>()
                     {
