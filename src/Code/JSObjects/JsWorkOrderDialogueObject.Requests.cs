@@ -53,7 +53,7 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        string status = (string)CheckData.Check_String(jobject["status"]);
+                        string status = CheckData.Check_String(jobject["status"]);
                     }
                 }
                 // BeginInvoke throws until the control has a handle and after it is disposed, so
@@ -135,7 +135,7 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        string status = (string)CheckData.Check_String(jobject["status"]);
+                        string status = CheckData.Check_String(jobject["status"]);
                     }
                 }
 
