@@ -31,7 +31,7 @@ namespace WCClient.Code.JSObjects
             // Runs the request on the calling thread, unlike WxKF_SaveReplyRule, and sends the
             // rule under the key rule_json.
             JObject data = JsonConvert.DeserializeObject(json) as JObject;
-            bool isNewRecord = false;
+            bool accepted = false;
             if (data != null)
             {
                 Dictionary<string, string> paradic = new Dictionary<string, string>();
@@ -47,10 +47,10 @@ namespace WCClient.Code.JSObjects
                 catch (JsonException)
                 {
                 }
-                isNewRecord = result != null && Convert.ToBoolean(result["Result"]);
+                accepted = result != null && Convert.ToBoolean(result["Result"]);
                 // The refresh is queued only when the server accepted the rule, and only a created
                 // handle is checked.
-                if (isNewRecord && mainForm.IsHandleCreated)
+                if (accepted && mainForm.IsHandleCreated)
                 {
                     mainForm.BeginInvoke((Action)delegate
                 {

@@ -29,7 +29,7 @@ namespace WCClient.Code.JSObjects
         public  void WxKF_SetReplyRule(string json)
         {
             JObject data = JsonConvert.DeserializeObject(json) as JObject;
-            bool isNewRecord = false;
+            bool accepted = false;
             if (data != null)
             {
                 Dictionary<string, string> paradic = new Dictionary<string, string>();
@@ -47,8 +47,8 @@ namespace WCClient.Code.JSObjects
                 catch (JsonException)
                 {
                 }
-                isNewRecord = result != null && Convert.ToBoolean(result["Result"]);
-                if (isNewRecord && mainForm.IsHandleCreated)
+                accepted = result != null && Convert.ToBoolean(result["Result"]);
+                if (accepted && mainForm.IsHandleCreated)
                 {
                     mainForm.BeginInvoke(new System.Action(() =>
                     {
