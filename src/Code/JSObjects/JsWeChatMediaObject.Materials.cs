@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // This changes the page's own object. JObject.Add throws if the page already sent
                 // an access_token key.
-                data.Add("access_token", (string)CheckData.Check_String(token.token));
+                data.Add("access_token", CheckData.Check_String(token.token));
                 string html = mainForm.WeChat_Token_HttpRequest("material/batchget_material", data, "");
                 // An empty reply ends the call without telling the page.
                 if (string.Compare(string.Empty, html) == 0)
@@ -85,15 +85,15 @@ namespace WCClient.Code.JSObjects
         {
             Task.Factory.StartNew(() =>
             {
-                string id = (string)CheckData.Check_String(data["id"]);
-                string type = (string)CheckData.Check_String(data["type"]);
+                string id = CheckData.Check_String(data["id"]);
+                string type = CheckData.Check_String(data["type"]);
                 TokenItem token = SettingCacheManager.GetMPAccessToken(true);
                 if (token == null)
                 {
                     return;
                 }
                 JObject jpram = new JObject();
-                jpram.Add("access_token", (string)CheckData.Check_String(token.token));
+                jpram.Add("access_token", CheckData.Check_String(token.token));
                 jpram.Add("type", type);
                 jpram.Add("media_id", id);
                 string html = mainForm.WeChat_Token_HttpRequest("material/del_material", jpram, "");
