@@ -28,7 +28,7 @@ namespace WCClient.Code.JSObjects
 
                 JObject jData = null;
 
-                frmSetting v = this.mainForm;
+                frmSetting form = this.mainForm;
 
                 if (Config.SMSHost.Length.Equals(0))
                 {
@@ -51,7 +51,7 @@ namespace WCClient.Code.JSObjects
 
                 if (smsopen)
                 {
-                    string result = v.ClientSmsHttpRequest("JSON", "/Sms/IsOpen", dic, "");
+                    string result = form.ClientSmsHttpRequest("JSON", "/Sms/IsOpen", dic, "");
 
                     if (!result.Equals(string.Empty))
                     {
@@ -64,12 +64,12 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (!v.IsHandleCreated || v.IsDisposed)
+                if (!form.IsHandleCreated || form.IsDisposed)
                 {
                     return;
                 }
 
-                v.BeginInvoke(new Action(() => {
+                form.BeginInvoke(new Action(() => {
                     if (success && smsopen)
                     {
                         JObject json = new JObject();
@@ -80,7 +80,7 @@ namespace WCClient.Code.JSObjects
 
                         json["tel"] = data["tel"];
 
-                        v.Chromium.Browser.GetFrame("").ExecuteJavaScript(String.Concat(method, "\",", JsonConvert.SerializeObject(json, Formatting.None, Consts.DateTimeConverter), ");"));
+                        form.Chromium.Browser.GetFrame("").ExecuteJavaScript(String.Concat(method, "\",", JsonConvert.SerializeObject(json, Formatting.None, Consts.DateTimeConverter), ");"));
                     }
                     else
                     {
@@ -112,7 +112,7 @@ namespace WCClient.Code.JSObjects
                             }
                         }
 
-                        v.Chromium.ExecuteJavascript("Phone.smsResponse('" + msg + "');");
+                        form.Chromium.ExecuteJavascript("Phone.smsResponse('" + msg + "');");
                     }
                 }));
             }
@@ -130,7 +130,7 @@ namespace WCClient.Code.JSObjects
 
                 JObject jData = null;
 
-                frmSetting v = this.mainForm;
+                frmSetting form = this.mainForm;
 
                 Dictionary<string, string> dic = new Dictionary<string, string>();
 
@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
 
                 dic["value"] = CheckData.Check_String(data["value"]);
 
-                string result = v.ClientSmsHttpRequest("JSON", "/Sms/State", dic, "");
+                string result = form.ClientSmsHttpRequest("JSON", "/Sms/State", dic, "");
 
                 if (!result.Equals(string.Empty))
                 {
@@ -150,12 +150,12 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (!v.IsHandleCreated || v.IsDisposed)
+                if (!form.IsHandleCreated || form.IsDisposed)
                 {
                     return;
                 }
 
-                v.BeginInvoke(new Action(() => ShowSmsState(data, success, jData)));
+                form.BeginInvoke(new Action(() => ShowSmsState(data, success, jData)));
             }
             catch (Exception e)
             {
