@@ -109,19 +109,19 @@ namespace WCClient.Code.JSObjects
             {
                 return;
             }
-            global::Net.HtmlUI.WinFormium WinForm2 = this.scrmForm;
-            if (WinForm2.IsHandleCreated)
+            global::Net.HtmlUI.WinFormium WinForm = this.scrmForm;
+            if (WinForm.IsHandleCreated)
             {
                 this.scrmForm.BeginInvoke(new Action(delegate
                 {
                     if (success)
                     {
-                        WinForm2.Chromium.ExecuteJavascript(string.Format("{0}(true,{1});", "CallBackDataSubmitFromJS", "\"操作成功!\""));
-                        WinForm2.Chromium.ExecuteJavascript("CallBackDataObjectSubmitFromJS(" + JsonConvert.SerializeObject(jt) + ")");
+                        WinForm.Chromium.ExecuteJavascript(string.Format("{0}(true,{1});", "CallBackDataSubmitFromJS", "\"操作成功!\""));
+                        WinForm.Chromium.ExecuteJavascript("CallBackDataObjectSubmitFromJS(" + JsonConvert.SerializeObject(jt) + ")");
                     }
                     else
                     {
-                        WinForm2.Chromium.ExecuteJavascript(string.Format("{0}(false,{1});", "CallBackDataSubmitFromJS", "\"操作异常,请稍后操作!\""));
+                        WinForm.Chromium.ExecuteJavascript(string.Format("{0}(false,{1});", "CallBackDataSubmitFromJS", "\"操作异常,请稍后操作!\""));
                     }
                 }));
             }
