@@ -16,7 +16,7 @@ namespace WCClient.Code.JSObjects
     public class JsSurveyFormObject : JSObject
     {
         frmSetting FormRef { get; set; }
-        List<SettingParam> plis = null;
+        List<SettingParam> settingParams = null;
 
         internal JsSurveyFormObject(frmSetting frm)
         {
@@ -146,11 +146,11 @@ namespace WCClient.Code.JSObjects
                 string text = FormRef.UpdateSettings(list, 1);
 
                 bool success = false;
-                JObject tjo = null;
+                JObject result = null;
                 if (text.CompareTo("{") != 0)
                 {
-                    tjo = JsonConvert.DeserializeObject(text) as JObject;
-                    if (CheckData.Check_Bool(tjo["error"]) == false)
+                    result = JsonConvert.DeserializeObject(text) as JObject;
+                    if (CheckData.Check_Bool(result["error"]) == false)
                     {
                         success = true;
                     }
@@ -206,18 +206,18 @@ namespace WCClient.Code.JSObjects
 
                 var success = false;
                 JObject data = null;
-                JObject tjo = null;
+                JObject result = null;
                 if (text.CompareTo("{") != 0)
                 {
-                    tjo = JsonConvert.DeserializeObject(text) as JObject;
-                    if (!CheckData.Check_Bool(tjo["error"]))
+                    result = JsonConvert.DeserializeObject(text) as JObject;
+                    if (!CheckData.Check_Bool(result["error"]))
                     {
                         // The reply's "data" field must hold a list of SettingParam, which is
                         // mapped against the requested list.
-                        plis = JsonConvert.DeserializeObject<List<SettingParam>>(tjo["data"].ToString());
-                        if (plis != null)
+                        settingParams = JsonConvert.DeserializeObject<List<SettingParam>>(result["data"].ToString());
+                        if (settingParams != null)
                         {
-                            data = FormRef.ParamsToJObject(list, plis);
+                            data = FormRef.ParamsToJObject(list, settingParams);
                             success = true;
                         }
                     }
