@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
                         objPageField.Add("field6", "意向房型");
                         objPageField.Add("field7", "意向面积");
                         objPageField.Add("field8", "意向总价");
-                        WCClient.Forms.frmSCRM frm = doe.hqJmh08I1DU;
+                        WCClient.Forms.frmSCRM frm = doe.scrmForm;
                         List<SettingParam> settings = new List<SettingParam>();
                         settings.Add(new SettingParam
                         {
@@ -232,9 +232,9 @@ namespace WCClient.Code.JSObjects
                 }
                 // The result is only handed back through BeginInvokeEx when the form can be
                 // invoked, so state.doh runs on the form's thread.
-                if (doe.hqJmh08I1DU.CanBeInvokeForce && !HlcRGwMV9KdmxZSWSPaI(doe.hqJmh08I1DU))
+                if (doe.scrmForm.CanBeInvokeForce && !HlcRGwMV9KdmxZSWSPaI(doe.scrmForm))
                 {
-                    doe.hqJmh08I1DU.BeginInvokeEx(new Action(state.doh));
+                    doe.scrmForm.BeginInvokeEx(new Action(state.doh));
                 }
             }
         }
