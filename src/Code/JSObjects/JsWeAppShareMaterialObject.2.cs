@@ -10,11 +10,11 @@ namespace WCClient.Code.JSObjects
 {
     public class JsWeAppShareMaterialObject : JSObject
     {
-        frmWeAppShareMaterial f;
+        frmWeAppShareMaterial materialForm;
         internal JsWeAppShareMaterialObject(frmWeAppShareMaterial frm)
             : base()
         {
-            this.f = frm;
+            this.materialForm = frm;
             this.AddFunction("sendRequest").Execute += new CfrV8HandlerExecuteEventHandler(loadMedias);
             this.AddFunction("openWin").Execute += new CfrV8HandlerExecuteEventHandler(loadMaterial);
             this.AddFunction("close").Execute += new CfrV8HandlerExecuteEventHandler(selectMaterial);
@@ -31,7 +31,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    if (f.AppID == "")
+                    if (materialForm.AppID == "")
                     {
                         return;
                     }
@@ -53,30 +53,30 @@ namespace WCClient.Code.JSObjects
                 return;
             }
             data.Add("access_token", accessToken.token);
-            data.Add("appid", f.AppID);
-            string ret = f.WeChatProgramClientHttpRequest("wxapp/material/get", data, "");
+            data.Add("appid", materialForm.AppID);
+            string ret = materialForm.WeChatProgramClientHttpRequest("wxapp/material/get", data, "");
             JObject jobj = null;
             if (string.Compare("", ret) != 0)
             {
                 jobj = JsonConvert.DeserializeObject(ret) as JObject;
             }
-            if (!f.IsHandleCreated || f.IsDisposed)
+            if (!materialForm.IsHandleCreated || materialForm.IsDisposed)
             {
                 return;
             }
             if (jobj == null)
             {
-                f.BeginInvoke(new Action(showRequestFailed));
+                materialForm.BeginInvoke(new Action(showRequestFailed));
             }
             else if (Convert.ToBoolean(jobj["err"]))
             {
-                f.BeginInvoke(new Action(showMaterialError));
+                materialForm.BeginInvoke(new Action(showMaterialError));
             }
             else
             {
-                f.BeginInvoke(new Action(() =>
+                materialForm.BeginInvoke(new Action(() =>
                 {
-                    f.Chromium.ExecuteJavascript("showMaterial(" + jobj["media"].ToString() + ",'" + CheckData.Check_String(data["media_id"]) + "');");
+                    materialForm.Chromium.ExecuteJavascript("showMaterial(" + jobj["media"].ToString() + ",'" + CheckData.Check_String(data["media_id"]) + "');");
                 }));
             }
         }
@@ -92,7 +92,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    if (f.AppID == "")
+                    if (materialForm.AppID == "")
                     {
                         return;
                     }
@@ -113,7 +113,7 @@ namespace WCClient.Code.JSObjects
             {
                 return;
             }
-            string appid = f.AppID;
+            string appid = materialForm.AppID;
             string media_type = CheckData.Check_String(data["media_type"]);
             string type = CheckData.Check_String(data["type"]);
             int pagecount = CheckData.Check_Int(data["pagecount"]);
@@ -128,12 +128,12 @@ namespace WCClient.Code.JSObjects
             jobj_param.Add("media_type", media_type);
             jobj_param.Add("type", type);
             jobj_param.Add("search", search);
-            string ret = f.WeChatProgramClientHttpRequest("wxapp/material/list", jobj_param, "");
-            if (!f.IsHandleCreated || f.IsDisposed)
+            string ret = materialForm.WeChatProgramClientHttpRequest("wxapp/material/list", jobj_param, "");
+            if (!materialForm.IsHandleCreated || materialForm.IsDisposed)
             {
                 return;
             }
-            f.BeginInvoke(new Action(() => showMedias(ret, pagecount, pageindex, media_type)));
+            materialForm.BeginInvoke(new Action(() => showMedias(ret, pagecount, pageindex, media_type)));
         }
 
         void showMedias(string ret, int pagecount, int pageindex, string media_type)
@@ -146,7 +146,7 @@ namespace WCClient.Code.JSObjects
             JObject media = JsonConvert.DeserializeObject<JObject>(jobj["media"].ToString());
             int total_count = CheckData.Check_Int(media["total_count"]);
             int all_count = (int)Math.Ceiling((double)total_count / (double)pagecount);
-            f.Chromium.ExecuteJavascript("updateMedias(" + jobj["media"].ToString() + "," + pageindex.ToString() + "," + all_count.ToString() + "," + total_count.ToString() + "," + media_type + ",'" + pagecount.ToString() + "');");
+            materialForm.Chromium.ExecuteJavascript("updateMedias(" + jobj["media"].ToString() + "," + pageindex.ToString() + "," + all_count.ToString() + "," + total_count.ToString() + "," + media_type + ",'" + pagecount.ToString() + "');");
         }
 
         JObject checkResult(string ret)
@@ -178,24 +178,24 @@ namespace WCClient.Code.JSObjects
                     string message = Tips.RequestFailed();
                     if (jobj["errcode"].ToString() == "61012")
                     {
-                        f.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip1() + "');");
+                        materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip1() + "');");
                     }
                     else if (jobj["errcode"].ToString() == "89002")
                     {
-                        f.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip2() + "');");
+                        materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip2() + "');");
                     }
                     else if (jobj["errcode"].ToString() == "40013")
                     {
-                        f.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip3() + "');");
+                        materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.ErrorTip3() + "');");
                     }
                     else if (jobj["errcode"].ToString() == "40001")
                     {
                         SettingCacheManager.ResetMPAccessToken();
-                        f.Chromium.ExecuteJavascript("errorMsg('" + Tips.TokenExpired() + "');");
+                        materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.TokenExpired() + "');");
                     }
                     else
                     {
-                        f.Chromium.ExecuteJavascript("errorMsg('" + message + "');");
+                        materialForm.Chromium.ExecuteJavascript("errorMsg('" + message + "');");
                     }
                     LogHelper.Log("获取数据失败，错误码:" + errcode);
                 }
@@ -218,9 +218,9 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    f.MediaContent = CheckData.Check_String(jobj["content"]);
-                    f.DialogResult = System.Windows.Forms.DialogResult.OK;
-                    f.Close();
+                    materialForm.MediaContent = CheckData.Check_String(jobj["content"]);
+                    materialForm.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    materialForm.Close();
                 }
             }
             catch (Exception ex)
@@ -231,12 +231,12 @@ namespace WCClient.Code.JSObjects
 
         void showRequestFailed()
         {
-            f.Chromium.ExecuteJavascript("errorMsg('" + Tips.RequestFailed() + "');");
+            materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.RequestFailed() + "');");
         }
 
         void showMaterialError()
         {
-            f.Chromium.ExecuteJavascript("errorMsg('" + Tips.RequestFailed() + "');");
+            materialForm.Chromium.ExecuteJavascript("errorMsg('" + Tips.RequestFailed() + "');");
         }
     }
 }
