@@ -19,81 +19,81 @@ namespace WCClient.Code.JSObjects
             return (string)s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(key);
         }
 
-        private sealed partial class aub
+        private sealed partial class SendGroupResult
         {
-            internal void fkn()
+            internal void ShowResult()
             {
                 // The cast fails unless the object's host is a WinFormium.
-                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)fkm.fkk.frm;
+                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)request.owner.frm;
                 // On success the frame script gets the entry id, then a success message is shown
                 // and the knowledge data is resynced.
                 if (success)
                 {
-                    form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(LookupText(431208) + fkm.id.ToString() + LookupText(702));
+                    form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(LookupText(431208) + request.id.ToString() + LookupText(702));
                     form.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                     SynchCommonData.SynchKnowledge();
                     return;
                 }
-                string b = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
+                string message = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
                 // Only this one error text picks the alternate message; any other error, including
                 // an empty one, gets the default message.
                 if (string.Compare(error, LookupText(400140)) == 0)
                 {
-                    b = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy();
+                    message = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy();
                 }
-                form.Chromium.ExecuteJavascript(LookupText(43056) + b + LookupText(8526));
+                form.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
             }
         }
 
         /// <summary>
         /// Carries the entry id and the owning object for one delete request.
         /// </summary>
-        private sealed class auc
+        private sealed class DelContext
         {
             public int id;
-            public JsKnowledgeObject fko;
+            public JsKnowledgeObject owner;
 
-            internal void fkp()
+            internal void Run()
             {
                 try
                 {
-                    DeleteResult a = new DeleteResult();
-                    a.request = this;
-                    System.Collections.Generic.Dictionary<string, string> b = new System.Collections.Generic.Dictionary<string, string>();
-                    b.Add(LookupText(32050), id.ToString());
+                    DeleteResult result = new DeleteResult();
+                    result.request = this;
+                    System.Collections.Generic.Dictionary<string, string> dic = new System.Collections.Generic.Dictionary<string, string>();
+                    dic.Add(LookupText(32050), id.ToString());
                     // The current tick count gives each call a distinct URL.
-                    string c = Config.ServerURL + LookupText(65792) + Config.AccountID.ToString() + LookupText(10802) + System.DateTime.Now.Ticks.ToString();
-                    string d = RequestCommon.HttpGetData(c, LookupText(431274), b);
+                    string url = Config.ServerURL + LookupText(65792) + Config.AccountID.ToString() + LookupText(10802) + System.DateTime.Now.Ticks.ToString();
+                    string ret = RequestCommon.HttpGetData(url, LookupText(431274), dic);
                     // Failure with an empty error is preset, so a reply equal to the check text
                     // reports failure with the default message.
-                    a.success = false;
-                    Newtonsoft.Json.Linq.JObject e = null;
-                    a.error = string.Empty;
-                    if (string.Compare(LookupText(27596), d) != 0)
+                    result.success = false;
+                    Newtonsoft.Json.Linq.JObject jRet = null;
+                    result.error = string.Empty;
+                    if (string.Compare(LookupText(27596), ret) != 0)
                     {
-                        e = Newtonsoft.Json.JsonConvert.DeserializeObject(d) as Newtonsoft.Json.Linq.JObject;
+                        jRet = Newtonsoft.Json.JsonConvert.DeserializeObject(ret) as Newtonsoft.Json.Linq.JObject;
                         // The reply counts as success only when this flag checks false; otherwise
                         // the error text is read from another field.
-                        if (!WCClient.Code.Common.CheckData.Check_Bool(e[LookupText(27622)]))
+                        if (!WCClient.Code.Common.CheckData.Check_Bool(jRet[LookupText(27622)]))
                         {
-                            a.success = true;
+                            result.success = true;
                             // The local copy changes on this worker thread, before the page is
                             // told.
-                            fko.RemoveQuestion(id);
+                            owner.RemoveQuestion(id);
                         }
                         else
                         {
-                            a.error = (string)WCClient.Code.Common.CheckData.Check_String(e[LookupText(27640)]);
+                            result.error = (string)WCClient.Code.Common.CheckData.Check_String(jRet[LookupText(27640)]);
                         }
                     }
                     // BeginInvoke throws without a live window handle, so the result is dropped
                     // instead.
-                    if (!fko.frm.IsHandleCreated || fko.frm.IsDisposed) return;
-                    fko.frm.BeginInvoke(new System.Action(a.ShowResult));
+                    if (!owner.frm.IsHandleCreated || owner.frm.IsDisposed) return;
+                    owner.frm.BeginInvoke(new System.Action(result.ShowResult));
                 }
-                catch (System.Exception n)
+                catch (System.Exception ex)
                 {
-                    WCClient.Code.Common.LogHelper.Log(LookupText(159996) + n.ToString());
+                    WCClient.Code.Common.LogHelper.Log(LookupText(159996) + ex.ToString());
                 }
             }
         }
@@ -105,11 +105,11 @@ namespace WCClient.Code.JSObjects
         {
             public bool success;
             public string error;
-            public auc request;
+            public DelContext request;
 
             internal void ShowResult()
             {
-                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)request.fko.frm;
+                global::Net.HtmlUI.WinFormium form = (global::Net.HtmlUI.WinFormium)request.owner.frm;
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0
@@ -124,52 +124,52 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private sealed partial class aue
+        private sealed partial class EditContext
         {
             public Newtonsoft.Json.Linq.JObject data;
-            public JsKnowledgeObject fks;
+            public JsKnowledgeObject owner;
 
-            internal void fkt()
+            internal void Run()
             {
                 try
                 {
-                    auf a = new auf();
-                    a.fku = this;
-                    System.Collections.Generic.Dictionary<string, string> b = new System.Collections.Generic.Dictionary<string, string>();
+                    EditResult result = new EditResult();
+                    result.request = this;
+                    System.Collections.Generic.Dictionary<string, string> dic = new System.Collections.Generic.Dictionary<string, string>();
                     // Every property becomes a form field; JObject names are unique, so Add cannot
                     // throw on a duplicate.
-                    System.Collections.Generic.IEnumerable<Newtonsoft.Json.Linq.JProperty> c = data.Properties();
-                    foreach (Newtonsoft.Json.Linq.JProperty property in c)
+                    System.Collections.Generic.IEnumerable<Newtonsoft.Json.Linq.JProperty> properties = data.Properties();
+                    foreach (Newtonsoft.Json.Linq.JProperty property in properties)
                     {
-                        b.Add(property.Name, property.Value.ToString());
+                        dic.Add(property.Name, property.Value.ToString());
                     }
-                    string d = Config.ServerURL + LookupText(65792) + Config.AccountID.ToString() + LookupText(10802) + System.DateTime.Now.Ticks.ToString();
+                    string url = Config.ServerURL + LookupText(65792) + Config.AccountID.ToString() + LookupText(10802) + System.DateTime.Now.Ticks.ToString();
 
-                    string e = RequestCommon.HttpGetData(d, LookupText(431350), b);
-                    a.success = false;
-                    Newtonsoft.Json.Linq.JObject f = null;
-                    a.error = string.Empty;
-                    if (qsmXyjaZhAi5374GlfGk(LookupText(27596), e) != 0)
+                    string ret = RequestCommon.HttpGetData(url, LookupText(431350), dic);
+                    result.success = false;
+                    Newtonsoft.Json.Linq.JObject jRet = null;
+                    result.error = string.Empty;
+                    if (CompareStrings(LookupText(27596), ret) != 0)
                     {
-                        f = d1XgWdaZw5SJ8FUtuAHW(e) as Newtonsoft.Json.Linq.JObject;
-                        if (!le0vbRaZ5YCCZEsGPJHf(y1prGYaZHJJ5wiV38Vbj(f, LookupText(27622))))
+                        jRet = DeserializeJson(ret) as Newtonsoft.Json.Linq.JObject;
+                        if (!CheckBool(GetToken(jRet, LookupText(27622))))
                         {
-                            a.success = true;
+                            result.success = true;
                             // If the id field does not parse, the server has already saved the
                             // entry, but the exception is only logged.
-                            fks.UpdateKnowledgeTypeName(VQtsM3aZbOmVg28Monmr(y1prGYaZHJJ5wiV38Vbj(data, LookupText(32050)).ToString()), y1prGYaZHJJ5wiV38Vbj(data, LookupText(360)).ToString());
+                            owner.UpdateKnowledgeTypeName(ToInt64(GetToken(data, LookupText(32050)).ToString()), GetToken(data, LookupText(360)).ToString());
                         }
                         else
                         {
-                            a.error = (string)eXe9cjaZPkSjbc65YGqW(y1prGYaZHJJ5wiV38Vbj(f, LookupText(27640)));
+                            result.error = (string)CheckString(GetToken(jRet, LookupText(27640)));
                         }
                     }
-                    if (!M9CfQHaZEGDkbHVqEIyL(fks.frm) || Io3IcLaZt7ys7tumLPc4(fks.frm)) return;
-                    eLJ5TfaZuWfi3rUbtCuM(fks.frm, new System.Action(a.fkv));
+                    if (!IsHandleCreated(owner.frm) || IsDisposed(owner.frm)) return;
+                    BeginInvoke(owner.frm, new System.Action(result.ShowResult));
                 }
                 catch (System.Exception ex)
                 {
-                    E8HTGpaZgACq0XTc7AjI(OEdifWaZmeB2aRJ3QhID(LookupText(431374), ex.ToString()));
+                    LogMessage(Concat(LookupText(431374), ex.ToString()));
                 }
             }
         }

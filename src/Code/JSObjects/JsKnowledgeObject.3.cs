@@ -18,15 +18,15 @@ namespace WCClient.Code.JSObjects
     {
         private static string DecryptString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SendGroup(object a, CfrV8HandlerExecuteEventArgs b)
+        private void SendGroup(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
-                    aua context = new aua();
-                    context.fkk = this;
-                    string s = b.Arguments[0].StringValue;
+                    SendGroupContext context = new SendGroupContext();
+                    context.owner = this;
+                    string s = e.Arguments[0].StringValue;
                     // The cast throws if the argument is JSON but not an object, for example an
                     // array.
                     JObject jobject = (JObject) JsonConvert.DeserializeObject(s);
@@ -36,7 +36,7 @@ namespace WCClient.Code.JSObjects
                     context.passed = jobject[DecryptString(0x26f54)].ToString();
                     // Run executes on a thread-pool thread, so the handler returns to the page
                     // before the work is done.
-                    new Action(context.fkl).BeginInvoke(null, null);
+                    new Action(context.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -46,17 +46,17 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void KbDele(object a, CfrV8HandlerExecuteEventArgs b)
+        private void KbDele(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
                     KbDeleContext context = new KbDeleContext();
                     context.owner = this;
                     // A null string converts to 0 and is dropped by the check below. Non-numeric
                     // text throws and is reported.
-                    context.id = Convert.ToInt32(b.Arguments[0].StringValue);
+                    context.id = Convert.ToInt32(e.Arguments[0].StringValue);
                     // Id 0 is treated as no entry, and nothing is started.
                     if (context.id != 0)
                     {
@@ -71,16 +71,16 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Edit(object a, CfrV8HandlerExecuteEventArgs b)
+        private void Edit(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
-                    aue context = new aue();
-                    context.fks = this;
-                    context.data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
-                    new Action(context.fkt).BeginInvoke(null, null);
+                    EditContext context = new EditContext();
+                    context.owner = this;
+                    context.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    new Action(context.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -90,21 +90,21 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Del(object a, CfrV8HandlerExecuteEventArgs b)
+        private void Del(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
-                    auc context = new auc();
-                    context.fko = this;
+                    DelContext context = new DelContext();
+                    context.owner = this;
                     // Same rule as KbDele: 0 or null stops here, and non-numeric text throws.
-                    context.id = Convert.ToInt32(b.Arguments[0].StringValue);
+                    context.id = Convert.ToInt32(e.Arguments[0].StringValue);
                     if (context.id == 0)
                     {
                         return;
                     }
-                    new Action(context.fkp).BeginInvoke(null, null);
+                    new Action(context.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception exception)
@@ -114,29 +114,29 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void FavoriteKb(object a, CfrV8HandlerExecuteEventArgs b)
+        private void FavoriteKb(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             FavoriteKbContext context = new FavoriteKbContext();
             context.owner = this;
             // Without an argument nothing is sent.
-            if ((b.Arguments == null) || (b.Arguments.Length == 0))
+            if ((e.Arguments == null) || (e.Arguments.Length == 0))
             {
                 return;
             }
-            context.result = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+            context.result = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
             new Action(context.Run).BeginInvoke(null, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SaveTags(object a, CfrV8HandlerExecuteEventArgs b)
+        private void SaveTags(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
                     SaveTagsContext context = new SaveTagsContext();
                     context.owner = this;
-                    context.ids = b.Arguments[0].StringValue;
+                    context.ids = e.Arguments[0].StringValue;
                     // Null or empty ids end the call without any message.
                     if (string.IsNullOrEmpty(context.ids))
                     {
@@ -152,16 +152,16 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void LoadTags(object a, CfrV8HandlerExecuteEventArgs b)
+        private void LoadTags(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
                     LoadTagsContext context = new LoadTagsContext();
                     context.owner = this;
                     // Id 0 or a null string means no entry, so no tags are loaded.
-                    context.id = Convert.ToInt32(b.Arguments[0].StringValue);
+                    context.id = Convert.ToInt32(e.Arguments[0].StringValue);
                     if (context.id == 0)
                     {
                         return;
@@ -176,15 +176,15 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SearchKb(object a, CfrV8HandlerExecuteEventArgs b)
+        private void SearchKb(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
                     SearchKbContext context = new SearchKbContext();
                     context.owner = this;
-                    context.data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    context.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (context.data == null)
                     {
                         return;
@@ -231,29 +231,29 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VoteDocKb(object a, CfrV8HandlerExecuteEventArgs b)
+        private void VoteDocKb(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             VoteDocKbContext context = new VoteDocKbContext();
             context.owner = this;
             // Without an argument nothing is sent.
-            if ((b.Arguments == null) || (b.Arguments.Length == 0))
+            if ((e.Arguments == null) || (e.Arguments.Length == 0))
             {
                 return;
             }
-            context.data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+            context.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
             new Action(context.Run).BeginInvoke(null, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ChangeKbDate(object a, CfrV8HandlerExecuteEventArgs b)
+        private void ChangeKbDate(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if ((b.Arguments != null) && (b.Arguments.Length != 0))
+                if ((e.Arguments != null) && (e.Arguments.Length != 0))
                 {
                     ChangeKbDateContext context = new ChangeKbDateContext();
                     context.owner = this;
-                    context.data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    context.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (context.data == null)
                     {
                         return;

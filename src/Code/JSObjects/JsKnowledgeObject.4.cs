@@ -21,8 +21,8 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                JsKnowledgeObject.auo state = new JsKnowledgeObject.auo();
-                state.flm = this;
+                JsKnowledgeObject.NativeSelectImageContext state = new JsKnowledgeObject.NativeSelectImageContext();
+                state.owner = this;
                 state.data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                 if (state.data == null || state.data["__callback"] == null)
                 {
@@ -45,7 +45,7 @@ namespace WCClient.Code.JSObjects
                     }
                     else
                     {
-                        new Action(state.fln).BeginInvoke(null, null);
+                        new Action(state.Run).BeginInvoke(null, null);
                     }
                 }
             }
@@ -93,11 +93,11 @@ namespace WCClient.Code.JSObjects
         {
             try {
                 if (e.Arguments != null && e.Arguments.Length > 0) {
-                    JsKnowledgeObject.auq state = new JsKnowledgeObject.auq();
-                    state.flq = this;
+                    JsKnowledgeObject.NativeInvokeDataContext state = new JsKnowledgeObject.NativeInvokeDataContext();
+                    state.owner = this;
                     state.data = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     if (state.data != null) {
-                        new Action(state.flr).BeginInvoke(null, null);
+                        new Action(state.Run).BeginInvoke(null, null);
                     }
                 }
              } catch (Exception ex) {

@@ -49,84 +49,84 @@ namespace WCClient.Code.JSObjects
             return "OZgm4irtmHCjK5TjfUjn";
         }
 
-        private static BrowserCore Djq4WKrtEgDAk6MxSmKX(frmSetting form)
+        private static BrowserCore GetChromium(frmSetting form)
         {
             return form.Chromium;
         }
 
-        private static CfxBrowser dbnkLHrttV8j4uVCstlp(BrowserCore chromium)
+        private static CfxBrowser GetBrowser(BrowserCore chromium)
         {
             return chromium.Browser;
         }
 
-        private static CfxFrame FqZ34brtucou8eZm07v3(CfxBrowser browser, string name)
+        private static CfxFrame GetFrame(CfxBrowser browser, string name)
         {
             return browser.GetFrame(name);
         }
 
-        private static void AQo0tortWb2NciZaTF9h(CfxFrame frame, string code)
+        private static void ExecuteJavaScript(CfxFrame frame, string code)
         {
             frame.ExecuteJavaScript(code);
         }
 
-        private static void yjp6CprtAmk9HoUGYWZT(string text)
+        private static void WriteLog(string text)
         {
             LogHelper.Log(text);
         }
 
-        private static int qsmXyjaZhAi5374GlfGk(string a, string b)
+        private static int CompareStrings(string strA, string strB)
         {
-            return string.Compare(a, b);
+            return string.Compare(strA, strB);
         }
 
-        private static object d1XgWdaZw5SJ8FUtuAHW(string value)
+        private static object DeserializeJson(string value)
         {
             return JsonConvert.DeserializeObject(value);
         }
 
-        private static bool le0vbRaZ5YCCZEsGPJHf(object value)
+        private static bool CheckBool(object value)
         {
             return CheckData.Check_Bool(value);
         }
 
-        private static JToken y1prGYaZHJJ5wiV38Vbj(JObject obj, string key)
+        private static JToken GetToken(JObject obj, string key)
         {
             return obj[key];
         }
 
-        private static long VQtsM3aZbOmVg28Monmr(string value)
+        private static long ToInt64(string value)
         {
             return Convert.ToInt64(value);
         }
 
-        private static object eXe9cjaZPkSjbc65YGqW(object value)
+        private static object CheckString(object value)
         {
             return CheckData.Check_String(value);
         }
 
-        private static bool M9CfQHaZEGDkbHVqEIyL(System.Windows.Forms.Control control)
+        private static bool IsHandleCreated(System.Windows.Forms.Control control)
         {
             return control.IsHandleCreated;
         }
 
-        private static bool Io3IcLaZt7ys7tumLPc4(System.Windows.Forms.Control control)
+        private static bool IsDisposed(System.Windows.Forms.Control control)
         {
             return control.IsDisposed;
         }
 
-        private static IAsyncResult eLJ5TfaZuWfi3rUbtCuM(System.Windows.Forms.Control control, Delegate method)
+        private static IAsyncResult BeginInvoke(System.Windows.Forms.Control control, Delegate method)
         {
             return control.BeginInvoke(method);
         }
 
-        private static void E8HTGpaZgACq0XTc7AjI(string text)
+        private static void LogMessage(string text)
         {
             LogHelper.Log(text);
         }
 
-        private static string OEdifWaZmeB2aRJ3QhID(string a, string b)
+        private static string Concat(string str0, string str1)
         {
-            return string.Concat(a, b);
+            return string.Concat(str0, str1);
         }
 
         /// <summary>
@@ -150,25 +150,25 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 导出最近一段时间（ExportRecentData 的后台工作）
         /// </summary>
-        private sealed class aus
+        private sealed class ExportRecentDataContext
         {
-            public JsKnowledgeObject flu;
+            public JsKnowledgeObject owner;
             public DateTime begin;
             public DateTime end;
             public string filename;
 
-            internal void flv()
+            internal void Run()
             {
-                flu.ExportKnowledge(begin, end, filename);
+                owner.ExportKnowledge(begin, end, filename);
             }
         }
 
         /// <summary>
         /// 按页导出所选时间段（ExportRangeData 的后台工作）
         /// </summary>
-        private sealed class aut
+        private sealed class ExportRangeDataContext
         {
-            public JsKnowledgeObject flw;
+            public JsKnowledgeObject owner;
             public int currpage;
             public int pagesize;
             public int totalpage;
@@ -176,24 +176,24 @@ namespace WCClient.Code.JSObjects
             public DateTime endtime;
             public string filename;
 
-            internal void flx()
+            internal void Run()
             {
-                flw.SaveDataToFile(begintime, endtime, filename);
+                owner.SaveDataToFile(begintime, endtime, filename);
             }
         }
 
         /// <summary>
         /// 上传所选图片，结果交给页面的回调（NativeSelectImage 的后台工作）
         /// </summary>
-        private sealed class auo
+        private sealed class NativeSelectImageContext
         {
-            public JsKnowledgeObject flm;
+            public JsKnowledgeObject owner;
             public JObject data;
             public string successCallBack;
             public string filename;
             public System.IO.FileInfo fi;
 
-            internal void fln()
+            internal void Run()
             {
                 try
                 {
@@ -205,16 +205,16 @@ namespace WCClient.Code.JSObjects
                     {
                         data["url"] = jRet["data"];
                     }
-                    if (!flm.frm.IsHandleCreated || flm.frm.IsDisposed) return;
-                    flm.frm.BeginInvoke(new Action(() =>
+                    if (!owner.frm.IsHandleCreated || owner.frm.IsDisposed) return;
+                    owner.frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            flm.frm.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(successCallBack + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
+                            owner.frm.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(successCallBack + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
                         }
                         else
                         {
-                            flm.frm.Chromium.ExecuteJavascript(LookupText(43056) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + LookupText(8526));
+                            owner.frm.Chromium.ExecuteJavascript(LookupText(43056) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + LookupText(8526));
                         }
                     }));
                 }
@@ -228,38 +228,38 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 页面的数据请求（NativeInvokeData 的后台工作）
         /// </summary>
-        private sealed class auq
+        private sealed class NativeInvokeDataContext
         {
-            public JsKnowledgeObject flq;
+            public JsKnowledgeObject owner;
             public JObject data;
 
-            internal void flr()
+            internal void Run()
             {
-                flq.RequestAndShow("NativeInvokeData", flq.ToParams(data));
+                owner.RequestAndShow("NativeInvokeData", owner.ToParams(data));
             }
         }
 
         /// <summary>
         /// 群发知识（SendGroup 的后台工作）
         /// </summary>
-        private sealed class aua
+        private sealed class SendGroupContext
         {
-            public JsKnowledgeObject fkk;
+            public JsKnowledgeObject owner;
             public string id;
             public string passed;
 
-            internal void fkl()
+            internal void Run()
             {
                 try
                 {
-                    aub a = new aub();
-                    a.fkm = this;
+                    SendGroupResult a = new SendGroupResult();
+                    a.request = this;
                     Dictionary<string, string> b = new Dictionary<string, string>();
                     b.Add(LookupText(32050), id);
                     b.Add(LookupText(159572), passed);
-                    a.success = fkk.Request("SendGroup", b, out a.error) != null;
-                    if (!fkk.frm.IsHandleCreated || fkk.frm.IsDisposed) return;
-                    fkk.frm.BeginInvoke(new Action(a.fkn));
+                    a.success = owner.Request("SendGroup", b, out a.error) != null;
+                    if (!owner.frm.IsHandleCreated || owner.frm.IsDisposed) return;
+                    owner.frm.BeginInvoke(new Action(a.ShowResult));
                 }
                 catch (Exception ex)
                 {
@@ -268,25 +268,25 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private sealed partial class aub
+        private sealed partial class SendGroupResult
         {
-            public aua fkm;
+            public SendGroupContext request;
             public bool success;
             public string error;
         }
 
         /// <summary>
-        /// 保存知识的结果交给页面（aue 的结果）
+        /// 保存知识的结果交给页面（EditContext 的结果）
         /// </summary>
-        private sealed class auf
+        private sealed class EditResult
         {
-            public aue fku;
+            public EditContext request;
             public bool success;
             public string error;
 
-            internal void fkv()
+            internal void ShowResult()
             {
-                global::Net.HtmlUI.WinFormium form = fku.fks.frm;
+                global::Net.HtmlUI.WinFormium form = request.owner.frm;
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0
@@ -295,7 +295,7 @@ namespace WCClient.Code.JSObjects
                     form.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
                     return;
                 }
-                form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript("Edit_Callback(" + JsonConvert.SerializeObject(fku.data, Formatting.None) + ");");
+                form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript("Edit_Callback(" + JsonConvert.SerializeObject(request.data, Formatting.None) + ");");
                 form.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                 SynchCommonData.SynchKnowledge();
             }

@@ -14,7 +14,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsKnowledgeObject : JSObject
     {
-        private static string lvdwP4rtSNrAww6YaOt4(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
+        private static string GetString(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         List<KnowledageStudyItem> m_ListStudy = null;
 
         List<KnowledgeQuestionItem> m_ListQuestion = null;
@@ -36,40 +36,40 @@ namespace WCClient.Code.JSObjects
         internal JsKnowledgeObject(WCClient.Forms.frmSetting frm)
         {
             this.frm = frm;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158032)).Execute += SendGroup;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158068)).Execute += KbDele;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158098)).Execute += Edit;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154696)).Execute += Del;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154714)).Execute += FavoriteKb;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(154734)).Execute += SaveTags;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158134)).Execute += LoadTags;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158162)).Execute += SearchKb;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158188)).Execute += VoteDocKb;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158216)).Execute += ChangeKbDate;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158252)).Execute += FuncItem;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158290)).Execute += FuncImage;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158322)).Execute += FuncCollectList;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158354)).Execute += FuncTranslateByAPI;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158384)).Execute += FuncDraftDel;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(38998)).Execute += FuncFilterInput;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(8320)).Execute += FuncVideoFix;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158410)).Execute += FuncVisitorInfo;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158432)).Execute += NativeSelectImage;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(120462)).Execute += NativeOpenUrl;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(120488)).Execute += NativeOpenPage;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158456)).Execute += FuncBatchByIds;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158496)).Execute += FuncOpenImportSceen;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158540)).Execute += FuncOpenImportFile;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158580)).Execute += FuncDrafFormal;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158618)).Execute += FuncDraftToFormal;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158656)).Execute += NativeLink;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158702)).Execute += NativeInvokeData;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158746)).Execute += ExportRangeData;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(158776)).Execute += ExportRecentData;
-            this.AddFunction(lvdwP4rtSNrAww6YaOt4(112170)).Execute += StopExport;
+            this.AddFunction(GetString(158032)).Execute += SendGroup;
+            this.AddFunction(GetString(158068)).Execute += KbDele;
+            this.AddFunction(GetString(158098)).Execute += Edit;
+            this.AddFunction(GetString(154696)).Execute += Del;
+            this.AddFunction(GetString(154714)).Execute += FavoriteKb;
+            this.AddFunction(GetString(154734)).Execute += SaveTags;
+            this.AddFunction(GetString(158134)).Execute += LoadTags;
+            this.AddFunction(GetString(158162)).Execute += SearchKb;
+            this.AddFunction(GetString(158188)).Execute += VoteDocKb;
+            this.AddFunction(GetString(158216)).Execute += ChangeKbDate;
+            this.AddFunction(GetString(158252)).Execute += FuncItem;
+            this.AddFunction(GetString(158290)).Execute += FuncImage;
+            this.AddFunction(GetString(158322)).Execute += FuncCollectList;
+            this.AddFunction(GetString(158354)).Execute += FuncTranslateByAPI;
+            this.AddFunction(GetString(158384)).Execute += FuncDraftDel;
+            this.AddFunction(GetString(38998)).Execute += FuncFilterInput;
+            this.AddFunction(GetString(8320)).Execute += FuncVideoFix;
+            this.AddFunction(GetString(158410)).Execute += FuncVisitorInfo;
+            this.AddFunction(GetString(158432)).Execute += NativeSelectImage;
+            this.AddFunction(GetString(120462)).Execute += NativeOpenUrl;
+            this.AddFunction(GetString(120488)).Execute += NativeOpenPage;
+            this.AddFunction(GetString(158456)).Execute += FuncBatchByIds;
+            this.AddFunction(GetString(158496)).Execute += FuncOpenImportSceen;
+            this.AddFunction(GetString(158540)).Execute += FuncOpenImportFile;
+            this.AddFunction(GetString(158580)).Execute += FuncDrafFormal;
+            this.AddFunction(GetString(158618)).Execute += FuncDraftToFormal;
+            this.AddFunction(GetString(158656)).Execute += NativeLink;
+            this.AddFunction(GetString(158702)).Execute += NativeInvokeData;
+            this.AddFunction(GetString(158746)).Execute += ExportRangeData;
+            this.AddFunction(GetString(158776)).Execute += ExportRecentData;
+            this.AddFunction(GetString(112170)).Execute += StopExport;
         }
 
-        private void StopExport(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs arg)
+        private void StopExport(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs arg)
         {
             this.m_bStop = false;
         }
@@ -78,15 +78,15 @@ namespace WCClient.Code.JSObjects
         /// Exports a fixed recent period chosen by "type". The page gets control back right after
         /// the file is chosen, and the work continues in the background.
         /// </summary>
-        private void ExportRecentData(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void ExportRecentData(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs args)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (args.Arguments != null && args.Arguments.Length > 0)
                 {
-                    JsKnowledgeObject.aus state = new JsKnowledgeObject.aus();
-                    state.flu = this;
-                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JsKnowledgeObject.ExportRecentDataContext state = new JsKnowledgeObject.ExportRecentDataContext();
+                    state.owner = this;
+                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                     if (jsobj == null)
                         return;
 
@@ -118,17 +118,17 @@ namespace WCClient.Code.JSObjects
                         return;
 
                     // The page count is not known yet, so progress starts at 1 of 1.
-                    AQo0tortWb2NciZaTF9h(FqZ34brtucou8eZm07v3(dbnkLHrttV8j4uVCstlp(Djq4WKrtEgDAk6MxSmKX(this.frm)), lvdwP4rtSNrAww6YaOt4(19246)),
-                        lvdwP4rtSNrAww6YaOt4(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)1) + lvdwP4rtSNrAww6YaOt4(8526));
+                    ExecuteJavaScript(GetFrame(GetBrowser(GetChromium(this.frm)), GetString(19246)),
+                        GetString(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)1) + GetString(8526));
                     state.filename = sf.FileName;
                     // Runs the export on a thread-pool thread. Errors raised there do not reach
                     // the catch in this method.
-                    new Action(state.flv).BeginInvoke(null, null);
+                    new Action(state.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
             {
-                yjp6CprtAmk9HoUGYWZT(lvdwP4rtSNrAww6YaOt4(158880) + e.ToString());
+                WriteLog(GetString(158880) + e.ToString());
             }
         }
 
@@ -136,15 +136,15 @@ namespace WCClient.Code.JSObjects
         /// Exports a chosen range in pages of 500 records. A request that is invalid or too long
         /// quietly falls back to the last seven days.
         /// </summary>
-        private void ExportRangeData(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void ExportRangeData(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs args)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (args.Arguments != null && args.Arguments.Length > 0)
                 {
-                    JsKnowledgeObject.aut state = new JsKnowledgeObject.aut();
-                    state.flw = this;
-                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JsKnowledgeObject.ExportRangeDataContext state = new JsKnowledgeObject.ExportRangeDataContext();
+                    state.owner = this;
+                    JObject jsobj = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                     if (jsobj == null)
                         return;
 
@@ -186,18 +186,18 @@ namespace WCClient.Code.JSObjects
 
                     // This is read only after a file is chosen, so a missing count fails after the
                     // dialog closes.
-                    int total = (int)jsobj[lvdwP4rtSNrAww6YaOt4(127152)];
+                    int total = (int)jsobj[GetString(127152)];
                     // Rounds up, so 1001 records give 3 pages and 0 records give 0 pages.
                     state.totalpage = (int)Math.Ceiling((double)total / (double)state.pagesize);
-                    AQo0tortWb2NciZaTF9h(FqZ34brtucou8eZm07v3(dbnkLHrttV8j4uVCstlp(Djq4WKrtEgDAk6MxSmKX(this.frm)), lvdwP4rtSNrAww6YaOt4(19246)),
-                        lvdwP4rtSNrAww6YaOt4(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)state.totalpage) + lvdwP4rtSNrAww6YaOt4(8526));
+                    ExecuteJavaScript(GetFrame(GetBrowser(GetChromium(this.frm)), GetString(19246)),
+                        GetString(158826) + string.Format(OZgm4irtmHCjK5TjfUjn(), (object)1, (object)state.totalpage) + GetString(8526));
                     state.filename = sf.FileName;
-                    new Action(state.flx).BeginInvoke(null, null);
+                    new Action(state.Run).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
             {
-                yjp6CprtAmk9HoUGYWZT(lvdwP4rtSNrAww6YaOt4(158968) + e.ToString());
+                WriteLog(GetString(158968) + e.ToString());
             }
         }
 
