@@ -19,7 +19,7 @@ namespace WCClient.Code.JSObjects
         {
             if (G1ZmxQEA8Wl == null)
             {
-                T044JfrPD8VUvIGVOtxr(OvYqGZrPKTt31bEC0yHv(nCmmxqxLLAK), VVxprIrPFaRNOvwy3pVs(GetText(43056), GV4knPrPkLGDSw4pohY2(), GetText(8526)));
+                T044JfrPD8VUvIGVOtxr(OvYqGZrPKTt31bEC0yHv(frm), VVxprIrPFaRNOvwy3pVs(GetText(43056), GV4knPrPkLGDSw4pohY2(), GetText(8526)));
                 return;
             }
 

@@ -27,11 +27,11 @@ namespace WCClient.Code.JSObjects
                 // sync happen only on success.
                 if (!success)
                 {
-                    state.ffj.nCmmxqxLLAK.Chromium.ExecuteJavascript(string.Concat(Str(43056), LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.MQJ6C9iUfv(), Str(8526)));
+                    state.ffj.frm.Chromium.ExecuteJavascript(string.Concat(Str(43056), LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.MQJ6C9iUfv(), Str(8526)));
                     return;
                 }
-                state.ffj.nCmmxqxLLAK.Chromium.ExecuteJavascript(string.Concat(Str(119420), LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TfA6LobDrp(), Str(8526)));
-                state.ffj.nCmmxqxLLAK.Chromium.Browser.GetFrame(Str(19246)).ExecuteJavaScript(string.Concat(Str(427218), state.kind.ToString(), Str(702)));
+                state.ffj.frm.Chromium.ExecuteJavascript(string.Concat(Str(119420), LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TfA6LobDrp(), Str(8526)));
+                state.ffj.frm.Chromium.Browser.GetFrame(Str(19246)).ExecuteJavaScript(string.Concat(Str(427218), state.kind.ToString(), Str(702)));
                 SynchCommonData.ReportActionLog(EnumActionModule.szzx, EnumActionKind.szzx_kjhf, EnumActionSub.update, Str(427264), "");
                 //激活常用语
                 SynchCommonData.SynchReply();
@@ -94,9 +94,9 @@ namespace WCClient.Code.JSObjects
                     // BeginInvoke throws when the control has no window handle, so the result is
                     // posted to its thread only while the handle exists and the control isn't
                     // disposed; otherwise it is dropped.
-                    if (owner.nCmmxqxLLAK.IsHandleCreated && !owner.nCmmxqxLLAK.IsDisposed)
+                    if (owner.frm.IsHandleCreated && !owner.frm.IsDisposed)
                     {
-                        owner.nCmmxqxLLAK.BeginInvoke(new Action(result.ffw));
+                        owner.frm.BeginInvoke(new Action(result.ffw));
                     }
                 }
                 catch (Exception e)

@@ -15,48 +15,48 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsFastReplyObject
     {
-        private frmSetting nCmmxqxLLAK;
+        private frmSetting frm;
 
         /// <summary>
         /// 按类别取快捷回复（GetWxFastReplyByKind 的后台工作）
         /// </summary>
-        private sealed class arh
+        private sealed class GetFastReplyByKindContext
         {
-            public JsFastReplyObject fev;
+            public JsFastReplyObject owner;
             public int kind;
 
-            internal void few()
+            internal void Run()
             {
-                if (fev.LoadReplies())
+                if (owner.LoadReplies())
                 {
                     // kind 1 只留个人的，kind 0 只留公共的
-                    fev.RemoveByType(kind == 1);
+                    owner.RemoveByType(kind == 1);
                 }
-                fev.Callback("GetWxFastReplyByKind", fev._config != null, fev._config);
+                owner.Callback("GetWxFastReplyByKind", owner._config != null, owner._config);
             }
         }
 
         /// <summary>
         /// 交换两条快捷回复的顺序（SortWxFastReply 的后台工作）
         /// </summary>
-        private sealed class arj
+        private sealed class SortFastReplyContext
         {
-            public JsFastReplyObject fez;
+            public JsFastReplyObject owner;
             public long id1;
             public int seq1;
             public long id2;
             public int seq2;
             public int kind;
 
-            internal void ffa()
+            internal void Run()
             {
-                JObject r1 = fez.Post("update_reply", new Dictionary<string, string> { { "id", id1.ToString() }, { "seq", seq1.ToString() } });
-                JObject r2 = r1 == null ? null : fez.Post("update_reply", new Dictionary<string, string> { { "id", id2.ToString() }, { "seq", seq2.ToString() } });
+                JObject r1 = owner.Post("update_reply", new Dictionary<string, string> { { "id", id1.ToString() }, { "seq", seq1.ToString() } });
+                JObject r2 = r1 == null ? null : owner.Post("update_reply", new Dictionary<string, string> { { "id", id2.ToString() }, { "seq", seq2.ToString() } });
                 if (r2 != null)
                 {
-                    fez.SaveLocal(null, new List<ReplyItem> { r1.ToObject<ReplyItem>(), r2.ToObject<ReplyItem>() });
+                    owner.SaveLocal(null, new List<ReplyItem> { r1.ToObject<ReplyItem>(), r2.ToObject<ReplyItem>() });
                 }
-                fez.Callback("SortWxFastReply", r2 != null, new { id1 = id1, seq1 = seq1, id2 = id2, seq2 = seq2, kind = kind });
+                owner.Callback("SortWxFastReply", r2 != null, new { id1 = id1, seq1 = seq1, id2 = id2, seq2 = seq2, kind = kind });
             }
         }
 
@@ -111,20 +111,20 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         private void Callback(string func, bool success, object data)
         {
-            if (nCmmxqxLLAK.IsHandleCreated && !nCmmxqxLLAK.IsDisposed)
+            if (frm.IsHandleCreated && !frm.IsDisposed)
             {
-                nCmmxqxLLAK.BeginInvoke(new Action(() =>
+                frm.BeginInvoke(new Action(() =>
                 {
                     if (success)
                     {
-                        nCmmxqxLLAK.Chromium.ExecuteJavascript("window.FastReply." + func + "_Callback(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
-                        nCmmxqxLLAK.Chromium.ExecuteJavascript("window.Tips.Success('" + Messages.OperationSucceeded + "');");
+                        frm.Chromium.ExecuteJavascript("window.FastReply." + func + "_Callback(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
+                        frm.Chromium.ExecuteJavascript("window.Tips.Success('" + Messages.OperationSucceeded + "');");
                         //激活常用语
                         SynchCommonData.SynchReply();
                     }
                     else
                     {
-                        nCmmxqxLLAK.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed() + "');");
+                        frm.Chromium.ExecuteJavascript("window.Tips.Error('" + Messages.OperationFailed() + "');");
                     }
                 }));
             }
@@ -137,7 +137,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //取得快捷回复
-        private void n3Amx0FYM7l(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsGetFastReply(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             new Action(() =>
             {
@@ -154,7 +154,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //保存快捷回复到本地库
-        private void xhvmxkUHjNn(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsSaveFastReply(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //取得本地库的快捷回复
-        private void REqmx9PTS7i(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsGetWxFastReplyConfig(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -202,7 +202,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //提交本地快捷回复到服务器
-        private void WXGmxmLnmTi(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsSaveWxFastReplyConfig(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -242,7 +242,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //删除快捷回复
-        private void zlvmxEgOUQw(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsDeleteWxFastReply(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -280,7 +280,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //添加快捷回复
-        private void M9Umxou6K10(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsAddWxFastReply(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -322,7 +322,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //修改快捷回复的内容与快捷键
-        private void HhVmlziC7y4(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsUpdateWxFastReply(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -359,7 +359,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //删除快捷回复分类
-        private void cU1mlIuJjfS(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsDelWxFastReplyType(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {
@@ -396,7 +396,7 @@ namespace WCClient.Code.JSObjects
         }
 
         //添加快捷回复分类
-        private void CVdmlc2tBE8(object obj, CfrV8HandlerExecuteEventArgs evargs)
+        private void JsAddWxFastReplyType(object obj, CfrV8HandlerExecuteEventArgs evargs)
         {
             try
             {

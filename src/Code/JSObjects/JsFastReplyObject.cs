@@ -23,17 +23,17 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         internal JsFastReplyObject(frmSetting frm)
         {
-            this.nCmmxqxLLAK = frm;
+            this.frm = frm;
             this._config = null;
-            base.AddFunction("GetFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.n3Amx0FYM7l);
-            base.AddFunction("SaveFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.xhvmxkUHjNn);
-            base.AddFunction("GetWxFastReplyConfig").Execute += new CfrV8HandlerExecuteEventHandler(this.REqmx9PTS7i);
-            base.AddFunction("SaveWxFastReplyConfig").Execute += new CfrV8HandlerExecuteEventHandler(this.WXGmxmLnmTi);
-            base.AddFunction("DeleteWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.zlvmxEgOUQw);
-            base.AddFunction("AddWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.M9Umxou6K10);
-            base.AddFunction("UpdtWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.HhVmlziC7y4);
-            base.AddFunction("DelWxFastReplyType").Execute += new CfrV8HandlerExecuteEventHandler(this.cU1mlIuJjfS);
-            base.AddFunction("AddWxFastReplyType").Execute += new CfrV8HandlerExecuteEventHandler(this.CVdmlc2tBE8);
+            base.AddFunction("GetFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsGetFastReply);
+            base.AddFunction("SaveFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsSaveFastReply);
+            base.AddFunction("GetWxFastReplyConfig").Execute += new CfrV8HandlerExecuteEventHandler(this.JsGetWxFastReplyConfig);
+            base.AddFunction("SaveWxFastReplyConfig").Execute += new CfrV8HandlerExecuteEventHandler(this.JsSaveWxFastReplyConfig);
+            base.AddFunction("DeleteWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsDeleteWxFastReply);
+            base.AddFunction("AddWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsAddWxFastReply);
+            base.AddFunction("UpdtWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsUpdateWxFastReply);
+            base.AddFunction("DelWxFastReplyType").Execute += new CfrV8HandlerExecuteEventHandler(this.JsDelWxFastReplyType);
+            base.AddFunction("AddWxFastReplyType").Execute += new CfrV8HandlerExecuteEventHandler(this.JsAddWxFastReplyType);
             base.AddFunction("SortWxFastReply").Execute += new CfrV8HandlerExecuteEventHandler(this.JsSortFastReply);
             base.AddFunction("GetWxFastReplyByKind").Execute += new CfrV8HandlerExecuteEventHandler(this.JsGetFastReplyByKind);
         }
@@ -44,8 +44,8 @@ namespace WCClient.Code.JSObjects
             {
                 // The state object carries this instance and the parsed kind to the work that runs
                 // after the handler returns.
-                JsFastReplyObject.arh state = new JsFastReplyObject.arh();
-                state.fev = this;
+                JsFastReplyObject.GetFastReplyByKindContext state = new JsFastReplyObject.GetFastReplyByKindContext();
+                state.owner = this;
                 JObject json = JsonConvert.DeserializeObject<JObject>(evargs.Arguments[0].ToString());
                 // A missing kind returns quietly, and the page gets no reply or error.
                 if (json == null || json["kind"] == null)
@@ -55,7 +55,7 @@ namespace WCClient.Code.JSObjects
                 state.kind = (int)json["kind"];
                 // BeginInvoke runs the work on a thread-pool thread, so the browser callback does
                 // not wait for it.
-                new Action(state.few).BeginInvoke(null, null);
+                new Action(state.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -67,8 +67,8 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                JsFastReplyObject.arj state = new JsFastReplyObject.arj();
-                state.fez = this;
+                JsFastReplyObject.SortFastReplyContext state = new JsFastReplyObject.SortFastReplyContext();
+                state.owner = this;
                 JObject json = JsonConvert.DeserializeObject<JObject>(evargs.Arguments[0].ToString());
                 if (json == null)
                 {
@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
                 // The kind is read only after the ids pass the check, so a bad id pair never
                 // touches it.
                 state.kind = (int)json["kind"];
-                new Action(state.ffa).BeginInvoke(null, null);
+                new Action(state.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
