@@ -36,11 +36,11 @@ namespace WCClient.Code.JSObjects
 				jObject["accountpermission"] = (string)BsKOvXrr4vUwcZQHBZyW(Config.AccountPermission);
 				jObject["iplatformmodule"] = (string)lW5l8OrrnvCfOgViymm2(Config.IPlatformModule);
 				jObject["iplatformhost"] = Config.IPlatformHost;
-				jObject["account"] = (string)((lIKmJL69XmS.IPAccount == null) ? null : MZ3xdCrrX7gBBtZWepSe(lIKmJL69XmS.IPAccount));
+				jObject["account"] = (string)((frm.IPAccount == null) ? null : MZ3xdCrrX7gBBtZWepSe(frm.IPAccount));
 				jObject["pf"] = TfYmJTljgir;
 				jObject["icon"] = z3emJNYXy9u;
 				jObject["sys_user_id"] = FfRmJXZwd9w;
-				BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(lIKmJL69XmS), uWvMSgrrGGKDoBjmZ2eR(LookupString(132170), NGjtJ5rrfOHfZJ6VBSBx(jObject, Newtonsoft.Json.Formatting.None), LookupString(702)));
+				BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(frm), uWvMSgrrGGKDoBjmZ2eR(LookupString(132170), NGjtJ5rrfOHfZJ6VBSBx(jObject, Newtonsoft.Json.Formatting.None), LookupString(702)));
 			}
 			catch (Exception ex)
 			{
@@ -55,7 +55,7 @@ namespace WCClient.Code.JSObjects
 				if (e.Arguments != null && e.Arguments.Length != 0)
 				{
 					string s = (string)pv2PTTrrlljpNkfaSPwS(e.Arguments[0]);
-					A73OdQrr6T6FWW7lgHIk(lIKmJL69XmS, s);
+					A73OdQrr6T6FWW7lgHIk(frm, s);
 				}
 			}
 			catch (Exception ex)
@@ -123,12 +123,12 @@ namespace WCClient.Code.JSObjects
 					}
 					CRZHaorTIuGUfE9JTH4R(fileStream);
 					CRZHaorTIuGUfE9JTH4R(responseStream);
-					if (Nt8pVNrTJT29k00OO6J0(lIKmJL69XmS))
+					if (Nt8pVNrTJT29k00OO6J0(frm))
 					{
-						bool hasExecutingDialog = rMA10vrTd32vUeME5hym(lIKmJL69XmS);
+						bool hasExecutingDialog = rMA10vrTd32vUeME5hym(frm);
 						if (!hasExecutingDialog)
 						{
-							cCCNs2rrKb16SrepTA15(lIKmJL69XmS, new Action(OnLogin));
+							cCCNs2rrKb16SrepTA15(frm, new Action(OnLogin));
 						}
 					}
 				}
@@ -141,7 +141,7 @@ namespace WCClient.Code.JSObjects
 
 		private void GetSystemLanguage()
 		{
-			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(lIKmJL69XmS), uWvMSgrrGGKDoBjmZ2eR(LookupString(132464), TIi0J4rThdEEFei02HA7(), LookupString(8526)));
+			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(frm), uWvMSgrrGGKDoBjmZ2eR(LookupString(132464), TIi0J4rThdEEFei02HA7(), LookupString(8526)));
 		}
 
 		private void onLogin()
@@ -159,12 +159,12 @@ namespace WCClient.Code.JSObjects
 						loginState.success = true;
 					}
 				}
-				if (Nt8pVNrTJT29k00OO6J0(lIKmJL69XmS))
+				if (Nt8pVNrTJT29k00OO6J0(frm))
 				{
-					bool hasExecutingDialog = rMA10vrTd32vUeME5hym(lIKmJL69XmS);
+					bool hasExecutingDialog = rMA10vrTd32vUeME5hym(frm);
 					if (!hasExecutingDialog)
 					{
-						cCCNs2rrKb16SrepTA15(lIKmJL69XmS, new Action(loginState.dzu));
+						cCCNs2rrKb16SrepTA15(frm, new Action(loginState.dzu));
 					}
 				}
 			}
@@ -176,17 +176,17 @@ namespace WCClient.Code.JSObjects
 
 		private void onLoginOut()
 		{
-			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(lIKmJL69XmS), uWvMSgrrGGKDoBjmZ2eR(LookupString(132546), u0HSMQrT5ewE5X12FOSW(), LookupString(8526)));
+			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(frm), uWvMSgrrGGKDoBjmZ2eR(LookupString(132546), u0HSMQrT5ewE5X12FOSW(), LookupString(8526)));
 		}
 
 		private void onSetCloseDialogStatus()
 		{
-			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(lIKmJL69XmS), uWvMSgrrGGKDoBjmZ2eR(LookupString(132546), u0HSMQrT5ewE5X12FOSW(), LookupString(8526)));
+			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(frm), uWvMSgrrGGKDoBjmZ2eR(LookupString(132546), u0HSMQrT5ewE5X12FOSW(), LookupString(8526)));
 		}
 
 		private void OnLogin()
 		{
-			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(lIKmJL69XmS), uWvMSgrrGGKDoBjmZ2eR(LookupString(132464), TIi0J4rThdEEFei02HA7(), LookupString(8526)));
+			BJdRwnrrWbjwl1QKps3u(bNnJsvrrmiE2CAXhveZG(frm), uWvMSgrrGGKDoBjmZ2eR(LookupString(132464), TIi0J4rThdEEFei02HA7(), LookupString(8526)));
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsInterFormObject : JSObject
     {
-        private frmInteractive lIKmJL69XmS;
+        private frmInteractive frm;
 
         /// <summary>
         /// 构造函数
@@ -23,10 +23,10 @@ namespace WCClient.Code.JSObjects
             // Every handler below goes through this form. Callers in the page use the quoted name
             // passed to AddFunction, not the C# method name; several pairs differ, so renaming a
             // method does not change the page API.
-            this.lIKmJL69XmS = frm;
+            this.frm = frm;
             // 构造函数搬自 WeltaLia/Code/JSObjects/JsInterFormObject.cs(本类唯一的构造函数)。
             // 注释掉的函数不绑定：十九个处理方法哪里都没有；五个(截图、插件、导出 Excel/PDF、Markdown)只在 WeltaLia 的别家
-            // 产品文件里(WeltaLia.Controls/Plugin/Forms)，绑定即是编造。表单批次列表(getBatchList)见 GMlmJjEBxCs
+            // 产品文件里(WeltaLia.Controls/Plugin/Forms)，绑定即是编造。表单批次列表(getBatchList)见 GetBatchList
             #region validateToken
             // this.AddFunction("validateToken").Execute += new CfrV8HandlerExecuteEventHandler(this.GOomJhsahRI);
             #endregion validateToken
@@ -64,7 +64,7 @@ namespace WCClient.Code.JSObjects
             // this.AddFunction("loadPdfView").Execute += new CfrV8HandlerExecuteEventHandler(this.hOnmJ39TF8c);
             #endregion loadPdfView
             #region getBatchList
-            this.AddFunction("getBatchList").Execute += new CfrV8HandlerExecuteEventHandler(this.GMlmJjEBxCs);
+            this.AddFunction("getBatchList").Execute += new CfrV8HandlerExecuteEventHandler(this.GetBatchList);
             #endregion getBatchList
             #region getBatchFormHtml
             // this.AddFunction("getBatchFormHtml").Execute += new CfrV8HandlerExecuteEventHandler(this.LWkmJ6G5wQj);
@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
         /// getBatchList：获取表单批次列表，页面的参数交给互动平台(接口名即页面函数名)，平台的回答原样返回页面
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GMlmJjEBxCs(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void GetBatchList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -121,7 +121,7 @@ namespace WCClient.Code.JSObjects
                     data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 }
                 // 无令牌时平台请求返回空字符串
-                e.SetReturnValue(lIKmJL69XmS.Inter_Token_HttpRequest("getBatchList", "getBatchList", data, ""));
+                e.SetReturnValue(frm.Inter_Token_HttpRequest("getBatchList", "getBatchList", data, ""));
             }
             catch (Exception ex)
             {
