@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                     string evaluate = JSUtility.ToEmptyString((string)data["evaluate"]);
                     new Action(() =>
                     {
-                        N16mwhpjC1f.EvaluateSessionInit(visitorid, sessionid, evaluateid, evaluateremark, evaluate);
+                        frm.EvaluateSessionInit(visitorid, sessionid, evaluateid, evaluateremark, evaluate);
                     }).BeginInvoke(null, null);
                 }
             }
@@ -54,7 +54,7 @@ namespace WCClient.Code.JSObjects
                 var eArgs = e.Arguments;
                 if (eArgs != null && eArgs.Length > 0)
                 {
-                    N16mwhpjC1f.SaveCustomInfo(JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString()));
+                    frm.SaveCustomInfo(JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString()));
                 }
             }
             catch (Exception ex)
@@ -73,7 +73,7 @@ namespace WCClient.Code.JSObjects
                 var eArgs = e.Arguments;
                 if (eArgs != null && eArgs.Length > 0)
                 {
-                    N16mwhpjC1f.SaveWeChatCustomInfo(JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString()));
+                    frm.SaveWeChatCustomInfo(JsonConvert.DeserializeObject<JObject>(eArgs[0].ToString()));
                 }
             }
             catch (Exception ex)

@@ -36,7 +36,7 @@ namespace WCClient.Code.JSObjects
                         // call.
                         new Action(() =>
                         {
-                            N16mwhpjC1f.OpenMessageInfo(id);
+                            frm.OpenMessageInfo(id);
                         }).BeginInvoke(null, null);
                     }
                 }
@@ -65,11 +65,11 @@ namespace WCClient.Code.JSObjects
 
                         new Action(() =>
                         {
-                            N16mwhpjC1f.OpenAppointmentInvite(data);
+                            frm.OpenAppointmentInvite(data);
 
                             // Both calls run in this order on the same worker thread, so AppCBNull
                             // always follows the invite call.
-                            N16mwhpjC1f.AppCBNull();
+                            frm.AppCBNull();
 
                         }).BeginInvoke(null, null);
                     }
@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                 // Only failures while reading the arguments reach this catch, and the page is told
                 // the form could not be filled. Errors thrown inside the queued call are never
                 // seen here.
-                N16mwhpjC1f.Browser.ExecuteJavascript(string.Concat("AppointmentInviteFillError('", frmAppointmentInvite.GetAppointmentInviteFormID(), "');"));
+                frm.Browser.ExecuteJavascript(string.Concat("AppointmentInviteFillError('", frmAppointmentInvite.GetAppointmentInviteFormID(), "');"));
             }
         }
 
@@ -102,7 +102,7 @@ namespace WCClient.Code.JSObjects
                     {
                         string json;
                         json = (string)data["visitorid"];
-                        N16mwhpjC1f.SendMassMessage(json);
+                        frm.SendMassMessage(json);
                     }
                 }
             }
@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
                     if (bOk)
                     {
                         string value = (string)data["visitorid"];
-                        N16mwhpjC1f.CallbackGetIMAvatarServerModeFromLocal(value);
+                        frm.CallbackGetIMAvatarServerModeFromLocal(value);
                     }
                 }
             }
@@ -194,7 +194,7 @@ namespace WCClient.Code.JSObjects
                         JObject frmdata = (JObject)frm.FormData;
                         new Action(() =>
                         {
-                            N16mwhpjC1f.SaveAppointmentInvite(frmdata);
+                            this.frm.SaveAppointmentInvite(frmdata);
                         }).BeginInvoke(null, null);
                     }
                 }

@@ -22,11 +22,11 @@ namespace WCClient.Code.JSObjects
         internal JsMainRightObject(frmMain frm)
         {
             // Every handler reaches the main window through this reference.
-            this.N16mwhpjC1f = frm;
+            this.frm = frm;
             // 注释掉的函数不绑定：SendSelectedMessage、MainRightFunctionA-C 的处理方法哪里都没有，名称也不说做什么；
             // 其余几个的处理方法调用的主窗体成员哪个版本都没有，见 JsMainRightObject.Unbound.cs(不编译)
             this.AddFunction("RefreshView").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.zy1mw0vcQGc);
+                new CfrV8HandlerExecuteEventHandler(this.OnRefreshView);
             // this.AddFunction("SendSelectedMessage").Execute +=
             //     new CfrV8HandlerExecuteEventHandler(this.PEnmwk2IQN0);
             // this.AddFunction("MainRightFunctionA").Execute +=
@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
             // this.AddFunction("SetMenuCount").Execute +=
             //     new CfrV8HandlerExecuteEventHandler(this.OnOpenAppointmentInviteDialog);
             this.AddFunction("AddVisitorBlack").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.bTRmwob2aU4);
+                new CfrV8HandlerExecuteEventHandler(this.OnAddVisitorBlack);
             this.AddFunction("MainRightFunctionD").Execute +=
                 new CfrV8HandlerExecuteEventHandler(this.OnEvaluateSessionInit);
             this.AddFunction("SaveCustomInfo").Execute +=
@@ -58,7 +58,7 @@ namespace WCClient.Code.JSObjects
             // this.AddFunction("GetMessageHTML").Execute +=
             //     new CfrV8HandlerExecuteEventHandler(this.OnGetMessageHtml);
             this.AddFunction("DeleteVisitorBlack").Execute +=
-                new CfrV8HandlerExecuteEventHandler(this.n69mHuEyoWZ);
+                new CfrV8HandlerExecuteEventHandler(this.OnDeleteVisitorBlack);
         }
 
         #endregion
@@ -67,20 +67,20 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 页面所在的主窗体
         /// </summary>
-        private frmMain N16mwhpjC1f;
+        private frmMain frm;
 
         /// <summary>
         /// 刷新右侧面板：主窗体把当前选中项和它的工单交给页面
         /// </summary>
-        private void zy1mw0vcQGc(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnRefreshView(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            N16mwhpjC1f.InitRightTabContent();
+            frm.InitRightTabContent();
         }
 
         /// <summary>
         /// 拉黑访客：参数0 为 {"visitorid":...}
         /// </summary>
-        private void bTRmwob2aU4(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnAddVisitorBlack(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    N16mwhpjC1f.AddVisitorBlack((string)data["visitorid"]);
+                    frm.AddVisitorBlack((string)data["visitorid"]);
                 }
             }
             catch (Exception ex)
@@ -104,7 +104,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 把访客移出黑名单：参数0 为 {"visitorid":...}
         /// </summary>
-        private void n69mHuEyoWZ(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnDeleteVisitorBlack(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -116,7 +116,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    N16mwhpjC1f.RemoveVisitorBlack((string)data["visitorid"]);
+                    frm.RemoveVisitorBlack((string)data["visitorid"]);
                 }
             }
             catch (Exception ex)
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
                     recordid = (int)data["recordid"];
                     // Unlike the other handlers, this runs on the calling thread and blocks until
                     // EditVisitorBlack returns.
-                    N16mwhpjC1f.EditVisitorBlack(visitorid, recordid);
+                    frm.EditVisitorBlack(visitorid, recordid);
                 }
             }
             catch (Exception ex)
