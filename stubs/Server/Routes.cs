@@ -117,7 +117,7 @@ namespace ServerStandIn
             new Route("/translate", "translation", Op.Get),                                 // Code/Common/TranslateHelper.cs:71
             // work orders, leave messages, CRM (handlers in WorkOrderCrm.cs; the msghub acts are in Acts)
             new Route("/addworkorder", "workorder", Op.Add),                                // Forms/frmAddWorkOrder.cs:289 (kept where the sync lists orders)
-            new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.7.cs:52
+            new Route("/api/leavemessage/list", "leavemessage", Op.List, Style.Flag),       // Code/JSObjects/JsLeaveMessageObject.MessageList.cs:52
             new Route("/crmservice.svc/crmsynch", "custom", CrmSync, Style.Svc),            // Code/SynchCommonData.cs:156
             new Route("/operator/getclueandcustomerlist", "root", ClueList, Style.Raw),     // Code/JSObjects/JsSCrmObject.Export.cs:121 (the clues the SCRM page saved)
             // settings: companies (one store for both services; the act says what to do) and operator roles (handler in StandInServer.cs)
@@ -183,7 +183,7 @@ namespace ServerStandIn
             { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.Requests.cs:114 (comment on an order, "?action=msghub")
             { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.Requests.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
-            { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.6.cs:37 (Consts token)
+            { "LoadLeaveMessageRecordURL", A(LeaveNotes, "send") }, // Code/JSObjects/JsLeaveMessageObject.RecordItem.cs:37 (Consts token)
             // Code/SettingCacheManager.cs (Tools/R.aspx): the platforms' access tokens, one act a kind (handler in CloudRecent.cs)
             { "9MPAccessToken", A(PlatformToken, "token") }, { "9WAccessToken", A(PlatformToken, "token") },
             { "9WeiboAccessToken", A(PlatformToken, "token") }, { "9IPlatformAccessToken", A(PlatformToken, "token") },

@@ -53,7 +53,7 @@ namespace ServerStandIn
         }
 
         /// <summary>The notes of one leave message: the replies sent to it (family "send", senderid), in the shape
-        /// JsLeaveMessageObject.6.cs LoadRecordItem reads. Its post key and answer keys are hidden-string tokens
+        /// JsLeaveMessageObject.RecordItem.cs LoadRecordItem reads. Its post key and answer keys are hidden-string tokens
         /// (Consts.POST_LEAVEMESSAGE_ID, PARAM_RESULT, PARAM_RECORDLIST): the tokens are what goes out.</summary>
         private Reply LeaveNotesReply(Call c, string family)
         {
