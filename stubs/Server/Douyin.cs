@@ -1,6 +1,6 @@
 // Stand-in for the Douyin platform (Config.DYHost) that the settings window's Douyin page posts to
 // (HttpUtil.DoYinHttpRequest: "/index.php?" + account + ticks + token, the act is the DouyinRequest method's name).
-// Keyword replies are kept as "dykeyword" rows; the page gets the answer text as it is (JsDouyinObject.4.cs splices it
+// Keyword replies are kept as "dykeyword" rows; the page gets the answer text as it is (JsDouyinObject.MassAndKeyWordReply.cs splices it
 // into its callback), so the Std envelope is used.
 using Newtonsoft.Json.Linq;
 
