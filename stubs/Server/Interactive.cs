@@ -1,7 +1,7 @@
 // Stand-in for the interactive platform (Config.IPlatformHost) that the interactive window's page objects reach
 // through frmInteractive.Inter_Token_HttpRequest: "/api/outer/service.php?svc=<api>", the api also as "_act", its
 // arguments as "post_data" (url-encoded JSON). Activities are kept as "activity" rows; the platform's own pages
-// create them, so a run adds them with POST /_test/add family=activity. "getActivityList" (JsInterTurntableObject.10.cs
+// create them, so a run adds them with POST /_test/add family=activity. "getActivityList" (JsInterTurntableObject.Activities.cs
 // GetTurntableActivityList: num, page counted from 0) answers one page of them as
 // {success: true, obj_data: "<JSON text of {total, data}>"}. Red-packet batches ("redgroup") and form batches ("batch")
 // are kept the same way; "getRedGroups" (JsInterRedObject.Groups.cs) and "getBatchList" (JsInterFormObject.Start.cs),

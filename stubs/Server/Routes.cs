@@ -131,7 +131,7 @@ namespace ServerStandIn
             // Douyin keyword replies (Config.DYHost; handler in Douyin.cs)
             new Route("/index.php", "dykeyword", DouyinKeyword),                           // Code/Common/HttpUtil.cs:33
             // the interactive platform (Config.IPlatformHost; handler in Interactive.cs): the api is the act, getToken is known by svc
-            new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.2.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.10.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
+            new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.2.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.Activities.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
             // the personal-WeChat link's account registration after the QR login (WeiXinApp.ServerURL; handler in WeiXinLink.cs)
             new Route("/app/webwx/api/login", "weixinaccount", WeiXinAccountLogin, Style.Raw), // Code/WeiXin/WeiXinLogin.cs DoLogin
             // used by tests and runs only
