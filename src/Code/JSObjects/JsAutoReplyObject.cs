@@ -40,13 +40,13 @@ namespace WCClient.Code.JSObjects
             AddFunction("DelAutoReply").Execute += delAutoReply;
         }
 
-        private void delAutoReply(object a, CfrV8HandlerExecuteEventArgs b)
+        private void delAutoReply(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
                 // The first argument must be a JSON object string. A call with no arguments throws
                 // here, and the catch only logs it.
-                var data = JsonConvert.DeserializeObject<JObject>(((object[])b.Arguments)[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -79,11 +79,11 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void delReplySilently(object a, CfrV8HandlerExecuteEventArgs b)
+        private void delReplySilently(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                var data = JsonConvert.DeserializeObject<JObject>(((object[])b.Arguments)[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -111,12 +111,12 @@ namespace WCClient.Code.JSObjects
         }
 
 
-        private void delAllAutoReply(object a, CfrV8HandlerExecuteEventArgs b)
+        private void delAllAutoReply(object sender, CfrV8HandlerExecuteEventArgs e)
         {
 
             try
             {
-                var data = JsonConvert.DeserializeObject<JObject>(((object[])b.Arguments)[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -137,11 +137,11 @@ namespace WCClient.Code.JSObjects
         }
 
 
-        private void getReplyById(object a, CfrV8HandlerExecuteEventArgs b)
+        private void getReplyById(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                var data = JsonConvert.DeserializeObject<JObject>(((object[])b.Arguments)[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -176,11 +176,11 @@ namespace WCClient.Code.JSObjects
         }
 
         //创建自动回复
-        private void getReplyForEdit(object a, CfrV8HandlerExecuteEventArgs b)
+        private void getReplyForEdit(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                var data = JsonConvert.DeserializeObject<JObject>(((object[])b.Arguments)[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(((object[])e.Arguments)[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -212,7 +212,7 @@ namespace WCClient.Code.JSObjects
 
 
         //点击创建回复，转跳到自动回复创建界面
-        private void createReply(object a, CfrV8HandlerExecuteEventArgs b)
+        private void createReply(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // No arguments are read. The whole handler is deferred to sendLoginRequired.
             StartFunction(sendLoginRequired);

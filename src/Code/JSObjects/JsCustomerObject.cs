@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute4(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute4(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // Returns at once; LoadSettings reports back to the page by itself.
             new Action(LoadSettings).BeginInvoke(null, null);
@@ -78,11 +78,11 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 获取单个数据
         /// </summary>
-        private void JsCustomerObject_Execute(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // A call with no argument is ignored, and the page gets no message.
-            if (b.Arguments == null || b.Arguments.Length == 0 ) return;
-            var data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+            if (e.Arguments == null || e.Arguments.Length == 0 ) return;
+            var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
             new Action(() =>
             {
@@ -150,10 +150,10 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 创建一个客户
         /// </summary>
-        private void JsCustomerObject_Execute1(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute1(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            if (b.Arguments == null || b.Arguments.Length == 0) return;
-            var data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+            if (e.Arguments == null || e.Arguments.Length == 0) return;
+            var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
             new Action(() =>
             {
                 try {
@@ -204,12 +204,12 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 删除一个客户
         /// </summary>
-        private void JsCustomerObject_Execute2(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute2(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            if (b.Arguments == null || b.Arguments.Length == 0) return;
+            if (e.Arguments == null || e.Arguments.Length == 0) return;
             // The id is converted here, on the calling thread, before the background request
             // starts.
-            var dictid = CheckData.Check_Int(b.Arguments[0].ToString());
+            var dictid = CheckData.Check_Int(e.Arguments[0].ToString());
             new Action(() =>
             {
                 try
@@ -260,13 +260,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 保存设置
         /// </summary>
-        private void JsCustomerObject_Execute3(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute3(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // The outer try covers reading the argument on the calling thread, including a call
             // with no argument. The inner try covers the background request.
             try
             {
-                var data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null) return;
                 new Action(() =>
                 {
@@ -313,7 +313,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute19(object a, CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute19(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // Runs on a thread-pool thread, so the server call does not block the caller.
             new Action(LoadUnique).BeginInvoke(null, null);
@@ -353,11 +353,11 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute29(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute29(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // The argument is forwarded unchanged as the "dictids" field. With no argument this
             // line throws, outside any try.
-            var list = b.Arguments[0].ToString();
+            var list = e.Arguments[0].ToString();
             new Action(() =>
             {
                 try
@@ -395,10 +395,10 @@ namespace WCClient.Code.JSObjects
             }).BeginInvoke(null, null);
         }
 
-        private void JsCustomerObject_Execute30(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        private void JsCustomerObject_Execute30(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // With no argument this line throws, outside any try.
-            var list = b.Arguments[0].ToString();
+            var list = e.Arguments[0].ToString();
             new Action(() =>
             {
                 try

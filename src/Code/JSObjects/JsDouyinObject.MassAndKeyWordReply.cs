@@ -173,14 +173,14 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 导出关键词
         /// </summary>
-        private void ExportKeyWordExcel(object a, CfrV8HandlerExecuteEventArgs b)
+        private void ExportKeyWordExcel(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // Posting to the main thread lets the handler return at once; the export itself runs
             // there.
             BeginInvokeOnMainThread(new Action(DoExportKeyWordExcel));
         }
 
-        private void ExportExcel(object a, CfrV8HandlerExecuteEventArgs b)
+        private void ExportExcel(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             BeginInvokeOnMainThread(new Action(DoExportExcel));
         }
@@ -206,14 +206,14 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 导出抖音关键词
         /// </summary>
-        private void ExportKeyWordReply(object a, CfrV8HandlerExecuteEventArgs b)
+        private void ExportKeyWordReply(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            if (b.Arguments != null && b.Arguments.Length > 0)
+            if (e.Arguments != null && e.Arguments.Length > 0)
             {
                 // The same argument is read twice, once as a raw array and once as typed items,
                 // because the report generator takes both.
-                var arr = JsonConvert.DeserializeObject<JArray>(b.Arguments[0].ToString());
-                var parmlist = JsonConvert.DeserializeObject<List<MiniParamItem>>(b.Arguments[0].ToString());
+                var arr = JsonConvert.DeserializeObject<JArray>(e.Arguments[0].ToString());
+                var parmlist = JsonConvert.DeserializeObject<List<MiniParamItem>>(e.Arguments[0].ToString());
 
                 BeginInvokeOnMainThread((() =>
                 {
@@ -226,7 +226,7 @@ namespace WCClient.Code.JSObjects
                             case "导出":
                                 // This only posts another main-thread action, so the export runs
                                 // after the current action has returned.
-                                ExportKeyWordExcel(a, b);
+                                ExportKeyWordExcel(sender, e);
                                 break;
                             case "打开":
                                 var file = DouYinKeyWordReportHelper.GenerateKeyWord(arr, parmlist);

@@ -61,16 +61,16 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 获取评价表单
         /// </summary>
-        void GetEvaluateLabels(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetEvaluateLabels(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
                 // A call with no argument is ignored without logging.
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     // The argument is a JSON object string. An empty string or "null" yields null
                     // and ends the call, and JSON that is not an object throws and is logged.
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -103,13 +103,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 获取访客详情
         /// </summary>
-        void GetViewer(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetViewer(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -138,13 +138,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 查看聊天详情
         /// </summary>
-        void GetViewDataBySession(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetViewDataBySession(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -176,14 +176,14 @@ namespace WCClient.Code.JSObjects
                 return;
             }
         }
-        void AppendDetailText(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void AppendDetailText(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     // The text arrives URL-encoded; "+" and "%20" both decode to a space.
-                    string text = HttpUtility.UrlDecode(b.Arguments[0].ToString());
+                    string text = HttpUtility.UrlDecode(e.Arguments[0].ToString());
                     jsFrom.AppendRightText(text);
                 }
             }
@@ -193,13 +193,13 @@ namespace WCClient.Code.JSObjects
                 return;
             }
         }
-        void AppendHistoryText(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void AppendHistoryText(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    string text = HttpUtility.UrlDecode(b.Arguments[0].ToString());
+                    string text = HttpUtility.UrlDecode(e.Arguments[0].ToString());
                     jsFrom.AppendLastText(text);
                 }
             }
@@ -212,13 +212,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 强制发送一条网页消息
         /// </summary>
-        void Alert(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void Alert(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // Only building and showing the URL are inside the try below; an exception while
             // parsing leaves this method unlogged.
-            if (b.Arguments != null && b.Arguments.Length > 0)
+            if (e.Arguments != null && e.Arguments.Length > 0)
             {
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -247,13 +247,13 @@ namespace WCClient.Code.JSObjects
                 }
             }
         }
-        void Alert2(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void Alert2(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
                 // There is no argument check here, so a call without arguments throws and is
                 // logged below.
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null)
                 {
                     return;
@@ -278,13 +278,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 用户提交评价
         /// </summary>
-        void SubmitEvaluate(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void SubmitEvaluate(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    ViewerData data = JsonConvert.DeserializeObject<ViewerData>(b.Arguments[0].ToString());
+                    ViewerData data = JsonConvert.DeserializeObject<ViewerData>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -307,13 +307,13 @@ namespace WCClient.Code.JSObjects
             /// <summary>
         /// 追加接待内容
         /// </summary>
-        void AppendReceptionText(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void AppendReceptionText(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    string text = HttpUtility.UrlDecode(b.Arguments[0].ToString());
+                    string text = HttpUtility.UrlDecode(e.Arguments[0].ToString());
                     jsFrom.AppendReceptionText(text);
                 }
             }
@@ -326,13 +326,13 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 查询会话记录，或翻页
         /// </summary>
-        void GetSessions(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetSessions(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -356,11 +356,11 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 当前查询的会话总数
         /// </summary>
-        void GetSessionCount(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetSessionCount(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                b.SetReturnValue(jsFrom.totalRecord);
+                e.SetReturnValue(jsFrom.totalRecord);
             }
             catch (Exception ex)
             {
@@ -371,12 +371,12 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 获取坐席分组
         /// </summary>
-        void GetGroups(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void GetGroups(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
                 List<OperatorGroupItem> groups = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
-                b.SetReturnValue(JsonConvert.SerializeObject(groups, Formatting.None));
+                e.SetReturnValue(JsonConvert.SerializeObject(groups, Formatting.None));
             }
             catch (Exception ex)
             {
@@ -387,14 +387,14 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 格式化时间
         /// </summary>
-        void formatTime(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void formatTime(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    DateTime time = CheckData.Check_DateTime(b.Arguments[0].ToString());
-                    b.SetReturnValue(time == DateTime.MinValue ? "" : time.ToString("yyyy-MM-dd HH:mm:ss"));
+                    DateTime time = CheckData.Check_DateTime(e.Arguments[0].ToString());
+                    e.SetReturnValue(time == DateTime.MinValue ? "" : time.ToString("yyyy-MM-dd HH:mm:ss"));
                 }
             }
             catch (Exception ex)
@@ -406,7 +406,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 导出当前查询的会话记录
         /// </summary>
-        void Download(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs b)
+        void Download(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {

@@ -61,16 +61,16 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnSearchSessions(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnSearchSessions(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // The request is parsed here and the search runs on a thread-pool thread through
             // delegate BeginInvoke. The result reaches the page later through a script callback,
             // not through a return value.
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null) return;
                     // A missing key yields null and ToString then throws, which lands in the catch
                     // below and drops the search. The text passes through SqlSafeString before it
@@ -168,13 +168,13 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnToggleChatTop(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnToggleChatTop(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null) return;
                     // A missing key throws on ToString and is logged. The value is matched with
                     // the same filter prefix later used for session.visitorid.
@@ -258,12 +258,12 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnShowNotice(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnShowNotice(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments == null || b.Arguments.Length < 1) return;
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                if (e.Arguments == null || e.Arguments.Length < 1) return;
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null) return;
                 // Check_Int converts the page's count, which is then formatted into the
                 // NoticeFormat resource text.
@@ -282,7 +282,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnShowMarketTasks(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnShowMarketTasks(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -299,7 +299,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnShowContacts(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnShowContacts(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -316,7 +316,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnShowRecentChat(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnShowRecentChat(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -333,12 +333,12 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnGetContactInfo(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnGetContactInfo(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments == null || b.Arguments.Length < 1) return;
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                if (e.Arguments == null || e.Arguments.Length < 1) return;
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null) return;
                 string uin = CheckData.Check_String(data[UtilityHelper.LangString(22268)]);
                 string username = CheckData.Check_String(data[UtilityHelper.LangString(117114)]);
@@ -389,7 +389,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnWeiXinLogin(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnWeiXinLogin(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             WeiXinApp.Instance.Login();
         }
@@ -399,12 +399,12 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnLogoutChat(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnLogoutChat(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments == null || b.Arguments.Length < 1) return;
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                if (e.Arguments == null || e.Arguments.Length < 1) return;
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null) return;
                 string uin = CheckData.Check_String(data[UtilityHelper.LangString(22268)]);
                 // Teardown runs on a thread-pool thread, and the page is answered through a script
@@ -455,12 +455,12 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnSearchContacts(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnSearchContacts(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments == null || b.Arguments.Length < 1) return;
-                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+                if (e.Arguments == null || e.Arguments.Length < 1) return;
+                JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (data == null) return;
                 string uin = CheckData.Check_String(data[UtilityHelper.LangString(22268)]);
                 string txt = CheckData.Check_String(data[UtilityHelper.LangString(134416)]);
@@ -505,14 +505,14 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnQueryFriendGroups(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnQueryFriendGroups(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments == null || b.Arguments.Length < 1) return;
+                if (e.Arguments == null || e.Arguments.Length < 1) return;
                 // Unlike the other handlers, this argument is the account id as a plain string,
                 // not a JSON object.
-                string uin = b.Arguments[0].ToString();
+                string uin = e.Arguments[0].ToString();
                 if (string.IsNullOrEmpty(uin)) return;
                 new Action(() => QueryFriendGroups(uin)).BeginInvoke(null, null);
             }
@@ -553,7 +553,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnRefreshChatList(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnRefreshChatList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -570,7 +570,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnSetFriendly(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnSetFriendly(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -594,13 +594,13 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnStartInnerChat(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnStartInnerChat(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    mainForm.StartInnerChat(CheckData.Check_Long(b.Arguments[0]));
+                    mainForm.StartInnerChat(CheckData.Check_Long(e.Arguments[0]));
                 }
             }
             catch (Exception ex)
@@ -614,7 +614,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnGetTransfers(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnGetTransfers(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -634,13 +634,13 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnAcceptChat(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnAcceptChat(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (b.Arguments != null && b.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    mainForm.AcceptChat(CheckData.Check_String(b.Arguments[0].StringValue));
+                    mainForm.AcceptChat(CheckData.Check_String(e.Arguments[0].StringValue));
                 }
             }
             catch (Exception ex)
@@ -654,7 +654,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnGetOperators(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnGetOperators(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -672,14 +672,14 @@ namespace WCClient.Code.JSObjects
                 jobj.Add(UtilityHelper.LangString(22278), JToken.FromObject(operatorgrouplist));
 
                 //序列化并返回
-                b.SetReturnValue(CfrV8Value.CreateString(JsonConvert.SerializeObject(jobj, Formatting.None)));
+                e.SetReturnValue(CfrV8Value.CreateString(JsonConvert.SerializeObject(jobj, Formatting.None)));
             }
             catch (Exception ex)
             {
                 LogHelper.Log(UtilityHelper.LangString(168904) + ex.ToString());
                 // On any failure the page receives null instead of a string and has to handle that
                 // case.
-                b.SetReturnValue(CfrV8Value.CreateNull());
+                e.SetReturnValue(CfrV8Value.CreateNull());
             }
         }
 
@@ -688,7 +688,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void OnShowDevTools(object a, CfrV8HandlerExecuteEventArgs b)
+        void OnShowDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowDevTools(null);
         }

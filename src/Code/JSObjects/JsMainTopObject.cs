@@ -38,62 +38,62 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowInteractive(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowInteractive(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowInteractive();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowCloudTask(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowCloudTask(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowCloudTask();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowWorkOrder(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowWorkOrder(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // The page cannot choose the argument; it is always 0.
             mainForm.ShowWorkOrder(0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowLeaveMessage(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowLeaveMessage(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowLeaveMessage();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowHelp(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowHelp(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowHelp();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowCRM(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowCRM(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowCRM();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowReport(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowReport(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowReport();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowHistory(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowHistory(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowHistory();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowSetting(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowSetting(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             mainForm.ShowSetting();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnShowDevTools(object a, CfrV8HandlerExecuteEventArgs b)
+        private void OnShowDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // Always passes null, whatever the script sent.
             mainForm.ShowDevTools(null);
