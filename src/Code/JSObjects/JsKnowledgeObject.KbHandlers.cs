@@ -26,10 +26,10 @@ namespace WCClient.Code.JSObjects
                 {
                     SendGroupContext context = new SendGroupContext();
                     context.owner = this;
-                    string s = e.Arguments[0].StringValue;
+                    string json = e.Arguments[0].StringValue;
                     // The cast throws if the argument is JSON but not an object, for example an
                     // array.
-                    JObject jobject = (JObject) JsonConvert.DeserializeObject(s);
+                    JObject jobject = (JObject) JsonConvert.DeserializeObject(json);
                     // A missing key gives null here and ToString throws, so the call fails into
                     // the message box.
                     context.id = jobject[DecryptString(0x7d32)].ToString();
@@ -195,24 +195,24 @@ namespace WCClient.Code.JSObjects
                     // A missing start or end key makes ToString throw, and an unparsable end
                     // throws in Convert.ToDateTime; both end in the message box, not in the
                     // default range.
-                    string s = context.data[DecryptString(0x369c)].ToString();
-                    string str2 = context.data[DecryptString(0x36aa)].ToString();
+                    string strBegin = context.data[DecryptString(0x369c)].ToString();
+                    string strEnd = context.data[DecryptString(0x36aa)].ToString();
                     // Default range is the last 7 days, used when the page sends no valid range.
                     context.begintime = DateTime.Now.AddDays(-7.0);
                     context.endtime = DateTime.Now;
                     // The page's range is used only when both ends parse, the end is not before
                     // the start, and the span is at most 90 days. A 100-day request, or one ending
                     // before it starts, silently keeps the last 7 days.
-                    if (!string.IsNullOrEmpty(s)
-                        && (Convert.ToDateTime(s) != DateTime.MinValue)
-                        && (Convert.ToDateTime(str2) != DateTime.MinValue)
-                        && (Convert.ToDateTime(str2) >= Convert.ToDateTime(s)))
+                    if (!string.IsNullOrEmpty(strBegin)
+                        && (Convert.ToDateTime(strBegin) != DateTime.MinValue)
+                        && (Convert.ToDateTime(strEnd) != DateTime.MinValue)
+                        && (Convert.ToDateTime(strEnd) >= Convert.ToDateTime(strBegin)))
                     {
-                        TimeSpan span = Convert.ToDateTime(str2) - Convert.ToDateTime(s);
+                        TimeSpan span = Convert.ToDateTime(strEnd) - Convert.ToDateTime(strBegin);
                         if (span.TotalDays <= 90.0)
                         {
-                            context.begintime = Convert.ToDateTime(s);
-                            context.endtime = Convert.ToDateTime(str2);
+                            context.begintime = Convert.ToDateTime(strBegin);
+                            context.endtime = Convert.ToDateTime(strEnd);
                         }
                     }
                     // Whole days: begin is moved to 00:00:00 and end to 23:59:59, so a search
@@ -260,24 +260,24 @@ namespace WCClient.Code.JSObjects
                     }
                     // A missing key converts to 0. Codes 1 to 4 choose 15, 30, 180 days or one
                     // year back. Any other value keeps the 7-day default.
-                    int num = Convert.ToInt32(context.data[DecryptString(0xa586)]);
+                    int itype = Convert.ToInt32(context.data[DecryptString(0xa586)]);
                     context.begin = DateTime.Now.AddDays(-7.0);
                     context.end = DateTime.Now;
-                    if (num == 1)
+                    if (itype == 1)
                     {
                         // Measured from end rather than a fresh DateTime.Now, so both bounds come
                         // from the same instant.
                         context.begin = context.end.AddDays(-15.0);
                     }
-                    else if (num == 2)
+                    else if (itype == 2)
                     {
                         context.begin = context.end.AddDays(-30.0);
                     }
-                    else if (num == 3)
+                    else if (itype == 3)
                     {
                         context.begin = context.end.AddDays(-180.0);
                     }
-                    else if (num == 4)
+                    else if (itype == 4)
                     {
                         context.begin = context.end.AddYears(-1);
                     }

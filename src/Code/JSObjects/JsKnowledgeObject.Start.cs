@@ -252,14 +252,14 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    SendGroupResult a = new SendGroupResult();
-                    a.request = this;
-                    Dictionary<string, string> b = new Dictionary<string, string>();
-                    b.Add(LookupText(32050), id);
-                    b.Add(LookupText(159572), passed);
-                    a.success = owner.Request("SendGroup", b, out a.error) != null;
+                    SendGroupResult result = new SendGroupResult();
+                    result.request = this;
+                    Dictionary<string, string> dic = new Dictionary<string, string>();
+                    dic.Add(LookupText(32050), id);
+                    dic.Add(LookupText(159572), passed);
+                    result.success = owner.Request("SendGroup", dic, out result.error) != null;
                     if (!owner.frm.IsHandleCreated || owner.frm.IsDisposed) return;
-                    owner.frm.BeginInvoke(new Action(a.ShowResult));
+                    owner.frm.BeginInvoke(new Action(result.ShowResult));
                 }
                 catch (Exception ex)
                 {
