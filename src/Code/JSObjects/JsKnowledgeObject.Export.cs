@@ -49,8 +49,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
                     //如果返回的结果为null，证明没有下载下来
-                    bool flag = jo == null;
-                    if (flag)
+                    if (jo == null)
                     {
                         return;
                     }

@@ -35,8 +35,7 @@ namespace WCClient.Code.JSObjects
                 success = false;
                 // If the server returns this marker, nothing is parsed, success stays false and
                 // the error alert is shown.
-                var succ = string.Compare("LoginNoSignOut", responsedata) != 0;
-                if (succ)
+                if (string.Compare("LoginNoSignOut", responsedata) != 0)
                 {
                     // If the reply is not a JSON object, this is null and the next line throws
                     // into the catch.
@@ -103,8 +102,7 @@ namespace WCClient.Code.JSObjects
                 url = Config.ServerURL + "Study/GetKnowledgeschedule?accountId=" + Config.AccountID + "&nowTime=" + DateTime.Now.Ticks;
                 var responsedata = RequestCommon.HttpGetData(url, "HttpGetLoadKnowledgeData", param);
                 success = false;
-                var succ = string.Compare("LoginNoSignOut", responsedata) != 0;
-                if (succ)
+                if (string.Compare("LoginNoSignOut", responsedata) != 0)
                 {
                     JObject jsondata = JsonConvert.DeserializeObject(responsedata) as JObject;
                     if (!jsondata["Success"].Check_Bool())
