@@ -65,10 +65,9 @@ namespace WCClient.Code.JSObjects
 
                 JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
-               bool m = data == null;
 
 
-               if (m) return;
+               if (data == null) return;
 
 
                // Int casts throw when "num" or "page" is missing or not numeric; the exception is
