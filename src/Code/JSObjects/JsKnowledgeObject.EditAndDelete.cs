@@ -16,7 +16,7 @@ namespace WCClient.Code.JSObjects
         {
             // Every script fragment, URL part and JSON field name comes from this lookup by
             // numeric key.
-            return (string)s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(key);
+            return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(key);
         }
 
         private sealed partial class SendGroupResult
@@ -30,16 +30,16 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(LookupText(431208) + request.id.ToString() + LookupText(702));
-                    form.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
+                    form.Chromium.ExecuteJavascript(LookupText(119420) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                     SynchCommonData.SynchKnowledge();
                     return;
                 }
-                string message = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
+                string message = LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
                 // Only this one error text picks the alternate message; any other error, including
                 // an empty one, gets the default message.
                 if (string.Compare(error, LookupText(400140)) == 0)
                 {
-                    message = (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy();
+                    message = LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy();
                 }
                 form.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
             }
@@ -83,7 +83,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            result.error = (string)WCClient.Code.Common.CheckData.Check_String(jRet[LookupText(27640)]);
+                            result.error = WCClient.Code.Common.CheckData.Check_String(jRet[LookupText(27640)]);
                         }
                     }
                     // BeginInvoke throws without a live window handle, so the result is dropped
@@ -113,13 +113,13 @@ namespace WCClient.Code.JSObjects
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0
-                        ? (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
-                        : (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
+                        ? LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
+                        : LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
                     form.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
                     return;
                 }
                 form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(LookupText(431292) + request.id.ToString() + LookupText(702));
-                form.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
+                form.Chromium.ExecuteJavascript(LookupText(119420) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                 SynchCommonData.SynchKnowledge();
             }
         }

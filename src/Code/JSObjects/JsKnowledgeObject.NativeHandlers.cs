@@ -108,7 +108,7 @@ namespace WCClient.Code.JSObjects
         private void NativeOpenPage(object sender, CfrV8HandlerExecuteEventArgs e) {
             try {
                 if (e.Arguments != null && e.Arguments.Length > 0) {
-                    string path = (string)WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
+                    string path = WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
                     WindowsAPIHelper.OpenBrowse(Config.WebURL + path);
                 }
             } catch (Exception ex) {
@@ -122,7 +122,7 @@ namespace WCClient.Code.JSObjects
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    string str = (string)WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
+                    string str = WindowsAPIHelper.ConvertUnicodeToStr(e.Arguments[0].ToString());
                     if (!string.IsNullOrEmpty(str))
                     {
                         FormHelper.OpenUrl(str);

@@ -214,7 +214,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            owner.frm.Chromium.ExecuteJavascript(LookupText(43056) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + LookupText(8526));
+                            owner.frm.Chromium.ExecuteJavascript(LookupText(43056) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + LookupText(8526));
                         }
                     }));
                 }
@@ -290,13 +290,13 @@ namespace WCClient.Code.JSObjects
                 if (!success)
                 {
                     string message = string.Compare(error, LookupText(400140)) == 0
-                        ? (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
-                        : (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
+                        ? LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
+                        : LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
                     form.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
                     return;
                 }
                 form.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript("Edit_Callback(" + JsonConvert.SerializeObject(request.data, Formatting.None) + ");");
-                form.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
+                form.Chromium.ExecuteJavascript(LookupText(119420) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                 SynchCommonData.SynchKnowledge();
             }
         }
@@ -458,13 +458,13 @@ namespace WCClient.Code.JSObjects
                     if (jRet != null)
                     {
                         frm.Chromium.Browser.GetFrame(LookupText(19246)).ExecuteJavaScript(act + "_Callback(" + JsonConvert.SerializeObject(jRet, Formatting.None) + ");");
-                        frm.Chromium.ExecuteJavascript(LookupText(119420) + (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
+                        frm.Chromium.ExecuteJavascript(LookupText(119420) + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.aYQJLogsEj() + LookupText(8526));
                     }
                     else
                     {
                         string message = string.Compare(error, LookupText(400140)) == 0
-                            ? (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
-                            : (string)LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
+                            ? LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.TTGJMBQpdy()
+                            : LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S();
                         frm.Chromium.ExecuteJavascript(LookupText(43056) + message + LookupText(8526));
                     }
                 }));
