@@ -68,7 +68,7 @@ namespace WCClient.Code.JSObjects
                         // updatedirection value reads false through Check_Bool. A result that is
                         // not a JSON object makes o null, so the indexer throws. The catch below
                         // logs it, and the page is never told.
-                        if (string.Compare(Convert.ToString((object)"success"), result) != 0)
+                        if (string.Compare(Convert.ToString("success"), result) != 0)
                         {
                             var o = JsonConvert.DeserializeObject(result) as JObject;
                             if (!CheckData.Check_Bool(o["updatedirection"]))
@@ -96,13 +96,13 @@ namespace WCClient.Code.JSObjects
                     }
                     catch (Exception ex)
                     {
-                        LogHelper.Log(Convert.ToString((object)"JsAppraiseObject.UpdateSettingsAndUploadImg() err:") + ex.ToString());
+                        LogHelper.Log(Convert.ToString("JsAppraiseObject.UpdateSettingsAndUploadImg() err:") + ex.ToString());
                     }
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Convert.ToString((object)"JsAppraiseObject.UpdateSettingsAndUploadImg() err:") + ex.ToString());
+                LogHelper.Log(Convert.ToString("JsAppraiseObject.UpdateSettingsAndUploadImg() err:") + ex.ToString());
             }
         }
 
@@ -126,7 +126,7 @@ namespace WCClient.Code.JSObjects
                         parms.Add(data);
                         var result = _form.UpdateSettings(parms, 1);
                         var success = false;
-                        if (string.Compare(Convert.ToString((object)"success"), result) != 0)
+                        if (string.Compare(Convert.ToString("success"), result) != 0)
                         {
                             var o = JsonConvert.DeserializeObject(result) as JObject;
                             if (!CheckData.Check_Bool(o["updatedirection"]))
@@ -172,11 +172,11 @@ namespace WCClient.Code.JSObjects
                 // Each setting is requested by name with lng set to none. Adding a name here is
                 // what makes it appear in the loaded data.
                 var parms = new List<SettingParam>();
-                parms.Add(new SettingParam { paramname = Convert.ToString((object)"recallnum"), lng = EnumLng.none.ToString() });
-                parms.Add(new SettingParam { paramname = Convert.ToString((object)"recallsec"), lng = EnumLng.none.ToString() });
-                parms.Add(new SettingParam { paramname = Convert.ToString((object)"openalert"), lng = EnumLng.none.ToString() });
-                parms.Add(new SettingParam { paramname = Convert.ToString((object)"updatedirection"), lng = EnumLng.none.ToString() });
-                parms.Add(new SettingParam { paramname = Convert.ToString((object)"FastReplyList"), lng = EnumLng.none.ToString() });
+                parms.Add(new SettingParam { paramname = Convert.ToString("recallnum"), lng = EnumLng.none.ToString() });
+                parms.Add(new SettingParam { paramname = Convert.ToString("recallsec"), lng = EnumLng.none.ToString() });
+                parms.Add(new SettingParam { paramname = Convert.ToString("openalert"), lng = EnumLng.none.ToString() });
+                parms.Add(new SettingParam { paramname = Convert.ToString("updatedirection"), lng = EnumLng.none.ToString() });
+                parms.Add(new SettingParam { paramname = Convert.ToString("FastReplyList"), lng = EnumLng.none.ToString() });
                 parms.Add(new SettingParam { paramname = "appraiseparam6", lng = EnumLng.none.ToString() });
                 parms.Add(new SettingParam { paramname = "appraiseparam7", lng = EnumLng.none.ToString() });
                 parms.Add(new SettingParam { paramname = "appraiseparam8", lng = EnumLng.none.ToString() });
@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
                 var result = _form.GetSettings(parms, 1);
                 var success = false;
                 JObject data = null;
-                if (string.Compare(Convert.ToString((object)"success"), result) != 0)
+                if (string.Compare(Convert.ToString("success"), result) != 0)
                 {
                     var o = JsonConvert.DeserializeObject(result) as JObject;
                     // The same result rule as the update handlers applies. The values must also
@@ -225,7 +225,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Convert.ToString((object)"JsAppraiseObject.GetSettings() err:") + ex.ToString());
+                LogHelper.Log(Convert.ToString("JsAppraiseObject.GetSettings() err:") + ex.ToString());
             }
         }
     }
