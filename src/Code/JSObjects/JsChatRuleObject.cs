@@ -151,7 +151,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                Result = (string)CheckData.Check_String(jobject["message"]);
+                                Result = CheckData.Check_String(jobject["message"]);
                             }
                         }
 
