@@ -343,7 +343,7 @@ namespace WCClient.Code.JSObjects
                     {
                         // Each successful load replaces the whole local list and discards the
                         // earlier copy.
-                        dicts = JsonConvert.DeserializeObject<List<DictionaryItem>>(((object)(data["list"])).ToString());
+                        dicts = JsonConvert.DeserializeObject<List<DictionaryItem>>(data["list"].ToString());
                         // The page receives an object shaped like {"data":[...]}.
                         pageData.Add("data", JToken.FromObject(dicts));
                         success = true;
