@@ -23,14 +23,14 @@ namespace WCClient.Code.JSObjects
         /// Every result of these handlers is sent back to this form: its browser, its AppID and its
         /// dialog result.
         /// </summary>
-        private readonly frmMPTemplate turmObPpApp;
+        private readonly frmMPTemplate frm;
 
         /// <summary>
         ///     构造函数
         /// </summary>
         internal JsMPTemplateObject(frmMPTemplate frm)
         {
-            turmObPpApp = frm;
+            this.frm = frm;
 
             //方法定义，javascript中执行时，CefRuntime会根据这里的定义去调用C#中对应的方法
             AddFunction("ViewSelMPEvent").Execute += new CfrV8HandlerExecuteEventHandler(ViewSelMPEvent);
@@ -66,7 +66,7 @@ namespace WCClient.Code.JSObjects
                     if (Temp.data == null) return;
 
                     // Without an AppID nothing is requested and the page gets no tip.
-                    if (turmObPpApp.AppID == "" || turmObPpApp.AppID == null) return;
+                    if (frm.AppID == "" || frm.AppID == null) return;
 
                     // The request runs on a thread-pool thread through the delegate's BeginInvoke,
                     // so the page's call returns at once. The surrounding try/catch covers only
@@ -79,7 +79,7 @@ namespace WCClient.Code.JSObjects
                         // The page's JSON must not already carry a "token" property, because
                         // JObject.Add throws on a duplicate name.
                         Temp.data.Add("token", CheckData.Check_String(result.token));
-                        string json = turmObPpApp.WeChat_Token_HttpRequest(
+                        string json = frm.WeChat_Token_HttpRequest(
                             "ChangeMPEvent", Temp.data, "");
 
                         // A reply of exactly "null" ends the call without any tip in the page.
@@ -89,12 +89,12 @@ namespace WCClient.Code.JSObjects
                         // Checked after the request because the form may have been closed while
                         // waiting. Control.BeginInvoke throws when the handle is missing or
                         // disposed.
-                        if (!turmObPpApp.IsHandleCreated || turmObPpApp.IsDisposed) return;
+                        if (!frm.IsHandleCreated || frm.IsDisposed) return;
 
                         if (loginObj == null)
                         {
                             // BeginInvoke moves the page update onto the form's UI thread.
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPEventEmptyResult));
+                            frm.BeginInvoke(new Action(ShowChangeMPEventEmptyResult));
                             return;
                         }
 
@@ -109,16 +109,16 @@ namespace WCClient.Code.JSObjects
                             if (loginObj["url"].ToString() == @"token?rt=urlToken")
                             {
                                 SettingCacheManager.ResetMPAccessToken();
-                                turmObPpApp.BeginInvoke(new Action(ShowChangeMPEventTokenExpired));
+                                frm.BeginInvoke(new Action(ShowChangeMPEventTokenExpired));
                                 return;
                             }
 
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPEventError));
+                            frm.BeginInvoke(new Action(ShowChangeMPEventError));
                             return;
                         }
 
                         JsonConvert.DeserializeObject(CheckData.Check_String(loginObj["data"]));
-                        turmObPpApp.BeginInvoke(new Action(ShowChangeMPSuccess));
+                        frm.BeginInvoke(new Action(ShowChangeMPSuccess));
                     }).BeginInvoke(null, null);
                 }
             }
@@ -151,7 +151,7 @@ namespace WCClient.Code.JSObjects
                     };
                     if (Temp.jobj == null) return;
 
-                    if (turmObPpApp.AppID == "" || turmObPpApp.AppID == null) return;
+                    if (frm.AppID == "" || frm.AppID == null) return;
 
                     new Action(() =>
                     {
@@ -160,16 +160,16 @@ namespace WCClient.Code.JSObjects
                         if (result == null) return;
 
                         Temp.jobj.Add("token", CheckData.Check_String(result.token));
-                        string json = turmObPpApp.WeChat_Token_HttpRequest("ChangeMP", Temp.jobj, "");
+                        string json = frm.WeChat_Token_HttpRequest("ChangeMP", Temp.jobj, "");
 
                         if (string.Compare(@"null", json) == 0) return;
 
                         JObject loginObj = JsonConvert.DeserializeObject(json) as JObject;
-                        if (!turmObPpApp.IsHandleCreated || turmObPpApp.IsDisposed) return;
+                        if (!frm.IsHandleCreated || frm.IsDisposed) return;
 
                         if (loginObj == null)
                         {
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPEmptyResult));
+                            frm.BeginInvoke(new Action(ShowChangeMPEmptyResult));
                             return;
                         }
 
@@ -180,15 +180,15 @@ namespace WCClient.Code.JSObjects
                             if (loginObj["url"].ToString() == @"token?rt=urlToken")
                             {
                                 SettingCacheManager.ResetMPAccessToken();
-                                turmObPpApp.BeginInvoke(new Action(ShowChangeMPTokenExpired));
+                                frm.BeginInvoke(new Action(ShowChangeMPTokenExpired));
                                 return;
                             }
 
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPError));
+                            frm.BeginInvoke(new Action(ShowChangeMPError));
                             return;
                         }
 
-                        turmObPpApp.BeginInvoke(new Action(ShowChangeMPSuccess));
+                        frm.BeginInvoke(new Action(ShowChangeMPSuccess));
                     }).BeginInvoke(null, null);
                 }
             }
@@ -223,7 +223,7 @@ namespace WCClient.Code.JSObjects
                     };
                     if (Temp.jobj == null) return;
 
-                    if (turmObPpApp.AppID == "" || turmObPpApp.AppID == null) return;
+                    if (frm.AppID == "" || frm.AppID == null) return;
 
                     new Action(() =>
                     {
@@ -232,17 +232,17 @@ namespace WCClient.Code.JSObjects
                         if (result == null) return;
 
                         Temp.jobj.Add("token", CheckData.Check_String(result.token));
-                        string json = turmObPpApp.WeChat_Token_HttpRequest(
+                        string json = frm.WeChat_Token_HttpRequest(
                             "ChangeMPSubEvent", Temp.jobj, "");
 
                         if (string.Compare(@"null", json) == 0) return;
 
                         JObject loginObj = JsonConvert.DeserializeObject(json) as JObject;
-                        if (!turmObPpApp.IsHandleCreated || turmObPpApp.IsDisposed) return;
+                        if (!frm.IsHandleCreated || frm.IsDisposed) return;
 
                         if (loginObj == null)
                         {
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPSubEmptyResult));
+                            frm.BeginInvoke(new Action(ShowChangeMPSubEmptyResult));
                             return;
                         }
 
@@ -254,7 +254,7 @@ namespace WCClient.Code.JSObjects
                             if (url == @"token?rt=urlToken")
                             {
                                 SettingCacheManager.ResetMPAccessToken();
-                                turmObPpApp.BeginInvoke(new Action(ShowChangeMPSubTokenExpired));
+                                frm.BeginInvoke(new Action(ShowChangeMPSubTokenExpired));
                                 return;
                             }
 
@@ -262,22 +262,22 @@ namespace WCClient.Code.JSObjects
                             // link gets the article tip instead of the general failure tip.
                             if (url == "mp.weixin.qq.com/s?")
                             {
-                                turmObPpApp.BeginInvoke(new Action(ShowChangeMPSubArticleTip));
+                                frm.BeginInvoke(new Action(ShowChangeMPSubArticleTip));
                                 return;
                             }
 
-                            turmObPpApp.BeginInvoke(new Action(ShowChangeMPSubError));
+                            frm.BeginInvoke(new Action(ShowChangeMPSubError));
                             return;
                         }
 
-                        turmObPpApp.BeginInvoke(new Action(() =>
+                        frm.BeginInvoke(new Action(() =>
                         {
                             // On success the tip is shown first, then the url returned in the
                             // reply is opened.
-                            turmObPpApp.Chromium.ExecuteJavascript("showSuccess('" + TipMessages.GetSubSuccessTip() + "')");
+                            frm.Chromium.ExecuteJavascript("showSuccess('" + TipMessages.GetSubSuccessTip() + "')");
                             // JsonConvert.ToString quotes and escapes the url, so it lands in
                             // openUrl as one JavaScript string literal.
-                            turmObPpApp.Chromium.ExecuteJavascript("openUrl(" + JsonConvert.ToString(loginObj["url"].ToString()) + ")");
+                            frm.Chromium.ExecuteJavascript("openUrl(" + JsonConvert.ToString(loginObj["url"].ToString()) + ")");
                         }));
                     }).BeginInvoke(null, null);
                 }
@@ -302,7 +302,7 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                if (turmObPpApp.AppID == "" || turmObPpApp.AppID == null) return;
+                if (frm.AppID == "" || frm.AppID == null) return;
 
                 // Takes no arguments from the page. The list is always requested for the form's
                 // own AppID.
@@ -322,7 +322,7 @@ namespace WCClient.Code.JSObjects
         {
             // Runs on a thread-pool thread and follows the same reply handling as the other
             // handlers. On success the material list goes to loadMPList.
-            string appId = turmObPpApp.AppID;
+            string appId = frm.AppID;
             JObject jobj = new JObject();
             jobj.Add("appid", appId);
 
@@ -331,17 +331,17 @@ namespace WCClient.Code.JSObjects
             if (result == null) return;
 
             jobj.Add("token", CheckData.Check_String(result.token));
-            string json = turmObPpApp.WeChat_Token_HttpRequest(
+            string json = frm.WeChat_Token_HttpRequest(
                 "sendmsginfo", jobj, "");
 
             if (string.Compare(@"null", json) == 0) return;
 
             JObject loginObj = JsonConvert.DeserializeObject(json) as JObject;
-            if (!turmObPpApp.IsHandleCreated || turmObPpApp.IsDisposed) return;
+            if (!frm.IsHandleCreated || frm.IsDisposed) return;
 
             if (loginObj == null)
             {
-                turmObPpApp.BeginInvoke(new Action(ShowViewSelMPEmptyResult));
+                frm.BeginInvoke(new Action(ShowViewSelMPEmptyResult));
                 return;
             }
 
@@ -351,19 +351,19 @@ namespace WCClient.Code.JSObjects
                 if (loginObj["url"].ToString() == @"token?rt=urlToken")
                 {
                     SettingCacheManager.ResetMPAccessToken();
-                    turmObPpApp.BeginInvoke(new Action(ShowViewSelMPTokenExpired));
+                    frm.BeginInvoke(new Action(ShowViewSelMPTokenExpired));
                     return;
                 }
 
-                turmObPpApp.BeginInvoke(new Action(ShowViewSelMPError));
+                frm.BeginInvoke(new Action(ShowViewSelMPError));
                 return;
             }
 
-            turmObPpApp.BeginInvoke(new Action(() =>
+            frm.BeginInvoke(new Action(() =>
             {
                 // The data text is spliced in unquoted, so the page evaluates it as a JavaScript
                 // literal. It must be valid JSON, such as an array or object.
-                turmObPpApp.Chromium.ExecuteJavascript("loadMPList(" + CheckData.Check_String(loginObj["data"]) + ")");
+                frm.Chromium.ExecuteJavascript("loadMPList(" + CheckData.Check_String(loginObj["data"]) + ")");
             }));
         }
 
@@ -377,72 +377,72 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         private void ShowChangeMPEventEmptyResult()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowChangeMPEventTokenExpired()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
         }
 
         private void ShowChangeMPEventError()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowChangeMPEmptyResult()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowChangeMPTokenExpired()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
         }
 
         private void ShowChangeMPError()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowChangeMPSuccess()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showSuccess('" + TipMessages.GetChangeSuccessTip() + "')");
+            frm.Chromium.ExecuteJavascript("showSuccess('" + TipMessages.GetChangeSuccessTip() + "')");
         }
 
         private void ShowChangeMPSubEmptyResult()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowChangeMPSubTokenExpired()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
         }
 
         private void ShowChangeMPSubArticleTip()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetArticleTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetArticleTip() + "')");
         }
 
         private void ShowChangeMPSubError()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowViewSelMPEmptyResult()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         private void ShowViewSelMPTokenExpired()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetTokenExpiredTip() + "')");
         }
 
         private void ShowViewSelMPError()
         {
-            turmObPpApp.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
+            frm.Chromium.ExecuteJavascript("showTips('" + TipMessages.GetFailedTip() + "')");
         }
 
         #endregion
@@ -469,12 +469,12 @@ namespace WCClient.Code.JSObjects
 
                     // The chosen material is stored on the form before DialogResult is set, so the
                     // caller can read it once the dialog returns OK.
-                    turmObPpApp.AppData = CheckData.Check_String(Temp.data["appdata"]);
-                    turmObPpApp.Content = CheckData.Check_String(Temp.data["content"]);
-                    turmObPpApp.Contenttype = 11;
+                    frm.AppData = CheckData.Check_String(Temp.data["appdata"]);
+                    frm.Content = CheckData.Check_String(Temp.data["content"]);
+                    frm.Contenttype = 11;
 
-                    turmObPpApp.DialogResult = DialogResult.OK;
-                    turmObPpApp.Close();
+                    frm.DialogResult = DialogResult.OK;
+                    frm.Close();
                 }
             }
             catch (Exception ex)
