@@ -27,14 +27,14 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         internal JsCustomerObject(Forms.frmSetting frm)
         {
-            this.AddFunction("load").Execute += JsCustomerObject_Execute4;
-            this.AddFunction("query").Execute += JsCustomerObject_Execute;
-            this.AddFunction("create").Execute += JsCustomerObject_Execute1;
-            this.AddFunction("delete").Execute += JsCustomerObject_Execute2;
-            this.AddFunction("update").Execute += JsCustomerObject_Execute3;
-            this.AddFunction("unique").Execute += JsCustomerObject_Execute19;
-            this.AddFunction("loadlist").Execute += JsCustomerObject_Execute29;
-            this.AddFunction("batchup").Execute += JsCustomerObject_Execute30;
+            this.AddFunction("load").Execute += OnLoad;
+            this.AddFunction("query").Execute += OnQuery;
+            this.AddFunction("create").Execute += OnCreate;
+            this.AddFunction("delete").Execute += OnDelete;
+            this.AddFunction("update").Execute += OnUpdate;
+            this.AddFunction("unique").Execute += OnUnique;
+            this.AddFunction("loadlist").Execute += OnLoadList;
+            this.AddFunction("batchup").Execute += OnBatchUpdate;
             this.form = frm;
             this.customers  = null;
             this.settingParams = null;
@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute4(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnLoad(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // Returns at once; LoadSettings reports back to the page by itself.
             new Action(LoadSettings).BeginInvoke(null, null);
@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 获取单个数据
         /// </summary>
-        private void JsCustomerObject_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnQuery(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // A call with no argument is ignored, and the page gets no message.
             if (e.Arguments == null || e.Arguments.Length == 0 ) return;
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 创建一个客户
         /// </summary>
-        private void JsCustomerObject_Execute1(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnCreate(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             if (e.Arguments == null || e.Arguments.Length == 0) return;
             var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
@@ -204,7 +204,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 删除一个客户
         /// </summary>
-        private void JsCustomerObject_Execute2(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnDelete(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             if (e.Arguments == null || e.Arguments.Length == 0) return;
             // The id is converted here, on the calling thread, before the background request
@@ -260,7 +260,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>
         /// 保存设置
         /// </summary>
-        private void JsCustomerObject_Execute3(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnUpdate(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // The outer try covers reading the argument on the calling thread, including a call
             // with no argument. The inner try covers the background request.
@@ -313,7 +313,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute19(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnUnique(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // Runs on a thread-pool thread, so the server call does not block the caller.
             new Action(LoadUnique).BeginInvoke(null, null);
@@ -353,7 +353,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        private void JsCustomerObject_Execute29(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnLoadList(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // The argument is forwarded unchanged as the "dictids" field. With no argument this
             // line throws, outside any try.
@@ -395,7 +395,7 @@ namespace WCClient.Code.JSObjects
             }).BeginInvoke(null, null);
         }
 
-        private void JsCustomerObject_Execute30(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OnBatchUpdate(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             // With no argument this line throws, outside any try.
             var list = e.Arguments[0].ToString();
