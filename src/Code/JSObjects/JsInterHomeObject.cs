@@ -29,14 +29,14 @@ namespace WCClient.Code.JSObjects
 		{
 			try
 			{
-				string text = string.Empty;
+				string data = string.Empty;
 				if (e.Arguments != null && e.Arguments.Length != 0)
 				{
 					// The argument is URL-decoded; with no argument, ApplyOpen receives an empty
 					// string.
-					text = HttpUtility.UrlDecode(e.Arguments[0].ToString());
+					data = HttpUtility.UrlDecode(e.Arguments[0].ToString());
 				}
-				this.frm.ApplyOpen(text);
+				this.frm.ApplyOpen(data);
 			}
 			catch (Exception ex)
 			{
@@ -47,15 +47,15 @@ namespace WCClient.Code.JSObjects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void LoadEvent(object sender, CfrV8HandlerExecuteEventArgs e)
 		{
-			string text = null;
+			string module = null;
 			try
 			{
 				// With no argument, nothing is loaded. Unlike OpenEvent, the value is passed on
 				// without URL-decoding.
 				if (e.Arguments != null && e.Arguments.Length != 0)
 				{
-					text = e.Arguments[0].StringValue;
-					this.frm.LoadModule(text);
+					module = e.Arguments[0].StringValue;
+					this.frm.LoadModule(module);
 				}
 			}
 			catch (Exception ex)
@@ -77,12 +77,12 @@ namespace WCClient.Code.JSObjects
 					bool success = false;
 					if (!string.IsNullOrEmpty(Config.IPlatformHost))
 					{
-						string text = this.frm.Inter_Token_HttpRequest("https://platform.example/inter/getToken", "id=OPERATOR_ID&name=OPERATOR_NAME&authcode=AUTH_CODE", null, "");
+						string ret = this.frm.Inter_Token_HttpRequest("https://platform.example/inter/getToken", "id=OPERATOR_ID&name=OPERATOR_NAME&authcode=AUTH_CODE", null, "");
 						JObject jobject = null;
 						// An empty response leaves success false, so the page gets closeModule.
-						if (string.Compare("", text) != 0)
+						if (string.Compare("", ret) != 0)
 						{
-							jobject = JsonConvert.DeserializeObject(text) as JObject;
+							jobject = JsonConvert.DeserializeObject(ret) as JObject;
 							if (jobject == null)
 							{
 								// A response that is not a JSON object ends here without calling
