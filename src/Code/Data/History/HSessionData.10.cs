@@ -18,7 +18,7 @@ namespace WCClient.Code.Data.History
 
             if(!string.IsNullOrEmpty(_ConnectionString))
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 try
                 {
                     using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
@@ -185,7 +185,7 @@ namespace WCClient.Code.Data.History
                 }
                 finally
                 {
-                    wKrmFmgSd2s.ExitReadLock();
+                    m_lock.ExitReadLock();
                 }
             }
             else

@@ -31,7 +31,7 @@ namespace WCClient.Code.Data.History
             {
                 try
                 {
-                    wKrmFmgSd2s.EnterReadLock();
+                    m_lock.EnterReadLock();
                     using (SQLiteConnection connection = new SQLiteConnection(_ConnectionString))
                     {
                         using (SQLiteCommand command = new SQLiteCommand())
@@ -91,7 +91,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return trend;
         }
@@ -120,7 +120,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
             {
                 try
                 {
-                    wKrmFmgSd2s.EnterReadLock();
+                    m_lock.EnterReadLock();
                     using (SQLiteConnection connection = new SQLiteConnection(_ConnectionString))
                     {
                         using (SQLiteCommand command = new SQLiteCommand())
@@ -289,7 +289,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -315,7 +315,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
             {
                 try
                 {
-                    wKrmFmgSd2s.EnterReadLock();
+                    m_lock.EnterReadLock();
                     using (SQLiteConnection connection = new SQLiteConnection(_ConnectionString))
                     {
                         using (SQLiteCommand command = new SQLiteCommand())
@@ -437,7 +437,7 @@ WHERE buildtime BETWEEN @begin AND @end AND valid=1 AND industrialrating = 0 ";
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }

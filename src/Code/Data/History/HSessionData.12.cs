@@ -21,7 +21,7 @@ namespace WCClient.Code.Data.History {
                 return list;
             }
             try {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString)) {
                     using (SQLiteCommand cmd = new SQLiteCommand()) {
                         conn.Open();
@@ -117,7 +117,7 @@ namespace WCClient.Code.Data.History {
                 LogHelper.Log("活动历史会话统计报表【各个客服接待量统计接口（按天）】【数据库操作异常】" + ex.ToString());
             }
             finally {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
 
             return list;
@@ -132,7 +132,7 @@ namespace WCClient.Code.Data.History {
                 return dic;
             }
             try {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString)) {
                     using (SQLiteCommand cmd = new SQLiteCommand()) {
                         conn.Open();
@@ -195,7 +195,7 @@ namespace WCClient.Code.Data.History {
                 LogHelper.Log("活动历史会话统计报表【机器人统计接口（按天）】【数据库操作异常】" + ex.ToString());
             }
             finally {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
 
             return dic;
@@ -210,7 +210,7 @@ namespace WCClient.Code.Data.History {
                 return list;
             }
             try {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString)) {
                     using (SQLiteCommand cmd = new SQLiteCommand()) {
                         conn.Open();
@@ -257,7 +257,7 @@ namespace WCClient.Code.Data.History {
                 LogHelper.Log("活动历史会话统计报表【机器人统计接口(按天内各个时间段)】【数据库操作异常】" + ex.ToString());
             }
             finally {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
 
             return list;
@@ -272,7 +272,7 @@ namespace WCClient.Code.Data.History {
                 return list;
             }
             try {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString)) {
                     using (SQLiteCommand cmd = new SQLiteCommand()) {
                         conn.Open();
@@ -319,7 +319,7 @@ namespace WCClient.Code.Data.History {
                 LogHelper.Log("活动历史会话统计报表【机器人统计接口(按天内各个时间段)】【数据库操作异常】" + ex.ToString());
             }
             finally {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
 
             return list;

@@ -22,7 +22,7 @@ namespace WCClient.Code.Data.History
             {
                 try
                 {
-                    wKrmFmgSd2s.EnterReadLock();
+                    m_lock.EnterReadLock();
                     using (SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection(this._ConnectionString))
                     {
                         using (SQLiteCommand cmd = new SQLiteCommand())
@@ -75,7 +75,7 @@ namespace WCClient.Code.Data.History
                 }
                 finally
                 {
-                    wKrmFmgSd2s.ExitReadLock();
+                    m_lock.ExitReadLock();
                 }
 
                 return rowTotalCount;
@@ -101,7 +101,7 @@ namespace WCClient.Code.Data.History
             { LogHelper.Log("【链接字符串为空】"); return list; }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 string st = "select * from hsession where visitorid=@visitorid";
 
                 using (SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection(this._ConnectionString))
@@ -150,7 +150,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -172,7 +172,7 @@ namespace WCClient.Code.Data.History
             }
             // Write mode on the lock shared with the read methods in this class. It is released in
             // the finally block of the outer try below.
-            wKrmFmgSd2s.EnterWriteLock();
+            m_lock.EnterWriteLock();
             string sql = "";
             try
             {
@@ -511,7 +511,7 @@ namespace WCClient.Code.Data.History
                 }
             }
             catch (Exception ex) { LogHelper.Log("【插入记录出现异常】" + ex.ToString()); }
-            finally { wKrmFmgSd2s.ExitWriteLock(); }
+            finally { m_lock.ExitWriteLock(); }
             return rd;
         }
     }

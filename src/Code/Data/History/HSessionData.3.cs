@@ -206,7 +206,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
 
                 String sql = "";
                 // 实例化SQLiteConnection对象
@@ -242,7 +242,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
 
 

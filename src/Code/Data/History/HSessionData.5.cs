@@ -34,7 +34,7 @@ namespace WCClient.Code.Data.History
 
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -167,7 +167,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return all;
         }
@@ -189,7 +189,7 @@ namespace WCClient.Code.Data.History
 
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -224,7 +224,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return statisticsKeyWordList;
         }

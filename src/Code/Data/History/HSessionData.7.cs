@@ -34,7 +34,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(this._ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -185,7 +185,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }

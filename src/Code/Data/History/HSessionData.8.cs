@@ -20,7 +20,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand comm = new SQLiteCommand())
@@ -157,7 +157,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -171,7 +171,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand comm = new SQLiteCommand())
@@ -226,7 +226,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return dic;
         }
@@ -241,7 +241,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand comm = new SQLiteCommand())
@@ -288,7 +288,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return item;
         }

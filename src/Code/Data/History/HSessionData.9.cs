@@ -37,7 +37,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand command = new SQLiteCommand())
@@ -110,7 +110,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -132,7 +132,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand command = new SQLiteCommand())
@@ -205,7 +205,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -232,7 +232,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand command = new SQLiteCommand())
@@ -296,7 +296,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return list;
         }
@@ -320,7 +320,7 @@ namespace WCClient.Code.Data.History
             }
             try
             {
-                wKrmFmgSd2s.EnterReadLock();
+                m_lock.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand command = new SQLiteCommand())
@@ -391,7 +391,7 @@ namespace WCClient.Code.Data.History
             }
             finally
             {
-                wKrmFmgSd2s.ExitReadLock();
+                m_lock.ExitReadLock();
             }
             return dic;
           

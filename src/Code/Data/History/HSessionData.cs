@@ -16,7 +16,6 @@ namespace WCClient.Code.Data.History
     public partial class HSessionData : BaseData
     { //读写锁
         private static readonly ReaderWriterLockSlim m_lock = new ReaderWriterLockSlim();
-        private static readonly ReaderWriterLockSlim wKrmFmgSd2s = m_lock;
 
         public HSessionData() : base(LocalSchema.History, "history.db")
         {
