@@ -17,7 +17,7 @@ namespace WCClient.Code
         /// <summary>
         /// 工单同步开始的时间
         /// </summary>
-        private static DateTime dl8nrnQZvG = DateTime.MinValue;
+        private static DateTime workOrderSynchStartTime = DateTime.MinValue;
 
         /// <summary>
         /// 从中控服务器获取会话记录
@@ -248,14 +248,14 @@ namespace WCClient.Code
             // so every failure is caught and only logged.
             try
             {
-                // Returns at once while issynend is true, before dl8nrnQZvG is stamped and
+                // Returns at once while issynend is true, before workOrderSynchStartTime is stamped and
                 // before any request is sent.
                 bool test = SynchCommonData.issynend;
                 if (test)
                 {
                     return;
                 }
-                SynchCommonData.dl8nrnQZvG = DateTime.Now;
+                SynchCommonData.workOrderSynchStartTime = DateTime.Now;
                 int maxcount = 1000;
 
                 //从中控服务器获取前maxcount条工单记录

@@ -11,16 +11,16 @@ namespace WCClient.Code
     public partial class SynchCommonData
     {
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal static int JRALcY7bmHqnaXLOm9E2(int accessway)
+        internal static int AccesswayToChannel(int accessway)
         {
             return AppGlobal.AccesswayToChannel(accessway);
         }
 
         /// <summary>
-        /// a must be an HSessionData; any other type throws InvalidCastException at the cast.
+        /// sessionData must be an HSessionData; any other type throws InvalidCastException at the cast.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal static object j3HSuP7bgwGyVyiZw1Vp(object a, long sessionid) => ((HSessionData)a).GetHSessionItem(sessionid);
+        internal static object GetHSessionItem(object sessionData, long sessionid) => ((HSessionData)sessionData).GetHSessionItem(sessionid);
 
         /// <summary>
         /// 上报操作日志，在后台线程提交，失败只记录日志
@@ -28,7 +28,7 @@ namespace WCClient.Code
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void ReportActionLog(EnumActionModule module, EnumActionKind kind, EnumActionSub sub, string description, string other = "")
         {
-            ij report = new ij();
+            ActionLogReport report = new ActionLogReport();
             report.module = module;
             report.kind = kind;
             report.sub = sub;
@@ -38,7 +38,7 @@ namespace WCClient.Code
             {
                 try
                 {
-                    report.cql();
+                    report.Send();
                 }
                 catch (Exception ex)
                 {
@@ -49,7 +49,7 @@ namespace WCClient.Code
             thread.Start();
         }
 
-        private sealed class ii
+        private sealed class VisitorRemarkNameSynch
         {
             public int accessway;
             public string appid;
@@ -59,14 +59,14 @@ namespace WCClient.Code
             public string tags;
 
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
-            internal void cqk()
+            internal void Run()
             {
-                // Forwards the captured fields in the same order that TjjnWH9TFe takes them.
+                // Forwards the captured fields in the same order that DoSynchVisitorRemarkName takes them.
                 SynchCommonData.DoSynchVisitorRemarkName(accessway, appid, openid, name, groupid, tags);
             }
         }
 
-        private sealed class ij
+        private sealed class ActionLogReport
         {
             public EnumActionModule module;
             public EnumActionKind kind;
@@ -75,7 +75,7 @@ namespace WCClient.Code
             public string other;
 
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
-            internal void cql()
+            internal void Send()
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
                 // Enums go out as their integer values, so renumbering a member changes what the
@@ -95,14 +95,14 @@ namespace WCClient.Code
                     Text(10802),
                     DateTime.Now.Ticks.ToString()
                 });
-                string a = RequestCommon.HttpGetData(url, Text(388496), dictionary);
+                string res = RequestCommon.HttpGetData(url, Text(388496), dictionary);
                 // A reply equal to this fixed text ends the call here, so it is never parsed as
                 // JSON and nothing is logged.
-                if (string.Compare(Text(27596), a) == 0)
+                if (string.Compare(Text(27596), res) == 0)
                 {
                     return;
                 }
-                JObject obj = JsonConvert.DeserializeObject(a) as JObject;
+                JObject obj = JsonConvert.DeserializeObject(res) as JObject;
                 // The message is logged only when the reply's flag field reads as true.
                 if (CheckData.Check_Bool(obj[Text(27622)]))
                 {
@@ -116,18 +116,18 @@ namespace WCClient.Code
             }
         }
 
-        private sealed class ik
+        private sealed class CharCountReport
         {
             public int charcount;
             public string description;
             public string other;
 
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
-            internal void cqm()
+            internal void Send()
             {
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
                 dictionary.Add(Text(388588), charcount.ToString());
-                // These keys and ids match the ones ij sends, so both reports carry description
+                // These keys and ids match the ones ActionLogReport sends, so both reports carry description
                 // and other under the same names.
                 dictionary.Add(Text(388470), description);
                 dictionary.Add(Text(210638), other);
@@ -138,14 +138,14 @@ namespace WCClient.Code
                 array[3] = Text(10802);
                 array[4] = DateTime.Now.Ticks.ToString();
                 string url = string.Concat(array);
-                // Sent with the same URL shape as ij, but with its own second argument and
+                // Sent with the same URL shape as ActionLogReport, but with its own second argument and
                 // parameter set.
-                string a = RequestCommon.HttpGetData(url, Text(388610), dictionary);
-                if (string.Compare(Text(27596), a) == 0)
+                string res = RequestCommon.HttpGetData(url, Text(388610), dictionary);
+                if (string.Compare(Text(27596), res) == 0)
                 {
                     return;
                 }
-                JObject obj = JsonConvert.DeserializeObject(a) as JObject;
+                JObject obj = JsonConvert.DeserializeObject(res) as JObject;
                 if (CheckData.Check_Bool(obj[Text(27622)]))
                 {
                     LogHelper.Log(Text(388644) + CheckData.Check_String(obj[Text(27640)]));
