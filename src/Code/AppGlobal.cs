@@ -105,7 +105,7 @@ namespace WCClient.Code
         {
             IsInputState = 0;
             ReplySynchCompleted += new SynchCompletedHandler(AppGlobal_ReplySynchCompleted);
-            DictionarySynchCompleted += new SynchCompletedHandler(DictionarySynchCompleted1);
+            DictionarySynchCompleted += new SynchCompletedHandler(AppGlobal_DictionarySynchCompleted);
             IsFocus = 0;
             HistorySyncCompleted += new HistorySyncCompletedHandler(MyHistorySyncCompleted);
             HistorySyncFail += new HistorySyncFailHandler(MyHistorySyncFail);
@@ -170,7 +170,7 @@ namespace WCClient.Code
         private static void AppGlobal_ReplySynchCompleted()
         {
         }
-        private static void DictionarySynchCompleted1()
+        private static void AppGlobal_DictionarySynchCompleted()
         {
         }
 
