@@ -84,10 +84,10 @@ namespace ServerStandIn
             new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.8.5.cs:332
             new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.11.4.cs:44 (initmonitor)
             // sync
-            new Route("/monitor/clent_sync/c_sync_msgs.ashx", "message", null, Style.Rows, true),        // Code/SynchCommonData.2.cs:41,77,110
-            new Route("/monitor/clent_sync/c_sync_workorder.ashx", "workorder", null, Style.Rows, true), // Code/SynchCommonData.2.cs:212
-            new Route("/monitor/clent_sync/c_sync_stateall.ashx", "status", null, Style.Rows),           // Code/SynchCommonData.2.cs:304,357
-            new Route("/clent_sync/getcloudtask.ashx", "task", null, Style.Rows),                        // Code/SynchCommonData.2.cs:254 (MPHost)
+            new Route("/monitor/clent_sync/c_sync_msgs.ashx", "message", null, Style.Rows, true),        // Code/SynchCommonData.ServerRequests.cs:41,77,110
+            new Route("/monitor/clent_sync/c_sync_workorder.ashx", "workorder", null, Style.Rows, true), // Code/SynchCommonData.ServerRequests.cs:212
+            new Route("/monitor/clent_sync/c_sync_stateall.ashx", "status", null, Style.Rows),           // Code/SynchCommonData.ServerRequests.cs:304,357
+            new Route("/clent_sync/getcloudtask.ashx", "task", null, Style.Rows),                        // Code/SynchCommonData.ServerRequests.cs:254 (MPHost)
             new Route("/dictionaryservice.svc/dictionarysynch", "dictionary", Op.List, Style.Svc),       // Code/SynchCommonData.cs:145
             new Route("/replyservice.svc/synchreply", "reply", Op.ReplySync, Style.Svc),                 // Code/SynchCommonData.cs:265,284
             new Route("/t/liveobject", "liveobject", Op.List, Style.Raw),                                // Forms/frmMain.13.4.cs:63,137
@@ -145,14 +145,14 @@ namespace ServerStandIn
         /// by its first word (ActVerbs) and the rest as the family; failing that the route decides.</summary>
         public static readonly Dictionary<string, KeyValuePair<Op, string>> Acts = new Dictionary<string, KeyValuePair<Op, string>>(StringComparer.OrdinalIgnoreCase)
         {
-            { "get_sessions", A(Op.List, "session") },          // Code/SynchCommonData.2.cs:39 SynchSessions: List<SessionItem>
-            { "get_msgs", A(Op.List, "message") },              // Code/SynchCommonData.2.cs:78 SynchMsgs: List<MessageItem>
-            { "get_tracks", A(Op.List, "track") },              // Code/SynchCommonData.2.cs:77
-            { "get_session", A(Op.Get, "session") },            // Code/SynchCommonData.2.cs:110: one DummySessionItem
-            { "get_workorders", A(Op.List, "workorder") },      // Code/SynchCommonData.2.cs:212
-            { "get_task", A(Op.List, "task") },                 // Code/SynchCommonData.2.cs:254
-            { "get_stateall", A(Op.State, "status") },          // Code/SynchCommonData.2.cs:304
-            { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.2.cs:357
+            { "get_sessions", A(Op.List, "session") },          // Code/SynchCommonData.ServerRequests.cs:39 SynchSessions: List<SessionItem>
+            { "get_msgs", A(Op.List, "message") },              // Code/SynchCommonData.ServerRequests.cs:78 SynchMsgs: List<MessageItem>
+            { "get_tracks", A(Op.List, "track") },              // Code/SynchCommonData.ServerRequests.cs:77
+            { "get_session", A(Op.Get, "session") },            // Code/SynchCommonData.ServerRequests.cs:110: one DummySessionItem
+            { "get_workorders", A(Op.List, "workorder") },      // Code/SynchCommonData.ServerRequests.cs:212
+            { "get_task", A(Op.List, "task") },                 // Code/SynchCommonData.ServerRequests.cs:254
+            { "get_stateall", A(Op.State, "status") },          // Code/SynchCommonData.ServerRequests.cs:304
+            { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.ServerRequests.cs:357
             { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.11.4.cs:44
             { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.26.cs:32
             { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.2.3.cs:44
