@@ -188,22 +188,19 @@ namespace WCClient.Code
 				string text;
 				try
 				{
-					bool flag = string.IsNullOrEmpty(System.Environment.MachineName);
-					if (!flag)
+					if (!string.IsNullOrEmpty(System.Environment.MachineName))
 					{
 						text = System.Environment.MachineName;
 					}
 					else
 					{
-						bool flag2 = string.IsNullOrEmpty(System.Windows.Forms.SystemInformation.ComputerName);
-						if (!flag2)
+						if (!string.IsNullOrEmpty(System.Windows.Forms.SystemInformation.ComputerName))
 						{
 							text = System.Windows.Forms.SystemInformation.ComputerName;
 						}
 						else
 						{
-							bool flag3 = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("COMPUTERNAME"));
-							if (!flag3)
+							if (!string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("COMPUTERNAME")))
 							{
 								text = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
 							}
@@ -230,8 +227,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = WCClient.Properties.Settings.Default.CacheFolder;
-				bool flag = string.IsNullOrEmpty(text);
-                if (!flag)
+                if (!string.IsNullOrEmpty(text))
                 {
                     // A trailing "/" is kept so that callers can append names to the returned path
                     // directly.
@@ -241,8 +237,7 @@ namespace WCClient.Code
                 {
                     text = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/" + Common.AppInfo.CacheFolderName + "/";
                 }
-				bool flag4 = !System.IO.Directory.Exists(text);
-				if (flag4)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -294,8 +289,7 @@ namespace WCClient.Code
 				// This yields CacheDir + "<AccountID>/Image/", and the folder is created on
 				// demand.
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Image/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -307,8 +301,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Voice/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -320,8 +313,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Video/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -333,8 +325,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "TmpLog/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -346,8 +337,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -359,8 +349,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/Friend/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -375,8 +364,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "File/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -402,8 +390,7 @@ namespace WCClient.Code
 			get
 			{
 				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Sound/");
-				bool flag = !System.IO.Directory.Exists(text);
-				if (flag)
+				if (!System.IO.Directory.Exists(text))
 				{
 					System.IO.Directory.CreateDirectory(text);
 				}
@@ -419,11 +406,9 @@ namespace WCClient.Code
 		{
 			try
 			{
-				bool flag = Config.SettingManage == null;
-                if (!flag)
+                if (Config.SettingManage != null)
                 {
-                    bool flag2 = UserSetting != null;
-                    if (flag2)
+                    if (UserSetting != null)
                     {
                         Common.CheckData.SetField<Models.SettingItem>(UserSetting, name, value);
                         Config.SettingManage.UpdateSetting(name, value);
@@ -911,8 +896,7 @@ namespace WCClient.Code
                 // The file version of the running executable is read on every call. It can be null
                 // when the file carries no version resource.
                 System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
-                string version = fvi.FileVersion;
-                return version;
+                return fvi.FileVersion;
             }
         }
         /// <summary>
@@ -944,8 +928,7 @@ namespace WCClient.Code
             {
                 // fontsize is in points. A failure here is logged and null is returned, so callers
                 // must handle null.
-                Font f = new Font(fontname, (float)fontsize, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
-                return f;
+                return new Font(fontname, (float)fontsize, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
             }
             catch (Exception e)
             {
