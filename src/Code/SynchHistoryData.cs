@@ -115,8 +115,7 @@ namespace WCClient.Code
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CancelDownload(string callform)
         {
-            bool flag = string.Compare(callform, CallForm) == 0;
-            if (flag)
+            if (string.Compare(callform, CallForm) == 0)
             {
                 Instance.Cancel = true;
             }
@@ -158,8 +157,7 @@ namespace WCClient.Code
             {
                 return false;
             }
-            bool flag = Config.AccountID <= 0L;
-            if (flag)
+            if (Config.AccountID <= 0L)
             {
                 LogHelper.Log(GetText(TextNoAccount));
                 return false;
