@@ -145,8 +145,7 @@ namespace WCClient.Code
             data.Add("VisitorID", visitorid);
             data.Add("Encoding", "utf-8");
             string res = RequestCommon.HttpGetData(url, "get_session", data);
-            bool not_send_request = "-1000" != res;
-            if (not_send_request)
+            if ("-1000" != res)
             {
                 JObject res_json = JsonConvert.DeserializeObject(GZipUtil.DecompressString(res)) as JObject;
                 if (CheckData.Check_Bool(res_json["error"]))
@@ -250,8 +249,7 @@ namespace WCClient.Code
             {
                 // Returns at once while issynend is true, before workOrderSynchStartTime is stamped and
                 // before any request is sent.
-                bool test = SynchCommonData.issynend;
-                if (test)
+                if (SynchCommonData.issynend)
                 {
                     return;
                 }
