@@ -441,8 +441,8 @@ namespace WCClient.Code
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Tuple<bool, int> CheckLMState()
         {
-            bool flag1 = false;
-            int flag2 = 0;
+            bool success = false;
+            int lmState = 0;
             try
             {
                 string url = Config.ServerURL + "/monitor/clent_sync/c_sync_stateall.ashx?accountid=" + Config.AccountID.ToString() + "&_=" + DateTime.Now.Ticks.ToString();
@@ -464,8 +464,8 @@ namespace WCClient.Code
                     }
                     else
                     {
-                        flag1 = true;
-                        flag2 = CheckData.Check_Int(res_json["rows"]);
+                        success = true;
+                        lmState = CheckData.Check_Int(res_json["rows"]);
                     }
                 }
 
@@ -475,7 +475,7 @@ namespace WCClient.Code
                 LogHelper.Log("批量推送状态悬停 错误：" + ex.ToString());
             }
             // Item2 is meaningful only when Item1 is true. Every failure path returns (false, 0).
-            return new Tuple<bool, int>(flag1, flag2);
+            return new Tuple<bool, int>(success, lmState);
         }
     }
 }
