@@ -552,54 +552,54 @@ namespace WCClient.Code.Data
             bool ret = false;
             try
             {
-                int num = 0;
+                int readCount = 0;
                 // The keys are new dictionary instances compared by reference. Two lines for the
                 // same session therefore become separate entries and never collide in Add.
                 Dictionary<Dictionary<string, object>, Dictionary<string, object>> dictionary = new Dictionary<Dictionary<string, object>, Dictionary<string, object>>();
                 using (StreamReader streamReader = new StreamReader(ms, Encoding.UTF8))
                 {
-                    string text;
-                    while ((text = streamReader.ReadLine()) != null)
+                    string line;
+                    while ((line = streamReader.ReadLine()) != null)
                     {
                         // Every line, including short or unrecognised ones, advances the edit log
                         // mark.
-                        num++;
-                        string[] array = text.Split(' ');
-                        if (array.Length < 2)
+                        readCount++;
+                        string[] fields = line.Split(' ');
+                        if (fields.Length < 2)
                         {
                             continue;
                         }
-                        if (string.Compare(array[0], GetText(224486)) == 0)
+                        if (string.Compare(fields[0], GetText(224486)) == 0)
                         {
                             Dictionary<string, object> key = new Dictionary<string, object>();
-                            key[GetText(8668)] = CheckData.Check_Long(array[1]);
+                            key[GetText(8668)] = CheckData.Check_Long(fields[1]);
                             Dictionary<string, object> columns = new Dictionary<string, object>();
                             columns[GetText(217620)] = 1;
                             dictionary.Add(key, columns);
                         }
-                        else if (string.Compare(array[0], GetText(224510)) == 0)
+                        else if (string.Compare(fields[0], GetText(224510)) == 0)
                         {
-                            if (array.Length < 4)
+                            if (fields.Length < 4)
                             {
                                 continue;
                             }
                             Dictionary<string, object> key2 = new Dictionary<string, object>();
-                            key2[GetText(8602)] = HttpUtility.UrlDecode(array[1]);
+                            key2[GetText(8602)] = HttpUtility.UrlDecode(fields[1]);
                             Dictionary<string, object> columns2 = new Dictionary<string, object>();
-                            columns2[GetText(24700)] = HttpUtility.UrlDecode(array[2]);
+                            columns2[GetText(24700)] = HttpUtility.UrlDecode(fields[2]);
                             dictionary.Add(key2, columns2);
                         }
-                        else if (string.Compare(array[0], GetText(68514)) == 0)
+                        else if (string.Compare(fields[0], GetText(68514)) == 0)
                         {
-                            if (array.Length < 6)
+                            if (fields.Length < 6)
                             {
                                 continue;
                             }
                             Dictionary<string, object> key3 = new Dictionary<string, object>();
-                            key3[GetText(8668)] = CheckData.Check_Long(array[3]);
+                            key3[GetText(8668)] = CheckData.Check_Long(fields[3]);
                             Dictionary<string, object> columns3 = new Dictionary<string, object>();
-                            columns3[GetText(14500)] = CheckData.Check_Int(array[4]);
-                            columns3[GetText(14554)] = HttpUtility.UrlDecode(array[5]);
+                            columns3[GetText(14500)] = CheckData.Check_Int(fields[4]);
+                            columns3[GetText(14554)] = HttpUtility.UrlDecode(fields[5]);
                             dictionary.Add(key3, columns3);
                         }
                     }
@@ -607,7 +607,7 @@ namespace WCClient.Code.Data
                 // All edits from the stream are applied in one call, and only then is the mark
                 // advanced.
                 new HSessionData().UpdateColumns(dictionary);
-                mark.editlogreadline = mark.editlogreadline + num;
+                mark.editlogreadline = mark.editlogreadline + readCount;
                 new HSynMarkData().UpdateEditLogSynMarkItem(mark);
                 ret = true;
             }
@@ -627,35 +627,35 @@ namespace WCClient.Code.Data
             bool ret = false;
             try
             {
-                int num = 0;
+                int readCount = 0;
                 List<HOperatorStatusItem> list = new List<HOperatorStatusItem>();
                 using (StreamReader streamReader = new StreamReader(ms, Encoding.UTF8))
                 {
-                    string text;
-                    while ((text = streamReader.ReadLine()) != null)
+                    string line;
+                    while ((line = streamReader.ReadLine()) != null)
                     {
-                        num++;
-                        string[] array = text.Split(' ');
-                        if (array.Length < 10)
+                        readCount++;
+                        string[] fields = line.Split(' ');
+                        if (fields.Length < 10)
                         {
                             continue;
                         }
                         HOperatorStatusItem hOperatorStatusItem = new HOperatorStatusItem();
-                        hOperatorStatusItem.operatorname = HttpUtility.UrlDecode(array[0]);
-                        hOperatorStatusItem.ip = HttpUtility.UrlDecode(array[1]);
-                        hOperatorStatusItem.iplocation = HttpUtility.UrlDecode(array[2]);
-                        hOperatorStatusItem.acttime = CheckData.TicksToDateTime(array[3]);
-                        hOperatorStatusItem.status = CheckData.Check_Int(array[4]);
-                        hOperatorStatusItem.device = CheckData.Check_Int(array[5]);
-                        hOperatorStatusItem.trigger = CheckData.Check_Int(array[6]);
-                        hOperatorStatusItem.mac = HttpUtility.UrlDecode(array[7]);
-                        hOperatorStatusItem.wxnickname = HttpUtility.UrlDecode(array[8]);
-                        hOperatorStatusItem.qqnickname = HttpUtility.UrlDecode(array[9]);
+                        hOperatorStatusItem.operatorname = HttpUtility.UrlDecode(fields[0]);
+                        hOperatorStatusItem.ip = HttpUtility.UrlDecode(fields[1]);
+                        hOperatorStatusItem.iplocation = HttpUtility.UrlDecode(fields[2]);
+                        hOperatorStatusItem.acttime = CheckData.TicksToDateTime(fields[3]);
+                        hOperatorStatusItem.status = CheckData.Check_Int(fields[4]);
+                        hOperatorStatusItem.device = CheckData.Check_Int(fields[5]);
+                        hOperatorStatusItem.trigger = CheckData.Check_Int(fields[6]);
+                        hOperatorStatusItem.mac = HttpUtility.UrlDecode(fields[7]);
+                        hOperatorStatusItem.wxnickname = HttpUtility.UrlDecode(fields[8]);
+                        hOperatorStatusItem.qqnickname = HttpUtility.UrlDecode(fields[9]);
                         list.Add(hOperatorStatusItem);
                     }
                 }
                 new HOperatorLogData().SaveOperatorLogData(list);
-                mark.operatorlogreadline = mark.operatorlogreadline + num;
+                mark.operatorlogreadline = mark.operatorlogreadline + readCount;
                 new HSynMarkData().UpdateOperatorLogSynMarkItem(mark);
                 ret = true;
             }
@@ -675,28 +675,28 @@ namespace WCClient.Code.Data
             bool ret = false;
             try
             {
-                int num = 0;
-                long num2 = 0L;
+                int readCount = 0;
+                long sessionId = 0L;
                 List<TmpMessageItem> list = new List<TmpMessageItem>();
                 using (StreamReader streamReader = new StreamReader(ms, Encoding.UTF8))
                 {
-                    string text;
-                    while ((text = streamReader.ReadLine()) != null)
+                    string line;
+                    while ((line = streamReader.ReadLine()) != null)
                     {
-                        num++;
-                        string[] strArr = text.Split(' ');
+                        readCount++;
+                        string[] strArr = line.Split(' ');
                         if (strArr.Length < 10)
                         {
                             continue;
                         }
-                        num2 = CheckData.Check_Long(strArr[0]);
+                        sessionId = CheckData.Check_Long(strArr[0]);
                         TmpMessageItem hMessageItem = new TmpMessageItem();
                         hMessageItem.msgid = strArr[8];
                         hMessageItem.content = HttpUtility.UrlDecode(strArr[4]);
                         hMessageItem.msgtype = CheckData.Check_Int(strArr[5]);
                         hMessageItem.contenttype = CheckData.Check_Int(strArr[6]);
                         hMessageItem.createtime = new DateTime(CheckData.Check_Long(strArr[7]));
-                        hMessageItem.sessionid = num2;
+                        hMessageItem.sessionid = sessionId;
                         hMessageItem.other = HttpUtility.UrlDecode(strArr[9]);
                         // Sender and receiver ids are stored as read. Only the display name,
                         // content and other are URL-decoded.
@@ -718,7 +718,7 @@ namespace WCClient.Code.Data
                     }
                 }
                 new HMessageData().AddHMessageListByReply(list);
-                mark.replylogreadline = mark.replylogreadline + num;
+                mark.replylogreadline = mark.replylogreadline + readCount;
                 new HSynMarkData().UpdateReplyLogSynMarkItem(mark);
                 ret = true;
             }
@@ -739,15 +739,15 @@ namespace WCClient.Code.Data
             Dictionary<HSessionItem, List<TmpMessageItem>> map = new Dictionary<HSessionItem, List<TmpMessageItem>>();
             try
             {
-                string text = string.Empty;
+                string filter = string.Empty;
                 // Without permission k4, a filter containing the current operator name is built
                 // and passed to both session queries.
                 if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
                 {
-                    text = text + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(14222) + Config.OperatorName + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(220228);
+                    filter = filter + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(14222) + Config.OperatorName + s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(220228);
                 }
-                List<HSessionItem> list = new HSessionData().GetHistorySessions(visitorid, text, initiator, receiver);
-                List<HSessionItem> historySessions = new TmpData().GetHistorySessions(visitorid, text, initiator, receiver);
+                List<HSessionItem> list = new HSessionData().GetHistorySessions(visitorid, filter, initiator, receiver);
+                List<HSessionItem> historySessions = new TmpData().GetHistorySessions(visitorid, filter, initiator, receiver);
                 if (historySessions != null)
                 {
                     using (List<HSessionItem>.Enumerator enumerator = historySessions.GetEnumerator())
