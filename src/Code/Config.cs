@@ -942,7 +942,7 @@ namespace WCClient.Code
             {
                 bool enable = Properties.Settings.Default.UseProxy > 0;
                 string sProxyAddress = Properties.Settings.Default.ProxyAddress;
-                int proxyPort = (int)Properties.Settings.Default.ProxyPort;
+                int proxyPort = Properties.Settings.Default.ProxyPort;
                 string proxyUserName = Properties.Settings.Default.ProxyUsername;
                 string proxyPassword = Properties.Settings.Default.ProxyPassword;
                 string proxyDomain = Properties.Settings.Default.ProxyDomain;
