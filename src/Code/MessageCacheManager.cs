@@ -143,7 +143,7 @@ namespace WCClient.Code
                     case "MessageItem":
                         if (_dataCache.ChatMessage == null || _dataCache.ChatMessage.Rows.Count == 0)
                             return maxTicks;
-                        maxTicks = ((object)_dataCache.ChatMessage.Compute("MAX(ticks)", where)).Check_Long();
+                        maxTicks = _dataCache.ChatMessage.Compute("MAX(ticks)", where).Check_Long();
                         break;
                 }
             }
