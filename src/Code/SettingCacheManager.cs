@@ -492,7 +492,7 @@ namespace WCClient.Code
                     #region 从云平台更新
 
                     // The tick count makes each request URL different.
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9MPAccessToken", null);
                     // A reply of "0" yields no new token. The cached model, if any, is kept and
                     // only goes through the expiry check below.
@@ -583,7 +583,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9WAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -656,7 +656,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9WeiboAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -728,7 +728,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
 
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9IPlatformAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
@@ -800,7 +800,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9SMSAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -871,7 +871,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
 
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9QYAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
@@ -943,7 +943,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9DYAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -1014,7 +1014,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9AppKFAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -1085,7 +1085,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9BCPAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
@@ -1156,7 +1156,7 @@ namespace WCClient.Code
                 {
                     #region 从云平台更新数据
 
-                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + ((long)DateTime.Now.Ticks).ToString();
+                    string requestPath = Config.ServerURL + "Tools/R.aspx?k=" + Config.AccountID.ToString() + "&fn=" + DateTime.Now.Ticks.ToString();
                     string responseXml = RequestCommon.HttpGetData(requestPath, "9WXKFAccessToken", null);
                     if (string.Compare(responseXml, "0") != 0)
                     {
