@@ -667,7 +667,7 @@ namespace WCClient.Code
             string VideoUrl = "";
             try
             {
-                AdvHttpHelper www360r = new AdvHttpHelper();
+                AdvHttpHelper http = new AdvHttpHelper();
                 HttpItem item = new HttpItem()
                 {
                     URL = "http://m4.qiyukf.com/3g/v1/apip/url-v3.p-" + item_id,
@@ -677,17 +677,17 @@ namespace WCClient.Code
                     Allowautoredirect = false,
                     Encoding = UTF8Encoding.UTF8
                 };
-                HttpResult wwwmmm4 = www360r.GetHtml(item);
+                HttpResult result = http.GetHtml(item);
                 try
                 {
                     // A null result compares unequal to OK, so a failed fetch skips parsing
                     // without throwing.
-                    if ((wwwmmm4?.StatusCode == HttpStatusCode.OK))
+                    if ((result?.StatusCode == HttpStatusCode.OK))
                     {
-                        var strJson = wwwmmm4?.Html;
+                        var strJson = result?.Html;
                         if (!string.IsNullOrEmpty(strJson))
                         {
-                            var jsonRes = JsonConvert.DeserializeObject<JObject>(wwwmmm4?.Html);
+                            var jsonRes = JsonConvert.DeserializeObject<JObject>(result?.Html);
                             // Any missing level in resource[0].playlist[0]["2"][0] throws. The
                             // inner catch then logs it and an empty string is returned.
                             VideoUrl = CheckData.Check_String(jsonRes["resource"][0]["playlist"][0]["2"][0]); //直播流
