@@ -32,14 +32,14 @@ namespace WCClient.Code.Data
             try
             {
                 // A null or empty path falls back to the account cache folder.
-                string array = string.IsNullOrEmpty(path) ? Config.AccountCacheDir : path;
-                if (!Directory.Exists(array))
+                string folder = string.IsNullOrEmpty(path) ? Config.AccountCacheDir : path;
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(array);
+                    Directory.CreateDirectory(folder);
                 }
                 // Plain concatenation with no separator added, so the folder must already end with
                 // one.
-                filePath = array + filename;
+                filePath = folder + filename;
                 if (!File.Exists(filePath))
                 {
                     // 模板即建表SQL（见LocalSchema）：按它创建数据库文件
