@@ -299,12 +299,12 @@ namespace WCClient.Code
         /// <summary>
         /// 待接入对话数量变化
         /// </summary>
-        /// <param name="count1"></param>
-        /// <param name="count2"></param>
-        public static void UntreatedWONotify(int count1, int count2)
+        /// <param name="selfCount"></param>
+        /// <param name="allCount"></param>
+        public static void UntreatedWONotify(int selfCount, int allCount)
         {
             if (OnUntreatedWONotify != null)
-                OnUntreatedWONotify(count1, count2);
+                OnUntreatedWONotify(selfCount, allCount);
         }
         /// <summary>
         /// 显示托盘信息
