@@ -15,8 +15,8 @@ namespace WCClient.Code
     {
         #region Synch Config data
 
-        private static DateTime tmfs = DateTime.MinValue;
-        private static DateTime tmks = DateTime.MinValue;
+        private static DateTime dictionarySynchTime = DateTime.MinValue;
+        private static DateTime replySynchTime = DateTime.MinValue;
         private static DateTime tmkc = DateTime.MinValue;
         private static DateTime tmjz = DateTime.MinValue;
         private static DateTime tmhf = DateTime.MinValue;
@@ -43,7 +43,7 @@ namespace WCClient.Code
         {
             // MinValue makes the reply and dictionary syncs fire on the first tick. The other jobs
             // are stamped with the current time, so each waits its full interval first.
-            tmks = tmfs = DateTime.MinValue;
+            replySynchTime = dictionarySynchTime = DateTime.MinValue;
             tmkc = tmjz = tmhf = tmzdzz = DateTime.Now;
 
             DateTime dtNow = DateTime.Now;
@@ -62,7 +62,7 @@ namespace WCClient.Code
             // already running carries on to the end.
             issynend = true;
             tm.Enabled = false;
-            tmfs = tmks = tmkc = tmjz = tmhf = DateTime.MinValue;
+            dictionarySynchTime = replySynchTime = tmkc = tmjz = tmhf = DateTime.MinValue;
         }
 
         /// <summary>
@@ -72,10 +72,10 @@ namespace WCClient.Code
         {
             try
             {
-                // tmks and tmfs are stamped by the worker thread when it starts, not here, so the
+                // replySynchTime and dictionarySynchTime are stamped by the worker thread when it starts, not here, so the
                 // interval counts from the start of the previous run.
-                if (tmks.AddHours(24) < DateTime.Now) { SynchReply(); }
-                if (tmfs.AddMinutes(10) < DateTime.Now) { SynchDictionary(); }
+                if (replySynchTime.AddHours(24) < DateTime.Now) { SynchReply(); }
+                if (dictionarySynchTime.AddMinutes(10) < DateTime.Now) { SynchDictionary(); }
                 // The jobs stamped by tmkc, tmjz, tmhf, tmzdzz and rdsj called GetLock,
                 // SynchMessageReceiveInfo, SynchMessageSendData, SynchTaskData_Med/_Per and
                 // Cfg.Operator_Type, which stand nowhere in the program, under these or other
@@ -185,7 +185,7 @@ namespace WCClient.Code
 
                 // The time is stamped before downloading, so the timer will not start another run
                 // for 10 minutes, whatever the outcome.
-                tmfs = DateTime.Now;
+                dictionarySynchTime = DateTime.Now;
                 int count = 800;
                 List<WCClient.Code.Models.DictionaryItem> ServerData = DownLoadDictionaryData(count);
 
@@ -242,7 +242,7 @@ namespace WCClient.Code
             try
             {
                 if (issynend) { return; }
-                tmks = DateTime.Now;
+                replySynchTime = DateTime.Now;
                 SynchReplyData();
             }
             catch (ThreadAbortException)
