@@ -958,8 +958,8 @@ namespace WCClient.Code
                     if (sProxyAddress.Length > 0)
                     {
                         string sProxyUri = sProxyAddress + ":" + proxyPort.ToString();
-                        System.Uri _p = new System.Uri(sProxyUri);
-                        System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy(_p);
+                        System.Uri proxyUri = new System.Uri(sProxyUri);
+                        System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy(proxyUri);
                         // When a domain is set, it takes precedence over a plain username. With
                         // neither a domain nor a username, no credentials are attached.
                         bool enableDomain = proxyDomain.Length > 0;
