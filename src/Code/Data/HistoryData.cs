@@ -754,13 +754,13 @@ namespace WCClient.Code.Data
                     {
                         while (enumerator.MoveNext())
                         {
-                            HSessionItem tsi = enumerator.Current;
+                            HSessionItem tmpSession = enumerator.Current;
                             // A session already returned from the history store is kept, and the
                             // copy with the same sessionid from the temporary store is dropped.
                             // Find makes this merge linear for each added session.
-                            if (list.Find((HSessionItem s) => s.sessionid == tsi.sessionid) == null)
+                            if (list.Find((HSessionItem s) => s.sessionid == tmpSession.sessionid) == null)
                             {
-                                list.Add(tsi);
+                                list.Add(tmpSession);
                             }
                         }
                     }
@@ -769,23 +769,23 @@ namespace WCClient.Code.Data
                 list = list.OrderBy((HSessionItem e) => e.sessionstarttime).ToList();
                 foreach (HSessionItem item in list)
                 {
-                    List<TmpMessageItem> list2 = null;
+                    List<TmpMessageItem> messages = null;
                     // datasource selects where the messages are read from: 0 reads the history
                     // store, and any other value reads the temporary store.
                     if (item.datasource == 0)
                     {
-                        list2 = new HMessageData().GetMessageBySessionId(item.sessionid.ToString());
+                        messages = new HMessageData().GetMessageBySessionId(item.sessionid.ToString());
                     }
                     else
                     {
-                        list2 = new TmpData().GetMessageBySessionId(item.sessionid.ToString());
+                        messages = new TmpData().GetMessageBySessionId(item.sessionid.ToString());
                     }
                     // Sessions with no messages are left out of the result.
-                    if (list2 == null || list2.Count == 0)
+                    if (messages == null || messages.Count == 0)
                     {
                         continue;
                     }
-                    map.Add(item, list2);
+                    map.Add(item, messages);
                 }
             }
             catch (Exception ex)
