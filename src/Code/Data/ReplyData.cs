@@ -31,11 +31,11 @@ namespace WCClient.Code.Data
 		/// </summary>
 		public long GetTypeMaxTicks(long ownerid = 0)
 		{
-			long num = 0;
+			long maxTicks = 0;
 			if (string.IsNullOrEmpty(_ConnectionString))
 			{
 				LogHelper.Log("database connection is empty");
-				return num;
+				return maxTicks;
 			}
 			try
 			{
@@ -52,7 +52,7 @@ namespace WCClient.Code.Data
 						SQLiteHelper sQLiteHelper = new SQLiteHelper(sQLiteCommand);
 						try
 						{
-							num = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
+							maxTicks = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
 						}
 						catch (Exception ex)
 						{
@@ -70,7 +70,7 @@ namespace WCClient.Code.Data
 			{
 				m_rwLock.ExitReadLock();
 			}
-			return num;
+			return maxTicks;
 		}
 
 		/// <summary>
@@ -79,11 +79,11 @@ namespace WCClient.Code.Data
 		/// </summary>
 		public long GetTypeCount(long ownerid = 0)
 		{
-			long num = 0;
+			long count = 0;
 			if (string.IsNullOrEmpty(_ConnectionString))
 			{
 				LogHelper.Log("database connection is empty");
-				return num;
+				return count;
 			}
 			try
 			{
@@ -98,7 +98,7 @@ namespace WCClient.Code.Data
 						SQLiteHelper sQLiteHelper = new SQLiteHelper(sQLiteCommand);
 						try
 						{
-							num = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
+							count = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
 						}
 						catch (Exception ex)
 						{
@@ -116,7 +116,7 @@ namespace WCClient.Code.Data
 			{
 				m_rwLock.ExitReadLock();
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>
@@ -124,11 +124,11 @@ namespace WCClient.Code.Data
 		/// </summary>
 		public long GetMaxTicks(long ownerid = 0)
 		{
-			long num = 0;
+			long maxTicks = 0;
 			if (string.IsNullOrEmpty(_ConnectionString))
 			{
 				LogHelper.Log("database connection is empty");
-				return num;
+				return maxTicks;
 			}
 			try
 			{
@@ -143,7 +143,7 @@ namespace WCClient.Code.Data
 						SQLiteHelper sQLiteHelper = new SQLiteHelper(sQLiteCommand);
 						try
 						{
-							num = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
+							maxTicks = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
 						}
 						catch (Exception ex)
 						{
@@ -161,7 +161,7 @@ namespace WCClient.Code.Data
 			{
 				m_rwLock.ExitReadLock();
 			}
-			return num;
+			return maxTicks;
 		}
 
 		/// <summary>
@@ -170,11 +170,11 @@ namespace WCClient.Code.Data
 		/// </summary>
 		public long GetCount(long ownerid = 0)
 		{
-			long num = 0;
+			long count = 0;
 			if (string.IsNullOrEmpty(_ConnectionString))
 			{
 				LogHelper.Log("database connection is empty");
-				return num;
+				return count;
 			}
 			try
 			{
@@ -189,7 +189,7 @@ namespace WCClient.Code.Data
 						SQLiteHelper sQLiteHelper = new SQLiteHelper(sQLiteCommand);
 						try
 						{
-							num = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
+							count = CheckData.Check_Long(sQLiteHelper.ExecuteScalar(sQLString));
 						}
 						catch (Exception ex)
 						{
@@ -207,7 +207,7 @@ namespace WCClient.Code.Data
 			{
 				m_rwLock.ExitReadLock();
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>
