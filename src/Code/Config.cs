@@ -185,37 +185,37 @@ namespace WCClient.Code
 			{
 				// Three sources are tried in order: MachineName, SystemInformation.ComputerName,
 				// then the COMPUTERNAME variable. Any exception gives an empty string.
-				string text;
+				string name;
 				try
 				{
 					if (!string.IsNullOrEmpty(System.Environment.MachineName))
 					{
-						text = System.Environment.MachineName;
+						name = System.Environment.MachineName;
 					}
 					else
 					{
 						if (!string.IsNullOrEmpty(System.Windows.Forms.SystemInformation.ComputerName))
 						{
-							text = System.Windows.Forms.SystemInformation.ComputerName;
+							name = System.Windows.Forms.SystemInformation.ComputerName;
 						}
 						else
 						{
 							if (!string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("COMPUTERNAME")))
 							{
-								text = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
+								name = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
 							}
 							else
 							{
-								text = string.Empty;
+								name = string.Empty;
 							}
 						}
 					}
 				}
 				catch
 				{
-					text = string.Empty;
+					name = string.Empty;
 				}
-				return text;
+				return name;
 			}
         }
         /// <summary>
@@ -226,22 +226,22 @@ namespace WCClient.Code
 		{
 			get
 			{
-				string text = WCClient.Properties.Settings.Default.CacheFolder;
-                if (!string.IsNullOrEmpty(text))
+				string dir = WCClient.Properties.Settings.Default.CacheFolder;
+                if (!string.IsNullOrEmpty(dir))
                 {
                     // A trailing "/" is kept so that callers can append names to the returned path
                     // directly.
-                    text = System.IO.Path.Combine(WCClient.Properties.Settings.Default.CacheFolder, Common.AppInfo.CacheFolderName + "/");
+                    dir = System.IO.Path.Combine(WCClient.Properties.Settings.Default.CacheFolder, Common.AppInfo.CacheFolderName + "/");
                 }
                 else
                 {
-                    text = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/" + Common.AppInfo.CacheFolderName + "/";
+                    dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/" + Common.AppInfo.CacheFolderName + "/";
                 }
-				if (!System.IO.Directory.Exists(text))
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 			set
 			{
@@ -288,72 +288,72 @@ namespace WCClient.Code
 			{
 				// This yields CacheDir + "<AccountID>/Image/", and the folder is created on
 				// demand.
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Image/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Image/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		public static string CacheVoiceDir
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Voice/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Voice/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		public static string CacheVideoDir
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Video/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Video/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		public static string CacheTmpLogDir
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "TmpLog/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "TmpLog/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		public static string CacheAvatarDir
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		public static string CacheFriendAvatar
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/Friend/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Avatar/Friend/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		/// <summary>
@@ -363,12 +363,12 @@ namespace WCClient.Code
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "File/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "File/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
         public static string AppStartPath
@@ -389,12 +389,12 @@ namespace WCClient.Code
 		{
 			get
 			{
-				string text = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Sound/");
-				if (!System.IO.Directory.Exists(text))
+				string dir = System.IO.Path.Combine(CacheDir, AccountID.ToString() + "/", "Sound/");
+				if (!System.IO.Directory.Exists(dir))
 				{
-					System.IO.Directory.CreateDirectory(text);
+					System.IO.Directory.CreateDirectory(dir);
 				}
-				return text;
+				return dir;
 			}
 		}
 		/// <summary>
