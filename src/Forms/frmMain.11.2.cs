@@ -61,14 +61,14 @@ namespace WCClient.Forms
             }));
         }
 
-        System.Threading.Thread thdChkLoin;
+        System.Threading.Thread checkLoginThread;
         /// <summary>
         /// Sends the status on a worker thread so the HTTP call does not block the UI. The setting
         /// is saved and RefreshOperatorStatus runs only on the path that sets success.
         /// </summary>
         void CheckLogin(int status)
         {
-            thdChkLoin = new System.Threading.Thread(delegate ()
+            checkLoginThread = new System.Threading.Thread(delegate ()
             {
                 try
                 {
@@ -118,8 +118,8 @@ namespace WCClient.Forms
                 }
             });
             // A background thread does not keep the process alive after the window exits.
-            thdChkLoin.IsBackground = true;
-            thdChkLoin.Start();
+            checkLoginThread.IsBackground = true;
+            checkLoginThread.Start();
         }
     }
 }

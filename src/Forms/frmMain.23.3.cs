@@ -26,13 +26,13 @@ namespace WCClient.Forms
         {
             internal bool success;
 
-            internal BlockStatusPoller cdl;
+            internal BlockStatusPoller poller;
 
             internal void RunExpiryNotice()
             {
                 if (!success)
                 {
-                    cdl.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                    poller.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
                 }
             }
         }
@@ -140,7 +140,7 @@ namespace WCClient.Forms
             {
                 ExpiryNotifier runner = new ExpiryNotifier();
 
-                runner.cdl = this;
+                runner.poller = this;
 
                 Dictionary<string,string> dic_form=new Dictionary<string,string>();
                 dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());

@@ -70,11 +70,11 @@ namespace WCClient.Forms
             ChangeStatus(EnumOperatorStatus.hide);
         }
 
-        private void OnFormActivated(object sender, EventArgs e)
+        private void mMain_Click(object sender, EventArgs e)
         {
             ToggleWindow(true);
         }
-        private void OnFormClosing(object sender, CancelEventArgs e)
+        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
         {
             mMain.Text = this.Visible ? Lang.main_HideWindow : Lang.main_ShowWindow;
             var status = (EnumOperatorStatus)Config.LoginStatus;
@@ -134,7 +134,7 @@ namespace WCClient.Forms
                     var dbSession = SessionCacheManager.GetCacheModel<SessionItem>(sessionIds + "-" + platformId);
                     if (dbSession == null)
                     {
-                        this.Ext().Update("appstore_display_none", $"#SessionInfo_{sessionIds}");
+                        this.PageElements().Update("appstore_display_none", $"#SessionInfo_{sessionIds}");
                         return;
                     }
                     CreateAndCacheMessage(paramKey, realElementValue, dbSession, sendType, isFast);

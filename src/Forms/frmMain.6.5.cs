@@ -20,7 +20,7 @@ namespace WCClient.Forms
         {
             // Takes the block flags for one visitor. Owner is set after Flags is assigned, but
             // both names refer to the same object, so the poller sees it.
-            var flags = new StartupFlags();
+            var flags = new VisitorBlockFlags();
             flags.visitorid = visitorid;
             flags.expirekind = expirekind;
             var poller = new BlockStatusPoller();
@@ -217,7 +217,7 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnFormLoad(object sender, EventArgs e)
+        private void timer1_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void SyncSessionData(object sender, EventArgs e)
+        private void FlashNotifyIcon(object sender, EventArgs e)
         {
             int iconState;
             try
@@ -269,7 +269,7 @@ namespace WCClient.Forms
                         else
                         {
                             SetNotifyIconTag(notifyIcon, 1);
-                            notifyIcon.Icon = GetRuntimeContext();
+                            notifyIcon.Icon = GetStatusIcon();
                         }
                     }
                 }
@@ -281,13 +281,13 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnBusyEnded(object sender, EventArgs e)
+        private void frmMain_Deactivate(object sender, EventArgs e)
         {
             IsBrowsing = false;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnBusyStarted(object sender, EventArgs e)
+        private void frmMain_Activated(object sender, EventArgs e)
         {
             try
             {

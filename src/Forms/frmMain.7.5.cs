@@ -76,7 +76,7 @@ namespace WCClient.Forms
             this.mExit});
             this.contextMenuStrip1.Name = "contextMenuStrip1";
             this.contextMenuStrip1.Size = new System.Drawing.Size(154, 160);
-            this.contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.OnFormClosing);
+            this.contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
             // 
             // mOnline
             // 
@@ -124,7 +124,7 @@ namespace WCClient.Forms
             this.mMain.Name = GetLocalizedString(25992);
             this.mMain.Size = new System.Drawing.Size(153, 24);
             this.mMain.Text = GetLocalizedString(26020);
-            this.mMain.Click += new System.EventHandler(this.OnFormActivated);
+            this.mMain.Click += new System.EventHandler(this.mMain_Click);
             // 
             // toolStripSeparator2
             // 
@@ -141,11 +141,11 @@ namespace WCClient.Forms
             // timer1
             // 
             this.timer1.Interval = 1000;
-            this.timer1.Tick += new System.EventHandler(this.OnFormLoad);
+            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
             // 
             // timer2
             // 
-            this.timer2.Tick += new System.EventHandler(this.SyncSessionData);
+            this.timer2.Tick += new System.EventHandler(this.FlashNotifyIcon);
             // 
             // frmMain
             // 
@@ -157,8 +157,8 @@ namespace WCClient.Forms
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "frmMain";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.Activated += new System.EventHandler(this.OnBusyStarted);
-            this.Deactivate += new System.EventHandler(this.OnBusyEnded);
+            this.Activated += new System.EventHandler(this.frmMain_Activated);
+            this.Deactivate += new System.EventHandler(this.frmMain_Deactivate);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnFormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.OnFormClosed);
             this.Load += new System.EventHandler(this.frmMain_Load);

@@ -190,7 +190,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 托盘闪烁时还原的当前状态图标
         /// </summary>
-        private Icon GetRuntimeContext()
+        private Icon GetStatusIcon()
         {
             switch ((EnumOperatorStatus)Config.LoginStatus)
             {
@@ -272,7 +272,7 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// 同步到新消息：窗口不在前台时托盘闪烁(SyncSessionData 按 Tag 闪烁)
+        /// 同步到新消息：窗口不在前台时托盘闪烁(FlashNotifyIcon 按 Tag 闪烁)
         /// </summary>
         private void OnSynchChatCompleted()
         {
@@ -452,7 +452,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 页面元素操作
         /// </summary>
-        private PageElement Ext()
+        private PageElement PageElements()
         {
             return new PageElement(this);
         }
@@ -659,7 +659,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 访客拉黑的参数：访客、过期类型和主窗体
         /// </summary>
-        private sealed class StartupFlags
+        private sealed class VisitorBlockFlags
         {
             internal string visitorid;
 
@@ -670,12 +670,12 @@ namespace WCClient.Forms
 
         private sealed partial class BlockStatusPoller
         {
-            internal StartupFlags Flags;
+            internal VisitorBlockFlags Flags;
         }
 
         private sealed partial class RemoveVisitorBlackSession
         {
-            internal StartupFlags Flags;
+            internal VisitorBlockFlags Flags;
         }
     }
 }

@@ -60,11 +60,11 @@ namespace WCClient.Forms
                     // Ticks change on every call, so each request URL is distinct and a cache
                     // cannot return an earlier reply.
                     string url = Config.ServerURL + "/Api/Account/" + Config.AccountID + "/OperatorMsg/?time=" + DateTime.Now.Ticks;
-                    string hvop = RequestCommon.HttpGetData(url, "InvokeService", paramlist);
-                    if (hvop != "")
+                    string result = RequestCommon.HttpGetData(url, "InvokeService", paramlist);
+                    if (result != "")
                     {
-                        JObject jImpactingLevel = JsonConvert.DeserializeObject(hvop) as JObject;
-                        bool success = !CheckData.Check_Bool(jImpactingLevel["success"]);
+                        JObject json = JsonConvert.DeserializeObject(result) as JObject;
+                        bool success = !CheckData.Check_Bool(json["success"]);
                     }
                     // BeginInvoke needs a live window handle, so the call is skipped once the form
                     // has no handle or is disposed.

@@ -11,7 +11,7 @@ namespace WCClient.Forms
 {
     /// <summary>
     /// 访客轨迹(页面框架 frmTracks)：选定访客(AppGlobal.SelectVisitorChat 触发的 OnSelectVisitorChat)时记下选中的访客，
-    /// 轨迹时间戳归 0，由 LoadAllTacksAgain(原在 frmMain.Methods.cs)把该访客会话在此时间戳之后的轨迹交给 frmTracks.OnLoad
+    /// 轨迹时间戳归 0，由 LoadAllTracksAgain(原在 frmMain.Methods.cs)把该访客会话在此时间戳之后的轨迹交给 frmTracks.OnLoad
     /// </summary>
     public partial class frmMain : Formium
     {
@@ -39,13 +39,13 @@ namespace WCClient.Forms
         {
             AppGlobal.CurrentSelected = visitorid;
             AppGlobal.CurrentSelectedTrackTicks = 0;
-            LoadAllTacksAgain();
+            LoadAllTracksAgain();
         }
 
         /// <summary>
         /// 用来重新加载轨迹
         /// </summary>
-        private void LoadAllTacksAgain()
+        private void LoadAllTracksAgain()
         {
             if (this != null && !this.IsDisposed)
             {

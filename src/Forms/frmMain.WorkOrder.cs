@@ -10,7 +10,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 新建工单窗口（全程只有一个，关闭时隐藏）
         /// </summary>
-        public Formium WordOrderWinodw
+        public Formium WorkOrderWindow
         {
             get { return frmAddWorkOrder.Instance; }
         }

@@ -81,7 +81,7 @@ namespace WCClient.Forms
                     // Read before the new message is added, so only earlier messages of this
                     // session count.
                     update.msg.ticks = MessageCacheManager.GetMaxTicks<MessageItem>("sessionid=" + session.sessionid);
-                    Owner.BeginInvoke(new Action(ActionCache.ActionHolder.bru));
+                    Owner.BeginInvoke(new Action(ActionCache.ActionHolder.OnSendingMessage));
                     // Added before the request, so the message stays in the cache even if the
                     // request fails or throws.
                     MessageCacheManager.AddCacheModel<MessageItem>(update.msg);
@@ -170,7 +170,7 @@ namespace WCClient.Forms
             {
                 internal static class ActionHolder
                 {
-                    internal static void bru()
+                    internal static void OnSendingMessage()
                     {
                     }
                 }

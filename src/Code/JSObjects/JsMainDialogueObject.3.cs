@@ -61,7 +61,7 @@ namespace WCClient.Code.JSObjects
         void setItem(string orderNo, int orderType, string bussinessId = null, string fkbillno = null)
         {
             WCClient.Forms.frmMain frm = this.mainForm;
-            WCClient.Forms.frmAddWorkOrder frmAw = frm.WordOrderWinodw as WCClient.Forms.frmAddWorkOrder;
+            WCClient.Forms.frmAddWorkOrder frmAw = frm.WorkOrderWindow as WCClient.Forms.frmAddWorkOrder;
             frmAw.CreateWorkOrder(orderNo, orderType, bussinessId, fkbillno);
         }
     }
