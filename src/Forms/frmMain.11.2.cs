@@ -39,8 +39,7 @@ namespace WCClient.Forms
                 if (string.Compare(string.Empty, ret) != 0)
                 {
                     JObject json = JsonConvert.DeserializeObject(ret) as JObject;
-                    bool success_value = CheckData.Check_Bool(json["success"]);
-                    if (success_value)
+                    if (CheckData.Check_Bool(json["success"]))
                     {
                         LogHelper.Log("退出登录失败:" + CheckData.Check_String(json["msg"]));
                     }

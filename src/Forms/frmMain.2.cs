@@ -123,8 +123,7 @@ namespace WCClient.Forms
 					thread.Start();
 				}
 				this.HotKeyScreenShot_Reg(false);
-				bool showGuide = Settings.Default.ShowGuidePage;
-				if (showGuide)
+				if (Settings.Default.ShowGuidePage)
 				{
 					this.ShowGuide();
 				}
@@ -261,8 +260,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				bool flag = success;
-				if (flag)
+				if (success)
 				{
 					this.ExecuteJavascript("button.action.startTranslate.success(" + JsonConvert.ToString(message) + ")");
 				}
@@ -281,9 +279,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				int num = 3000;
-				string text = Resources.AppName;
-				this.notifyIcon.ShowBalloonTip(num, text, Resources.NetworkErrorTip, ToolTipIcon.Warning);
+				this.notifyIcon.ShowBalloonTip(3000, Resources.AppName, Resources.NetworkErrorTip, ToolTipIcon.Warning);
 			}
 			catch (Exception ex)
 			{

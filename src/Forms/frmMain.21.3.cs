@@ -66,7 +66,7 @@ namespace WCClient.Forms {
                             if (fi.Length > Config.Pic_Size_Max || bigImage) {
                                 imageBytes = CImageLibrary.GetThumbnail(filename, 800, 1024);
                             } else {
-                                imageBytes = (byte[])CImageLibrary.CompressToBytes(filename, 50L);
+                                imageBytes = CImageLibrary.CompressToBytes(filename, 50L);
                             }
                             strRs = RequestCommon.HttpGetData(url, "/image/chunkupload", imageBytes, filename, d);
                         } else {

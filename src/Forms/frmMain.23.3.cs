@@ -32,7 +32,7 @@ namespace WCClient.Forms
             {
                 if (!success)
                 {
-                    poller.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                    poller.Flags.Owner.ExecuteJavascript(ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.TReenT53n2() + ResourceLookup.StringTable.kfkltptokUF(8428));
                 }
             }
         }
@@ -49,7 +49,7 @@ namespace WCClient.Forms
 
             internal void SendVisitorScript()
             {
-                form.Chromium.Browser.GetFrame((string)ResourceLookup.StringTable.kfkltptokUF(17536)).ExecuteJavaScript((string)ResourceLookup.StringTable.kfkltptokUF(369448) + visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                form.Chromium.Browser.GetFrame(ResourceLookup.StringTable.kfkltptokUF(17536)).ExecuteJavaScript(ResourceLookup.StringTable.kfkltptokUF(369448) + visitorid + ResourceLookup.StringTable.kfkltptokUF(8428));
             }
         }
 
@@ -66,14 +66,14 @@ namespace WCClient.Forms
                 runner.owner = this;
 
                 Dictionary<string,string> dic_form=new Dictionary<string,string>();
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8504), session.visitorid);
+                dic_form.Add(ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());
+                dic_form.Add(ResourceLookup.StringTable.kfkltptokUF(8504), session.visitorid);
 
                 // Appending the current ticks makes each request URL distinct, so repeated calls
                 // never share the same URL.
-                string requesturl = Config.ServerURL + (string)ResourceLookup.StringTable.kfkltptokUF(86224) + Config.AccountID + (string)ResourceLookup.StringTable.kfkltptokUF(10704) + DateTime.Now.Ticks;
+                string requesturl = Config.ServerURL + ResourceLookup.StringTable.kfkltptokUF(86224) + Config.AccountID + ResourceLookup.StringTable.kfkltptokUF(10704) + DateTime.Now.Ticks;
 
-                string strReturnMsg = RequestCommon.HttpGetData(requesturl, (string)ResourceLookup.StringTable.kfkltptokUF(369500), dic_form);
+                string strReturnMsg = RequestCommon.HttpGetData(requesturl, ResourceLookup.StringTable.kfkltptokUF(369500), dic_form);
 
                 // Starts as failure; any path that does not reach the cache update leaves it
                 // false, and the expiry script then runs.
@@ -83,12 +83,12 @@ namespace WCClient.Forms
 
                 // When the reply equals this fixed string, nothing is parsed and the call counts
                 // as failed.
-                if (string.Compare((string)ResourceLookup.StringTable.kfkltptokUF(25694), strReturnMsg) != 0)
+                if (string.Compare(ResourceLookup.StringTable.kfkltptokUF(25694), strReturnMsg) != 0)
                 {
                     retobj = JsonConvert.DeserializeObject(strReturnMsg) as JObject;
 
                     // The call counts as succeeded only when this field's check returns false.
-                    if (!CheckData.Check_Bool(retobj[(string)ResourceLookup.StringTable.kfkltptokUF(25720)]))
+                    if (!CheckData.Check_Bool(retobj[ResourceLookup.StringTable.kfkltptokUF(25720)]))
                     {
                         runner.success = true;
 
@@ -96,11 +96,11 @@ namespace WCClient.Forms
 
                         // Clears the block state to 0 and the expiry to DateTime.MinValue in the
                         // cached session.
-                        h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22532), 0);
+                        h.Add(ResourceLookup.StringTable.kfkltptokUF(22532), 0);
 
-                        h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22546), DateTime.MinValue);
+                        h.Add(ResourceLookup.StringTable.kfkltptokUF(22546), DateTime.MinValue);
 
-                        SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
+                        SessionCacheManager.UpdateCacheModel<SessionItem>(h, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
                     }
                 }
 
@@ -127,7 +127,7 @@ namespace WCClient.Forms
             {
                 if (!success)
                 {
-                    owner.Flags.Owner.ExecuteJavascript((string)ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.gP6e7Kl9Pt() + (string)ResourceLookup.StringTable.kfkltptokUF(8428));
+                    owner.Flags.Owner.ExecuteJavascript(ResourceLookup.StringTable.kfkltptokUF(19590) + ClientInfoProvider.gP6e7Kl9Pt() + ResourceLookup.StringTable.kfkltptokUF(8428));
                 }
             }
         }
@@ -143,43 +143,43 @@ namespace WCClient.Forms
                 runner.poller = this;
 
                 Dictionary<string,string> dic_form=new Dictionary<string,string>();
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(8504), session.visitorid);
+                dic_form.Add(ResourceLookup.StringTable.kfkltptokUF(8570), session.sessionid.ToString());
+                dic_form.Add(ResourceLookup.StringTable.kfkltptokUF(8504), session.visitorid);
                 // Unlike the removal request, this one also sends the expire kind.
-                dic_form.Add((string)ResourceLookup.StringTable.kfkltptokUF(106336), Flags.expirekind.ToString());
+                dic_form.Add(ResourceLookup.StringTable.kfkltptokUF(106336), Flags.expirekind.ToString());
 
-                string requesturl = Config.ServerURL + (string)ResourceLookup.StringTable.kfkltptokUF(86224) + Config.AccountID + (string)ResourceLookup.StringTable.kfkltptokUF(10704) + DateTime.Now.Ticks;
+                string requesturl = Config.ServerURL + ResourceLookup.StringTable.kfkltptokUF(86224) + Config.AccountID + ResourceLookup.StringTable.kfkltptokUF(10704) + DateTime.Now.Ticks;
 
-                string strReturnMsg = RequestCommon.HttpGetData(requesturl, (string)ResourceLookup.StringTable.kfkltptokUF(369540), dic_form);
+                string strReturnMsg = RequestCommon.HttpGetData(requesturl, ResourceLookup.StringTable.kfkltptokUF(369540), dic_form);
 
                 runner.success = false;
 
                 JObject retobj = null;
 
-                if (string.Compare((string)ResourceLookup.StringTable.kfkltptokUF(25694), strReturnMsg) != 0)
+                if (string.Compare(ResourceLookup.StringTable.kfkltptokUF(25694), strReturnMsg) != 0)
                 {
                     retobj = JsonConvert.DeserializeObject(strReturnMsg) as JObject;
 
-                    if (!CheckData.Check_Bool(retobj[(string)ResourceLookup.StringTable.kfkltptokUF(25720)]))
+                    if (!CheckData.Check_Bool(retobj[ResourceLookup.StringTable.kfkltptokUF(25720)]))
                     {
                         runner.success = true;
 
                         // The cache changes only when the field is present and deserializes to a
                         // non-null message; otherwise success stays true but the cache is left as
                         // it was.
-                        if (retobj[(string)ResourceLookup.StringTable.kfkltptokUF(25774)] != null)
+                        if (retobj[ResourceLookup.StringTable.kfkltptokUF(25774)] != null)
                         {
-                            BlockStatusMsg blockstatusmsg = JsonConvert.DeserializeObject<BlockStatusMsg>(retobj[(string)ResourceLookup.StringTable.kfkltptokUF(25774)].ToString());
+                            BlockStatusMsg blockstatusmsg = JsonConvert.DeserializeObject<BlockStatusMsg>(retobj[ResourceLookup.StringTable.kfkltptokUF(25774)].ToString());
 
                             if (blockstatusmsg != null)
                             {
                                 Dictionary<string, object> h = new Dictionary<string, object>();
 
-                                h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22532), blockstatusmsg.block);
+                                h.Add(ResourceLookup.StringTable.kfkltptokUF(22532), blockstatusmsg.block);
 
-                                h.Add((string)ResourceLookup.StringTable.kfkltptokUF(22546), blockstatusmsg.expiretime);
+                                h.Add(ResourceLookup.StringTable.kfkltptokUF(22546), blockstatusmsg.expiretime);
 
-                                SessionCacheManager.UpdateCacheModel<SessionItem>(h, (string)ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + (string)ResourceLookup.StringTable.kfkltptokUF(584));
+                                SessionCacheManager.UpdateCacheModel<SessionItem>(h, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
                             }
                         }
                     }

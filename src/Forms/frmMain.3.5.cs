@@ -129,7 +129,7 @@ namespace WCClient.Forms
                     int isException = Convert.ToInt32(data["isException"]);
                     int sendType = data["sendType"] == null ? 2 : Convert.ToInt32(data["sendType"]);
                     int isFast = data["isFast"] == null ? 0 : Convert.ToInt32(data["isFast"]);
-                    string paramKey = (string)VString.ToBase64String((string)data["paramKey"]);
+                    string paramKey = VString.ToBase64String((string)data["paramKey"]);
 
                     var dbSession = SessionCacheManager.GetCacheModel<SessionItem>(sessionIds + "-" + platformId);
                     if (dbSession == null)

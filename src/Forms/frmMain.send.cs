@@ -159,7 +159,7 @@ namespace WCClient.Forms
 
             internal static string ResolveString(int id)
             {
-                return (string)StringResources.StringTable.uh64Pyi0bfp(id);
+                return StringResources.StringTable.uh64Pyi0bfp(id);
             }
 
             /// <summary>
