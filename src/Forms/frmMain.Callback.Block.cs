@@ -7,7 +7,7 @@ using WCClient.Code.Models;
 
 namespace WCClient.Forms
 {
-    // 另一版本的拉黑访客(原在 frmMain.Callback.cs；保留的是 frmMain.20.4.cs 的 BlockVisitor)：不编译
+    // 另一版本的拉黑访客(原在 frmMain.Callback.cs；保留的是 frmMain.VisitorApi.cs 的 BlockVisitor)：不编译
     public partial class frmMain
     {
         /// <summary>

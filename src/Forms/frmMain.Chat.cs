@@ -7,7 +7,7 @@ namespace WCClient.Forms
 {
     /// <summary>
     /// 会话操作：接入。页面(JsMainLeftObject、JsMainDialogueObject)按访客编号调用，
-    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.16.4.cs)
+    /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.Transfer.cs)
     /// </summary>
     public partial class frmMain : Formium
     {

@@ -78,7 +78,7 @@ namespace ServerStandIn
             new Route("/api/login", "login", Op.Login, Style.Std, true),                    // Forms/frmLogin.cs:350
             // operator status, logout, heartbeat
             new Route("/getclientlanip", "status", Op.Status, Style.Flag),                  // Forms/frmMain.26.cs:32
-            new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.11.2.cs:80
+            new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.Logout.cs:80
             new Route("/visitorapi", "status", null),                                       // Forms/frmMain.2.3.cs:44 (StatusPush), 23.cs:47 (BlockPush)
             new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
             new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.8.5.cs:332
@@ -93,18 +93,18 @@ namespace ServerStandIn
             new Route("/t/liveobject", "liveobject", Op.List, Style.Raw),                                // Forms/frmMain.13.4.cs:63,137
             // sessions
             new Route("/api/account/operatormsg", "session", null, Style.Flag),             // Forms/frmMain.Summary.cs:51,87 (InvokeService, LoadSessions)
-            new Route("/wcfront/gettransfer.ashx", "session", null, Style.FlagCap),         // Forms/frmMain.16.4.cs:24,87,123
+            new Route("/wcfront/gettransfer.ashx", "session", null, Style.FlagCap),         // Forms/frmMain.Transfer.cs:24,87,123
             new Route("/neditor/wcoperatesession.ashx", "join", Op.Add, Style.Ok),          // Forms/frmMain.16.cs:111,244,289
             new Route("/neditor/wccoop.ashx", "join", Op.Add, Style.Ok),                    // Forms/frmMain.16.cs:111,148
             new Route("/server/old/server.aspx", "session", Op.Get, Style.Result),          // Forms/frmMain_Deal.cs:55-372
             new Route("/mobile/evaluate", "evaluate", null, Style.IsError),                 // Forms/frmMain.Callback.cs:39,87
             new Route("/request", "session", null),                                         // Forms/frmMain.Function.cs:36,77 (end sessions)
-            new Route("/api/common", "session", null, Style.FlagCap),                       // Forms/frmMain.14.cs:46 (Code/Net/APIServerURLConfig: Success true means refused)
+            new Route("/api/common", "session", null, Style.FlagCap),                       // Forms/frmMain.CommonApi.cs:46 (Code/Net/APIServerURLConfig: Success true means refused)
             // sending and files
             new Route("/split.ashx", "message", OperatorSend, Style.Flag),                  // Forms/frmMain.send.cs:70,168
             new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.26.cs:115
-            new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.21.3.cs:71-80
-            new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.21.3.cs:108
+            new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.Upload.cs:71-80
+            new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.Upload.cs:108
             new Route("/api/uploadfile2", "file", null),                                    // Forms/frmMain.20.5.cs:72-88
             new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.7.cs:106 (file URLs answered here)
             new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.7.cs:109
@@ -160,26 +160,26 @@ namespace ServerStandIn
             { "发送消息", A(Op.Add, "message") },                // Forms/frmMain.26.cs:115
             { "LoadSessions", A(Op.List, "session") },          // Forms/frmMain.Summary.cs:87
             { "InvokeService", A(Op.Transfer, "session") },     // Forms/frmMain.Summary.cs:51 (VisitorID, TargetOperatorID, Remark)
-            { "AcceptTransfer", A(Op.Accept, "session") },      // Forms/frmMain.16.4.cs:123
-            { "RejectTransfer", A(Op.Refuse, "session") },      // Forms/frmMain.16.4.cs:87
-            { "ConfirmTransfer", A(Op.Accept, "session") },     // Forms/frmMain.16.4.cs:24 (tick, visitorid: the operator takes the session)
-            { "/file/upload", A(Op.Upload, "file") },           // Forms/frmMain.21.3.cs:78
-            { "/image/chunkupload", A(Op.Upload, "file") },     // Forms/frmMain.21.3.cs:71,73 (one request)
-            { "/file/chunkupload", A(Op.ChunkUpload, "file") }, // Forms/frmMain.21.3.cs:76 via RequestCommon.HttpChunkSendFile
+            { "AcceptTransfer", A(Op.Accept, "session") },      // Forms/frmMain.Transfer.cs:123
+            { "RejectTransfer", A(Op.Refuse, "session") },      // Forms/frmMain.Transfer.cs:87
+            { "ConfirmTransfer", A(Op.Accept, "session") },     // Forms/frmMain.Transfer.cs:24 (tick, visitorid: the operator takes the session)
+            { "/file/upload", A(Op.Upload, "file") },           // Forms/frmMain.Upload.cs:78
+            { "/image/chunkupload", A(Op.Upload, "file") },     // Forms/frmMain.Upload.cs:71,73 (one request)
+            { "/file/chunkupload", A(Op.ChunkUpload, "file") }, // Forms/frmMain.Upload.cs:76 via RequestCommon.HttpChunkSendFile
             { "file", A(Op.ChunkUpload, "file") },              // Forms/frmMain.20.5.cs:72,76 (one request), 84 (HttpChunkSendFile)
-            { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.21.3.cs:108
+            { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.Upload.cs:108
             { "/mobile/evaluate", A(Op.Add, "evaluate") },      // Forms/frmMain.Callback.cs:39
             { "/mobile/block", A(Op.Add, "block") },            // Forms/frmMain.Callback.cs:87
             { "wxcmd", A(CustomerCard, "customercard") },       // Forms/frmMain_CustomerInfo.cs RequestCustomerData ("?opt=wxcmd", handler in CustomerCard.cs)
             { "/API/CRM/cancel.do", A(Op.Add, "custominfo") },  // Forms/frmMain.CustomInfo.cs SaveCustomInfoToServer (visitorid, column, value, act=update)
-            { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.20.4.cs:80
-            { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.20.4.cs:39
-            { "invitescore", A(Op.Add, "invitescore") },        // Forms/frmMain.20.4.cs SendInviteScore (sessionid, visitorid)
+            { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.VisitorApi.cs:80
+            { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.VisitorApi.cs:39
+            { "invitescore", A(Op.Add, "invitescore") },        // Forms/frmMain.VisitorApi.cs SendInviteScore (sessionid, visitorid)
             { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.23.cs:47
             { "请求", A(Op.Close, "session") },                  // Forms/frmMain.Function.cs:77 EndSessionRequest
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
             { "SetRecentChatEnd", A(Op.Add, "recentchat") },    // Code/SynchCommonData.RecentChat.cs (app/recentChat.do): the ended recent chat is kept (visitorid, oendchat)
-            { "BatchInviteToChat", A(Op.Add, "invite") },       // Forms/frmMain.14.cs:55 BatchInviteToChatAsync (sessionid, visitorid, targetoperatorid, remark)
+            { "BatchInviteToChat", A(Op.Add, "invite") },       // Forms/frmMain.CommonApi.cs:55 BatchInviteToChatAsync (sessionid, visitorid, targetoperatorid, remark)
             { "savemsg", A(OrderAction, "workorder") },         // Code/JSObjects/JsWorkOrderDialogueObject.2.cs:115 (comment on an order, "?action=msghub")
             { "dispatch", A(OrderAction, "workorder") },        // JsWorkOrderDialogueObject.2.cs:27: order actions the work-order page names
             { "close", A(OrderAction, "workorder") },           //   (OpenBrowserOrTask {act, orderid})
