@@ -87,8 +87,8 @@ namespace WCClient.Forms
                 Content = content;
                 Title = title;
                 JObject jsonData = new JObject();
-                jsonData.Add("content", (JToken)(string)content);
-                jsonData.Add("title", (JToken)(string)title);
+                jsonData.Add("content", (JToken)content);
+                jsonData.Add("title", (JToken)title);
                 // The values are serialized as JSON, so quotes in content or title cannot break
                 // the script. Nulls arrive as JSON null.
                 this.ExecuteJavascript("showtip(" + JsonConvert.SerializeObject(jsonData, Formatting.None) + ");");
@@ -169,9 +169,9 @@ namespace WCClient.Forms
                                     // the callback receives its original fields, including
                                     // successCallBack, plus the upload details.
                                     data.Add("filename", jo["data"]["newfilename"]);
-                                    data.Add("image", (JToken)(string)(Config.UploadURL + jo["data"]["newfilename"]?.ToString()));
-                                    data.Add("width", (JToken)(string)(size.Width.ToString()));
-                                    data.Add("height", (JToken)(string)(size.Height.ToString()));
+                                    data.Add("image", (JToken)(Config.UploadURL + jo["data"]["newfilename"]?.ToString()));
+                                    data.Add("width", (JToken)(size.Width.ToString()));
+                                    data.Add("height", (JToken)(size.Height.ToString()));
                                 }
                             }
                             // The form may be disposed before the upload finishes. BeginInvoke
