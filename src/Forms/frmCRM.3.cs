@@ -83,10 +83,8 @@ namespace WCClient.Forms
         private void frmCRM_Load(object sender, EventArgs e)
         {
             //是否允许打开开发者工具
-            bool devToolsEnabled = Code.AppGlobal.DevToolsEnabled();
-
             // The F12 hot key is registered only when developer tools are allowed.
-            if (!devToolsEnabled)
+            if (!Code.AppGlobal.DevToolsEnabled())
                 return;
 
             Code.Common.WinAPI.RegisterDevToolsHotKey(this);
@@ -288,7 +286,7 @@ namespace WCClient.Forms
                 while (retry > 0)
                 {
                     retry--;
-                    CRMContent content = (CRMContent)Code.SynchCommonData.DownLoadCrmData(maxCount);
+                    CRMContent content = Code.SynchCommonData.DownLoadCrmData(maxCount);
                     if (content == null)
                         break;
 
