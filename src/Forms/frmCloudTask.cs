@@ -42,20 +42,20 @@ namespace WCClient.Forms
             {
                 if (!e.Frame.IsMain)
                     return;
-                JObject f = new JObject();
-                f.Add("title", AppInfo.AppTitle);
-                f.Add("accountid", Config.AccountID);
-                f.Add("operatorid", Config.OperatorID);
-                f.Add("name", Config.OperatorName);
-                f.Add("groupid", Config.GroupID);
-                f.Add("serverurl", Config.ServerURL);
-                f.Add("uploadurl", Config.UploadURL);
-                f.Add("faceurl", Config.FaceURL);
-                f.Add("avatarurl", Config.AvatarURL);
-                f.Add("avatar", Config.Avatar);
-                f.Add("mphost", Config.MPHost);
-                f.Add("permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
-                ExecuteJavascript("AppGlobal = JSON.parse(" + JsonConvert.ToString(JsonConvert.SerializeObject(f, Formatting.None)) + ");");
+                JObject appGlobal = new JObject();
+                appGlobal.Add("title", AppInfo.AppTitle);
+                appGlobal.Add("accountid", Config.AccountID);
+                appGlobal.Add("operatorid", Config.OperatorID);
+                appGlobal.Add("name", Config.OperatorName);
+                appGlobal.Add("groupid", Config.GroupID);
+                appGlobal.Add("serverurl", Config.ServerURL);
+                appGlobal.Add("uploadurl", Config.UploadURL);
+                appGlobal.Add("faceurl", Config.FaceURL);
+                appGlobal.Add("avatarurl", Config.AvatarURL);
+                appGlobal.Add("avatar", Config.Avatar);
+                appGlobal.Add("mphost", Config.MPHost);
+                appGlobal.Add("permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
+                ExecuteJavascript("AppGlobal = JSON.parse(" + JsonConvert.ToString(JsonConvert.SerializeObject(appGlobal, Formatting.None)) + ");");
             }
             catch (Exception ex)
             {

@@ -40,31 +40,31 @@ namespace WCClient.Forms
 
         private void InitAppGlobal()
         {
-            JObject f = new JObject();
-            f.Add("title", AppInfo.AppTitle);
-            f.Add("accountid", Config.AccountID);
-            f.Add("operatorid", Config.OperatorID);
-            f.Add("name", Config.OperatorName);
-            f.Add("groupid", Config.GroupID);
-            f.Add("serverurl", Config.ServerURL);
-            f.Add("uploadurl", Config.UploadURL);
-            f.Add("faceurl", Config.FaceURL);
-            f.Add("avatarurl", Config.AvatarURL);
-            f.Add("avatar", Config.Avatar);
-            f.Add("mphost", Config.MPHost);
-            f.Add("path", Config.WeChatHost);
-            f.Add("wechatmode", Config.WeChatMode);
-            f.Add("cfname", Config.CustomerFieldsName);
-            f.Add("permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
+            JObject appGlobal = new JObject();
+            appGlobal.Add("title", AppInfo.AppTitle);
+            appGlobal.Add("accountid", Config.AccountID);
+            appGlobal.Add("operatorid", Config.OperatorID);
+            appGlobal.Add("name", Config.OperatorName);
+            appGlobal.Add("groupid", Config.GroupID);
+            appGlobal.Add("serverurl", Config.ServerURL);
+            appGlobal.Add("uploadurl", Config.UploadURL);
+            appGlobal.Add("faceurl", Config.FaceURL);
+            appGlobal.Add("avatarurl", Config.AvatarURL);
+            appGlobal.Add("avatar", Config.Avatar);
+            appGlobal.Add("mphost", Config.MPHost);
+            appGlobal.Add("path", Config.WeChatHost);
+            appGlobal.Add("wechatmode", Config.WeChatMode);
+            appGlobal.Add("cfname", Config.CustomerFieldsName);
+            appGlobal.Add("permission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
 
             var operators = OperatorCacheManager.GetOperators();
             // A null cache becomes JSON null, so the page still gets the key.
-            f.Add("operators", operators == null ? null : JToken.FromObject(operators));
+            appGlobal.Add("operators", operators == null ? null : JToken.FromObject(operators));
 
             // The JSON text is serialized a second time as a quoted, escaped string literal, so
             // quotes or line breaks in config values cannot end the script early; JSON.parse then
             // rebuilds the object in the page.
-            ExecuteJavascript("AppGlobal = JSON.parse(" + JsonConvert.ToString(JsonConvert.SerializeObject(f, Formatting.None)) + ");");
+            ExecuteJavascript("AppGlobal = JSON.parse(" + JsonConvert.ToString(JsonConvert.SerializeObject(appGlobal, Formatting.None)) + ");");
         }
 
         public string WeChatKfHttpRequest(string method, string act, JObject obj, string file = "")
