@@ -495,13 +495,11 @@ namespace WCClient.Forms
             sql = string.Empty;
             string keyword = StringHelper.StripSQLInjection(name);
             sql += " AND (visitorname LIKE '" + keyword + "%' OR HPinPin LIKE '" + keyword + "%') ";
-            bool all = !PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4);
-            if (all)
+            if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
             {
                 sql += " AND BtSalesman LIKE '" + Config.OperatorName + "%' ";
             }
-            bool appendIdAsc = sql.EndsWith("AND ");
-            if (appendIdAsc)
+            if (sql.EndsWith("AND "))
             {
                 sql = sql.Substring(0, sql.Length - 3);
             }
