@@ -132,8 +132,8 @@ namespace WCClient.Forms
                 data.Add("AvatarFile", Config.Avatar);
                 data.Add("HistoryColumns", Config.UserSetting.HistoryColumns);
                 data.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
-                RoleItem ri = OperatorCacheManager.GetCacheModel<RoleItem>("Rid" + Config.RoleID, "");
-                data.Add("RolePermission", ri == null ? "" : PermissionHelper.GetOperatorPermissionString(ri.permission));
+                RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("Rid" + Config.RoleID, "");
+                data.Add("RolePermission", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
                 data.Add("CustomerFieldsName", Config.CustomerFieldsName);
                 data.Add("ShowCustomerFields", Config.CustomerVisibleFields);
 
@@ -174,10 +174,10 @@ namespace WCClient.Forms
                 {
                     if (!this.Chromium.WebResources.ContainsKey(url))
                     {
-                        string f = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
-                        if (File.Exists(f))
+                        string file = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
+                        if (File.Exists(file))
                         {
-                            WebResource videoResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, f));
+                            WebResource videoResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, file));
                             if (videoResource != null)
                             {
                                 this.Chromium.WebResources.Add(url, videoResource);
@@ -315,35 +315,35 @@ namespace WCClient.Forms
                     sql += " AND BtCustomerCode LIKE '" + StringHelper.StripSQLInjection(data["ShowAreaCodes"].ToString()) + "%' ";
                 }
 
-                List<string> lt = new List<string>();
+                List<string> conditions = new List<string>();
                 if (data["CallType"] != null)
                 {
                     int type = 0;
-                    lt.Clear();
+                    conditions.Clear();
                     foreach (JValue jv in data["CallType"])
                     {
                         type = CheckData.Check_Int(jv.ToString());
-                        lt.Add(string.Format("BtType='{0}'", type));
+                        conditions.Add(string.Format("BtType='{0}'", type));
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["CallState"] != null)
                 {
-                    lt.Clear();
+                    conditions.Clear();
                     string state = string.Empty;
                     foreach (JValue jv in data["CallState"])
                     {
                         state = jv.ToString();
-                        lt.Add("BtStatus LIKE '" + StringHelper.StripSQLInjection(state) + "%'");
+                        conditions.Add("BtStatus LIKE '" + StringHelper.StripSQLInjection(state) + "%'");
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["SearchEngine"] != null)
                 {
                     int se = 0;
-                    lt.Clear();
+                    conditions.Clear();
                     SearchEngine engine = SearchEngine.none;
                     string src = string.Empty;
                     bool all = false;
@@ -357,22 +357,22 @@ namespace WCClient.Forms
                         {
                             continue;
                         }
-                        lt.Add("BtRefer LIKE '%" + StringHelper.StripSQLInjection(src) + "%'");
+                        conditions.Add("BtRefer LIKE '%" + StringHelper.StripSQLInjection(src) + "%'");
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["LevelKeys"] != null)
                 {
                     int op = 0;
-                    lt.Clear();
+                    conditions.Clear();
                     foreach (JValue jv in data["LevelKeys"])
                     {
                         op = CheckData.Check_Int(jv.ToString());
-                        lt.Add(string.Format("BtLevelFlag='{0}'", op));
+                        conditions.Add(string.Format("BtLevelFlag='{0}'", op));
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 
                 int type1 = -1;
@@ -540,9 +540,9 @@ namespace WCClient.Forms
             }
         }
 
-        private void AppGlobal_HistorySyncProgress(int arg1, string arg2)
+        private void AppGlobal_HistorySyncProgress(int percent, string data)
         {
-            this.Chromium.ExecuteJavascript("ui.search('" + arg2 + "')");
+            this.Chromium.ExecuteJavascript("ui.search('" + data + "')");
         }
 
         private void AppGlobal_HistorySyncFail(object sender)
