@@ -164,9 +164,8 @@ namespace WCClient.Forms
 
 				#region 右键属性
 
-				CfxContextMenuHandler ctx = this.Chromium.ContextMenuHandler;
 				// Emptying the model on every open suppresses the page's right-click menu.
-				ctx.OnBeforeContextMenu += (sender1, args) =>
+				this.Chromium.ContextMenuHandler.OnBeforeContextMenu += (sender1, args) =>
 				{
 					args.Model.Clear();
 				};
@@ -212,8 +211,7 @@ namespace WCClient.Forms
 			// cycle.
 			url += "&cycle=" + DateTime.Now.Ticks + "&access_token=" + item.token;
 
-			string s = RequestCommon.HttpGet(url, act, list, file);
-			return s;
+			return RequestCommon.HttpGet(url, act, list, file);
 		}
 
 		/// <summary>
@@ -231,8 +229,7 @@ namespace WCClient.Forms
 			string url = Config.MPHost + "/svc.php?account_id=" + Config.AccountID;
 			url += "&cycle=" + DateTime.Now.Ticks + "&access_token=" + item.token;
 
-			string s = RequestCommon.HttpGetData(url, act, list, file);
-			return s;
+			return RequestCommon.HttpGetData(url, act, list, file);
 		}
 
 		#endregion Access-Token
