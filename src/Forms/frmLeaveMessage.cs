@@ -204,8 +204,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
 
             // Developer tools open only on the dev-tools hot key message, after normal processing.
-            bool isClick = m.Msg == WinAPI.DevToolsMessage && m.WParam.ToInt32() == WinAPI.DevToolsKey;
-            if (isClick)
+            if (m.Msg == WinAPI.DevToolsMessage && m.WParam.ToInt32() == WinAPI.DevToolsKey)
             {
                 Chromium.ShowDevTools();
             }
