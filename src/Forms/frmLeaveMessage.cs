@@ -81,10 +81,10 @@ namespace WCClient.Forms
                         var fullPath = ResolveCachePath(Config.CacheVoiceDir, args.Request.Url.Replace("http://localhost/", ""));
                         if (fullPath != null && System.IO.File.Exists(fullPath))
                         {
-                            var resouce = Chromium.GetLocalFile(fullPath);
-                            if (resouce != null)
+                            var resource = Chromium.GetLocalFile(fullPath);
+                            if (resource != null)
                             {
-                                Chromium.WebResources.Add(args.Request.Url, resouce);
+                                Chromium.WebResources.Add(args.Request.Url, resource);
                             }
                         }
                     }
@@ -96,10 +96,10 @@ namespace WCClient.Forms
                         var fullPath = ResolveCachePath(Config.CacheVideoDir, args.Request.Url.Replace("http://localhost/", ""));
                         if (fullPath != null && System.IO.File.Exists(fullPath))
                         {
-                            var resouce = Chromium.GetLocalFile(fullPath);
-                            if (resouce != null)
+                            var resource = Chromium.GetLocalFile(fullPath);
+                            if (resource != null)
                             {
-                                Chromium.WebResources.Add(args.Request.Url, resouce);
+                                Chromium.WebResources.Add(args.Request.Url, resource);
                             }
                         }
 
@@ -148,7 +148,7 @@ namespace WCClient.Forms
         }
 
 
-        private void call_frmMain_Load(object sender, EventArgs e)
+        private void frmLeaveMessage_Load(object sender, EventArgs e)
         {
             if (AppGlobal.DevToolsEnabled())
                 WinAPI.RegisterDevToolsHotKey(this);
@@ -234,7 +234,7 @@ namespace WCClient.Forms
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "frmLeaveMessage";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.Load += new System.EventHandler(this.call_frmMain_Load);
+            this.Load += new System.EventHandler(this.frmLeaveMessage_Load);
             this.ResumeLayout(false);
         }
 
