@@ -134,8 +134,7 @@ namespace WCClient.Forms
                     foreach (var account in caches)
                     {
                         rememberCouont++;
-                        bool flag = rememberCouont > 10;
-                        if (flag)
+                        if (rememberCouont > 10)
                             break;
 
                         var cacheOperators = Config.GetCacheOperators(account);
