@@ -129,12 +129,12 @@ namespace WCClient.Forms
                     JObject cache = new JObject();
                     JArray cacheArray = new JArray();
                     var caches = Config.GetCacheAccounts();
-                    int rememberCouont = 0;
+                    int rememberCount = 0;
 
                     foreach (var account in caches)
                     {
-                        rememberCouont++;
-                        if (rememberCouont > 10)
+                        rememberCount++;
+                        if (rememberCount > 10)
                             break;
 
                         var cacheOperators = Config.GetCacheOperators(account);
