@@ -34,7 +34,7 @@ namespace WCClient.Forms
             {
                 if ((int)m.WParam == HotKeyHelper.VK_DEVTOOLS)
                 {
-                    ((BrowserCore)Chromium).ShowDevTools();
+                    Chromium.ShowDevTools();
                 }
             }
         }
