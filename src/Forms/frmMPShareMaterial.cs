@@ -36,8 +36,7 @@ namespace WCClient.Forms
 
         private void frmMPShareMaterial_Load(object sender, EventArgs e)
         {
-            bool devToolsEnabled = AppGlobal.DevToolsEnabled();
-            if (devToolsEnabled)
+            if (AppGlobal.DevToolsEnabled())
             {
                 HotKeyHelper.Register(this);
             }
@@ -48,11 +47,9 @@ namespace WCClient.Forms
             base.WndProc(ref m);
             // The hotkey is registered only when dev tools are enabled, so this branch fires only
             // in that case.
-            bool flag = m.Msg == HotKeyHelper.WM_KEYDOWN;
-            if (flag)
+            if (m.Msg == HotKeyHelper.WM_KEYDOWN)
             {
-                bool flag2 = (int)m.WParam == HotKeyHelper.VK_DEVTOOLS;
-                if (flag2)
+                if ((int)m.WParam == HotKeyHelper.VK_DEVTOOLS)
                 {
                     base.Chromium.ShowDevTools(null);
                 }
@@ -63,8 +60,7 @@ namespace WCClient.Forms
         {
             try
             {
-                bool flag = !arg2.Frame.IsMain;
-                if (flag)
+                if (!arg2.Frame.IsMain)
                     return;
                 // Runs SendInitData on a thread-pool thread so the load-end callback returns at
                 // once. Sub-frame loads are skipped above, so the data is sent once per main-frame
@@ -118,11 +114,9 @@ namespace WCClient.Forms
         /// </summary>
         public string WeChat_Token_HttpRequest(string act, JObject obj, string file = "")
         {
-            string result;
             // Tries the cached token first and forces a fresh fetch only when none is cached.
             TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(false);
-            bool flag = tokenItem == null;
-            if (flag)
+            if (tokenItem == null)
             {
                 tokenItem = SettingCacheManager.GetMPAccessToken(true);
             }
@@ -147,15 +141,13 @@ namespace WCClient.Forms
                     "&token=",
                     tokenItem.token
             });
-            result = RequestCommon.HttpGetData(url, act, kvData, file);
-            return result;
+            return RequestCommon.HttpGetData(url, act, kvData, file);
         }
 
         protected override void Dispose(bool disposing)
         {
             // No designer components are added, so components normally stays null.
-            bool flag = disposing && this.components != null;
-            if (flag)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
