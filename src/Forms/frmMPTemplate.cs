@@ -98,9 +98,8 @@ namespace WCClient.Forms
         {
             TokenItem token = SettingCacheManager.GetMPAccessToken(false);
 
-            bool isNull = token == null;
             // The second lookup, with true, runs only when the cached one returns null.
-            if (isNull)
+            if (token == null)
                 token = SettingCacheManager.GetMPAccessToken(true);
             if (token == null)
                 return "";
@@ -113,9 +112,7 @@ namespace WCClient.Forms
                 "&used_t=", DateTime.Now.Ticks.ToString(),
                 "&access_token=", token.token);
 
-            string result = RequestCommon.HttpGetData(url, act, parameters, file);
-
-            return result;
+            return RequestCommon.HttpGetData(url, act, parameters, file);
         }
 
         private System.ComponentModel.IContainer components = null;
