@@ -56,11 +56,11 @@ namespace WCClient.Forms
             }
         }
 
-        private void webReportBrowser_LoadEnd(object arg1, CfxOnLoadEndEventArgs arg2)
+        private void webReportBrowser_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
             {
-                if (!arg2.Frame.IsMain)
+                if (!e.Frame.IsMain)
                     return;
                 // Runs SendInitData on a thread-pool thread so the load-end callback returns at
                 // once. Sub-frame loads are skipped above, so the data is sent once per main-frame
