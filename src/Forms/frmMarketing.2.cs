@@ -42,10 +42,10 @@ namespace WCClient.Forms
             }
             if (AppGlobal.DevToolsEnabled())
             {
-                ((BrowserCore)base.Chromium).ShowDevTools(null);
+                base.Chromium.ShowDevTools(null);
             }
             base.LoadHandler.OnLoadEnd += new CfxOnLoadEndEventHandler(this.Chromium_LoadEnd);
-            ((JSObject)((BrowserCore)base.Chromium).GlobalObject).Add("CSharpEvent", new JSProperty("C_H_ChromiumEvent", new Func<string, string, string, string>(this.ChromiumEvent)));
+            base.Chromium.GlobalObject.Add("CSharpEvent", new JSProperty("C_H_ChromiumEvent", new Func<string, string, string, string>(this.ChromiumEvent)));
             // Returning true from OnDragEnter cancels the drag, so items dragged onto the window
             // are never handed to the page.
             base.DragHandler.OnDragEnter += new CfxOnDragEnterEventHandler((a, args) => args.SetReturnValue(true));
@@ -119,7 +119,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
             if (m.Msg == WindowMessages.KeyCodes.KeyDownMessage && (int)m.WParam == WindowMessages.KeyCodes.F12Key)
             {
-                ((BrowserCore)base.Chromium).ShowDevTools(null);
+                base.Chromium.ShowDevTools(null);
             }
         }
 
@@ -235,8 +235,7 @@ namespace WCClient.Forms
                 requestStream.Write(datas, 0, datas.Length);
                 httpWebResponse = (HttpWebResponse)request.GetResponse();
                 streamReader = new StreamReader(httpWebResponse.GetResponseStream(), encoding);
-                string retString = streamReader.ReadToEnd();
-                return retString;
+                return streamReader.ReadToEnd();
             }
             catch (Exception)
             {
