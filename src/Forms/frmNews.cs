@@ -131,10 +131,10 @@ namespace WCClient.Forms
             jObject.Add("RoleID", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
 
             // Single-line JSON so it fits inside one script call.
-            string s = JsonConvert.SerializeObject(jObject, Newtonsoft.Json.Formatting.None);
+            string json = JsonConvert.SerializeObject(jObject, Newtonsoft.Json.Formatting.None);
             // The JSON is spliced in as an object literal argument. The try/catch keeps pages
             // without PostMessage from raising a script error.
-            ExecuteJavascript("try{PostMessage(" + s + ")}catch(err){}");
+            ExecuteJavascript("try{PostMessage(" + json + ")}catch(err){}");
         }
 
         /// <summary>
