@@ -169,8 +169,7 @@ namespace WCClient.Forms
         {
             try
             {
-                bool IsNotRedirect = e.Request.Url.StartsWith("http://127.0.0.1:64210/file/?filepath");
-                if (IsNotRedirect)
+                if (e.Request.Url.StartsWith("http://127.0.0.1:64210/file/?filepath"))
                 {
                     if (!this.Chromium.WebResources.ContainsKey(e.Request.Url))
                     {
