@@ -40,9 +40,9 @@ namespace WCClient.Forms
                 if (obj == null)
                     return;
 
-                string str = obj["paramname"].ToString();
+                string paramName = obj["paramname"].ToString();
                 object val = obj["val"];
-                if (string.Compare(str, "ChatListTimeout") == 0)
+                if (string.Compare(paramName, "ChatListTimeout") == 0)
                 {
                     int second = CheckData.Check_Int(val);
                     int timeout = second > 2880 ? 720 : second;
@@ -50,7 +50,7 @@ namespace WCClient.Forms
                     val = timeout;
                 }
 
-                CheckData.UpdatePropertyValue(str, val);
+                CheckData.UpdatePropertyValue(paramName, val);
                 Settings.Default.Save();
                 this.ExecuteJavascript($"CallbackSaveSetting('{Resources.IDS_SAVE_SUCCESS}')");
             }
@@ -75,13 +75,13 @@ namespace WCClient.Forms
 
                 int title = CheckData.Check_Int(obj["title"]);
 
-                OpenFileDialog dig = new OpenFileDialog();
-                dig.Filter = Resources.IDS_SOUND_FILE_FILTER;
-                if (dig.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                OpenFileDialog dialog = new OpenFileDialog();
+                dialog.Filter = Resources.IDS_SOUND_FILE_FILTER;
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
-                string path = dig.FileName;
+                string path = dialog.FileName;
 
                 FileInfo fileInfo = new FileInfo(path);
                 if (fileInfo.Length > Config.Sound_Size_Max)
