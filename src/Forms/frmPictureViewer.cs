@@ -21,7 +21,7 @@ namespace WCClient.Forms
         int diry = 0;//拖拽的方向，上下方向
         double offsetX = 0; //鼠标拖动的时候水平偏移量
         double offsety = 0;//鼠标拖动的时候垂直偏移量
-        double rat = 0;//图片拉伸的比率，在鼠标滚动中用
+        double aspectRatio = 0;//图片拉伸的比率，在鼠标滚动中用
         private Point StartPoint = Point.Empty;
         private Point EndPoint = Point.Empty;
         private System.ComponentModel.IContainer components = null;
@@ -282,7 +282,7 @@ namespace WCClient.Forms
             return bound;
         }
 
-        private void frmPictureDisplay_Load(object sender, EventArgs e)
+        private void frmPictureViewer_Load(object sender, EventArgs e)
         {
         }
 
@@ -290,7 +290,7 @@ namespace WCClient.Forms
         /// While visible, a close only hides the window and cancels, so the Instance form is
         /// reused. Once hidden, or at application exit or shutdown, a close goes through.
         /// </summary>
-        private void frmPictureDisplay_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmPictureViewer_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (!this.Visible || e.CloseReason == CloseReason.ApplicationExitCall
                 || e.CloseReason == CloseReason.WindowsShutDown || e.CloseReason == CloseReason.TaskManagerClosing)
@@ -403,7 +403,7 @@ namespace WCClient.Forms
                     return;
                 }
                 // Order matters: dragPic records the cursor's fraction inside the box and the
-                // aspect ratio rat that imgLargen reads. While rat is still 0, imgLargen would
+                // aspectRatio that imgLargen reads. While aspectRatio is still 0, imgLargen would
                 // divide by zero for h.
                 dragPic();
                 imgLargen(e.Delta);
@@ -428,7 +428,7 @@ namespace WCClient.Forms
         /// 获取鼠标的坐标
         /// </summary>
         /// <returns></returns>
-        private System.Drawing.Point getPointF()
+        private System.Drawing.Point getCursorInPicture()
         {
             Point point1 = new Point();
 
@@ -439,13 +439,13 @@ namespace WCClient.Forms
         }
         private void dragPic()
         {
-            dragPic2(getPointF());
+            dragPicAt(getCursorInPicture());
         }
         /// <summary>
         /// 图片拖拽处理，对offsetX重新赋值
         /// </summary>
         /// <param name="p"></param>
-        private void dragPic2(Point p)
+        private void dragPicAt(Point p)
         {
 
             StartPoint = getSpace();
@@ -462,9 +462,9 @@ namespace WCClient.Forms
 
             try
             {
-                // rat is width/height, e.g. 800x600 gives 1.333. When the box has no image the
-                // exception is swallowed and the old rat stays.
-                rat = pictureBox.Image.Width / (1.0 * pictureBox.Image.Height);
+                // aspectRatio is width/height, e.g. 800x600 gives 1.333. When the box has no image the
+                // exception is swallowed and the old aspectRatio stays.
+                aspectRatio = pictureBox.Image.Width / (1.0 * pictureBox.Image.Height);
             }
             catch
             {
@@ -489,7 +489,7 @@ namespace WCClient.Forms
             }
             temp = pictureBox.Width;//用来保存图片的原始宽
             w = Math.Max(25, temp + temp * 0.005 * delta);//25确保不要让滚轮过度缩小
-            h = w / rat;//w与h的比值不变，实现等比例缩放
+            h = w / aspectRatio;//w与h的比值不变，实现等比例缩放
             // The cursor's offset from the form minus the same fraction of the new size keeps the
             // picture point under the cursor in place.
             l = -(w * offsetX) + EndPoint.X;
@@ -521,15 +521,15 @@ namespace WCClient.Forms
             Application.DoEvents();
         }
 
-        private void frmPictureDisplay_SizeChanged(object sender, EventArgs e)
+        private void frmPictureViewer_SizeChanged(object sender, EventArgs e)
         {
         }
 
-        private void frmPictureDisplay_RegionChanged(object sender, EventArgs e)
+        private void frmPictureViewer_RegionChanged(object sender, EventArgs e)
         {
         }
 
-        private void frmPictureDisplay_ResizeEnd(object sender, EventArgs e)
+        private void frmPictureViewer_ResizeEnd(object sender, EventArgs e)
         {
             // Refits from img, so any zoom or drag is discarded after a resize.
             InitImage();
@@ -564,7 +564,7 @@ namespace WCClient.Forms
             }
         }
 
-        private void frmPictureDisplay_Resize(object sender, EventArgs e)
+        private void frmPictureViewer_Resize(object sender, EventArgs e)
         {
             // Resize fires many times while dragging a border. Each call queues a thread-pool
             // delegate that waits and then centers on the UI thread.
@@ -710,12 +710,12 @@ namespace WCClient.Forms
             this.Name = "frmPictureViewer";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "frmPictureViewer";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmPictureDisplay_FormClosing);
-            this.Load += new System.EventHandler(this.frmPictureDisplay_Load);
-            this.ResizeEnd += new System.EventHandler(this.frmPictureDisplay_ResizeEnd);
-            this.RegionChanged += new System.EventHandler(this.frmPictureDisplay_RegionChanged);
-            this.SizeChanged += new System.EventHandler(this.frmPictureDisplay_SizeChanged);
-            this.Resize += new System.EventHandler(this.frmPictureDisplay_Resize);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmPictureViewer_FormClosing);
+            this.Load += new System.EventHandler(this.frmPictureViewer_Load);
+            this.ResizeEnd += new System.EventHandler(this.frmPictureViewer_ResizeEnd);
+            this.RegionChanged += new System.EventHandler(this.frmPictureViewer_RegionChanged);
+            this.SizeChanged += new System.EventHandler(this.frmPictureViewer_SizeChanged);
+            this.Resize += new System.EventHandler(this.frmPictureViewer_Resize);
             this.contextMenuStrip1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox)).EndInit();
             this.ResumeLayout(false);
