@@ -153,8 +153,7 @@ namespace WCClient.Forms
             Dictionary<string, string> dicData = new Dictionary<string, string>();
             dicData.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             string URL = "https://" + Code.Config.WeChatHost + "/wechatservice/wxquery.do?action=" + method + "&accountId=" + Code.Config.AccountID + "&_rts=" + DateTime.Now.Ticks;
-            var ret= Code.RequestCommon.HttpGetData(URL, act, dicData, file);
-            return ret;
+            return Code.RequestCommon.HttpGetData(URL, act, dicData, file);
         }
 
         /// <summary>
@@ -263,8 +262,7 @@ namespace WCClient.Forms
             dicData.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             // No access token is looked up or sent on this path.
             string URL = "https://" + Code.Config.QYHost + "/qyservice/query.do?accountId=" + Code.Config.AccountID + "&_rts=" + DateTime.Now.Ticks;
-            string val = Code.RequestCommon.HttpGet(URL, act, dicData, file);
-            return val;
+            return Code.RequestCommon.HttpGet(URL, act, dicData, file);
         }
 
         /// <summary>
