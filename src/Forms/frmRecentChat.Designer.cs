@@ -39,7 +39,7 @@ namespace WCClient.Forms
             this.Name = "Form";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Form";
-            this.Load += new System.EventHandler(this.frmLogin_Load);
+            this.Load += new System.EventHandler(this.frmRecentChat_Load);
             this.ResumeLayout(false);
         }
 

@@ -34,7 +34,7 @@ namespace WCClient.Forms
         /// Wired to Load in the designer. The hotkey is registered only when dev tools are enabled,
         /// so otherwise WndProc never receives its message.
         /// </summary>
-        private void frmLogin_Load(object sender, EventArgs e)
+        private void frmRecentChat_Load(object sender, EventArgs e)
         {
             if (AppGlobal.DevToolsEnabled())
             {
@@ -227,31 +227,31 @@ namespace WCClient.Forms
                 // requests return an empty string.
                 return null;
             }
-            AdvHttpHelper Http = new AdvHttpHelper();
-            HttpItem HttpItem = new HttpItem();
-            HttpItem.URL = "https://" + Code.Config.QYHost + "/qyservice/qyprograms/" + cmd;
-            HttpItem.Method = "POST";
-            HttpItem.PostDataType = PostDataType.String;
+            AdvHttpHelper http = new AdvHttpHelper();
+            HttpItem httpItem = new HttpItem();
+            httpItem.URL = "https://" + Code.Config.QYHost + "/qyservice/qyprograms/" + cmd;
+            httpItem.Method = "POST";
+            httpItem.PostDataType = PostDataType.String;
             if (data != null)
             {
                 // When data is null, no body is set.
-                HttpItem.Postdata = JsonConvert.SerializeObject(data, Formatting.None);
+                httpItem.Postdata = JsonConvert.SerializeObject(data, Formatting.None);
             }
-            HttpItem.Accept = "*/*";
-            HttpItem.ContentType = "application/x-www-form-urlencoded";
-            HttpItem.ResultType = ResultType.String;
+            httpItem.Accept = "*/*";
+            httpItem.ContentType = "application/x-www-form-urlencoded";
+            httpItem.ResultType = ResultType.String;
             // A redirect response is returned as it is and is not followed.
-            HttpItem.Allowautoredirect = false;
-            HttpItem.Encoding = Encoding.UTF8;
-            HttpItem.PostEncoding = Encoding.UTF8;
+            httpItem.Allowautoredirect = false;
+            httpItem.Encoding = Encoding.UTF8;
+            httpItem.PostEncoding = Encoding.UTF8;
             WebHeaderCollection headers = new WebHeaderCollection();
             // Account, token and operator are sent as request headers rather than in the query
             // string.
             headers.Add("accountId", Code.Config.AccountID.ToString());
             headers.Add("accToken", token.token);
             headers.Add("operatorId", Code.Config.OperatorID.ToString());
-            HttpItem.Header = headers;
-            return Http.GetHtml(HttpItem);
+            httpItem.Header = headers;
+            return http.GetHtml(httpItem);
         }
         /// <summary>
         /// 企业微信请求
