@@ -30,14 +30,10 @@ namespace WCClient.Forms
             // Returning true from OnDragEnter cancels the drag, so nothing can be dropped onto the
             // page.
             this.DragHandler.OnDragEnter += (_, args) => { args.SetReturnValue(true); };
-            JSFunction jsQueryAppInfo = Chromium.GlobalObject.AddFunction("fun_loadTotalChatData");
-            jsQueryAppInfo.Execute += ExportTotalChatData;
-            JSFunction jsQueryAppInfoByGid = Chromium.GlobalObject.AddFunction("fun_executeReport");
-            jsQueryAppInfoByGid.Execute += ExportReport;
-            JSFunction jsExecuteReport = Chromium.GlobalObject.AddFunction("fun_getHistoryData");
-            jsExecuteReport.Execute += GetHistoryData;
-            JSFunction jsDevToolsEnabled = Chromium.GlobalObject.AddFunction("devToolsEnabled");
-            jsDevToolsEnabled.Execute += ShowDevToolsFunction;
+            Chromium.GlobalObject.AddFunction("fun_loadTotalChatData").Execute += ExportTotalChatData;
+            Chromium.GlobalObject.AddFunction("fun_executeReport").Execute += ExportReport;
+            Chromium.GlobalObject.AddFunction("fun_getHistoryData").Execute += GetHistoryData;
+            Chromium.GlobalObject.AddFunction("devToolsEnabled").Execute += ShowDevToolsFunction;
         }
         #endregion
 
