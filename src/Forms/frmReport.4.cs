@@ -66,8 +66,7 @@ namespace WCClient.Forms
                 // The check is strict and counts fractional days, so exactly 90 days passes but 90
                 // days and one second is rejected. The page is told through error_date and no sync
                 // starts.
-                bool flag = dateDiff.TotalDays > 90;
-                if (flag)
+                if (dateDiff.TotalDays > 90)
                 {
                     Chromium.ExecuteJavascript("error_date('" + Config.GetLngFromKey("frmReport.DateRangeTooLong") + "')");
                     return false;
@@ -120,8 +119,7 @@ namespace WCClient.Forms
                 // "frmReport" is the owner key that FormClosing passes to CancelDownload. Handlers
                 // are attached only when a sync starts. Otherwise the callback runs at once so the
                 // page is not left waiting.
-                bool flag = SynchHistoryData.Start(begin, end, "frmReport");
-                if (flag)
+                if (SynchHistoryData.Start(begin, end, "frmReport"))
                 {
                     AppGlobal.HistorySyncCompleted += OnHistorySyncCompleted;
                     AppGlobal.HistorySyncFail += OnHistorySyncFail;
@@ -454,8 +452,7 @@ namespace WCClient.Forms
         /// <param name="e">包含事件数据的 EventArgs </param>
         void frmReport_Load(object sender, EventArgs e)
         {
-            bool devToolsEnabled = AppGlobal.DevToolsEnabled();
-            if (devToolsEnabled)
+            if (AppGlobal.DevToolsEnabled())
             {
                 WinAPI.RegisterDevToolsHotKey(this);
             }
