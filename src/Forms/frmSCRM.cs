@@ -56,7 +56,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
             if (m.Msg == WinAPI.DevToolsMessage && (int)m.WParam == WinAPI.DevToolsKey)
             {
-                ((BrowserCore)Chromium).ShowDevTools(null);
+                Chromium.ShowDevTools(null);
             }
         }
 
