@@ -98,16 +98,16 @@ namespace WCClient.Forms
                 jObject.Add("accountPermission", WCClient.Code.PermissionHelper.GetAccountPermissionString(WCClient.Code.Config.AccountPermission));
                 jObject.Add("operatorPermission", roleItem == null ? "" :
                     WCClient.Code.PermissionHelper.GetOperatorPermissionString(roleItem.permission));
-                List<SimpleOperatorItem> list2 =
+                List<SimpleOperatorItem> operators =
                     WCClient.Code.OperatorCacheManager.GetCacheList<SimpleOperatorItem>(null, "");
-                jObject.Add("operatorVisibleFields", (list2 != null && list2.Count != 0) ?
-                    JToken.FromObject(list2) : null);
+                jObject.Add("operatorVisibleFields", (operators != null && operators.Count != 0) ?
+                    JToken.FromObject(operators) : null);
                 jObject.Add("customerVisibleFields", WCClient.Code.Config.CustomerVisibleFields);
                 jObject.Add("accountInfo", WCClient.Properties.Settings.Default.HideClueFunctionTip);
                 jObject.Add("customerFieldsName", WCClient.Code.Config.CustomerFieldsName);
-                List<DictionaryItem> list =
+                List<DictionaryItem> followTypes =
                     WCClient.Code.SettingCacheManager.GetCacheList<DictionaryItem>("_follow" + 4.ToString(), "");
-                jObject.Add("followTypes", JToken.FromObject(list));
+                jObject.Add("followTypes", JToken.FromObject(followTypes));
                 this.ExecuteJavascript("onClientLoaded(" + JsonConvert.SerializeObject(jObject, Formatting.None) + ")");
             }
             catch (Exception ex)
