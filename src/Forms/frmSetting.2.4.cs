@@ -65,8 +65,7 @@ namespace WCClient.Forms
             {
                 // Only URLs containing "upload" are served from embedded resources; returning null
                 // lets the browser load anything else normally.
-                bool flag = e.Request.Url.Contains("upload");
-                if (flag)
+                if (e.Request.Url.Contains("upload"))
                 {
                     handler = new CfxResourceHandler();
                     // Embedded resources are looked up by file name without extension, so
@@ -121,7 +120,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
             if (m.Msg == WinAPI.DevToolsMessage && (int) m.WParam == WinAPI.DevToolsKey)
             {
-                ((BrowserCore) this.Browser).ShowDevTools(null);
+                this.Browser.ShowDevTools(null);
             }
         }
 
