@@ -121,7 +121,7 @@ namespace WCClient.Forms
 			{
 				return "";
 			}
-			string api2 = string.Concat(new object[]
+			string url = string.Concat(new object[]
 			{
 				"http://",
 				Config.SMSHost,
@@ -134,13 +134,13 @@ namespace WCClient.Forms
 				"/token/",
 				sMSAccessToken.token
 			});
-			return RequestCommon.HttpGet(api2, act, dicdata, uploadfile);
+			return RequestCommon.HttpGet(url, act, dicdata, uploadfile);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string ClientHttpRequest(string api, string act, Dictionary<string, string> dicdata)
 		{
-			string api2 = string.Concat(new object[]
+			string url = string.Concat(new object[]
 			{
 				Config.ServerURL,
 				"/gzh/v1/",
@@ -150,7 +150,7 @@ namespace WCClient.Forms
 				"/",
 				DateTime.Now.Ticks
 			});
-			return RequestCommon.HttpGetData(api2, act, dicdata);
+			return RequestCommon.HttpGetData(url, act, dicdata);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
