@@ -283,10 +283,9 @@ namespace WCClient.Forms
         {
             try
             {
-                var frame = e.Frame;
                 // Sub-frames also raise this event. Only the main frame triggers a settings load,
                 // so the page is not sent the data more than once.
-                if (!frame.IsMain)
+                if (!e.Frame.IsMain)
                 {
                     return;
                 }
