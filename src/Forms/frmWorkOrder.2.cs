@@ -213,18 +213,18 @@ namespace WCClient.Forms
                 data.Add("WeChatHost", Code.Config.WeChatHost);
                 data.Add("OperatorAvatar", WCClient.Code.Config.Avatar);
                 data.Add("SendShortCut", JToken.FromObject((int)WCClient.Code.Config.UserSetting.SendShortCut));
-                var Roles = OperatorCacheManager.GetCacheModel<RoleItem>(string.Format("{0}", WCClient.Code.Config.RoleID), "");
-                data.Add("Permission", Roles == null ? "" : PermissionHelper.GetOperatorPermissionString(Roles.permission));
-                var Source = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format("{0}/", (int)DictionaryType.Source), "");
-                data.Add("WorkOrderSource", Source == null ? null : JToken.FromObject(Source));
-                var Operators = OperatorCacheManager.GetOperators();
-                data.Add("Operators", Operators == null ? null : JToken.FromObject(Operators));
-                var OperatorsGroup = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
-                data.Add("OperatorsGroup", OperatorsGroup == null ? null : JToken.FromObject(OperatorsGroup));
+                var role = OperatorCacheManager.GetCacheModel<RoleItem>(string.Format("{0}", WCClient.Code.Config.RoleID), "");
+                data.Add("Permission", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
+                var sources = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format("{0}/", (int)DictionaryType.Source), "");
+                data.Add("WorkOrderSource", sources == null ? null : JToken.FromObject(sources));
+                var operators = OperatorCacheManager.GetOperators();
+                data.Add("Operators", operators == null ? null : JToken.FromObject(operators));
+                var operatorGroups = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
+                data.Add("OperatorsGroup", operatorGroups == null ? null : JToken.FromObject(operatorGroups));
                 data.Add("SourceFieldName", WCClient.Code.Config.CustomerFieldsName);
                 data.Add("CustomerFields", WCClient.Code.Config.CustomerVisibleFields);
-                var TaskType = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format("{0}/", (int)DictionaryType.WorkOrderType), "");
-                data.Add("WorkOrderType", TaskType == null ? null : JToken.FromObject(TaskType));
+                var workOrderTypes = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format("{0}/", (int)DictionaryType.WorkOrderType), "");
+                data.Add("WorkOrderType", workOrderTypes == null ? null : JToken.FromObject(workOrderTypes));
                 data.Add("Roles", JToken.FromObject(Selected));
                 if (!IsHandleCreated || IsDisposed) return;
                 BeginInvoke(new Action(() =>
