@@ -131,7 +131,7 @@ namespace ServerStandIn
             // Douyin keyword replies (Config.DYHost; handler in Douyin.cs)
             new Route("/index.php", "dykeyword", DouyinKeyword),                           // Code/Common/HttpUtil.cs:33
             // the interactive platform (Config.IPlatformHost; handler in Interactive.cs): the api is the act, getToken is known by svc
-            new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.2.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.10.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
+            new Route("/api/outer/service.php", "activity", Interactive, Style.Raw),         // Forms/frmInteractive.Modules.cs:209 Inter_Token_HttpRequest (JsInterTurntableObject.10.cs:48, JsInterRedObject.Groups.cs:28, JsInterFormObject.Start.cs:124)
             // the personal-WeChat link's account registration after the QR login (WeiXinApp.ServerURL; handler in WeiXinLink.cs)
             new Route("/app/webwx/api/login", "weixinaccount", WeiXinAccountLogin, Style.Raw), // Code/WeiXin/WeiXinLogin.cs DoLogin
             // used by tests and runs only
@@ -193,7 +193,7 @@ namespace ServerStandIn
             { "s420218", A(RecentChatList, "recentchat") },     // Code/JSObjects/JsRecentChatOperationObject.4.cs:113 (app/recentChat.do; a hidden-string token): the kept recent chats
             { "add_task", A(CloudTaskAdd, "task") },            // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat): kept where SynchCommonData.GetCloudTask lists "task"
             { "del_task", A(CloudTaskRemove, "task") },         // Code/JSObjects/JsMPCloudTaskObject.Tasks.cs (Api/WeChat)
-            { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.3.cs:404 WeChatHttpRequest: the CRM page's acts
+            { "addcustom", A(CrmCustom, "custom") },            // Forms/frmCRM.CustomerList.cs:404 WeChatHttpRequest: the CRM page's acts
             { "editcustom", A(CrmCustom, "custom") },
             { "delcustom", A(CrmCustom, "custom") },
             { "/JsonHandler.ashx?operate=getCompanys", A(Op.List, "company") },     // Code/JSObjects/JsCompanyObject.cs

@@ -10,7 +10,7 @@ namespace WCClient.Tests
 {
     /// <summary>
     /// The settings window's channel section (LoadModule "wechat_setting"): each module's main path through the
-    /// channel requests of frmSetting.4.2.cs and the server stand-in.
+    /// channel requests of frmSetting.ChannelRequests.cs and the server stand-in.
     /// </summary>
     public partial class ChannelsTests
     {
