@@ -92,15 +92,15 @@ namespace WCClient.Forms
                     {
                         runner.success = true;
 
-                        Dictionary<string, object> h = new Dictionary<string, object>();
+                        Dictionary<string, object> values = new Dictionary<string, object>();
 
                         // Clears the block state to 0 and the expiry to DateTime.MinValue in the
                         // cached session.
-                        h.Add(ResourceLookup.StringTable.kfkltptokUF(22532), 0);
+                        values.Add(ResourceLookup.StringTable.kfkltptokUF(22532), 0);
 
-                        h.Add(ResourceLookup.StringTable.kfkltptokUF(22546), DateTime.MinValue);
+                        values.Add(ResourceLookup.StringTable.kfkltptokUF(22546), DateTime.MinValue);
 
-                        SessionCacheManager.UpdateCacheModel<SessionItem>(h, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
+                        SessionCacheManager.UpdateCacheModel<SessionItem>(values, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
                     }
                 }
 
@@ -173,13 +173,13 @@ namespace WCClient.Forms
 
                             if (blockstatusmsg != null)
                             {
-                                Dictionary<string, object> h = new Dictionary<string, object>();
+                                Dictionary<string, object> values = new Dictionary<string, object>();
 
-                                h.Add(ResourceLookup.StringTable.kfkltptokUF(22532), blockstatusmsg.block);
+                                values.Add(ResourceLookup.StringTable.kfkltptokUF(22532), blockstatusmsg.block);
 
-                                h.Add(ResourceLookup.StringTable.kfkltptokUF(22546), blockstatusmsg.expiretime);
+                                values.Add(ResourceLookup.StringTable.kfkltptokUF(22546), blockstatusmsg.expiretime);
 
-                                SessionCacheManager.UpdateCacheModel<SessionItem>(h, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
+                                SessionCacheManager.UpdateCacheModel<SessionItem>(values, ResourceLookup.StringTable.kfkltptokUF(8544) + Flags.visitorid + ResourceLookup.StringTable.kfkltptokUF(584));
                             }
                         }
                     }

@@ -302,7 +302,7 @@ namespace WCClient.Forms
         {
             try
             {
-                this.MyDisplose();
+                this.ReleaseTrayIcon();
             }
             catch (Exception ex)
             {

@@ -35,12 +35,12 @@ namespace WCClient.Forms
             parms.Add("remark", HttpUtility.UrlEncode(remark));
             string url = Config.ServerURL + "/mobile/evaluate?accountid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
 
-            string str = RequestCommon.HttpGetData(url, "/mobile/evaluate", parms);
+            string result = RequestCommon.HttpGetData(url, "/mobile/evaluate", parms);
             bool success = false;
             Newtonsoft.Json.Linq.JObject json = null;
-            if (string.Compare("error", str) != 0)
+            if (string.Compare("error", result) != 0)
             {
-                json = JsonConvert.DeserializeObject(str) as Newtonsoft.Json.Linq.JObject;
+                json = JsonConvert.DeserializeObject(result) as Newtonsoft.Json.Linq.JObject;
                 if (!CheckData.Check_Bool(json["iserror"]))
                 {
                     success = true;

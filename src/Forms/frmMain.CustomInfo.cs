@@ -61,8 +61,8 @@ namespace WCClient.Forms
                 }
                 // visitorid has the form "accountId|openId", and any further segments are ignored.
                 // A value with no '|' makes split[1] throw, and the catch below logs it.
-                string str = data["visitorid"].ToString();
-                string[] split = str.Split(new char[] { '|' });
+                string visitorId = data["visitorid"].ToString();
+                string[] split = visitorId.Split(new char[] { '|' });
                 string accountId = split[0];
                 string openId = split[1];
                 ChatContext context = GlobalContext.GetChatContext(accountId);

@@ -24,7 +24,7 @@ namespace WCClient.Forms
         {
             if (SysShutDown)
             {
-                this.MyDisplose();
+                this.ReleaseTrayIcon();
                 return;
             }
 

@@ -28,12 +28,12 @@ namespace WCClient.Forms
             Task.Factory.StartNew(() =>
             {
                 //发送参数
-                var parmas = new Dictionary<string, string>();
-                parmas.Add("sessionids", sessionids);
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("sessionids", sessionids);
                 // The tick count makes each request URL differ from the last.
                 var url = $"{Config.ServerURL}/request?accountid={Config.AccountID}&time={DateTime.Now.Ticks}";
                 //发送请求
-                var response = RequestCommon.HttpGetData(url, "批量请求", parmas);
+                var response = RequestCommon.HttpGetData(url, "批量请求", parameters);
                 var success = false;
                 JObject json = null;
                 // An empty response leaves success false without parsing.
@@ -69,12 +69,12 @@ namespace WCClient.Forms
             Task.Factory.StartNew(() =>
             {
                 //发送参数
-                var parmas = new Dictionary<string, string>();
-                parmas.Add("sessionid", session.sessionid.ToString());
-                parmas.Add("visitorid", session.visitorid);
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("sessionid", session.sessionid.ToString());
+                parameters.Add("visitorid", session.visitorid);
                 var url = $"{Config.ServerURL}/request?accountid={Config.AccountID}&time={DateTime.Now.Ticks}";
                 //发送请求
-                var response = RequestCommon.HttpGetData(url, "请求", parmas);
+                var response = RequestCommon.HttpGetData(url, "请求", parameters);
                 var success = false;
                 JObject json = null;
                 var message = string.Empty;

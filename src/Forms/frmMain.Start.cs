@@ -137,9 +137,9 @@ namespace WCClient.Forms
         {
             try
             {
-                Dictionary<string, string> td = new Dictionary<string, string>();
+                Dictionary<string, string> parameters = new Dictionary<string, string>();
                 string url = Config.ServerURL + "Quit/" + Config.AccountID.ToString() + "/" + DateTime.Now.Ticks.ToString();
-                string ret = RequestCommon.HttpGetData(url, "账号退出", td);
+                string ret = RequestCommon.HttpGetData(url, "账号退出", parameters);
 
                 if (!IsHandleCreated || IsDisposed)
                 {
@@ -156,7 +156,7 @@ namespace WCClient.Forms
         /// <summary>
         /// 释放托盘图标，窗体关闭时不再拦截
         /// </summary>
-        private void MyDisplose()
+        private void ReleaseTrayIcon()
         {
             try
             {
