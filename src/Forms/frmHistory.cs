@@ -342,15 +342,15 @@ namespace WCClient.Forms
                 }
                 if (data["SearchEngine"] != null)
                 {
-                    int se = 0;
+                    int engineId = 0;
                     conditions.Clear();
                     SearchEngine engine = SearchEngine.none;
                     string src = string.Empty;
                     bool all = false;
                     foreach (JValue jv in data["SearchEngine"])
                     {
-                        se = CheckData.Check_Int(jv.ToString());
-                        engine = (SearchEngine)se;
+                        engineId = CheckData.Check_Int(jv.ToString());
+                        engine = (SearchEngine)engineId;
                         src = engine.GetSearchEngineDomain();
                         all = string.IsNullOrEmpty(src);
                         if (all)
@@ -364,12 +364,12 @@ namespace WCClient.Forms
                 }
                 if (data["LevelKeys"] != null)
                 {
-                    int op = 0;
+                    int level = 0;
                     conditions.Clear();
                     foreach (JValue jv in data["LevelKeys"])
                     {
-                        op = CheckData.Check_Int(jv.ToString());
-                        conditions.Add(string.Format("BtLevelFlag='{0}'", op));
+                        level = CheckData.Check_Int(jv.ToString());
+                        conditions.Add(string.Format("BtLevelFlag='{0}'", level));
                     }
                     if (conditions.Count > 0)
                         sql += " AND (" + string.Join(" OR ", conditions) + ") ";
