@@ -49,12 +49,12 @@ namespace WCClient.Forms
         {
             var settingParams = new List<SettingParam>();
             settingParams.Add(param);
-            var JStr = this.GetSettings(settingParams, 1);
-            if (string.Compare(StringResource.Get(27406), JStr) == 0)
+            var settingsJson = this.GetSettings(settingParams, 1);
+            if (string.Compare(StringResource.Get(27406), settingsJson) == 0)
             {
                 return null;
             }
-            JObject json = JsonConvert.DeserializeObject(JStr) as JObject;
+            JObject json = JsonConvert.DeserializeObject(settingsJson) as JObject;
             if ((bool)json[StringResource.Get(27432)])
             {
                 return null;
