@@ -30,7 +30,7 @@ namespace WCClient.Forms
         public frmMPShareMaterial()
         {
             InitializeComponent();
-            this.LoadHandler.OnLoadEnd += webReportBrowser_LoadEnd;
+            this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
         }
 
 
@@ -56,7 +56,7 @@ namespace WCClient.Forms
             }
         }
 
-        private void webReportBrowser_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        private void Chromium_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
             {
