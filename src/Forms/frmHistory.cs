@@ -162,7 +162,7 @@ namespace WCClient.Forms
                         string file = Path.Combine(Config.CacheVoiceDir, url.Replace("https://vid_", ""));
                         if (File.Exists(file))
                         {
-                            WebResource voiceResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, file));
+                            WebResource voiceResource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, file));
                             if (voiceResource != null)
                             {
                                 this.Chromium.WebResources.Add(url, voiceResource);
@@ -177,7 +177,7 @@ namespace WCClient.Forms
                         string file = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
                         if (File.Exists(file))
                         {
-                            WebResource videoResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, file));
+                            WebResource videoResource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, file));
                             if (videoResource != null)
                             {
                                 this.Chromium.WebResources.Add(url, videoResource);
