@@ -212,7 +212,7 @@ namespace WCClient.Forms
                 data.Add("MPHost", WCClient.Code.Config.MPHost);
                 data.Add("WeChatHost", Code.Config.WeChatHost);
                 data.Add("OperatorAvatar", WCClient.Code.Config.Avatar);
-                data.Add("SendShortCut", JToken.FromObject((int)WCClient.Code.Config.UserSetting.SendShortCut));
+                data.Add("SendShortCut", JToken.FromObject(WCClient.Code.Config.UserSetting.SendShortCut));
                 var role = OperatorCacheManager.GetCacheModel<RoleItem>(string.Format("{0}", WCClient.Code.Config.RoleID), "");
                 data.Add("Permission", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
                 var sources = SettingCacheManager.GetCacheList<DictionaryItem>(string.Format("{0}/", (int)DictionaryType.Source), "");
