@@ -20,23 +20,23 @@ using NPOI.HSSF.Record;
 
 namespace WCClient.Code.JSObjects
 {
-    public partial class JsWXKFObject :JSObject
+    public partial class JsWXKFObject : JSObject
     {
         /// <summary>
-        /// 更新微信客服自动回复规则
+        /// 增加微信客服自动回复规则：增加
         /// </summary>
         /// <param name="json"></param>
-        public  void WxKF_SetReplyRule(string json)
+        public void Handle_WXKF_AddReplyRule(string json)
         {
+            // Runs the request on the calling thread, unlike WxKF_SaveReplyRule, and sends the
+            // rule under the key rule_json.
             JObject data = JsonConvert.DeserializeObject(json) as JObject;
-            bool isNewRecord = false;
+            bool accepted = false;
             if (data != null)
             {
                 Dictionary<string, string> paradic = new Dictionary<string, string>();
-                // Update sends the same rule_json key as add, but to wxkfupdatereplyrule.
                 paradic["rule_json"] = CheckData.Check_String(data["rule_json"]);
-                // Blocks the calling thread until the server answers.
-                string text = mainForm.WXKFHttpRequest("wxkfupdatereplyrule", paradic);
+                string text = mainForm.WXKFHttpRequest("wxkfaddreplyrule", paradic);
                 // The server accepts the rule with a nonzero Result, as WxKF_SaveReplyRule reads the
                 // same answer; an answer that is not a JSON object counts as refused.
                 JObject result = null;
@@ -47,17 +47,17 @@ namespace WCClient.Code.JSObjects
                 catch (JsonException)
                 {
                 }
-                isNewRecord = result != null && Convert.ToBoolean(result["Result"]);
-                if (isNewRecord && mainForm.IsHandleCreated)
+                accepted = result != null && Convert.ToBoolean(result["Result"]);
+                // The refresh is queued only when the server accepted the rule, and only a created
+                // handle is checked.
+                if (accepted && mainForm.IsHandleCreated)
                 {
-                    mainForm.BeginInvoke(new System.Action(() =>
-                    {
-                        // Refreshes with the success text once the server accepts the rule. The URL and 13750
-                        // only label script errors reported by the browser.
-                        mainForm.Chromium.Browser.GetFrame(CSDefine.JSBaseFun).ExecuteJavaScript($"RefreshReplyList('操作成功！');", CSDefine.CefUrlPath_Home, 13750);
-                    })
-                    );
+                    mainForm.BeginInvoke((Action)delegate
+                {
+                    mainForm.Chromium.Browser.GetFrame(CSDefine.JSBaseFun).ExecuteJavaScript($"RefreshReplyList('操作成功！');", CSDefine.CefUrlPath_Home + "/Chat/ChatReplyRule", 0);
+                });
                 }
+
             }
         }
     }
