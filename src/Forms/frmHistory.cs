@@ -132,8 +132,8 @@ namespace WCClient.Forms
                 data.Add("AvatarFile", Config.Avatar);
                 data.Add("HistoryColumns", Config.UserSetting.HistoryColumns);
                 data.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
-                RoleItem ri = OperatorCacheManager.GetCacheModel<RoleItem>("Rid" + Config.RoleID, "");
-                data.Add("RolePermission", ri == null ? "" : PermissionHelper.GetOperatorPermissionString(ri.permission));
+                RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("Rid" + Config.RoleID, "");
+                data.Add("RolePermission", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
                 data.Add("CustomerFieldsName", Config.CustomerFieldsName);
                 data.Add("ShowCustomerFields", Config.CustomerVisibleFields);
 
@@ -162,7 +162,7 @@ namespace WCClient.Forms
                         string file = Path.Combine(Config.CacheVoiceDir, url.Replace("https://vid_", ""));
                         if (File.Exists(file))
                         {
-                            WebResource voiceResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, file));
+                            WebResource voiceResource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, file));
                             if (voiceResource != null)
                             {
                                 this.Chromium.WebResources.Add(url, voiceResource);
@@ -174,10 +174,10 @@ namespace WCClient.Forms
                 {
                     if (!this.Chromium.WebResources.ContainsKey(url))
                     {
-                        string f = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
-                        if (File.Exists(f))
+                        string file = Path.Combine(Config.CacheVideoDir, url.Replace("https://video_", ""));
+                        if (File.Exists(file))
                         {
-                            WebResource videoResource = (WebResource)this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, f));
+                            WebResource videoResource = this.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, file));
                             if (videoResource != null)
                             {
                                 this.Chromium.WebResources.Add(url, videoResource);
@@ -315,64 +315,64 @@ namespace WCClient.Forms
                     sql += " AND BtCustomerCode LIKE '" + StringHelper.StripSQLInjection(data["ShowAreaCodes"].ToString()) + "%' ";
                 }
 
-                List<string> lt = new List<string>();
+                List<string> conditions = new List<string>();
                 if (data["CallType"] != null)
                 {
                     int type = 0;
-                    lt.Clear();
+                    conditions.Clear();
                     foreach (JValue jv in data["CallType"])
                     {
                         type = CheckData.Check_Int(jv.ToString());
-                        lt.Add(string.Format("BtType='{0}'", type));
+                        conditions.Add(string.Format("BtType='{0}'", type));
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["CallState"] != null)
                 {
-                    lt.Clear();
+                    conditions.Clear();
                     string state = string.Empty;
                     foreach (JValue jv in data["CallState"])
                     {
                         state = jv.ToString();
-                        lt.Add("BtStatus LIKE '" + StringHelper.StripSQLInjection(state) + "%'");
+                        conditions.Add("BtStatus LIKE '" + StringHelper.StripSQLInjection(state) + "%'");
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["SearchEngine"] != null)
                 {
-                    int se = 0;
-                    lt.Clear();
+                    int engineId = 0;
+                    conditions.Clear();
                     SearchEngine engine = SearchEngine.none;
                     string src = string.Empty;
                     bool all = false;
                     foreach (JValue jv in data["SearchEngine"])
                     {
-                        se = CheckData.Check_Int(jv.ToString());
-                        engine = (SearchEngine)se;
+                        engineId = CheckData.Check_Int(jv.ToString());
+                        engine = (SearchEngine)engineId;
                         src = engine.GetSearchEngineDomain();
                         all = string.IsNullOrEmpty(src);
                         if (all)
                         {
                             continue;
                         }
-                        lt.Add("BtRefer LIKE '%" + StringHelper.StripSQLInjection(src) + "%'");
+                        conditions.Add("BtRefer LIKE '%" + StringHelper.StripSQLInjection(src) + "%'");
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 if (data["LevelKeys"] != null)
                 {
-                    int op = 0;
-                    lt.Clear();
+                    int level = 0;
+                    conditions.Clear();
                     foreach (JValue jv in data["LevelKeys"])
                     {
-                        op = CheckData.Check_Int(jv.ToString());
-                        lt.Add(string.Format("BtLevelFlag='{0}'", op));
+                        level = CheckData.Check_Int(jv.ToString());
+                        conditions.Add(string.Format("BtLevelFlag='{0}'", level));
                     }
-                    if (lt.Count > 0)
-                        sql += " AND (" + string.Join(" OR ", lt) + ") ";
+                    if (conditions.Count > 0)
+                        sql += " AND (" + string.Join(" OR ", conditions) + ") ";
                 }
                 
                 int type1 = -1;
@@ -495,13 +495,11 @@ namespace WCClient.Forms
             sql = string.Empty;
             string keyword = StringHelper.StripSQLInjection(name);
             sql += " AND (visitorname LIKE '" + keyword + "%' OR HPinPin LIKE '" + keyword + "%') ";
-            bool all = !PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4);
-            if (all)
+            if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
             {
                 sql += " AND BtSalesman LIKE '" + Config.OperatorName + "%' ";
             }
-            bool appendIdAsc = sql.EndsWith("AND ");
-            if (appendIdAsc)
+            if (sql.EndsWith("AND "))
             {
                 sql = sql.Substring(0, sql.Length - 3);
             }
@@ -542,9 +540,9 @@ namespace WCClient.Forms
             }
         }
 
-        private void AppGlobal_HistorySyncProgress(int arg1, string arg2)
+        private void AppGlobal_HistorySyncProgress(int percent, string data)
         {
-            this.Chromium.ExecuteJavascript("ui.search('" + arg2 + "')");
+            this.Chromium.ExecuteJavascript("ui.search('" + data + "')");
         }
 
         private void AppGlobal_HistorySyncFail(object sender)

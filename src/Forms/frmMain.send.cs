@@ -81,7 +81,7 @@ namespace WCClient.Forms
                     // Read before the new message is added, so only earlier messages of this
                     // session count.
                     update.msg.ticks = MessageCacheManager.GetMaxTicks<MessageItem>("sessionid=" + session.sessionid);
-                    Owner.BeginInvoke(new Action(ActionCache.ActionHolder.bru));
+                    Owner.BeginInvoke(new Action(ActionCache.ActionHolder.OnSendingMessage));
                     // Added before the request, so the message stays in the cache even if the
                     // request fails or throws.
                     MessageCacheManager.AddCacheModel<MessageItem>(update.msg);
@@ -159,7 +159,7 @@ namespace WCClient.Forms
 
             internal static string ResolveString(int id)
             {
-                return (string)StringResources.StringTable.uh64Pyi0bfp(id);
+                return StringResources.StringTable.uh64Pyi0bfp(id);
             }
 
             /// <summary>
@@ -170,7 +170,7 @@ namespace WCClient.Forms
             {
                 internal static class ActionHolder
                 {
-                    internal static void bru()
+                    internal static void OnSendingMessage()
                     {
                     }
                 }

@@ -70,11 +70,11 @@ namespace WCClient.Forms
             ChangeStatus(EnumOperatorStatus.hide);
         }
 
-        private void OnFormActivated(object sender, EventArgs e)
+        private void mMain_Click(object sender, EventArgs e)
         {
             ToggleWindow(true);
         }
-        private void OnFormClosing(object sender, CancelEventArgs e)
+        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
         {
             mMain.Text = this.Visible ? Lang.main_HideWindow : Lang.main_ShowWindow;
             var status = (EnumOperatorStatus)Config.LoginStatus;
@@ -129,12 +129,12 @@ namespace WCClient.Forms
                     int isException = Convert.ToInt32(data["isException"]);
                     int sendType = data["sendType"] == null ? 2 : Convert.ToInt32(data["sendType"]);
                     int isFast = data["isFast"] == null ? 0 : Convert.ToInt32(data["isFast"]);
-                    string paramKey = (string)VString.ToBase64String((string)data["paramKey"]);
+                    string paramKey = VString.ToBase64String((string)data["paramKey"]);
 
                     var dbSession = SessionCacheManager.GetCacheModel<SessionItem>(sessionIds + "-" + platformId);
                     if (dbSession == null)
                     {
-                        this.Ext().Update("appstore_display_none", $"#SessionInfo_{sessionIds}");
+                        this.PageElements().Update("appstore_display_none", $"#SessionInfo_{sessionIds}");
                         return;
                     }
                     CreateAndCacheMessage(paramKey, realElementValue, dbSession, sendType, isFast);

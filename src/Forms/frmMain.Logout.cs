@@ -39,8 +39,7 @@ namespace WCClient.Forms
                 if (string.Compare(string.Empty, ret) != 0)
                 {
                     JObject json = JsonConvert.DeserializeObject(ret) as JObject;
-                    bool success_value = CheckData.Check_Bool(json["success"]);
-                    if (success_value)
+                    if (CheckData.Check_Bool(json["success"]))
                     {
                         LogHelper.Log("退出登录失败:" + CheckData.Check_String(json["msg"]));
                     }
@@ -61,14 +60,14 @@ namespace WCClient.Forms
             }));
         }
 
-        System.Threading.Thread thdChkLoin;
+        System.Threading.Thread checkLoginThread;
         /// <summary>
         /// Sends the status on a worker thread so the HTTP call does not block the UI. The setting
         /// is saved and RefreshOperatorStatus runs only on the path that sets success.
         /// </summary>
         void CheckLogin(int status)
         {
-            thdChkLoin = new System.Threading.Thread(delegate ()
+            checkLoginThread = new System.Threading.Thread(delegate ()
             {
                 try
                 {
@@ -118,8 +117,8 @@ namespace WCClient.Forms
                 }
             });
             // A background thread does not keep the process alive after the window exits.
-            thdChkLoin.IsBackground = true;
-            thdChkLoin.Start();
+            checkLoginThread.IsBackground = true;
+            checkLoginThread.Start();
         }
     }
 }
