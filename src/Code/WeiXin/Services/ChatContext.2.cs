@@ -10,15 +10,15 @@ namespace WCClient.Code.WeiXin.Services
 {
     public partial class ChatContext
     {
-        private WXSyncEventHandler V6ZXCThxYl;
-        private WXChatListSyncEventHandler fQCX1KOUXp;
-        private WXSyncStopEventHandler zCHXp9QHDl;
-        private WXSyncUpdateEventHandler vXJX7oIuVj;
-        private WXSyncUpdateEventHandler QVDXre74bD;
-        private WXSyncUpdateEventHandler EEOXuTn2VK;
-        private WXSyncLocalDataEventHandler HwyXPaAEWw;
-        private WXContactUpdateHandler p9aXg5mItD;
-        private WXTopChatEventHandler aM0Xstt7qY;
+        private WXSyncEventHandler msgSyncHandler;
+        private WXChatListSyncEventHandler chatListSyncHandler;
+        private WXSyncStopEventHandler syncStopHandler;
+        private WXSyncUpdateEventHandler delContactSyncHandler;
+        private WXSyncUpdateEventHandler addContactSyncHandler;
+        private WXSyncUpdateEventHandler newContactSyncHandler;
+        private WXSyncLocalDataEventHandler localDataSyncHandler;
+        private WXContactUpdateHandler contactUpdateHandler;
+        private WXTopChatEventHandler topChatHandler;
 
         /// <summary>
         /// Each event keeps its handlers in a private delegate field. Its add and remove accessors
@@ -30,7 +30,7 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncEventHandler current = this.V6ZXCThxYl;
+                WXSyncEventHandler current = this.msgSyncHandler;
                 WXSyncEventHandler previous;
                 do
                 {
@@ -41,14 +41,14 @@ namespace WCClient.Code.WeiXin.Services
                     // changed the field in between, the loop retries with the newer value. The
                     // casts to object make the loop test reference identity, as CompareExchange
                     // does, rather than delegate equality.
-                    current = Interlocked.CompareExchange(ref this.V6ZXCThxYl, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.msgSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncEventHandler current = this.V6ZXCThxYl;
+                WXSyncEventHandler current = this.msgSyncHandler;
                 WXSyncEventHandler previous;
                 do
                 {
@@ -56,7 +56,7 @@ namespace WCClient.Code.WeiXin.Services
                     // Remove drops the last occurrence of value. It returns the same delegate if
                     // value was never added, and null when the last handler goes.
                     WXSyncEventHandler removed = (WXSyncEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.V6ZXCThxYl, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.msgSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -70,26 +70,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXChatListSyncEventHandler current = this.fQCX1KOUXp;
+                WXChatListSyncEventHandler current = this.chatListSyncHandler;
                 WXChatListSyncEventHandler previous;
                 do
                 {
                     previous = current;
                     WXChatListSyncEventHandler combined = (WXChatListSyncEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.fQCX1KOUXp, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.chatListSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXChatListSyncEventHandler current = this.fQCX1KOUXp;
+                WXChatListSyncEventHandler current = this.chatListSyncHandler;
                 WXChatListSyncEventHandler previous;
                 do
                 {
                     previous = current;
                     WXChatListSyncEventHandler removed = (WXChatListSyncEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.fQCX1KOUXp, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.chatListSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -103,26 +103,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncStopEventHandler current = this.zCHXp9QHDl;
+                WXSyncStopEventHandler current = this.syncStopHandler;
                 WXSyncStopEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncStopEventHandler combined = (WXSyncStopEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.zCHXp9QHDl, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.syncStopHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncStopEventHandler current = this.zCHXp9QHDl;
+                WXSyncStopEventHandler current = this.syncStopHandler;
                 WXSyncStopEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncStopEventHandler removed = (WXSyncStopEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.zCHXp9QHDl, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.syncStopHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -137,26 +137,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncUpdateEventHandler current = this.vXJX7oIuVj;
+                WXSyncUpdateEventHandler current = this.delContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.vXJX7oIuVj, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.delContactSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncUpdateEventHandler current = this.vXJX7oIuVj;
+                WXSyncUpdateEventHandler current = this.delContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.vXJX7oIuVj, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.delContactSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -167,26 +167,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncUpdateEventHandler current = this.QVDXre74bD;
+                WXSyncUpdateEventHandler current = this.addContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.QVDXre74bD, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.addContactSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncUpdateEventHandler current = this.QVDXre74bD;
+                WXSyncUpdateEventHandler current = this.addContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.QVDXre74bD, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.addContactSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -197,26 +197,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncUpdateEventHandler current = this.EEOXuTn2VK;
+                WXSyncUpdateEventHandler current = this.newContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler combined = (WXSyncUpdateEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.EEOXuTn2VK, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.newContactSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncUpdateEventHandler current = this.EEOXuTn2VK;
+                WXSyncUpdateEventHandler current = this.newContactSyncHandler;
                 WXSyncUpdateEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncUpdateEventHandler removed = (WXSyncUpdateEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.EEOXuTn2VK, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.newContactSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -230,26 +230,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXSyncLocalDataEventHandler current = this.HwyXPaAEWw;
+                WXSyncLocalDataEventHandler current = this.localDataSyncHandler;
                 WXSyncLocalDataEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncLocalDataEventHandler combined = (WXSyncLocalDataEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.HwyXPaAEWw, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.localDataSyncHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXSyncLocalDataEventHandler current = this.HwyXPaAEWw;
+                WXSyncLocalDataEventHandler current = this.localDataSyncHandler;
                 WXSyncLocalDataEventHandler previous;
                 do
                 {
                     previous = current;
                     WXSyncLocalDataEventHandler removed = (WXSyncLocalDataEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.HwyXPaAEWw, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.localDataSyncHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -263,26 +263,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXContactUpdateHandler current = this.p9aXg5mItD;
+                WXContactUpdateHandler current = this.contactUpdateHandler;
                 WXContactUpdateHandler previous;
                 do
                 {
                     previous = current;
                     WXContactUpdateHandler combined = (WXContactUpdateHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.p9aXg5mItD, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.contactUpdateHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXContactUpdateHandler current = this.p9aXg5mItD;
+                WXContactUpdateHandler current = this.contactUpdateHandler;
                 WXContactUpdateHandler previous;
                 do
                 {
                     previous = current;
                     WXContactUpdateHandler removed = (WXContactUpdateHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.p9aXg5mItD, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.contactUpdateHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -296,26 +296,26 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                WXTopChatEventHandler current = this.aM0Xstt7qY;
+                WXTopChatEventHandler current = this.topChatHandler;
                 WXTopChatEventHandler previous;
                 do
                 {
                     previous = current;
                     WXTopChatEventHandler combined = (WXTopChatEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.aM0Xstt7qY, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.topChatHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                WXTopChatEventHandler current = this.aM0Xstt7qY;
+                WXTopChatEventHandler current = this.topChatHandler;
                 WXTopChatEventHandler previous;
                 do
                 {
                     previous = current;
                     WXTopChatEventHandler removed = (WXTopChatEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.aM0Xstt7qY, removed, previous);
+                    current = Interlocked.CompareExchange(ref this.topChatHandler, removed, previous);
                 }
                 while ((object)current != (object)previous);
             }
@@ -326,12 +326,12 @@ namespace WCClient.Code.WeiXin.Services
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return this.A6yXaOVg9i;
+                return this.chatStatus;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                this.A6yXaOVg9i = value;
+                this.chatStatus = value;
             }
         }
 

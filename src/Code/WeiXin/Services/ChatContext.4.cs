@@ -248,7 +248,7 @@ namespace WCClient.Code.WeiXin.Services
 			this.Contact_Latest = null;
 			this.RestoreChatList = false;
 			this.isSyncing = false;
-			this.A6yXaOVg9i = ChatStatus.offline;
+			this.chatStatus = ChatStatus.offline;
 			this.syncThread = null;
 			this.InitThread = null;
 			this.EndInit = true;
@@ -275,7 +275,7 @@ namespace WCClient.Code.WeiXin.Services
 					{
 						if (jo["BaseResponse"] != null && jo["BaseResponse"]["Ret"].ToString() != "0")
 						{
-							this.A6yXaOVg9i = ChatStatus.offline;
+							this.chatStatus = ChatStatus.offline;
 							this.isSyncing = false;
 							if (this.OnSyncStop != null)
 							{
@@ -332,7 +332,7 @@ namespace WCClient.Code.WeiXin.Services
 		{
 			// Status and flag are reset before the aborts, so StartSyncCheck can run again even if
 			// an abort fails.
-			this.A6yXaOVg9i = ChatStatus.offline;
+			this.chatStatus = ChatStatus.offline;
 			this.isSyncing = false;
 			if (this.syncThread != null)
 			{

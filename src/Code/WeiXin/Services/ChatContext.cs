@@ -41,7 +41,7 @@ namespace WCClient.Code.WeiXin.Services
         public event WXTopChatEventHandler OnTopChatEvent;
         
 
-        private ChatStatus A6yXaOVg9i = ChatStatus.Instance;
+        private ChatStatus chatStatus = ChatStatus.Instance;
         private Thread syncThread = null;        
         private Thread InitThread = null;
         private bool EndInit = false;

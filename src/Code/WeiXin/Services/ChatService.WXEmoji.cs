@@ -240,9 +240,9 @@ namespace WCClient.Code.WeiXin.Services
                 {
                     StartSyncLocal();
 
-                    if (!(HwyXPaAEWw == null))
+                    if (!(localDataSyncHandler == null))
                     {
-                        HwyXPaAEWw(uin);
+                        localDataSyncHandler(uin);
                     }
                 }
 
