@@ -34,9 +34,9 @@ namespace WCClient.Code.WeiXin.Models
                 }
                 // Both the failure event and the application report happen only when this handler
                 // is set.
-                if (user.aAs2QWaqA2 != null)
+                if (user.msgSentResultHandler != null)
                 {
-                    user.aAs2QWaqA2.Invoke(msg, 5);
+                    user.msgSentResultHandler.Invoke(msg, 5);
                     // Falls back to Owner when Uin is null or empty.
                     WeiXinApp.Instance.TelsaRenMsgSentResult(msg, 5, string.IsNullOrEmpty(user.Uin) ? user.Owner : user.Uin);
                 }

@@ -43,9 +43,9 @@ namespace WCClient.Code.WeiXin.Models
                     msg.SvrMsgId = filename;
                     AddMsgToALL(msg);
                     LastSendTime = msg.CreateTime;
-                    if (Ajp2EIVlDi != null)
+                    if (msgSentHandler != null)
                     {
-                        Ajp2EIVlDi(msg);
+                        msgSentHandler(msg);
                     }
                     // Relay is keyed by Uin, falling back to Owner when Uin is empty.
                     WeiXinApp.Instance.TelsaRenMsgSend(msg, string.IsNullOrEmpty(Uin) ? Owner : Uin);

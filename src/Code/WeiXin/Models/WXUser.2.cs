@@ -61,33 +61,33 @@ namespace WCClient.Code.WeiXin.Models
             }
         }
 
-        private string yUsiaxSuNv;
-        private string uyVicwdmOA;
-        private string IEDiIdlSBF;
-        private bool GshizXRSKf;
+        private string category;
+        private string remark;
+        private string tags;
+        private bool isChecked;
 
         public string Category
         {
             get
             {
-                return yUsiaxSuNv;
+                return category;
             }
             set
             {
-                yUsiaxSuNv = value;
+                category = value;
             }
         }
         public string Remark
         {
             get
             {
-                return uyVicwdmOA;
+                return remark;
             }
             set
             {
-                uyVicwdmOA = value;
-                if (DAU20qauKg != null)
-                    DAU20qauKg(this);
+                remark = value;
+                if (selfUpdateHandler != null)
+                    selfUpdateHandler(this);
             }
         }
 
@@ -95,13 +95,13 @@ namespace WCClient.Code.WeiXin.Models
         {
             get
             {
-                return IEDiIdlSBF;
+                return tags;
             }
             set
             {
-                IEDiIdlSBF = value;
-                if (DAU20qauKg != null)
-                    DAU20qauKg(this);
+                tags = value;
+                if (selfUpdateHandler != null)
+                    selfUpdateHandler(this);
             }
         }
 
@@ -137,11 +137,11 @@ namespace WCClient.Code.WeiXin.Models
         {
             get
             {
-                return GshizXRSKf;
+                return isChecked;
             }
             set
             {
-                GshizXRSKf = value;
+                isChecked = value;
             }
         }
         #endregion
@@ -453,31 +453,31 @@ namespace WCClient.Code.WeiXin.Models
             return wxMsg;
         }
 
-        private MsgSentEventHandler Ajp2EIVlDi;
+        private MsgSentEventHandler msgSentHandler;
 
         public event MsgSentEventHandler MsgSent
         {
             add
             {
-                MsgSentEventHandler current = Ajp2EIVlDi;
+                MsgSentEventHandler current = msgSentHandler;
                 MsgSentEventHandler previous;
                 do
                 {
                     previous = current;
                     MsgSentEventHandler combined = (MsgSentEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref Ajp2EIVlDi, combined, previous);
+                    current = Interlocked.CompareExchange(ref msgSentHandler, combined, previous);
                 }
                 while ((object)current != (object)previous);
             }
             remove
             {
-                MsgSentEventHandler current = Ajp2EIVlDi;
+                MsgSentEventHandler current = msgSentHandler;
                 MsgSentEventHandler previous;
                 do
                 {
                     previous = current;
                     MsgSentEventHandler reduced = (MsgSentEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref Ajp2EIVlDi, reduced, previous);
+                    current = Interlocked.CompareExchange(ref msgSentHandler, reduced, previous);
                 }
                 while ((object)current != (object)previous);
             }

@@ -5,26 +5,26 @@ namespace WCClient.Code.WeiXin.Models
 {
     public partial class WXUser
     {
-        private MsgRecvedEventHandler hKf2k46xhn;
-        private SelfUpdateEventHandler DAU20qauKg;
-        private MsgSentResultEventHandler aAs2QWaqA2;
+        private MsgRecvedEventHandler msgRecvedHandler;
+        private SelfUpdateEventHandler selfUpdateHandler;
+        private MsgSentResultEventHandler msgSentResultHandler;
 
         public event MsgRecvedEventHandler MsgRecved
         {
-            add { hKf2k46xhn += value; }
-            remove { hKf2k46xhn -= value; }
+            add { msgRecvedHandler += value; }
+            remove { msgRecvedHandler -= value; }
         }
 
         public event SelfUpdateEventHandler SelfUpdate
         {
-            add { DAU20qauKg += value; }
-            remove { DAU20qauKg -= value; }
+            add { selfUpdateHandler += value; }
+            remove { selfUpdateHandler -= value; }
         }
 
         public event MsgSentResultEventHandler MsgSentResult
         {
-            add { aAs2QWaqA2 += value; }
-            remove { aAs2QWaqA2 -= value; }
+            add { msgSentResultHandler += value; }
+            remove { msgSentResultHandler -= value; }
         }
 
         /// <summary>

@@ -77,9 +77,9 @@ namespace WCClient.Code.WeiXin.Models
                 this.AddMsgToALL(msg);
                 // Updated before listeners run, so handlers already see the new time.
                 this.LastMsgTime = msg.getCreateTime();
-                if (this.hKf2k46xhn != null)
+                if (this.msgRecvedHandler != null)
                 {
-                    this.hKf2k46xhn(msg);
+                    this.msgRecvedHandler(msg);
                 }
                 // Falls back to Owner when this contact has no Uin.
                 ty9dnZ7lnGTlEGLv7re0(IBqCc27l4vRYkC8dxU8N(), msg, string.IsNullOrEmpty(this.Uin) ? this.Owner : this.Uin);

@@ -146,11 +146,11 @@ namespace WCClient.Code.WeiXin.Models
             }
             AddMsgToALL(msg);
             this.LastMsgTime = msg.Time;
-            // Ajp2EIVlDi is invoked only when it is not null.
-            bool hasMessageSent = this.Ajp2EIVlDi != null;
+            // msgSentHandler is invoked only when it is not null.
+            bool hasMessageSent = this.msgSentHandler != null;
             if (hasMessageSent)
             {
-                Ajp2EIVlDi(msg);
+                msgSentHandler(msg);
             }
             // The log is keyed by Uin, or by Owner when Uin is empty.
             GlobalService.ChatLog.AddMsgLog(msg, string.IsNullOrEmpty(Uin) ? Owner : Uin);
@@ -246,14 +246,14 @@ namespace WCClient.Code.WeiXin.Models
             daOiPRcTSX = string.Empty;
             UeMig7IF6n = string.Empty;
             FKjisBeOU5 = string.Empty;
-            IEDiIdlSBF = string.Empty;
+            tags = string.Empty;
             RobotMode = false;
             RobotReceived = false;
             NoAnswerCount = 0;
             SoundAnswerCount = 0;
             AcceptReply = false;
             IsOwner = 0;
-            GshizXRSKf = false;
+            isChecked = false;
             AutoreplyTimeoutCount = 0;
             GroupUserInfoLoaded = false;
             IsCall = false;

@@ -54,7 +54,7 @@ namespace WCClient.Code.WeiXin.Models
             LastMsgTime = DateTime.Now;
             seq = 0L;
             IconReady = false;
-            IEDiIdlSBF = string.Empty;
+            tags = string.Empty;
             RobotMode = false;
             RobotReceived = false;
             NoAnswerCount = 0;
@@ -104,9 +104,9 @@ namespace WCClient.Code.WeiXin.Models
             }
             AddMsgToALL(msg);
             LastMsgTime = msg.CreateTime;
-            if (Ajp2EIVlDi != null)
+            if (msgSentHandler != null)
             {
-                Ajp2EIVlDi(msg);
+                msgSentHandler(msg);
             }
             WeiXinApp.Instance.TelsaRenMsgSend(msg, string.IsNullOrEmpty(Uin) ? Owner : Uin);
         }
@@ -193,10 +193,10 @@ namespace WCClient.Code.WeiXin.Models
             }
             set
             {
-                // DAU20qauKg fires on every assignment, even when the value is unchanged.
+                // selfUpdateHandler fires on every assignment, even when the value is unchanged.
                 this.remarkName = value;
-                if (this.DAU20qauKg != null)
-                    this.DAU20qauKg(this);                
+                if (this.selfUpdateHandler != null)
+                    this.selfUpdateHandler(this);                
             }
         }
         //性别
