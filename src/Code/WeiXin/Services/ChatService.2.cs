@@ -127,7 +127,7 @@ namespace WCClient.Code.WeiXin.Services
 		{
 			byte[] array = this.http.GetBytes(login_redirect + LookupString(97766));
 			string text = Encoding.UTF8.GetString(array);
-			// A nonzero status aborts the call. The tickets and SMdTofAN0L are set only on
+			// A nonzero status aborts the call. The tickets and _login_redirect are set only on
 			// success, so a failed call keeps the previous redirect.
 			int num = Convert.ToInt32(GetTagValue(text, LookupString(97830)));
 			if (num != 0)
@@ -137,14 +137,14 @@ namespace WCClient.Code.WeiXin.Services
 			}
 			this.pass_ticket = GetTagValue(text, LookupString(97840));
 			this.skey = GetTagValue(text, LookupString(97866));
-			SMdTofAN0L = login_redirect;
+			_login_redirect = login_redirect;
 			return true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void InitHandler()
 		{
-			if (string.IsNullOrEmpty(SMdTofAN0L))
+			if (string.IsNullOrEmpty(_login_redirect))
 			{
 				LogHelper.Log(LookupString(97878));
 				return;
@@ -152,7 +152,7 @@ namespace WCClient.Code.WeiXin.Services
 			string text = string.Empty;
 			// The outcome and error text are discarded here; cookies are stored even if the ticket
 			// request failed.
-			GetSidUid(SMdTofAN0L, ref text);
+			GetSidUid(_login_redirect, ref text);
 			this.http.StoreCookies();
 		}
 
@@ -374,11 +374,11 @@ namespace WCClient.Code.WeiXin.Services
 			{
 				// The value is cached after the first nonempty read, so later cookie changes are
 				// not picked up.
-				if (string.IsNullOrEmpty(ta6T9kPCPK))
+				if (string.IsNullOrEmpty(_uin))
 				{
-					ta6T9kPCPK = this.http.GetCookie(LookupString(99868)).Value;
+					_uin = this.http.GetCookie(LookupString(99868)).Value;
 				}
-				return ta6T9kPCPK;
+				return _uin;
 			}
 		}
 
@@ -428,8 +428,8 @@ namespace WCClient.Code.WeiXin.Services
 		}
 
 		// 缓存的uin，登录跳转地址
-		private string ta6T9kPCPK;
-		private string SMdTofAN0L;
+		private string _uin;
+		private string _login_redirect;
 
 		/// <summary>
 		/// 取出 &lt;tag&gt;值&lt;/tag&gt; 中的值，没有时返回空串

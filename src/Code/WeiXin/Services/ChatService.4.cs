@@ -46,7 +46,7 @@ namespace WCClient.Code.WeiXin.Services
                 data2 = string.Format(data2, new object[] { cookie2.Value, cookie.Value, this.formatDict.Count, keys, Timestamp, this.skey });
                 if (cookie != null && cookie2 != null)
                 {
-                    data = this.http.Post(string.Concat(new string[] { RYlNYpLkZn(), cookie.Value, "&sid=", this.skey, "&url=", HttpUtility.UrlEncode(this.pass_ticket) }), data2);
+                    data = this.http.Post(string.Concat(new string[] { GetSyncUrl(), cookie.Value, "&sid=", this.skey, "&url=", HttpUtility.UrlEncode(this.pass_ticket) }), data2);
                     JObject jObject = JsonConvert.DeserializeObject(data) as JObject;
                     // The stored keys are replaced only when Ret is "0". On any other reply the
                     // old keys stay, so the next call sends them again.
@@ -93,7 +93,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie != null && cookie2 != null)
             {
                 result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", remarkname, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = this.http.Post(string.Concat(new string[] { BLPNnII6KR(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&timestamp=", Timestamp.ToString() }), result);
+                text = this.http.Post(string.Concat(new string[] { GetEditRemarkUrl(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&timestamp=", Timestamp.ToString() }), result);
                 // A reply that is valid JSON but not an object casts to null and ends as false,
                 // not as an exception.
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
@@ -114,7 +114,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie != null && cookie2 != null)
             {
                 result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIsCgJJw==", username, "&sid=", ticket, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
+                text = this.http.Post(string.Concat(new string[] { GetVerifyUserUrl(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
@@ -133,7 +133,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie != null && cookie2 != null)
             {
                 result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
+                text = this.http.Post(string.Concat(new string[] { GetVerifyUserUrl(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0") return true;
@@ -156,7 +156,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie != null && cookie2 != null)
             {
                 result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "E1K5aJtM42h28nXIs0BGEw==", username, "&sid=", verifycontent, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN", this.skey, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = this.http.Post(string.Concat(new string[] { PeLNXZH9wZ(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
+                text = this.http.Post(string.Concat(new string[] { GetVerifyUserUrl(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null)
                 {
@@ -189,7 +189,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie != null && cookie2 != null)
             {
                 result = string.Concat(new string[] { "uin=", cookie2.Value, "&sid=", cookie.Value, "&skey=", this.skey, "&deviceid=", RandomDeviceID, "https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN&pass_ticket=", username, "&sid=", room, "&url=https://wx.qq.com/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN" });
-                text = this.http.Post(string.Concat(new string[] { M25NTYMsbY(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
+                text = this.http.Post(string.Concat(new string[] { GetDelMemberUrl(), "&pass_ticket=", HttpUtility.UrlEncode(this.pass_ticket), "&r=", Timestamp.ToString() }), result);
                 var jObject = JsonConvert.DeserializeObject(text) as JObject;
                 if (jObject == null) return false;
                 if (jObject["BaseResponse"] != null && jObject["BaseResponse"]["Ret"].ToString() == "0")
@@ -204,22 +204,22 @@ namespace WCClient.Code.WeiXin.Services
 
 
         // 各接口地址（主机取自 HttpService.sync_host）
-        private string RYlNYpLkZn()
+        private string GetSyncUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxsync?sid=";
         }
 
-        private string BLPNnII6KR()
+        private string GetEditRemarkUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxoplog?lang=zh_CN";
         }
 
-        private string PeLNXZH9wZ()
+        private string GetVerifyUserUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxverifyuser?lang=zh_CN";
         }
 
-        private string M25NTYMsbY()
+        private string GetDelMemberUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxupdatechatroom?fun=delmember&lang=zh_CN";
         }

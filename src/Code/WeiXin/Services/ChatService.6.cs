@@ -61,7 +61,7 @@ namespace WCClient.Code.WeiXin.Services
                 string postdata = wxMsg.ToJson(Formatting.None);
                 // pass_ticket is URL-encoded so that reserved characters in it survive the query
                 // string.
-                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                string url = GetSendMsgUrl() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 // A null reply from Post is treated as a failed send.
                 if ((content = this.http.Post(url, postdata)) == null)
                 {
@@ -128,7 +128,7 @@ namespace WCClient.Code.WeiXin.Services
                 wxMsg.Msg.Type = type;
                 wxMsg.Msg.Content = scene != 0 ? msg : HttpUtility.UrlDecode(msg);
                 postdata = wxMsg.ToJson(Newtonsoft.Json.Formatting.None);
-                string url = RSZNf8r5Dk() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                string url = GetSendMsgUrl() + sid.Value + "&lang=zh_CN&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
@@ -181,7 +181,7 @@ namespace WCClient.Code.WeiXin.Services
                 // The form body is built by plain concatenation. The values go in exactly as they
                 // are, so they must already be in the form the server expects.
                 string postdata = "BaseRequest={\"Uin\":" + skey.Value + ",\"Sid\":" + sid.Value + ",\"Skey\":" + this.skey + ",\"DeviceID\":\"" + RandomDeviceID + "\"}&SvrMsgId=" + svrmsgid + "&ToUserName=" + to + "&ClientMsgId=" + msgid;
-                url = kLbNwkPCjk() + "/webwxrevokemsg?pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                url = GetRevokeMsgBaseUrl() + "/webwxrevokemsg?pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 content = this.http.PostOneGB(url, postdata, true);
                 // If the reply is null or not JSON, this line throws, and the outer catch returns
                 // false.
@@ -230,7 +230,7 @@ namespace WCClient.Code.WeiXin.Services
                 // Type 3 is fixed for this image call. msgid fills two placeholders, as
                 // ClientMsgId and LocalID do in SendMsg.
                 postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 3, this.skey, msgid, msgid);
-                string url = iCcNe3ZWue() + "/webwxsendmsgimg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                string url = GetSendMsgImgBaseUrl() + "/webwxsendmsgimg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
@@ -284,7 +284,7 @@ namespace WCClient.Code.WeiXin.Services
                 // Type 47 is fixed for this sticker call. Apart from the type, the placeholder
                 // order matches SendMsgImg.
                 postdata = string.Format(postdata, sid.Value, skey.Value, mediaId, from, to, 47, this.skey, msgid, msgid);
-                string url = Gp1NybXVNP() + "/webwxsendemoticon?fun=sys&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                string url = GetSendEmoticonBaseUrl() + "/webwxsendemoticon?fun=sys&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
                 if ((content = this.http.Post(url, postdata)) == null)
                 {
                     return false;
@@ -319,22 +319,22 @@ namespace WCClient.Code.WeiXin.Services
         }
 
         // 各接口地址（主机取自 HttpService.sync_host）
-        private string RSZNf8r5Dk()
+        private string GetSendMsgUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxsendmsg?sid=";
         }
 
-        private string kLbNwkPCjk()
+        private string GetRevokeMsgBaseUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
         }
 
-        private string iCcNe3ZWue()
+        private string GetSendMsgImgBaseUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
         }
 
-        private string Gp1NybXVNP()
+        private string GetSendEmoticonBaseUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
         }

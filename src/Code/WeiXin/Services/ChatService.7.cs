@@ -41,7 +41,7 @@ namespace WCClient.Code.WeiXin.Services
                     + "\",\"LocalID\":\"" + msg.LocalID
                     + "\",\"ClientMsgId\":\"" + msg.LocalID
                     + "\"},\"Scene\":0}";
-                var url = ILhN27fkXS() + "/webwxsendappmsg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
+                var url = GetSendAppMsgBaseUrl() + "/webwxsendappmsg?fun=async&f=json&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
 
                 string resp = this.http.HttpPostBytes(url, body);
                 var jsonResult = JValue.Parse(resp) as JObject;
@@ -98,7 +98,7 @@ namespace WCClient.Code.WeiXin.Services
                     sidCookie.Value,
                     this.skey,
                     uinCookie.Value,
-                    sChN3JZy1f(),
+                    GetClientMediaId(),
                     fileInfo.Length.ToString(),
                     "0",
                     fileInfo.Length.ToString());
@@ -155,7 +155,7 @@ namespace WCClient.Code.WeiXin.Services
                     sidCookie.Value,
                     this.skey,
                     uinCookie.Value,
-                    sChN3JZy1f(),
+                    GetClientMediaId(),
                     fileInfo.Length.ToString(),
                     "0",
                     fileInfo.Length.ToString());
@@ -243,13 +243,13 @@ namespace WCClient.Code.WeiXin.Services
         }
 
         // 发送文件消息的接口地址（主机取自 HttpService.sync_host）
-        private string ILhN27fkXS()
+        private string GetSendAppMsgBaseUrl()
         {
             return HttpService.sync_host + "/cgi-bin/mmwebwx-bin";
         }
 
         // 上传文件的客户端编号（毫秒时间戳）
-        private string sChN3JZy1f()
+        private string GetClientMediaId()
         {
             return Timestamp.ToString();
         }
