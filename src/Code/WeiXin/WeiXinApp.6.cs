@@ -19,36 +19,36 @@ namespace WCClient.Code.WeiXin
         /// </summary>
         private void UploadSendFromFileAsync(FileInfo fi, bool ispic, WXUser _friendUser, WXUser _meUser, string filerename)
         {
-            iq task = new iq();
+            SendFileTask task = new SendFileTask();
             task.fi = fi;
             task.ispic = ispic;
-            task.cqz = new ip();
-            task.cqz._friendUser = _friendUser;
-            task.cqz._meUser = _meUser;
-            task.cqz.filerename = filerename;
-            task.cra();
+            task.target = new SendFileTarget();
+            task.target._friendUser = _friendUser;
+            task.target._meUser = _meUser;
+            task.target.filerename = filerename;
+            task.Send();
         }
 
-        private sealed class ip
+        private sealed class SendFileTarget
         {
             public WXUser _friendUser;
             public WXUser _meUser;
             public string filerename;
         }
 
-        private sealed partial class iq
+        private sealed partial class SendFileTask
         {
-            public ip cqz;
+            public SendFileTarget target;
             public FileInfo fi;
             public bool ispic;
 
-            internal void cra()
+            internal void Send()
             {
                 WXMsg mm = new WXMsg();
-                mm.FromUserName = cqz._meUser.UserName;
+                mm.FromUserName = target._meUser.UserName;
                 mm.Content = "";
                 mm.Readed = false;
-                mm.ToUserName = cqz._friendUser.UserName;
+                mm.ToUserName = target._friendUser.UserName;
                 // Type 47 only for pictures whose extension matches this text, compared
                 // case-insensitively; other pictures are 3, and non-picture files are 49.
                 mm.Type = ispic ? (string.Compare(ProtectedText(89474), fi.Extension, true) == 0 ? 47 : 3) : 49;
@@ -57,7 +57,7 @@ namespace WCClient.Code.WeiXin
                 // The tick-based id also names the cached copies. File.Copy without overwrite
                 // throws if the target already exists, so each id must be unique.
                 mm.MsgId = DateTime.Now.Ticks.ToString();
-                mm.FileName = !string.IsNullOrEmpty(cqz.filerename) ? cqz.filerename : fi.Name;
+                mm.FileName = !string.IsNullOrEmpty(target.filerename) ? target.filerename : fi.Name;
                 mm.FileSize = fi.Length.ToString();
 
                 string f = Config.AccountCacheDir;
@@ -100,15 +100,15 @@ namespace WCClient.Code.WeiXin
                 }
 
                 // The path sent is the cached copy, or the converted image for type 3.
-                cqz._friendUser.SendFile(mm, f);
+                target._friendUser.SendFile(mm, f);
             }
         }
 
-        private sealed partial class ir
+        private sealed partial class AutoReplyTask
         {
             public WXUser contact;
 
-            internal void crb()
+            internal void Send()
             {
                 // A contact already marked gets no reply, which makes the reply one-time.
                 if (contact.AcceptReply)
