@@ -18,8 +18,8 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
-                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
+                var sidCookie = this.http.GetCookie("wxsid");
+                var uinCookie = this.http.GetCookie("wxuin");
                 if (sidCookie == null || uinCookie == null)
                 {
                     return false;
@@ -77,9 +77,9 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var ticketCookie = (Cookie)this.http.GetCookie("webwx_data_ticket");
-                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
-                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
+                var ticketCookie = this.http.GetCookie("webwx_data_ticket");
+                var sidCookie = this.http.GetCookie("wxsid");
+                var uinCookie = this.http.GetCookie("wxuin");
                 if (ticketCookie == null || sidCookie == null || uinCookie == null)
                 {
                     return null;
@@ -132,9 +132,9 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                var ticketCookie = (Cookie)this.http.GetCookie("webwx_data_ticket");
-                var sidCookie = (Cookie)this.http.GetCookie("wxsid");
-                var uinCookie = (Cookie)this.http.GetCookie("wxuin");
+                var ticketCookie = this.http.GetCookie("webwx_data_ticket");
+                var sidCookie = this.http.GetCookie("wxsid");
+                var uinCookie = this.http.GetCookie("wxuin");
                 if (ticketCookie == null || sidCookie == null || uinCookie == null)
                 {
                     return null;

@@ -36,8 +36,8 @@ namespace WCClient.Code.WeiXin.Services
             // is then left as the caller passed it.
             try
             {
-                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
-                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
+                Cookie sid = this.http.GetCookie("wxsid");
+                Cookie skey = this.http.GetCookie("wxuin");
                 JObject json;
                 string content;
                 WXRequestMsg wxMsg = new WXRequestMsg();
@@ -106,8 +106,8 @@ namespace WCClient.Code.WeiXin.Services
         {
             try
             {
-                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
-                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
+                Cookie sid = this.http.GetCookie("wxsid");
+                Cookie skey = this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 string postdata;
@@ -174,8 +174,8 @@ namespace WCClient.Code.WeiXin.Services
 
             try
             {
-                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
-                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
+                Cookie sid = this.http.GetCookie("wxsid");
+                Cookie skey = this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 // The form body is built by plain concatenation. The values go in exactly as they
@@ -219,8 +219,8 @@ namespace WCClient.Code.WeiXin.Services
                 // {0} to {8}, and any literal brace in it, including one from RandomDeviceID, must
                 // be doubled. Otherwise Format throws and the call returns false.
                 string postdata = "MSG_BODY_HEAD" + RandomDeviceID + "IMG_BODY_TAIL";
-                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
-                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
+                Cookie sid = this.http.GetCookie("wxsid");
+                Cookie skey = this.http.GetCookie("wxuin");
                 string content;
                 JObject json;
                 // Checked before formatting, so a missing session cookie gives false without
@@ -276,8 +276,8 @@ namespace WCClient.Code.WeiXin.Services
             {
                 string postdata = "MSG_BODY_HEAD" + RandomDeviceID + "EMOTICON_BODY_TAIL";
                 string content;
-                Cookie sid = (Cookie)this.http.GetCookie("wxsid");
-                Cookie skey = (Cookie)this.http.GetCookie("wxuin");
+                Cookie sid = this.http.GetCookie("wxsid");
+                Cookie skey = this.http.GetCookie("wxuin");
                 JObject json;
                 if (sid == null || skey == null)
                     return false;

@@ -27,8 +27,8 @@ namespace WCClient.Code.WeiXin.Services
             try
             {
                 string data2 = string.Concat("wxstatreport", RandomDeviceID, "AiCvxzsfwa4z0_D2_GmSHA11");
-                Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-                Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+                Cookie cookie = this.http.GetCookie("wx.qq.com");
+                Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
                 if (cookie == null || cookie2 == null) return null;
                 string keys = "";
                 // Each stored pair is written raw, with no quotes, so keys and values must already
@@ -63,7 +63,7 @@ namespace WCClient.Code.WeiXin.Services
                                 this.formatDict.Add(jObject2["Key"].ToString(), jObject2["Val"].ToString());
                             }
                         } finally {
-                            if (enumerator != null) ((IDisposable)enumerator).Dispose(); }
+                            if (enumerator != null) enumerator.Dispose(); }
                     }
                     return jObject;
                 }
@@ -87,8 +87,8 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxEditRemark(string username, string remarkname)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+            Cookie cookie = this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
@@ -108,8 +108,8 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxVerifyUser(string username, string ticket)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+            Cookie cookie = this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
@@ -127,8 +127,8 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxAddUser(string username, string verifycontent)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+            Cookie cookie = this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
@@ -150,8 +150,8 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxAddUser(string username, string verifycontent, ref string error)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+            Cookie cookie = this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
@@ -183,8 +183,8 @@ namespace WCClient.Code.WeiXin.Services
         public bool DelRoomMember(string username, string room)
         {
             string result = string.Empty;
-            Cookie cookie = (Cookie)this.http.GetCookie("wx.qq.com");
-            Cookie cookie2 = (Cookie)this.http.GetCookie("wx2.qq.com");
+            Cookie cookie = this.http.GetCookie("wx.qq.com");
+            Cookie cookie2 = this.http.GetCookie("wx2.qq.com");
             string text;
             if (cookie != null && cookie2 != null)
             {
