@@ -125,7 +125,7 @@ namespace WCClient.Code.WeiXin
                 }
 
                 // Without a chat context nothing is sent and the contact stays unmarked.
-                ChatContext context = (ChatContext)GlobalContext.GetChatContext(contact.Owner);
+                ChatContext context = GlobalContext.GetChatContext(contact.Owner);
                 if (context == null)
                 {
                     return;

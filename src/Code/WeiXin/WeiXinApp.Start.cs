@@ -125,14 +125,14 @@ namespace WCClient.Code.WeiXin
                     string text = GetString(87082);
                     if (jObject != null && !CheckBool(jObject[GetString(27622)]))
                     {
-                        OperatorID = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(89730)));
+                        OperatorID = CheckString(GetItem(jObject[GetString(27676)], GetString(89730)));
                         SitePermission = CheckLong(GetItem(jObject[GetString(27676)], GetString(89740)));
                         MaxOnlines = CheckInt(GetItem(jObject[GetString(27676)], GetString(89772)));
                         LoginWXCount = CheckInt(GetItem(jObject[GetString(27676)], GetString(89796)));
                         AutoReply = CheckBool(GetItem(jObject[GetString(27676)], GetString(89824)));
-                        AutoReplyTxt = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89860))));
+                        AutoReplyTxt = UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89860))));
                         AutoReplyTimeout = CheckInt(GetItem(jObject[GetString(27676)], GetString(89890)));
-                        AutoreplyTimeoutTxt = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89938))));
+                        AutoreplyTimeoutTxt = UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(89938))));
                         AutoreplyTimeoutOnlyOnce = CheckBool(GetItem(jObject[GetString(27676)], GetString(89984)));
                         SetRobotName(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(39352)))));
                         SetRobotEnterReply(UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(90040)))));
@@ -144,18 +144,18 @@ namespace WCClient.Code.WeiXin
                         SetRobotAutoReplyOnce(CheckInt(GetItem(jObject[GetString(27676)], GetString(90264))));
                         // ServerURL is replaced by the server's value, and WXExit posts to it
                         // afterwards.
-                        SiteID = (string)CheckString(GetItem(jObject[GetString(27676)], "site_id"));
-                        ServerURL = (string)UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(18840))));
-                        FriendCategory = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90304)));
-                        DefaultCategory = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90336)));
+                        SiteID = CheckString(GetItem(jObject[GetString(27676)], "site_id"));
+                        ServerURL = UrlDecode(CheckString(GetItem(jObject[GetString(27676)], GetString(18840))));
+                        FriendCategory = CheckString(GetItem(jObject[GetString(27676)], GetString(90304)));
+                        DefaultCategory = CheckString(GetItem(jObject[GetString(27676)], GetString(90336)));
                         // An empty default is kept. A non-empty one survives only if
                         // GetCategoryList contains it.
                         if (!IsEmpty(DefaultCategory) && GetCategoryList().IndexOf(DefaultCategory) == -1)
                         {
                             DefaultCategory = string.Empty;
                         }
-                        SensitiveWords = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(90370)));
-                        SessionID = (string)CheckString(GetItem(jObject[GetString(27676)], GetString(59176)));
+                        SensitiveWords = CheckString(GetItem(jObject[GetString(27676)], GetString(90370)));
+                        SessionID = CheckString(GetItem(jObject[GetString(27676)], GetString(59176)));
                         // With no success handler subscribed, the settings are still stored, but
                         // the status stays unchanged and sync does not start.
                         if (OnTelsaRenLoginSuccess != null)
