@@ -180,15 +180,15 @@ namespace WCClient.Code.WeiXin
 							Hashtable sets = null;
 							if (Config.AutoSaveChatList)
 							{
-								sets = (Hashtable)Config.GetChatList(_chatservice.uin);
+								sets = Config.GetChatList(_chatservice.uin);
 							}
 							List<string> users = new List<string>();
-							Newtonsoft.Json.Linq.JObject initResult = (Newtonsoft.Json.Linq.JObject)_chatservice.WxInit();
+							Newtonsoft.Json.Linq.JObject initResult = _chatservice.WxInit();
 							if (initResult != null)
 							{
 								_me = new WXUser();
-								_me.Uin = (string)_chatservice.uin;
-								_me.Owner = (string)_chatservice.uin;
+								_me.Uin = _chatservice.uin;
+								_me.Owner = _chatservice.uin;
 
 								_me.UserName = initResult["User"]["UserName"].ToString();
 								_me.City = "";
@@ -222,7 +222,7 @@ namespace WCClient.Code.WeiXin
 								{
 									_chatservice.InitSyncKey(initResult);
 								}
-								Newtonsoft.Json.Linq.JObject wxStatus = (Newtonsoft.Json.Linq.JObject)_chatservice.WxStatusNotify((string)_me.UserName, (string)_me.UserName);
+								Newtonsoft.Json.Linq.JObject wxStatus = _chatservice.WxStatusNotify(_me.UserName, _me.UserName);
 								if (initResult["ChatSet"] != null)
 								{
 									loginUsers = initResult["ChatSet"].ToString();
