@@ -61,7 +61,7 @@ namespace WCClient.Code.WeiXin.Models
         {
             try
             {
-                var chatContext = (ChatContext)GlobalContext.GetChatContext(Owner);
+                var chatContext = GlobalContext.GetChatContext(Owner);
                 // Nothing is queued unless both this user and the context's own user have a
                 // UinUserName.
                 if (chatContext == null || string.IsNullOrEmpty(UinUserName) || string.IsNullOrEmpty(chatContext.me.UinUserName))
