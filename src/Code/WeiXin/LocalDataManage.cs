@@ -482,7 +482,7 @@ namespace WCClient.Code.WeiXin
                                 }
                                 else
                                 {
-                                    currPage = (int)(Math.Ceiling((double)((double)recordCount / (double)pageSize)));
+                                    currPage = (int)(Math.Ceiling((double)recordCount / (double)pageSize));
                                 }
                                 str = str + " limit " + pageSize.ToString() + " offset " + ((CheckData.Check_Int(currPage) - 1) * CheckData.Check_Int(pageSize)).ToString();
                                 sQLiteCommand.CommandText = str;
@@ -733,7 +733,7 @@ namespace WCClient.Code.WeiXin
                                 }
                                 else
                                 {
-                                    currPage = (int)Math.Ceiling((double)((double)recordCount / (double)pageSize));
+                                    currPage = (int)Math.Ceiling((double)recordCount / (double)pageSize);
                                 }
                                 str = str + " limit " + pageSize.ToString() + " offset " + ((CheckData.Check_Int(currPage) - 1) * CheckData.Check_Int(pageSize)).ToString();
                                 sQLiteCommand.CommandText = str;
