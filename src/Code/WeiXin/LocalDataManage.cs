@@ -56,26 +56,21 @@ namespace WCClient.Code.WeiXin
             try
             {
                 string file = Config.AccountCacheDir;
-                bool flag = !Directory.Exists(file);
-                if (flag)
+                if (!Directory.Exists(file))
                 {
                     Directory.CreateDirectory(file);
                 }
                 file += "\\AccountCaches";
-                bool flag2 = !File.Exists(file) & createfile;
-                if (flag2)
+                if (!File.Exists(file) & createfile)
                 {
-                    string text4 = Path.Combine(Application.StartupPath, "Data_log\\AccountCache");
-                    File.Copy(text4, file);
+                    File.Copy(Path.Combine(Application.StartupPath, "Data_log\\AccountCache"), file);
                     result = file;
                 }
                 else
                 {
-                    bool flag3 = File.Exists(file);
-                    if (flag3)
+                    if (File.Exists(file))
                     {
-                        bool flag4 = !File.GetAttributes(file).Equals(FileAttributes.Normal);
-                        if (flag4)
+                        if (!File.GetAttributes(file).Equals(FileAttributes.Normal))
                         {
                             File.SetAttributes(file, FileAttributes.Normal);
                         }
@@ -143,16 +138,14 @@ namespace WCClient.Code.WeiXin
         public static bool UpdateLocalUsers(List<UserItem> list)
         {
             bool result = false;
-            bool flag = list == null || list.Count == 0;
-            if (flag)
+            if (list == null || list.Count == 0)
             {
                 result = false;
             }
             else
             {
                 string file = GetFile(true);
-                bool flag2 = file == null;
-                if (flag2)
+                if (file == null)
                 {
                     result = false;
                 }
@@ -939,19 +932,16 @@ namespace WCClient.Code.WeiXin
                                             LastDepartmentID = CheckData.Check_String(sQLiteDataReader["LastDepartmentID"]),
                                             Seq = CheckData.Check_Long(sQLiteDataReader["Seq"])
                                         };
-                                        bool flag2 = item.Seq > 0L;
-                                        if (flag2)
+                                        if (item.Seq > 0L)
                                         {
-                                            bool flag3 = !dictionary.ContainsKey(item.UinUserNameSeq);
-                                            if (flag3)
+                                            if (!dictionary.ContainsKey(item.UinUserNameSeq))
                                             {
                                                 dictionary.Add(item.UinUserNameSeq, item);
                                             }
                                         }
                                         else
                                         {
-                                            bool flag3 = !dictionary.ContainsKey(item.UinUserName);
-                                            if (flag3)
+                                            if (!dictionary.ContainsKey(item.UinUserName))
                                             {
                                                 dictionary.Add(item.UinUserName, item);
                                             }
@@ -1201,8 +1191,7 @@ namespace WCClient.Code.WeiXin
                         {
                             using (SQLiteCommand sQLiteCommand = new SQLiteCommand(sQLiteConnection))
                             {
-                                string str = "select * from WUser where id=@id";
-                                sQLiteCommand.CommandText = str;
+                                sQLiteCommand.CommandText = "select * from WUser where id=@id";
                                 sQLiteCommand.Parameters.Add("@id", System.Data.DbType.Int32).Value = id;
                                 using (SQLiteDataReader sQLiteDataReader = sQLiteCommand.ExecuteReader())
                                 {
@@ -1287,8 +1276,7 @@ namespace WCClient.Code.WeiXin
                         {
                             using (SQLiteCommand sQLiteCommand = new SQLiteCommand(sQLiteConnection))
                             {
-                                string str = "select * from WUser where uin=@uin";
-                                sQLiteCommand.CommandText = str;
+                                sQLiteCommand.CommandText = "select * from WUser where uin=@uin";
                                 sQLiteCommand.Parameters.Add("@uin", System.Data.DbType.String).Value = uin;
                                 using (SQLiteDataReader sQLiteDataReader = sQLiteCommand.ExecuteReader())
                                 {
