@@ -233,8 +233,7 @@ namespace WCClient.Code.WeiXin.Models
                             {
                                 lock (GlobalHelper.MsgImages)
                                 {
-                                    bool flag = GlobalHelper.MsgImages.ContainsKey(imgFileId);
-                                    if (flag)
+                                    if (GlobalHelper.MsgImages.ContainsKey(imgFileId))
                                     {
                                         GlobalHelper.MsgImages.Remove(imgFileId);
                                     }
@@ -426,22 +425,18 @@ namespace WCClient.Code.WeiXin.Models
         /// <returns></returns>
         public WXMsg GetMsg(string msgid)
         {
-            WXMsg wxMsg;
             try
             {
                 _msgLock.EnterReadLock();
                 if (_messages.Count == 0)
                 {
-                    wxMsg = null;
-                    return wxMsg;
+                    return null;
                 }
                 foreach (WXMsg wxMsg2 in _messages)
                 {
-                    bool flag = wxMsg2.MsgId.CompareTo(msgid) == 0;
-                    if (flag)
+                    if (wxMsg2.MsgId.CompareTo(msgid) == 0)
                     {
-                        wxMsg = wxMsg2;
-                        return wxMsg;
+                        return wxMsg2;
                     }
                 }
             }
@@ -449,8 +444,7 @@ namespace WCClient.Code.WeiXin.Models
             {
                 this._msgLock.ExitReadLock();
             }
-            wxMsg = null;
-            return wxMsg;
+            return null;
         }
 
         private MsgSentEventHandler msgSentHandler;
