@@ -205,8 +205,7 @@ namespace WCClient.Code.WeiXin.Services
 			{
 				// "@@" anywhere in the name marks a group, e.g. "@@abc" gives true and "@abc"
 				// gives false.
-				bool flag3 = user.UserName.IndexOf("@@") > -1;
-				if (flag3)
+				if (user.UserName.IndexOf("@@") > -1)
 				{
 					flag2 = true;
 				}

@@ -384,25 +384,21 @@ namespace WCClient.Code.WeiXin.Services
                     foreach (var item in Contact_All)
                     {
                         WXUser user = item as WXUser;
-                        bool isT = user == null;
-                        if (isT)
+                        if (user == null)
                             continue;
 
                         // string.Compare returns 0 only on equality, so this skips exactly the
                         // entry whose UserName matches me.
-                        bool isMe = string.Compare(user.UserName, me.UserName) == 0;
-                        if (isMe)
+                        if (string.Compare(user.UserName, me.UserName) == 0)
                             continue;
 
-                        bool isR = user.isRoomContact();
-                        if (isR)
+                        if (user.isRoomContact())
                         {
                             cnt.GroupCount += 1;
                             continue;
                         }
 
-                        bool isB = user.isBrandContact;
-                        if (isB)
+                        if (user.isBrandContact)
                             continue;
 
                         bool isMale = Convert.ToInt32(user.Sex) == 1;
