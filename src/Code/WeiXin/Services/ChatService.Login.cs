@@ -32,8 +32,7 @@ namespace WCClient.Code.WeiXin.Services
 				+ ((long)(DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString()
 				+ LookupString(96516)
 				+ ((long)(DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString();
-			byte[] array = this.http.GetBytes(url);
-			string text = Encoding.UTF8.GetString(array);
+			string text = Encoding.UTF8.GetString(this.http.GetBytes(url));
 			if (text.Contains(LookupString(96526)))
 			{
 				if (!text.Contains(LookupString(96538)))
@@ -42,8 +41,7 @@ namespace WCClient.Code.WeiXin.Services
 				}
 				// This needs the separator in the response and a comma after it. Only the text
 				// between the first and second comma after it is decoded as Base64.
-				string text2 = text.Split(new string[] { LookupString(584) }, StringSplitOptions.None)[1].Split(new char[] { ',' })[1];
-				byte[] array2 = Convert.FromBase64String(text2);
+				byte[] array2 = Convert.FromBase64String(text.Split(new string[] { LookupString(584) }, StringSplitOptions.None)[1].Split(new char[] { ',' })[1]);
 				// The stream is not disposed, because Image.FromStream needs its stream open for
 				// the life of the image.
 				MemoryStream memoryStream = new MemoryStream(array2, 0, array2.Length);
@@ -125,12 +123,10 @@ namespace WCClient.Code.WeiXin.Services
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool GetSidUid(string login_redirect, ref string errmsg)
 		{
-			byte[] array = this.http.GetBytes(login_redirect + LookupString(97766));
-			string text = Encoding.UTF8.GetString(array);
+			string text = Encoding.UTF8.GetString(this.http.GetBytes(login_redirect + LookupString(97766)));
 			// A nonzero status aborts the call. The tickets and _login_redirect are set only on
 			// success, so a failed call keeps the previous redirect.
-			int num = Convert.ToInt32(GetTagValue(text, LookupString(97830)));
-			if (num != 0)
+			if (Convert.ToInt32(GetTagValue(text, LookupString(97830))) != 0)
 			{
 				errmsg = GetTagValue(text, LookupString(42142));
 				return false;

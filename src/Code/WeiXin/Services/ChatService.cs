@@ -60,27 +60,23 @@ namespace WCClient.Code.WeiXin.Services
         {
             get
             {
-                string r1;
                 // The id is created only while deviceid is empty, so every later read returns the
                 // same value until a restore replaces it.
                 if (string.IsNullOrEmpty(deviceid))
                 {
                     deviceid = "e" + new Random().NextDouble().ToString("F15").Substring(2, 15);
                 }
-                r1 = deviceid;
-                return r1;
+                return deviceid;
             }
         }
         long Timestamp
         {
             get
             {
-                long r3;
                 // Milliseconds since the Unix epoch in UTC; one second after 1970-01-01 00:00 UTC
                 // gives 1000.
                 var ts = DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1);
-                r3 = (long)ts.TotalMilliseconds;
-                return r3;
+                return (long)ts.TotalMilliseconds;
             }
         }
 
@@ -233,7 +229,6 @@ namespace WCClient.Code.WeiXin.Services
             string url = null;
             byte[] imageBytes = null;
             string respString = null;
-            bool flag = false;
             Image r = null;
             try
             {
@@ -245,8 +240,7 @@ namespace WCClient.Code.WeiXin.Services
                 url = this._session_id_url + Timestamp.ToString();
                 imageBytes = (byte[])http.GetResponse(url);
                 // A null body returns a null image without requesting the QR code.
-                flag = imageBytes == null;
-                if (flag)
+                if (imageBytes == null)
                 {
                     r = null;
                 }
