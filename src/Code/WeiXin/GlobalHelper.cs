@@ -528,8 +528,7 @@ namespace WCClient.Code.WeiXin
             if(!File.Exists(fi))
             {
                 string remoteurl = WeiXinApp.ServerURL + "/wc/upload/" + WeiXinApp.SiteID + "/" + filename;
-                bool flag = DownLoadFile.DownloadFile(fi, remoteurl);
-                if(!flag)
+                if(!DownLoadFile.DownloadFile(fi, remoteurl))
                 {
                     LogHelper.Log("图片下载失败");
                     // A failed download returns an empty string instead of a path.
