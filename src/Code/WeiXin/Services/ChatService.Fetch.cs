@@ -40,7 +40,7 @@ namespace WCClient.Code.WeiXin.Services
             postdata = string.Format(postdata, uincookie.Value, sidcookie.Value);
 
             string url = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxinit?r=" + Timestamp + "&lang=en_US";
-            string initstr = this.http.SendPostRequest1(url, postdata);
+            string initstr = this.http.SendJsonPostRequest(url, postdata);
             // DeserializeObject throws on malformed text, which is not caught here. A response
             // that parses to an array or a plain value yields null through "as".
             JObject initobj = JsonConvert.DeserializeObject(initstr) as JObject;
@@ -263,7 +263,7 @@ namespace WCClient.Code.WeiXin.Services
             argvstr += temp;
 
             argvstr += "]}";
-            string str = this.http.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
+            string str = this.http.SendJsonPostRequest(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
             return JsonConvert.DeserializeObject(str) as JObject;
         }
 
@@ -301,7 +301,7 @@ namespace WCClient.Code.WeiXin.Services
                 argvstr += "]}";
 
                 string postApi = HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket);
-                str = this.http.SendPostRequest1(postApi, argvstr);
+                str = this.http.SendJsonPostRequest(postApi, argvstr);
 
                 return JsonConvert.DeserializeObject(str) as JObject;
             }
@@ -341,7 +341,7 @@ namespace WCClient.Code.WeiXin.Services
             argvstr += temp;
 
             argvstr += "]}";
-            string str = this.http.SendPostRequest1(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
+            string str = this.http.SendJsonPostRequest(HttpService.sync_host + "/cgi-bin/mmwebwx-bin/webwxbatchgetcontact?type=ex&r=" + Timestamp.ToString() + "&skey=" + this.skey + "&pass_ticket=" + HttpUtility.UrlEncode(this.pass_ticket), argvstr);
             return JsonConvert.DeserializeObject(str) as JObject;
         }
 

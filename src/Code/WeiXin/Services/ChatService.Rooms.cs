@@ -24,7 +24,7 @@ namespace WCClient.Code.WeiXin.Services
             // Uin is written unquoted, so the uin cookie value must be numeric text for the body
             // to parse.
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"AddMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
-            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket + Timestamp, param);
+            string data = this.http.SendJsonPostRequest(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket + Timestamp, param);
             // Returns null when the reply parses to something other than a JSON object;
             // unparseable text makes DeserializeObject throw to the caller.
             return JsonConvert.DeserializeObject(data) as JObject;
@@ -49,7 +49,7 @@ namespace WCClient.Code.WeiXin.Services
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"InviteMemberList\":\"" + memberlist + "\",\"ChatRoomName\":\"@@" + room + "\"}";
             // Same request shape as AddRoomMember, but with InviteMemberList and a different URL
             // suffix resource.
-            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_invite + Timestamp, param);
+            string data = this.http.SendJsonPostRequest(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_invite + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {
@@ -76,7 +76,7 @@ namespace WCClient.Code.WeiXin.Services
             if (cookie == null || cookie2 == null) { return false; }
 
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"NewTopic\":\"" + newname + "\",\"ChatRoomName\":\"@@" + room + "\"}";
-            string data = this.http.SendPostRequest1(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_modtopic + Timestamp, param);
+            string data = this.http.SendJsonPostRequest(GetUpdateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources._pass_ticket_modtopic + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {
@@ -119,7 +119,7 @@ namespace WCClient.Code.WeiXin.Services
             // MemberCount is taken from users.Count, so it always matches the number of MemberList
             // entries; a null users list throws at the foreach above.
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"MemberCount\":" + users.Count.ToString() + ",\"MemberList\":[" + memberlistJson + "],\"Topic\":\"" + rname + "\"}";
-            string response = this.http.SendPostRequest1(GetCreateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.pass_ticket + Timestamp, param);
+            string response = this.http.SendJsonPostRequest(GetCreateChatRoomUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.pass_ticket + Timestamp, param);
             return JsonConvert.DeserializeObject(response) as JObject;
         }
 
@@ -139,7 +139,7 @@ namespace WCClient.Code.WeiXin.Services
 
             // ClientMsgId reuses the timestamp helper and is unquoted, so it must be numeric.
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"Code\":" + ty + ",\"FromUserName\":\"" + from + "\",\"ToUserName\":\"" + to + "\",\"ClientMsgId\":" + Timestamp + "}";
-            string response = this.http.SendPostRequest1(GetStatusNotifyUrl() + Resources.statusnotify_pass_ticket + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
+            string response = this.http.SendJsonPostRequest(GetStatusNotifyUrl() + Resources.statusnotify_pass_ticket + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
 
             return JsonConvert.DeserializeObject(response) as JObject;
         }
@@ -176,7 +176,7 @@ namespace WCClient.Code.WeiXin.Services
 
             // OP is inserted unquoted, so op must be numeric text.
             param = "{\"BaseRequest\":{\"Uin\":" + cookie2.Value + ",\"Sid\":\"" + cookie.Value + "\",\"Skey\":\"" + this.skey + "\",\"DeviceID\":\"" + RandomDeviceID + "\"},\"UserName\":\"" + username + "\",\"OP\":" + op + ",\"RemarkName\":\"" + remarkname + "\"}";
-            string data = this.http.SendPostRequest1(GetOpLogUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
+            string data = this.http.SendJsonPostRequest(GetOpLogUrl() + Resources.fun + System.Web.HttpUtility.UrlEncode(this.pass_ticket) + Resources.lang + Timestamp, param);
             JObject jsonObject = JsonConvert.DeserializeObject(data) as JObject;
             if (jsonObject == null || jsonObject[Resources.BaseResponse] == null)
             {

@@ -183,7 +183,7 @@ namespace WCClient.Code.WeiXin.Services
             return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(body), "application/x-www-form-urlencoded", 0));
         }
 
-        public string SendPostRequest1(string url, string body)
+        public string SendJsonPostRequest(string url, string body)
         {
             return Encoding.UTF8.GetString(Request(url, Encoding.UTF8.GetBytes(body), "application/json;charset=UTF-8", 0));
         }
