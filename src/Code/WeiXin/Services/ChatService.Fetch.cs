@@ -50,7 +50,7 @@ namespace WCClient.Code.WeiXin.Services
                 // The map is cleared and refilled only when the response is an object. If the call
                 // fails, the previous contents stay as they were.
                 this.formatDict.Clear();
-                foreach (JObject item in JToken2JArray2(initobj["ContactList"]))
+                foreach (JObject item in AsJArray(initobj["ContactList"]))
                 {
                     // Each contact in ContactList is stored by UserName with its RemarkName as the
                     // value.
@@ -345,7 +345,7 @@ namespace WCClient.Code.WeiXin.Services
             return JsonConvert.DeserializeObject(str) as JObject;
         }
 
-        private static JArray JToken2JArray2(JToken token)
+        private static JArray AsJArray(JToken token)
         {
             return token as JArray ?? new JArray();
         }
