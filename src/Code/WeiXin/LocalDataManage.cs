@@ -97,9 +97,8 @@ namespace WCClient.Code.WeiXin
         {
             long result = 0L;
             string file = GetFile(true);
-            bool flag = file == null;
             long result2;
-            if (flag)
+            if (file == null)
             {
                 result2 = -1L;
             }
@@ -338,9 +337,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -432,9 +430,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -532,9 +529,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -611,9 +607,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -689,9 +684,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -778,9 +772,8 @@ namespace WCClient.Code.WeiXin
         {
             List<MsgItem> listMsgItem = new List<MsgItem>();
             string file = GetFile(true);
-            bool flag = file == null;
             List<MsgItem> list;
-            if (flag)
+            if (file == null)
             {
                 list = listMsgItem;
             }
@@ -975,9 +968,8 @@ namespace WCClient.Code.WeiXin
         {
             UserItem result = null;
             string file = GetFile(true);
-            bool flag = file == null;
             UserItem result2;
-            if (flag)
+            if (file == null)
             {
                 result2 = result;
             }
@@ -1071,9 +1063,8 @@ namespace WCClient.Code.WeiXin
         {
             UserItem result = null;
             string file = GetFile(true);
-            bool flag = file == null;
             UserItem result2;
-            if (flag)
+            if (file == null)
             {
                 result2 = result;
             }
@@ -1173,9 +1164,8 @@ namespace WCClient.Code.WeiXin
         {
             UserItem result = null;
             string file = GetFile(true);
-            bool flag = file == null;
             UserItem result2;
-            if (flag)
+            if (file == null)
             {
                 result2 = result;
             }
@@ -1258,9 +1248,8 @@ namespace WCClient.Code.WeiXin
         {
             UserItem result = null;
             string file = GetFile(true);
-            bool flag = file == null;
             UserItem result2;
-            if (flag)
+            if (file == null)
             {
                 result2 = result;
             }
