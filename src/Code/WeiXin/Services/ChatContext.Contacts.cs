@@ -199,9 +199,8 @@ namespace WCClient.Code.WeiXin.Services
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsGroupChat(WXUser user)
 		{
-			bool flag = user != null;
 			bool flag2;
-			if (flag)
+			if (user != null)
 			{
 				// "@@" anywhere in the name marks a group, e.g. "@@abc" gives true and "@abc"
 				// gives false.
@@ -224,9 +223,8 @@ namespace WCClient.Code.WeiXin.Services
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsGroupChat(string username)
 		{
-			bool flag = !string.IsNullOrEmpty(username);
 			bool result;
-			if (flag)
+			if (!string.IsNullOrEmpty(username))
 			{
 				result = (username.IndexOf("@@") > -1);
 			}
