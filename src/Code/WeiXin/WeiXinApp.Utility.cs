@@ -60,8 +60,7 @@ namespace WCClient.Code.WeiXin
 
         public static string GetSQLiteConnectionString(string sqlitePath)
         {
-            string conn = "Data Source=" + sqlitePath + ";";
-            return conn;
+            return "Data Source=" + sqlitePath + ";";
         }
 
         #endregion
