@@ -202,7 +202,7 @@ namespace ServerStandIn
             { "/JsonHandler.ashx?operate=updateCompany", A(Op.Update, "company") },
             { "/JsonHandler.ashx?operate=saveCompany", A(Op.Update, "company") },
             { "/JsonHandler.ashx?operate=setCompany", A(Op.Update, "company") },
-            { "s89706", A(WeiXinStart, "weixinstart") },    // Code/WeiXin/WeiXinApp.4.cs Start (a hidden-string token): the link's settings (WeiXinLink.cs)
+            { "s89706", A(WeiXinStart, "weixinstart") },    // Code/WeiXin/WeiXinApp.Start.cs Start (a hidden-string token): the link's settings (WeiXinLink.cs)
             { "post", A(ScrmUser, null) },                      // Code/JSObjects/JsSCrmObject.Submit.cs:42,92 the SCRM clue list/save (other "post" calls as before)
         };
 
