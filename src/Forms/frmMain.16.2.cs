@@ -1,6 +1,0 @@
-namespace WCClient.Forms
-{
-    public partial class frmMain
-    {
-    }
-}
