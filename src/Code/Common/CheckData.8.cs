@@ -22,315 +22,315 @@ namespace WCClient.Code.Common
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object Cm17vfToOf5FIqTIwj3y(int a)
+		internal static object GetString(int id)
 		{
 			// Every string literal and pattern in this file comes from this lookup by integer key.
 			// A key must match an existing entry, or callers get the wrong text.
-			return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(a);
+			return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool GvASOFTosExJZNghTZIK(object a)
+		internal static bool StringIsNullOrEmpty(object value)
 		{
-			return string.IsNullOrEmpty((string)a);
+			return string.IsNullOrEmpty((string)value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object wuyR25TocE4tIVgogZ9L(object a, object b, object c)
+		internal static object StringReplace(object text, object oldValue, object newValue)
 		{
-			return ((string)a).Replace((string)b, (string)c);
+			return ((string)text).Replace((string)oldValue, (string)newValue);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool uDuxniToUlvKJmDMCLWw()
+		internal static bool ReturnTrue()
 		{
 			return true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool RIYY5PToiOoeNMDXyMBW()
+		internal static bool ReturnFalse()
 		{
 			return false;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void TD7DgHToK51Uj0XZjbis(object a, object b)
+		internal static void XmlDocumentLoadXml(object document, object xml)
 		{
-			((System.Xml.XmlDocument)a).LoadXml((string)b);
+			((System.Xml.XmlDocument)document).LoadXml((string)xml);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object n1ax0fTok2IvMOE3Eo1f(object a)
+		internal static object JsonSerializeXmlNode(object node)
 		{
-			return Newtonsoft.Json.JsonConvert.SerializeXmlNode((System.Xml.XmlNode)a);
+			return Newtonsoft.Json.JsonConvert.SerializeXmlNode((System.Xml.XmlNode)node);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object oqOokmToF6Sof3fr3POt(object a)
+		internal static object JsonDeserializeObject(object json)
 		{
-			return Newtonsoft.Json.JsonConvert.DeserializeObject((string)a);
+			return Newtonsoft.Json.JsonConvert.DeserializeObject((string)json);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool tSBap8ToDcylAHJB3ZFA(object a, object b)
+		internal static bool StringNotEquals(object left, object right)
 		{
 			// string inequality compares by value, ordinally, and accepts null on either side.
-			return (string)a != (string)b;
+			return (string)left != (string)right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object HapbZlToYsNnJWu4nPbQ(object a, object b, object c)
+		internal static object StringConcat(object first, object second, object third)
 		{
-			return string.Concat((string)a, (string)b, (string)c);
+			return string.Concat((string)first, (string)second, (string)third);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool GnNpOZToBZff0SpTCApR(object a, object b)
+		internal static bool RegexIsMatch(object regex, object input)
 		{
-			return ((System.Text.RegularExpressions.Regex)a).IsMatch((string)b);
+			return ((System.Text.RegularExpressions.Regex)regex).IsMatch((string)input);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int dpDMW4TojFGCda9HQqfp(object a, object b, StringComparison c)
+		internal static int StringIndexOf(object text, object value, StringComparison comparison)
 		{
-			return ((string)a).IndexOf((string)b, c);
+			return ((string)text).IndexOf((string)value, comparison);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int mf8HnMToQ3Um3NXGrMFC(object a)
+		internal static int ListCount(object list)
 		{
-			return ((System.Collections.Generic.List<string>)a).Count;
+			return ((System.Collections.Generic.List<string>)list).Count;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static System.RuntimeTypeHandle pis9rpTo4Ta5S4jU574a(int token)
+		internal static System.RuntimeTypeHandle GetTypeHandle(int token)
 		{
 			return nBneDpxK69KaHxLX48u.rhBGvvxjIxtKT1DUX5A.mDp9Vv8c2BVaQ(token);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static Type sXv6etTon6w7YMsyNNOM(RuntimeTypeHandle a)
+		internal static Type TypeFromHandle(RuntimeTypeHandle handle)
 		{
-			return Type.GetTypeFromHandle(a);
+			return Type.GetTypeFromHandle(handle);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool ei45q1ToXF9y6TgXSY2W(Type a, Type b)
+		internal static bool TypeEquals(Type left, Type right)
 		{
-			return a == b;
+			return left == right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int yPtR8kTov1aquxZQ3Stu(object a, object b)
+		internal static int StringCompare(object left, object right)
 		{
 			// Culture-sensitive comparison. Null sorts before any string, and two nulls compare
 			// equal.
-			return string.Compare((string)a, (string)b);
+			return string.Compare((string)left, (string)right);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object XscAtGTofDFfCInMyJBh(object a)
+		internal static object StringConcatArray(object values)
 		{
-			return string.Concat((string[])a);
+			return string.Concat((string[])values);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void nJeH11To6SQbhbFyP6d8(object a)
+		internal static void DebugWriteLine(object message)
 		{
-			System.Diagnostics.Debug.WriteLine((string)a);
+			System.Diagnostics.Debug.WriteLine((string)message);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object xgrG8sTozPi3NhmxHN7M(object a, object b)
+		internal static object StringConcatTwo(object first, object second)
 		{
-			return string.Concat((string)a, (string)b);
+			return string.Concat((string)first, (string)second);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void PlWHE9TM8CW43QtsiAP8(object a)
+		internal static void WriteLog(object message)
 		{
-			LogHelper.Log((string)a);
+			LogHelper.Log((string)message);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object dFDfuiTM79pS2Q5mn8cQ()
+		internal static object InvariantDateTimeFormat()
 		{
 			return System.Globalization.DateTimeFormatInfo.InvariantInfo;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static DateTime w6hf06TMrCtNgWr1DpoO(object a, object b, object c, System.Globalization.DateTimeStyles d)
+		internal static DateTime DateTimeParseExact(object text, object formats, object provider, System.Globalization.DateTimeStyles styles)
 		{
 			// Throws FormatException when the input fits none of the given formats.
-			return DateTime.ParseExact((string)a, (string[])b, (IFormatProvider)c, d);
+			return DateTime.ParseExact((string)text, (string[])formats, (IFormatProvider)provider, styles);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool gli4ADTMTJSHpHrjtq70(DateTime a, DateTime b)
+		internal static bool DateTimeNotEquals(DateTime left, DateTime right)
 		{
-			return a != b;
+			return left != right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static DateTime J2x3AETMorSt56M5kpwQ(object a, object b, System.Globalization.DateTimeStyles c)
+		internal static DateTime DateTimeParse(object text, object provider, System.Globalization.DateTimeStyles styles)
 		{
-			return DateTime.Parse((string)a, (IFormatProvider)b, c);
+			return DateTime.Parse((string)text, (IFormatProvider)provider, styles);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool WpcDL5TMM1TGXTvggVuQ(object a, object b)
+		internal static bool PropertyInfoNotEquals(object left, object right)
 		{
-			return (System.Reflection.PropertyInfo)a != (System.Reflection.PropertyInfo)b;
+			return (System.Reflection.PropertyInfo)left != (System.Reflection.PropertyInfo)right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool oH8P17TMVNq0MfuLZkOR(object a, object b)
+		internal static bool FieldInfoNotEquals(object left, object right)
 		{
-			return (System.Reflection.FieldInfo)a != (System.Reflection.FieldInfo)b;
+			return (System.Reflection.FieldInfo)left != (System.Reflection.FieldInfo)right;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool QwDep8TMaqflolh5LEWR(object a, object b, StringComparison c)
+		internal static bool StringStartsWith(object text, object value, StringComparison comparison)
 		{
-			return ((string)a).StartsWith((string)b, c);
+			return ((string)text).StartsWith((string)value, comparison);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object MU48j5TMLix9FTuFFi1S(object a)
+		internal static object EncodingGetEncoding(object name)
 		{
-			return System.Text.Encoding.GetEncoding((string)a);
+			return System.Text.Encoding.GetEncoding((string)name);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object dNbf51TMRGnbHvODujq5(object a, object b)
+		internal static object HttpUtilityUrlDecode(object text, object encoding)
 		{
-			return System.Web.HttpUtility.UrlDecode((string)a, (System.Text.Encoding)b);
+			return System.Web.HttpUtility.UrlDecode((string)text, (System.Text.Encoding)encoding);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool pGHRvXTMSxCWUC7bBrqZ(object a, object b)
+		internal static bool RegexIsMatchPattern(object input, object pattern)
 		{
-			return System.Text.RegularExpressions.Regex.IsMatch((string)a, (string)b);
+			return System.Text.RegularExpressions.Regex.IsMatch((string)input, (string)pattern);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object K2dfuITVI3ed8NCnR71U(object a, object b, object c, RegexOptions d)
+		internal static object RegexReplace(object input, object pattern, object replacement, RegexOptions options)
 		{
-			return Regex.Replace((string)a, (string)b, (string)c, d);
+			return Regex.Replace((string)input, (string)pattern, (string)replacement, options);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object cUfZw6TVJHk9f3aYR4NG(object a, object b, object c)
+		internal static object RegexReplaceWith(object regex, object input, object replacement)
 		{
-			return ((Regex)a).Replace((string)b, (string)c);
+			return ((Regex)regex).Replace((string)input, (string)replacement);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object OVDuRMTVrgcCNED6ZtHS(object a, object b)
+		internal static object RegexMatches(object regex, object input)
 		{
-			return ((Regex)a).Matches((string)b);
+			return ((Regex)regex).Matches((string)input);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int PxBjOPTVxynPsc6eCS4F(object a)
+		internal static int MatchCollectionCount(object matches)
 		{
-			return ((MatchCollection)a).Count;
+			return ((MatchCollection)matches).Count;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object fkxSpsTVTATdxIMAX5px(object a)
+		internal static object EnumerableGetEnumerator(object enumerable)
 		{
-			return ((IEnumerable)a).GetEnumerator();
+			return ((IEnumerable)enumerable).GetEnumerator();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool eHPkLoTVMwUu6wLpyUZp(object a)
+		internal static bool EnumeratorMoveNext(object enumerator)
 		{
-			return ((IEnumerator)a).MoveNext();
+			return ((IEnumerator)enumerator).MoveNext();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object wH6kBhTVoUjEGnPaRaVf(object a)
+		internal static object EnumeratorCurrent(object enumerator)
 		{
-			return ((IEnumerator)a).Current;
+			return ((IEnumerator)enumerator).Current;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object NELPuFTMuouyr1wOf2p7(object a)
+		internal static object MatchGroups(object match)
 		{
-			return ((Match)a).Groups;
+			return ((Match)match).Groups;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object xqh5DGTMmR3JQjdP38Pc(object a, object b)
+		internal static object GroupCollectionItem(object groups, object name)
 		{
-			return ((GroupCollection)a)[(string)b];
+			return ((GroupCollection)groups)[(string)name];
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object tvDhNYTMgmdVlyc4iTlE(object a)
+		internal static object GroupValue(object group)
 		{
-			return ((Group)a).Value;
+			return ((Group)group).Value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void cD95r1TVVc9GeXldQpbL(object a)
+		internal static void DisposeObject(object disposable)
 		{
-			((IDisposable)a).Dispose();
+			((IDisposable)disposable).Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int Lh9UuPTMIAJikiSOnwSS(object a)
+		internal static int StringLength(object text)
 		{
-			return ((string)a).Length;
+			return ((string)text).Length;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object hSowgoTVNwUjK4T29nKB()
+		internal static object DefaultSettings()
 		{
 			return WCClient.Properties.Settings.Default;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object ObUPPHTV3DmHO5Kf23rf(object a)
+		internal static object SettingsProperties(object settings)
 		{
-			return ((SettingsBase)a).Properties;
+			return ((SettingsBase)settings).Properties;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object zsxXqnTVAt3rCpMRJEeA(object a)
+		internal static object SettingsPropertiesGetEnumerator(object properties)
 		{
-			return ((SettingsPropertyCollection)a).GetEnumerator();
+			return ((SettingsPropertyCollection)properties).GetEnumerator();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object hs7NncTVZj4PlbObivPb(object a)
+		internal static object SettingsPropertyName(object property)
 		{
-			return ((SettingsProperty)a).Name;
+			return ((SettingsProperty)property).Name;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static Type XijYKxTV0Ve6JDriepky(object a)
+		internal static Type SettingsPropertyType(object property)
 		{
-			return ((SettingsProperty)a).PropertyType;
+			return ((SettingsProperty)property).PropertyType;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void uUu6YbTVeTWJUMb7egU0(object a, object b, object c)
+		internal static void SetSettingsValue(object settings, object key, object value)
 		{
-			((SettingsBase)a)[(string)b] = c;
+			((SettingsBase)settings)[(string)key] = value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int DZj7nHTMD6NGf8xoAuJv(object a)
+		internal static int CheckInt(object value)
 		{
-			return CheckData.Check_Int(a);
+			return CheckData.Check_Int(value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object zJfjbpTVqZlUarymQctY(object a)
+		internal static object CheckString(object value)
 		{
-			return CheckData.Check_String(a);
+			return CheckData.Check_String(value);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -344,24 +344,24 @@ namespace WCClient.Code.Common
 			// Runs before the removal loop. Line 240 swaps this replacement back for the original
 			// text, so text matched here is shielded from the patterns below. Keep the two steps
 			// paired, and keep them on either side of the loop.
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(332414), Cm17vfToOf5FIqTIwj3y(332426), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(332164), Cm17vfToOf5FIqTIwj3y(332190), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(332414), GetString(332426), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(332164), GetString(332190), RegexOptions.IgnoreCase);
 			string[] patterns = new string[]
 			{
-				(string)Cm17vfToOf5FIqTIwj3y(331690),
-				(string)Cm17vfToOf5FIqTIwj3y(332438),
-				(string)Cm17vfToOf5FIqTIwj3y(331826),
-				(string)Cm17vfToOf5FIqTIwj3y(331854),
-				(string)Cm17vfToOf5FIqTIwj3y(331880),
-				(string)Cm17vfToOf5FIqTIwj3y(331904),
-				(string)Cm17vfToOf5FIqTIwj3y(331928),
-				(string)Cm17vfToOf5FIqTIwj3y(331958),
-				(string)Cm17vfToOf5FIqTIwj3y(331996),
-				(string)Cm17vfToOf5FIqTIwj3y(332032),
-				(string)Cm17vfToOf5FIqTIwj3y(332070),
-				(string)Cm17vfToOf5FIqTIwj3y(332106),
-				(string)Cm17vfToOf5FIqTIwj3y(331800),
-				(string)Cm17vfToOf5FIqTIwj3y(332624)
+				(string)GetString(331690),
+				(string)GetString(332438),
+				(string)GetString(331826),
+				(string)GetString(331854),
+				(string)GetString(331880),
+				(string)GetString(331904),
+				(string)GetString(331928),
+				(string)GetString(331958),
+				(string)GetString(331996),
+				(string)GetString(332032),
+				(string)GetString(332070),
+				(string)GetString(332106),
+				(string)GetString(331800),
+				(string)GetString(332624)
 			};
 			// Patterns are applied in array order, and each one sees the output of the ones before
 			// it. Reordering them can change what is removed.
@@ -369,14 +369,14 @@ namespace WCClient.Code.Common
 			{
 				Regex regEx = new Regex(patterns[i], RegexOptions.IgnoreCase);
 				// Every match of the current pattern is deleted outright.
-				html = (string)cUfZw6TVJHk9f3aYR4NG(regEx, html, string.Empty);
+				html = (string)RegexReplaceWith(regEx, html, string.Empty);
 			}
 			// This is a plain-text Replace, not a regex. It undoes the swap from line 216 and is
 			// case-sensitive, unlike the ignore-case passes.
-			html = html.Replace((string)Cm17vfToOf5FIqTIwj3y(332426), (string)Cm17vfToOf5FIqTIwj3y(332414));
+			html = html.Replace((string)GetString(332426), (string)GetString(332414));
 			// Uses the same replacement text as line 217, now applied after the shielded text has
 			// been restored.
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(24238), Cm17vfToOf5FIqTIwj3y(332190), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(24238), GetString(332190), RegexOptions.IgnoreCase);
 			return html;
 		}
 
@@ -391,21 +391,21 @@ namespace WCClient.Code.Common
 			// Fifteen case-insensitive replacements run in a fixed order, each on the result of
 			// the one before. Moving a line can let a later pattern match text that an earlier one
 			// created.
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333776), Cm17vfToOf5FIqTIwj3y(333794), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333814), Cm17vfToOf5FIqTIwj3y(333838), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333858), Cm17vfToOf5FIqTIwj3y(333874), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333892), Cm17vfToOf5FIqTIwj3y(333906), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333922), Cm17vfToOf5FIqTIwj3y(333942), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(333964), Cm17vfToOf5FIqTIwj3y(333982), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334002), Cm17vfToOf5FIqTIwj3y(334018), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334036), Cm17vfToOf5FIqTIwj3y(334052), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334070), Cm17vfToOf5FIqTIwj3y(334110), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334142), Cm17vfToOf5FIqTIwj3y(334174), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334198), Cm17vfToOf5FIqTIwj3y(334232), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334258), Cm17vfToOf5FIqTIwj3y(334290), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334314), Cm17vfToOf5FIqTIwj3y(334344), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334366), Cm17vfToOf5FIqTIwj3y(334398), RegexOptions.IgnoreCase);
-			html = (string)K2dfuITVI3ed8NCnR71U(html, Cm17vfToOf5FIqTIwj3y(334422), Cm17vfToOf5FIqTIwj3y(334454), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333776), GetString(333794), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333814), GetString(333838), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333858), GetString(333874), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333892), GetString(333906), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333922), GetString(333942), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(333964), GetString(333982), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334002), GetString(334018), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334036), GetString(334052), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334070), GetString(334110), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334142), GetString(334174), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334198), GetString(334232), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334258), GetString(334290), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334314), GetString(334344), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334366), GetString(334398), RegexOptions.IgnoreCase);
+			html = (string)RegexReplace(html, GetString(334422), GetString(334454), RegexOptions.IgnoreCase);
 			return html;
 		}
 
@@ -414,23 +414,23 @@ namespace WCClient.Code.Common
 		{
 			// When nothing matches, the caller gets null, not an empty array.
 			string[] result = null;
-			Regex regEx = new Regex((string)Cm17vfToOf5FIqTIwj3y(334478), RegexOptions.IgnoreCase);
-			MatchCollection matches = (MatchCollection)OVDuRMTVrgcCNED6ZtHS(regEx, sHtmlText);
-			if (PxBjOPTVxynPsc6eCS4F(matches) == 0)
+			Regex regEx = new Regex((string)GetString(334478), RegexOptions.IgnoreCase);
+			MatchCollection matches = (MatchCollection)RegexMatches(regEx, sHtmlText);
+			if (MatchCollectionCount(matches) == 0)
 			{
 				return result;
 			}
 			// The array is sized to the match count, so num never goes past the last slot.
-			result = new string[PxBjOPTVxynPsc6eCS4F(matches)];
+			result = new string[MatchCollectionCount(matches)];
 			int num = 0;
-			IEnumerator enumerator = (IEnumerator)fkxSpsTVTATdxIMAX5px(matches);
+			IEnumerator enumerator = (IEnumerator)EnumerableGetEnumerator(matches);
 			try
 			{
-				while (eHPkLoTVMwUu6wLpyUZp(enumerator))
+				while (EnumeratorMoveNext(enumerator))
 				{
-					Match match = (Match)wH6kBhTVoUjEGnPaRaVf(enumerator);
+					Match match = (Match)EnumeratorCurrent(enumerator);
 					// One entry per match, in the order the matches appear in the text.
-					result[num++] = (string)tvDhNYTMgmdVlyc4iTlE(xqh5DGTMmR3JQjdP38Pc(NELPuFTMuouyr1wOf2p7(match), Cm17vfToOf5FIqTIwj3y(333760)));
+					result[num++] = (string)GroupValue(GroupCollectionItem(MatchGroups(match), GetString(333760)));
 				}
 			}
 			finally
@@ -439,7 +439,7 @@ namespace WCClient.Code.Common
 				IDisposable disposable = (object)enumerator as IDisposable;
 				if (disposable != null)
 				{
-					cD95r1TVVc9GeXldQpbL(disposable);
+					DisposeObject(disposable);
 				}
 			}
 			return result;
@@ -451,15 +451,15 @@ namespace WCClient.Code.Common
 			bool result;
 			try
 			{
-				// Rejects null, empty, and any input for which Lh9UuPTMIAJikiSOnwSS gives a value
+				// Rejects null, empty, and any input for which StringLength gives a value
 				// below 4, without running the regex.
-				if (string.IsNullOrEmpty(ua) || Lh9UuPTMIAJikiSOnwSS(ua) < 4)
+				if (string.IsNullOrEmpty(ua) || StringLength(ua) < 4)
 				{
 					result = false;
 				}
 				else
 				{
-					Regex regEx = new Regex((string)Cm17vfToOf5FIqTIwj3y(334504), RegexOptions.IgnoreCase);
+					Regex regEx = new Regex((string)GetString(334504), RegexOptions.IgnoreCase);
 					result = regEx.IsMatch(ua);
 				}
 			}
@@ -474,15 +474,15 @@ namespace WCClient.Code.Common
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool PropertiesHasKey(string key)
 		{
-			IEnumerator enumerator = (IEnumerator)zsxXqnTVAt3rCpMRJEeA(ObUPPHTV3DmHO5Kf23rf(hSowgoTVNwUjK4T29nKB()));
+			IEnumerator enumerator = (IEnumerator)SettingsPropertiesGetEnumerator(SettingsProperties(DefaultSettings()));
 			try
 			{
-				while (eHPkLoTVMwUu6wLpyUZp(enumerator))
+				while (EnumeratorMoveNext(enumerator))
 				{
-					SettingsProperty settingsProperty = (SettingsProperty)wH6kBhTVoUjEGnPaRaVf(enumerator);
+					SettingsProperty settingsProperty = (SettingsProperty)EnumeratorCurrent(enumerator);
 					// string.Compare is culture-sensitive and case-sensitive here. Two keys that
 					// differ only in case do not match.
-					if (string.Compare((string)hs7NncTVZj4PlbObivPb(settingsProperty), key) == 0)
+					if (string.Compare((string)SettingsPropertyName(settingsProperty), key) == 0)
 					{
 						// Returns on the first name that matches; the finally block still disposes
 						// the enumerator.
@@ -495,7 +495,7 @@ namespace WCClient.Code.Common
 				IDisposable disposable = (object)enumerator as IDisposable;
 				if (disposable != null)
 				{
-					cD95r1TVVc9GeXldQpbL(disposable);
+					DisposeObject(disposable);
 				}
 			}
 			return false;
@@ -504,26 +504,26 @@ namespace WCClient.Code.Common
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool UpdatePropertyValue(string key, object value)
 		{
-			IEnumerator enumerator = (IEnumerator)zsxXqnTVAt3rCpMRJEeA(ObUPPHTV3DmHO5Kf23rf(hSowgoTVNwUjK4T29nKB()));
+			IEnumerator enumerator = (IEnumerator)SettingsPropertiesGetEnumerator(SettingsProperties(DefaultSettings()));
 			try
 			{
-				while (eHPkLoTVMwUu6wLpyUZp(enumerator))
+				while (EnumeratorMoveNext(enumerator))
 				{
-					SettingsProperty settingsProperty = (SettingsProperty)wH6kBhTVoUjEGnPaRaVf(enumerator);
-					if (string.Compare((string)hs7NncTVZj4PlbObivPb(settingsProperty), key) != 0)
+					SettingsProperty settingsProperty = (SettingsProperty)EnumeratorCurrent(enumerator);
+					if (string.Compare((string)SettingsPropertyName(settingsProperty), key) != 0)
 					{
 						continue;
 					}
 					// The property's declared type decides which of the two conversions is applied
 					// to value before it is stored.
-					bool sameType = Type.GetTypeFromHandle(pis9rpTo4Ta5S4jU574a(16777220)) == XijYKxTV0Ve6JDriepky(settingsProperty);
+					bool sameType = Type.GetTypeFromHandle(GetTypeHandle(16777220)) == SettingsPropertyType(settingsProperty);
 					if (sameType)
 					{
-						uUu6YbTVeTWJUMb7egU0(hSowgoTVNwUjK4T29nKB(), key, (object)DZj7nHTMD6NGf8xoAuJv(value));
+						SetSettingsValue(DefaultSettings(), key, (object)CheckInt(value));
 					}
 					else
 					{
-						uUu6YbTVeTWJUMb7egU0(hSowgoTVNwUjK4T29nKB(), key, zJfjbpTVqZlUarymQctY(value));
+						SetSettingsValue(DefaultSettings(), key, CheckString(value));
 					}
 					// Only the first property with a matching name is written.
 					return true;
@@ -534,7 +534,7 @@ namespace WCClient.Code.Common
 				IDisposable disposable = (object)enumerator as IDisposable;
 				if (disposable != null)
 				{
-					cD95r1TVVc9GeXldQpbL(disposable);
+					DisposeObject(disposable);
 				}
 			}
 			// No property matched, so nothing is written.
