@@ -134,7 +134,7 @@ namespace WCClient.Forms
             bool bSucesse = AppGlobal.DevToolsEnabled();
             if (bSucesse)
             {
-                WindowMessages.KeyCodes.smZnGj916U(this);
+                WindowMessages.KeyCodes.RegisterDevToolsHotKey(this);
             }
         }
 

@@ -109,7 +109,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                WindowMessages.KeyCodes.smZnGj916U(this);
+                WindowMessages.KeyCodes.RegisterDevToolsHotKey(this);
             }
         }
 

@@ -318,7 +318,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                WindowMessages.KeyCodes.smZnGj916U(this);
+                WindowMessages.KeyCodes.RegisterDevToolsHotKey(this);
             }
         }
         protected override void WndProc(ref Message m)

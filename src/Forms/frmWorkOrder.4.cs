@@ -148,7 +148,7 @@ namespace WCClient.Forms
 
         private void frmWorkOrder_Load(object sender, EventArgs e)
         {
-            if (AppGlobal.DevToolsEnabled()) WindowMessages.KeyCodes.smZnGj916U(this);
+            if (AppGlobal.DevToolsEnabled()) WindowMessages.KeyCodes.RegisterDevToolsHotKey(this);
         }
 
         private void Chromium_OnLoadEnd(object sender, CfxOnLoadEndEventArgs args)

@@ -15,7 +15,7 @@ namespace WCClient.Code.Common
             public const int KeyDownMessage = WinAPI.DevToolsMessage;
             public const int F12Key = WinAPI.DevToolsKey;
 
-            public static void smZnGj916U(Form form)
+            public static void RegisterDevToolsHotKey(Form form)
             {
                 WinAPI.RegisterDevToolsHotKey(form);
             }
