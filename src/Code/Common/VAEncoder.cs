@@ -31,8 +31,7 @@ namespace WCClient.Code.Common
 		protected virtual void DoEncodeFinished(EncodeFinishedEventArgs e)
 		{
 			// With no subscribers, the finished event is silently dropped.
-			bool flag = this.OnEncodeFinished != null;
-			if (flag)
+			if (this.OnEncodeFinished != null)
 			{
 				this.OnEncodeFinished(this, e);
 			}
@@ -64,12 +63,10 @@ namespace WCClient.Code.Common
 			encodedVA.EncodingLog = output;
 			encodedVA.EncodedVideoPath = outputFile;
 			// Success is judged only by the output file existing, not by the tool's exit code.
-			bool flag = File.Exists(outputFile);
-			if (flag)
+			if (File.Exists(outputFile))
 			{
 				encodedVA.Success = true;
-				bool flag3 = getVideoThumbnail;
-				if (flag3)
+				if (getVideoThumbnail)
 				{
 					// The thumbnail is taken from the input and named after the output. For
 					// example, "a.mp4" gives "a.mp4.jpg".
@@ -105,8 +102,7 @@ namespace WCClient.Code.Common
         public void EncodeVAAsync(VAFile input, string encodingCommand, string outputFile, Control caller, int threadCount)
 		{
 			// The input is probed first so its details are filled before the job starts.
-			bool flag = !input.infoGathered;
-			if (flag)
+			if (!input.infoGathered)
 			{
 				this.GetVideoInfo(input);
 			}
@@ -115,8 +111,7 @@ namespace WCClient.Code.Common
 			this._caller = caller;
 			this._fileInfo = input;
 			// Only a thread count of exactly 1 builds the -i input, command, output argument form.
-			bool flag2 = threadCount.Equals(1);
-			if (flag2)
+			if (threadCount.Equals(1))
 			{
 				this.Arguments = string.Format(" -i \"{0}\" {1} \"{2}\"", input.Path, encodingCommand, outputFile);
 			}
@@ -150,15 +145,13 @@ namespace WCClient.Code.Common
 		{
 			// A probe is needed first, because the bitrate defaults below depend on the parsed
 			// height and bitrates.
-			bool flag = !input.infoGathered;
-			if (flag)
+			if (!input.infoGathered)
 			{
 				this.GetVideoInfo(input);
 			}
 			// A zero bitrate means the probe found none, so one is chosen from the height. For
 			// example, 360 lines gives 2000 and 1080 lines gives 8000.
-			bool flag2 = input.VideoBitRate == 0.0;
-			if (flag2)
+			if (input.VideoBitRate == 0.0)
 			{
 				int height = input.Height;
 				if (height < 180)
@@ -182,8 +175,7 @@ namespace WCClient.Code.Common
 					input.VideoBitRate = 8000.0;
 				}
 			}
-			bool flag3 = input.AudioBitRate == 0.0;
-			if (flag3)
+			if (input.AudioBitRate == 0.0)
 			{
 				input.AudioBitRate = 128.0;
 			}
@@ -233,8 +225,7 @@ namespace WCClient.Code.Common
 		{
 			// The input is probed first if it has not been, so the VAFile carries its details
 			// after this call.
-			bool flag = !input.infoGathered;
-			if (flag)
+			if (!input.infoGathered)
 			{
 				this.GetVideoInfo(input);
 			}
@@ -243,8 +234,7 @@ namespace WCClient.Code.Common
 			string output = this.ProcessExecute(this.Arguments);
 			encodedVA.EncodingLog = output;
 			encodedVA.EncodedVideoPath = outputFile;
-			bool flag2 = File.Exists(outputFile);
-			if (flag2)
+			if (File.Exists(outputFile))
 			{
 				encodedVA.Success = true;
 			}
@@ -346,8 +336,7 @@ namespace WCClient.Code.Common
 			{
 				// Both tools must exist before any step runs. Otherwise false is returned and no
 				// file is touched.
-				bool flag = !File.Exists(ffmpeg) || !File.Exists(silk_v3_encoder);
-				if (flag)
+				if (!File.Exists(ffmpeg) || !File.Exists(silk_v3_encoder))
 				{
 					result = false;
 					return result;
@@ -355,24 +344,19 @@ namespace WCClient.Code.Common
 				// The temporary name is the first 8 hex digits of a new GUID. It is a relative
 				// path, so it lands in the current working directory.
 				string text = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
-				bool flag2 = VAEncoder.ConvertMp3ToPcm(inputfile, text, ffmpeg);
-				bool flag3 = !flag2;
-				if (flag3)
+				if (!VAEncoder.ConvertMp3ToPcm(inputfile, text, ffmpeg))
 				{
 					result = false;
 				}
 				else
 				{
-					bool flag4 = VAEncoder.ConvertPcmToSilk(text, outfile, silk_v3_encoder);
-					bool flag5 = !flag4;
-					if (flag5)
+					if (!VAEncoder.ConvertPcmToSilk(text, outfile, silk_v3_encoder))
 					{
 						result = false;
 						return result;
 					}
 					// The temporary PCM is removed only after both steps succeed.
-					bool flag6 = File.Exists(text);
-					if (flag6)
+					if (File.Exists(text))
 					{
 						File.Delete(text);
 					}
@@ -400,8 +384,7 @@ namespace WCClient.Code.Common
 			bool result;
 			try
 			{
-				bool flag = !File.Exists(ffmpeg) || !File.Exists(silk_v3_decoder);
-				if (flag)
+				if (!File.Exists(ffmpeg) || !File.Exists(silk_v3_decoder))
 				{
 					result = false;
 					return result;
@@ -409,22 +392,19 @@ namespace WCClient.Code.Common
 				// The temporary name is the first 8 hex digits of a new GUID, relative to the
 				// current working directory.
 				string text = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
-				bool flag2 = !VAEncoder.ConvertSilkToPcm(inputfile, text, silk_v3_decoder);
-				if (flag2)
+				if (!VAEncoder.ConvertSilkToPcm(inputfile, text, silk_v3_decoder))
 				{
 					result = false;
 				}
 				else
 				{
-					bool flag3 = !VAEncoder.ConvertPcmToMp3(text, outfile, ffmpeg);
-					if (flag3)
+					if (!VAEncoder.ConvertPcmToMp3(text, outfile, ffmpeg))
 					{
 						result = false;
 						return result;
 					}
 					// The temporary PCM is removed only after both steps succeed.
-					bool flag4 = File.Exists(text);
-					if (flag4)
+					if (File.Exists(text))
 					{
 						File.Delete(text);
 					}
@@ -452,8 +432,7 @@ namespace WCClient.Code.Common
             bool result;
             try
 			{
-				bool flag = !File.Exists(ffmpeg);
-				if (flag)
+				if (!File.Exists(ffmpeg))
 				{
 					result = false;
 				}
@@ -461,31 +440,26 @@ namespace WCClient.Code.Common
 				{
 					// Existing output and temporary files are deleted first. Otherwise a file left
 					// by an earlier run would make the File.Exists checks report success.
-					bool flag4 = File.Exists(outfile);
-					if (flag4)
+					if (File.Exists(outfile))
 					{
 						File.Delete(outfile);
 					}
-					bool flag2 = File.Exists(pcmfile);
-					if (flag2)
+					if (File.Exists(pcmfile))
 					{
 						File.Delete(pcmfile);
 					}
-					bool flag3 = !VAEncoder.ConvertMp3ToPcm(inputfile, pcmfile, ffmpeg);
-					if (flag3)
+					if (!VAEncoder.ConvertMp3ToPcm(inputfile, pcmfile, ffmpeg))
 					{
 						result = false;
 						return result;
 					}
-					bool flag5 = !VAEncoder.ConvertPcmToWav(pcmfile, outfile, ffmpeg);
-					if (flag5)
+					if (!VAEncoder.ConvertPcmToWav(pcmfile, outfile, ffmpeg))
 					{
 						result = false;
 					}
 					else
 					{
-						bool flag6 = File.Exists(pcmfile);
-						if (flag6)
+						if (File.Exists(pcmfile))
 						{
 							File.Delete(pcmfile);
 						}
@@ -504,8 +478,7 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private void Process_ErrorDataReceived(object sender, DataReceivedEventArgs e)
 		{
-			bool flag = e.Data != null;
-			if (flag)
+			if (e.Data != null)
 			{
                 // Every stderr line is appended to the job's log whether or not it is a progress
                 // line.
@@ -515,8 +488,7 @@ namespace WCClient.Code.Common
 					e.Data,
 					Environment.NewLine
 				});
-				bool flag2 = e.Data.StartsWith("frame=") || e.Data.StartsWith("size=");
-				if (!flag2)
+				if (!(e.Data.StartsWith("frame=") || e.Data.StartsWith("size=")))
 				{
 					this.errcount++;
 				}
@@ -532,8 +504,7 @@ namespace WCClient.Code.Common
 			// The job is killed once more than 100 stderr events in a row are neither a "frame="
 			// or "size=" progress line nor real data. Each progress line resets the count to 0, and a null
 			// event (end of stream) also counts.
-			bool flag3 = this.errcount > 100;
-			if (flag3)
+			if (this.errcount > 100)
 			{
 				Process process = (Process)sender;
 				try
@@ -561,8 +532,7 @@ namespace WCClient.Code.Common
 				this._encVa.Success = (exitCode.Equals(0) && flag);
 				EncodeFinishedEventArgs arg = new EncodeFinishedEventArgs();
 				arg.EncodedVAInfo = this._encVa;
-				bool flag2 = this._caller != null;
-				if (flag2)
+				if (this._caller != null)
 				{
 	                // With a caller control, the finished event is raised on that control's UI
 	                // thread through BeginInvoke. The control must therefore have a window handle
@@ -597,8 +567,7 @@ namespace WCClient.Code.Common
 		public bool GetVideoThumbnail(VAFile input, string saveThumbnailTo)
 		{
 			bool result;
-			bool flag = !input.infoGathered;
-			if (flag)
+			if (!input.infoGathered)
 			{
 				this.GetVideoInfo(input);
 			}
@@ -607,16 +576,14 @@ namespace WCClient.Code.Common
 			// 1.
 			TimeSpan duration = TimeSpan.FromTicks(input.Duration.Ticks / 3L);
 			int num = (int)Math.Round(duration.TotalSeconds, 0);
-			bool flag2 = num.Equals(0);
-			if (flag2)
+			if (num.Equals(0))
 			{
 				num = 1;
 			}
 			// -y lets an existing thumbnail at the same path be overwritten.
 			string text = string.Format(" -i \"{0}\" -y -f image2 -t 0.001 -ss {2}  \"{1}\" ", input.Path, saveThumbnailTo, num);
 			text = this.ProcessExecute(text);
-			bool flag3 = File.Exists(saveThumbnailTo);
-			if (flag3)
+			if (File.Exists(saveThumbnailTo))
 			{
 				result = true;
 				return result;
@@ -625,8 +592,7 @@ namespace WCClient.Code.Common
 			// duration is 0, it tries again at 1 second.
 			text = string.Format(" -i \"{0}\" -y -f image2 -t 0.001 -ss {2}  \"{1}\" ", input.Path, saveThumbnailTo, 1);
 			text = this.ProcessExecute(text);
-			bool flag4 = File.Exists(saveThumbnailTo);
-			if (flag4)
+			if (File.Exists(saveThumbnailTo))
 			{
 				result = true;
 			}
@@ -752,8 +718,7 @@ namespace WCClient.Code.Common
 					':',
 					'.'
 				});
-				bool flag = array.Length == 4;
-				if (flag)
+				if (array.Length == 4)
 				{
                     // The four parts are hours, minutes, seconds and the fraction digits. The
                     // fraction is passed as the milliseconds argument, so "00:01:23.45" gives 1
@@ -806,10 +771,9 @@ namespace WCClient.Code.Common
 			Regex regex = new Regex("(?<=Stream\\s).+Audio.+$", RegexOptions.Compiled | RegexOptions.Multiline);
 			Match match = regex.Match(rawInfo);
 			string result;
-			bool flag = !match.Success;
 			// An empty result means no audio stream description was found. The dependent parsers
 			// then return their zero values.
-			if (flag)
+			if (!match.Success)
 			{
 				result = string.Empty;
 			}
@@ -851,10 +815,9 @@ namespace WCClient.Code.Common
 			Regex regex = new Regex("(?<=Stream\\s).+Video.+$", RegexOptions.Compiled | RegexOptions.Multiline);
 			Match match = regex.Match(rawInfo);
 			string result;
-			bool flag = !match.Success;
 			// An empty result means no video stream description was found. Width, frame rate and
 			// bitrate then come out as 0.
-			if (flag)
+			if (!match.Success)
 			{
 				result = string.Empty;
 			}
@@ -944,14 +907,12 @@ namespace WCClient.Code.Common
 			// fps" gives 29.97. It returns 0 when neither appears or the number does not parse.
 			foreach (string item in array)
 			{
-				bool flag = item.ToLower().Contains("fps");
-				if (flag)
+				if (item.ToLower().Contains("fps"))
 				{
 					double.TryParse(item.ToLower().Replace("fps", "").Replace("k", "000").Trim(), out result);
 					break;
 				}
-				bool flag2 = item.ToLower().Contains("tbr");
-				if (flag2)
+				if (item.ToLower().Contains("tbr"))
 				{
 					double.TryParse(item.ToLower().Replace("tbr", "").Replace("k", "000").Trim(), out result);
 					break;
@@ -977,8 +938,7 @@ namespace WCClient.Code.Common
 			// field has kb/s, which EncodeVAAsyncAutoCommand treats as unknown.
 			foreach (string item in array)
 			{
-				bool flag = item.ToLower().Contains("kb/s");
-				if (flag)
+				if (item.ToLower().Contains("kb/s"))
 				{
 					double.TryParse(item.ToLower().Replace("kb/s", "").Replace("k", "000").Trim(), out result);
 					break;
@@ -1004,8 +964,7 @@ namespace WCClient.Code.Common
 			// EncodeVAAsyncAutoCommand treats as unknown.
 			foreach (string item in array)
 			{
-				bool flag = item.ToLower().Contains("kb/s");
-				if (flag)
+				if (item.ToLower().Contains("kb/s"))
 				{
 					double.TryParse(item.ToLower().Replace("kb/s", "").Replace("k", "000").Trim(), out result);
 					break;
