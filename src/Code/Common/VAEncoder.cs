@@ -141,7 +141,7 @@ namespace WCClient.Code.Common
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EncodeVAAsyncAutoCommand(VAFile input, string outputFile, Control caller, int treadCount)
+        public void EncodeVAAsyncAutoCommand(VAFile input, string outputFile, Control caller, int threadCount)
 		{
 			// A probe is needed first, because the bitrate defaults below depend on the parsed
 			// height and bitrates.
@@ -180,12 +180,12 @@ namespace WCClient.Code.Common
 				input.AudioBitRate = 128.0;
 			}
 			// Bitrates are written with a "k" suffix, for example 2000 becomes "2000k".
-			string text = string.Format("-threads {0} -b:v {1} -b:a {2}", treadCount.ToString(), input.VideoBitRate.ToString() + "k", input.AudioBitRate.ToString() + "k");
+			string encodingOptions = string.Format("-threads {0} -b:v {1} -b:a {2}", threadCount.ToString(), input.VideoBitRate.ToString() + "k", input.AudioBitRate.ToString() + "k");
 			this._encVa = new EncodedVA();
 			this._encVa.EncodedVideoPath = outputFile;
 			this._caller = caller;
 			this._fileInfo = input;
-			this.Arguments = string.Format(" -i \"{0}\" {1} \"{2}\"", input.Path, text, outputFile);
+			this.Arguments = string.Format(" -i \"{0}\" {1} \"{2}\"", input.Path, encodingOptions, outputFile);
 			this.ProcessExecuteAsync(this.Arguments);
 		}
 
@@ -343,22 +343,22 @@ namespace WCClient.Code.Common
 				}
 				// The temporary name is the first 8 hex digits of a new GUID. It is a relative
 				// path, so it lands in the current working directory.
-				string text = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
-				if (!VAEncoder.ConvertMp3ToPcm(inputfile, text, ffmpeg))
+				string pcmFile = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
+				if (!VAEncoder.ConvertMp3ToPcm(inputfile, pcmFile, ffmpeg))
 				{
 					result = false;
 				}
 				else
 				{
-					if (!VAEncoder.ConvertPcmToSilk(text, outfile, silk_v3_encoder))
+					if (!VAEncoder.ConvertPcmToSilk(pcmFile, outfile, silk_v3_encoder))
 					{
 						result = false;
 						return result;
 					}
 					// The temporary PCM is removed only after both steps succeed.
-					if (File.Exists(text))
+					if (File.Exists(pcmFile))
 					{
-						File.Delete(text);
+						File.Delete(pcmFile);
 					}
 					result = true;
 				}
@@ -391,22 +391,22 @@ namespace WCClient.Code.Common
 				}
 				// The temporary name is the first 8 hex digits of a new GUID, relative to the
 				// current working directory.
-				string text = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
-				if (!VAEncoder.ConvertSilkToPcm(inputfile, text, silk_v3_decoder))
+				string pcmFile = Guid.NewGuid().ToString("N").Substring(0, 8) + ".pcm";
+				if (!VAEncoder.ConvertSilkToPcm(inputfile, pcmFile, silk_v3_decoder))
 				{
 					result = false;
 				}
 				else
 				{
-					if (!VAEncoder.ConvertPcmToMp3(text, outfile, ffmpeg))
+					if (!VAEncoder.ConvertPcmToMp3(pcmFile, outfile, ffmpeg))
 					{
 						result = false;
 						return result;
 					}
 					// The temporary PCM is removed only after both steps succeed.
-					if (File.Exists(text))
+					if (File.Exists(pcmFile))
 					{
-						File.Delete(text);
+						File.Delete(pcmFile);
 					}
 					result = true;
 				}
@@ -526,10 +526,10 @@ namespace WCClient.Code.Common
 			try
 			{
 				int exitCode = process.ExitCode;
-				bool flag = File.Exists(this._encVa.EncodedVideoPath);
+				bool outputExists = File.Exists(this._encVa.EncodedVideoPath);
 				// The job counts as successful only if the tool exits with code 0 and the output
 				// file exists.
-				this._encVa.Success = (exitCode.Equals(0) && flag);
+				this._encVa.Success = (exitCode.Equals(0) && outputExists);
 				EncodeFinishedEventArgs arg = new EncodeFinishedEventArgs();
 				arg.EncodedVAInfo = this._encVa;
 				if (this._caller != null)
@@ -575,13 +575,13 @@ namespace WCClient.Code.Common
 			// s gives 3.33 s, which rounds to 3. Anything under 0.5 s rounds to 0 and is raised to
 			// 1.
 			TimeSpan duration = TimeSpan.FromTicks(input.Duration.Ticks / 3L);
-			int num = (int)Math.Round(duration.TotalSeconds, 0);
-			if (num.Equals(0))
+			int seekSeconds = (int)Math.Round(duration.TotalSeconds, 0);
+			if (seekSeconds.Equals(0))
 			{
-				num = 1;
+				seekSeconds = 1;
 			}
 			// -y lets an existing thumbnail at the same path be overwritten.
-			string text = string.Format(" -i \"{0}\" -y -f image2 -t 0.001 -ss {2}  \"{1}\" ", input.Path, saveThumbnailTo, num);
+			string text = string.Format(" -i \"{0}\" -y -f image2 -t 0.001 -ss {2}  \"{1}\" ", input.Path, saveThumbnailTo, seekSeconds);
 			text = this.ProcessExecute(text);
 			if (File.Exists(saveThumbnailTo))
 			{
@@ -623,10 +623,10 @@ namespace WCClient.Code.Common
 				// All of stderr is read before WaitForExit. Waiting first could stall once the
 				// tool fills the stderr pipe.
 				Process process = Process.Start(processStartInfo);
-				string text = process.StandardError.ReadToEnd();
+				string errorOutput = process.StandardError.ReadToEnd();
 				process.WaitForExit();
 				process.Close();
-				result=text;
+				result=errorOutput;
 			}
 			catch (Exception)
 			{
@@ -655,10 +655,10 @@ namespace WCClient.Code.Common
 			try
 			{
 				Process process = Process.Start(processStartInfo);
-				string str = process.StandardError.ReadToEnd();
+				string errorOutput = process.StandardError.ReadToEnd();
 				process.WaitForExit();
 				process.Close();
-				result = str;
+				result = errorOutput;
 			}
 			catch (Exception)
 			{
