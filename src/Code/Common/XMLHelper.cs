@@ -26,8 +26,7 @@ namespace WCClient.Code.Common
             string pattern = string.Concat(new string[] { XMLHelper.ResourceString(14956), TagName, XMLHelper.ResourceString(379440), TagName, XMLHelper.ResourceString(379472) });
             Regex regex = new Regex(pattern);
             MatchCollection matchCollection = regex.Matches(InputString);
-            bool flag = matchCollection.Count > 0;
-            if (flag)
+            if (matchCollection.Count > 0)
             {
                 // Only the first match is used. Each Replace removes every occurrence of its
                 // marker anywhere in the value, and runs on the previous result.
