@@ -64,8 +64,7 @@ namespace WCClient.Code.Common
             if (flag)
             {
                 long ticks2;
-                bool flag2 = long.TryParse(ticks, out ticks2);
-                if (flag2)
+                if (long.TryParse(ticks, out ticks2))
                 {
                     try
                     {
@@ -119,8 +118,7 @@ namespace WCClient.Code.Common
         public static bool ContainProperty(object instance, string propertyName)
         {
             bool result;
-            bool flag = instance == null || CheckData.IsNullOrEmpty(propertyName);
-            if (flag)
+            if (instance == null || CheckData.IsNullOrEmpty(propertyName))
             {
                 result = false;
             }
@@ -137,8 +135,7 @@ namespace WCClient.Code.Common
         public static bool ContainField(object instance, string fieldName)
         {
             bool result;
-            bool flag = instance == null || CheckData.IsNullOrEmpty(fieldName);
-            if (flag)
+            if (instance == null || CheckData.IsNullOrEmpty(fieldName))
             {
                 result = false;
             }
@@ -166,8 +163,7 @@ namespace WCClient.Code.Common
                 {
                     // Any value containing "chrome", or containing both "linux" and "gb2312", is
                     // replaced by gb2312 before lookup.
-                    bool flag2 = ie.IndexOf("chrome", StringComparison.OrdinalIgnoreCase) != -1 || (ie.IndexOf("linux", StringComparison.OrdinalIgnoreCase) != -1 && ie.IndexOf("gb2312", StringComparison.OrdinalIgnoreCase) != -1);
-                    if (flag2)
+                    if (ie.IndexOf("chrome", StringComparison.OrdinalIgnoreCase) != -1 || (ie.IndexOf("linux", StringComparison.OrdinalIgnoreCase) != -1 && ie.IndexOf("gb2312", StringComparison.OrdinalIgnoreCase) != -1))
                     {
                         ie = "gb2312";
                     }
@@ -187,8 +183,7 @@ namespace WCClient.Code.Common
             string result;
             // UTF-8 is used only when the text itself contains "utf-8"; everything else is decoded
             // as GB2312. A null argument throws here.
-            bool flag = uriString.IndexOf("utf-8", StringComparison.OrdinalIgnoreCase) != -1;
-            if (flag)
+            if (uriString.IndexOf("utf-8", StringComparison.OrdinalIgnoreCase) != -1)
             {
                 result = HttpUtility.UrlDecode(uriString, Encoding.GetEncoding("UTF-8"));
             }
@@ -209,8 +204,7 @@ namespace WCClient.Code.Common
                 int c = (int)s[i];
                 // Returns true at the first character outside 0–127, 0x2000–0x22FF or
                 // 0x3040–0x9FFF. An empty string gives false, and a null string throws.
-                bool flag = (c >= 0 && c <= 127) || (c >= 8192 && c <= 8959) || (c >= 12352 && c <= 40959);
-                if (!flag)
+                if (!((c >= 0 && c <= 127) || (c >= 8192 && c <= 8959) || (c >= 12352 && c <= 40959)))
                 {
                     result = true;
                     break;
@@ -241,12 +235,10 @@ namespace WCClient.Code.Common
                 }
                 charset = charset.ToString().Replace("\"", "");
                 // A ';' at index 0 is treated as no ';', because the test is > 0.
-                bool flag = charset.ToString().IndexOf(";") > 0;
-                if (flag)
+                if (charset.ToString().IndexOf(";") > 0)
                 {
                     _ie = charset.ToString().Substring(0, charset.ToString().IndexOf(";"));
-                    bool flag2 = string.Compare(_ie.ToString(), "GB2312", true) == 0;
-                    if (flag2)
+                    if (string.Compare(_ie.ToString(), "GB2312", true) == 0)
                     {
                         result = Encoding.GetEncoding("gb2312");
                         return result;
@@ -271,8 +263,7 @@ namespace WCClient.Code.Common
             {
                 // Each character must pass both IsChineseChar and IsGBCode; an empty string
                 // has no characters and so returns true.
-                bool flag = !CheckData.IsChineseChar(chars[i].ToString()) || !CheckData.IsGBCode(chars[i].ToString());
-                if (flag)
+                if (!CheckData.IsChineseChar(chars[i].ToString()) || !CheckData.IsGBCode(chars[i].ToString()))
                 {
                     result = false;
                     return result;
@@ -308,8 +299,7 @@ namespace WCClient.Code.Common
             // 0xA0–0xFE.
             byte[] buffer = Encoding.Default.GetBytes(word);
             bool result;
-            bool flag = buffer.Length <= 1;
-            if (flag)
+            if (buffer.Length <= 1)
             {
                 result = false;
             }
@@ -328,8 +318,7 @@ namespace WCClient.Code.Common
         {
             byte[] buffer = Encoding.GetEncoding("GBK").GetBytes(word.ToString());
             bool result;
-            bool flag = buffer.Length <= 1;
-            if (flag)
+            if (buffer.Length <= 1)
             {
                 result = false;
             }
@@ -350,8 +339,7 @@ namespace WCClient.Code.Common
         {
             byte[] buffer = Encoding.GetEncoding("Big5").GetBytes(word.ToString());
             bool result;
-            bool flag = buffer.Length <= 1;
-            if (flag)
+            if (buffer.Length <= 1)
             {
                 result = false;
             }

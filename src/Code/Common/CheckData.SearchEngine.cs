@@ -18,8 +18,7 @@ namespace WCClient.Code.Common
             string[] array;
             string text = "";
             // A null or empty address returns an empty string, the same result as no match.
-            bool flag = string.IsNullOrEmpty(url);
-            if (flag)
+            if (string.IsNullOrEmpty(url))
             {
                 return text;
             }
@@ -46,8 +45,7 @@ namespace WCClient.Code.Common
             for (int i = 0; i < array.Length; i++)
             {
                 string text2 = array[i];
-                bool flag2 = url.IndexOf(text2) > -1;
-                if (flag2)
+                if (url.IndexOf(text2) > -1)
                 {
                     text = text2;
                     break;

@@ -44,15 +44,13 @@ namespace WCClient.Code.Common
         public static long GetHeadImgUrlSeq(string headimgurl)
         {
             long result = 0L;
-            bool flag = string.IsNullOrEmpty(headimgurl);
-            if (flag)
+            if (string.IsNullOrEmpty(headimgurl))
             {
                 result = 0L;
                 return result;
             }
             NameValueCollection nameValueCollection = CheckData.ParseUrl(HttpUtility.HtmlDecode(headimgurl));
-            bool flag2 = nameValueCollection == null;
-            if (flag2)
+            if (nameValueCollection == null)
             {
                 result = 0L;
             }
@@ -68,8 +66,7 @@ namespace WCClient.Code.Common
                 {
                     flag3 = true;
                 }
-                bool flag4 = !flag3;
-                if (flag4)
+                if (!flag3)
                 {
                     result = CheckData.Check_Long(values[0]);
                 }
@@ -116,8 +113,7 @@ namespace WCClient.Code.Common
             bool result = false;
             try
             {
-                bool flag = string.IsNullOrEmpty(shortcut);
-                if (flag)
+                if (string.IsNullOrEmpty(shortcut))
                 {
                     return result;
                 }
@@ -126,36 +122,30 @@ namespace WCClient.Code.Common
                 {
                     '+'
                 }, StringSplitOptions.RemoveEmptyEntries);
-                bool flag2 = array.Length == 0;
-                if (flag2)
+                if (array.Length == 0)
                 {
                     return result;
                 }
-                bool flag3 = Array.IndexOf<string>(array, "Control") == -1 && Array.IndexOf<string>(array, "Shift") == -1 && Array.IndexOf<string>(array, "Alt") == -1;
-                if (flag3)
+                if (Array.IndexOf<string>(array, "Control") == -1 && Array.IndexOf<string>(array, "Shift") == -1 && Array.IndexOf<string>(array, "Alt") == -1)
                 {
                     return result;
                 }
                 Keys keys = Keys.None;
                 WCClient.Code.Common.API.User32.Modifiers modifiers2 = WCClient.Code.Common.API.User32.Modifiers.None;
-                bool flag4 = Array.IndexOf<string>(array, "Control") > -1;
-                if (flag4)
+                if (Array.IndexOf<string>(array, "Control") > -1)
                 {
                     modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_CONTROL;
                 }
-                bool flag5 = Array.IndexOf<string>(array, "Shift") > -1;
-                if (flag5)
+                if (Array.IndexOf<string>(array, "Shift") > -1)
                 {
                     modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_SHIFT;
                 }
-                bool flag6 = Array.IndexOf<string>(array, "Alt") > -1;
-                if (flag6)
+                if (Array.IndexOf<string>(array, "Alt") > -1)
                 {
                     modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_ALT;
                 }
                 keys = (Keys)Enum.Parse(typeof(Keys), array[array.Length - 1]);
-                bool flag7 = (int)modifiers2 == 0 || keys == Keys.None || keys == Keys.ControlKey || keys == Keys.ShiftKey || keys == Keys.Menu;
-                if (flag7)
+                if ((int)modifiers2 == 0 || keys == Keys.None || keys == Keys.ControlKey || keys == Keys.ShiftKey || keys == Keys.Menu)
                 {
                     return result;
                 }
@@ -173,13 +163,11 @@ namespace WCClient.Code.Common
         public static string HotKeyString(int m, int k)
         {
             string text = string.Empty;
-            bool flag = (m & 2) == 2;
-            if (flag)
+            if ((m & 2) == 2)
             {
                 text += "Control";
             }
-            bool flag2 = (m & 4) == 4;
-            if (flag2)
+            if ((m & 4) == 4)
             {
                 if (text.Length != 0)
                 {
@@ -187,8 +175,7 @@ namespace WCClient.Code.Common
                 }
                 text += "Shift";
             }
-            bool flag4 = (m & 1) == 1;
-            if (flag4)
+            if ((m & 1) == 1)
             {
                 if (text.Length != 0)
                 {
@@ -196,8 +183,7 @@ namespace WCClient.Code.Common
                 }
                 text += "Alt";
             }
-            bool flag3 = (m & 8) == 8;
-            if (flag3)
+            if ((m & 8) == 8)
             {
                 if (text.Length != 0)
                 {
