@@ -205,9 +205,8 @@ namespace WCClient.Code.Common
         {
             String resultPath = string.Empty;
             FileStream fs_response = null;
-            bool isExists = !Directory.Exists(savepath);
             //判断文件目录是否存在，若不存在，则创建
-            if (isExists)
+            if (!Directory.Exists(savepath))
             {
                 // The folder must exist before the .temp file can be created in it.
                 Directory.CreateDirectory(savepath);
@@ -303,8 +302,7 @@ namespace WCClient.Code.Common
             String resultPath = string.Empty;
             FileStream fs_response = null;
             //判断文件目录是否存在，若不存在，则创建
-            bool isExists = !Directory.Exists(savepath);
-            if (isExists)
+            if (!Directory.Exists(savepath))
             {
                 Directory.CreateDirectory(savepath);
             }
@@ -502,8 +500,7 @@ namespace WCClient.Code.Common
                     // The existence check comes after the response is received. An existing file
                     // returns true without reading the body, and the finally block still closes
                     // the response.
-                    bool exists = File.Exists(savefile);
-                    if (exists)
+                    if (File.Exists(savefile))
                     {
                         return true;
                     }
