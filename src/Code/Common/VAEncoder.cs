@@ -71,8 +71,7 @@ namespace WCClient.Code.Common
 					// The thumbnail is taken from the input and named after the output. For
 					// example, "a.mp4" gives "a.mp4.jpg".
 					string thumbnailPath = outputFile + ".jpg";
-					bool videoThumbnail = this.GetVideoThumbnail(input, thumbnailPath);
-					if (videoThumbnail)
+					if (this.GetVideoThumbnail(input, thumbnailPath))
 					{
 						encodedVA.ThumbnailPath = thumbnailPath;
 					}
@@ -752,8 +751,7 @@ namespace WCClient.Code.Common
 			Regex regex = new Regex("(?<=bitrate:\\s)(\\d+)", RegexOptions.Compiled);
 			Match match = regex.Match(rawInfo);
 			double result = 0.0;
-			bool success = match.Success;
-			if (success)
+			if (match.Success)
 			{
 				double.TryParse(match.Groups[1].Value, out result);
 			}
@@ -861,8 +859,7 @@ namespace WCClient.Code.Common
 			Regex regex = new Regex("(?<=,\\s)(\\d+)(?=x(\\d+))", RegexOptions.Compiled);
 			Match match = regex.Match(rawInfo);
 			int result = 0;
-			bool success = match.Success;
-			if (success)
+			if (match.Success)
 			{
 				int.TryParse(match.Groups[1].Value, out result);
 			}
@@ -882,8 +879,7 @@ namespace WCClient.Code.Common
 			Regex regex = new Regex("(?<=,\\s)(\\d+)(?=x(\\d+))", RegexOptions.Compiled);
 			Match match = regex.Match(rawInfo);
 			int result = 0;
-			bool success = match.Success;
-			if (success)
+			if (match.Success)
 			{
 				int.TryParse(match.Groups[2].Value, out result);
 			}
