@@ -46,8 +46,7 @@ namespace WCClient.Code.Common
             Match match = Regex.Match(str, text, RegexOptions.IgnoreCase);
             // A failed match leaves the named group unsuccessful, whose Value is an empty string,
             // so no match returns "".
-            string text2 = match.Groups[XMLHelper.ResourceString(379614)].Value;
-            return text2;
+            return match.Groups[XMLHelper.ResourceString(379614)].Value;
         }
 
         public static string GetTitleContent(string str, string title, string attrib)
@@ -59,8 +58,7 @@ namespace WCClient.Code.Common
                 .Replace(XMLHelper.ResourceString(379642), XMLHelper.ResourceString(106438));
             string text = string.Format(XMLHelper.ResourceString(379652), title, attrib);
             Match match = Regex.Match(str, text, RegexOptions.IgnoreCase);
-            string text2 = match.Groups[XMLHelper.ResourceString(115048)].Value;
-            return text2;
+            return match.Groups[XMLHelper.ResourceString(115048)].Value;
         }
 
         internal static string ResourceString(int id)
