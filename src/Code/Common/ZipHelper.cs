@@ -839,8 +839,7 @@ namespace WCClient.Code.Common
             byte[] compressedByte = CompressToBytes(stringToCompress);
             // Base64 turns the binary bzip2 output into plain text. DeCompress reverses this
             // before decompressing.
-            string compressed = Convert.ToBase64String(compressedByte);
-            return compressed;
+            return Convert.ToBase64String(compressedByte);
         }
 
         /// <summary>
