@@ -24,8 +24,7 @@ namespace WCClient.Code.Common
                     // names match in any letter case.
                     Regex alexp = new Regex(FunctionHelper.DeEncryptionString(("_h9X8#$%^"),("_OData")), RegexOptions.IgnoreCase);
                     Match amatch = alexp.Match(url);
-                    bool bhh = amatch.Success;
-                    if (bhh)
+                    if (amatch.Success)
                     {
                         // If the pattern has no group of this name, the lookup gives an empty
                         // Value rather than throwing.
@@ -59,8 +58,7 @@ namespace WCClient.Code.Common
                     // pattern and message differ.
                     Regex alexp = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3HY2aE_h3)(*&&^$#~eqid=2_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
                     Match amatch = alexp.Match(url);
-                    bool bhh = amatch.Success;
-                    if (bhh)
+                    if (amatch.Success)
                     {
                         BaiDuCookieXST = amatch.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
                     }
@@ -92,8 +90,7 @@ namespace WCClient.Code.Common
                     // Same flow and group name as the two methods above.
                     Regex alexp = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3NL4aE_h3)(*&&^$#~XST=_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
                     Match amatch = alexp.Match(url);
-                    bool bhh = amatch.Success;
-                    if (bhh)
+                    if (amatch.Success)
                     {
                         BaiDuCookieXST = amatch.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
                     }

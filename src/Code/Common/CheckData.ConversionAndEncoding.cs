@@ -102,8 +102,7 @@ namespace WCClient.Code.Common
         {
             // Throws when oj is null and T is a value type, or when oj does not implement
             // IConvertible.
-            T result = (T)((object)Convert.ChangeType(oj, typeof(T)));
-            return result;
+            return (T)((object)Convert.ChangeType(oj, typeof(T)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

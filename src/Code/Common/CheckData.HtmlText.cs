@@ -26,8 +26,7 @@ namespace WCClient.Code.Common
             html = Regex.Replace(html, "<textarea[^>]*?>[\\s\\S]*?<\\/textarea>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<textarea.*", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<noscript.*", "", RegexOptions.IgnoreCase);
-            string text = html;
-            return text;
+            return html;
         }
 
         public static string HtmlToText1(string html)
@@ -40,8 +39,7 @@ namespace WCClient.Code.Common
             html = Regex.Replace(html, "<br\\s*(?:\\/)?>", "<br>", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<textarea[^>]*?>[\\s\\S]*?<\\/textarea>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<head[^>]*?>[\\s\\S]*?<\\/head>", "");
-            string text = html;
-            return text;
+            return html;
         }
 
         public static string ConvertToWXText(string html, bool onlyface = false)
@@ -98,8 +96,7 @@ namespace WCClient.Code.Common
                     }
                 }
             }
-            string text = html;
-            return text;
+            return html;
         }
 
         public static string ConvertToText(string html, bool onlyface = false)
@@ -156,8 +153,7 @@ namespace WCClient.Code.Common
                     }
                 }
             }
-            string text = html;
-            return text;
+            return html;
         }
 
         public static string ClearHtmlExceptA(string html)
@@ -167,8 +163,7 @@ namespace WCClient.Code.Common
             html = Regex.Replace(html, pattern, "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "(?<!<(a\\b[^<>]*|/a\\s*))>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "(?<!<(a\\b[^<>]*|/a\\s*))>", "", RegexOptions.IgnoreCase);
-            string result = html;
-            return result;
+            return html;
         }
 
         //过滤HTML标签方法。

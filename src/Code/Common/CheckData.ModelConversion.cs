@@ -269,8 +269,7 @@ namespace WCClient.Code.Common
         {
             // Only the first row is converted, and the rest are ignored.
             if (rows == null || rows.Length < 1) return default(T);
-            T t = RowToModel<T>(rows[0]);
-            return t;
+            return RowToModel<T>(rows[0]);
         }
 
         /// <summary>

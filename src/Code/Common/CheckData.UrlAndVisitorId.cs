@@ -92,8 +92,7 @@ namespace WCClient.Code.Common
                 return a;
             }
             // Enum values without a branch above return an empty string, the same as none.
-            string b = a;
-            return b;
+            return a;
         }
         #endregion
 
@@ -151,8 +150,7 @@ namespace WCClient.Code.Common
                 LogHelper.WriteError("【CheckData.EncodeUnicode】" + exception.ToString());
                 a = "";
             }
-            string b = a;
-            return b;
+            return a;
         }
         #endregion
 
@@ -183,8 +181,7 @@ namespace WCClient.Code.Common
                 LogHelper.WriteError("【CheckData.EncodeReplaceSpaces】" + exception.ToString());
                 a = "";
             }
-            string b = a;
-            return b;
+            return a;
         }
         #endregion
 
