@@ -45,9 +45,9 @@ namespace WCClient.Code.Common
             
                 returnStr = "";
                 i = 0;
-                bytes = (byte[])Encoding.UTF8.GetBytes(myString);
+                bytes = Encoding.UTF8.GetBytes(myString);
                 md5 = new MD5CryptoServiceProvider();
-                outStr = (byte[])md5.ComputeHash(bytes);
+                outStr = md5.ComputeHash(bytes);
                 for (; i < outStr.Length; i++)
                 {
                     returnStr += outStr[i].ToString("x");
@@ -311,9 +311,9 @@ namespace WCClient.Code.Common
          
                 result = "";
                 i = 0;
-                byteArray = (byte[])Encoding.UTF8.GetBytes(str);
+                byteArray = Encoding.UTF8.GetBytes(str);
                 sha1 = new SHA1CryptoServiceProvider();
-                mByte = (byte[])sha1.ComputeHash(byteArray);
+                mByte = sha1.ComputeHash(byteArray);
                 for (; i < mByte.Count(); i++)
                 {
                     str1 = "";
@@ -355,9 +355,9 @@ namespace WCClient.Code.Common
          
                 result = "";
                 i = 0;
-                byteArray = (byte[])Encoding.UTF8.GetBytes(str);
+                byteArray = Encoding.UTF8.GetBytes(str);
                 sha256 = new SHA256CryptoServiceProvider();
-                mByte = (byte[])sha256.ComputeHash(byteArray);
+                mByte = sha256.ComputeHash(byteArray);
                 for (; i < mByte.Count(); i++)
                 {
                     str1 = "";
@@ -399,9 +399,9 @@ namespace WCClient.Code.Common
           
                 result = "";
                 i = 0;
-                byteArray = (byte[])Encoding.UTF8.GetBytes(str);
+                byteArray = Encoding.UTF8.GetBytes(str);
                 sha384 = new SHA384CryptoServiceProvider();
-                mByte = (byte[])sha384.ComputeHash(byteArray);
+                mByte = sha384.ComputeHash(byteArray);
                 for (; i < mByte.Count(); i++)
                 {
                     str1 = "";
@@ -443,9 +443,9 @@ namespace WCClient.Code.Common
             
                 result = "";
                 i = 0;
-                byteArray = (byte[])Encoding.UTF8.GetBytes(str);
+                byteArray = Encoding.UTF8.GetBytes(str);
                 sha512 = new SHA512CryptoServiceProvider();
-                mByte = (byte[])sha512.ComputeHash(byteArray);
+                mByte = sha512.ComputeHash(byteArray);
                 for (; i < mByte.Count(); i++)
                 {
                     str1 = "";
