@@ -102,7 +102,7 @@ namespace WCClient.Code.Common
         {
             // Throws when oj is null and T is a value type, or when oj does not implement
             // IConvertible.
-            return (T)((object)Convert.ChangeType(oj, typeof(T)));
+            return (T)Convert.ChangeType(oj, typeof(T));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

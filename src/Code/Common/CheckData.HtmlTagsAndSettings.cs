@@ -436,7 +436,7 @@ namespace WCClient.Code.Common
 			finally
 			{
 				// Disposes the enumerator the way foreach would, even if reading a match throws.
-				IDisposable disposable = (object)enumerator as IDisposable;
+				IDisposable disposable = enumerator as IDisposable;
 				if (disposable != null)
 				{
 					DisposeObject(disposable);
@@ -492,7 +492,7 @@ namespace WCClient.Code.Common
 			}
 			finally
 			{
-				IDisposable disposable = (object)enumerator as IDisposable;
+				IDisposable disposable = enumerator as IDisposable;
 				if (disposable != null)
 				{
 					DisposeObject(disposable);
@@ -519,7 +519,7 @@ namespace WCClient.Code.Common
 					bool sameType = Type.GetTypeFromHandle(GetTypeHandle(16777220)) == SettingsPropertyType(settingsProperty);
 					if (sameType)
 					{
-						SetSettingsValue(DefaultSettings(), key, (object)CheckInt(value));
+						SetSettingsValue(DefaultSettings(), key, CheckInt(value));
 					}
 					else
 					{
@@ -531,7 +531,7 @@ namespace WCClient.Code.Common
 			}
 			finally
 			{
-				IDisposable disposable = (object)enumerator as IDisposable;
+				IDisposable disposable = enumerator as IDisposable;
 				if (disposable != null)
 				{
 					DisposeObject(disposable);
