@@ -74,7 +74,7 @@ namespace WCClient.Code.Common
             // With all defaults the colour pass is skipped, so only rotation touches the image.
             if ((brigh != 0)||(contr != 1)||(gamma != 1))
             { 
-                float br = (float)_brigh, cont = (float)_contr;
+                float br = _brigh, cont = _contr;
                 Graphics g = null;
                 try
                 {
