@@ -59,9 +59,8 @@ namespace WCClient.Code.Common
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static DateTime TicksToDateTime(string ticks)
         {
-            bool flag = !CheckData.IsNullOrEmpty(ticks);
             DateTime result;
-            if (flag)
+            if (!CheckData.IsNullOrEmpty(ticks))
             {
                 long ticks2;
                 if (long.TryParse(ticks, out ticks2))
@@ -150,9 +149,8 @@ namespace WCClient.Code.Common
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Encoding GetEncoding1(string ie)
         {
-            bool flag = CheckData.IsNullOrEmpty(ie);
             Encoding result;
-            if (flag)
+            if (CheckData.IsNullOrEmpty(ie))
             {
                 result = null;
             }
@@ -306,8 +304,7 @@ namespace WCClient.Code.Common
             {
                 byte byte1 = buffer[0];
                 byte byte2 = buffer[1];
-                bool flag2 = byte1 < 176 || byte1 > 247 || byte2 < 160 || byte2 > 254;
-                result = !flag2;
+                result = !(byte1 < 176 || byte1 > 247 || byte2 < 160 || byte2 > 254);
             }
             return result;
         }
@@ -327,8 +324,7 @@ namespace WCClient.Code.Common
                 byte byte2 = buffer[1];
                 // A character GBK cannot encode becomes a single byte and fails the length test.
                 // Example: the ranges are lead 0x81–0xFE and trail 0x40–0xFE.
-                bool flag2 = byte1 < 129 || byte1 > 254 || byte2 < 64 || byte2 > 254;
-                result = !flag2;
+                result = !(byte1 < 129 || byte1 > 254 || byte2 < 64 || byte2 > 254);
             }
             return result;
         }
@@ -347,8 +343,7 @@ namespace WCClient.Code.Common
                 byte byte1 = buffer[0];
                 byte byte2 = buffer[1];
                 // The trail byte may fall in either of two ranges: 0x40–0x7E or 0xA1–0xFE.
-                bool flag2 = byte1 < 129 || byte1 > 254 || ((byte2 < 64 || byte2 > 126) && (byte2 < 161 || byte2 > 254));
-                result = !flag2;
+                result = !(byte1 < 129 || byte1 > 254 || ((byte2 < 64 || byte2 > 126) && (byte2 < 161 || byte2 > 254)));
             }
             return result;
         }

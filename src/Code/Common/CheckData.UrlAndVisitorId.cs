@@ -239,7 +239,6 @@ namespace WCClient.Code.Common
             string pattern;
             Regex regex;
             Match match;
-            bool flag;
             string str4;
             if (string.IsNullOrEmpty(url))
             {
@@ -251,8 +250,7 @@ namespace WCClient.Code.Common
                 pattern = @"[a-zA-Z0-9][-a-zA-Z0-9]{0,62}(\.[a-zA-Z0-9][-a-zA-Z0-9]{0,62})+\.?";
                 regex = new Regex(pattern, RegexOptions.IgnoreCase);
                 match = regex.Match(url);
-                flag = match.Success;
-                if (flag)
+                if (match.Success)
                 {
                     str3 = match.Value;
                 }
@@ -405,10 +403,8 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CheckLoginName(string t)
         {
-            bool flag;
             bool flag2;
-            flag = string.IsNullOrEmpty(t);
-            if (flag)
+            if (string.IsNullOrEmpty(t))
             {
                 flag2 = false;
             }
@@ -434,7 +430,6 @@ namespace WCClient.Code.Common
         {
             string[] arrTmp;
             string tmpStr;
-            bool flag;
             arrTmp = new string[] { token, timestamp, nonce };
             Array.Sort<string>(arrTmp);
             tmpStr = string.Join("", arrTmp);
@@ -442,8 +437,7 @@ namespace WCClient.Code.Common
             // with SHA1. The hash comes back as uppercase hex, so the case-insensitive compare
             // below also accepts a lowercase signature.
             tmpStr = FormsAuthentication.HashPasswordForStoringInConfigFile(tmpStr, "SHA1");
-            flag = string.Compare(signature, tmpStr, true) == 0;
-            return flag;
+            return string.Compare(signature, tmpStr, true) == 0;
         }
         #endregion
     }
