@@ -62,14 +62,14 @@ namespace WCClient.Code.Common
             DateTime result;
             if (!CheckData.IsNullOrEmpty(ticks))
             {
-                long ticks2;
-                if (long.TryParse(ticks, out ticks2))
+                long tickCount;
+                if (long.TryParse(ticks, out tickCount))
                 {
                     try
                     {
                         // Ticks below zero or beyond DateTime.MaxValue throw and fall back to
                         // MinValue. "0" also yields MinValue.
-                        result = new DateTime(ticks2);
+                        result = new DateTime(tickCount);
                     }
                     catch
                     {

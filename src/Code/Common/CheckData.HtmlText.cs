@@ -50,7 +50,7 @@ namespace WCClient.Code.Common
             }
             html = Regex.Replace(html, "<a[^>]+href=\\\"([^\\\"]+)\\\"[^>]+>(.*?)</a>", "<a href=\"$1\" target=\"_blank\">$2</a>", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<br\\s*(?:\\/)?>", "<br>", RegexOptions.IgnoreCase);
-            string[] array = new string[]
+            string[] patterns = new string[]
             {
                 "<iframe.*",
                 "<iframe[^>]*?>[\\s\\S]*?<\\/script>",
@@ -67,9 +67,9 @@ namespace WCClient.Code.Common
                 "<noscript[^>]*?>[\\s\\S]*?<\\/noscript>",
                 "<img[^>]+src=\\\"([^\\\"]+)\\\"[^>]+>"
             };
-            for (int num = 0; num < array.Length; num++)
+            for (int i = 0; i < patterns.Length; i++)
             {
-                Regex regex = new Regex(array[num], RegexOptions.IgnoreCase);
+                Regex regex = new Regex(patterns[i], RegexOptions.IgnoreCase);
                 html = regex.Replace(html, string.Empty);
             }
             html = html.Replace("<a href=\"$1\" target=\"_blank\">$2</a>", "<a[^>]+href=\\\"([^\\\"]+)\\\"[^>]+>(.*?)</a>");
@@ -83,8 +83,8 @@ namespace WCClient.Code.Common
             }
             if (onlyface)
             {
-                Regex regex2 = new Regex("<(\\w+)[^>]*>([\\s\\S]*?)</\\1>", RegexOptions.IgnoreCase);
-                MatchCollection matchCollection = regex2.Matches(html);
+                Regex elementRegex = new Regex("<(\\w+)[^>]*>([\\s\\S]*?)</\\1>", RegexOptions.IgnoreCase);
+                MatchCollection matchCollection = elementRegex.Matches(html);
                 string matchString = string.Empty;
                 foreach (Match current in matchCollection)
                 {
@@ -108,7 +108,7 @@ namespace WCClient.Code.Common
             html = Regex.Replace(html, "<scripe[^>]*?>.*?<\\/scripe>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<a[^>]*>(.*?)</a>", "$1", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, "<br\\s*(?:\\/)?>", "<br>", RegexOptions.IgnoreCase);
-            string[] array = new string[]
+            string[] patterns = new string[]
             {
                 "<iframe.*",
                 "<a[^>]*>(.*?)</a>",
@@ -124,9 +124,9 @@ namespace WCClient.Code.Common
                 "<noscript[^>]*?>[\\s\\S]*?<\\/noscript>",
                 "<img[^>]+src=\\\"([^\\\"]+)\\\"[^>]+>"
             };
-            for (int num = 0; num < array.Length; num++)
+            for (int i = 0; i < patterns.Length; i++)
             {
-                Regex regex = new Regex(array[num], RegexOptions.IgnoreCase);
+                Regex regex = new Regex(patterns[i], RegexOptions.IgnoreCase);
                 html = regex.Replace(html, string.Empty);
             }
             html = Regex.Replace(html, "<head.*?>[\\s\\S]*?<\\/head>", "");
@@ -140,8 +140,8 @@ namespace WCClient.Code.Common
             }
             if (onlyface)
             {
-                Regex regex2 = new Regex("<(\\w+)[^>]*>([\\s\\S]*?)</\\1>", RegexOptions.IgnoreCase);
-                MatchCollection matchCollection = regex2.Matches(html);
+                Regex elementRegex = new Regex("<(\\w+)[^>]*>([\\s\\S]*?)</\\1>", RegexOptions.IgnoreCase);
+                MatchCollection matchCollection = elementRegex.Matches(html);
                 string matchString = string.Empty;
                 foreach (Match current in matchCollection)
                 {

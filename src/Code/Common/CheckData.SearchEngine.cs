@@ -15,18 +15,18 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetSearchEngine(string url)
         {
-            string[] array;
-            string text = "";
+            string[] domains;
+            string searchEngine = "";
             // A null or empty address returns an empty string, the same result as no match.
             if (string.IsNullOrEmpty(url))
             {
-                return text;
+                return searchEngine;
             }
             // Every entry is lower case, so lowering the address makes matching ignore case.
             url = url.ToLower();
             // The first entry found anywhere in the address wins, so google.com.hk and cn.bing.com
             // must stay ahead of google.com and bing.com.
-            string[] array2 = new string[]
+            string[] knownDomains = new string[]
             {
                 "baidu.com",
                 "soso.com",
@@ -41,17 +41,17 @@ namespace WCClient.Code.Common
                 "search.msn.com.cn",
                 "www.iask.com"
             };
-            array = array2;
-            for (int i = 0; i < array.Length; i++)
+            domains = knownDomains;
+            for (int i = 0; i < domains.Length; i++)
             {
-                string text2 = array[i];
-                if (url.IndexOf(text2) > -1)
+                string domain = domains[i];
+                if (url.IndexOf(domain) > -1)
                 {
-                    text = text2;
+                    searchEngine = domain;
                     break;
                 }
             }
-            return text;
+            return searchEngine;
         }
     }
 }

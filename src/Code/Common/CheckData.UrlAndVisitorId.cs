@@ -239,28 +239,28 @@ namespace WCClient.Code.Common
             string pattern;
             Regex regex;
             Match match;
-            string str4;
+            string domain;
             if (string.IsNullOrEmpty(url))
             {
-                str4 = string.Empty;
+                domain = string.Empty;
             }
             else
             {
-                string str3;
+                string matchedDomain;
                 pattern = @"[a-zA-Z0-9][-a-zA-Z0-9]{0,62}(\.[a-zA-Z0-9][-a-zA-Z0-9]{0,62})+\.?";
                 regex = new Regex(pattern, RegexOptions.IgnoreCase);
                 match = regex.Match(url);
                 if (match.Success)
                 {
-                    str3 = match.Value;
+                    matchedDomain = match.Value;
                 }
                 else
                 {
-                    str3 = string.Empty;
+                    matchedDomain = string.Empty;
                 }
-                str4 = str3;
+                domain = matchedDomain;
             }
-            return str4;
+            return domain;
         }
         #endregion
 
@@ -353,18 +353,18 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CheckVisitorID(string v)
         {
-            bool flag;
-            flag = false;
+            bool valid;
+            valid = false;
 
             if (string.IsNullOrEmpty(v))
             {
-                return flag;
+                return valid;
             }
             // A valid ID is exactly 22 characters: 18 encoded time characters followed by a
             // 4-digit tail.
             if (v.Length != 22)
             {
-                return flag;
+                return valid;
             }
             try
             {
@@ -373,29 +373,29 @@ namespace WCClient.Code.Common
                 DateTime time = Code.Common.Encrypt.TraDecrypt(v.Substring(0, 18));
                 if (time > DateTime.Now.AddMinutes(1.0))
                 {
-                    return flag;
+                    return valid;
                 }
                 if (time < new DateTime(2012, 1, 1))
                 {
-                    return flag;
+                    return valid;
                 }
             }
             catch
             {
-                return flag;
+                return valid;
             }
             int num;
             if (!int.TryParse(v.Substring(18, 4), out num))
             {
-                return flag;
+                return valid;
             }
             // The last four characters must read as 1000 to 9999 (0x3e8 to 0x270f).
             if (num < 0x3e8 || num > 0x270f)
             {
-                return flag;
+                return valid;
             }
-            flag = true;
-            return flag;
+            valid = true;
+            return valid;
         }
         #endregion
 
@@ -403,24 +403,24 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CheckLoginName(string t)
         {
-            bool flag2;
+            bool valid;
             if (string.IsNullOrEmpty(t))
             {
-                flag2 = false;
+                valid = false;
             }
             else if (t.IndexOf(".") > -1)
             {
-                flag2 = false;
+                valid = false;
             }
             else if (t.IndexOfAny(new char[] { '\'', ' ', '@', ',' }) > -1)
             {
-                flag2 = false;
+                valid = false;
             }
             else
             {
-                flag2 = true;
+                valid = true;
             }
-            return flag2;
+            return valid;
         }
         #endregion
 
