@@ -26,7 +26,7 @@ namespace WCClient.Code.Common
             url = url.ToLower();
             // The first entry found anywhere in the address wins, so google.com.hk and cn.bing.com
             // must stay ahead of google.com and bing.com.
-            string[] knownDomains = new string[]
+            domains = new string[]
             {
                 "baidu.com",
                 "soso.com",
@@ -41,7 +41,6 @@ namespace WCClient.Code.Common
                 "search.msn.com.cn",
                 "www.iask.com"
             };
-            domains = knownDomains;
             for (int i = 0; i < domains.Length; i++)
             {
                 string domain = domains[i];
