@@ -125,19 +125,19 @@ namespace WCClient.Code.Common
         /// <summary>
         /// 文件重命名
         /// </summary>
-        /// <param name="o">原文件名</param>
-        /// <param name="n">新文件名</param>
-        public static bool FileRename(string o, string n)
+        /// <param name="oldName">原文件名</param>
+        /// <param name="newName">新文件名</param>
+        public static bool FileRename(string oldName, string newName)
         {
             bool result = false;
             try
             {
-                if (System.IO.File.Exists(o))
+                if (System.IO.File.Exists(oldName))
                 {
-                    FileInfo fi = new FileInfo(o);
+                    FileInfo fi = new FileInfo(oldName);
                     // MoveTo throws when the target already exists, so this returns false in that
                     // case, as it does when the source is missing.
-                    fi.MoveTo(n);
+                    fi.MoveTo(newName);
                     result = true;
                 }
             }
