@@ -196,9 +196,8 @@ namespace WCClient.Code.Common
                 text += " + ";
             }
             text += ((Keys)k).ToString();
-            bool flag5 = string.Compare(text, "Return", true) == 0;
             string result;
-            if (flag5)
+            if (string.Compare(text, "Return", true) == 0)
             {
                 result = "";
             }
@@ -212,7 +211,6 @@ namespace WCClient.Code.Common
         public static string HotKeyString(string shortcut)
         {
             string text = string.Empty;
-            string text2;
             if (!string.IsNullOrEmpty(shortcut))
             {
                 text = string.Empty;
@@ -237,11 +235,9 @@ namespace WCClient.Code.Common
                 {
                     text = "";
                 }
-                text2 = text;
-                return text2;
+                return text;
             }
-            text2 = "";
-            return text2;
+            return "";
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string[] GetHtmlImageUrlList(string sHtmlText)
@@ -249,9 +245,8 @@ namespace WCClient.Code.Common
             string pattern = "<img[^>]+src\\s*=\\s*['\"]([^'\"]+)['\"][^>]*>";
             Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             var matches = regex.Matches(sHtmlText);
-            bool flag = matches.Count == 0;
             string[] array;
-            if (flag)
+            if (matches.Count == 0)
             {
                 array = null;
             }
