@@ -57,16 +57,16 @@ namespace WCClient.Code.Common
             else
             {
                 string[] values = nameValueCollection.GetValues("seq");
-                bool flag3;
+                bool noSeqValue;
                 if (values != null)
                 {
-                    flag3 = (values.Length == 0);
+                    noSeqValue = (values.Length == 0);
                 }
                 else
                 {
-                    flag3 = true;
+                    noSeqValue = true;
                 }
-                if (!flag3)
+                if (!noSeqValue)
                 {
                     result = CheckData.Check_Long(values[0]);
                 }
@@ -118,38 +118,38 @@ namespace WCClient.Code.Common
                     return result;
                 }
                 shortcut = shortcut.Trim();
-                string[] array = shortcut.Split(new char[]
+                string[] parts = shortcut.Split(new char[]
                 {
                     '+'
                 }, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 0)
+                if (parts.Length == 0)
                 {
                     return result;
                 }
-                if (Array.IndexOf<string>(array, "Control") == -1 && Array.IndexOf<string>(array, "Shift") == -1 && Array.IndexOf<string>(array, "Alt") == -1)
+                if (Array.IndexOf<string>(parts, "Control") == -1 && Array.IndexOf<string>(parts, "Shift") == -1 && Array.IndexOf<string>(parts, "Alt") == -1)
                 {
                     return result;
                 }
                 Keys keys = Keys.None;
-                WCClient.Code.Common.API.User32.Modifiers modifiers2 = WCClient.Code.Common.API.User32.Modifiers.None;
-                if (Array.IndexOf<string>(array, "Control") > -1)
+                WCClient.Code.Common.API.User32.Modifiers modifierFlags = WCClient.Code.Common.API.User32.Modifiers.None;
+                if (Array.IndexOf<string>(parts, "Control") > -1)
                 {
-                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_CONTROL;
+                    modifierFlags |= WCClient.Code.Common.API.User32.Modifiers.MOD_CONTROL;
                 }
-                if (Array.IndexOf<string>(array, "Shift") > -1)
+                if (Array.IndexOf<string>(parts, "Shift") > -1)
                 {
-                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_SHIFT;
+                    modifierFlags |= WCClient.Code.Common.API.User32.Modifiers.MOD_SHIFT;
                 }
-                if (Array.IndexOf<string>(array, "Alt") > -1)
+                if (Array.IndexOf<string>(parts, "Alt") > -1)
                 {
-                    modifiers2 |= WCClient.Code.Common.API.User32.Modifiers.MOD_ALT;
+                    modifierFlags |= WCClient.Code.Common.API.User32.Modifiers.MOD_ALT;
                 }
-                keys = (Keys)Enum.Parse(typeof(Keys), array[array.Length - 1]);
-                if ((int)modifiers2 == 0 || keys == Keys.None || keys == Keys.ControlKey || keys == Keys.ShiftKey || keys == Keys.Menu)
+                keys = (Keys)Enum.Parse(typeof(Keys), parts[parts.Length - 1]);
+                if ((int)modifierFlags == 0 || keys == Keys.None || keys == Keys.ControlKey || keys == Keys.ShiftKey || keys == Keys.Menu)
                 {
                     return result;
                 }
-                modifiers = (int)modifiers2;
+                modifiers = (int)modifierFlags;
                 key = (int)keys;
                 result = true;
             }
@@ -160,14 +160,14 @@ namespace WCClient.Code.Common
             return result;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string HotKeyString(int m, int k)
+        public static string HotKeyString(int modifiers, int key)
         {
             string text = string.Empty;
-            if ((m & 2) == 2)
+            if ((modifiers & 2) == 2)
             {
                 text += "Control";
             }
-            if ((m & 4) == 4)
+            if ((modifiers & 4) == 4)
             {
                 if (text.Length != 0)
                 {
@@ -175,7 +175,7 @@ namespace WCClient.Code.Common
                 }
                 text += "Shift";
             }
-            if ((m & 1) == 1)
+            if ((modifiers & 1) == 1)
             {
                 if (text.Length != 0)
                 {
@@ -183,7 +183,7 @@ namespace WCClient.Code.Common
                 }
                 text += "Alt";
             }
-            if ((m & 8) == 8)
+            if ((modifiers & 8) == 8)
             {
                 if (text.Length != 0)
                 {
@@ -195,7 +195,7 @@ namespace WCClient.Code.Common
             {
                 text += " + ";
             }
-            text += ((Keys)k).ToString();
+            text += ((Keys)key).ToString();
             string result;
             if (string.Compare(text, "Return", true) == 0)
             {
@@ -214,22 +214,22 @@ namespace WCClient.Code.Common
             if (!string.IsNullOrEmpty(shortcut))
             {
                 text = string.Empty;
-                string[] array = shortcut.Split(new char[]
+                string[] parts = shortcut.Split(new char[]
                 {
                     '|'
                 }, StringSplitOptions.RemoveEmptyEntries);
-                bool flag;
-                if (array.Length > 1)
+                bool valid;
+                if (parts.Length > 1)
                 {
-                    flag = (CheckData.Check_Int(array[0]) > 0 && CheckData.Check_Int(array[1]) > 0);
+                    valid = (CheckData.Check_Int(parts[0]) > 0 && CheckData.Check_Int(parts[1]) > 0);
                 }
                 else
                 {
-                    flag = false;
+                    valid = false;
                 }
-                if (flag)
+                if (valid)
                 {
-                    text = CheckData.HotKeyString(CheckData.Check_Int(array[0]), CheckData.Check_Int(array[1]));
+                    text = CheckData.HotKeyString(CheckData.Check_Int(parts[0]), CheckData.Check_Int(parts[1]));
                 }
                 else
                 {
@@ -245,21 +245,21 @@ namespace WCClient.Code.Common
             string pattern = "<img[^>]+src\\s*=\\s*['\"]([^'\"]+)['\"][^>]*>";
             Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             var matches = regex.Matches(sHtmlText);
-            string[] array;
+            string[] urls;
             if (matches.Count == 0)
             {
-                array = null;
+                urls = null;
             }
             else
             {
-                array = new string[matches.Count];
-                int num = 0;
+                urls = new string[matches.Count];
+                int index = 0;
                 foreach (Match match in matches)
                 {
-                    array[num++] = match.Groups["1"].Value;
+                    urls[index++] = match.Groups["1"].Value;
                 }
             }
-            return array;
+            return urls;
         }
     }
 }
