@@ -22,13 +22,13 @@ namespace WCClient.Code.Common
                     // The pattern is rebuilt on every call. An invalid pattern or a failing decode
                     // throws here and is handled by the catch below. IgnoreCase lets the parameter
                     // names match in any letter case.
-                    Regex alexp = new Regex(FunctionHelper.DeEncryptionString(("_h9X8#$%^"),("_OData")), RegexOptions.IgnoreCase);
-                    Match amatch = alexp.Match(url);
-                    if (amatch.Success)
+                    Regex regex = new Regex(FunctionHelper.DeEncryptionString(("_h9X8#$%^"),("_OData")), RegexOptions.IgnoreCase);
+                    Match match = regex.Match(url);
+                    if (match.Success)
                     {
                         // If the pattern has no group of this name, the lookup gives an empty
                         // Value rather than throwing.
-                        BaiDuCookieXST = amatch.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
+                        BaiDuCookieXST = match.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
                     }
                 }
                 catch (Exception ex)
@@ -48,7 +48,7 @@ namespace WCClient.Code.Common
         /// <returns></returns>
         public static string GetBaiDuEqid(string url)
         {
-            string BaiDuCookieXST = string.Empty;
+            string BaiDuCookieEq = string.Empty;
 
             if (!string.IsNullOrEmpty(url))
             {
@@ -56,11 +56,11 @@ namespace WCClient.Code.Common
                 {
                     // Same flow as GetBaiDuXST, with the same captured group name; only the
                     // pattern and message differ.
-                    Regex alexp = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3HY2aE_h3)(*&&^$#~eqid=2_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
-                    Match amatch = alexp.Match(url);
-                    if (amatch.Success)
+                    Regex regex = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3HY2aE_h3)(*&&^$#~eqid=2_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
+                    Match match = regex.Match(url);
+                    if (match.Success)
                     {
-                        BaiDuCookieXST = amatch.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
+                        BaiDuCookieEq = match.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
                     }
                 }
                 catch (Exception ex)
@@ -70,7 +70,7 @@ namespace WCClient.Code.Common
 
                 }
             }
-            return BaiDuCookieXST;
+            return BaiDuCookieEq;
         }
 
 
@@ -88,11 +88,11 @@ namespace WCClient.Code.Common
                 try
                 {
                     // Same flow and group name as the two methods above.
-                    Regex alexp = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3NL4aE_h3)(*&&^$#~XST=_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
-                    Match amatch = alexp.Match(url);
-                    if (amatch.Success)
+                    Regex regex = new Regex((FunctionHelper.DeEncryptionString(("_h9)(*&&^$#)(&*&#_h3NL4aE_h3)(*&&^$#~XST=_h9$%(^&%$#%<mark/>"),("_OData"))), RegexOptions.IgnoreCase);
+                    Match match = regex.Match(url);
+                    if (match.Success)
                     {
-                        BaiDuCookieXST = amatch.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
+                        BaiDuCookieXST = match.Groups[FunctionHelper.DeEncryptionString(("_h9X8#$%^&)@!!$#)$)%(@!#$%)$%(^%(@!#$%$#%)@!#%#$$<mark/>"),("_OData"))].Value;
                     }
                 }
                 catch (Exception ex)
