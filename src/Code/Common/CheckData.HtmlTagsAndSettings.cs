@@ -341,7 +341,7 @@ namespace WCClient.Code.Common
 			{
 				return "";
 			}
-			// Runs before the removal loop. Line 240 swaps this replacement back for the original
+			// Runs before the removal loop. The plain Replace after the loop swaps this replacement back for the original
 			// text, so text matched here is shielded from the patterns below. Keep the two steps
 			// paired, and keep them on either side of the loop.
 			html = (string)RegexReplace(html, GetString(332414), GetString(332426), RegexOptions.IgnoreCase);
@@ -371,10 +371,10 @@ namespace WCClient.Code.Common
 				// Every match of the current pattern is deleted outright.
 				html = (string)RegexReplaceWith(regEx, html, string.Empty);
 			}
-			// This is a plain-text Replace, not a regex. It undoes the swap from line 216 and is
+			// This is a plain-text Replace, not a regex. It undoes the first swap before the loop and is
 			// case-sensitive, unlike the ignore-case passes.
 			html = html.Replace((string)GetString(332426), (string)GetString(332414));
-			// Uses the same replacement text as line 217, now applied after the shielded text has
+			// Uses the same replacement text as the second replacement before the loop, now applied after the shielded text has
 			// been restored.
 			html = (string)RegexReplace(html, GetString(24238), GetString(332190), RegexOptions.IgnoreCase);
 			return html;
