@@ -11,14 +11,14 @@ namespace WCClient.Code.Common
             string pattern = string.Concat(new string[] { XMLHelper.ResourceString(14956), tagName, XMLHelper.ResourceString(379440), tagName, XMLHelper.ResourceString(379472) });
             Regex regex = new Regex(pattern);
             MatchCollection matchCollection = regex.Matches(InputString);
-            string[] array = new string[matchCollection.Count];
+            string[] values = new string[matchCollection.Count];
             // Each element is the whole matched text, markers included; no match gives an empty
             // array.
-            for (int num = 0; num < matchCollection.Count; num++)
+            for (int i = 0; i < matchCollection.Count; i++)
             {
-                array[num] = matchCollection[num].Value;
+                values[i] = matchCollection[i].Value;
             }
-            return array;
+            return values;
         }
 
         public static string GetTagValue(string InputString, string TagName)
