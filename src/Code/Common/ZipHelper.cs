@@ -808,15 +808,15 @@ namespace WCClient.Code.Common
                     entry.DateTime = DateTime.Now;
                     zipStream.PutNextEntry(entry);
 
-                    bool flag = false;
+                    bool readMore = false;
                     using (FileStream streamReader = File.OpenRead(srcFile))
                     {
                         do
                         {
                             int sourceBytes = streamReader.Read(buffer, 0, buffer.Length);
                             zipStream.Write(buffer, 0, sourceBytes);
-                            flag = sourceBytes > 0;
-                        } while (flag);
+                            readMore = sourceBytes > 0;
+                        } while (readMore);
                     }
                     zipStream.Finish();
                     zipStream.Close();
