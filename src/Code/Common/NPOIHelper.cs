@@ -44,12 +44,12 @@ namespace WCClient.Code.Common
                     // Header names are de-duplicated, and only the first cell with a given text is
                     // kept. For example, headers "A", "B", "A" give a two-column table.
                     Dictionary<string, int> keys = new Dictionary<string, int>();
-                    bool isSecond = false;
+                    bool isNewName = false;
                     foreach (ICell item in headerRow.Cells)
                     {
                         string name = item.CellType == CellType.Numeric ? item.NumericCellValue.ToString() : item.StringCellValue;
-                        isSecond = !keys.ContainsKey(name);
-                        if (isSecond)
+                        isNewName = !keys.ContainsKey(name);
+                        if (isNewName)
                         {
                             keys.Add(name, item.ColumnIndex);
                         }
@@ -157,12 +157,12 @@ namespace WCClient.Code.Common
                         return dt;
                     }
                     Dictionary<string, int> keys = new Dictionary<string, int>();
-                    bool isSecond = false;
+                    bool isNewName = false;
                     foreach (ICell item in headerRow.Cells)
                     {
                         string name = item.CellType == CellType.Numeric ? item.NumericCellValue.ToString() : item.StringCellValue;
-                        isSecond = !keys.ContainsKey(name);
-                        if (isSecond)
+                        isNewName = !keys.ContainsKey(name);
+                        if (isNewName)
                         {
                             keys.Add(name, item.ColumnIndex);
                         }
