@@ -420,9 +420,9 @@ namespace WCClient.Code.Common
 			{
 				return result;
 			}
-			// The array is sized to the match count, so num never goes past the last slot.
+			// The array is sized to the match count, so index never goes past the last slot.
 			result = new string[MatchCollectionCount(matches)];
-			int num = 0;
+			int index = 0;
 			IEnumerator enumerator = (IEnumerator)EnumerableGetEnumerator(matches);
 			try
 			{
@@ -430,7 +430,7 @@ namespace WCClient.Code.Common
 				{
 					Match match = (Match)EnumeratorCurrent(enumerator);
 					// One entry per match, in the order the matches appear in the text.
-					result[num++] = (string)GroupValue(GroupCollectionItem(MatchGroups(match), GetString(333760)));
+					result[index++] = (string)GroupValue(GroupCollectionItem(MatchGroups(match), GetString(333760)));
 				}
 			}
 			finally

@@ -25,15 +25,15 @@ namespace WCClient.Code.Common
         /// <returns>已过滤的字符串</returns>
         public static string HtmlEncode(string str)
         {
-            string str1 = "";
+            string encoded = "";
             if (!string.IsNullOrEmpty(str))
             {
                 // Null and empty input both return an empty string, never null.
-                str1 = str.Replace("&", "&amp;").Replace(">", "&gt;").Replace("<", "&lt;")
+                encoded = str.Replace("&", "&amp;").Replace(">", "&gt;").Replace("<", "&lt;")
                           .Replace("\"", "&quot;")
                           .Replace("'", "''");
             }
-            return str1;
+            return encoded;
         }
         /// <summary>
         /// 反过滤HTML标记
@@ -42,16 +42,16 @@ namespace WCClient.Code.Common
         /// <returns>已过滤的字符串</returns>
         public static string HtmlDecode(string str)
         {
-            string str1 = "";
+            string decoded = "";
             if (!string.IsNullOrEmpty(str))
             {
                 // Null and empty input both return an empty string, never null.
-                str1 = str.Replace("''", "'").Replace("&amp;", "&")
+                decoded = str.Replace("''", "'").Replace("&amp;", "&")
                  .Replace("&quot;", "\"")
                 .Replace("&lt;", "<").Replace("&lt", "<")
                 .Replace("&gt;", ">").Replace("&gt", ">");
             }
-            return str1;
+            return decoded;
         }
         /// <summary>
         /// XML类型转换为JSON类型
