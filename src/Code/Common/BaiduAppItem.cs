@@ -31,7 +31,7 @@ namespace WCClient.Code.Common
         /// <summary>
         /// Stands for the base (object) constructor call, so it has nothing to do.
         /// </summary>
-        internal static void InitializeInstance(object a)
+        internal static void InitializeInstance(object instance)
         {
         }
 
