@@ -97,11 +97,11 @@ namespace WCClient.Code.Common
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static T ChangeType<T>(this object oj)
+        public static T ChangeType<T>(this object value)
         {
-            // Throws when oj is null and T is a value type, or when oj does not implement
+            // Throws when value is null and T is a value type, or when value does not implement
             // IConvertible.
-            return (T)Convert.ChangeType(oj, typeof(T));
+            return (T)Convert.ChangeType(value, typeof(T));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

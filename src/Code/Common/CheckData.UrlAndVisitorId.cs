@@ -351,18 +351,18 @@ namespace WCClient.Code.Common
 
         #region 检测访客ID是否有效
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool CheckVisitorID(string v)
+        public static bool CheckVisitorID(string visitorId)
         {
             bool valid;
             valid = false;
 
-            if (string.IsNullOrEmpty(v))
+            if (string.IsNullOrEmpty(visitorId))
             {
                 return valid;
             }
             // A valid ID is exactly 22 characters: 18 encoded time characters followed by a
             // 4-digit tail.
-            if (v.Length != 22)
+            if (visitorId.Length != 22)
             {
                 return valid;
             }
@@ -370,7 +370,7 @@ namespace WCClient.Code.Common
             {
                 // The first 18 characters must come back as a time from one minute ahead back to
                 // 2012-01-01. Any exception while decoding counts as invalid, not as an error.
-                DateTime time = Code.Common.Encrypt.TraDecrypt(v.Substring(0, 18));
+                DateTime time = Code.Common.Encrypt.TraDecrypt(visitorId.Substring(0, 18));
                 if (time > DateTime.Now.AddMinutes(1.0))
                 {
                     return valid;
@@ -384,13 +384,13 @@ namespace WCClient.Code.Common
             {
                 return valid;
             }
-            int num;
-            if (!int.TryParse(v.Substring(18, 4), out num))
+            int tail;
+            if (!int.TryParse(visitorId.Substring(18, 4), out tail))
             {
                 return valid;
             }
             // The last four characters must read as 1000 to 9999 (0x3e8 to 0x270f).
-            if (num < 0x3e8 || num > 0x270f)
+            if (tail < 0x3e8 || tail > 0x270f)
             {
                 return valid;
             }
@@ -401,18 +401,18 @@ namespace WCClient.Code.Common
 
         #region 匹配登录账号
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool CheckLoginName(string t)
+        public static bool CheckLoginName(string loginName)
         {
             bool valid;
-            if (string.IsNullOrEmpty(t))
+            if (string.IsNullOrEmpty(loginName))
             {
                 valid = false;
             }
-            else if (t.IndexOf(".") > -1)
+            else if (loginName.IndexOf(".") > -1)
             {
                 valid = false;
             }
-            else if (t.IndexOfAny(new char[] { '\'', ' ', '@', ',' }) > -1)
+            else if (loginName.IndexOfAny(new char[] { '\'', ' ', '@', ',' }) > -1)
             {
                 valid = false;
             }
