@@ -193,23 +193,22 @@ namespace WCClient.Code.Common
             bool returnValue;
             try
             {
-                bool ReturnValue;
                 // DBNull.Value has an empty ToString, so it gives false here.
                 if (_o == null || string.IsNullOrEmpty(_o.ToString()))
                 {
-                    ReturnValue = false;
+                    returnValue = false;
                 }
                 else if (_o.GetType().Equals(Type.GetType("System.Boolean")))
                 {
-                    ReturnValue = (Boolean)_o;
+                    returnValue = (Boolean)_o;
                 }
                 else if (string.Compare(_o.ToString(), "ON", StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    ReturnValue = true;
+                    returnValue = true;
                 }
                 else if (string.Compare(_o.ToString(), "FALSE") == 0)
                 {
-                    ReturnValue = false;
+                    returnValue = false;
                 }
                 else
                 {
@@ -218,14 +217,13 @@ namespace WCClient.Code.Common
                     // false.
                     if (bool.TryParse(_o.ToString(), out result))
                     {
-                        ReturnValue = result;
+                        returnValue = result;
                     }
                     else
                     {
-                        ReturnValue = false;
+                        returnValue = false;
                     }
                 }
-                returnValue = ReturnValue;
             }
             catch (Exception ex)
             {
@@ -245,14 +243,13 @@ namespace WCClient.Code.Common
             long returnValue;
             try
             {
-                long ReturnValue;
                 if (_o == null || string.IsNullOrEmpty(_o.ToString()))
                 {
-                    ReturnValue = 0;
+                    returnValue = 0;
                 }
                 else if (_o.GetType().Equals(Type.GetType("System.Int64")))
                 {
-                    ReturnValue = (long)_o;
+                    returnValue = (long)_o;
                 }
                 else
                 {
@@ -260,9 +257,8 @@ namespace WCClient.Code.Common
                     // On failure TryParse leaves 0, so decimals such as "1.5" and values outside
                     // the Int64 range give 0.
                     Int64.TryParse(_o.ToString(), out result);
-                    ReturnValue = result;
+                    returnValue = result;
                 }
-                returnValue = ReturnValue;
             }
             catch (Exception ex)
             {
@@ -286,9 +282,7 @@ namespace WCClient.Code.Common
             }
             else if (_o.GetType().Equals(Type.GetType("System.Int32")))
             {
-                int ReturnValue;
-                ReturnValue = (int)_o;
-                returnValue = ReturnValue;
+                returnValue = (int)_o;
             }
             else
             {
@@ -297,17 +291,15 @@ namespace WCClient.Code.Common
                 {
                     return 0;
                 }
-                int ReturnValue;
                 int result;
                 if (int.TryParse(temp, out result))
                 {
-                    ReturnValue = result;
+                    returnValue = result;
                 }
                 else
                 {
-                    ReturnValue = 0;
+                    returnValue = 0;
                 }
-                returnValue = ReturnValue;
             }
             return returnValue;
         }
@@ -322,21 +314,19 @@ namespace WCClient.Code.Common
             string returnValue;
             try
             {
-                string ReturnValue;
                 // Null and empty text both give "", so the result is never null.
                 if (_o == null)
                 {
-                    ReturnValue = "";
+                    returnValue = "";
                 }
                 else if (string.IsNullOrEmpty(_o.ToString()))
                 {
-                    ReturnValue = "";
+                    returnValue = "";
                 }
                 else
                 {
-                    ReturnValue = _o.ToString();
+                    returnValue = _o.ToString();
                 }
-                returnValue = ReturnValue;
             }
             catch (Exception ex)
             {
@@ -356,23 +346,21 @@ namespace WCClient.Code.Common
             double returnValue;
             if (_o != null)
             {
-                double ReturnValue;
                 if (string.IsNullOrEmpty(_o.ToString()))
                 {
-                    ReturnValue = 0.0;
+                    returnValue = 0.0;
                 }
                 else if (_o.GetType().Equals(Type.GetType("System.Double")))
                 {
-                    ReturnValue = (double)_o;
+                    returnValue = (double)_o;
                 }
                 else
                 {
                     double result;
                     // A failed parse leaves result at 0, which becomes the return value.
                     double.TryParse(_o.ToString(), out result);
-                    ReturnValue = result;
+                    returnValue = result;
                 }
-                returnValue = ReturnValue;
             }
             else
             {
