@@ -20,79 +20,79 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetSearchEngineDomain(this SearchEngine se)
         {
-            string a = string.Empty;
+            string domain = string.Empty;
             if (se == SearchEngine.baidu)
             {
-                a = "baidu.com";
-                return a;
+                domain = "baidu.com";
+                return domain;
             }
             if (se == SearchEngine.google)
             {
-                a = "google.com";
-                return a;
+                domain = "google.com";
+                return domain;
             }
             if (se == SearchEngine.so360)
             {
-                a = "360.cn";
-                return a;
+                domain = "360.cn";
+                return domain;
             }
             if (se == SearchEngine.sogou)
             {
-                a = "sogou.com";
-                return a;
+                domain = "sogou.com";
+                return domain;
             }
             if (se == SearchEngine.sm)
             {
-                a = "sm.cn";
-                return a;
+                domain = "sm.cn";
+                return domain;
             }
             if (se == SearchEngine.soso)
             {
-                a = "soso.com";
-                return a;
+                domain = "soso.com";
+                return domain;
             }
             if (se == SearchEngine.bing)
             {
-                a = "cn.bing.com";
-                return a;
+                domain = "cn.bing.com";
+                return domain;
             }
             if (se == SearchEngine.yahoo)
             {
-                a = "cn.yahoo.com";
-                return a;
+                domain = "cn.yahoo.com";
+                return domain;
             }
             if (se == SearchEngine.youdao)
             {
-                a = "youdao.com";
-                return a;
+                domain = "youdao.com";
+                return domain;
             }
             if (se == SearchEngine.woso)
             {
-                a = "wosoin.com";
-                return a;
+                domain = "wosoin.com";
+                return domain;
             }
             if (se == SearchEngine.haosou)
             {
-                a = "haosou.com";
-                return a;
+                domain = "haosou.com";
+                return domain;
             }
             if (se == SearchEngine.toutiao)
             {
-                a = "toutiao.com";
-                return a;
+                domain = "toutiao.com";
+                return domain;
             }
             if (se == SearchEngine.easou)
             {
-                a = "easou.com";
-                return a;
+                domain = "easou.com";
+                return domain;
             }
             if (se == SearchEngine.none)
             {
-                a = string.Empty;
-                return a;
+                domain = string.Empty;
+                return domain;
             }
             // Enum values without a branch above return an empty string, the same as none.
-            return a;
+            return domain;
         }
         #endregion
 
@@ -130,27 +130,27 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string EncodeUnicode(string str)
         {
-            string a;
+            string encoded;
             try
             {
                 if (string.IsNullOrEmpty(str))
                 {
-                    a = "";
-                    return a;
+                    encoded = "";
+                    return encoded;
                 }
                 // Spaces and non-ASCII characters are percent-encoded, while reserved characters
                 // such as '/', '?' and '&' are left as they are. Any exception is logged and
                 // yields an empty string.
                 str = Uri.EscapeUriString(str);
-                a = str;
-                return a;
+                encoded = str;
+                return encoded;
             }
             catch (Exception exception)
             {
                 LogHelper.WriteError("【CheckData.EncodeUnicode】" + exception.ToString());
-                a = "";
+                encoded = "";
             }
-            return a;
+            return encoded;
         }
         #endregion
 
@@ -163,25 +163,25 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string EncodeReplaceSpaces(string str)
         {
-            string a;
+            string encoded;
             try
             {
                 if (string.IsNullOrEmpty(str))
                 {
-                    a = "";
-                    return a;
+                    encoded = "";
+                    return encoded;
                 }
                 // Only the ASCII space is replaced; tabs and other whitespace stay unchanged.
                 str = str.Replace(" ", "+");
-                a = str;
-                return a;
+                encoded = str;
+                return encoded;
             }
             catch (Exception exception)
             {
                 LogHelper.WriteError("【CheckData.EncodeReplaceSpaces】" + exception.ToString());
-                a = "";
+                encoded = "";
             }
-            return a;
+            return encoded;
         }
         #endregion
 
