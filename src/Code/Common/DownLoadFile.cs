@@ -107,24 +107,24 @@ namespace WCClient.Code.Common
             try
             {
                 //获取下载文件的流
-                System.Net.HttpWebRequest Myrq = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(fileUrl);
-                Stream st;
+                System.Net.HttpWebRequest webRequest = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(fileUrl);
+                Stream stream;
                 //判断是否是第一次连接
                 if (lStartPos > 0) //第二次以上连接
-                    Myrq.AddRange((int)lStartPos); //设置指针位置
-                System.Net.HttpWebResponse Myrp = (System.Net.HttpWebResponse)Myrq.GetResponse();
-                if (lStartPos > 0 && Myrp.StatusCode != System.Net.HttpStatusCode.PartialContent)
+                    webRequest.AddRange((int)lStartPos); //设置指针位置
+                System.Net.HttpWebResponse webResponse = (System.Net.HttpWebResponse)webRequest.GetResponse();
+                if (lStartPos > 0 && webResponse.StatusCode != System.Net.HttpStatusCode.PartialContent)
                     fs.SetLength(0); //服务器未按范围返回，从头写入
-                st = Myrp.GetResponseStream();
-                int bytLong;
+                stream = webResponse.GetResponseStream();
+                int bytesRead;
                 byte[] btContent = new byte[512];
-                bytLong = st.Read(btContent, 0, btContent.Length);
-                while (bytLong > 0)
+                bytesRead = stream.Read(btContent, 0, btContent.Length);
+                while (bytesRead > 0)
                 {
-                    fs.Write(btContent, 0, bytLong);
-                    bytLong = st.Read(btContent, 0, btContent.Length);
+                    fs.Write(btContent, 0, bytesRead);
+                    bytesRead = stream.Read(btContent, 0, btContent.Length);
                 }
-                fs.Close(); st.Close();
+                fs.Close(); stream.Close();
                 bResult = true;
             }
             catch (Exception)
