@@ -712,17 +712,17 @@ namespace WCClient.Code.Common
 			if (success)
 			{
 				string value = match.Groups[1].Value;
-				string[] array = value.Split(new char[]
+				string[] parts = value.Split(new char[]
 				{
 					':',
 					'.'
 				});
-				if (array.Length == 4)
+				if (parts.Length == 4)
 				{
                     // The four parts are hours, minutes, seconds and the fraction digits. The
                     // fraction is passed as the milliseconds argument, so "00:01:23.45" gives 1
                     // min 23 s 45 ms.
-                    result = new TimeSpan(0, Convert.ToInt16(array[0]), Convert.ToInt16(array[1]), Convert.ToInt16(array[2]), Convert.ToInt16(array[3]));
+                    result = new TimeSpan(0, Convert.ToInt16(parts[0]), Convert.ToInt16(parts[1]), Convert.ToInt16(parts[2]), Convert.ToInt16(parts[3]));
 				}
 				else
 				{
@@ -792,14 +792,14 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private string ParseAudioFormat(string rawFormat)
 		{
-			// Split always yields at least one element, so array[0] exists even for an empty
+			// Split always yields at least one element, so parts[0] exists even for an empty
 			// description.
-			string[] array = rawFormat.Split(new string[]
+			string[] parts = rawFormat.Split(new string[]
 			{
 				","
 			}, StringSplitOptions.None);
-			array[0] = array[0].Replace("#\\d+(.+\\[\\d+\\])*:", "");
-			return array[0];
+			parts[0] = parts[0].Replace("#\\d+(.+\\[\\d+\\])*:", "");
+			return parts[0];
 		}
 
 		/// <summary>
@@ -836,14 +836,14 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private string ParseVideoFormat(string rawFormat)
 		{
-			// Split always yields at least one element, so array[0] exists even for an empty
+			// Split always yields at least one element, so parts[0] exists even for an empty
 			// description.
-			string[] array = rawFormat.Split(new string[]
+			string[] parts = rawFormat.Split(new string[]
 			{
 				","
 			}, StringSplitOptions.None);
-			array[0] = array[0].Replace("#\\d+(.+\\[\\d+\\])*:", "");
-			return array[0];
+			parts[0] = parts[0].Replace("#\\d+(.+\\[\\d+\\])*:", "");
+			return parts[0];
 		}
 
 		/// <summary>
@@ -894,14 +894,14 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private double ParseFrameRate(string rawFormat)
 		{
-			string[] array = rawFormat.Split(new string[]
+			string[] parts = rawFormat.Split(new string[]
 			{
 				","
 			}, StringSplitOptions.None);
 			double result = 0.0;
 			// Whichever of "fps" or "tbr" appears first in field order wins. For example, " 29.97
 			// fps" gives 29.97. It returns 0 when neither appears or the number does not parse.
-			foreach (string item in array)
+			foreach (string item in parts)
 			{
 				if (item.ToLower().Contains("fps"))
 				{
@@ -925,14 +925,14 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private double ParseAudioBitRate(string rawFormat)
 		{
-			string[] array = rawFormat.Split(new string[]
+			string[] parts = rawFormat.Split(new string[]
 			{
 				","
 			}, StringSplitOptions.None);
 			double result = 0.0;
 			// The value stays in kb/s, for example " 128 kb/s" gives 128. It returns 0 when no
 			// field has kb/s, which EncodeVAAsyncAutoCommand treats as unknown.
-			foreach (string item in array)
+			foreach (string item in parts)
 			{
 				if (item.ToLower().Contains("kb/s"))
 				{
@@ -951,14 +951,14 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private double ParseVideoBitRate(string rawFormat)
 		{
-			string[] array = rawFormat.Split(new string[]
+			string[] parts = rawFormat.Split(new string[]
 			{
 				","
 			}, StringSplitOptions.None);
 			double result = 0.0;
 			// The value stays in kb/s. It returns 0 when no field has kb/s, which
 			// EncodeVAAsyncAutoCommand treats as unknown.
-			foreach (string item in array)
+			foreach (string item in parts)
 			{
 				if (item.ToLower().Contains("kb/s"))
 				{
