@@ -79,7 +79,7 @@ namespace ServerStandIn
             // operator status, logout, heartbeat
             new Route("/getclientlanip", "status", Op.Status, Style.Flag),                  // Forms/frmMain.26.cs:32
             new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.Logout.cs:80
-            new Route("/visitorapi", "status", null),                                       // Forms/frmMain.2.3.cs:44 (StatusPush), 23.cs:47 (BlockPush)
+            new Route("/visitorapi", "status", null),                                       // Forms/frmMain.UnblockVisitorPush.cs:44 (StatusPush), 23.cs:47 (BlockPush)
             new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
             new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.8.5.cs:332
             new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.11.4.cs:44 (initmonitor)
@@ -155,7 +155,7 @@ namespace ServerStandIn
             { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.ServerRequests.cs:357
             { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.11.4.cs:44
             { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.26.cs:32
-            { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.2.3.cs:44
+            { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.UnblockVisitorPush.cs:44
             { "账号退出", A(Op.Logout, "logout") },              // Forms/frmMain.26.cs:166
             { "发送消息", A(Op.Add, "message") },                // Forms/frmMain.26.cs:115
             { "LoadSessions", A(Op.List, "session") },          // Forms/frmMain.Summary.cs:87
