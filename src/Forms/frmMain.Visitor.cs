@@ -10,7 +10,7 @@ namespace WCClient.Forms
     /// 访客黑名单：供页面对象 JsMainRightObject 的 AddVisitorBlack、DeleteVisitorBlack 按访客编号调用，
     /// 从会话缓存取得会话后在线程池里向服务器提交(frmMain.VisitorApi.cs)；
     /// 会话评价：供 JsMainRightObject 的 MainRightFunctionD 调用，交给 SaveEvaluate(frmMain.Callback.cs)；
-    /// 邀请评价(InviteScore，原在 frmMain.7.3.cs)：供 JsMainDialogueObject 的 InviteScore 调用，由 SendInviteScore(frmMain.VisitorApi.cs)提交
+    /// 邀请评价(InviteScore，原在 frmMain.BlacklistAndResend.cs)：供 JsMainDialogueObject 的 InviteScore 调用，由 SendInviteScore(frmMain.VisitorApi.cs)提交
     /// </summary>
     public partial class frmMain : Formium
     {

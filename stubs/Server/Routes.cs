@@ -81,7 +81,7 @@ namespace ServerStandIn
             new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.Logout.cs:80
             new Route("/visitorapi", "status", null),                                       // Forms/frmMain.UnblockVisitorPush.cs:44 (StatusPush), 23.cs:47 (BlockPush)
             new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
-            new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.8.5.cs:332
+            new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.ServerDataSync.cs:332
             new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.11.4.cs:44 (initmonitor)
             // sync
             new Route("/monitor/clent_sync/c_sync_msgs.ashx", "message", null, Style.Rows, true),        // Code/SynchCommonData.ServerRequests.cs:41,77,110
