@@ -75,7 +75,7 @@ namespace WCClient.Forms
         private int platformId;
 
         /// <summary>
-        /// 加载主页面(frmMain.10.6.cs 的同名方法：该文件其余成员属于另一版本，不编译)
+        /// 加载主页面(frmMain.MainPageLoad.cs 的同名方法：该文件其余成员属于另一版本，不编译)
         /// </summary>
         private void LoadMainPage()
         {
