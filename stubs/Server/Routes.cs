@@ -82,7 +82,7 @@ namespace ServerStandIn
             new Route("/visitorapi", "status", null),                                       // Forms/frmMain.UnblockVisitorPush.cs:44 (StatusPush), 23.cs:47 (BlockPush)
             new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
             new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.ServerDataSync.cs:332
-            new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.11.4.cs:44 (initmonitor)
+            new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.MenuAndSessionClicks.cs:44 (initmonitor)
             // sync
             new Route("/monitor/clent_sync/c_sync_msgs.ashx", "message", null, Style.Rows, true),        // Code/SynchCommonData.ServerRequests.cs:41,77,110
             new Route("/monitor/clent_sync/c_sync_workorder.ashx", "workorder", null, Style.Rows, true), // Code/SynchCommonData.ServerRequests.cs:212
@@ -90,7 +90,7 @@ namespace ServerStandIn
             new Route("/clent_sync/getcloudtask.ashx", "task", null, Style.Rows),                        // Code/SynchCommonData.ServerRequests.cs:254 (MPHost)
             new Route("/dictionaryservice.svc/dictionarysynch", "dictionary", Op.List, Style.Svc),       // Code/SynchCommonData.cs:145
             new Route("/replyservice.svc/synchreply", "reply", Op.ReplySync, Style.Svc),                 // Code/SynchCommonData.cs:265,284
-            new Route("/t/liveobject", "liveobject", Op.List, Style.Raw),                                // Forms/frmMain.13.4.cs:63,137
+            new Route("/t/liveobject", "liveobject", Op.List, Style.Raw),                                // Forms/frmMain.LoginOut.cs:63,137
             // sessions
             new Route("/api/account/operatormsg", "session", null, Style.Flag),             // Forms/frmMain.Summary.cs:51,87 (InvokeService, LoadSessions)
             new Route("/wcfront/gettransfer.ashx", "session", null, Style.FlagCap),         // Forms/frmMain.Transfer.cs:24,87,123
@@ -153,7 +153,7 @@ namespace ServerStandIn
             { "get_task", A(Op.List, "task") },                 // Code/SynchCommonData.ServerRequests.cs:254
             { "get_stateall", A(Op.State, "status") },          // Code/SynchCommonData.ServerRequests.cs:304
             { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.ServerRequests.cs:357
-            { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.11.4.cs:44
+            { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.MenuAndSessionClicks.cs:44
             { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.26.cs:32
             { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.UnblockVisitorPush.cs:44
             { "账号退出", A(Op.Logout, "logout") },              // Forms/frmMain.26.cs:166
