@@ -94,8 +94,8 @@ namespace ServerStandIn
             // sessions
             new Route("/api/account/operatormsg", "session", null, Style.Flag),             // Forms/frmMain.Summary.cs:51,87 (InvokeService, LoadSessions)
             new Route("/wcfront/gettransfer.ashx", "session", null, Style.FlagCap),         // Forms/frmMain.Transfer.cs:24,87,123
-            new Route("/neditor/wcoperatesession.ashx", "join", Op.Add, Style.Ok),          // Forms/frmMain.16.cs:111,244,289
-            new Route("/neditor/wccoop.ashx", "join", Op.Add, Style.Ok),                    // Forms/frmMain.16.cs:111,148
+            new Route("/neditor/wcoperatesession.ashx", "join", Op.Add, Style.Ok),          // Forms/frmMain.InviteJoin.cs:111,244,289
+            new Route("/neditor/wccoop.ashx", "join", Op.Add, Style.Ok),                    // Forms/frmMain.InviteJoin.cs:111,148
             new Route("/server/old/server.aspx", "session", Op.Get, Style.Result),          // Forms/frmMain_Deal.cs:55-372
             new Route("/mobile/evaluate", "evaluate", null, Style.IsError),                 // Forms/frmMain.Callback.cs:39,87
             new Route("/request", "session", null),                                         // Forms/frmMain.Function.cs:36,77 (end sessions)
