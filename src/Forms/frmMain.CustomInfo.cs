@@ -94,7 +94,7 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// 把访客的一列客户信息提交到服务器：字段与 frmMain.19.3.cs 的 UpdateVisitorInfo(微信用户)相同，
+        /// 把访客的一列客户信息提交到服务器：字段与 frmMain.UpdateVisitorInfo.cs 的 UpdateVisitorInfo(微信用户)相同，
         /// 按访客编号提交到访客接口(同 frmMain.VisitorApi.cs)
         /// </summary>
         private void SaveCustomInfoToServer(string visitorid, string column, string value, string tagact, long tagid)
