@@ -77,10 +77,10 @@ namespace ServerStandIn
             new Route("/ds/gettest", "dispatch", Op.Dispatch),                              // Forms/frmLogin.cs:251
             new Route("/api/login", "login", Op.Login, Style.Std, true),                    // Forms/frmLogin.cs:350
             // operator status, logout, heartbeat
-            new Route("/getclientlanip", "status", Op.Status, Style.Flag),                  // Forms/frmMain.26.cs:32
+            new Route("/getclientlanip", "status", Op.Status, Style.Flag),                  // Forms/frmMain.AccountLogout.cs:32
             new Route("/v1/user/checklogin", "status", Op.Status, Style.Flag),              // Forms/frmMain.Logout.cs:80
-            new Route("/visitorapi", "status", null),                                       // Forms/frmMain.UnblockVisitorPush.cs:44 (StatusPush), 23.cs:47 (BlockPush)
-            new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.26.cs:166
+            new Route("/visitorapi", "status", null),                                       // Forms/frmMain.UnblockVisitorPush.cs:44 (StatusPush), frmMain.BlockVisitorPush.cs:47 (BlockPush)
+            new Route("/quit", "logout", Op.Logout, Style.Flag),                            // Forms/frmMain.AccountLogout.cs:166
             new Route("/org_staffchat/home/curticks", "heartbeat", Op.Heartbeat),           // Forms/frmMain.ServerDataSync.cs:332
             new Route("/synlogmaker.axd", "status", Op.List, Style.Raw),                    // Forms/frmMain.MenuAndSessionClicks.cs:44 (initmonitor)
             // sync
@@ -102,10 +102,10 @@ namespace ServerStandIn
             new Route("/api/common", "session", null, Style.FlagCap),                       // Forms/frmMain.CommonApi.cs:46 (Code/Net/APIServerURLConfig: Success true means refused)
             // sending and files
             new Route("/split.ashx", "message", OperatorSend, Style.Flag),                  // Forms/frmMain.send.cs:70,168
-            new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.26.cs:115
+            new Route("/sendmessage", "message", Op.Add, Style.Flag),                       // Forms/frmMain.AccountLogout.cs:115
             new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.Upload.cs:71-80
             new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.Upload.cs:108
-            new Route("/api/uploadfile2", "file", null),                                    // Forms/frmMain.20.5.cs:72-88
+            new Route("/api/uploadfile2", "file", null),                                    // Forms/frmMain.UploadAndSessionState.cs:72-88
             new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.7.cs:106 (file URLs answered here)
             new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.7.cs:109
             new Route("/download.php", "file", Op.Download, Style.Raw),                     // Code/JSObjects/JsMainDialogueObject.7.cs:109 (Config.DownloadURL)
@@ -154,10 +154,10 @@ namespace ServerStandIn
             { "get_stateall", A(Op.State, "status") },          // Code/SynchCommonData.ServerRequests.cs:304
             { "get_state_lm", A(Op.Count, "leavemessage") },    // Code/SynchCommonData.ServerRequests.cs:357
             { "initmonitor", A(Op.List, "status") },            // Forms/frmMain.MenuAndSessionClicks.cs:44
-            { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.26.cs:32
+            { "获取应用程序中本发行版的当前局域网IP", A(Op.Status, "status") }, // Forms/frmMain.AccountLogout.cs:32
             { "StatusPush", A(Op.Status, "status") },           // Forms/frmMain.UnblockVisitorPush.cs:44
-            { "账号退出", A(Op.Logout, "logout") },              // Forms/frmMain.26.cs:166
-            { "发送消息", A(Op.Add, "message") },                // Forms/frmMain.26.cs:115
+            { "账号退出", A(Op.Logout, "logout") },              // Forms/frmMain.AccountLogout.cs:166
+            { "发送消息", A(Op.Add, "message") },                // Forms/frmMain.AccountLogout.cs:115
             { "LoadSessions", A(Op.List, "session") },          // Forms/frmMain.Summary.cs:87
             { "InvokeService", A(Op.Transfer, "session") },     // Forms/frmMain.Summary.cs:51 (VisitorID, TargetOperatorID, Remark)
             { "AcceptTransfer", A(Op.Accept, "session") },      // Forms/frmMain.Transfer.cs:123
@@ -166,7 +166,7 @@ namespace ServerStandIn
             { "/file/upload", A(Op.Upload, "file") },           // Forms/frmMain.Upload.cs:78
             { "/image/chunkupload", A(Op.Upload, "file") },     // Forms/frmMain.Upload.cs:71,73 (one request)
             { "/file/chunkupload", A(Op.ChunkUpload, "file") }, // Forms/frmMain.Upload.cs:76 via RequestCommon.HttpChunkSendFile
-            { "file", A(Op.ChunkUpload, "file") },              // Forms/frmMain.20.5.cs:72,76 (one request), 84 (HttpChunkSendFile)
+            { "file", A(Op.ChunkUpload, "file") },              // Forms/frmMain.UploadAndSessionState.cs:72,76 (one request), 84 (HttpChunkSendFile)
             { "/session/info", A(Op.Get, "session") },          // Forms/frmMain.Upload.cs:108
             { "/mobile/evaluate", A(Op.Add, "evaluate") },      // Forms/frmMain.Callback.cs:39
             { "/mobile/block", A(Op.Add, "block") },            // Forms/frmMain.Callback.cs:87
@@ -175,7 +175,7 @@ namespace ServerStandIn
             { "blockvisitor", A(Op.Add, "block") },             // Forms/frmMain.VisitorApi.cs:80
             { "unblockvisitor", A(Op.Remove, "block") },        // Forms/frmMain.VisitorApi.cs:39
             { "invitescore", A(Op.Add, "invitescore") },        // Forms/frmMain.VisitorApi.cs SendInviteScore (sessionid, visitorid)
-            { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.23.cs:47
+            { "BlockPush", A(Op.Add, "block") },                // Forms/frmMain.BlockVisitorPush.cs:47
             { "请求", A(Op.Close, "session") },                  // Forms/frmMain.Function.cs:77 EndSessionRequest
             { "批量请求", A(Op.Close, "session") },              // Forms/frmMain.Function.cs:36 EndSessionsRequest (sessionids)
             { "SetRecentChatEnd", A(Op.Add, "recentchat") },    // Code/SynchCommonData.RecentChat.cs (app/recentChat.do): the ended recent chat is kept (visitorid, oendchat)
