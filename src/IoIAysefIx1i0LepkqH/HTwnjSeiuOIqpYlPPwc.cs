@@ -297,7 +297,7 @@ namespace IoIAysefIx1i0LepkqH
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
-            mh4RC2eOUlh2VsH886t.PikWsdeFY6rHcBa9Wca.dLAftHAztdPYd();
+            RuntimeHook.RuntimeInitHook.dLAftHAztdPYd();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

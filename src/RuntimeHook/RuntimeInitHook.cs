@@ -1,8 +1,8 @@
 using System.Runtime.CompilerServices;
 
-namespace mh4RC2eOUlh2VsH886t
+namespace RuntimeHook
 {
-	internal partial class PikWsdeFY6rHcBa9Wca
+	internal partial class RuntimeInitHook
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void dLAftHAztdPYd()
@@ -10,7 +10,7 @@ namespace mh4RC2eOUlh2VsH886t
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public PikWsdeFY6rHcBa9Wca()
+		public RuntimeInitHook()
 		{
 			KN2KnwYZVNaPF06QN9C8(this);
 		}
@@ -20,7 +20,7 @@ namespace mh4RC2eOUlh2VsH886t
 		/// initializes at first access.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static PikWsdeFY6rHcBa9Wca()
+		static RuntimeInitHook()
 		{
 		}
 
