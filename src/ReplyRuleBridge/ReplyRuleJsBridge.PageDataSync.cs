@@ -7,9 +7,9 @@ using WCClient.Code.Common;
 using WCClient.Forms;
 using StringTable = n9FZwOeu7L4jkYcQ39x.zAZnaUe5xyDP8RUNLHu;
 
-namespace IoIAysefIx1i0LepkqH
+namespace ReplyRuleBridge
 {
-    partial class HTwnjSeiuOIqpYlPPwc : Chromium.WebBrowser.JSObject
+    partial class ReplyRuleJsBridge : Chromium.WebBrowser.JSObject
     {
         private static string LookupText(int id)
         {
@@ -124,7 +124,7 @@ namespace IoIAysefIx1i0LepkqH
         {
             public JObject data;
 
-            public HTwnjSeiuOIqpYlPPwc exd;
+            public ReplyRuleJsBridge exd;
 
             internal void exe()
             {

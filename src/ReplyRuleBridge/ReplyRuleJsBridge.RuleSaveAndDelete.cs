@@ -11,9 +11,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-namespace IoIAysefIx1i0LepkqH
+namespace ReplyRuleBridge
 {
-    internal partial class HTwnjSeiuOIqpYlPPwc : JSObject
+    internal partial class ReplyRuleJsBridge : JSObject
     {
         public void RULE_SAVE(Newtonsoft.Json.Linq.JObject data)
         {

@@ -12,9 +12,9 @@ using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Forms;
 
-namespace IoIAysefIx1i0LepkqH
+namespace ReplyRuleBridge
 {
-	internal partial class HTwnjSeiuOIqpYlPPwc : JSObject
+	internal partial class ReplyRuleJsBridge : JSObject
 	{
 		private sealed partial class apc
 		{
@@ -41,7 +41,7 @@ namespace IoIAysefIx1i0LepkqH
 				{
 					return;
 				}
-				HTwnjSeiuOIqpYlPPwc.apd uploadResult = new HTwnjSeiuOIqpYlPPwc.apd();
+				ReplyRuleJsBridge.apd uploadResult = new ReplyRuleJsBridge.apd();
 				uploadResult.owner = this;
 				// A reply that is JSON but not an object, such as an array, gives null here and is
 				// reported as a failure.
@@ -86,7 +86,7 @@ namespace IoIAysefIx1i0LepkqH
 
 			public string name;
 
-			public HTwnjSeiuOIqpYlPPwc.apc owner;
+			public ReplyRuleJsBridge.apc owner;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public apd()

@@ -10,9 +10,9 @@ using Net.HtmlUI;
 using WCClient.Forms;
 using System.Runtime.CompilerServices;
 
-namespace IoIAysefIx1i0LepkqH
+namespace ReplyRuleBridge
 {
-    internal partial class HTwnjSeiuOIqpYlPPwc : JSObject
+    internal partial class ReplyRuleJsBridge : JSObject
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectFile_Execute(object sender, CfrV8HandlerExecuteEventArgs e)

@@ -13,8 +13,8 @@ using WCClient.Forms;
 using Newtonsoft.Json.Linq;
 
 
-namespace IoIAysefIx1i0LepkqH {
-    partial class HTwnjSeiuOIqpYlPPwc : JSObject {
+namespace ReplyRuleBridge {
+    partial class ReplyRuleJsBridge : JSObject {
 
         private sealed partial class CallProxy {
             /// <summary>
@@ -64,7 +64,7 @@ namespace IoIAysefIx1i0LepkqH {
         /// </summary>
         private sealed class FirstRequest {
             public JObject data;
-            public HTwnjSeiuOIqpYlPPwc owner;
+            public ReplyRuleJsBridge owner;
 
             internal void Run() {
                 try {
@@ -118,7 +118,7 @@ namespace IoIAysefIx1i0LepkqH {
         /// </summary>
         private sealed class SecondRequest {
             public JObject data;
-            public HTwnjSeiuOIqpYlPPwc owner;
+            public ReplyRuleJsBridge owner;
 
             internal void Run() {
                 try {
@@ -160,7 +160,7 @@ namespace IoIAysefIx1i0LepkqH {
 
         private sealed partial class ThirdRequest {
             public JObject data;
-            public HTwnjSeiuOIqpYlPPwc owner;
+            public ReplyRuleJsBridge owner;
         }
     }
 }

@@ -8,9 +8,9 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Forms;
 
-namespace IoIAysefIx1i0LepkqH
+namespace ReplyRuleBridge
 {
-    internal partial class HTwnjSeiuOIqpYlPPwc : JSObject
+    internal partial class ReplyRuleJsBridge : JSObject
     {
         private static string GetText(int id)
         {
@@ -120,7 +120,7 @@ namespace IoIAysefIx1i0LepkqH
         private sealed class aom
         {
             public JObject data;
-            public HTwnjSeiuOIqpYlPPwc exn;
+            public ReplyRuleJsBridge exn;
 
             internal void exo()
             {
