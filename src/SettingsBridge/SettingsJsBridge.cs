@@ -1,4 +1,4 @@
-namespace OQ3X1lxqX1iS99GYY14 {
+namespace SettingsBridge {
     using System;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
@@ -17,7 +17,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json.Converters;
 
-    internal partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject {
+    internal partial class SettingsJsBridge : Chromium.WebBrowser.JSObject {
         private static string KC2O00r50kktTDjSvA4p(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         
         
@@ -34,7 +34,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
         private System.Collections.Generic.List<WCClient.Code.Models.ReplyRuleItem> replyRules = null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public AneA2ZxiKBmcODvdY4S(WCClient.Forms.frmSetting settingForm) {
+        public SettingsJsBridge(WCClient.Forms.frmSetting settingForm) {
 
             // Kept so the size warning in HandleImageSelect can be shown on the settings form.
             this.settingForm = settingForm;
@@ -101,7 +101,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
                 // A new state object is made for every call, so two calls in quick succession
                 // never share parsed data or the handler reference.
-                var state = new AneA2ZxiKBmcODvdY4S.apt();
+                var state = new SettingsJsBridge.apt();
 
                 state.fbw = this;
                 // Only the first argument is read, and it must be JSON object text. Malformed text
@@ -136,7 +136,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.apw();
+                var state = new SettingsJsBridge.apw();
 
                 state.fca = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());
@@ -164,7 +164,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.apy();
+                var state = new SettingsJsBridge.apy();
 
                 state.fce = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());
@@ -220,7 +220,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.aos();
+                var state = new SettingsJsBridge.aos();
 
                 state.ezt = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());
@@ -247,7 +247,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.aot();
+                var state = new SettingsJsBridge.aot();
 
                 state.ezv = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());
@@ -274,7 +274,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.aou();
+                var state = new SettingsJsBridge.aou();
 
                 state.ezy = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());
@@ -301,7 +301,7 @@ namespace OQ3X1lxqX1iS99GYY14 {
 
             if (PJUdhmr5pBtE4urDk3B5(e) != null && ((System.Array)(PJUdhmr5pBtE4urDk3B5(e))).Length > 0) {
 
-                var state = new AneA2ZxiKBmcODvdY4S.aov();
+                var state = new SettingsJsBridge.aov();
 
                 state.fab = this;
                 state.data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(((object[])(PJUdhmr5pBtE4urDk3B5(e)))[0].ToString());

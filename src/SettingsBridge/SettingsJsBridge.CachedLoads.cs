@@ -7,12 +7,12 @@ using WCClient.Forms;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
     /// <summary>
     /// 网页中与之调用的方法
     /// </summary>
-    internal partial class AneA2ZxiKBmcODvdY4S : JSObject
+    internal partial class SettingsJsBridge : JSObject
     {
         /// <summary>
         /// Answers the page from the cache when both numeric request fields are zero; otherwise it

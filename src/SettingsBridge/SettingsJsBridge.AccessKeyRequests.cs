@@ -9,9 +9,9 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Forms;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
-    internal partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject
+    internal partial class SettingsJsBridge : Chromium.WebBrowser.JSObject
     {
         private static string EscapeScriptText(string value)
         {
@@ -85,7 +85,7 @@ namespace OQ3X1lxqX1iS99GYY14
         private sealed partial class apk
         {
             public JObject data;
-            public AneA2ZxiKBmcODvdY4S fbf;
+            public SettingsJsBridge fbf;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public apk()
@@ -343,7 +343,7 @@ namespace OQ3X1lxqX1iS99GYY14
         {
             public bool success;
             public JObject jData;
-            public AneA2ZxiKBmcODvdY4S fbh;
+            public SettingsJsBridge fbh;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public apl()
@@ -429,7 +429,7 @@ namespace OQ3X1lxqX1iS99GYY14
         private sealed partial class apm
         {
             public JObject data;
-            public AneA2ZxiKBmcODvdY4S fbj;
+            public SettingsJsBridge fbj;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public apm()
@@ -444,7 +444,7 @@ namespace OQ3X1lxqX1iS99GYY14
                 {
                     // A fresh state object per call carries the result into the queued delegate,
                     // so overlapping calls do not share a flag.
-                    AneA2ZxiKBmcODvdY4S.apn state = new AneA2ZxiKBmcODvdY4S.apn();
+                    SettingsJsBridge.apn state = new SettingsJsBridge.apn();
                     state.fbl = this;
                     state.success = false;
                     string response = ((frmSetting)fbj.cqGmlQ9xE9S).WeChatWbHttpRequest((string)GetString(136880), data, "");
@@ -546,7 +546,7 @@ namespace OQ3X1lxqX1iS99GYY14
             /// Filled in before the delegate is queued and read on the form's thread.
             /// </summary>
             public bool success;
-            public AneA2ZxiKBmcODvdY4S.apm fbl;
+            public SettingsJsBridge.apm fbl;
         }
     }
 }

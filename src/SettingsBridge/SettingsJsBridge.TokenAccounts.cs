@@ -11,9 +11,9 @@ using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
-    partial class AneA2ZxiKBmcODvdY4S : JSObject
+    partial class SettingsJsBridge : JSObject
     {
         public void LoadTokenAccountList(JObject data)
         {

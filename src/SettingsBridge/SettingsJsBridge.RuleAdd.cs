@@ -11,9 +11,9 @@ using WCClient.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
-    internal partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject
+    internal partial class SettingsJsBridge : Chromium.WebBrowser.JSObject
     {
         private sealed partial class ape
         {
@@ -107,7 +107,7 @@ namespace OQ3X1lxqX1iS99GYY14
         {
             public JObject data;
 
-            public AneA2ZxiKBmcODvdY4S owner;
+            public SettingsJsBridge owner;
 
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public ReplyRuleRequest()
@@ -405,7 +405,7 @@ namespace OQ3X1lxqX1iS99GYY14
         {
             public JObject data;
 
-            public AneA2ZxiKBmcODvdY4S owner;
+            public SettingsJsBridge owner;
 
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public StatusRequest()

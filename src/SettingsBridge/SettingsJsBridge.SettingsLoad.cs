@@ -6,9 +6,9 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
-    internal partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject
+    internal partial class SettingsJsBridge : Chromium.WebBrowser.JSObject
     {
         private sealed partial class aoy
         {
@@ -113,7 +113,7 @@ namespace OQ3X1lxqX1iS99GYY14
         private sealed class aoz
         {
             public JObject data;
-            public AneA2ZxiKBmcODvdY4S fal;
+            public SettingsJsBridge fal;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void fam()
@@ -154,7 +154,7 @@ namespace OQ3X1lxqX1iS99GYY14
         private sealed partial class apa
         {
             public JObject jobj;
-            public AneA2ZxiKBmcODvdY4S.aoz fan;
+            public SettingsJsBridge.aoz fan;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void fao()

@@ -9,9 +9,9 @@ using WCClient.Forms;
 using WCClient.Code.Models;
 using System.Windows.Forms;
 
-namespace OQ3X1lxqX1iS99GYY14
+namespace SettingsBridge
 {
-    partial class AneA2ZxiKBmcODvdY4S : Chromium.WebBrowser.JSObject
+    partial class SettingsJsBridge : Chromium.WebBrowser.JSObject
     {
         public void Ic205DJSbI( JObject data , string type )
         {
