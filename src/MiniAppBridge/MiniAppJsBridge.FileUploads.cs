@@ -11,9 +11,9 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    partial class Mbto0KxdKGFO8RAPJMT : JSObject
+    partial class MiniAppJsBridge : JSObject
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EatOvLDsdj(string funcName, object[] args)

@@ -11,9 +11,9 @@ using WCClient.Code.Models;
 using WCClient.Forms;
 using System.Runtime.CompilerServices;
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    partial class Mbto0KxdKGFO8RAPJMT : Chromium.WebBrowser.JSObject
+    partial class MiniAppJsBridge : Chromium.WebBrowser.JSObject
     {
         private static string Q1kpI27nRglh35XgxXdA(int id) { return s30DKUxc3TiQUNiwbXv.Agm0O2xlrXeyA4AtOK4.I39m704EPVs(id); }
         /// <summary>
@@ -27,7 +27,7 @@ namespace WHygPYxHarkNftyvcib
         /// side, and the handler bound to it is what actually runs.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal Mbto0KxdKGFO8RAPJMT(WCClient.Forms.frmSetting a)
+        internal MiniAppJsBridge(WCClient.Forms.frmSetting a)
         {
             settingForm = a;
             AddFunction("getMiniSelectedItems").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(SelectFile);

@@ -16,9 +16,9 @@ using WCClient.Forms;
 using System.Runtime.CompilerServices;
 using System.Web;
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    internal partial class Mbto0KxdKGFO8RAPJMT : Chromium.WebBrowser.JSObject
+    internal partial class MiniAppJsBridge : Chromium.WebBrowser.JSObject
     {
         /// <summary>
         /// These wrappers take object and cast inside, so a wrong argument type throws
@@ -108,7 +108,7 @@ namespace WHygPYxHarkNftyvcib
         private sealed class ti
         {
             public JObject obj;
-            public Mbto0KxdKGFO8RAPJMT dkb;
+            public MiniAppJsBridge dkb;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void dkc()
@@ -226,7 +226,7 @@ namespace WHygPYxHarkNftyvcib
         private sealed partial class tk
         {
             public JObject obj;
-            public Mbto0KxdKGFO8RAPJMT dkf;
+            public MiniAppJsBridge dkf;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal void dkg()

@@ -19,9 +19,9 @@ using System.Security.Cryptography;
 using System.Data.SQLite;
 using ICSharpCode.SharpZipLib.Zip;
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    partial class Mbto0KxdKGFO8RAPJMT : JSObject
+    partial class MiniAppJsBridge : JSObject
     {
         public void MiniClickchannel(List<MiniParamItem> list, string statcode)
         {
@@ -104,7 +104,7 @@ namespace WHygPYxHarkNftyvcib
 
                             frame.ExecuteJavaScript("RealyClick(" + ToJsString(statcode) + ",'')");
                         }
-                        else if((JObject.Parse(Convert.ToString(Mbto0KxdKGFO8RAPJMT.AoKSoihXfeVz9G8ibqll.STR)))["message"].ToString() == "OK" && ret.Item2 != null)
+                        else if((JObject.Parse(Convert.ToString(MiniAppJsBridge.AoKSoihXfeVz9G8ibqll.STR)))["message"].ToString() == "OK" && ret.Item2 != null)
                         {
                             Chromium.CfxFrame frame = OtBm3wPiLJk.Chromium.Browser.GetFrame("MiniIndex");
                             // Compact JSON, unlike the indented text sent by MiniClickchannel.

@@ -17,9 +17,9 @@ using ThoughtWorks.QRCode.Codec;
 using System.Diagnostics;
 using System.Media;
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    internal partial class Mbto0KxdKGFO8RAPJMT : JSObject
+    internal partial class MiniAppJsBridge : JSObject
     {
         void EBkm3SAvcrk(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {

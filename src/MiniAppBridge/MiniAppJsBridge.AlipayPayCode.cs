@@ -16,9 +16,9 @@ using System.Web;
 using WCClient.Code;
 using System.Media;
 
-namespace WHygPYxHarkNftyvcib
+namespace MiniAppBridge
 {
-    partial class Mbto0KxdKGFO8RAPJMT : JSObject
+    partial class MiniAppJsBridge : JSObject
     {
         /// <summary>
         /// AlipayQueryInstall

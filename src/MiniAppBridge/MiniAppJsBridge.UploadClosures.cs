@@ -7,8 +7,8 @@ using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Forms;
 
-namespace WHygPYxHarkNftyvcib {
-  internal partial class Mbto0KxdKGFO8RAPJMT : Chromium.WebBrowser.JSObject {
+namespace MiniAppBridge {
+  internal partial class MiniAppJsBridge : Chromium.WebBrowser.JSObject {
     private sealed partial class up {
       internal void dmi() {
         var frame = ((WinFormium)dmh.dmf.OtBm3wPiLJk).Chromium.Browser.GetFrame(Text(19246));
@@ -25,7 +25,7 @@ namespace WHygPYxHarkNftyvcib {
     }
 
     private sealed class uq {
-      public Mbto0KxdKGFO8RAPJMT dmj;
+      public MiniAppJsBridge dmj;
       public string filename;
       public int length;
       public string type;
@@ -66,7 +66,7 @@ namespace WHygPYxHarkNftyvcib {
     private sealed class UploadState {
       public bool success;
       public JObject jData;
-      public Mbto0KxdKGFO8RAPJMT.uq Request;
+      public MiniAppJsBridge.uq Request;
 
       /// <summary>
       /// Runs on the UI thread via BeginInvoke.
