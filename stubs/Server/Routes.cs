@@ -106,9 +106,9 @@ namespace ServerStandIn
             new Route("/data/sendfile.ashx", "file", null, Style.Flag),                     // Forms/frmMain.Upload.cs:71-80
             new Route("/data/sessioninfo.ashx", "session", Op.Get, Style.Flag),             // Forms/frmMain.Upload.cs:108
             new Route("/api/uploadfile2", "file", null),                                    // Forms/frmMain.UploadAndSessionState.cs:72-88
-            new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.7.cs:106 (file URLs answered here)
-            new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.7.cs:109
-            new Route("/download.php", "file", Op.Download, Style.Raw),                     // Code/JSObjects/JsMainDialogueObject.7.cs:109 (Config.DownloadURL)
+            new Route("/uploadfile", "file", Op.Download, Style.Raw),                       // Code/JSObjects/JsMainDialogueObject.WeChatUsers.cs:106 (file URLs answered here)
+            new Route("/downloadfile.aspx", "file", Op.Download, Style.Raw),                // Code/JSObjects/JsMainDialogueObject.WeChatUsers.cs:109
+            new Route("/download.php", "file", Op.Download, Style.Raw),                     // Code/JSObjects/JsMainDialogueObject.WeChatUsers.cs:109 (Config.DownloadURL)
             // history download (path + account id) and notifications
             new Route(HistoryPath, "hsession", Op.HistoryDownload, Style.Raw),             // Code/SynchHistoryData.cs:429
             new Route("/message.aspx", "notify", Op.Notify, Style.Msg),                    // Code/JSObjects/JsNewsObject.cs:50,114,220
