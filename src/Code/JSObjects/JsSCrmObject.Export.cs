@@ -122,7 +122,7 @@ namespace WCClient.Code.JSObjects
                         string url = Config.ServerURL + "operator/GetClueAndCustomerList/" + Config.AccountID + "?acctoken=" + DateTime.Now.Ticks;
                         if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.APIDEBUG))
                         {
-                            // Without the clue permission the list uses (APIDEBUG, JsSCrmObject.9),
+                            // Without the clue permission the list uses (APIDEBUG, JsSCrmObject.Submit.cs),
                             // every pass overwrites any owner in the filter with the current operator.
                             filterData["owner"] = Config.OperatorID.ToString(); //仅查询自己的数据
                         }
