@@ -29,10 +29,6 @@ namespace WCClient.Tests
 
         public WeiXinTests()
         {
-            // Workers the window tests leave behind can hold the pool's threads (likely blocked on Invoke to windows
-            // whose thread no longer pumps); the platform calls below need pool threads at once, not after Mono's
-            // pool has slowly grown (they hung for 100 s in fresh CI runs without this).
-            System.Threading.ThreadPool.SetMinThreads(64, 64);
             server.Start();
             // as the WeiXinHost setting beside the program does
             HttpService.UseHost(server.BaseUrl);
