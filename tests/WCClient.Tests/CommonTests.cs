@@ -58,6 +58,14 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void PasswordNeedsLettersAndDigits()
+        {
+            Assert.True(CheckData.VerifyPassword("abc123"));
+            Assert.False(CheckData.VerifyPassword("abcdef"));
+            Assert.False(CheckData.VerifyPassword("123456"));
+        }
+
+        [Fact]
         public void CheckDateTimeAndTicks()
         {
             DateTime d = new DateTime(2024, 5, 6, 7, 8, 9);

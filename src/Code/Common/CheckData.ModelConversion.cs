@@ -837,10 +837,9 @@ namespace WCClient.Code.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool VerifyPassword(string pwd)
         {
-            // The two alternatives are joined by "|", so a match needs at least one letter or at
-            // least one digit, not both. With Multiline, "$" also matches before a line break.
-            // "abc" and "123" both pass, and "!!!" fails. A null pwd makes IsMatch throw.
-            Regex regex = new Regex(@".*[a-zA-Z]+.*$|.*[0-9]+.*$", RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace);
+            // Both lookaheads must hold on one line, so "abc" and "123" fail and "abc123" passes.
+            // A null pwd makes IsMatch throw.
+            Regex regex = new Regex(@"^(?=.*[a-zA-Z])(?=.*[0-9]).*$", RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace);
 
             return regex.IsMatch(pwd);
         }
