@@ -70,11 +70,11 @@ namespace WCClient.Code.JSObjects
                         string url = string.Empty;
                         if (CheckData.Check_Bool(data["testmode"]) == false)
                         {
-                            url = CheckData.Check_String(json["data"]["test"]);
+                            url = CheckData.Check_String(json["data"]["final"]);
                         }
                         if (CheckData.Check_Bool(data["testmode"]) == true)
                         {
-                            url = CheckData.Check_String(json["data"]["final"]);
+                            url = CheckData.Check_String(json["data"]["test"]);
                         }
 
                         mainForm.BeginInvoke(new Action(() =>
