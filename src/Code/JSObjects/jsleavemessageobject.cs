@@ -269,15 +269,15 @@ namespace WCClient.Code.JSObjects
         {
             if (e.Arguments != null && e.Arguments.Length != 0)
             {
-                JObject json = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (json != null)
+                try
                 {
-                    int sendMode = Convert.ToInt32(json[KZbs6kru9H9sODbVy2Qq(14830)]);
-                    string returnUrl = (string)json[KZbs6kru9H9sODbVy2Qq(115048)];
-                    string type = (string)json[KZbs6kru9H9sODbVy2Qq(360)];
-
-                    try
+                    JObject json = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                    if (json != null)
                     {
+                        int sendMode = Convert.ToInt32(json[KZbs6kru9H9sODbVy2Qq(14830)]);
+                        string returnUrl = (string)json[KZbs6kru9H9sODbVy2Qq(115048)];
+                        string type = (string)json[KZbs6kru9H9sODbVy2Qq(360)];
+
                         // Unless the URL passes one of the two case-insensitive comparisons, it is
                         // wrapped into a server URL that carries the account, SID and operator
                         // ids; otherwise it is opened as given.
@@ -290,10 +290,10 @@ namespace WCClient.Code.JSObjects
                         }
                         vAFmfmrm7tDU1qCFN9xe(returnUrl);
                     }
-                    catch (Exception ex)
-                    {
-                        LogHelper.WriteLog(KZbs6kru9H9sODbVy2Qq(161280) + ex.ToString());
-                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteLog(KZbs6kru9H9sODbVy2Qq(161280) + ex.ToString());
                 }
             }
         }
