@@ -282,14 +282,14 @@ namespace WCClient.Tests
             }
         }
 
-        // 服务器没有这张工单（拒绝）：页面不更新，本地库不变
+        // 服务器没有这张工单（拒绝）：页面只收到一段完整的 try/catch 提示脚本，不更新，本地库不变
         [Fact]
         public void RefusedOrderActionChangesNothing()
         {
             using (frmWorkOrder frm = Open())
             {
                 JSRegistry.Call(frm, "jsWorkOrderDialogueObject.OpenBrowserOrTask", "{\"act\":\"dispatch\",\"orderid\":\"52\"}");
-                Assert.NotNull(WaitForScript(frm, "}catch(e){}"));
+                Assert.NotNull(WaitForScript(frm, "try{", "}catch(e){}"));
                 Assert.DoesNotContain(JSRegistry.Scripts(frm), x => x.StartsWith("updateDatabase("));
                 Assert.Empty(LocalOrders("a.id=52"));
             }

@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            workOrderForm.Chromium.ExecuteJavascript("}catch(e){}");
+                            workOrderForm.Chromium.ExecuteJavascript("try{" + LN8K0GDVoautjanoaK.ut9Du2WVWKguLglrjN.HoM6G6wN0S() + "}catch(e){}");
                         }
                     }
                     catch (Exception ex)
