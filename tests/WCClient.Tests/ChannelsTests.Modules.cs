@@ -70,5 +70,27 @@ namespace WCClient.Tests
                 frm.Close();
             }
         }
+
+        // The rules page of a live settings window gets the saved rules as its paged list.
+        [Fact]
+        public void WxkfRuleListFilledOnTheLivePage()
+        {
+            var frm = OpenChannels();
+            try
+            {
+                JSRegistry.Call(frm, "AppMemoryCleanFree.wxkf.saveRuleItem", new JObject { ["rule_obj"] = "{\"name\":\"vip\"}" }.ToString());
+                Script(frm, "alert('" + WCClient.Code.Common.TipText.SaveSuccess() + "');");
+                JSRegistry.Call(frm, "AppMemoryCleanFree.wxkf.rulesPageLoad", "{\"page\":1,\"limit\":10}");
+                Script(frm, "FillRuleToList(");
+                StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.Contains("\"list\"")));
+                string last = JSRegistry.Scripts(frm).Last(s => s.StartsWith("FillRuleToList("));
+                Assert.Contains("\"list\"", last);
+                Assert.Contains("\"total\": 1", last);
+            }
+            finally
+            {
+                frm.Close();
+            }
+        }
     }
 }

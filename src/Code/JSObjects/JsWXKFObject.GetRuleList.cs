@@ -69,10 +69,10 @@ namespace WCClient.Code.JSObjects
                     JObject jobj = JsonConvert.DeserializeObject(text) as JObject;
                     if (Chromium.CfxBrowserProcessHandler.IsChromeToolslEnabled)
                     {
-                        // When the form is live, the raw server text goes to the page and the
+                        // A reply that is not a JSON object goes to the page as it is and the
                         // cache stays null, so the next call fetches again. The reply queued
                         // further down then follows with only pageindex and pagesize.
-                        if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                        if (jobj == null)
                         {
                             mainForm.BeginInvoke(new System.Action(() =>
                             {
@@ -83,9 +83,9 @@ namespace WCClient.Code.JSObjects
                         else
                         {
                             // Expects data to hold an array of rules. Only this branch fills the
-                            // cache.
+                            // cache; a reply without data leaves it null and counts no rules.
                             replyRuleList = JsonConvert.DeserializeObject<List<ReplyRuleItem>>(Convert.ToString(jobj["data"]));
-                            Int32 count = replyRuleList.Count;
+                            Int32 count = replyRuleList != null ? replyRuleList.Count : 0;
                             // Rounds up a partial last page, e.g. 45 rules at limit 20 give 3
                             // pages.
                             int pageTotal = (int)Math.Ceiling((double)count / (double)limit);
