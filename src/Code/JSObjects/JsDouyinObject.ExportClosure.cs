@@ -72,7 +72,7 @@ namespace WCClient.Code.JSObjects
                         // This overwrites the input object with the response, so request fields
                         // can no longer be read from obj after this point.
                         obj = JsonConvert.DeserializeObject<JObject>(result);
-                        if (!CheckData.Check_Bool(obj[Str(27622)]))
+                        if (CheckData.Check_Bool(obj[Str(27622)]))
                         {
                             // A response reporting failure is logged in full, and no file is
                             // written.
