@@ -98,6 +98,10 @@ namespace WCClient.Code.JSObjects
 
                     JObject jo = data as JObject;
                     int id = CheckData.Check_Int(jo["id"]);
+                    foreach (JProperty item in jo.Properties())
+                    {
+                        postdata.Add(item.Name, CheckData.Check_String(item.Value));
+                    }
                     string url = Config.ServerURL + OldData.Fun_Reply_FastModify + "?aid=" + Config.AccountID + Custom_Control_DB.GetPublicClientPara + (DateTime.Now.Ticks);
                     string result = RequestCommon.HttpGetData(url, postdata);
                     // Only a body of exactly "true" is success; any other reply, including an
