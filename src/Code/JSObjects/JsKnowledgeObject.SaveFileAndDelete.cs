@@ -13,11 +13,10 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsKnowledgeObject : JSObject
     {
-        public void SaveDataToFile(DateTime begintime, DateTime endtime, string filename)
+        public void SaveDataToFile(DateTime begintime, DateTime endtime, string filename, int totalpage)
         {
             int pagesize = 500;
             int currpage = 1;
-            int totalpage = 0;
             DataTable dt = new DataTable();
             dt.Columns.Add(new DataColumn("1", typeof(string)));
             dt.Columns.Add(new DataColumn("2", typeof(string)));

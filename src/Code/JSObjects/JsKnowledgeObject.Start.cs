@@ -178,7 +178,7 @@ namespace WCClient.Code.JSObjects
 
             internal void Run()
             {
-                owner.SaveDataToFile(begintime, endtime, filename);
+                owner.SaveDataToFile(begintime, endtime, filename, totalpage);
             }
         }
 
