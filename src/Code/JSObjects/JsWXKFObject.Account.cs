@@ -62,11 +62,11 @@ namespace WCClient.Code.JSObjects
                     {
                         //注入账号结果
                         m_WinFormium.Chromium.ExecuteJavascript("getAccountResult(" + WXKFScriptHelper.GetSuccessArgs() + ");");
+                        m_WinFormium.Chromium.Browser.GetFrame("accountFrame").ExecuteJavaScript("setAccountList(" + jobj["data"].ToString() + ")");
                     }
                     else
                     {
                         m_WinFormium.Chromium.ExecuteJavascript("getAccountFailed(" + WXKFScriptHelper.GetFailArgs() + ");");
-                        m_WinFormium.Chromium.Browser.GetFrame("accountFrame").ExecuteJavaScript("setAccountList(" + jobj["data"].ToString() + ")");
                     }
                 }));
             }
