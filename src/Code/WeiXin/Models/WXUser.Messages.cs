@@ -246,6 +246,7 @@ namespace WCClient.Code.WeiXin.Models
                     cacheMsgItem.date = msg.Date;
                     cacheMsgItem.content = msg.Content;
                     cacheMsgItem.kind = msg.Kind;
+                    cacheMsgItem.msgsubkind = msg.AppMsgType;
                     cacheMsgItem.owner = Owner;
                     cacheMsgItem.path = "";
                     cacheMsgItem.nickname = this.NickName;
