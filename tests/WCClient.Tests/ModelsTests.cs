@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
+using WCClient.Code.WeiXin.Models;
 using Xunit;
 
 namespace WCClient.Tests
@@ -70,6 +71,16 @@ namespace WCClient.Tests
             Assert.False(string.IsNullOrEmpty(a.msgid));
             Assert.Equal(a.msgid, a.clientmsgid);
             Assert.NotEqual(a.msgid, b.msgid);
+        }
+
+        [Fact]
+        public void UnreadCountAgreesWithTheUnreadList()
+        {
+            WXUser user = new WXUser();
+            user.AddMsgToALL(new WXMsg { MsgId = "m1", Kind = 1, Content = "hi" });
+            user.AddMsgToALL(new WXMsg { MsgId = "m2", Kind = 1, Content = "sent", IsLocalMsg = 1, Readed = true });
+            Assert.Equal(1, user.GetUnReadMsgs().Count);
+            Assert.Equal(1, user.GetUnReadMsgsCount());
         }
     }
 }

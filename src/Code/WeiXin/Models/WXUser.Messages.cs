@@ -406,7 +406,7 @@ namespace WCClient.Code.WeiXin.Models
                 _msgLock.EnterReadLock();
                 foreach (WXMsg item in _messages)
                 {
-                    if (item.IsLocalMsg == 1 && !item.Readed)
+                    if (item.Kind == 1 && !item.Readed)
                     {
                         res++;
                     }
