@@ -205,7 +205,7 @@ namespace WCClient.Forms
 				{
 					val.Add("userSetting", JObject.FromObject(Config.UserSetting));
 				}
-				this.ExecuteJavascript("button.action." + val.ToString(Formatting.None) + "}");
+				this.ExecuteJavascript("button.action.settingUpdate(" + val.ToString(Formatting.None) + ")");
 			}
 			catch (Exception ex)
 			{
@@ -217,7 +217,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				this.ExecuteJavascript("button.action.unreadMessageTotal" + total.ToString() + "}");
+				this.ExecuteJavascript("button.action.unreadMessageTotal(" + total.ToString() + ")");
 			}
 			catch (Exception ex)
 			{

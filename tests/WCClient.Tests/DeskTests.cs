@@ -54,7 +54,7 @@ namespace WCClient.Tests
         {
             var session = server.Offer(new JObject { ["visitorid"] = "vMsg" });
             server.Deliver(new JObject { ["sessionid"] = session["sessionid"], ["visitorid"] = "vMsg", ["content"] = "hello" });
-            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("button.action.unreadMessageTotal1}")), Scripts());
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Contains("button.action.unreadMessageTotal(1)")), Scripts());
             Assert.Equal("hello", MessageCacheManager.GetCacheList<MessageItem>("visitorid = 'vMsg'").First().content);
             // the tray icon flashes (SyncSessionData alternates its icon while the tag is set)
             var tray = (NotifyIcon)typeof(frmMain).GetField("notifyIcon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frm);
@@ -63,7 +63,24 @@ namespace WCClient.Tests
             JSRegistry.Call(frm, "jsMainObject.sendMessage", new JObject { ["userName"] = "vMsg", ["msgType"] = 1, ["content"] = "hi" }.ToString());
             Assert.True(StartTests.Pump(() => MessageCacheManager.GetCacheList<MessageItem>("content = 'hi'").Count == 2
                 && JSRegistry.Scripts(frm).Count(s => s.Contains("unreadMessageTotal")) == 2), Scripts());
-            Assert.All(JSRegistry.Scripts(frm).Where(s => s.Contains("unreadMessageTotal")), s => Assert.Contains("unreadMessageTotal1}", s));
+            Assert.All(JSRegistry.Scripts(frm).Where(s => s.Contains("unreadMessageTotal")), s => Assert.Contains("unreadMessageTotal(1)", s));
+        }
+
+        [Fact]
+        public void SavedSettingReachesTheMainPage()
+        {
+            var settings = new frmPersonalSetting();
+            try
+            {
+                settings.Show();
+                Application.DoEvents();
+                JSRegistry.Call(settings, "CHANGEQUICKCOMMAND", new JArray { new JObject { ["paramname"] = "SendShortCut", ["val"] = 1 } }.ToString());
+                Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("button.action.settingUpdate({\"userSetting\":{") && s.EndsWith("})"))), Scripts());
+            }
+            finally
+            {
+                settings.Close();
+            }
         }
     }
 }
