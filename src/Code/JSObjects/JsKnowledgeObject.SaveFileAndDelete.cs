@@ -154,7 +154,7 @@ namespace WCClient.Code.JSObjects
                     CommFunc.WriteErr("DelKnowLedge", ex.ToString());
                 }
             };
-            this.frm.BeginInvoke(doAction);
+            doAction.BeginInvoke(null, null);
         }
     }
 }
