@@ -29,6 +29,11 @@ namespace WCClient.Code.JSObjects
                 if (tokenItem == null) return;
 
                 data.Add("token", tokenItem.token);
+                data.Add("msg_id", msg_id);
+                data.Add("desc", desc);
+                data.Add("thumb", thumb);
+                data.Add("thumb_media_id", thumb_media_id);
+                data.Add("content", content);
                 string result = mainForm.WeChat_Token_HttpRequest("?action=mp_savearticle", data, "");
                 if (mainForm.IsHandleCreated == false || mainForm.IsDisposed) return;
                  mainForm.BeginInvoke(new Action(() =>
