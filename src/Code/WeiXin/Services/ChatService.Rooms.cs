@@ -55,7 +55,7 @@ namespace WCClient.Code.WeiXin.Services
             {
                 return false;
             }
-            if (string.Compare(jsonObject[Resources.BaseResponse][Resources.Ret].ToString(), Resources.RetSuccess) <= 0) // 返回0 即成功，其他情况下要做好异常处理
+            if (string.Compare(jsonObject[Resources.BaseResponse][Resources.Ret].ToString(), Resources.RetSuccess) == 0) // 返回0 即成功，其他情况下要做好异常处理
             {
                 return true;
             }
