@@ -266,6 +266,7 @@ namespace WCClient.Forms
 
                             wsessions.Add(wxUser.SynchToUCSession());
                         }
+                        this.ForwardHistoryToWeb(WrapJsonObject(JsonConvert.SerializeObject(wsessions)));
                         panel1.Cursor = Cursors.Arrow;
                     }
                     catch (Exception)
