@@ -264,9 +264,9 @@ namespace WCClient.Forms
                         }
                     }
 
-                    if (wsessions.Count == 2)
+                    if (wsessions.Count > 2)
                     {
-                        break;
+                        wsessions.RemoveAt(2);
                     }
                 }
 
