@@ -164,6 +164,7 @@ namespace WCClient.Forms
             // to keep the page from waiting.
             if (flag == false)
             {
+                historySyncFailed = true;
                 this.Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
