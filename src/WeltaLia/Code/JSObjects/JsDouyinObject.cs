@@ -81,7 +81,7 @@ namespace WeltaLia.Code.JSObjects
                 string data = "";
                 try
                 {
-                    data = mainForm.DoYinHttpRequest("taokezhushouhttp://localhost:8000/houtaiserver/api/", dic, "");
+                    data = mainForm.DoYinHttpRequest("taokezhushouhttp://localhost:8000/houtaiserver/api/" + method, dic, "");
                     JObject jData = null;
                     if (data != "errorstring")
                     {
@@ -134,7 +134,7 @@ namespace WeltaLia.Code.JSObjects
                 try
                 {
                     JObject jData = null;
-                    data = mainForm.DoYinHttpRequest("taokezhushouhttp://localhost:8000/houtaiserver/api/", dic, "");
+                    data = mainForm.DoYinHttpRequest("taokezhushouhttp://localhost:8000/houtaiserver/api/" + method, dic, "");
                     if (data != "errorstring")
                     {
                         jData = JsonConvert.DeserializeObject<JObject>(data);
