@@ -83,7 +83,7 @@ namespace WeltaLia.Code.JSObjects
                 //获取变动的部分
                 headers.Add(KUrls.JsonProtocolHeaderKey, id.ToString());
 
-                string url = Config.ServerURL + KUrls.KnowledgeBase_KnowledgeController_GetStandard + Config.AccountID + "&_=" + DateTime.Now.Ticks;
+                string url = Config.ServerURL + KUrls.KnowledgeBase_KnowledgeController_GetPublicModel + Config.AccountID + "&_=" + DateTime.Now.Ticks;
                 string result = RequestCommon.HttpGetData(url, "HD_DataPro_ReadWriteClient_V2/KnowledgeBase/KnowledgeController/GetPublicModel", headers);
 
                 bool success = false;
