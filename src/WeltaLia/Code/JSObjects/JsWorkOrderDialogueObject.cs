@@ -95,17 +95,17 @@ namespace WeltaLia.Code.JSObjects
 
         void _openPage(object a, CfrV8HandlerExecuteEventArgs b)
         {
-            if (b.Arguments == null || b.Arguments.Length == 0) return;
-
-            JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
-
-            if (data == null) return;
-
-            string url = data["url"].ToString();
-            string title = data["title"].ToString();
-
             try
             {
+                if (b.Arguments == null || b.Arguments.Length == 0) return;
+
+                JObject data = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
+
+                if (data == null) return;
+
+                string url = data["url"].ToString();
+                string title = data["title"].ToString();
+
                 if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
                     // Only a relative path is rebuilt: it is appended to Config.WebUrl and given
