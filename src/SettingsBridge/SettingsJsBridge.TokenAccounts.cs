@@ -103,10 +103,10 @@ namespace SettingsBridge
                     string method = CheckData.Check_String(data["method"]);
 
                     string shortName = string.Empty;
-                    // This cuts at the first '.' anywhere in the full path, so the folder stays:
-                    // C:\docs\plan.v2.docx gives C:\docs\plan.
-                    if (ofd.FileName.IndexOf('.') > -1)
-                        shortName = ofd.FileName.Substring(0, ofd.FileName.IndexOf('.'));
+                    // Only the last extension is dropped from the file's own name:
+                    // C:\docs\plan.v2.docx gives plan.v2.
+                    if (filename.LastIndexOf('.') > -1)
+                        shortName = filename.Substring(0, filename.LastIndexOf('.'));
 
                     JObject postdataObj = new JObject();
                     postdataObj.Add("id", id);
