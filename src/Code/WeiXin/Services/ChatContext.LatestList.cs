@@ -196,18 +196,21 @@ namespace WCClient.Code.WeiXin.Services
             try
             {
                 if ( user == null ) return;
-                // All three lists are edited while holding only the Contact_All lock.
+                // Contact_Latest is edited under its own lock, the other two under the Contact_All lock.
                 lock ( Contact_All )
                 {
                     //从最近联系人列表中移除指定对象
-                    for ( int i = Contact_Latest.Count - 1; i >= 0; i-- )
+                    lock ( Contact_Latest )
                     {
-                        var familiar = Contact_Latest[i] as Models.WXUser;
-                        if ( familiar == null ) continue;
-                        bool isMatch = familiar.UserName.CompareTo( user.UserName ) == 0;
-                        if ( isMatch )
+                        for ( int i = Contact_Latest.Count - 1; i >= 0; i-- )
                         {
-                            Contact_Latest.RemoveAt( i );
+                            var familiar = Contact_Latest[i] as Models.WXUser;
+                            if ( familiar == null ) continue;
+                            bool isMatch = familiar.UserName.CompareTo( user.UserName ) == 0;
+                            if ( isMatch )
+                            {
+                                Contact_Latest.RemoveAt( i );
+                            }
                         }
                     }
                     for ( int i = Contact_All.Count - 1; i >= 0; i-- )
