@@ -51,12 +51,12 @@ namespace WCClient.Code.JSObjects
 					string mtype=string.Empty;
 					string content=string.Empty;
 					int md5=0;
-					// Each row with a non-empty 类型 first adds a row built from the values held
-					// from the previous such row, then holds its own. The first added row
-					// therefore has empty content, Sort and XMD5 0 and Mtype "Local", and the last
-					// row's values are held but not added.
+					// Each row with a non-empty 类型 adds a row built from its own values.
 					foreach(DataRow row in dt.Rows){
 						if(!string.IsNullOrEmpty((string)row["类型"])){
+							mtype=(string)row["类型"];
+							content=(string)row["内容"];
+							md5=int.Parse(row["MD5"].ToString());
 							DataRow item=replay.NewRow();
 							item["Lib"]=0;
 							
@@ -69,9 +69,6 @@ namespace WCClient.Code.JSObjects
 							item["XContent"]=content;
 							item["XMD5"]=md5;
 							replay.Rows.Add(item);
-							mtype=(string)row["类型"];
-							content=(string)row["内容"];
-							md5=int.Parse(row["MD5"].ToString());
 						}
 					}
 					dt=NPOIHelper.ReadToDataTable(replay);
