@@ -93,6 +93,8 @@ namespace WCClient.Code.JSObjects
                     paramters.Add("begintime", begintime);
                     paramters.Add("endtime", endtime);
                     paramters.Add("tid", tid);
+                    paramters.Add("page", page.ToString());
+                    paramters.Add("num", num.ToString());
                     string content = UKgm39aAsDp("/select_prize_log", paramters ,"");
                     bool success = false;
                     JObject jData = null;
