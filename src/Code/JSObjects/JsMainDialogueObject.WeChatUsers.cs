@@ -105,7 +105,7 @@ namespace WCClient.Code.JSObjects
                         url = Config.DownloadURL + "/downloadfile.aspx?url=" + HttpUtility.UrlEncode(url) + "&file=" + HttpUtility.UrlEncode(filename) + "&accountid=" + Config.AccountID.ToString() + "&sid=" + Config.SID.ToString() + "&operid=" + Config.OperatorID.ToString();
                     }
 
-                    DownLoadFile.DownloadFile(url, savepath);
+                    DownLoadFile.DownloadFile(savepath, url);
                 }
                 catch (Exception ex)
                 {
