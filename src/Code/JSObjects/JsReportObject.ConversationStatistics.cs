@@ -152,8 +152,8 @@ namespace WCClient.Code.JSObjects
                     }
                     report.Add("labels", labelJA);
                     report.Add("legends", headerJA);
-                    report.Add("barData", forDataJA);
-                    report.Add("forData", barDataJA);
+                    report.Add("barData", barDataJA);
+                    report.Add("forData", forDataJA);
 
                     // Nothing is posted to an invalid or disposed context, and the finished report
                     // is then dropped without a callback.
