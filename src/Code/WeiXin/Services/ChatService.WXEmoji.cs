@@ -157,10 +157,6 @@ namespace WCClient.Code.WeiXin.Services
 
                         user.FromNickName(o["NickName"].ToString());
 
-                        if (string.IsNullOrEmpty(user.NickName) && string.IsNullOrEmpty(user.PyInitial))
-                        {
-                            continue;
-                        }
                         user.FromPyInitial(o["PYInitial"].ToString());
                         user.FromRemark(o["RemarkName"].ToString());
                         user.FromRemarkPYInitial(o["RemarkPYInitial"].ToString());
@@ -204,6 +200,11 @@ namespace WCClient.Code.WeiXin.Services
                             {
                                 user.FromNickName(DisplayName.TrimEnd(','));
                             }
+                        }
+
+                        if (string.IsNullOrEmpty(user.NickName) && string.IsNullOrEmpty(user.PyInitial))
+                        {
+                            continue;
                         }
 
                         // A new contact is stored whole. For a known group, members missing from
