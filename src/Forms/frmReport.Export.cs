@@ -126,7 +126,10 @@ namespace WCClient.Forms
                     AppGlobal.HistorySyncProgress += OnHistorySyncProgress;
                 }
                 else
+                {
+                    historySyncFailed = true;
                     Chromium.ExecuteJavascript(CallBackJS);
+                }
            
         }
 

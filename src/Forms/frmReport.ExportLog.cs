@@ -233,6 +233,7 @@ namespace WCClient.Forms
             // unblock the page.
             if (flag == false)
             {
+                historySyncFailed = true;
                 Chromium.ExecuteJavascript(CallBackJS);
             }
             else

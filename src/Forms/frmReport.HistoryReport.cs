@@ -542,6 +542,7 @@ namespace WCClient.Forms
             }
             else
             {
+                historySyncFailed = true;
                 Chromium.ExecuteJavascript(CallBackJS);
             }
         }

@@ -298,6 +298,7 @@ namespace WCClient.Forms
             }
             else
             {
+                historySyncFailed = true;
                 this.Chromium.ExecuteJavascript(this.CallBackJS);
             }
 

@@ -412,6 +412,7 @@ namespace WCClient.Forms
             {
                 // A sync that did not start still runs the callback, so the page does not wait
                 // forever.
+                historySyncFailed=true;
                 Chromium.ExecuteJavascript(CallBackJS);
             }
         }
