@@ -59,7 +59,7 @@ namespace WCClient.Code.JSObjects
                         // 将音频下载到临时文件夹
                         if (!File.Exists(src))
                         {
-                            bool result = DownLoadFile.DownloadFile(url, src);
+                            bool result = DownLoadFile.DownloadFile(src, url);
                             if (!result)
                             {
                                 LogHelper.Log("和JS交互，[RecordWord]处：下载该音频失败，重新下载。");

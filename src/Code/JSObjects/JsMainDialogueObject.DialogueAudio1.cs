@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                 if (bytes == null)
                 {
                     string url = DownLoadAsyiv.GetValue(msgid);
-                    bool isok = DownLoadFile.DownloadFile(url, Path.Combine(Config.CacheVoiceDir, username + msgid + ".wav"));
+                    bool isok = DownLoadFile.DownloadFile(Path.Combine(Config.CacheVoiceDir, username + msgid + ".wav"), url);
                     if (isok)
                     {
                         VAEncoder Encoder = new VAEncoder();
