@@ -313,6 +313,7 @@ namespace WCClient.Forms
                         }
 
                         this.panel1.Clear();
+                        ShowHtml("replyTypeMessages", data);
                     }
                     catch (Exception ex)
                     {
