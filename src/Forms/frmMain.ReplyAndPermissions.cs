@@ -241,10 +241,10 @@ namespace WCClient.Forms
                 bool isRepeated = false, isValid = false;
                 foreach (var _user in users)
                 {
-                    // The first message in time order only seeds the comparison and is not added
-                    // to the list.
+                    // The first message in time order is kept and seeds the comparison.
                     if (omsg == null)
                     {
+                        wsessions.Insert(0, (WXUser)_user);
                         omsg = _user;
                     }
                     else
