@@ -65,7 +65,7 @@ namespace WCClient.Forms
 
                     data = new JObject();
                     data.Add("clientmsgid", clientmsgid);
-                    WCClient.Code.MessageCacheManager.UpdateCacheModel<WCClient.Code.Models.MessageItem>(new Dictionary<string, object>() { { "sendnum", 0 } }, "clientmsgid = " + toSqlStringLiteral(clientmsgid));
+                    WCClient.Code.MessageCacheManager.UpdateCacheModel<WCClient.Code.Models.MessageItem>(new Dictionary<string, object>() { { "sendnum", 2 } }, "clientmsgid = " + toSqlStringLiteral(clientmsgid));
                     data.Add("sendnum", 2);
                     // The chat frame receives an object such as {"clientmsgid":"abc","sendnum":2}.
                     this.Chromium.Browser.GetFrame("chat").ExecuteJavaScript("callbackClientsendMessage(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
