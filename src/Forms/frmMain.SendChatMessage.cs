@@ -40,8 +40,8 @@ namespace WCClient.Forms
                     msg.contenttype = contenttype;
                     msg.state = 1;
                     msg.ticks = MessageCacheManager.GetMaxTicks<MessageItem>(SystemConfig.BFMESSAGE + session.sessionid);
-                    BeginInvoke(new Action(RefreshMessageList));
                     MessageCacheManager.AddCacheModel<MessageItem>(msg);//缓存消息
+                    BeginInvoke(new Action(RefreshMessageList));
 
                     Dictionary<string, string> p = new Dictionary<string, string>();
                     p.Add(SystemConfig.clientmsgid, msg.clientmsgid);

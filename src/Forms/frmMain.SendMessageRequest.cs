@@ -97,8 +97,8 @@ namespace WCClient.Forms
                 msg.msgtype = 2;
                 msg.contenttype = contenttype;
                 msg.sendnum = 1;
-                this.BeginInvoke(new Action(onMessageCached));
                 WCClient.Code.MessageCacheManager.AddCacheModel(msg);
+                this.BeginInvoke(new Action(onMessageCached));
                 #endregion
 
                 #region 2.调用服务端接口发送

@@ -44,8 +44,8 @@ namespace WCClient.Forms
                     msg.contenttype = contenttype;
                     msg.state = 1;
                     msg.ticks = MessageCacheManager.GetMaxTicks<MessageItem>("_" + session.sessionid.ToString());
-                    BeginInvoke(new Action(() => updateMessageList()));
                     MessageCacheManager.AddCacheModel<MessageItem>(msg);
+                    BeginInvoke(new Action(() => updateMessageList()));
                     Dictionary<string, string> dic = new Dictionary<string, string>();
                     dic.Add("clientmsgid", msg.clientmsgid);
                     // Content and appdata are URL-encoded because they may hold any text. For
