@@ -58,10 +58,10 @@ namespace WCClient.Code.JSObjects
         public void ExportVideoXls(JObject jobj)
         {
             Dictionary<string, string> p = new Dictionary<string, string>();
-            // Page and size are fixed here rather than read from the page, so the file holds only
-            // the rows the server returns for this one request.
+            // Page and size are fixed here rather than read from the page: one request for all the
+            // matching rows.
             p.Add("pageno", "1");
-            p.Add("pagesize", "10");
+            p.Add("pagesize", int.MaxValue.ToString());
             if (Validate.GetValue(jobj, "searchjson") != null)
             {
                 p.Add("searchjson",  Validate.GetValue(jobj, "searchjson").ToString());
