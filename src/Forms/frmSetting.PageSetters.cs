@@ -78,9 +78,9 @@ namespace WCClient.Forms
         private void frmSetting_Load(object sender, EventArgs e)
          {
              // When PreloadSetting is set, the window handle is created during Load, before the
-             // form is first shown.
+             // form is first shown, unless it stands already.
              bool needHandle = Code.Config.PreloadSetting;
-             if (needHandle)
+             if (needHandle && !this.IsHandleCreated)
              {
                  this.CreateHandle();
              }
