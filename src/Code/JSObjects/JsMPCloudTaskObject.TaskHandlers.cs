@@ -360,7 +360,7 @@ namespace WCClient.Code.JSObjects
 
             JObject TaskParams = new JObject();
             TaskParams["access_token"] = Token.access_token;
-            WC_WebView_Main.Instance.WeChat_Token_HttpRequest("userapi/info_get", TaskParams);
+            e.SetReturnValue(CfrV8Value.CreateString(WC_WebView_Main.Instance.WeChat_Token_HttpRequest("userapi/info_get", TaskParams)));
 
         }
 
