@@ -304,11 +304,11 @@ namespace WCClient.Code.WeiXin.Services
                                                 content = WXUtil.PlainXmlFromContent(content);
                                                 var title = string.Empty;
                                                 var desc = string.Empty;
-                                                var m = Regex.Match(content, "<msg>.*?</msg>", RegexOptions.IgnoreCase);
+                                                var m = Regex.Match(content, "^(.+?):<br/>", RegexOptions.IgnoreCase);
                                                 if (m.Success)
                                                 {
                                                     sender = m.Groups[1].ToString();
-                                                    content = Regex.Replace(content, "<msg>.*?</msg>", "", RegexOptions.IgnoreCase).Trim();
+                                                    content = Regex.Replace(content, "^(.+?):<br/>", "", RegexOptions.IgnoreCase).Trim();
                                                     content = content.Replace("<br/>", "");
                                                     title = GeneralFunc.GetXmlNodeValue(content, "//title");
                                                     desc = GeneralFunc.GetXmlNodeValue(content, "//feedesc");
