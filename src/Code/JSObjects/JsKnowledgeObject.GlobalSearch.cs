@@ -62,6 +62,16 @@ namespace WCClient.Code.JSObjects
                 // call.
                 txtParams.Add("HttpHeader_md5", md5Sign);
 
+                // The page's own data is posted field by field, as the searches below post theirs.
+                JObject param = JsonConvert.DeserializeObject(data ?? "") as JObject;
+                if (param != null)
+                {
+                    foreach (JProperty property in param.Properties())
+                    {
+                        txtParams.Add(property.Name, property.Value.ToString());
+                    }
+                }
+
                 string strResult = RequestCommon.HttpGetData(strUrl, "", txtParams);
 
 
@@ -123,7 +133,7 @@ namespace WCClient.Code.JSObjects
                                 // Formatting.None keeps the JSON on one line so it can be used
                                 // directly as a script argument. A missing "data" field is sent as
                                 // null.
-                                mainForm.Chromium.Browser.GetFrame(GlobalVariable.jsMainFrame).ExecuteJavaScript("WebService_Callback(true," + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
+                                mainForm.Chromium.Browser.GetFrame(GlobalVariable.jsMainFrame).ExecuteJavaScript(callBack + "(true," + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
 
                             }
 
@@ -133,7 +143,7 @@ namespace WCClient.Code.JSObjects
 
                                 // Serializing the message turns it into a quoted, escaped
                                 // JavaScript string literal.
-                                mainForm.Chromium.ExecuteJavascript("WebService_Callback(false," + JsonConvert.SerializeObject(string.IsNullOrEmpty(error) ? SystemLang.GetSystemLang().GetCommnetText("19192") : error) + ");");
+                                mainForm.Chromium.ExecuteJavascript(callBack + "(false," + JsonConvert.SerializeObject(string.IsNullOrEmpty(error) ? SystemLang.GetSystemLang().GetCommnetText("19192") : error) + ");");
 
                             }
 
