@@ -159,7 +159,8 @@ namespace WCClient.Code.JSObjects
             string outputFile = data["entity_output"].ToString();
             WCClient.Code.Common.VAFile vafile = new WCClient.Code.Common.VAFile(inputFile);
             double rate = vafile.Width / (double)vafile.Height;
-            string dimension = vafile.Width + "x" + vafile.Height;
+            // The requested width and height, when the page gives them; else the source's own.
+            string dimension = w > 0 && h > 0 ? w + "x" + h : vafile.Width + "x" + vafile.Height;
             if (File.Exists(outputFile))
             {
                 File.Delete(outputFile);
