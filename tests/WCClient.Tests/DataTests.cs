@@ -165,6 +165,9 @@ namespace WCClient.Tests
             Assert.Equal("n2", data.GetCustomItem("customid='c1'").name);
             int count = 0;
             Assert.Single(data.GetCustomList(1, 10, ref count, null, null));
+            // A tag counts the customers whose comma list holds its id, not one that holds 11.
+            Assert.True(data.UpdateLocalData(new List<CustomItem> { new CustomItem { customid = "c2", tags = "11", createtime = DateTime.Now }, new CustomItem { customid = "c3", tags = "5,1", createtime = DateTime.Now } }));
+            Assert.Equal(1, data.GetGroupTagCount(new List<DictionaryItem> { new DictionaryItem { dictid = 1, kind = 2 } })[0].num);
         }
 
 

@@ -473,7 +473,7 @@ namespace WCClient.Code.Data {
                                     item.num = CheckData.Check_Int(helper.ExecuteScalar("select count(*) from custom where groupid=" + item.dictid.ToString() + " and isdel=0" + (!string.IsNullOrEmpty(sql) ? " and " + sql : "")));
                                 }
                                 else if (item.kind == 2) {
-                                    item.num = CheckData.Check_Int(helper.ExecuteScalar("select count(*) from custom where  instr(tags," + item.dictid.ToString() + ")>0 and isdel=0" + (!string.IsNullOrEmpty(sql) ? " and " + sql : "")));
+                                    item.num = CheckData.Check_Int(helper.ExecuteScalar("select count(*) from custom where  instr(','||tags||',', '," + item.dictid.ToString() + ",')>0 and isdel=0" + (!string.IsNullOrEmpty(sql) ? " and " + sql : "")));
                                 }
                             }
                         }
