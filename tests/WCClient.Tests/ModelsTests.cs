@@ -82,5 +82,16 @@ namespace WCClient.Tests
             Assert.Equal(1, user.GetUnReadMsgs().Count);
             Assert.Equal(1, user.GetUnReadMsgsCount());
         }
+
+        // The list handed out is a copy taken under the lock, so a later message does not change it.
+        [Fact]
+        public void MessageListHandedOutIsACopy()
+        {
+            WXUser user = new WXUser();
+            user.AddMsgToALL(new WXMsg { MsgId = "m1", Kind = 1, Content = "hi" });
+            List<WXMsg> all = user.GetMsgFromAll();
+            user.AddMsgToALL(new WXMsg { MsgId = "m2", Kind = 1, Content = "again" });
+            Assert.Single(all);
+        }
     }
 }

@@ -306,7 +306,7 @@ namespace WCClient.Code.WeiXin.Models
             try
             {
                 _msgLock.EnterReadLock();
-                return _messages;
+                return new List<WXMsg>(_messages);
             }
             finally
             {
