@@ -231,11 +231,11 @@ namespace WCClient.Forms
 			{
 				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript(string.Concat(new string[]
 				{
-					"{\"visitor\":",
+					"app.untreatedNotify({\"visitor\":",
 					visitor.ToString(),
 					",\"visitorSession\":",
 					visitorSession.ToString(),
-					"}"
+					"})"
 				}));
 			}
 			catch (Exception ex)
@@ -248,7 +248,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("{\"visitor\":" + visitor.ToString() + "}");
+				this.Chromium.Browser.GetFrame("Software.Action").ExecuteJavascript("app.untreatedCount({\"visitor\":" + visitor.ToString() + "})");
 			}
 			catch (Exception ex)
 			{

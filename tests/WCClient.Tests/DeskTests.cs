@@ -45,8 +45,11 @@ namespace WCClient.Tests
         {
             server.Offer(new JObject { ["visitorid"] = "vOffer", ["visitorname"] = "guest" });
             Assert.True(StartTests.Pump(() => SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vOffer'") != null), Scripts());
-            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("{\"visitor\":"))), Scripts());
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.untreatedCount({\"visitor\":"))), Scripts());
             Assert.Equal("guest", SessionCacheManager.GetCacheModel<SessionItem>("visitorid = 'vOffer'").visitorname);
+            // a later offer updates both counts
+            server.Offer(new JObject { ["visitorid"] = "vOffer2" });
+            Assert.True(StartTests.Pump(() => JSRegistry.Scripts(frm).Any(s => s.StartsWith("app.untreatedNotify({\"visitor\":"))), Scripts());
         }
 
         [Fact]
