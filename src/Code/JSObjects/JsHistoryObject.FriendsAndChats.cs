@@ -145,10 +145,7 @@ namespace WCClient.Code.JSObjects
                     {
                         X4ymxGffoUP.BeginInvoke(new Action(delegate
                         {
-                            HSessionItem session = null;
-                            // session is null at this point, so the block runs only in realtime
-                            // mode and only for the session currently in
-                            // ServerResource.ToSessionid.
+                            HSessionItem session = new HSessionData().GetHSessionItem(sessionid);
                             if (session != null || (ServerResource.NowState == EnumGetDataState.realtime && ServerResource.ToSessionid == sessionid))
                             {
                                 bool success = false;
